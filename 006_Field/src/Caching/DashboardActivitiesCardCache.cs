@@ -1,0 +1,25 @@
+using System;
+using System.Threading.Tasks;
+using Common.Caching;
+using Field.Controllers;
+using Field.Service;
+
+namespace Field.Caching
+{
+    internal class ActivitiesEntry : CacheEntry<APP_DashboardActivitiesCard> { }
+    /// <summary>
+    /// Caches the activities card for one project; the entry type is declared here so the base
+    /// class can store the card as its own row type.
+    /// </summary>
+    internal class DashboardActivitiesCardCache : DashboardCardCache<APP_DashboardActivitiesCard, ActivitiesEntry>
+    {
+        public DashboardActivitiesCardCache(int projectID, ExtendedSQLiteConnection database) : base(projectID, database) { }
+        protected override async Task LoadRemoteData()
+        {
+            // Overwrites CardData with the fetched value; nothing from an earlier load is kept or
+            // merged.
+            var result = await GetFieldService().GetDashboardActivitiesCardAsync();
+            CardData = result.Value;
+        }
+    }
+}

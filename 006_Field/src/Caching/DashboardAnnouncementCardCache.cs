@@ -1,0 +1,26 @@
+using System;
+using System.Threading.Tasks;
+using Common.Caching;
+using Field.Controllers;
+using Field.Service;
+
+namespace Field.Caching
+{
+    internal class AnnouncementEntry : CacheEntry<APP_DashboardAnnouncementCard> { }
+    /// <summary>
+    /// Caches the announcement card for one project; the entry type is declared here so the base
+    /// class can store the card as its own row type.
+    /// </summary>
+    internal class DashboardAnnouncementCardCache : DashboardCardCache<APP_DashboardAnnouncementCard, AnnouncementEntry>
+    {
+        public DashboardAnnouncementCardCache(int projectID, ExtendedSQLiteConnection database) : base(projectID, database) { }
+        protected override async Task LoadRemoteData()
+        {
+            // Overwrites CardData with the fetched value; nothing from an earlier load is kept or
+            // merged.
+            var result = await GetFieldService().GetDashboardAnnouncementCardAsync();
+            CardData = result.Value;
+        }
+
+    }
+}

@@ -1,0 +1,77 @@
+namespace Field.Service
+{
+	using System;
+	using System.Reflection;
+
+	/// <summary>
+	/// Server reply wrapping a daily log list. Value itself may be null rather than an empty list,
+	/// so check Result and guard for null.
+	/// </summary>
+	[System.Reflection.Obfuscation(Feature = "renaming", ApplyToMembers = true, Exclude = true)]
+	public class ResponseAPP_DailyLogList : object {
+		private RemoteResponseExecutionResultEnum resultField;
+		
+		private APP_DailyLogList valueField;
+		
+		private string contentHashField;
+		
+		private System.DateTime timeStampField;
+		
+		private string messageField;
+		
+		/// <summary>
+		/// Omitted results read as the enum's zero value.
+		/// </summary>
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public RemoteResponseExecutionResultEnum Result {
+			get {
+				return this.resultField;
+			}
+			set {
+				this.resultField = value;
+			}
+		}
+		
+		public APP_DailyLogList Value {
+			get {
+				return this.valueField;
+			}
+			set {
+				this.valueField = value;
+			}
+		}
+		
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public string ContentHash {
+			get {
+				return this.contentHashField;
+			}
+			set {
+				this.contentHashField = value;
+			}
+		}
+		
+		/// <summary>
+		/// Missing timestamps read as DateTime.MinValue.
+		/// </summary>
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public System.DateTime TimeStamp {
+			get {
+				return this.timeStampField;
+			}
+			set {
+				this.timeStampField = value;
+			}
+		}
+		
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public string Message {
+			get {
+				return this.messageField;
+			}
+			set {
+				this.messageField = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,77 @@
+namespace Field.Service
+{
+	using System;
+	using System.Reflection;
+
+	/// <summary>
+	/// Server reply wrapping one file-store file. Value can be null when the reply carries no file,
+	/// so check Result first.
+	/// </summary>
+	[System.Reflection.Obfuscation(Feature = "renaming", ApplyToMembers = true, Exclude = true)]
+	public class ResponseAPP_FileStoreFile : object {
+		private RemoteResponseExecutionResultEnum resultField;
+		
+		private APP_FileStoreFile valueField;
+		
+		private string contentHashField;
+		
+		private System.DateTime timeStampField;
+		
+		private string messageField;
+		
+		/// <summary>
+		/// Omitted results default to the enum's zero value.
+		/// </summary>
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public RemoteResponseExecutionResultEnum Result {
+			get {
+				return this.resultField;
+			}
+			set {
+				this.resultField = value;
+			}
+		}
+		
+		public APP_FileStoreFile Value {
+			get {
+				return this.valueField;
+			}
+			set {
+				this.valueField = value;
+			}
+		}
+		
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public string ContentHash {
+			get {
+				return this.contentHashField;
+			}
+			set {
+				this.contentHashField = value;
+			}
+		}
+		
+		/// <summary>
+		/// Missing timestamps read as DateTime.MinValue rather than null.
+		/// </summary>
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public System.DateTime TimeStamp {
+			get {
+				return this.timeStampField;
+			}
+			set {
+				this.timeStampField = value;
+			}
+		}
+		
+		[System.Runtime.Serialization.DataMemberAttribute(IsRequired=false)]
+		public string Message {
+			get {
+				return this.messageField;
+			}
+			set {
+				this.messageField = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Field.Service
+{
+	/// <summary>
+	/// Envelope carrying APP_ResponsibleDetails with the usual status, hash, timestamp and message.
+	/// </summary>
+	[System.Reflection.Obfuscation(Feature =
+		"renaming", Exclude = true, ApplyToMembers = true)]
+	public class ResponseAPP_ResponsibleDetails
+	{
+        [DataMember(IsRequired = false)]
+        public RemoteResponseExecutionResultEnum Result { get; set;  }
+
+        /// <summary>
+        /// May be null; check before reading.
+        /// </summary>
+        public APP_ResponsibleDetails Value { get; set;  }
+
+        [DataMember(IsRequired = false)]
+        public string ContentHash { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public DateTime TimeStamp { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string Message { get; set; }
+	}
+}

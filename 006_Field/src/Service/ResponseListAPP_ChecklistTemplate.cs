@@ -1,0 +1,34 @@
+using System;
+using System.Runtime.Serialization;
+using System.Collections.Generic;
+
+namespace Field.Service
+{
+    /// <summary>
+    /// Envelope carrying a list of APP_ChecklistTemplate.
+    /// </summary>
+    [System.Reflection.Obfuscation(Feature =
+        "renaming", Exclude = true, ApplyToMembers = true)]
+    public class ResponseListAPP_ChecklistTemplate
+    {
+        [DataMember(IsRequired = false)]
+        public RemoteResponseExecutionResultEnum Result { get; set; }
+
+        /// <summary>
+        /// May be null rather than empty.
+        /// </summary>
+        public List<APP_ChecklistTemplate> Value { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string ContentHash { get; set; }
+
+        /// <summary>
+        /// Stays DateTime.MinValue when left out.
+        /// </summary>
+        [DataMember(IsRequired = false)]
+        public DateTime TimeStamp { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string Message { get; set; }
+    }
+}

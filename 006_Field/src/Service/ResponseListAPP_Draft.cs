@@ -1,0 +1,31 @@
+using System;
+using System.Runtime.Serialization;
+using System.Collections.Generic;
+
+namespace Field.Service
+{
+    /// <summary>
+    /// Envelope carrying a list of APP_Draft; ResponseData carries APP_DraftData instead.
+    /// </summary>
+    [System.Reflection.Obfuscation(Feature =
+        "renaming", Exclude = true, ApplyToMembers = true)]
+    public class ResponseListAPP_Draft
+    {
+        [DataMember(IsRequired = false)]
+        public RemoteResponseExecutionResultEnum Result { get; set; }
+
+        /// <summary>
+        /// May be null rather than empty.
+        /// </summary>
+        public List<APP_Draft> Value { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string ContentHash { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public DateTime TimeStamp { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string Message { get; set; }
+    }
+}

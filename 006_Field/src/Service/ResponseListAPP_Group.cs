@@ -1,0 +1,31 @@
+using System;
+using System.Runtime.Serialization;
+using System.Collections.Generic;
+
+namespace Field.Service
+{
+    /// <summary>
+    /// Envelope carrying a list of APP_Group; ResponseAPP_Group carries a single one.
+    /// </summary>
+    [System.Reflection.Obfuscation(Feature =
+        "renaming", Exclude = true, ApplyToMembers = true)]
+    public class ResponseListAPP_Group
+    {
+        [DataMember(IsRequired = false)]
+        public RemoteResponseExecutionResultEnum Result { get; set; }
+
+        /// <summary>
+        /// Null and empty lists differ; check both.
+        /// </summary>
+        public List<APP_Group> Value { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string ContentHash { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public DateTime TimeStamp { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Field.Views
+{
+    /// <summary>
+    /// List item type with no members of its own; everything comes from the base ListItem.
+    /// </summary>
+    public class DrofusItem : Common.Controls.ListItem
+    {
+        public DrofusItem()
+        {
+        }
+    }
+}
