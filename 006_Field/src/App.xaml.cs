@@ -288,7 +288,7 @@ namespace Field
 				HasPendingAppLink && (
 					CurrentAppLink.Type == AppLinkTypeEnum.OpenAsset ||
 					CurrentAppLink.Type == AppLinkTypeEnum.OpenAsset2) ?
-				ModulesTabbedPage.FieldTab.Drawings : ModulesTabbedPage.FieldTab.More;
+				ModulesTabbedPage.FieldTab.Locations : ModulesTabbedPage.FieldTab.Modules;
 
 			var page = new ModulesTabbedPage(initialPage, project, CurrentAppLink);
 

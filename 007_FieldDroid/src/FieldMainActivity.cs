@@ -44,7 +44,7 @@ namespace Field.Droid
             // and a shared file link is parked in App.PendingFileURL rather than opened.
             HandleIntent(Intent);
 
-            LoadApplication(new App(freebim ? Product.Freebim : Product.TBIM));
+            LoadApplication(new App(freebim ? Product.FreeBim : Product.Field));
         }
 
         protected override void OnNewIntent(Intent intent)

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Field.BIMProxy;
+using BIMProxy;
 using Field.Caching;
 
 namespace Field.Models

@@ -9,7 +9,7 @@ using BimServer.Shared;
 using Xamarin.Essentials;
 using Field.Service;
 using static Common.Extensions.CollectionsExtensions;
-using Field.Common;
+using Common;
 using Field.Utilities;
 using System.Runtime.Serialization;
 

@@ -257,7 +257,7 @@ namespace Field.ViewModels
             bool flag = string.Equals(Language.LanguageID, FieldLanguageUtilities.GetPreferredLanguage(currentProject?.LanguageID), StringComparison.OrdinalIgnoreCase);
             if (!flag)
             {
-                ModulesTabbedPage.ResetModulesTabbedPage(changeLanguageOnly: false);
+                ModulesTabbedPage.ResetModulesTabbedPage(setToHomeTab: false);
                 return true;
             }
             return false;

@@ -203,7 +203,7 @@ namespace Field.Views
 		{
 			Analytics.TrackEvent("Registration", "New", "DashboardPage");
 
-			Page page = await RegistrationUtilities.GetNewRegistrationPage();
+			Page page = await RegistrationUtilities.GetNewRegistrationPage(RegistrationMode.None);
 
 			if (page != null)
 			{

@@ -1,4 +1,4 @@
-using Field.SQLite;
+using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Field.Model;

@@ -927,11 +927,11 @@ namespace Field.Views
                     break;
 
                 case AppLinkTypeEnum.OpenAsset:
-                    page = new FileInfoPage(appLink.ItemID.Value);
+                    page = new FileInfoPage(appLink.ItemID.Value, usesDeprecatedUploadID: true);
                     break;
 
                 case AppLinkTypeEnum.OpenAsset2:
-                    page = new FileInfoPage(appLink.ItemID.Value, open3D: false);
+                    page = new FileInfoPage(appLink.ItemID.Value, usesDeprecatedUploadID: false);
                     break;
 
                 case AppLinkTypeEnum.OpenDrawing:
