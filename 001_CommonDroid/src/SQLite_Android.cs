@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.SQLite_Android))]
 namespace Common.Droid
 {
 	public class SQLite_Android : DependencyServices.ISQLite

@@ -8,6 +8,7 @@ using Java.Security;
 using Javax.Security.Auth;
 using Common.Droid.Utilities;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.AlertView_Android))]
 namespace Common.Droid.DependencyServices
 {
     public class AlertView_Android : IAlertView

@@ -4,6 +4,7 @@ using Org.Dalsavex.Sdk;
 using Org.Dalsavex.Sdk.Extra;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.AnalyticsTracker_Android))]
 namespace Common.Droid.DependencyServices
 {
     public class AnalyticsTracker_Android : IAnalyticsTracker

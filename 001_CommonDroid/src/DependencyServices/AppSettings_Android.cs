@@ -2,6 +2,7 @@ using Android.Content;
 using Common.DependencyServices;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.AppSettings_Android))]
 namespace Common.Droid.DependencyServices
 {
 	/// <summary>

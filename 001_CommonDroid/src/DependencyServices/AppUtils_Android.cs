@@ -36,6 +36,7 @@ using Path = System.IO.Path;
 using Rectangle = Xamarin.Forms.Rectangle;
 using Size = Xamarin.Forms.Size;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.AppUtils_Android))]
 namespace Common.Droid.DependencyServices
 {
 	public partial class AppUtils_Android : IAppUtils

@@ -8,6 +8,7 @@ using Android.Provider;
 using Common.DependencyServices;
 using Common.Droid.Controls;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.CheckPermissionService_Android))]
 namespace Common.Droid.DependencyServices
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Common.Droid.Controls;
 using Common.Droid.Utilities;
 using Common.Utilities;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.Document_Android))]
 namespace Common.Droid.DependencyServices
 {
     /// <summary>

@@ -9,6 +9,7 @@ using Android.OS;
 using Android.Content;
 using Android.App;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.LocalNotificationService_Android))]
 namespace Common.Droid.DependencyServices
 {
     public class LocalNotificationService_Android : ILocalNotificationService

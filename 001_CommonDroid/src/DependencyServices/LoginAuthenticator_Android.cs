@@ -6,6 +6,7 @@ using AndroidX.Browser.CustomTabs;
 using Common.DependencyServices;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.LoginAuthenticator_Android))]
 namespace Common.Droid.DependencyServices
 {
     public class LoginAuthenticator_Android : ILoginAuthenticator

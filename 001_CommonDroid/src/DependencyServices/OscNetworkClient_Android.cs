@@ -4,6 +4,7 @@ using Java.Lang;
 using Xamarin.Forms;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.OscNetworkClient_Android))]
 namespace Common.Droid.DependencyServices
 {
 	/// <summary>

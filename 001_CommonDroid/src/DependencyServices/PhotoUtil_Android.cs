@@ -21,6 +21,7 @@ using Android.Content.Res;
 using static Common.Droid.Controls.PhotoUtils;
 using System.Linq;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.PhotoUtil_Android))]
 namespace Common.Droid.DependencyServices
 {
     /// <summary>

@@ -12,6 +12,7 @@ using System.Linq;
 using WindowsAzure.Messaging;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.PushNotificationService_Android))]
 namespace Common.Droid.DependencyServices
 {
     /// <summary>

@@ -16,6 +16,7 @@ using ConnectionProfile = Xamarin.Essentials.ConnectionProfile;
 using Network = Android.Net.Network;
 using Common.DependencyServices;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.WiFiManager_Android))]
 namespace Common.Droid.DependencyServices
 {
     class WiFiManager_Android : IWiFiManager

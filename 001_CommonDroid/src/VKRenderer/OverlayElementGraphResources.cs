@@ -3,7 +3,7 @@ namespace Common.Droid.VKRenderer
 	using Common.DependencyServices;
 	using Common.Droid.VKRenderer.DVkCore;
 	using Common.Overlay;
-	using Common.Resources.ResourceManager;
+	using static Common.Resources.ResourceManager;
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Numerics;

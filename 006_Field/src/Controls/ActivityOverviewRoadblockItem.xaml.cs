@@ -13,7 +13,7 @@ namespace Field.Controls
 	/// Is clickable with a highlighted effect
 	/// </summary>
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class ActivityOverviewRoadblockItem : ContentView
+	public partial class ActivityOverviewRoadblockItem : Xamarin.Forms.ContentView
 	{
 		public string Title
 		{

@@ -1,5 +1,6 @@
 using BimServer.Shared.Lucene.ViewElementUI;
 using Common.Controls;
+using Common.DependencyServices;
 using Common.Extensions;
 using Common.Models;
 using Common.Utilities;

@@ -3,7 +3,7 @@ using Common;
 using Common.DependencyServices;
 using Common.Models;
 using Common.Utilities;
-using RalsaRo.RPC.BaseClient;
+using static RalsaRo.RPC.BaseClient;
 using Field.Caching;
 using Field.Service;
 using Field.Views;

@@ -143,7 +143,7 @@ namespace Field.Utilities
             return defaultName;
         }
 
-        public static CapturePhotoFile ToCapturePhotoFile(APP_CaptureItem item)
+        public static CapturePhotoFile ToCapturePhotoFile(this APP_CaptureItem item)
         {
             return new CapturePhotoFile
             {
@@ -156,7 +156,7 @@ namespace Field.Utilities
             };
         }
 
-        public static CapturePhotoFile ToCapturePhotoFile(APP_PostCaptureItem item)
+        public static CapturePhotoFile ToCapturePhotoFile(this APP_PostCaptureItem item)
         {
             // The temporary file serves as both image and thumbnail, since a post item has only
             // raw bytes.
@@ -173,7 +173,7 @@ namespace Field.Utilities
             };
         }
 
-        public static CapturePhotoFile ToCapturePhotoFile(ActionBinaryItem<APP_PostCaptureItem> actionBinaryItem)
+        public static CapturePhotoFile ToCapturePhotoFile(this ActionBinaryItem<APP_PostCaptureItem> actionBinaryItem)
         {
             var item = actionBinaryItem.PostObject;
             string path = Photo360.CreateTemporary360PhotoFile(actionBinaryItem.LocalFilePath);
@@ -200,7 +200,7 @@ namespace Field.Utilities
             };
         }
 
-        internal static CapturePhotoFile ToCapturePhotoFile(PhotoFile photoFile)
+        internal static CapturePhotoFile ToCapturePhotoFile(this PhotoFile photoFile)
         {
             return new CapturePhotoFile
             {
@@ -374,7 +374,7 @@ namespace Field.Utilities
         private static bool IsAutoCameraConnectionBlacklisted()
         {
             // Exact, case-sensitive match of the manufacturer against the stored list.
-            string deviceManufacturer = DeviceInfo.Manufacturer;
+            string deviceManufacturer = Xamarin.Essentials.DeviceInfo.Manufacturer;
             return UnsupportedAutoCameraConnectionManufacturerList.Contains(deviceManufacturer);
         }
 

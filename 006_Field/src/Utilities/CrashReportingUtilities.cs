@@ -2,7 +2,7 @@ using Common.DependencyServices;
 using Common.Models;
 using Common.Utilities;
 using NordeBex.ClientLib.Login;
-using RalsaRo.RPC.BaseClient;
+using static RalsaRo.RPC.BaseClient;
 using Field.Models;
 using Microsoft.AppCenter.Crashes;
 using System;

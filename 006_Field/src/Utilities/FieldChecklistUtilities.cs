@@ -723,7 +723,7 @@ namespace Field.Utilities
 		/// Returns null, not an empty list, when no work descriptions are loaded. A description is
 		/// checked when its ID as text equals the item's value.
 		/// </summary>
-		public static List<ListItem> GetWorkDescriptionItems(ChecklistItemBase checklistItem = null)
+		public static List<ListItem> GetWorkDescriptionItems(this ChecklistItemBase checklistItem = null)
 		{
 			var workDescriptions = ProjectCache.Instance.ChecklistConfiguration.WorkDescriptions;
 			if(workDescriptions == null)
@@ -883,7 +883,7 @@ namespace Field.Utilities
 		/// Returns true only for linked templates and sets title and message to explain where to
 		/// create them. Otherwise both are empty strings, not null.
 		/// </summary>
-		public static bool IsAttachedToLinkedChecklist(ChecklistTemplate template, bool isControlPlan, out string title, out string message)
+		public static bool IsAttachedToLinkedChecklist(this ChecklistTemplate template, bool isControlPlan, out string title, out string message)
 		{
 			title = "";
 			message = "";
@@ -1083,7 +1083,7 @@ namespace Field.Utilities
 		/// Posts attachment metadata only; the file content is sent separately. Auth is removed
 		/// from URLs so no credentials are stored or sent.
 		/// </summary>
-		public static PostChecklistItem ToPostWithoutData(ChecklistPhoto checklistPhoto)
+		public static PostChecklistItem ToPostWithoutData(this ChecklistPhoto checklistPhoto)
 		{
 			var documentFile = checklistPhoto.DocumentFile;
 			var fileStoreAttachment = documentFile.Data as FileStoreAttachment;

@@ -21,7 +21,7 @@ namespace Field.Utilities
 {
     public static class LocationUtilities
     {
-        public static APP_PostLocation ToPostLocation(BimSelection selection)
+        public static APP_PostLocation ToPostLocation(this BimSelection selection)
         {
             if (selection == null)
                 return null;
@@ -168,7 +168,7 @@ namespace Field.Utilities
         /// <summary>
         /// Any value without a case, UNKNOWN included, maps to 0.
         /// </summary>
-        public static int ToLocationType(LocationType v)
+        public static int ToLocationType(this LocationType v)
         {
             switch (v)
             {
@@ -256,7 +256,7 @@ namespace Field.Utilities
             return FieldUtilities.GetURL(report?.Image3D);
         }
 
-        public static BimSelection UpdatePlannedLocation(BimSelection location, BimSelection newLocation)
+        public static BimSelection UpdatePlannedLocation(this BimSelection location, BimSelection newLocation)
         {
             //keep old GUID: location.BimDrawing.Guid (used for APP_AddKIR2 and APP_AddQI2 for module limiting)
             location.BimDrawing = newLocation.BimDrawing;

@@ -11,7 +11,7 @@ using Field.Models;
 using Field.Services;
 using Field.Service;
 using Field.Views.GlobalSearch;
-using FilterResult = Common.Views.Popups.FilterSelectionResult<string>;
+using FilterResult = Field.Utilities.FilterSelectionResult<string>;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,7 @@ using BIMProxy;
 
 using Common.Caching.Synchronization;
 using Common.Models;
-using Common.Models.PushNotifications;
+using static Common.Models.PushNotifications;
 using Common.Utilities;
 using Common.ViewModels;
 using Field.Caching;

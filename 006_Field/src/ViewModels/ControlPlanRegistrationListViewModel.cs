@@ -2,7 +2,7 @@ using Common;
 using Common.Caching;
 using Common.Caching.Synchronization;
 using Common.Models;
-using Common.Models.PushNotifications;
+using static Common.Models.PushNotifications;
 using Common.Utilities;
 using Common.ViewModels;
 using Field.Caching;

@@ -273,7 +273,7 @@ namespace Field.ViewModels
 			SetStatusChanged();
 			// Offline, Data stays as it was and AcceptEnabled stays false, so Save cannot be
 			// reached from a page that never loaded.
-			if (!AppUtils.IsInternetAvailable())
+			if (!AppUtils.IsInternetAvailable)
 			{
 				NoDataText = T("No connection");
 				IsBusy = false;
@@ -383,7 +383,7 @@ namespace Field.ViewModels
 		/// </summary>
 		public async Task<bool> Save()
 		{
-			if (!AppUtils.IsInternetAvailable())
+			if (!AppUtils.IsInternetAvailable)
 			{
 				await Navigation.DisplayAlert(T("No connection"), T("You must be online to save."), T("OK"));
 				return false;

@@ -15,7 +15,7 @@ using Field.Caching.Synchronization;
 using Field.Utilities;
 using Field.ViewModels.Popups;
 using BIMProxy;
-using Common.Models.PushNotifications;
+using static Common.Models.PushNotifications;
 
 namespace Field.ViewModels
 {

@@ -328,7 +328,7 @@ namespace Field.Views
 
 			// The drawing gets a copy so the location filtering removed for the drawing does not
 			// change this list's filter.
-			var copiedFilter = ViewModel.ChecklistFilter.Clone();
+			var copiedFilter = (ChecklistFilter)ViewModel.ChecklistFilter.Clone();
 			copiedFilter.UpdateRoomsFromLevel(selection);
 			copiedFilter.RemoveLocationFiltering();
 

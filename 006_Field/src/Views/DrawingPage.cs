@@ -14,7 +14,7 @@ using Common.Extensions;
 using Common.Models;
 using Common.Models.SiteWalk;
 using Common.Resources;
-using Common.Resources.ResourceManager;
+using static Common.Resources.ResourceManager;
 using Common.Utilities;
 using Common.Utilities.BIM;
 using Common.ViewModels;

@@ -5,7 +5,7 @@ using Common.Controls;
 using Common.DependencyServices;
 using Common.Extensions;
 using Common.Utilities;
-using Common.Utilities.CalbedexUtil;
+using static Common.Utilities.CalbedexUtil;
 using Common.ViewModels;
 using Common.Views;
 using Field.Service;

@@ -8,6 +8,7 @@ using Field.Droid.Controls.FormEntries;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Field.Droid.Controls.AppSpecificFormEntryResolver))]
 namespace Field.Droid.Controls
 {
 	/// <summary>

@@ -1,5 +1,6 @@
 using Field.DependencyServices;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Field.Droid.DependencyServices.FieldUtils_Droid))]
 namespace Field.Droid.DependencyServices
 {
     /// <summary>

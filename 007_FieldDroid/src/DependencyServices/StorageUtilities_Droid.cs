@@ -7,6 +7,7 @@ using AndroidX.Core.Content;
 using Field.DependencyServices;
 using Java.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Field.Droid.DependencyServices.StorageUtilities_Droid))]
 namespace Field.Droid.DependencyServices
 {
     /// <summary>

@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using Java.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Field.Droid.DependencyServices.VideoUtils_Droid))]
 namespace Field.Droid.DependencyServices
 {
     /// <summary>

@@ -521,7 +521,6 @@ namespace Org.Dalsavex.Sdk.Extra {
 			static readonly JniPeerMembers _members = new XAPeerMembers ("org/dalsavex/sdk/extra/TrackHelper$CartUpdate", typeof (CartUpdate));
 		}
 
-		[global::Android.Runtime.Register ("org/dalsavex/sdk/extra/TrackHelper$ContentImpression", DoNotGenerateAcw=true)]
 		public partial class ContentImpression : global::Java.Lang.Object {
 			/// <summary>
 			/// Callback delegates are cached per method, the same way as in CartUpdate.

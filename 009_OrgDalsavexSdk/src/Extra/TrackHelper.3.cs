@@ -5,7 +5,6 @@ using Java.Interop;
 namespace Org.Dalsavex.Sdk.Extra {
 
 	// Namespace org.dalsavex.sdk.extra
-	[global::Android.Runtime.Register ("org/dalsavex/sdk/extra/TrackHelper", DoNotGenerateAcw=true)]
 	public partial class TrackHelper : global::Java.Lang.Object {
 		// Metadata.xml XPath class reference: path="/api/package[@name='org.dalsavex.sdk.extra']/class[@name='TrackHelper$ContentImpression']"
 		[global::Android.Runtime.Register ("org/dalsavex/sdk/extra/TrackHelper$ContentImpression", DoNotGenerateAcw=true)]

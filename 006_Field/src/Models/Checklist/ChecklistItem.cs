@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
-using DataType = Common.Models.Checklist.ChecklistItemDataTypeEnum;
+using DataType = Common.Models.Checklist.ChecklistItemDataType;
 
 namespace Field.Models.Checklist
 {

@@ -11,7 +11,7 @@ using Field.ModuleFileStore.Utilities;
 using Field.Service;
 using Field.Services.WS;
 using Field.Utilities;
-using RalsaRo.RPC.BaseClient;
+using static RalsaRo.RPC.BaseClient;
 using Xamarin.Forms;
 
 namespace Field.ModuleFileStore.ViewModels

@@ -10,7 +10,7 @@ using Common.Extensions;
 using Common.DependencyServices;
 using Common.Views;
 using Common.Views.Popups;
-using Common.Utilities.CalbedexUtil;
+using static Common.Utilities.CalbedexUtil;
 using Field.Resources;
 using Field.Service;
 using Field.Caching;

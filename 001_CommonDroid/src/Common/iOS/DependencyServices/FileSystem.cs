@@ -3,6 +3,7 @@ using System.IO;
 using Xamarin.Forms;
 using Common.DependencyServices;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.iOS.DependencyServices.FileSystem))]
 namespace Common.iOS.DependencyServices
 {
 	[Xamarin.Forms.Internals.Preserve]

@@ -1,0 +1,11 @@
+namespace CalbedexInternal
+{
+	/// <summary>
+	/// The unit areas are shown in; each has its symbol in CalbedexCoreUtilities.Unit.
+	/// </summary>
+	public enum FmAreaUnit
+	{
+		SquareMeter,
+		SquareFoot
+	}
+}

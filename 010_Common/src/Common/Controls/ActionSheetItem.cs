@@ -1,0 +1,31 @@
+using Xamarin.Forms;
+
+namespace Common.Controls
+{
+	/// <summary>
+	/// One choice of an <see cref="ActionSheet"/>: its label, icon and tint, whether it destroys
+	/// something (drawn red), and data the caller reads back from the chosen item.
+	/// </summary>
+	public class ActionSheetItem
+	{
+		public string Label { get; set; }
+		public string Icon { get; set; }
+		public bool IsDestructive { get; set; }
+		public Color TintColor { get; set; }
+		public object Data { get; set; }
+
+		public ActionSheetItem(string label, string icon = null, bool isDestructive = false, Color tintColor = default(Color), object data = null)
+		{
+			Label = label;
+			Icon = icon;
+			IsDestructive = isDestructive;
+			TintColor = tintColor;
+			Data = data;
+		}
+
+		public override string ToString()
+		{
+			return Label;
+		}
+	}
+}

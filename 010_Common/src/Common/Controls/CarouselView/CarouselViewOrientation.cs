@@ -1,0 +1,8 @@
+namespace Common.Controls.CarouselView
+{
+	public enum CarouselViewOrientation
+	{
+		Horizontal,
+		Vertical
+	}
+}

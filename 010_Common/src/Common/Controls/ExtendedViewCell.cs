@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Common.Controls
+{
+	/// <summary>
+	/// A view cell the app's lists use.
+	/// </summary>
+	public class ExtendedViewCell : ViewCell
+	{
+	}
+}

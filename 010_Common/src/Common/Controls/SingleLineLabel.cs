@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Common.Controls
+{
+	/// <summary>
+	/// A label that always stays on one line.
+	/// </summary>
+	public class SingleLineLabel : Label
+	{
+	}
+}

@@ -1,0 +1,13 @@
+namespace Common.DependencyServices
+{
+    public enum HapticFeedbackLevel
+    {
+        Light,
+        Medium,
+        Sharp,
+        Low,
+        High,
+        LongPress,
+        Selection
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using Common.Overlay;
+
+namespace Common.DependencyServices
+{
+    /// <summary>
+    /// The platform's Vulkan renderer, as the views that draw through it see it.
+    /// </summary>
+    public interface IVulkanRenderer
+    {
+        void RequestRefresh();
+        double PhysicalPixelScale();
+        void PauseRenderLoop();
+        void ResumeRenderLoop();
+        void SetStencilHandler(List<PolygonOverlayElement> zonePolygons);
+        void SetIsMeasuring(bool isMeasuring);
+        bool HasRecreatedSwapChain();
+        bool IsUsingRenderGraph();
+        Texture BackBufferToTexture();
+        byte[] BackBufferToJpeg();
+        void EnableInstrumentation();
+        void DisableInstrumentation();
+        IInstrumentation GetInstrumentation();
+    }
+}

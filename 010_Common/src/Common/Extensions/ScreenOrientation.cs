@@ -1,0 +1,9 @@
+namespace Common.Extensions
+{
+    public enum ScreenOrientation
+    {
+        Unknown,
+        Portrait,
+        Landscape,
+    }
+}

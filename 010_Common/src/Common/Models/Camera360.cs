@@ -1,0 +1,19 @@
+namespace Common.Models
+{
+    /// <summary>
+    /// The 360 cameras the app knows; MissingModel when the model could not be told.
+    /// </summary>
+    public enum Camera360
+    {
+        MissingModel,
+        V,
+        ThetaV,
+        ThetaZ1,
+        ThetaXL,
+        YI,
+        RicohThetaX,
+        RicohThetaZ1,
+        RicohTheta360,
+        RicohTheta360X
+    }
+}

@@ -1,0 +1,8 @@
+namespace Common.Models
+{
+    public enum ImageQuality
+    {
+        Low,
+        High
+    }
+}

@@ -1,0 +1,56 @@
+namespace Common.Models
+{
+    /// <summary>
+    /// What a registration or a selection is placed on: a point of a drawing, a room, a zone, an
+    /// element of the 3D model, a map position, a file ... The upper-case values are the task
+    /// location codes the server uses (POINT_2D, POINT_2D3D, FILE, MAP; UNKNOWN for none).
+    /// </summary>
+    public enum LocationType
+    {
+        Unselected,
+        None,
+        UNKNOWN,
+        Point,
+        POINT_2D,
+        POINT_2D3D,
+        FILE,
+        MAP,
+        Map,
+        MapView,
+        MapType,
+        FloorMap,
+        Drawing,
+        FormDrawing,
+        DwgTask,
+        Room,
+        Space,
+        Zone,
+        ZoneProperty,
+        Building,
+        Floor,
+        Wall,
+        NonWall,
+        Item,
+        ControlPlanItem,
+        Location3D,
+        View3D,
+        ThreeD,
+        Cube3D,
+        Element3D,
+        ElementGroup3D,
+        Bim,
+        BimSingle,
+        FullBim,
+        ModelLocation,
+        AR,
+        IPadAREType,
+        Acc,
+        Unreal,
+        LatLon,
+        WorldCoordinates,
+        CoordinateSystem,
+        Infrastructure,
+        _2D,
+        _3D
+    }
+}

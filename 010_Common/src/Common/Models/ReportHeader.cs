@@ -1,0 +1,7 @@
+namespace Common.Models
+{
+    public class ReportHeader : IReportGroupItem
+    {
+        public string Title { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace Common.Utilities
+{
+    public static class StringExtensions
+    {
+        private static readonly Regex s_numberRegex = new Regex(@"\d+", RegexOptions.Compiled);
+
+        /// <summary>
+        /// A key that sorts texts with numbers in number order: each run of digits is padded with
+        /// zeros to ten digits, so "Level 2" comes before "Level 10".
+        /// </summary>
+        public static string Pad10(this string text)
+        {
+            if (text == null)
+                return null;
+            return s_numberRegex.Replace(text, m => m.Value.PadLeft(10, '0'));
+        }
+    }
+}

@@ -1,0 +1,97 @@
+// Stands in for Android.App.Activity of Mono.Android: an activity whose lifecycle the host (see Instrumentation)
+// drives; it tells the registered lifecycle callbacks as Android does.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+	[Register ("android/app/Activity", DoNotGenerateAcw = true)]
+	public partial class Activity : ContextWrapper
+	{
+		internal static readonly List<Application.IActivityLifecycleCallbacks> LifecycleCallbacks = new List<Application.IActivityLifecycleCallbacks> ();
+
+		Intent intent;
+
+		public Activity ()
+			: base ((Context) null)
+		{
+		}
+
+		protected Activity (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+
+		public virtual Intent Intent {
+			get => intent ?? (intent = new Intent (Intent.ActionMain));
+			set => intent = value;
+		}
+
+		public virtual string Title { get; set; }
+
+		public bool IsFinishing { get; private set; }
+
+		public bool IsDestroyed { get; private set; }
+
+		public virtual Application Application => (Application) Android.App.Application.Context;
+
+		static void Tell (Action<Application.IActivityLifecycleCallbacks> call)
+		{
+			Application.IActivityLifecycleCallbacks [] callbacks;
+			lock (LifecycleCallbacks)
+				callbacks = LifecycleCallbacks.ToArray ();
+			foreach (var callback in callbacks)
+				call (callback);
+		}
+
+		protected internal virtual void OnCreate (Bundle savedInstanceState) => Tell (c => c.OnActivityCreated (this, savedInstanceState));
+		protected internal virtual void OnStart () => Tell (c => c.OnActivityStarted (this));
+		protected internal virtual void OnResume () => Tell (c => c.OnActivityResumed (this));
+		protected internal virtual void OnPause () => Tell (c => c.OnActivityPaused (this));
+		protected internal virtual void OnStop () => Tell (c => c.OnActivityStopped (this));
+
+		protected internal virtual void OnDestroy ()
+		{
+			IsDestroyed = true;
+			Tell (c => c.OnActivityDestroyed (this));
+		}
+
+		protected internal virtual void OnNewIntent (Intent intent)
+		{
+		}
+
+		protected internal virtual void OnActivityResult (int requestCode, Result resultCode, Intent data)
+		{
+		}
+
+		public virtual void OnRequestPermissionsResult (int requestCode, string [] permissions, [GeneratedEnum] Permission [] grantResults)
+		{
+		}
+
+		public virtual void OnTrimMemory ([GeneratedEnum] TrimMemory level)
+		{
+		}
+
+		public virtual void OnBackPressed ()
+		{
+			Finish ();
+		}
+
+		public virtual void Finish ()
+		{
+			IsFinishing = true;
+		}
+
+		public void RunOnUiThread (Action action)
+		{
+			if (Looper.MainLooper.IsCurrentThread)
+				action ();
+			else
+				new Handler (Looper.MainLooper).Post (action);
+		}
+	}
+}

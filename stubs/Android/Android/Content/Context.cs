@@ -1,0 +1,43 @@
+// Stands in for Android.Content.Context of Mono.Android: the app's environment on this machine.
+using System;
+using Android.Runtime;
+
+namespace Android.Content
+{
+	[Register ("android/content/Context", DoNotGenerateAcw = true)]
+	public abstract partial class Context : Java.Lang.Object
+	{
+		public const string ActivityService = "activity";
+		public const string ConnectivityService = "connectivity";
+		public const string InputMethodService = "input_method";
+		public const string WindowService = "window";
+		public const string LocationService = "location";
+		public const string SensorService = "sensor";
+		public const string CameraService = "camera";
+		public const string NotificationService = "notification";
+		public const string ClipboardService = "clipboard";
+		public const string VibratorService = "vibrator";
+		public const string DownloadService = "download";
+
+		protected Context ()
+		{
+		}
+
+		protected Context (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+
+		public abstract Context ApplicationContext { get; }
+
+		public abstract string PackageName { get; }
+
+		public abstract ISharedPreferences GetSharedPreferences (string name, FileCreationMode mode);
+
+		public abstract Android.Content.Res.Resources Resources { get; }
+
+		public virtual Android.Content.Res.Resources.Theme Theme => Resources.NewTheme ();
+
+		public virtual Android.Content.Res.AssetManager Assets => Android.Content.Res.AssetManager.Instance;
+	}
+}

@@ -1,0 +1,15 @@
+// Stands in for Android.Content.FileCreationMode of Mono.Android.
+using System;
+
+namespace Android.Content
+{
+	[Flags]
+	public enum FileCreationMode
+	{
+		Private = 0,
+		WorldReadable = 1,
+		WorldWriteable = 2,
+		Append = 32768,
+		MultiProcess = 4,
+	}
+}

@@ -1,0 +1,11 @@
+// Stands in for Android.Content.PM.LaunchMode of Mono.Android.
+namespace Android.Content.PM
+{
+	public enum LaunchMode
+	{
+		Multiple = 0,
+		SingleTop = 1,
+		SingleTask = 2,
+		SingleInstance = 3,
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for Android.Runtime.JniHandleOwnership of Mono.Android.
+namespace Android.Runtime
+{
+	public enum JniHandleOwnership
+	{
+		DoNotTransfer = 0,
+		TransferLocalRef = 1,
+		TransferGlobalRef = 2,
+	}
+}

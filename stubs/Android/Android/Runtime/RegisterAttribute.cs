@@ -1,0 +1,28 @@
+// Stands in for Android.Runtime.RegisterAttribute of Mono.Android: ties a managed member to its Java name.
+using System;
+
+namespace Android.Runtime
+{
+	[AttributeUsage (AttributeTargets.Class | AttributeTargets.Constructor | AttributeTargets.Field | AttributeTargets.Interface |
+		AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Struct | AttributeTargets.Enum, AllowMultiple = false)]
+	public sealed class RegisterAttribute : Attribute
+	{
+		public RegisterAttribute (string name)
+		{
+			Name = name;
+		}
+
+		public RegisterAttribute (string name, string signature, string connector)
+			: this (name)
+		{
+			Signature = signature;
+			Connector = connector;
+		}
+
+		public string Name { get; }
+		public string Signature { get; set; }
+		public string Connector { get; set; }
+		public bool DoNotGenerateAcw { get; set; }
+		public int ApiSince { get; set; }
+	}
+}

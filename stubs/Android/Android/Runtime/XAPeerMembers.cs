@@ -1,0 +1,19 @@
+// Stands in for Android.Runtime.XAPeerMembers of Mono.Android.
+using System;
+using Java.Interop;
+
+namespace Android.Runtime
+{
+	public class XAPeerMembers : JniPeerMembers
+	{
+		public XAPeerMembers (string jniPeerTypeName, Type managedPeerType)
+			: base (jniPeerTypeName, managedPeerType)
+		{
+		}
+
+		public XAPeerMembers (string jniPeerTypeName, Type managedPeerType, bool isInterface)
+			: base (jniPeerTypeName, managedPeerType, isInterface)
+		{
+		}
+	}
+}

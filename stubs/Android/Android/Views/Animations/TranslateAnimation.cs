@@ -1,0 +1,13 @@
+// Stands in for Android.Views.Animations.TranslateAnimation of Mono.Android.
+using Android.Runtime;
+
+namespace Android.Views.Animations
+{
+	[Register ("android/view/animation/TranslateAnimation", DoNotGenerateAcw = true)]
+	public class TranslateAnimation : Animation
+	{
+		public TranslateAnimation (float fromXDelta, float toXDelta, float fromYDelta, float toYDelta)
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for Android.Views.KeyEventActions of Mono.Android.
+namespace Android.Views
+{
+	public enum KeyEventActions
+	{
+		Down = 0,
+		Up = 1,
+		Multiple = 2,
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for Android.Views.LayerType of Mono.Android.
+namespace Android.Views
+{
+	public enum LayerType
+	{
+		None = 0,
+		Software = 1,
+		Hardware = 2,
+	}
+}

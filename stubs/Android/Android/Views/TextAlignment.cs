@@ -1,0 +1,16 @@
+// Stands in for Android.Views.TextAlignment of Mono.Android.
+namespace Android.Views
+{
+	public enum TextAlignment
+	{
+		Inherit = 0,
+		Gravity = 1,
+		TextStart = 2,
+		TextEnd = 3,
+		Center = 4,
+		ViewStart = 5,
+		ViewEnd = 6,
+		Start = 5,
+		End = 6,
+	}
+}

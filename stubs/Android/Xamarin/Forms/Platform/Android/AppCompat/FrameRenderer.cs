@@ -1,0 +1,20 @@
+// Stands in for Xamarin.Forms.Platform.Android.AppCompat.FrameRenderer: the renderer of a Frame.
+using System;
+using Android.Content;
+using Android.Runtime;
+
+namespace Xamarin.Forms.Platform.Android.AppCompat
+{
+	public class FrameRenderer : VisualElementRenderer<Frame>
+	{
+		public FrameRenderer (Context context)
+			: base (context)
+		{
+		}
+
+		protected FrameRenderer (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+	}
+}

@@ -1,0 +1,20 @@
+// Stands in for Xamarin.Forms.Platform.Android.AppCompat.NavigationPageRenderer: the renderer of a NavigationPage.
+using System;
+using Android.Content;
+using Android.Runtime;
+
+namespace Xamarin.Forms.Platform.Android.AppCompat
+{
+	public class NavigationPageRenderer : VisualElementRenderer<NavigationPage>
+	{
+		public NavigationPageRenderer (Context context)
+			: base (context)
+		{
+		}
+
+		protected NavigationPageRenderer (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+	}
+}

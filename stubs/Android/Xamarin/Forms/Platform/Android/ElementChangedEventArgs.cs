@@ -1,0 +1,18 @@
+// Stands in for Xamarin.Forms.Platform.Android.ElementChangedEventArgs<TElement>.
+using System;
+
+namespace Xamarin.Forms.Platform.Android
+{
+	public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+	{
+		public ElementChangedEventArgs (TElement oldElement, TElement newElement)
+		{
+			OldElement = oldElement;
+			NewElement = newElement;
+		}
+
+		public TElement NewElement { get; private set; }
+
+		public TElement OldElement { get; private set; }
+	}
+}

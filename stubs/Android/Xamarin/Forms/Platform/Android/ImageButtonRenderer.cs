@@ -1,0 +1,20 @@
+// Stands in for Xamarin.Forms.Platform.Android.ImageButtonRenderer: the renderer of a ImageButton.
+using System;
+using Android.Content;
+using Android.Runtime;
+
+namespace Xamarin.Forms.Platform.Android
+{
+	public class ImageButtonRenderer : VisualElementRenderer<ImageButton>
+	{
+		public ImageButtonRenderer (Context context)
+			: base (context)
+		{
+		}
+
+		protected ImageButtonRenderer (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stands in for LibTessDotNet's ContourOrientation: how AddContour orients a contour.
+namespace LibTessDotNet
+{
+    public enum ContourOrientation
+    {
+        Original,
+        Clockwise,
+        CounterClockwise
+    }
+}

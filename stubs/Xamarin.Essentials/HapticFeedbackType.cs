@@ -1,0 +1,9 @@
+// Stands in for Xamarin.Essentials' HapticFeedbackType.
+namespace Xamarin.Essentials
+{
+    public enum HapticFeedbackType
+    {
+        Click,
+        LongPress
+    }
+}
