@@ -315,3 +315,39 @@ namespace Common.Views.Profile.Settings.General
 namespace Common.Views.Registration
 {
 }
+
+namespace Common.Controls.OSC
+{
+}
+
+namespace Common.Controls.Maps
+{
+}
+
+namespace Common.Controls.FAB
+{
+}
+
+namespace Common.Controls.ContextMenu
+{
+}
+
+namespace Common.Controls.Buttons
+{
+}
+
+namespace Common.Controls.BottomSheetSelection
+{
+}
+
+namespace Common.Controls.BboxInformation
+{
+}
+
+namespace Common.Controls.Base
+{
+}
+
+namespace Common.Controls.Form.Column
+{
+}

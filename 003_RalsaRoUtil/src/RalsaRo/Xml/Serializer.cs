@@ -293,8 +293,9 @@ namespace RalsaRo.Xml
 				var member = new Member
 				{
 					Name = dataMember?.Name ?? info.Name,
-					// Only an explicit IsRequired = false makes a member optional.
-					IsRequired = dataMember == null || dataMember.IsRequired || !info.CustomAttributes.Any(a => a.AttributeType == typeof(DataMemberAttribute) && a.NamedArguments.Any(n => n.MemberName == nameof(DataMemberAttribute.IsRequired))),
+					// Only an explicit [DataMember(IsRequired = false)] makes a member optional.
+					IsRequired = dataMember == null || dataMember.IsRequired || !info.CustomAttributes
+						.Any(a => a.AttributeType == typeof(DataMemberAttribute) && a.NamedArguments.Any(n => n.MemberName == nameof(DataMemberAttribute.IsRequired))),
 				};
 				if (info is FieldInfo field)
 				{

@@ -23,6 +23,13 @@ namespace Common.Controls
 			Data = data;
 		}
 
+		/// <summary>
+		/// An item standing for an action of the caller's; the action key is read back from <see cref="Data"/>.
+		/// </summary>
+		public ActionSheetItem(string label, string icon, object action) : this(label, icon, false, default(Color), action)
+		{
+		}
+
 		public override string ToString()
 		{
 			return Label;

@@ -11,7 +11,7 @@ namespace Common.Controls
 	/// <see cref="MedHeight"/> and (when allowed) the full container, and slides out on
 	/// <see cref="Close"/>. Above the sheet an optional <see cref="TopDrawerContent"/> rides along.
 	/// </summary>
-	public class BottomSheet : ContentView
+	public class BottomSheet : Frame
 	{
 		public static readonly BindableProperty TopDrawerContentProperty =
 			BindableProperty.Create(nameof(TopDrawerContent), typeof(View), typeof(BottomSheet), null, propertyChanged: (b, o, n) => ((BottomSheet)b).TopHost.Content = (View)n);
@@ -44,7 +44,6 @@ namespace Common.Controls
 		public bool AllowFullscreen { get; set; }
 		public bool CloseOnBackgroundClicked { get; set; }
 		public bool AccountForSafeAreaInset { get; set; }
-		public bool HasShadow { get; set; } = true;
 
 		/// <summary>
 		/// Height of the area the sheet moves in (the page's content).
@@ -103,7 +102,7 @@ namespace Common.Controls
 			TopHost = new ContentView();
 			SheetHost = new ContentView();
 			var grabber = new BoxView { HeightRequest = 5, WidthRequest = 36, CornerRadius = 2.5, Color = Common.Utilities.CalbedexColors.GrayLight, HorizontalOptions = LayoutOptions.Center, Margin = new Thickness(0, 6) };
-			SheetFrame = new Frame { Padding = 0, CornerRadius = 10, HasShadow = HasShadow, Content = new StackLayout { Spacing = 0, Children = { grabber, SheetHost } } };
+			SheetFrame = new Frame { Padding = 0, CornerRadius = 10, HasShadow = false, Content = new StackLayout { Spacing = 0, Children = { grabber, SheetHost } } };
 
 			var pan = new PanGestureRecognizer();
 			pan.PanUpdated += Pan_PanUpdated;
@@ -111,6 +110,9 @@ namespace Common.Controls
 
 			Content = new StackLayout { Spacing = 0, Children = { TopHost, SheetFrame } };
 			VerticalOptions = LayoutOptions.End;
+			Padding = 0;
+			BackgroundColor = Color.Transparent;
+			HasShadow = true;
 		}
 
 		/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using Common.Models;
 using Xamarin.Forms;
 
 namespace Common.DependencyServices
@@ -9,7 +10,7 @@ namespace Common.DependencyServices
     /// <summary>
     /// Device utilities that each platform head implements (Android: AppUtils_Android).
     /// </summary>
-    public interface IAppUtils
+    public interface IAppUtils : IPlatformInfo
     {
         string PackageName { get; }
         Color TableViewBackgroundColor { get; }
@@ -24,7 +25,7 @@ namespace Common.DependencyServices
         string GetDeviceModel();
         double GetUIScale();
         long GetTotalDeviceMemory();
-        bool IsInternetAvailable();
+        new bool IsInternetAvailable();
         string HashMD5(string str);
         string HashSHA256(string str, int count);
         Rectangle GetViewRectOnScreen(VisualElement view);

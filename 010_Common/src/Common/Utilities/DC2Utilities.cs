@@ -1,29 +1,30 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Common.DependencyServices;
 
 namespace Common.Utilities
 {
     /// <summary>
-    /// Whether drawings are shown with the DC2 renderer: the user's own choice when made, else
-    /// every device the project's list of unsupported hardware doesn't name.
+    /// Whether drawings are shown in vector (DC2) form: the user's own choice when made, otherwise
+    /// on every device whose GPU is not on the project's list of unsupported hardware.
     /// </summary>
     public static class DC2Utilities
     {
-        private const string UserEnabledKey = "DC2Utilities.IsDC2UserEnabled";
+        const string UserEnabledKey = "DC2UserEnabled";
 
         /// <summary>
-        /// The current project's list of devices DC2 doesn't work on.
+        /// The GPU the renderer reported.
         /// </summary>
-        public static List<string> UnsupportedHardwareList { get; set; }
-
-        public static string GPUModel
-        {
-            get => HardwareList.GPUModel;
-            set => HardwareList.GPUModel = value;
-        }
+        public static string GPUModel { get; set; }
 
         /// <summary>
-        /// The user's choice in the settings; null when the user has made none. Kept in the app settings.
+        /// GPU names (or parts of them) that cannot draw vector drawings.
+        /// </summary>
+        public static List<string> UnsupportedHardwareList { get; set; } = new List<string>();
+
+        /// <summary>
+        /// The user's choice; null until the user made one.
         /// </summary>
         public static bool? IsDC2UserEnabled
         {
@@ -31,9 +32,13 @@ namespace Common.Utilities
             set => AppSettings.SetBooleanNullable(UserEnabledKey, value);
         }
 
-        public static bool IsSupportedDevice(List<string> unsupportedHardwareList)
+        public static bool IsSupportedDevice(List<string> unsupportedHardware)
         {
-            return !HardwareList.ContainsDevice(unsupportedHardwareList);
+            if (string.IsNullOrEmpty(GPUModel) || unsupportedHardware == null)
+            {
+                return true;
+            }
+            return !unsupportedHardware.Any(h => !string.IsNullOrWhiteSpace(h) && GPUModel.IndexOf(h.Trim(), StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         public static bool CanShowDC2 => IsDC2UserEnabled ?? IsSupportedDevice(UnsupportedHardwareList);

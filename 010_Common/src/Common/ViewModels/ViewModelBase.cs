@@ -182,7 +182,7 @@ namespace Common.ViewModels
 		/// <summary>
 		/// Sets the busy state; a finished load also ends the pull-to-refresh spinner.
 		/// </summary>
-		public void UpdateStatus(bool loading)
+		public void UpdateStatus(bool loading = false)
 		{
 			IsBusy = loading;
 			if (!loading)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -40,25 +41,41 @@ namespace Common.ViewModels
 
 		#region Source lists
 
-		List<T> _UngroupedItems;
-		public List<T> UngroupedItems
+		ObservableCollection<T> _UngroupedItems;
+		/// <summary>
+		/// The plain list; setting one shows it (not grouped) and searches it again.
+		/// </summary>
+		public ObservableCollection<T> UngroupedItems
 		{
 			get { return _UngroupedItems; }
 			set
 			{
 				_UngroupedItems = value;
 				OnPropertyChanged();
+				if (value != null)
+				{
+					GroupItems = false;
+				}
+				PerformFilter();
 			}
 		}
 
-		List<ItemGroup> _GroupedItems;
-		public List<ItemGroup> GroupedItems
+		ObservableCollection<ItemGroup> _GroupedItems;
+		/// <summary>
+		/// The groups; setting them shows them (grouped) and searches them again.
+		/// </summary>
+		public ObservableCollection<ItemGroup> GroupedItems
 		{
 			get { return _GroupedItems; }
 			set
 			{
 				_GroupedItems = value;
 				OnPropertyChanged();
+				if (value != null)
+				{
+					GroupItems = true;
+				}
+				PerformFilter();
 			}
 		}
 
@@ -166,23 +183,19 @@ namespace Common.ViewModels
 		/// <summary>
 		/// Shows the given items as a plain list.
 		/// </summary>
-		public void SetCollectionFromList(List<T> items)
+		public void SetCollectionFromList(IEnumerable<T> items)
 		{
-			GroupItems = false;
-			GroupedItems = null;
-			UngroupedItems = items;
-			PerformFilter();
+			_GroupedItems = null;
+			UngroupedItems = new ObservableCollection<T>(items ?? Enumerable.Empty<T>());
 		}
 
 		/// <summary>
 		/// Shows the given groups.
 		/// </summary>
-		public void SetCollectionFromList(List<ItemGroup> groups)
+		public void SetCollectionFromList(IEnumerable<ItemGroup> groups)
 		{
-			GroupItems = true;
-			UngroupedItems = null;
-			GroupedItems = groups;
-			PerformFilter();
+			_UngroupedItems = null;
+			GroupedItems = new ObservableCollection<ItemGroup>(groups ?? Enumerable.Empty<ItemGroup>());
 		}
 
 		/// <summary>
@@ -354,7 +367,13 @@ namespace Common.ViewModels
 		/// </summary>
 		protected void RemoveEmptyGroups()
 		{
-			GroupedItems?.RemoveAll(group => !group.Any());
+			if (GroupedItems != null)
+			{
+				foreach (var group in GroupedItems.Where(group => !group.Any()).ToList())
+				{
+					GroupedItems.Remove(group);
+				}
+			}
 			PerformFilter();
 		}
 

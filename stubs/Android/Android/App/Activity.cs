@@ -86,6 +86,55 @@ namespace Android.App
 			IsFinishing = true;
 		}
 
+		public Android.Views.LayoutInflater LayoutInflater => Android.Views.LayoutInflater.From (this);
+
+		Android.Views.Window window;
+
+		public virtual Android.Views.Window Window => window ?? (window = new Android.Views.Window (this));
+
+		public virtual Android.Views.IWindowManager WindowManager => (Android.Views.IWindowManager) GetSystemService (WindowService);
+
+		public Result ResultCode { get; private set; } = Result.Canceled;
+
+		public Intent ResultData { get; private set; }
+
+		public void SetResult (Result resultCode) => SetResult (resultCode, null);
+
+		public void SetResult (Result resultCode, Intent data)
+		{
+			ResultCode = resultCode;
+			ResultData = data;
+		}
+
+		/// <summary>
+		/// Starts the activity for a result. An implicit intent has no app to answer it on this machine: the result
+		/// comes back cancelled.
+		/// </summary>
+		public virtual void StartActivityForResult (Intent intent, int requestCode)
+		{
+			if (intent.ComponentType != null) {
+				StartActivity (intent);
+				return;
+			}
+			Console.WriteLine ($"Start activity for result {requestCode}: {intent.Action} {intent.DataString}");
+			new Handler (Looper.MainLooper).Post (() => OnActivityResult (requestCode, Result.Canceled, null));
+		}
+
+		/// <summary>This machine has no runtime permissions to refuse: every permission is granted.</summary>
+		public virtual Permission CheckSelfPermission (string permission) => Permission.Granted;
+
+		public bool ShouldShowRequestPermissionRationale (string permission) => false;
+
+		public void RequestPermissions (string [] permissions, int requestCode)
+		{
+			var results = new Permission [permissions.Length];
+			for (int i = 0; i < results.Length; i++)
+				results [i] = CheckSelfPermission (permissions [i]);
+			new Handler (Looper.MainLooper).Post (() => OnRequestPermissionsResult (requestCode, permissions, results));
+		}
+
+		public virtual Android.Views.View CurrentFocus => null;
+
 		public void RunOnUiThread (Action action)
 		{
 			if (Looper.MainLooper.IsCurrentThread)

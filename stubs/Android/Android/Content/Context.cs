@@ -18,6 +18,10 @@ namespace Android.Content
 		public const string ClipboardService = "clipboard";
 		public const string VibratorService = "vibrator";
 		public const string DownloadService = "download";
+		public const string WifiService = "wifi";
+		public const string AlarmService = "alarm";
+		public const string TelephonyService = "phone";
+		public const string LayoutInflaterService = "layout_inflater";
 
 		protected Context ()
 		{
@@ -39,5 +43,26 @@ namespace Android.Content
 		public virtual Android.Content.Res.Resources.Theme Theme => Resources.NewTheme ();
 
 		public virtual Android.Content.Res.AssetManager Assets => Android.Content.Res.AssetManager.Instance;
+
+		public virtual ContentResolver ContentResolver => ContentResolver.Instance;
+
+		public virtual Android.Content.PM.PackageManager PackageManager => Android.Content.PM.PackageManager.Instance;
+
+		public abstract Java.Lang.Object GetSystemService (string name);
+
+		public abstract void StartActivity (Intent intent);
+
+		public virtual Java.IO.File FilesDir => Dir ("files");
+
+		public virtual Java.IO.File CacheDir => Dir ("cache");
+
+		public virtual Java.IO.File GetExternalFilesDir (string type) => type == null ? Dir ("external") : new Java.IO.File (Dir ("external"), type);
+
+		static Java.IO.File Dir (string name)
+		{
+			var dir = System.IO.Path.Combine (ContextWrapper.DataDir, name);
+			System.IO.Directory.CreateDirectory (dir);
+			return new Java.IO.File (dir);
+		}
 	}
 }

@@ -38,6 +38,68 @@ namespace Android.Content
 
 		public override Android.Content.Res.Resources Resources => baseContext?.Resources ?? Android.Content.Res.Resources.System;
 
+		/// <summary>
+		/// The system service of that name: one instance of each for the process; null for a service this machine
+		/// does not have.
+		/// </summary>
+		public override Java.Lang.Object GetSystemService (string name)
+		{
+			if (baseContext != null)
+				return baseContext.GetSystemService (name);
+			if (name == LayoutInflaterService)
+				return Android.Views.LayoutInflater.From (this);
+			lock (s_services) {
+				if (!s_services.TryGetValue (name, out var service)) {
+					service = CreateService (name);
+					s_services [name] = service;
+				}
+				return service;
+			}
+		}
+
+		static readonly Dictionary<string, Java.Lang.Object> s_services = new Dictionary<string, Java.Lang.Object> ();
+
+		static Java.Lang.Object CreateService (string name)
+		{
+			switch (name) {
+			case WindowService: return new Android.Views.WindowManagerImpl ();
+			case InputMethodService: return new Android.Views.InputMethods.InputMethodManager ();
+			case ConnectivityService: return new Android.Net.ConnectivityManager ();
+			case WifiService: return new Android.Net.Wifi.WifiManager ();
+			case NotificationService: return new Android.App.NotificationManager ();
+			case AlarmService: return new Android.App.AlarmManager ();
+			case ActivityService: return new Android.App.ActivityManager ();
+			case TelephonyService: return new Android.Telephony.TelephonyManager ();
+			case LocationService: return new Android.Locations.LocationManager ();
+			case ClipboardService: return new ClipboardManager ();
+			default: return null;
+			}
+		}
+
+		/// <summary>
+		/// Starts the activity the intent names: an explicit intent's activity type is made and created on the main
+		/// thread; an implicit intent (a viewer, a share, the settings) has no app to go to on this machine and is
+		/// written to the output.
+		/// </summary>
+		public override void StartActivity (Intent intent)
+		{
+			if (baseContext != null) {
+				baseContext.StartActivity (intent);
+				return;
+			}
+			if (intent.ComponentType != null && typeof (Android.App.Activity).IsAssignableFrom (intent.ComponentType)) {
+				var activity = (Android.App.Activity) Activator.CreateInstance (intent.ComponentType);
+				activity.Intent = intent;
+				new Android.OS.Handler (Android.OS.Looper.MainLooper).Post (() => {
+					activity.OnCreate (null);
+					activity.OnStart ();
+					activity.OnResume ();
+				});
+				return;
+			}
+			Console.WriteLine ($"Start activity: {intent.Action} {intent.DataString}");
+		}
+
 		/// <summary>One preferences file per name, kept for the process and stored under the app's data folder.</summary>
 		public override ISharedPreferences GetSharedPreferences (string name, FileCreationMode mode)
 		{

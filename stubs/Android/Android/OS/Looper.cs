@@ -38,7 +38,7 @@ namespace Android.OS
 
 		internal void Post (Action action, long delayMillis)
 		{
-			var due = Environment.TickCount64 + Math.Max (0, delayMillis);
+			var due = System.Environment.TickCount64 + Math.Max (0, delayMillis);
 			lock (gate) {
 				queue.Add ((due, seq++), action);
 				Monitor.PulseAll (gate);
@@ -62,7 +62,7 @@ namespace Android.OS
 				lock (gate) {
 					while (true) {
 						if (queue.Count > 0) {
-							var wait = queue.Keys [0].Due - Environment.TickCount64;
+							var wait = queue.Keys [0].Due - System.Environment.TickCount64;
 							if (wait <= 0)
 								break;
 							Monitor.Wait (gate, (int) Math.Min (wait, int.MaxValue));

@@ -130,6 +130,14 @@ namespace Android.Views
 		public int PaddingEnd => PaddingRight;
 
 		public bool IsAttachedToWindow { get; private set; }
+
+		public Android.OS.IBinder WindowToken => IsAttachedToWindow ? s_windowToken : null;
+
+		static readonly Android.OS.IBinder s_windowToken = new WindowTokenBinder ();
+
+		sealed class WindowTokenBinder : Java.Lang.Object, Android.OS.IBinder
+		{
+		}
 		public bool IsShown => Visibility == ViewStates.Visible && (Parent as View)?.IsShown != false;
 		public virtual bool IsFocused { get; private set; }
 		public virtual bool HasFocus => IsFocused;

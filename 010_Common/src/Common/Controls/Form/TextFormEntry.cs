@@ -14,6 +14,7 @@ namespace Common.Controls.Form
 		public bool IsTitle { get; set; }
 		public bool ShowClearButton { get; set; }
 		public bool IsPassword { get; set; }
+		public Color TextColor { get; set; } = Color.Black;
 
 		/// <summary>
 		/// Run when the row itself (not the text) is tapped.

@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using System.Linq;
+using Common.ViewModels;
+
+namespace Common.Models.Checklist
+{
+    /// <summary>
+    /// The detail page of one checklist item: its value, comment, photos, documents and tasks,
+    /// and which of these the page shows.
+    /// </summary>
+    public class ChecklistItemViewModelBase : ViewModelBase
+    {
+        /// <summary>
+        /// Keys of template items the app treats specially.
+        /// </summary>
+        public static class HardcodedItemKeys
+        {
+            public static class ChecklistConfiguration
+            {
+                public const string Signature = "Signature";
+            }
+        }
+
+        public ChecklistManagerBase ChecklistManager { get; }
+        public ChecklistDisplayItem DisplayItem { get; }
+        public ChecklistBase Checklist { get; }
+        public ChecklistTemplateBase Template { get; }
+        public bool IsNewChecklist { get; }
+        public BimSelectionBase ChecklistLocation { get; }
+
+        /// <summary>
+        /// The tasks made from this item (this copy, for a dynamic item).
+        /// </summary>
+        public List<ChecklistTask> ChecklistItemTasks { get; }
+
+        public ChecklistTemplateItemBase TemplateItem => DisplayItem?.TemplateItem;
+        public ChecklistItemBase ChecklistItem => DisplayItem?.ChecklistItem;
+        public string TemplateItemKey => TemplateItem?.Key;
+        public string HardcodedItemKey => TemplateItemKey;
+        public string DynamicInstanceID => ChecklistItem?.DynamicInstanceID;
+        public bool IsDynamicItem => !string.IsNullOrEmpty(DynamicInstanceID);
+        public bool IsSignature => TemplateItem?.ValueType == TemplateValueType.Signature || HardcodedItemKey == HardcodedItemKeys.ChecklistConfiguration.Signature;
+        public bool HasExistingComment => !string.IsNullOrWhiteSpace(ChecklistItem?.Comment);
+
+        /// <summary>
+        /// True when the item may not be changed: the checklist is closed or the item is not
+        /// editable for this user.
+        /// </summary>
+        public bool IsReadOnly => Checklist?.Closed == true || (ChecklistManager != null && !ChecklistManager.CanEditItem(TemplateItem));
+
+        public virtual bool ShowTasks => !IsSignature;
+        public virtual bool ShowPhotos => !IsSignature;
+        public virtual bool ShowComment => !IsSignature;
+
+        public RedGreenCounterValue RedGreenCounterValue
+        {
+            get
+            {
+                if (ChecklistItem == null)
+                    return new RedGreenCounterValue(0, 0);
+                return ChecklistItem.SafetyCountValue ?? (ChecklistItem.SafetyCountValue = new RedGreenCounterValue(0, 0));
+            }
+        }
+
+        /// <summary>
+        /// The files attached to this item.
+        /// </summary>
+        public List<DocumentFile> DocumentAttachments =>
+            ChecklistManager?.GetDocumentAttachmentsForChecklistItem(TemplateItemKey, DynamicInstanceID).Select(x => x.DocumentFile).Where(x => x != null).ToList()
+            ?? new List<DocumentFile>();
+
+        public ChecklistItemViewModelBase(ChecklistManagerBase checklistManager, ChecklistDisplayItem checklistDisplayItem, ChecklistBase checklist, ChecklistTemplateBase template,
+                                          List<ChecklistTask> tasks, bool isNewChecklist, BimSelectionBase checklistLocation)
+        {
+            ChecklistManager = checklistManager;
+            DisplayItem = checklistDisplayItem;
+            Checklist = checklist;
+            Template = template;
+            IsNewChecklist = isNewChecklist;
+            ChecklistLocation = checklistLocation;
+            ChecklistItemTasks = (tasks ?? new List<ChecklistTask>())
+                .Where(x => x.Key == TemplateItemKey && (string.IsNullOrEmpty(x.DynamicInstanceID) ? string.IsNullOrEmpty(DynamicInstanceID) : x.DynamicInstanceID == DynamicInstanceID))
+                .ToList();
+        }
+
+        /// <summary>
+        /// The items the detail page pages through: every item shown in the checklist.
+        /// </summary>
+        protected virtual List<ChecklistDisplayItem> GetDetailPageItems()
+        {
+            return ChecklistManager?.GetVisibleItems() ?? new List<ChecklistDisplayItem>();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stands in for Android.App.AlarmType of Mono.Android.
+namespace Android.App
+{
+	public enum AlarmType
+	{
+		RtcWakeup = 0,
+		Rtc = 1,
+		ElapsedRealtimeWakeup = 2,
+		ElapsedRealtime = 3,
+	}
+}

@@ -1,0 +1,45 @@
+// Stands in for Android.Content.PM.PackageManager of Mono.Android: the app's own package and this device's features
+// (a phone without a camera, flash or other sensors on this machine).
+using System;
+using System.Reflection;
+using Android.Runtime;
+
+namespace Android.Content.PM
+{
+	[Register ("android/content/pm/PackageManager", DoNotGenerateAcw = true)]
+	public class PackageManager : Java.Lang.Object
+	{
+		public const string FeatureCamera = "android.hardware.camera";
+		public const string FeatureCameraAny = "android.hardware.camera.any";
+		public const string FeatureCameraFlash = "android.hardware.camera.flash";
+		public const string FeatureCameraAr = "android.hardware.camera.ar";
+
+		internal static readonly PackageManager Instance = new PackageManager ();
+
+		PackageManager ()
+		{
+		}
+
+		public bool HasSystemFeature (string name) => false;
+
+		/// <summary>The app's package: its version is that of the program that was started.</summary>
+		public PackageInfo GetPackageInfo (string packageName, PackageInfoFlags flags)
+		{
+			if (packageName != ContextWrapper.DefaultPackageName)
+				throw new NameNotFoundException (packageName);
+			var version = (Assembly.GetEntryAssembly () ?? typeof (PackageManager).Assembly).GetName ().Version ?? new Version (1, 0);
+			return new PackageInfo (packageName, version.ToString (3), version.Major * 10000 + version.Minor * 100 + Math.Max (0, version.Build));
+		}
+
+		public PackageInfo GetPackageInfo (string packageName, int flags) => GetPackageInfo (packageName, (PackageInfoFlags) flags);
+
+		[Register ("android/content/pm/PackageManager$NameNotFoundException", DoNotGenerateAcw = true)]
+		public class NameNotFoundException : Java.Lang.Exception
+		{
+			public NameNotFoundException (string name)
+				: base (name)
+			{
+			}
+		}
+	}
+}

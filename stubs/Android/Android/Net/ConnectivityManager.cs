@@ -1,0 +1,76 @@
+// Stands in for Android.Net.ConnectivityManager of Mono.Android: the networks of this machine. The active network is
+// the machine's network (wifi when an interface is up); a network asked for with a specifier (a given wifi) is not
+// available here, so its callback hears OnUnavailable.
+using System;
+using System.Linq;
+using System.Net.NetworkInformation;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.Net
+{
+	[Register ("android/net/ConnectivityManager", DoNotGenerateAcw = true)]
+	public class ConnectivityManager : Java.Lang.Object
+	{
+		static readonly Network s_machineNetwork = new Network ();
+
+		internal ConnectivityManager ()
+		{
+		}
+
+		static bool IsUp => NetworkInterface.GetAllNetworkInterfaces ().Any (n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+
+		public Network ActiveNetwork => IsUp ? s_machineNetwork : null;
+
+		public Network BoundNetworkForProcess { get; private set; }
+
+		public NetworkCapabilities GetNetworkCapabilities (Network network) => network == s_machineNetwork && IsUp ? new NetworkCapabilities (TransportType.Wifi, NetCapability.Internet, NetCapability.Validated) : null;
+
+		public bool BindProcessToNetwork (Network network)
+		{
+			BoundNetworkForProcess = network;
+			return network == null || network == s_machineNetwork;
+		}
+
+		public void RequestNetwork (NetworkRequest request, NetworkCallback networkCallback) => RequestNetwork (request, networkCallback, 0);
+
+		public void RequestNetwork (NetworkRequest request, NetworkCallback networkCallback, int timeoutMs)
+		{
+			var handler = new Handler (Looper.MainLooper);
+			if (request.NetworkSpecifier == null && IsUp)
+				handler.Post (() => networkCallback.OnAvailable (s_machineNetwork));
+			else
+				handler.PostDelayed (networkCallback.OnUnavailable, Math.Max (0, timeoutMs));
+		}
+
+		public void RegisterNetworkCallback (NetworkRequest request, NetworkCallback networkCallback)
+		{
+			if (IsUp)
+				new Handler (Looper.MainLooper).Post (() => networkCallback.OnAvailable (s_machineNetwork));
+		}
+
+		public void UnregisterNetworkCallback (NetworkCallback networkCallback)
+		{
+		}
+
+		[Register ("android/net/ConnectivityManager$NetworkCallback", DoNotGenerateAcw = true)]
+		public class NetworkCallback : Java.Lang.Object
+		{
+			public virtual void OnAvailable (Network network)
+			{
+			}
+
+			public virtual void OnLost (Network network)
+			{
+			}
+
+			public virtual void OnUnavailable ()
+			{
+			}
+
+			public virtual void OnCapabilitiesChanged (Network network, NetworkCapabilities networkCapabilities)
+			{
+			}
+		}
+	}
+}
