@@ -342,16 +342,16 @@ namespace Field
 				return;
 
 			if (notification.IsUpdateCachesAndHasCacheType(FieldPushNotifications.CacheTypes.TaskConfigurationCache))
-				ProjectCache.Instance.TaskConfiguration.Update(forceUpdate: false, clearCacheOnFailure: true, updateRelatedCaches: true);
+				ProjectCache.Instance.TaskConfiguration.Update(loadFromCache: false, remote: true, overrideCooldown: true);
 
 			if (notification.IsUpdateCachesAndHasCacheType(FieldPushNotifications.CacheTypes.ChecklistConfigurationCache))
 			{
-				ProjectCache.Instance.ChecklistConfiguration.Update(forceUpdate: false, clearCacheOnFailure: true, updateRelatedCaches: true);
-				ProjectCache.Instance.ChecklistFolder.Update(forceUpdate: false, clearCacheOnFailure: true, updateRelatedCaches: true);
+				ProjectCache.Instance.ChecklistConfiguration.Update(loadFromCache: false, remote: true, overrideCooldown: true);
+				ProjectCache.Instance.ChecklistFolder.Update(loadFromCache: false, remote: true, overrideCooldown: true);
 			}
 
 			if (notification.IsUpdateCachesAndHasCacheType(FieldPushNotifications.CacheTypes.ControlPlanConfigurationCache))
-				ProjectCache.Instance.ControlPlanConfiguration.Update(forceUpdate: false, clearCacheOnFailure: true, updateRelatedCaches: true);
+				ProjectCache.Instance.ControlPlanConfiguration.Update(loadFromCache: false, remote: true, overrideCooldown: true);
 		}
 
 		/// <summary>
@@ -496,7 +496,7 @@ namespace Field
 		{
 			if (DependencyServiceFactory.AppUtils.IsInternetAvailable())
 			{
-				RegistrationUtilities.FireAllOutboxes(runAsync: false);
+				RegistrationUtilities.FireAllOutboxes(clearErrorsAndLocks: false);
 				FileOfflineManager.Instance.Fire();
 				VersionCheck.Instance.Start();
 			}
@@ -542,10 +542,10 @@ namespace Field
 			FieldAnalytics.SetTrackUser(false);
 			if (CalbedexUtil.GetCurrentPage() is MorePage morePage)
 				morePage.UpdateAnnouncementBadgeNumber();
-			RegistrationUtilities.FireAllOutboxes(runAsync: false);
+			RegistrationUtilities.FireAllOutboxes(clearErrorsAndLocks: false);
 			if (UserData.IsLoggedIn)
 			{
-				ProjectCache.Instance?.Bim?.Update(silent: false, clearValueOnFailure: true);
+				ProjectCache.Instance?.Bim?.Update(loadFromCache: false, remote: true);
 				CalbedexUtil.AppRater.AppLaunched();
 			}
 

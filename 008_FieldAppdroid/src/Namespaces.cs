@@ -3,6 +3,42 @@ namespace Java.Util
 {
 }
 
+namespace Java.Security
+{
+}
+
+namespace Javax.Security.Auth
+{
+}
+
+namespace Android.Systems
+{
+}
+
+namespace Android.Renderscripts
+{
+}
+
+namespace Android.Text.Format
+{
+}
+
+namespace Android.Media.Session
+{
+}
+
+namespace Android.Animation
+{
+}
+
+namespace ZXing.Mobile
+{
+}
+
+namespace Android.Graphics.Drawables.Shapes
+{
+}
+
 namespace RalsaRo.DraftVisionFormats.BaramVision.Mesh
 {
 }

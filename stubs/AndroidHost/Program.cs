@@ -1,5 +1,12 @@
-// Stands in for the Android host: it does what Android does when the app is launched and no more.
+// Stands in for the Android host: it does what Android does when the app is launched and no more. As Android reads
+// the launcher activity from the app's manifest ([Activity (MainLauncher = true)] of FieldApp.Droid), it finds that
+// activity, creates it and has the system's Instrumentation run OnCreate(new Bundle ()) and OnResume () on the main
+// thread; then it prints the page that Application.Current.MainPage shows.
 using System;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Android.OS;
 
 namespace AndroidHost
 {
@@ -7,10 +14,28 @@ namespace AndroidHost
 	{
 		public static int Main(string[] args)
 		{
-			// The start runs once 006 and 007 are in the build: create FieldApp.Droid.MainActivity,
-			// call OnCreate(new Bundle()) and OnResume(), then print Application.Current.MainPage.
-			Console.WriteLine("The Android head is not in the build yet.");
-			return 1;
+			var launcher = Assembly.Load("FieldApp.Droid").GetTypes()
+				.FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+			if (launcher == null)
+			{
+				// MainActivity comes into the build once 006 and 007 (its base, FieldMainActivity) compile.
+				Console.WriteLine("The Android head has no launcher activity in the build yet.");
+				return 1;
+			}
+
+			var instrumentation = new Instrumentation();
+			instrumentation.RunOnMainSync(() =>
+			{
+				var activity = (Activity)Activator.CreateInstance(launcher);
+				instrumentation.CallActivityOnCreate(activity, new Bundle());
+				instrumentation.CallActivityOnResume(activity);
+			});
+			// Lets the main thread run what the start posted to it before the page is read.
+			instrumentation.RunOnMainSync(() => { });
+
+			var page = Xamarin.Forms.Application.Current?.MainPage;
+			Console.WriteLine(page == null ? "No page is shown." : $"{page.GetType().FullName}: {page.Title}");
+			return page == null ? 1 : 0;
 		}
 	}
 }

@@ -1,8 +1,6 @@
 // Stands in for DotSpatial.Projections' ProjectionInfo: one coordinate system, read from a proj4 string and
 // held as a ProjNET coordinate system.
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using ProjNet.CoordinateSystems;
 
 namespace DotSpatial.Projections

@@ -1,5 +1,4 @@
 // Stands in for ExifLib's ExifReader: reads a JPEG's EXIF (IFD0 and the Exif sub-IFD) through MetadataExtractor.
-using System;
 using System.IO;
 using System.Linq;
 using MetadataExtractor;
@@ -38,9 +37,6 @@ namespace ExifLib
                     if (ifd0.TryGetInt32(ExifDirectoryBase.TagOrientation, out var orientation))
                         info.Orientation = (ExifOrientation)orientation;
                     info.DateTime = ifd0.GetString(ExifDirectoryBase.TagDateTime)?.Trim('\0', ' ');
-                    info.Make = ifd0.GetString(ExifDirectoryBase.TagMake)?.Trim('\0', ' ');
-                    info.Model = ifd0.GetString(ExifDirectoryBase.TagModel)?.Trim('\0', ' ');
-                    info.Software = ifd0.GetString(ExifDirectoryBase.TagSoftware)?.Trim('\0', ' ');
                 }
 
                 var subIfd = directories.OfType<ExifSubIfdDirectory>().FirstOrDefault();

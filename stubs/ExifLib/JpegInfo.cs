@@ -12,8 +12,5 @@ namespace ExifLib
         public string DateTime { get; set; }
         /// <summary>EXIF DateTimeOriginal as written ("yyyy:MM:dd HH:mm:ss"), or null.</summary>
         public string DateTimeOriginal { get; set; }
-        public string Make { get; set; }
-        public string Model { get; set; }
-        public string Software { get; set; }
     }
 }

@@ -140,6 +140,16 @@ namespace LibTessDotNet
                 }
                 p = p.Next;
             } while (p != outer);
+
+            // An earlier bridge doubled some vertices: of the copies, the bridge must leave from the
+            // one whose corner the new diagonal enters.
+            p = outer;
+            do
+            {
+                if (Same(p, best) && LocallyInside(p, m))
+                    return p;
+                p = p.Next;
+            } while (p != outer);
             return best;
         }
 
@@ -220,11 +230,14 @@ namespace LibTessDotNet
             return true;
         }
 
+        /// <summary>Whether the diagonal a-b starts into the ring's inside at a (the ring runs counter-clockwise).</summary>
         private static bool LocallyInside(Node a, Node b)
         {
-            return Area(a.Prev, a, a.Next) < 0
-                ? Area2(a.X, a.Y, b.X, b.Y, a.Next.X, a.Next.Y) >= 0 && Area2(a.X, a.Y, a.Prev.X, a.Prev.Y, b.X, b.Y) >= 0
-                : Area2(a.X, a.Y, b.X, b.Y, a.Prev.X, a.Prev.Y) < 0 || Area2(a.X, a.Y, a.Next.X, a.Next.Y, b.X, b.Y) < 0;
+            // At a convex vertex the inside is the wedge from a-next round to a-prev; at a reflex
+            // vertex it is everything but the wedge from a-prev round to a-next.
+            return Area(a.Prev, a, a.Next) >= 0
+                ? Area2(a.X, a.Y, a.Next.X, a.Next.Y, b.X, b.Y) >= 0 && Area2(a.X, a.Y, b.X, b.Y, a.Prev.X, a.Prev.Y) >= 0
+                : Area2(a.X, a.Y, a.Prev.X, a.Prev.Y, b.X, b.Y) < 0 || Area2(a.X, a.Y, b.X, b.Y, a.Next.X, a.Next.Y) < 0;
         }
 
         private static void Remove(Node p)

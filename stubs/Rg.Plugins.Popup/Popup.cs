@@ -7,13 +7,6 @@ namespace Rg.Plugins.Popup
 {
     public static class Popup
     {
-        public static bool IsInitialized { get; private set; }
-
-        public static void Init()
-        {
-            IsInitialized = true;
-        }
-
         /// <summary>
         /// The back button goes to the top popup first; when no popup is open, the handler (the
         /// activity's own back handling) runs. Returns true when a popup took the press.

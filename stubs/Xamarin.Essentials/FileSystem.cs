@@ -2,7 +2,6 @@
 // data folder in the app's package name (as the Android stand-in's Context does): files/ and cache/.
 using System;
 using System.IO;
-using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
@@ -22,17 +21,6 @@ namespace Xamarin.Essentials
         public static string AppDataDirectory => CreatedDirectory(Path.Combine(AppRoot, "files"));
 
         public static string CacheDirectory => CreatedDirectory(Path.Combine(AppRoot, "cache"));
-
-        /// <summary>Opens a file shipped with the app (next to its assemblies, or under Assets/ there).</summary>
-        public static Task<Stream> OpenAppPackageFileAsync(string filename)
-        {
-            if (string.IsNullOrEmpty(filename))
-                throw new ArgumentNullException(nameof(filename));
-            var path = Path.Combine(AppContext.BaseDirectory, filename);
-            if (!File.Exists(path))
-                path = Path.Combine(AppContext.BaseDirectory, "Assets", filename);
-            return Task.FromResult<Stream>(File.OpenRead(path));
-        }
 
         private static string CreatedDirectory(string path)
         {

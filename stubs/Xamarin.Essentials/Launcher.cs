@@ -39,10 +39,6 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
 
-        public static Task<bool> TryOpenAsync(string uri) => TryOpenAsync(new Uri(uri));
-
-        public static Task<bool> TryOpenAsync(Uri uri) => Task.FromResult(TryOpen(uri));
-
         private static bool TryOpen(Uri uri)
         {
             if (uri == null)

@@ -102,7 +102,7 @@ namespace Common.Droid.Controls
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions,
-                [GeneratedEnum] Permission[] grantResults)
+                [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {
             // Grant results are not read here; the awaiting request re-checks permissions itself
             // after this signal.
@@ -157,7 +157,7 @@ namespace Common.Droid.Controls
         {
             // Short-circuits before CheckSelfPermission, which does not exist below Marshmallow.
             return Build.VERSION.SdkInt < BuildVersionCodes.M || CheckSelfPermission(permission) ==
-                Permission.Granted;
+                Android.Content.PM.Permission.Granted;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Common.Droid.Controls
 	/// Shows the current user's initials on a colored circle. The text and color come from
 	/// UserData.DisplayedName each time Update runs.
 	/// </summary>
-	public class UserAvatar_Android : RelativeLayout
+	public class UserAvatar_Android : Android.Widget.RelativeLayout
 	{
 		TextView UserAvatarTextView;
 

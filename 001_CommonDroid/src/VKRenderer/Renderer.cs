@@ -23,6 +23,7 @@ using Vulkan;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using SurfaceTransformFlagsKHR = Vulkan.VkSurfaceTransformFlagsKHR;
+using ResourceManager = Common.Resources.ResourceManager;
 
 namespace Common.Droid.VKRenderer
 {

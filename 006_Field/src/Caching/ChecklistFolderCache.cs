@@ -34,7 +34,7 @@ namespace Field.Caching
             if (numAfter != numBefore)
             {
                 // Number of folders changed, see if configuration has to change as well
-                ProjectCache.Instance.ChecklistConfiguration.Update(reload: false);
+                ProjectCache.Instance.ChecklistConfiguration.Update(loadFromCache: false);
             }
         }
 

@@ -12,7 +12,6 @@ using Common;
 using FieldServiceCL;
 using Common.Caching;
 using System.Threading.Tasks;
-using Field.Service.Events;
 using System.Linq;
 using Field.Utilities;
 using Common.Extensions;

@@ -56,7 +56,7 @@ namespace Field.Caching
         /// saving, and then returns. Online, it refreshes every cache when updateAllData is set,
         /// and otherwise only those that have never been updated (LastUpdated is null).
         /// </summary>
-        public void UpdateCaches(bool loadFromCache, bool updateAllData)
+        public void UpdateCaches(bool loadFromCache = false, bool updateAllData = false)
         {
             // The user's project list belongs to UserCache, so UserCache.Instance must already be
             // set before this runs.

@@ -3,7 +3,6 @@ using Common.Enums;
 using Common.Models;
 using Common.Utilities;
 using RalsaRo.Logging;
-using Field.Extensions;
 using Field.Service;
 using Field.Services;
 using Field.Utilities;

@@ -1,9 +1,5 @@
 using Common.Caching;
-using Field.Enums;
-using Field.Groups;
 using Field.Service;
-using Field.Shared;
-using Field.Utils;
 using Newtonsoft.Json;
 using SQLite;
 using System;

@@ -1,4 +1,4 @@
-using BimServer.Shared.Lucene.ViewElementUI;
+using static BimServer.Shared.Lucene.ViewElementUI;
 using Common.Controls;
 using Common.DependencyServices;
 using Common.Extensions;
@@ -242,7 +242,7 @@ namespace Field.Controls
                 PrimaryButtonText = (UserData.SoldUnitID > 0 ? L.T("New issue") : L.T("New registration"));
                 PrimaryButtonIcon = "Plus.png";
 
-                if (Mode == Mode.ViewMode)
+                if (Mode == Mode.ViewRegistrations)
                 {
                     bool showCreateText = false;
                     // Throws when PlannedItems is null, even though PrimaryButtonHandler guards

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Common.Controls.ValidateableEntry;
 
 namespace Field.Controls
 {

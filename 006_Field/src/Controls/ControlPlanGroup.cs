@@ -34,7 +34,7 @@ namespace Field.Controls
         /// This returns a (title, message) pair explaining why the item is disabled, or null when
         /// there is nothing to show.
         /// </summary>
-        public Func<(string, string)?> DisabledMessageFunc;
+        public Func<(string header, string message)?> DisabledMessageFunc;
 
         private string _PercentageText;
         public string PercentageText

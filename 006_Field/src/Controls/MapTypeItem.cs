@@ -3,7 +3,6 @@ using Common.Models;
 using Common.Utilities;
 using Field.Models;
 using Field.Service;
-using MapType = Field.Models.MapType;
 
 namespace Field.Controls
 {

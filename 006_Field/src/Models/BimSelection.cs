@@ -4,7 +4,7 @@ using System.Linq;
 using BIMProxy;
 using BimServer.Shared;
 using BimServer.Shared.Lucene.Model;
-using BimServer.Shared.Lucene.ViewElementUI;
+using static BimServer.Shared.Lucene.ViewElementUI;
 using Common.Interfaces;
 using Common.Models;
 using Common.Utilities;

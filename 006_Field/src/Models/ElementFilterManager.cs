@@ -8,7 +8,7 @@ using Common.BimEngine;
 using Common.Utilities;
 using RalsaRo.Xml;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 
 namespace Field.Models
 {

@@ -53,16 +53,16 @@ namespace Field.Models
             Page page = null;
             if (qrObject is RoomLandingPageQRObject roomlandingqr)
             {
-                page = new RoomLandingPage(roomlandingqr.BuildingBaseID, roomlandingqr.RoomExternalID, roomlandingqr.RoomDisplayName, fromqr: true, frominternal: true);
+                page = new RoomLandingPage(roomlandingqr.BuildingBaseID, roomlandingqr.RoomExternalID, roomlandingqr.RoomDisplayName, openedWithQRCode: true);
 
             }
             else if (qrObject is ZoneLandingPageQRObject zonelandingqr)
             {
-                page = new ZoneLandingPage(zonelandingqr.ZoneName, fromqr: true, frominternal: true);
+                page = new ZoneLandingPage(zonelandingqr.ZoneName, openedWithQRCode: true);
             }
             else if (qrObject is ElementGroupLandingPageQRObject elementlandingqr)
             {
-                page = new Element3DLandingPage(elementlandingqr.BuildingBaseID, elementlandingqr.ElementUniqueID, elementlandingqr.ElementName, fromqr: true, frominternal: true);
+                page = new Element3DLandingPage(elementlandingqr.BuildingBaseID, elementlandingqr.ElementUniqueID, elementlandingqr.ElementName, openedWithQRCode: true);
             }
 
             return page;

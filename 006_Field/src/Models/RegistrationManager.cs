@@ -549,7 +549,7 @@ namespace Field.Models
 			// DistinctBy keeps the first entry for each ID, so a nearby checklist keeps its
 			// position.
 			var registrations = DrawingUtilities.GetNearestRegistrations(Checklists, outboxChecklists, tapPosition, tileMapView, Selection).OrderBy(t => t.Item1).Select(t => t.Item2).ToList();
-			var linkedChecklists = FieldChecklistUtilities.GetLinkedChecklists(Checklists, ChecklistFilter, Selection).LinkedParents;
+			var linkedChecklists = FieldChecklistUtilities.GetLinkedChecklists(Checklists, ChecklistFilter, Selection).LinkedChecklists;
 			registrations.AddRange(linkedChecklists.Select(c => new ChecklistDrawingCalloutItem(c)));
 
 			return registrations.DistinctBy(c => c.ID).ToList();

@@ -8,7 +8,7 @@ namespace Field.Service
     /// Zone on a layer, with meshes for world, map and lat/lon space.
     /// </summary>
     [Obfuscation(Feature = "renaming", Exclude = true, ApplyToMembers = true)]
-    public class APP_Zone
+    public partial class APP_Zone
     {
         public int  ID { get; set; }
 

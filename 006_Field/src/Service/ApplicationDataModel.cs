@@ -18,10 +18,8 @@ namespace Field.Service
     }
 
     [System.Reflection.Obfuscation(Feature = "renaming", ApplyToMembers = true, Exclude = true)]
-    public class APP_Zone
+    public partial class APP_Zone
     {
-        public string Name { get; set; }
-        public int ID { get; set; }
         public bool HasActivities { get; set; }
     }
 

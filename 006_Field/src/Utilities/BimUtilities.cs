@@ -15,7 +15,7 @@ namespace Field.Utilities
     /// <summary>
     /// BIM utilities
     /// </summary>
-    public class BimUtilities
+    public static class BimUtilities
     {
         /// <summary>
         /// Converts a ViewElementUI to BimElementProperites.
@@ -99,7 +99,7 @@ namespace Field.Utilities
             return (point2 - point1).Length();
         }
 
-        public static RoomDrawingPolygon GetRoom(Double2 mapPosition, List<RoomDrawingPolygon> rooms, double pixelScale)
+        public static RoomDrawingPolygon GetRoom(this Double2 mapPosition, List<RoomDrawingPolygon> rooms, double pixelScale)
         {
             if (rooms == null)
             {

@@ -189,7 +189,7 @@ namespace Field.Utilities
             };
         }
 
-        internal static APP_PostCaptureItem ToPostCaptureLocationPointItem(CapturePhotoFile photo)
+        internal static APP_PostCaptureItem ToPostCaptureLocationPointItem(this CapturePhotoFile photo)
         {
             return new APP_PostCaptureItem
             {
@@ -390,7 +390,7 @@ namespace Field.Utilities
             return videoFps > 30;
         }
 
-        public static SiteWalkMetadata GetMetadata(APP_PostCaptureSiteWalk postSiteWalk)
+        public static SiteWalkMetadata GetMetadata(this APP_PostCaptureSiteWalk postSiteWalk)
         {
             // JSON metadata takes precedence; the key/value list is used only when no JSON is
             // present.

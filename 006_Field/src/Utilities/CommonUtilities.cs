@@ -15,7 +15,6 @@ using Common.Utilities;
 
 using Field.Caching;
 using Field.Models;
-using Field.Provider;
 using Field.Service;
 using Field.ViewModels;
 
@@ -66,7 +65,7 @@ namespace Field.Utilities {
 	}
 
 	public class TaskOutboxDrawingCalloutItem : DrawingCalloutItem {
-		public TaskOutboxDrawingCalloutItem(Synchronization.TaskAction action) {
+		public TaskOutboxDrawingCalloutItem(Caching.Synchronization.TaskAction action) {
 			ID = action.ObjectID;
 			// An outbox action with ObjectID 0 has no server ID yet and is marked as new.
 			Text = action.IdentificationField + (action.ObjectID == 0 ? $" ({L.T("new")})" : "");
@@ -113,7 +112,7 @@ namespace Field.Utilities {
             IsCreatedFromPlanned2D3DRegistration = checklist.IsCreatedFromPlanned2D3DChecklist;
         }
 
-		public ChecklistDrawingCalloutItem(Synchronization.ChecklistAction action) {
+		public ChecklistDrawingCalloutItem(Caching.Synchronization.ChecklistAction action) {
 			ID = action.ObjectID;
 			// Every outbox checklist is labelled new, whatever its ObjectID.
 			Text = action.IdentificationField + " (" + L.T("new") + ")";
@@ -153,7 +152,7 @@ namespace Field.Utilities {
             TypeID = registration.TypeID;
 		}
 
-		public ControlPlanRegistrationDrawingCalloutItem(Synchronization.ControlPlanRegistrationAction action) {
+		public ControlPlanRegistrationDrawingCalloutItem(Caching.Synchronization.ControlPlanRegistrationAction action) {
 			ID = action.ObjectID;
 			Text = action.Name;
 			Detail = action.Detail;
@@ -246,7 +245,7 @@ namespace Field.Utilities {
             SetupMoreButton(moreCommand(this));
         }
 
-		public CaptureDrawingCalloutItem(Synchronization.CaptureAction action, Func<DrawingCalloutItem, ICommand> moreCommand) {
+		public CaptureDrawingCalloutItem(Caching.Synchronization.CaptureAction action, Func<DrawingCalloutItem, ICommand> moreCommand) {
 			ID = action.ObjectID;
 			// An action with ObjectID 0 has no server ID yet and is marked as new.
 			Text = action.ObjectID != 0 ? action.Data.Name : $"{action.Data.Name} ({L.T("new")})";
@@ -274,7 +273,7 @@ namespace Field.Utilities {
 	{
 		public List<RegistrationSign> Signs;
 		public List<TaskCompactItem> Tasks;
-		public List<Synchronization.TaskAction> OutboxTasks;
+		public List<Caching.Synchronization.TaskAction> OutboxTasks;
 		public List<APP_Draft> Drafts;
     }
 
@@ -282,7 +281,7 @@ namespace Field.Utilities {
 	{
 		public List<RegistrationSign> Signs;
 		public List<ChecklistCompactItem> Checklists;
-		public List<Synchronization.ChecklistAction> OutboxChecklists;
+		public List<Caching.Synchronization.ChecklistAction> OutboxChecklists;
 	}
 
 	public class ControlPlanRegistrationSignResult
@@ -296,7 +295,7 @@ namespace Field.Utilities {
 	{
 		public List<RegistrationSign> Signs;
 		public List<APP_CaptureCompactItem> CaptureItems;
-		public List<Synchronization.CaptureAction> OutboxCaptureItems;
+		public List<Caching.Synchronization.CaptureAction> OutboxCaptureItems;
 	}
 
 	public class CaptureSiteWalkLineResult

@@ -20,7 +20,7 @@ using Xamarin.Forms;
 
 namespace Field.Utilities
 {
-    class ControlPlanUtilities
+    static class ControlPlanUtilities
     {
         private const string ItemIDSeparator = "|";
 
@@ -228,7 +228,7 @@ namespace Field.Utilities
             return controlPlans == null ? null : controlPlans.Where(plan => GetControlPlanItemsForControlPlan(plan).Any(item => item.Zones?.Any(zone => zone.Name == zoneName) ?? false)).ToList();
         }
 
-        public static bool HasItems(APP_ControlPlan controlPlan)
+        public static bool HasItems(this APP_ControlPlan controlPlan)
         {
             if (controlPlan == null)
             {

@@ -13,7 +13,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using static Common.Utilities.CrashReporting;
-using static Field.FieldUtilities;
+using static Field.Utilities.FieldUtilities;
 
 namespace Field.Utilities
 {

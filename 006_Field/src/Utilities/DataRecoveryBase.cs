@@ -103,7 +103,7 @@ namespace Field.Utilities
             }
         }
 
-        public void CopyFileToDestination(string photoFile, string destination, bool overwrite)
+        public void CopyFileToDestination(string photoFile, string destination, bool overwrite = true)
         {
             File.Copy(photoFile, destination, overwrite);
         }

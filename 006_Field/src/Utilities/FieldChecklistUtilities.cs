@@ -12,14 +12,10 @@ using Common.ViewModels.Base;
 using Common.Views;
 using Field.Caching;
 using Field.Caching.Synchronization;
-using Field.ModuleFileStore.Models.Area;
 using Field.ModuleFileStore.Utilities;
 using Field.Models;
 using Field.Models.Checklist;
-using Field.Models.Controls;
 using Field.Service;
-using Field.ViewModels.Cells;
-using Field.ViewModels.ModuleFileStore.Cells;
 using Field.ViewModels.Popups;
 using Field.Views;
 using System;
@@ -650,7 +646,7 @@ namespace Field.Utilities
 		/// </summary>
 		/// <param name="filter">The checklist filter.</param>
 		/// <returns> (Link type, Template, ZoneLayer) </returns>
-		public static (LocationLinkTypeEnum? LinkType, ChecklistTemplate Template, APP_ZoneLayer ZoneLayer) GetLocationLinkType(ChecklistFilter filter)
+		public static (LocationLinkTypeEnum? LinkType, ChecklistTemplate Template, APP_ZoneLayer ZoneLayer) GetLocationLinkType(this ChecklistFilter filter)
 		{
 			var typeID = filter?.TypeIdentifier?.TypeID;
 			if (typeID != null)
@@ -665,7 +661,7 @@ namespace Field.Utilities
 		/// </summary>
 		/// <param name="filter">The checklist filter.</param>
 		/// <returns> (Link type, Template, ZoneLayer) </returns>
-		public static (LocationLinkTypeEnum? LinkType, ChecklistTemplate Template, APP_ZoneLayer ZoneLayer) GetLocationLinkType(ControlPlanRegistrationFilter filter)
+		public static (LocationLinkTypeEnum? LinkType, ChecklistTemplate Template, APP_ZoneLayer ZoneLayer) GetLocationLinkType(this ControlPlanRegistrationFilter filter)
 		{
 			// A filter must select exactly one control plan item to have a link type. With none or
 			// several, all parts are null.
@@ -723,7 +719,7 @@ namespace Field.Utilities
 		/// Returns null, not an empty list, when no work descriptions are loaded. A description is
 		/// checked when its ID as text equals the item's value.
 		/// </summary>
-		public static List<ListItem> GetWorkDescriptionItems(this ChecklistItemBase checklistItem = null)
+		public static List<ListItem> GetWorkDescriptionItems(this ChecklistItemBase checklistItem)
 		{
 			var workDescriptions = ProjectCache.Instance.ChecklistConfiguration.WorkDescriptions;
 			if(workDescriptions == null)

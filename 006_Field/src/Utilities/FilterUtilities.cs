@@ -21,7 +21,7 @@ namespace Field.Utilities {
     /// Static helpers that open filter popups and turn the picked list items into a
     /// FilterSelectionResult for the caller.
     /// </summary>
-    internal class FilterUtilities {
+    internal static class FilterUtilities {
         /// <summary>
         /// MatchName marker for the "Without ..." row. The selection handler checks only the first
         /// selected item for it, so that row is always inserted first in a list.
@@ -277,7 +277,7 @@ namespace Field.Utilities {
         /// Builds a readable summary of the active filters. Each filter section ends with a newline
         /// and four-space indent. Returns an empty string when there is no manager.
         /// </summary>
-        public static string ToFilterText(RegistrationManager registrationManager) {
+        public static string ToFilterText(this RegistrationManager registrationManager) {
             if (registrationManager == null) return "";
 
             string s = "";

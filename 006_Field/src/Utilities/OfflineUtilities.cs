@@ -29,7 +29,6 @@ using Field.Caching;
 using Common.Services;
 using RalsaRoNetStandard.Util;
 using Field.Service;
-using Field.ViewModels.Forms;
 using TileEngine.Core;
 using Syncfusion.PdfViewer.Parser.Functions;
 

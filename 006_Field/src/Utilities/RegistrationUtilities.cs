@@ -14,7 +14,6 @@ using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
-using Field.Utilities.Checklist;
 using Field.ViewModels;
 using Field.ViewModels.Popups;
 using Field.Views;
@@ -416,7 +415,7 @@ namespace Field.Utilities
             var task = TaskUtilities.CreateTask();
             // A null type ID is stored as 0.
             task.TypeID = typeID ?? 0;
-            return new ComposeTaskPage(task, selection, isCreatedFromSiteWalk: isCreatedFromSiteWalk);
+            return new ComposeTaskPage(task, selection, createdFromSiteWalk: isCreatedFromSiteWalk);
         }
 
         static async Task<Page> GetNewChecklistPage(ChecklistTypeIdentifier identifier, BimSelection selection)
@@ -425,10 +424,10 @@ namespace Field.Utilities
 
             // Any non-null selection is treated as having a location.
             var result = FieldChecklistUtilities.CanCreateChecklist(identifier.TypeID, selection != null);
-            var checklist = result.Checklist;
-            var success = result.Success;
-            var title = result.Title;
-            var message = result.Message;
+            var checklist = result.Params;
+            var success = result.CanCreate;
+            var title = result.ErrorTitle;
+            var message = result.ErrorMessage;
 
             if (success)
                 return FieldChecklistUtilities.GetComposeChecklistPage(checklist, identifier, selection);
@@ -536,7 +535,7 @@ namespace Field.Utilities
             return true;
         }
 
-        public static string FolderToImage(APP_TaskFolderTypeEnum folder)
+        public static string FolderToImage(this APP_TaskFolderTypeEnum folder)
         {
             // Every folder not listed below uses the drafts icon.
             string filename = "TaskDrafts.png";
@@ -557,7 +556,7 @@ namespace Field.Utilities
             return filename;
         }
 
-        public static Color IconColor(APP_TaskFolderTypeEnum folder)
+        public static Color IconColor(this APP_TaskFolderTypeEnum folder)
         {
             switch (folder)
             {
@@ -736,7 +735,7 @@ namespace Field.Utilities
                     ? LocationType.Point
                     : locationType.Value;
 
-                return new DrawingPage(result.GetFilter(), selection, backNavigationEnabled: true);
+                return new DrawingPage(result.GetFilter(), selection);
             }
 
             return null;
@@ -761,7 +760,7 @@ namespace Field.Utilities
             // Modal is used below Android 11, or when the top modal is a PhotoAnnotationPage. The
             // same flag later picks how the page is popped, so pushing and popping always match.
             var pushAsModal = !DependencyServiceFactory.AppUtils.IsAndroid11OrNewer() || parentPage.Navigation.ModalStack.LastOrDefault() is PhotoAnnotationPage;
-            var drawingPage = new DrawingPage(screenCaptureLocation, Mode.ScreenCapture, pushAsModal: pushAsModal);
+            var drawingPage = new DrawingPage(screenCaptureLocation, Mode.ScreenCapture, isModal: pushAsModal);
 
             // Both handlers are declared as null first so each lambda can refer to itself and the
             // other when it unsubscribes.

@@ -102,7 +102,7 @@ namespace Field.Utilities
         /// The limit comes from a localization key, so it can be tuned without a code change. If
         /// the value does not parse, the limit is int.MaxValue and no folder counts as fat.
         /// </summary>
-        public static bool IsFatFolder(Service.APP_TaskFolderTypeEnum folder, int taskCount)
+        public static bool IsFatFolder(this Service.APP_TaskFolderTypeEnum folder, int taskCount)
         {
             if (!int.TryParse(L.T("app_offline_task_folder_download_limit"), out var tasksLimit))
                 tasksLimit = int.MaxValue;

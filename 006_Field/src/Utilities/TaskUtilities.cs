@@ -16,7 +16,6 @@ using Common.Views;
 using Common.Views.Popups;
 using Field.Caching;
 using Field.Caching.Synchronization;
-using Field.Cells;
 using Field.Models;
 using Field.Models.Checklist;
 using Field.ModuleFileStore.Utilities;
@@ -174,7 +173,7 @@ namespace Field.Utilities
             return GetSoldUnitActionsAndLabels(folderType).Where(a => actions.Contains(a.Action)).ToList();
         }
 
-        public static string TaskActionEnumToString(TaskActionEnum action)
+        public static string TaskActionEnumToString(this TaskActionEnum action)
         {
             // FirstOrDefault on a value tuple returns a default tuple whose Label is null, so an
             // action with no label falls back to the "Send" text.
@@ -238,11 +237,11 @@ namespace Field.Utilities
             if (isNewTask)
             {
                 // send to any of my subordinates that have matching TaskType
-                return taskConfigurationCache.GetSubordinatesAllowedToCreate(taskType: taskTypeID);
+                return taskConfigurationCache.GetSubordinatesAllowedToCreate(taskTypeID: taskTypeID);
             }
 
             // task update
-            var subordinates = taskConfigurationCache.GetSubordinates(taskType: taskTypeID, roleID: recentUserRoleID);
+            var subordinates = taskConfigurationCache.GetSubordinates(taskTypeID: taskTypeID, recentUserRoleID: recentUserRoleID);
             // An unknown recent role skips the cross-workflow lookup, and only direct subordinates
             // are returned.
             var myRole = taskConfigurationCache.GetRole(recentUserRoleID);
@@ -288,7 +287,7 @@ namespace Field.Utilities
 
             if (isNew)
             {
-                subordinates = ProjectCache.Instance.TaskConfiguration.GetSubordinatesAllowedToCreate(taskType: taskTypeID);
+                subordinates = ProjectCache.Instance.TaskConfiguration.GetSubordinatesAllowedToCreate(taskTypeID: taskTypeID);
             }
             else
             {
@@ -541,7 +540,7 @@ namespace Field.Utilities
             if (ProjectCache.Instance.TaskConfiguration.GetTemplate(task.TypeID) == null)
             {
                 await opener.DisplayAlert(L.T("Template not found"), L.T("Please try again later."), L.T("OK"));
-                ProjectCache.Instance.TaskConfiguration.Update(fireAndForget: false, shouldIncrementProgressBar: true, forceUpdate: true);
+                ProjectCache.Instance.TaskConfiguration.Update(loadFromCache: false, remote: true, overrideCooldown: true);
                 return;
             }
 

@@ -269,7 +269,7 @@ namespace Field.Utilities
 
         #region GetSigns
 
-        public static TaskSignResult GetSigns(TaskFilter taskFilter, List<TaskCompactItem> allTasks, List<APP_Draft> allDrafts, BimSelection selection, bool includeOutbox)
+        public static TaskSignResult GetSigns(TaskFilter taskFilter, List<TaskCompactItem> allTasks, List<APP_Draft> allDrafts, BimSelection selection, bool includeOutbox = true)
         {
             // Returns null when the filter selects no folders and no drafts, so callers can tell
             // "nothing requested" from "nothing found".
@@ -329,7 +329,7 @@ namespace Field.Utilities
             return new TaskSignResult { Drafts = drafts, Signs = signs, Tasks = tasks, OutboxTasks = outboxItems };
         }
 
-        public static ChecklistSignResult GetSigns(ChecklistFilter filter, List<ChecklistCompactItem> allChecklists, BimSelection selection, bool includeOutbox)
+        public static ChecklistSignResult GetSigns(ChecklistFilter filter, List<ChecklistCompactItem> allChecklists, BimSelection selection, bool includeOutbox = true)
         {
             // No selected checklist types means no checklist layer; null is returned rather than
             // an empty result.
@@ -367,7 +367,7 @@ namespace Field.Utilities
             return new ChecklistSignResult { Checklists = checklists, OutboxChecklists = outboxItems, Signs = signs };
         }
 
-        public static ControlPlanRegistrationSignResult GetSigns(ControlPlanRegistrationFilter filter, List<ControlPlanRegistrationCompactItem> allItems, BimSelection selection, bool includeOutbox)
+        public static ControlPlanRegistrationSignResult GetSigns(ControlPlanRegistrationFilter filter, List<ControlPlanRegistrationCompactItem> allItems, BimSelection selection, bool includeOutbox = true)
         {
             if (filter?.ItemIDs?.Any() != true)
                 return null;
@@ -397,7 +397,7 @@ namespace Field.Utilities
             return new ControlPlanRegistrationSignResult { Registrations = registrations, OutboxRegistrations = outboxItems, Signs = signs };
         }
 
-        public static CaptureSignResult GetSigns(CaptureFilter filter, List<APP_CaptureCompactItem> allItems, BimSelection selection, bool includeOutbox)
+        public static CaptureSignResult GetSigns(CaptureFilter filter, List<APP_CaptureCompactItem> allItems, BimSelection selection, bool includeOutbox = true)
         {
             var signs = new List<RegistrationSign>();
             var outboxItems = includeOutbox ? Outbox<CaptureAction>.Instance.GetProjectActions().ToList() : new List<CaptureAction>();

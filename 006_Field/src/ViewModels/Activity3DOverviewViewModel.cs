@@ -6,14 +6,12 @@ using Field.Caching;
 using Field.Models;
 using Field.Service;
 using Field.Services;
-using Field.Services.WS;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using field = Field.Services.WS.Field;
 
 namespace Field.ViewModels
 {
@@ -87,7 +85,7 @@ namespace Field.ViewModels
             {
                 // Zone must be non-null here. Failures are only logged, leaving ZoneActivities as
                 // it was, which SetListData then treats as nothing to show.
-                ZoneActivities = (await field.GetActivitiesForZoneAsync(Zone.ID)).Value;
+                ZoneActivities = (await WS.Field.GetActivitiesForZoneAsync(Zone.ID)).Value;
             }
             catch (Exception e)
             {

@@ -2,11 +2,10 @@ using Common.DependencyServices;
 using Common.Utilities;
 using Common.ViewModels;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using field = Field.Services.WS.Field;
 
 namespace Field.ViewModels
 {
@@ -46,7 +45,7 @@ namespace Field.ViewModels
 
             try
             {
-                var response = await field.GetActivityBaseDataAsync(ActivityID);
+                var response = await WS.Field.GetActivityBaseDataAsync(ActivityID);
                 ActivityBaseData = response.Value;
             }
             catch (Exception)

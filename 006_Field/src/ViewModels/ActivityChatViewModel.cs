@@ -11,7 +11,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using field = Field.Services.WS.Field;
+using Field.Services;
 using Field.ModuleFileStore.Utilities;
 
 namespace Field.ViewModels
@@ -305,7 +305,7 @@ namespace Field.ViewModels
 
             try
             {
-                var response = await field.GetActivityChatDataAsync(ActivityID);
+                var response = await WS.Field.GetActivityChatDataAsync(ActivityID);
                 var viewActivityChat = response.Value;
                 SetChatListItems(viewActivityChat.ActivityComments);
 
@@ -355,7 +355,7 @@ namespace Field.ViewModels
 
                 try
                 {
-                    var response = await field.AddCommentToActivityAsync(postComment);
+                    var response = await WS.Field.AddCommentToActivityAsync(postComment);
                     activityComment = response.Value;
 
                     var chatListItem = new ChatListItem();

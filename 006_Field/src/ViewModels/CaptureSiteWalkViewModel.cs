@@ -3,6 +3,7 @@ using Common.Cameras;
 using Common.DependencyServices;
 using Common.Models;
 using Common.Utilities;
+using Common.ViewModels;
 using Common.Views.Popups;
 using RalsaRo.Geometry2D;
 using MiraTro.Shared;

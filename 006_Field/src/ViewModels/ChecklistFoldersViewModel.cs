@@ -7,7 +7,6 @@ using Common.Extensions;
 using Common.Utilities;
 using Common.ViewModels;
 using Field.Caching;
-using Field.Enums;
 using Field.Service;
 using Field.Utilities;
 using Field.Views;

@@ -155,7 +155,7 @@ namespace Field.ViewModels {
                 Zones = zoneName != null ? new[] { zoneName } : null,
                 RoomExternalID = roomExternalID,
                 ElementUniqueID = elementUniqueID,
-                ZoneSelectionType = zoneName != null ? FilterSelectionType.ShowSelectedItems : FilterSelectionType.ShowAllItems,
+                ZoneSelectionType = zoneName != null ? FilterSelectionType.ShowSelectedItems : FilterSelectionType.ShowAll,
                 BuildingSelectionType = FilterSelectionType.ShowSelectedItems
             };
             OrderBy = SortType.Modified;
@@ -268,15 +268,15 @@ namespace Field.ViewModels {
 
         private void UpdateListData() {
             bool isClosed = Status == ChecklistStatusEnum.Completed;
-            List<ChecklistCompactItem> actions;
+            List<ChecklistAction> actions;
             if (IsFromLandingPage) {
                 // No filter way, or other
                 var ignoreIdentifiers = ((ChecklistFilter)Filter).IgnoreIdentifiers;
                 // From a landing page, new actions match when they have the current status and
                 // either identifiers are ignored or the type matches, but only while the cache is
-                // in NoFilter mode; any action with ControlPlanItemID 0 is always included,
+                // in Folder mode; any action with ControlPlanItemID 0 is always included,
                 // whatever its status or type.
-                actions = Outbox<ChecklistAction>.Instance.GetActions(a => ((a.ObjectID == 0 && a.Closed == isClosed && (ignoreIdentifiers || a.GetIdentifier().IsEqual(TypeIdentifier))) && Cache.CacheMode == ChecklistListCacheMode.NoFilter) || a.ControlPlanItemID == 0).ToList();
+                actions = Outbox<ChecklistAction>.Instance.GetActions(a => ((a.ObjectID == 0 && a.Closed == isClosed && (ignoreIdentifiers || a.GetIdentifier().IsEqual(TypeIdentifier))) && Cache.CacheMode == ChecklistListCacheMode.Folder) || a.ControlPlanItemID == 0).ToList();
             } else {
                 // With filter / From project menu list
                 actions = Outbox<ChecklistAction>.Instance.GetActions(a => a.ObjectID == 0 && a.GetIdentifier().IsEqual(TypeIdentifier) && a.Closed == isClosed).ToList();

@@ -21,6 +21,7 @@ using DataCache = Common.Caching.DataCache;
 using PdfField = Syncfusion.Pdf.Interactive.PdfField;
 using PdfLoadedComboBoxField = Syncfusion.Pdf.Parsing.PdfLoadedComboBoxField;
 using PdfLoadedTextBoxField = Syncfusion.Pdf.Parsing.PdfLoadedTextBoxField;
+using KeyValue = Common.Models.Checklist.KeyValue;
 
 namespace Field.ViewModels
 {

@@ -13,7 +13,6 @@ namespace Field.ViewModels
 	using Field.ModuleFileStore.Utilities;
 	using Field.Service;
 	using Field.Utilities;
-	using Field.Views.Pages.Compose.SelectControlPlanPage;
 	using System;
 	using System.Collections.Generic;
 	using System.Collections.ObjectModel;

@@ -349,7 +349,7 @@ namespace Field.ViewModels
 			NoData = true;
 			UpdateNoData(false, true);
 
-			ControlPlanConfiguration controlPlanConfig = ProjectCache.Instance.ControlPlanConfiguration;
+			ControlPlanConfigurationCache controlPlanConfig = ProjectCache.Instance.ControlPlanConfiguration;
 			var controlPlan = await controlPlanConfig.GetControlPlanAsync(registration.ControlPlanID);
 
 			if (controlPlan == null)

@@ -9,9 +9,9 @@ using Common.ViewModels;
 using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Utilities;
-using Field.Utilities.DailyLogDataRecovery;
+using static Field.Utilities.DailyLogDataRecovery;
 using Field.Utilities.ExtensionMethods;
 using System;
 using System.Collections.Generic;
@@ -390,7 +390,7 @@ namespace Field.ViewModels
             // The title is the chosen date, formatted.
             NewTask.Title = SubmittedDate.FormatDate(false);
 
-			var action = new TaskAction(NewTask);
+			var action = new TaskAction(NewTask, null, null, null, null, false, false, Photos);
 			Outbox<TaskAction>.Instance.CommitAction(action);
 
 			TaskSent?.Invoke(this, EventArgs.Empty);

@@ -2561,7 +2561,7 @@ namespace Field.ViewModels
 					{
 						return p.ToPhotoFile(draftData, outboxPhoto);
 					}
-					return p.ToPhotoFile(draftData);
+					return p.ToPhotoFile(draftData, null);
 				}).ToList();
 				// Photos that fail conversion are dropped and reported, so one bad photo does not
 				// block the form.
@@ -2611,7 +2611,7 @@ namespace Field.ViewModels
 			{
 				// A null result or an exception leaves the form in the error state instead of
 				// showing partial data.
-				var (_, result) = await taskCache.LoadReportAsync(NewTask.TaskID, retryAfterCheckIn: true);
+				var (_, result, _) = await taskCache.LoadReportAsync(NewTask.TaskID);
 
 				if (result == null)
 				{

@@ -8,7 +8,7 @@ using Common.DependencyServices;
 using Xamarin.Forms;
 using Field.Caching;
 using Field.Caching.Synchronization;
-using Field.Services.WS;
+using Field.Services;
 
 namespace Field.ViewModels
 {

@@ -3,7 +3,7 @@ using BimServer.Rendering;
 using BimServer.Rendering.CC2;
 using BimServer.Rendering.CC2.LOD;
 using BimServer.Shared;
-using BimServer.Shared.DrawingGridCell;
+using static BimServer.Shared.DrawingGridCell;
 using BimServer.Shared.Lucene;
 using BimServer.Shared.Lucene.Model;
 using BimServer.Shared.LUCENEINDEXMODELLib;
@@ -18,6 +18,7 @@ using Common.Controls;
 using Common.Controls.BottomSheetSelection;
 using Common.DependencyServices;
 using Common.Models;
+using static Common.Models.PushNotifications;
 using Common.Overlay;
 using Common.Utilities;
 using Common.Utilities.Snapping;
@@ -31,7 +32,7 @@ using RalsaRo.Helpers.GisTransform.WGS84Local;
 using RalsaRo.Util;
 using Field.Caching;
 using Field.Controls;
-using Field.Controls.BottomSheetMaps;
+using static Field.Controls.BottomSheetMaps;
 using Field.Models;
 using Field.Models.Checklist;
 using Field.ModuleFileStore;
@@ -444,7 +445,7 @@ namespace Field.ViewModels
         public bool ShowRemoveMeasure2DButton => !ShowingSecondaryView && IsMeasuring;
 
         public bool ShowFilterButton =>
-            TileIsReady && !ShowingSecondaryView && Mode == Mode.Default && !IsMeasuring && Selection?.IsSeparate != true;
+            TileIsReady && !ShowingSecondaryView && Mode == Mode.ViewRegistrations && !IsMeasuring && Selection?.IsSeparate != true;
 
         public bool ShowLocationButton =>
             TileIsReady && DrawingHasGPS && Selection?.IsSeparate != true && Mode != Mode.ScreenCapture && !ShowingSecondaryView;
@@ -583,7 +584,7 @@ namespace Field.ViewModels
         public bool IsLoadingRegistrations =>
             DrawingSelected && RegistrationManager.IsBusy
             && Selection?.IsSeparate == false && !ShowingSecondaryView && RegistrationManager.HasFilter
-            && !IsBusy && Mode == Mode.Default && !HasDrawingFailed;
+            && !IsBusy && Mode == Mode.ViewRegistrations && !HasDrawingFailed;
 
         public FormattedString DrawingBreadcrumb
         {
@@ -602,7 +603,7 @@ namespace Field.ViewModels
         public bool LimitRegistrationsToFilteredZone { get; set; }
 
         public bool CanCreateRegistrations =>
-            Mode == Mode.Default && RegistrationUtilities.CanCreateRegistrations()
+            Mode == Mode.ViewRegistrations && RegistrationUtilities.CanCreateRegistrations()
             && Selection?.IsSeparate == false
             && Selection?.FileStoreFile?.FolderType != APP_FileStoreFolderTypeEnum.VersionSet;
 
@@ -763,7 +764,7 @@ namespace Field.ViewModels
             SetupFreeBIM();
             // Pending registrations are sent when the page opens. The progress indicator stays up,
             // so other senders can finish.
-            RegistrationUtilities.FireAllOutboxes(dismissIndicatorIfDone: false);
+            RegistrationUtilities.FireAllOutboxes(clearErrorsAndLocks: false);
             AugmentedReality.IsSupported( (supported, reason) => {
                 IsARSupported = supported;
                 ARNotSupportedReason = reason;
@@ -2215,7 +2216,7 @@ namespace Field.ViewModels
             }
             drawingLinksCache = ProjectCache.Instance.GetDrawingLinksCache(ProjectID, Selection);
             drawingLinksCache.CacheChanged += DrawingLinksCache_CacheChanged;
-            drawingLinksCache.Update(forced: true, silent: true, notify: true);
+            drawingLinksCache.Update(loadFromCache: true, remote: true, overrideCooldown: true);
         }
 
         void DrawingLinksCache_CacheChanged(object sender, EventArgs eventArgs)
@@ -2310,7 +2311,7 @@ namespace Field.ViewModels
             else if (PreviousMapSelection != null)
             {
                 newSelection = PreviousMapSelection;
-                _ = MapCache.Update(forced: false, notify: true, userTriggered: true);
+                _ = MapCache.Update(loadFromCache: false, remote: true, overrideCooldown: true);
             }
             else
             {
@@ -2390,14 +2391,14 @@ namespace Field.ViewModels
                             if (latestFile != null)
                             {
                                 //Invalidate the cache, so it has to redownload, since there's now a filestore file.
-                                await cache.GetRemote(latestFile.AreaFileID);
+                                await cache.GetRemote(latestFile.AreaFileID, latestFile.FolderType, latestFile.ListID);
                             }
                             // hasNewFormat decides whether the caller treats the result as a
                             // switch to a file store drawing or as a new edition of the same
                             // drawing.
                             var status = hasNewFormat
                                 ? LatestViewDrawingStatus.NewFileStoreDrawing
-                                : LatestViewDrawingStatus.NewEditionDrawing;
+                                : LatestViewDrawingStatus.NewBimDrawing;
                             return (freshDrawing, status);
                         }
                     }

@@ -13,8 +13,7 @@ using Field.Service;
 using Field.Utilities;
 using Xamarin.Forms;
 using static Common.Utilities.L;
-using static Field.Services.WS.Field;
-using static Common.DependencyServices.DependencyServiceFactory;
+using Field.Services;
 using static Common.DependencyServices.PermissionUtil;
 
 namespace Field.ViewModels
@@ -284,7 +283,7 @@ namespace Field.ViewModels
 			{
 				// Data is replaced outright, so bindings only see the new values after the
 				// OnPropertyChanged burst below.
-				Data = (await GetUserProfileAsync()).Value;
+				Data = (await WS.Field.GetUserProfileAsync()).Value;
 				// A stored "enabled" flag is shown as on only if the OS permission is still
 				// granted; otherwise the switch shows off.
 				bool notificationsEnabled = FieldPushNotifications.NotificationsEnabled;
@@ -401,7 +400,7 @@ namespace Field.ViewModels
 			}
 			try
 			{
-				await CommitUserProfileAsync(Data);
+				await WS.Field.CommitUserProfileAsync(Data);
 				PhotoUtil.AutoSaveToAlbumEnabled = AutoSaveToAlbumEnabled;
 				bool mobileDownloadOriginalValue = FileOfflineManager.MobileDataDownloadEnabled;
 				FileOfflineManager.MobileDataDownloadEnabled = MobileDataDownloadEnabled;

@@ -271,9 +271,9 @@ namespace Field.ViewModels
 			if (action?.Data != null)
 			{
 				var templateInfo = FieldChecklistUtilities.IsChecklistTemplateAvailable(item.TypeIdentifier.TypeID);
-				var templateValid = templateInfo.isValid;
-				var message = templateInfo.message;
-				var detailedMessage = templateInfo.detailedMessage;
+				var templateValid = templateInfo.IsAvailable;
+				var message = templateInfo.ErrorTitle;
+				var detailedMessage = templateInfo.ErrorMessage;
 
 				// A page is only built when the checklist template is still available; otherwise
 				// the messages explain why.
@@ -329,12 +329,12 @@ namespace Field.ViewModels
 			var editable = ControlPlanUtilities.CanEditControlPlanRegistration(item.ControlPlanItemIDs);
 			// A registration that is neither fully nor partly editable cannot be opened; either
 			// editable state opens the compose page.
-			if (editable.completelyEditable == false && editable.partlyEditable == false)
+			if (editable.Item1 == false && editable.Item2 == false)
 			{
-				return (null, editable.message, editable.detailedMessage);
+				return (null, editable.Item3, editable.Item4);
 			}
 
-			return (new ComposeControlPlanRegistrationPage(action), editable.message, editable.detailedMessage);
+			return (new ComposeControlPlanRegistrationPage(action), editable.Item3, editable.Item4);
 		}
 
 		private (Page, string, string) GetPage(CaptureOutboxItem item)

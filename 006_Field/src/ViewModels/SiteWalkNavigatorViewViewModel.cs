@@ -9,7 +9,7 @@ using RalsaRo.Geometry3D;
 using Xamarin.Forms;
 using Field.Caching;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 
 namespace Field.ViewModels
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.Utilities;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Common.ViewModels;
 using Xamarin.Forms;
 using Common.DependencyServices;

@@ -2,7 +2,7 @@ using Common.Controls;
 using Common.DependencyServices;
 using Common.ViewModels;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Views;
 using Xamarin.Forms;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ using Field.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Common.BimEngine;
-using Common.BimEngine.Loader;
+using static Common.BimEngine.Loader;
 using Calbedex.Common;
 using MiraTro.Shared;
 

@@ -137,7 +137,7 @@ namespace Field.Views
 
 		private async void ChatMessageInput_RecipientClicked(object sender, EventArgs e)
 		{
-			var page = new SelectRecipientPage(NotificationData: ViewModel.NotificationData, Mode: ViewModel.Mode);
+			var page = new SelectRecipientPage(recipients: ViewModel.NotificationData, mode: ViewModel.Mode);
 			page.RecipientsSelected += Page_RecipientsSelected;
 			// Popped unhooks both handlers, so each recipient popup releases its subscriptions to
 			// this page when it closes.

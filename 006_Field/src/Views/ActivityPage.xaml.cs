@@ -271,7 +271,7 @@ namespace Field.Views
             if ( controlPlanItem == null )
             {
                 DisplayAlert( L.T( "Associated test plan template is not available" ), L.T( "Please try again later." ), L.T( "OK" ) );
-                ProjectCache.Instance.ControlPlanConfiguration.Update( updateCloud: false, refreshFromStorage: true, forceUpdate: true );
+                ProjectCache.Instance.ControlPlanConfiguration.Update( loadFromCache: false, remote: true, overrideCooldown: true );
             }
             else
             {

@@ -12,7 +12,6 @@ using Common.Utilities;
 using Common.ViewModels;
 using Common.Views;
 using Field.Caching;
-using Field.Navigation;
 using Field.Service;
 using WS = Field.Services.WS;
 using Field.Utilities;

@@ -124,8 +124,8 @@ namespace Field.Views
         
         private void ToolbarTitleClicked(VisualElement sender)
         {
-            var popup = new SelectRegistrationTypePage(preselectedType: ViewModel.CaptureType.ToRegistrationType(), preselectedSelection: ViewModel.Location,
-                registrationSentCallback: RegistrationSentCallback, displayCancelButton: false)
+            var popup = new SelectRegistrationTypePage(null, null, ViewModel.CaptureType.ToRegistrationType(), ViewModel.Location,
+                RegistrationSentCallback)
             {   ParentPage = this,
                 ConfirmBeforeSelection = ViewModel.HasChanges()
             };
@@ -312,12 +312,12 @@ namespace Field.Views
 
         private async void ShowLocationPage()
         {
-            var mode = ViewModel.HasWriteAccess ? Mode.LocationAdmin : Mode.LocationView;
+            var mode = ViewModel.HasWriteAccess ? Mode.SelectLocation : Mode.ViewLocation;
             Analytics.TrackEvent("Capture", Enum.GetName(typeof(Mode), mode), ViewModel.CaptureType.ToAnalyticLabel());
 
             // The current location is cloned so edits on the drawing page do not touch it until
             // one is selected; without a location the selection starts from the project settings.
-            var page = new DrawingPage(ViewModel.Location?.Clone() ?? BimSelection.From(ProjectCache.Instance.Settings), mode, hasWriteAccess: ViewModel.HasWriteAccess);
+            var page = new DrawingPage(ViewModel.Location?.Clone() ?? BimSelection.From(ProjectCache.Instance.Settings), mode, canChangeLocation: ViewModel.HasWriteAccess);
             page.LocationSelected += DrawingPage_OnLocationSelected;
             page.Popped += DrawingPage_OnPopped;
             await Navigation.PushAsyncFixed(page);
@@ -454,7 +454,7 @@ namespace Field.Views
             }
             else if (!ViewModel.HasItems)
             {
-                ViewModel.Update();
+                ViewModel.Update(false);
             }
             else
             {

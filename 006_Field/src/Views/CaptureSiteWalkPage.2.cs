@@ -23,6 +23,7 @@ using Syncfusion.Compression;
 using Syncfusion.Pdf.Parsing;
 using Syncfusion.XForms.PdfViewer;
 using Xamarin.Forms;
+using SelectionMode = Field.ViewModels.SelectionMode;
 using Xamarin.Forms.Xaml;
 using Device = Xamarin.Forms.Device;
 
@@ -40,7 +41,7 @@ namespace Field.Views
 
 			// This runs only after the drawing page has been pushed, not after a location is
 			// chosen. The selection handler raises the same notification again.
-			OnPropertyChanged(nameof(this.PrimaryButtonText));
+			OnPropertyChanged(nameof(ViewModel.PrimaryButtonText));
 		}
 
 		/// <summary>
@@ -75,7 +76,7 @@ namespace Field.Views
 
 			this.SetStartLocationImages(selection);
 
-			OnPropertyChanged(nameof(this.PrimaryButtonText));
+			OnPropertyChanged(nameof(ViewModel.PrimaryButtonText));
 		}
 
 		public void ClearEndlocation()
@@ -259,7 +260,7 @@ namespace Field.Views
 			var selected360Camera = await SupportedCamera360.DisplayVideoCameraActionSheet();
 			if (selected360Camera != null)
 			{
-				await this.PushOnboardingPage(selected360Camera.Value);
+				await this.PushOnboardingPage(selected360Camera.Value, false);
 			}
 		}
 		private async void ChangeCameraConnectionMethod_OnClicked()

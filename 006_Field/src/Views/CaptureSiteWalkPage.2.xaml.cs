@@ -41,7 +41,7 @@ namespace Field.Views
 
 		private async void ShowStartLocationSelection()
 		{
-			DrawingPage drawingPage = new DrawingPage(ViewModel.StartLocation, ViewModel.EndLocation, SelectionMode.StartLocation, showConfirmButton: true);
+			DrawingPage drawingPage = new DrawingPage(ViewModel.StartLocation, ViewModel.EndLocation, SelectionMode.StartLocation);
 			drawingPage.LocationSelected += DrawingPage_OnStartLocationSelected;
 			drawingPage.Popped += DrawingPageForStartLocation_OnPopped;
 			await Navigation.PushAsyncFixed(drawingPage);

@@ -406,14 +406,14 @@ namespace Field.Views
 			else if (!CaptureUtilities.HasRequestedPermissionFromSitewalk)
             {
 				var cameraResult = await Views.Popups.SelectRegisteredCameraPopup.Show(true);
-				SelectedCameraAnswer = cameraResult.cameraAnswer;
-				isAutoConnectedToCamera = cameraResult.idAutoConnectedToCamera;
+				SelectedCameraAnswer = cameraResult.Item2;
+				isAutoConnectedToCamera = cameraResult.Item1;
 			}
 			else if (await ViewModel.HasRequiredPermissionForAutoConnecting())
             {
 				var cameraResult = await GetRegisteredCameras();
-				SelectedCameraAnswer = cameraResult.cameraAnswer;
-				isAutoConnectedToCamera = cameraResult.idAutoConnectedToCamera;
+				SelectedCameraAnswer = cameraResult.Item2;
+				isAutoConnectedToCamera = cameraResult.Item1;
 			}
 			else
             {
@@ -438,7 +438,7 @@ namespace Field.Views
 
 		private async Task PushOnboardingPage(Camera360 selectedCamera, bool isAutoConnectedToCamera, bool primaryButtonEnabled = true)
 		{
-			var cameraOnboardingPage = new SitewalkCameraOnboardingPopUp(selectedCamera, isAutoConnectedToCamera, manuallyConnectPressed: false, primaryButtonEnabled: primaryButtonEnabled);
+			var cameraOnboardingPage = new SitewalkCameraOnboardingPopUp(selectedCamera, isAutoConnectedToCamera, primaryButtonEnabled: primaryButtonEnabled);
 			// The camera is captured in the closure because the onboarding popup can be disposed
 			// when the WiFi state changes.
 			cameraOnboardingPage.StartRecordingClicked += async (s, e) =>

@@ -1,14 +1,12 @@
 using Field.ViewModels;
 using Xamarin.Forms;
 using Field.Interfaces;
-using Field.Model;
 using Common.Model;
 using Common.Controls;
 using Field.Utilities;
 using Xamarin.Essentials;
 using NLog;
 using MR.Gestures;
-using Field.Model.CloudMessages;
 using Calbedex.GIS.Mobile;
 using NordeBex.ClientLib.Model;
 using Field.Services;
@@ -20,7 +18,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Field.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CaptureSiteWalkPage : ExtendedContentPage, IComposePage
     {
         CaptureSiteWalkViewModel viewModel;
@@ -30,13 +27,6 @@ namespace Field.Views
 
         private static LogFactory logFactory = LogManager.LogFactory;
         private ILogger logger = logFactory.GetCurrentClassLogger();
-
-        public CaptureSiteWalkPage()
-        {
-            InitializeComponent();
-            // Marks the page as not yet loaded once.
-            firstLoad = true;
-        }
 
         /// <summary>
         /// Skips the location and Bluetooth check until a view model is assigned, so the first

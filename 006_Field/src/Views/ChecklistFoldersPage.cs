@@ -35,7 +35,7 @@ namespace Field.Views
 			TopStatusBarEnabled = true;
 			// The first load skips the tree rebuild and change check; OnAppearing skips its own
 			// update on this first appearance for the same reason.
-			ViewModel.Update(skipTreeRebuild:true, checkForChanges:false);
+			ViewModel.Update(loadFromCache: true, sparse: true);
 
 			// This subscription is on a shared cache instance, so DisposePage must remove it or
 			// the page stays referenced and keeps reacting.
@@ -51,7 +51,7 @@ namespace Field.Views
 			// check for changes.
 			if (!justCreated)
 			{
-				ViewModel?.Update(skipTreeRebuild:false, checkForChanges:true);
+				ViewModel?.Update(loadFromCache: false, sparse: false);
 			}
 			justCreated = false;
 		}
@@ -64,7 +64,7 @@ namespace Field.Views
 
 		protected void SetupToolBarItems()
 		{
-			APP_Project project = UserCache.Instance.ProjectItemCache.CurrentProject;
+			ProjectItem project = UserCache.Instance.ProjectItemCache.CurrentProject;
 
 			// When there is no current project or it cannot create checklists, no toolbar items
 			// are set here and whatever items the page already has stay.
@@ -138,7 +138,7 @@ namespace Field.Views
 				{
 					Navigation.PushAsyncFixed(new ChecklistListPage(folder.GetIdentifier()));
 				}
-				else if (folder.Type == APP_ChecklistFolderTypeEnum.ChecklistFolder)
+				else if (folder.Type == APP_ChecklistFolderTypeEnum.Folder)
 				{
 					Navigation.PushAsyncFixed(new ChecklistFoldersPage(folder));
 				}

@@ -151,7 +151,7 @@ namespace Field.Views
             else
             {
                 Navigation.PushAsyncFixed(
-                    new ReportPage(new ReportViewModel(taskAttachment.TaskID)));
+                    new ReportPage(new ReportViewModel(taskAttachment.TaskID.Value)));
             }
         }
     }

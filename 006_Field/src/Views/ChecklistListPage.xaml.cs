@@ -24,7 +24,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using BIMProxy;
-using ComposeChecklistPage = Field.Views.Popups.ComposeChecklistPage;
+using ComposeChecklistPage = Field.Views.ComposeChecklistPage;
 
 namespace Field.Views
 {
@@ -668,7 +668,7 @@ namespace Field.Views
 				try
 				{
 					var checklistManager = new ChecklistManager(checklistCompactItem.ID);
-					await checklistManager.LoadChecklistAsync();
+					await checklistManager.LoadChecklistAsync(false);
 					checklist = checklistManager.Checklist;
 				}
 				catch (Exception e)
@@ -707,7 +707,7 @@ namespace Field.Views
 			await Navigation.PopPopupAsyncFixed();
 
 			await Navigation.PushModalAsyncFixed(new ExtendedNavigationPage(
-				new Popups.ComposeChecklistPage(duplicatedChecklist)));
+				new ComposeChecklistPage(duplicatedChecklist)));
 		}
 
 		#region Print Checklist

@@ -336,7 +336,7 @@ namespace Field.Views
 			}
 			else
 			{
-				page = new DrawingPage(ViewModel.LocationClone, ViewModel.IsReadOnly ? ViewModels.Mode.View : ViewModels.Mode.Edit, !ViewModel.IsReadOnly);
+				page = new DrawingPage(ViewModel.LocationClone, ViewModel.IsReadOnly ? ViewModels.Mode.ViewLocation : ViewModels.Mode.SelectLocation, !ViewModel.IsReadOnly);
 			}
 			page.LocationSelected += DrawingPage_OnLocationSelected;
 			page.Popped += DrawingPage_OnPopped;

@@ -21,8 +21,6 @@ using Common.Services;
 using Common.Utilities;
 using Field.ModuleFileStore.Utilities;
 using Field.ModuleFileStore.Views;
-using Field.Settings;
-using Field.Utilities.Checklist;
 using Field.Views.Popups;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
@@ -38,7 +36,6 @@ using BimServer.ClientAPI;
 using Common.ClientServicesAPI;
 using Calbedex.GIS.Mobile;
 using Rg.Plugins.Popup.Pages;
-using Field.Notifications;
 using Common.ViewModels.Authentication;
 using Common.Views.Profile.Settings.General;
 
@@ -107,10 +104,11 @@ namespace Field.Views
             Device.BeginInvokeOnMainThread(() =>
             {
                 var selectRegistrationType = new SelectRegistrationTypePage(
-                    identifier: ViewModel.Checklist.TypeIdentifier,
-                    type: RegistrationType.Checklist, 
-                    location: ViewModel.Location,                        
-                    registrationSentCallback: RegistrationSentCallback)
+                    previouslySelectedID: null,
+                    previouslySelectedChecklistTypeIdentifier: ViewModel.Checklist.TypeIdentifier,
+                    previouslySelectedType: RegistrationType.Checklist, 
+                    selection: ViewModel.Location,                        
+                    sentCallback: RegistrationSentCallback)
                 {
                     ParentPage = this, 
                     ConfirmBeforeSelection = ViewModel.IsChanged
@@ -348,7 +346,7 @@ namespace Field.Views
 
             // A linked task takes precedence: if the answer has one, the safety colour check below
             // is skipped.
-            var hasLinkedTask = ViewModel.ChecklistManager.TryGetLinkedTask(templateItem: templateItem, value: selectedOption?.Data, isTestPlan: ViewModel.IsTestPlan, out var linkedTaskID);
+            var hasLinkedTask = ViewModel.ChecklistManager.TryGetLinkedTask(templateItem: templateItem, selectedItemKey: selectedOption?.Data, isTestPlan: ViewModel.IsTestPlan, out var linkedTaskID);
             if (hasLinkedTask)
             {
                 var item = new TaskAttachmentItem(templateItem, checklistItem, linkedTaskID);
@@ -383,7 +381,7 @@ namespace Field.Views
             if (!templateItem.IsMultiSelect())
             {
                 var value = checklistItem.ListSelectionValues?.SingleOrDefault();
-                var hasLinkedTask = ViewModel.ChecklistManager.TryGetLinkedTask(templateItem: templateItem, value: value, isTestPlan: ViewModel.IsTestPlan, out int linkedTaskID);
+                var hasLinkedTask = ViewModel.ChecklistManager.TryGetLinkedTask(templateItem: templateItem, selectedItemKey: value, isTestPlan: ViewModel.IsTestPlan, out int linkedTaskID);
 
                 if (hasLinkedTask)
                 {
@@ -422,13 +420,13 @@ namespace Field.Views
         {
             var checklistItemViewModel = new ChecklistItemViewModel(
                 checklistManager: ViewModel.ChecklistManager,
-                checklistItem: new ChecklistDisplayItem(templateItem, checklistItem),
+                checklistDisplayItem: new ChecklistDisplayItem(templateItem, checklistItem),
                 checklist: ViewModel.Checklist,
                 template: ViewModel.Template,
                 tasks: ViewModel.Tasks,
                 screenCaptureLocation: ViewModel.ScreenCaptureLocation, 
-                isNew: ViewModel.IsNew,
-                location: ViewModel.Location);
+                isNewChecklist: ViewModel.IsNew,
+                checklistLocation: ViewModel.Location);
             
             var checklistItemPage = new ChecklistItemPage(checklistItemViewModel, AddTaskAttachment);
             // Each handler is detached when the item page pops, so this page does not keep
@@ -463,7 +461,7 @@ namespace Field.Views
             {
                 // Admin mode with location changes is allowed only when the view model permits it;
                 // otherwise the drawing opens read-only.
-                drawingPage = new DrawingPage(selectLocation, ViewModel.CanChangeLocation ? Mode.Admin : Mode.Readonly, ViewModel.CanChangeLocation, false, true);
+                drawingPage = new DrawingPage(selectLocation, ViewModel.CanChangeLocation ? Mode.SelectLocation : Mode.ViewLocation, ViewModel.CanChangeLocation, false, true);
             }
             
             drawingPage.LocationSelected += DrawingPage_OnLocationSelected;

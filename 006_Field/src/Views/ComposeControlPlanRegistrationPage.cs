@@ -145,7 +145,7 @@ namespace Field.Views
             var forceStatusChecked = false;
             var existingPhotos = ViewModel.Photos;
             
-            var page = new ComposeTaskPage(task, selection, inboxUnlock, null, forceStatusChecked, existingPhotos, controlPlanItem: auxiliaryData, controlPlanTaskContainer: ViewModel.ControlPlanTaskContainer){RegistrationSentCallback = RegistrationSentCallback};
+            var page = new ComposeTaskPage(task, selection, inboxUnlock, null, forceStatusChecked, existingPhotos, inspectionPoint: auxiliaryData, controlPlanTaskContainer: ViewModel.ControlPlanTaskContainer){RegistrationSentCallback = RegistrationSentCallback};
             // Set before replacing the page so the view model skips its usual unlock when this
             // page goes away.
             ViewModel.OverrideUnlockAction = true;

@@ -261,7 +261,7 @@ namespace Field.Views
 
       return new FormSection()
       {
-        Children = descriptionHeading.Yield().ToList()
+        Children = descriptionHeading.Yield<FormEntry>().ToList()
       };
     }
 
@@ -541,7 +541,7 @@ namespace Field.Views
 
       // Recovery data is written at once, not debounced, so a structural change is not lost if the
       // app stops before the debounce fires.
-      ViewModel.SaveRecoveryData(debounce: false);
+      ViewModel.SaveRecoveryData();
 
       EditView.NotifyItemsChanged();
     }
@@ -597,7 +597,7 @@ namespace Field.Views
 
       SetIsChanged();
 
-      ViewModel.SaveRecoveryData(debounce: false);
+      ViewModel.SaveRecoveryData();
 
       EditView.NotifyItemsChanged();
     }
@@ -630,7 +630,7 @@ namespace Field.Views
       var currentInstanceName = ChecklistUtilities.GetDynamicInstanceName(typeTemplate.Name, instanceNumber ?? 1);
       var typeInstanceID = DailyLogUtilities.GenerateTypeInstanceID();
       var instanceHeadingEntry = GetDailyLogTypeInstanceHeader(typeInstanceID, currentInstanceName, typeTemplate);
-      List<FormEntry> formEntries = instanceHeadingEntry.Yield().ToList();
+      List<FormEntry> formEntries = instanceHeadingEntry.Yield<FormEntry>().ToList();
       List<FormEntry> propertyEntries = GetTypeViewPropertyDefinitionsFlattened(typeTemplate).Select(pd => GetPropertyDefinitionFormEntry(pd, DailyLogUtilities.GetInstanceID(typeTemplate.ID, pd.MasterID, typeInstanceID), createNewIfNeeded: true)).ToList();
       
       ShowVisibleItemsOnly(propertyEntries, typeTemplate, typeInstanceID);
@@ -697,7 +697,7 @@ namespace Field.Views
     {
       ViewModel.Responsible = responsible;
       ViewModel.IsChanged = true;
-      ViewModel.SaveRecoveryData(debounce: false);
+      ViewModel.SaveRecoveryData();
       Navigation.PopAsyncFixed();
     }
 

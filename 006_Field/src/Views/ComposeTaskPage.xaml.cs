@@ -19,7 +19,7 @@ using Field.Models;
 using Field.Models.Checklist;
 using Field.Service;
 using Field.Utilities;
-using Field.Utilities.TaskDataRecovery;
+using static Field.Utilities.TaskDataRecovery;
 using Field.ViewModels;
 using Field.Views.Popups;
 using Rg.Plugins.Popup.Services;
@@ -701,7 +701,7 @@ namespace Field.Views
             }
 
             // RFIs use their own discontinue action.
-            TaskActionEnum discontinueAction = ViewModel.LinkedTask.IsRfi ? TaskActionEnum.DiscontinueRfi : TaskActionEnum.Discontinue;
+            TaskActionEnum discontinueAction = ViewModel.LinkedTask.IsRfi ? TaskActionEnum.DiscontinuedCloseRfi : TaskActionEnum.DiscontinuedClose;
 
             var page = TaskUtilities.GetComposeTaskPageForAction(ViewModel.ProjectID, ViewModel.LinkedTask, discontinueAction);
             await Navigation.PushModalAsyncFixed(new ExtendedNavigationPage(page), true, false);
@@ -1468,7 +1468,7 @@ namespace Field.Views
                     .GetControlPlanInformationFromItem(ViewModel.NewTask.InspectionPlanItemID)
                     .Item1;
 
-                registrationResult.Mode = ControlPlanUtilities.ControlPlanTypeToRegistrationMode(controlPlan?.PlanType) ?? RegistrationMode.Control;
+                registrationResult.Mode = ControlPlanUtilities.ControlPlanTypeToRegistrationMode(controlPlan?.PlanType) ?? RegistrationMode.InspectionPlan;
                 registrationResult.ControlPlanID = controlPlan?.ID;
                 registrationResult.ControlPlanRegistrationItemIDs = ViewModel.NewTask.InspectionPlanItemID.LYield();
             }

@@ -32,7 +32,7 @@ namespace Field.Views
             BindingContext = ViewModel;
             TopStatusBarEnabled = true;
 
-            ViewModel.Update(append: true, silent: false);
+            ViewModel.Update(loadFromCache: true, sparse: false);
         }
 
         protected override void OnItemSelected(ListItem selectedItem)

@@ -17,7 +17,6 @@ using Field.Controls;
 using Field.Models;
 using Field.Models.GisModels;
 using Field.Utilities;
-using Field.Utilities.PDF;
 using Field.ViewModels;
 using Field.ViewModels.Popups;
 using Field.Views.Popups;
@@ -623,7 +622,7 @@ namespace Field.Views {
 			if (ViewModel.TrySetMapPosition(latlon)) {
 				// The selection spot is redrawn only if a sheet is open or a mode other than the
 				// default is active.
-				if (BottomSheet2D != null || ViewModel.Mode != default(DrawingMode)) {
+				if (BottomSheet2D != null || ViewModel.Mode != default(Mode)) {
 					if (ViewModel.Selection.LatitudeLongitude != null) {
 						TileView.ShowSpot(ViewModel.Selection.LatitudeLongitude.Value, ResourceManager.Type.SpotSelection);
 					}

@@ -540,7 +540,7 @@ namespace Field.Views
             DeselectElement(true);
 
             // reloading the elementfilter is required in case the base model or view goes through calendar status changes
-            UpdateElementFilter();
+            UpdateElementFilter(false);
 
             // If no location was selected, the subscription is still attached and has to be
             // removed here to avoid a leak across sessions.
@@ -732,7 +732,7 @@ namespace Field.Views
 
         private void ViewModel_LocationChanged(object sender, RalsaRo.Geometry2D.Double2 position)
         {
-            TileViewShowSpot(ResourceManager.Type.Mobile_Icon, position: position);
+            TileViewShowSpot(ResourceManager.Type.Mobile_Icon, mapPosition: position);
         }
 
         private void ViewModel_LocationClicked(object sender, MapPosition position)

@@ -15,13 +15,11 @@ using Common.Utilities;
 using RalsaRo.Geometry2D;
 using Field.Caching;
 using Field.Chat;
-using Field.Chat.Messages;
 using Field.Chat.Threads;
 using Field.Controls;
 using Field.Models;
 using Field.Service;
 using Field.Utilities;
-using Field.Utilities.Converters;
 using Field.ViewModels;
 using Field.ViewModels.Reporting;
 using FFImageLoading;
@@ -35,7 +33,6 @@ using Xamarin.Forms.Xaml;
 using static BIM.Utilities.BimExtensions;
 using Common.Extensions;
 using Field.Communication;
-using static Field.Utilities.BimStateChangeInvoker;
 
 namespace Field.Views
 {

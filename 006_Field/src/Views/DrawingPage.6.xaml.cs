@@ -12,6 +12,24 @@ namespace Field.Views
 {
     public partial class DrawingPage : ExtendedContentPage
     {
+        // The named elements that InitializeComponent builds and the other parts of the page use.
+        private Grid PageGrid, MainGrid, Grid2D, Grid3D, Stack3DMeasureButtons;
+        private RowDefinition Vertical3D;
+        private ColumnDefinition Horizontal3D;
+        private FrameButtonGroup Frame2DTopRightButtons, Frame3DBottomRightButtons, Frame3DBottomLeftButtons;
+        private StackLayout Stack2DTopCenterButtons, Stack2DTopLeftButtons, Stack3DTopRightButtons, Stack3DScreenShotButtons;
+        private StackLayout PageStatusStackLayout, DrawingButtonLayout;
+        private MR.Gestures.StackLayout Instrumentation2dLayout;
+        private Label LastRenderTime2d, MedianRenderTime2d, RenderTime992d;
+        private DrawingFrameButton Filter3DButton, RemoveCutGizmoButton;
+        private Slider MeasureAxisCuttingSlider;
+        private ScrollableButtonGroup MeasureButtonGroup;
+        private FrameButton Expand3DButton;
+        private ContentView StatusBarOverlay;
+        private PageStatusBar StatusBar;
+        private DrawingPageBottomSelection DrawingButton;
+        private BottomSheetLayout DrawingBottomSheetLayout;
+
         /// <summary>
         /// Builds the page in code; the 3D row and column start at zero size, so only 2D shows.
         /// </summary>
@@ -62,7 +80,7 @@ namespace Field.Views
                 { "LanguageConverter", languageConverter },
                 { "Inverter", new NegateBooleanConverter() }
             };
-            SetBinding(TitleProperty, "PageTitle");
+            this.SetBinding(TitleProperty, "PageTitle");
             SetValue(ContentPageExtensions.IOSSwipeBackEnabledProperty, false);
             SetValue(NavigationPage.HasNavigationBarProperty, false);
 
@@ -149,7 +167,7 @@ namespace Field.Views
             filterButton.WidthRequest = -1;
             filterButton.HorizontalOptions = LayoutOptions.Center;
             filterButton.SetBinding(VisualElement.IsVisibleProperty, "ShowFilterButton");
-            filterButton.SetValue(Layout.PaddingProperty, new Thickness(5, 0));
+            filterButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5, 0));
             filterButton.SetValue(FrameButton.LineBreakModeProperty, LineBreakMode.TailTruncation);
             filterButton.SetValue(Frame.HasShadowProperty, true);
             Stack2DTopCenterButtons.Children.Add(filterButton);
@@ -441,7 +459,7 @@ namespace Field.Views
 
             // 3D expand button
             Expand3DButton = new FrameButton();
-            Expand3DButton.SetValue(Layout.PaddingProperty, new Thickness(0));
+            Expand3DButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
             Expand3DButton.BackgroundColor = Color.Transparent;
             Expand3DButton.SetValue(FrameButton.ImageProperty, ImageSource.FromFile("ExpandThreeD.png"));
             Expand3DButton.HorizontalOptions = LayoutOptions.Center;

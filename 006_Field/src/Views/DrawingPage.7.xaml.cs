@@ -262,7 +262,7 @@ namespace Field.Views
                 }
                 else if (content == SiteWalkNavigatorView)
                 {
-                    var nearestRegistration = ViewModel.RegistrationManager.GetNearestRegistrations(touchPoint, TileView)
+                    var nearestRegistration = ViewModel.RegistrationManager.GetNearestRegistrations(touchPoint, TileView, ViewModel.GetCalloutMoreCommand)
                         .Item1.Select(x => (CaptureSiteWalkDrawingCalloutItem)x).FirstOrDefault();
 
                     if (nearestRegistration == null)
@@ -293,7 +293,7 @@ namespace Field.Views
 
             switch (ViewModel.SelectionMode)
             {
-                case SelectionMode.Location:
+                case SelectionMode.Normal:
                 case SelectionMode.StartLocation:
                     TileView?.ShowSpot(position, ResourceManager.Type.Location);
                     break;

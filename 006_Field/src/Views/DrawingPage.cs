@@ -28,9 +28,7 @@ using Field.ARCore;
 using Field.Caching;
 using Field.Controls;
 using Field.Models;
-using Field.Properties;
 using Field.Service;
-using Field.Service.Models;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.Views.Popups;
@@ -289,7 +287,7 @@ namespace Field.Views
 			UpdateZoneLayer();
 		}
 
-		public DrawingPage(BimSelection startSelection, BimSelection endSelection, SelectionMode selectionMode, bool isModal)
+		public DrawingPage(BimSelection startSelection, BimSelection endSelection, SelectionMode selectionMode, bool isModal = false)
 			: this(Mode.SelectLocation, selectionMode != SelectionMode.EndLocation, isModal, selectionMode)
 		{
 			switch (selectionMode)
@@ -411,11 +409,9 @@ namespace Field.Views
 						else
 						{
 							// Cloned and reassigned so the Selection setter fires and the map
-							// loads with the standard flavor.
+							// loads with the standard map type.
 							var selection = ViewModel.Selection.Clone();
-							var position = selection.MapPosition ?? new MapPosition();
-							position.Flavor = ResourceTouple.Type.StandardMap;
-							selection.MapPosition = position;
+							selection.SelectedMapTypeItem = MapTypeItem.StandardMap;
 							ViewModel.Selection = selection;
 						}
 					},
@@ -496,9 +492,7 @@ namespace Field.Views
 				else
 				{
 					var selection = ViewModel.Selection.Clone();
-					var position = selection.MapPosition ?? new MapPosition();
-					position.Flavor = ResourceTouple.Type.StandardMap;
-					selection.MapPosition = position;
+					selection.SelectedMapTypeItem = MapTypeItem.StandardMap;
 					ViewModel.Selection = selection;
 				}
 			}
@@ -527,18 +521,13 @@ namespace Field.Views
 			ViewModel.RegistrationManager.Update();
 		}
 
-		private async Task<(ViewDrawing Drawing, LatestViewDrawingStatus Status)> CheckForLatestViewDrawing(bool checkTimeSinceLastAttempt = false)
-		{
-			return await ViewModel.CheckForLatestViewDrawing(checkTimeSinceLastAttempt);
-		}
-
 		private async void CheckForLatestData(bool checkTimeSinceLastAttempt = false)
 		{
 			// Rooms are checked before the drawing so the rooms flag can follow the drawing
 			// update.
 			var checkForLatestRooms = await ViewModel.CheckForLatestRooms(checkTimeSinceLastAttempt);
 			var (latestDrawing, checkStatus) = await CheckForLatestViewDrawing(checkTimeSinceLastAttempt);
-			if (checkStatus != LatestViewDrawingStatus.UpToDate)
+			if (checkStatus != LatestViewDrawingStatus.Undefined)
 			{
 				// Delayed so the alert does not appear while the page is still loading.
 				await Task.Delay(1000);

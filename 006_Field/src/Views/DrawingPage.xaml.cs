@@ -12,7 +12,6 @@ using Field.Caching;
 using Field.Controls;
 using Field.Models;
 using Field.Repositories;
-using Field.Resources;
 using Field.Services;
 using Field.Utilities;
 using Field.ViewModels;
@@ -29,6 +28,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Common.Resources.ResourceManager;
+using Type = Common.Resources.ResourceManager.Type;
 using Clipboard = Xamarin.Forms.Clipboard;
 using Color = Xamarin.Forms.Color;
 using Point = Xamarin.Forms.Point;
@@ -39,7 +39,7 @@ using LocationLinkTypeEnum = Field.Service.LocationLinkTypeEnum;
 using DrawingFile = Field.ViewModels.DrawingViewModel.DrawingFile;
 using Common.Services.Navigation;
 using Field.Service;
-using static Field.Resources.ResourceManager;
+using Type = Common.Resources.ResourceManager.Type;
 using static Field.Utilities.FieldChecklistUtilities;
 using Common.Utilities.Error;
 
@@ -62,12 +62,12 @@ namespace Field.Views
             if (!position.HasValue) return;
 
             // Get the filter that should be applied
-            var locationLinkType = ViewModel.RegistrationManager.ChecklistFilter?.GetLocationLinkType().type;
+            var locationLinkType = ViewModel.RegistrationManager.ChecklistFilter?.GetLocationLinkType().LinkType;
             // A control plan registration filter takes precedence over the checklist filter when
             // both are set.
             if (ViewModel.RegistrationManager.ControlPlanRegistrationFilter != null)
             {
-                locationLinkType = ViewModel.RegistrationManager.ControlPlanRegistrationFilter.GetLocationLinkType().type;
+                locationLinkType = ViewModel.RegistrationManager.ControlPlanRegistrationFilter.GetLocationLinkType().LinkType;
             }
 
             // Select room
@@ -268,7 +268,7 @@ namespace Field.Views
                     };
                     
                     Callout3D.InitiateCallout(CubeView.ClickPosition);
-                    Field.Controls.DrawingCalloutLayer3D.Children.Add(Callout3D);
+                    PageGrid.Children.Add(Callout3D);
                 }
 
                 // Display 3d deviations

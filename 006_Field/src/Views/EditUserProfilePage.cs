@@ -15,7 +15,7 @@ using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.Views.Popups;

@@ -1,6 +1,7 @@
 using BimServer.Shared.Lucene;
 using BIMProxy;
 using Common.BimEngine;
+using Common.Extensions;
 using Common.Utilities;
 using RalsaRo.Geometry2D;
 using RalsaRo.Geometry3D;
@@ -8,7 +9,7 @@ using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Utilities;
 using Field.Views.Popups;
 using System;

@@ -1,9 +1,7 @@
 using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Field.Model;
 using Utility = MR.Gestures.Utility;
-using Field.Classes.Locations;
 using Newtonsoft.Json;
 using MiraTro.Shared;
 using MiraTro.Shared.Model;

@@ -9,7 +9,7 @@ using static Common.Utilities.CalbedexUtil;
 using Common.ViewModels;
 using Common.Views;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Views.Popups;
 
 namespace Field.Views
@@ -127,10 +127,6 @@ namespace Field.Views
 					return (2, "Box");
 
 				default:
-				case GroupsTypeEnum.CustomAdmins:
-				case GroupsTypeEnum.CustomExtUsers:
-				case GroupsTypeEnum.CustomUsers:
-				case GroupsTypeEnum.CustomWatchers:
 					return (3, L.T("Custom groups"));
 			}
 		}

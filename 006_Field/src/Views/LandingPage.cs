@@ -364,7 +364,7 @@ namespace Field.Views
             BimSelection selection = BimSelection.From(Location);
             selection.ZoomBoundingBoxMin = ZoomBoundingBoxMin;
             selection.ZoomBoundingBoxMax = ZoomBoundingBoxMax;
-            await Navigation.PushAsyncFixed(new DrawingPage(selection, Mode.ViewRegistrations, readOnly: true, showStatus: true));
+            await Navigation.PushAsyncFixed(new DrawingPage(selection, Mode.ViewRegistrations, canChangeLocation: false));
         }
         
         private void ShowDRofusReport()

@@ -17,7 +17,6 @@ using Field.Caching;
 
 namespace Field.Views
 {
-    [XamlFilePath("Views/MigrationPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MigrationPage : ExtendedContentPage
     {

@@ -224,11 +224,11 @@ namespace Field.Views
                 if (CurrentProject.HasModuleFreeBim)
                 {
                     ProjectCache.Instance.Bim.Update(true, true);
-                    drawingPage = new DrawingPage(BimSelection.From(ProjectCache.Instance.Settings), Mode.FreeBim, allowFreeBimTagging: true);
+                    drawingPage = new DrawingPage(BimSelection.From(ProjectCache.Instance.Settings), Mode.FreeBim);
                 }
                 else
                 {
-                    drawingPage = new DrawingPage(mode: Mode.ViewRegistrations, allowFreeBimTagging: true);
+                    drawingPage = new DrawingPage(mode: Mode.ViewRegistrations);
                 }
 
                 var navPage = new ExtendedNavigationPage(drawingPage)
@@ -969,7 +969,7 @@ namespace Field.Views
                     break;
 
                 case AppLinkTypeEnum.OpenOutbox:
-                    page = new OutboxPage(fromSite: true);
+                    page = new OutboxPage(isOutboxModal: true);
                     break;
 
                 case AppLinkTypeEnum.OpenAnnouncement:

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Field.Views
 {
-    [XamlFilePath("Views/OutboxPage.xaml")]
     public partial class OutboxPage : ExtendedContentPage
     {
         OutboxViewModel ViewModel;

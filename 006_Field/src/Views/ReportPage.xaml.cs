@@ -69,7 +69,7 @@ namespace Field.Views
             // is not missed.
             ViewModel.ReportReady += ViewModel_ReportReady;
             ViewModel.ReplyClicked += ViewModel_ReplyClicked;
-            ViewModel.Update(forceRefresh: true);
+            ViewModel.Update(loadFromCache: false);
 
             // Builds the toolbar now, before the task is loaded; ReportReady builds it again once
             // ViewModel.Task is known.
@@ -144,7 +144,7 @@ namespace Field.Views
         private async void ShowDiscontinueTaskPage()
         {
             // An RFI needs its own discontinue action type; other tasks use the general one.
-            var actionType = ViewModel.Task.IsRfi ? TaskActionEnum.RfiDiscontinue : TaskActionEnum.TaskDiscontinue;
+            var actionType = ViewModel.Task.IsRfi ? TaskActionEnum.DiscontinuedCloseRfi : TaskActionEnum.DiscontinuedClose;
             var page = TaskUtilities.GetComposeTaskPageForAction(ViewModel.ProjectID, ViewModel.Task, actionType);
 
             await Navigation.PushModalAsyncFixed(new ExtendedNavigationPage(page));
@@ -213,7 +213,7 @@ namespace Field.Views
         private async void ShowLinkToNewTask()
         {
             var types = ProjectCache.Instance.TaskConfiguration.GetAllowedTemplatesForLinkedTask();
-            var page = new SelectRegistrationTypePage(null, null, RegistrationType.Task, null, CreatedNewLinkedTask, true, allowedTemplates: types) {
+            var page = new SelectRegistrationTypePage(null, null, RegistrationType.Task, null, CreatedNewLinkedTask, true, filteredTasks: types) {
                 ParentPage = this
             };
             await Navigation.PushPopupAsyncFixed(page);
@@ -310,7 +310,7 @@ namespace Field.Views
             if (await progressLoaderPopup.Start() == ActivityPopupViewModelBase.ClosedEvent.ResultAvailable)
             {
                 var (postTask, bimSelection, item, documents) = conversionViewModel.GetResult();
-                page = new ComposeTaskPage(postTask, bimSelection, linkTaskMode: false, taskAction: null, allowRfiImages: false, documents: new System.Collections.ObjectModel.ObservableCollection<DocumentFile>(documents), null, item);
+                page = new ComposeTaskPage(postTask, bimSelection, false, null, false, new System.Collections.ObjectModel.ObservableCollection<DocumentFile>(documents), null, item);
             }
             // Removes the progress popup whether the conversion worked or not.
             Device.BeginInvokeOnMainThread(() => Navigation.PopPopupAsyncFixed());

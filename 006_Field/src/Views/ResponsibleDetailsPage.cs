@@ -11,7 +11,7 @@ using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Common.Utilities;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.ViewModels;
 using L = Common.Utilities.L;
 

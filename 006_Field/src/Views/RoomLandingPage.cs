@@ -9,7 +9,7 @@ using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Utilities;
 using Field.Views.Popups;
 using Rg.Plugins.Popup.Extensions;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Common.Controls;
 using Common.Extensions;
 using Common.Models;
 using Common.Utilities;
@@ -34,6 +36,21 @@ namespace Field.Views
 		/// Occurs when an item is selected.
 		/// </summary>
 		public event EventHandler<APP_Subordinate> ItemSelected;
+
+		#endregion
+
+		//---------------------------------------------------------------------------------------
+		#region Constructor
+
+		/// <summary>
+		/// Lists the subordinates to choose the responsible from; the current responsible is
+		/// marked. A picked row is passed on as its subordinate through ItemSelected.
+		/// </summary>
+		public SelectResponsiblePage(List<APP_Subordinate> subordinates, int currentResponsibleRoleID, int? currentWorkDescriptionID)
+			: base(new SelectResponsibleViewModel(subordinates, currentResponsibleRoleID, currentWorkDescriptionID))
+		{
+			base.ItemSelected += OnItemSelected;
+		}
 
 		#endregion
 

@@ -3,7 +3,6 @@ using Common.Controls;
 using Common.Controls.CarouselView;
 using Common.Models;
 using Common.Utilities;
-using Field.Helpers;
 using Field.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Essentials;

@@ -13,8 +13,6 @@ using Field.Utilities;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 
-using WS_Field = Field.Services.WS.Field;
-
 
 namespace Field.Views
 {
@@ -57,7 +55,7 @@ namespace Field.Views
 
             try
             {
-                EPDM<APP_LandingData> remoteData = await WS_Field.GetZoneLandingDataAsync(zoneName);
+                EPDM<APP_LandingData> remoteData = await WS.Field.GetZoneLandingDataAsync(zoneName);
 
                 APP_LandingData landingData = remoteData.Value;
                 // A null Value keeps whatever landing data is already shown.

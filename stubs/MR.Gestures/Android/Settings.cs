@@ -9,7 +9,5 @@ namespace MR.Gestures.Android
             get => MR.Gestures.Settings.LicenseKey;
             set => MR.Gestures.Settings.LicenseKey = value;
         }
-
-        public static bool IsLicensed => MR.Gestures.Settings.IsLicensed;
     }
 }

@@ -14,7 +14,5 @@ namespace Syncfusion.Pdf
 
         /// <summary>Page height in points, for turning PDF coordinates (y up) into top-left ones (y down).</summary>
         internal double Top => Page.MediaBox.Y2;
-
-        public System.Drawing.SizeF Size => new System.Drawing.SizeF((float)Page.MediaBox.Width, (float)Page.MediaBox.Height);
     }
 }

@@ -81,6 +81,23 @@ namespace Field.Tests.Caching
         }
 
         [Fact]
+        public void ActionThatFailedForWantOfAConnectionIsSentOnTheNextFire()
+        {
+            var db = Open();
+            var outbox = new Outbox<SentAction>(db);
+            SentAction.FailNextWith = new System.Net.Http.HttpRequestException("no route to host");
+            outbox.AddAction(new SentAction { Data = new Payload { Text = "offline" } });
+
+            FireAndWait(outbox);
+            Assert.True(Assert.Single(outbox.GetActions()).Failed);
+
+            FireAndWait(outbox);
+            Assert.Empty(outbox.GetActions());
+            Assert.Equal(new[] { "offline" }, SentAction.SentTexts.ToArray());
+            db.CloseConnection();
+        }
+
+        [Fact]
         public void LockedActionIsNotSentUntilUnlocked()
         {
             var db = Open();
@@ -125,6 +142,7 @@ namespace Field.Tests.Caching
         static readonly object s_lock = new object();
         public static System.Collections.Generic.List<string> SentTexts = new System.Collections.Generic.List<string>();
         public static bool FailNext;
+        public static Exception FailNextWith;
 
         public static void Reset()
         {
@@ -132,6 +150,7 @@ namespace Field.Tests.Caching
             {
                 SentTexts = new System.Collections.Generic.List<string>();
                 FailNext = false;
+                FailNextWith = null;
             }
         }
 
@@ -139,16 +158,20 @@ namespace Field.Tests.Caching
         {
             Task.Run(() =>
             {
-                bool fail;
+                Exception failure = null;
                 lock (s_lock)
                 {
-                    fail = FailNext;
+                    if (FailNext)
+                        failure = new Exception("server said no");
+                    else if (FailNextWith != null)
+                        failure = FailNextWith;
                     FailNext = false;
-                    if (!fail)
+                    FailNextWith = null;
+                    if (failure == null)
                         SentTexts.Add(Data.Text);
                 }
-                if (fail)
-                    DispatchProcessFailedEvent(new Exception("server said no"));
+                if (failure != null)
+                    DispatchProcessFailedEvent(failure);
                 else
                     DispatchProcessSucceededEvent();
             });

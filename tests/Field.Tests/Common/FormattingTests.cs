@@ -2,7 +2,7 @@ using System;
 using Common.Utilities;
 using Xunit;
 
-namespace Field.Tests.Common
+namespace Field.Tests.CommonLibrary
 {
 	[Collection(CommonStaticsCollection.Name)]
 	public class FormattingTests : IDisposable

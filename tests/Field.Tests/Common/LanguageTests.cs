@@ -3,7 +3,7 @@ using System.IO;
 using Common.Utilities;
 using Xunit;
 
-namespace Field.Tests.Common
+namespace Field.Tests.CommonLibrary
 {
 	[Collection(CommonStaticsCollection.Name)]
 	public class LanguageTests : IDisposable

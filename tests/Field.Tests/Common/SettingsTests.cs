@@ -4,7 +4,7 @@ using Common.Constants;
 using Common.Models;
 using Xunit;
 
-namespace Field.Tests.Common
+namespace Field.Tests.CommonLibrary
 {
 	[Collection(CommonStaticsCollection.Name)]
 	public class SettingsTests

@@ -4,7 +4,7 @@ using Field.Tests.Views;
 using Xamarin.Forms;
 using Xunit;
 
-namespace Field.Tests.Common
+namespace Field.Tests.CommonLibrary
 {
 	/// <summary>
 	/// The app settings store of a test: values kept in memory, as the platform keeps them in its

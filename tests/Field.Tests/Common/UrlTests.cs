@@ -1,7 +1,7 @@
 using Common.Utilities;
 using Xunit;
 
-namespace Field.Tests.Common
+namespace Field.Tests.CommonLibrary
 {
 	public class UrlTests
 	{

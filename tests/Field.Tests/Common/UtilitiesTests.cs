@@ -8,7 +8,7 @@ using Common.Models;
 using Common.Utilities;
 using Xunit;
 
-namespace Field.Tests.Common
+namespace Field.Tests.CommonLibrary
 {
 	[Collection(CommonStaticsCollection.Name)]
 	public class UtilitiesTests

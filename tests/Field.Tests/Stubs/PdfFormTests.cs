@@ -80,6 +80,7 @@ namespace Field.Tests.Stubs
 				Assert.Equal("Done", combo.SelectedValue);
 				Assert.Equal(new[] { "Open", "Done" }, combo.Values.Select(v => v.Value));
 				Assert.Equal(fields[0].Bounds.Width, combo.Bounds.Width, 3);
+				Assert.Equal(("Helv", 10f), (combo.Font.Name, combo.Font.Size));
 			}
 		}
 

@@ -19,7 +19,7 @@ namespace Field.Caching.Synchronization
 		public APP_CaptureCompactItem ActionResultItem { get; set; }
 		public CaptureTypeEnum CaptureType { get; set; }
 		[SQLite.IgnoreAttribute]
-		public CaptureTypeEnum Type => CaptureType == CaptureTypeEnum.None ? Data.Items.First().Type : CaptureType;
+		public CaptureTypeEnum Type => CaptureType == default(CaptureTypeEnum) ? Data.Items.First().Type : CaptureType;
 
 		public CaptureAction()
 		{

@@ -116,7 +116,7 @@ namespace Field.Caching.Synchronization
             var service = GetFieldService(180);
             // Only attachments that still carry data and are not marked deleted are uploaded;
             // already-stored attachments have no data and are skipped.
-            var attachmentItems = Data.Items.Where(x => x.DataTypeEnum == ChecklistItemDataTypeEnum.Attachment && !x.Data.IsDeletedChecklistAttachment() && x.Data?.Any() == true);
+            var attachmentItems = Data.Items.Where(x => x.DataTypeEnum == ChecklistItemDataTypeEnum.Attachment && !x.IsDeletedAttachment && x.Data?.Any() == true);
 
             // Each uploaded attachment swaps its bytes for the returned binary store guid so the
             // checklist post does not carry the file contents.

@@ -25,8 +25,9 @@ namespace Field.Controls.Dashboard
             InitializeComponent();
         }
 
-        void DashboardEntryView_OnDashboardTaskEntryTapped(object sender, DashboardTaskItem item)
+        void DashboardEntryView_OnDashboardTaskEntryTapped(object sender, DashboardItem entry)
         {
+            var item = entry as DashboardTaskItem;
             // The entry can pass a null item; taps without one are ignored.
             if (item == null)
                 return;
@@ -62,8 +63,9 @@ namespace Field.Controls.Dashboard
             Navigation.PushAsyncFixed(new TaskFoldersPage(), true);
         }
 
-        private void DashboardTaskEntryView_OnMoreButtonTapped(object sender, DashboardTaskItem item)
+        private void DashboardTaskEntryView_OnMoreButtonTapped(object sender, DashboardItem entry)
         {
+            var item = entry as DashboardTaskItem;
             if (item == null)
                 return;
 

@@ -36,6 +36,7 @@ namespace Field.Controls.Form
         public Action HeaderClicked;
         public Action DeleteClicked;
         public bool IsExpanded { get; set; }
+        public bool ShowDeletebutton { get; set; }
 
         public override Cell GetCell()
         {

@@ -9,7 +9,6 @@ using Common.Utilities;
 using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Models;
-using Field.Modules.PrintMergeAPP;
 using Field.Service;
 using Field.Utilities;
 using Field.ViewModels;
@@ -201,7 +200,7 @@ namespace Field.Controls.Report {
                 ComposeTaskPage page = new ComposeTaskPage(action.Data, null, false, action);
                 await Navigation.PushModalAsyncFixed(new ExtendedNavigationPage(page));
             } else if (action == null) {
-                await Navigation.PushAsyncFixed(new ReportPage(new Field.ViewModels.ReportViewModel(linkedTask.TaskID)));
+                await Navigation.PushAsyncFixed(new ReportPage(new Field.ViewModels.ReportViewModel(linkedTask.TaskID.Value)));
             }
         }
 
@@ -381,7 +380,7 @@ namespace Field.Controls.Report {
                 // registration instead. Any other line does nothing, and nothing is pushed when
                 // the outbox check returns no page.
                 if (tr.ChecklistID != null && tr.ChecklistTypeID != null) {
-                    Page checklistPage = FieldChecklistUtilities.GetChecklistPageWithOutboxCheck(tr.ChecklistTypeID.Value, tr.ChecklistID.Value);
+                    Page checklistPage = FieldChecklistUtilities.GetChecklistPageWithOutboxCheck(tr.ChecklistTypeID.Value, tr.ChecklistID.Value, tr.Value, false);
                     if (checklistPage != null) {
                         await Navigation.PushModalAsyncFixed(new ExtendedNavigationPage(checklistPage));
                     }

@@ -1,11 +1,11 @@
-using BimServer.Shared.Lucene.ViewElementUI;
+using static BimServer.Shared.Lucene.ViewElementUI;
 using Common.Caching.Synchronization;
 using Common.Utilities;
 using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Service;
 using Field.Utilities;
-using Field.Utilities.ChecklistDataRecovery;
+using static Field.Utilities.ChecklistDataRecovery;
 using Field.Utilities.ExtensionMethods;
 using NLog;
 using System;

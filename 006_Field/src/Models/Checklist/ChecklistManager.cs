@@ -10,6 +10,7 @@ using Common.Models;
 using Common.Models.Checklist;
 using Common.Utilities;
 using Field.Utilities;
+using KeyValue = Common.Models.Checklist.KeyValue;
 
 namespace Field.Models.Checklist
 {
@@ -385,8 +386,8 @@ namespace Field.Models.Checklist
                 foreach (var planItemID in Template.PlanItemIDs)
                 {
                     var cp = ProjectCache.Instance.ControlPlanConfiguration.GetControlPlanInformationFromItem(planItemID);
-                    var controlPlan = cp.controlPlan;
-                    var controlPlanItem = cp.controlPlanItem;
+                    var controlPlan = cp.plan;
+                    var controlPlanItem = cp.item;
 
                     // Plan items whose control plan or plan item cannot be resolved are left out
                     // of the list.

@@ -5,7 +5,6 @@ using Common.DependencyServices;
 using Common.Models;
 using Common.Utilities;
 using BIMProxy;
-using Field.BimEngine;
 using Field.Caching;
 using Field.Models;
 using Field.ModuleFileStore.Utilities;

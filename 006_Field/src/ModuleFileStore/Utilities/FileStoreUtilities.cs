@@ -25,7 +25,7 @@ namespace Field.ModuleFileStore.Utilities
     /// Static helpers for file store items; the extension methods in FileExtensions forward here,
     /// so the two sets must stay in step.
     /// </summary>
-    class FileStoreUtilities
+    static class FileStoreUtilities
     {
         public static FileType GetFileType(APP_FileStoreFile file) { return file.Filename.GetFileType(); }
         /// <summary>
@@ -40,7 +40,7 @@ namespace Field.ModuleFileStore.Utilities
         public static string GetURL(APP_FileStoreFile file) { return FieldUtilities.GetURL(file.DownloadURL3); }
         public static URLRequest GetURLRequest(APP_FileStoreFile file) => 
             new URLRequest { URL = file.GetURL(), OriginalFileName = file.Filename };
-        public static GalleryItem GetGalleryItem(APP_FileStoreFile imageFile) =>
+        public static GalleryItem GetGalleryItem(this APP_FileStoreFile imageFile) =>
             new GalleryItem(imageFile.GetURL(), imageFile.Caption) { Data = imageFile };
         public static List<GalleryItem> GetGalleryItems(FileCache cache) => GetGalleryItems(cache?.Files);
         /// <summary>
@@ -76,7 +76,7 @@ namespace Field.ModuleFileStore.Utilities
 
             var choices = new List<ActionSheetItem> { fileInfo };
             if (!isSelectionMode)
-                choices.Add(offlineStatus == OfflineStatus.NotAvailable ? makeAvailableOffline : removeFromDevice);
+                choices.Add(offlineStatus == OfflineStatus.None ? makeAvailableOffline : removeFromDevice);
 
             var result = await ActionSheet.Show(choices, item.Filename, icon);
             var category = FieldAnalytics.Category.GetCategoryForFileStoreFolderTypeFile(item.FolderType);
@@ -114,7 +114,7 @@ namespace Field.ModuleFileStore.Utilities
 
             var choices = new List<ActionSheetItem>();
             if (!isSelectionMode)
-                choices.Add(offlineStatus == OfflineStatus.NotAvailable ? makeAvailableOffline : removeFromDevice);
+                choices.Add(offlineStatus == OfflineStatus.None ? makeAvailableOffline : removeFromDevice);
 
             var folderCache = ProjectCache.Instance.GetFileStoreFolderCache(item.FolderType);
             // The total includes the folder and all of its subfolders. A folder whose own size is
@@ -189,7 +189,7 @@ namespace Field.ModuleFileStore.Utilities
         /// Drawings are checked before file class, so an image that is also a drawing opens as a
         /// drawing. Files that are neither images nor PDFs open their info page.
         /// </summary>
-        public static Page GetFilePage(APP_FileStoreFile file, bool modal = true, List<GalleryItem> relatedGalleryItems = null)
+        public static Page GetFilePage(this APP_FileStoreFile file, bool modal = true, List<GalleryItem> relatedGalleryItems = null)
         {
             var fileClass = file.GetFileClass();
             var fileType = file.GetFileType();

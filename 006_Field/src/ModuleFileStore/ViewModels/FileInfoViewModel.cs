@@ -9,7 +9,7 @@ using Field.Caching;
 using Field.ModuleFileStore.Caching;
 using Field.ModuleFileStore.Utilities;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Utilities;
 using static RalsaRo.RPC.BaseClient;
 using Xamarin.Forms;

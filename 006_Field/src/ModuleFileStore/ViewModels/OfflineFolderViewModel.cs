@@ -110,16 +110,16 @@ namespace Field.ModuleFileStore.ViewModels
 
 		private List<ItemGroup> GetListGroup(APP_FileStoreFolderTypeEnum type)
 		{
-			// Offline list entries are grouped by FolderID, which here is the list ID used to name
+			// Offline list entries are grouped by list ID, which is used to name
 			// the group.
-			var itemsOfflineInGroups = ProjectCache.Instance.Settings.GetOfflineFileStoreListFiles(type).GroupBy(g => g.FolderID);
+			var itemsOfflineInGroups = ProjectCache.Instance.Settings.GetOfflineFileStoreListFiles(type).GroupBy(g => g.listID);
 
 			var groups = new List<ItemGroup>();
 
 			foreach (var group in itemsOfflineInGroups)
 			{
 				var groupId = group.Key;
-				var fileIds = group.Select(item => item.FileID).ToList();
+				var fileIds = group.Select(item => item.areaFileID).ToList();
 
 				var itemGroup = new ItemGroup(GetListItems(fileIds, type)) { Name = GetGroupName(type, groupId) };
 				groups.Add(itemGroup);

@@ -7,7 +7,7 @@ using Common.Utilities;
 using Common.Utilities.Sorting;
 using Common.ViewModels;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.ModuleFileStore.Utilities;
 using Xamarin.Forms;
 

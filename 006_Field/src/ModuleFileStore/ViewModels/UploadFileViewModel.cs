@@ -9,7 +9,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.DependencyServices;
 using Common.Models;
-using Field.Services.WS;
+using Field.Services;
 using Xamarin.Forms.Internals;
 
 namespace Field.ModuleFileStore.ViewModels

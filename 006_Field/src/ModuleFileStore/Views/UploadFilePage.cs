@@ -11,7 +11,6 @@ using Common.DependencyServices;
 using Common.Views;
 using Common.Views.Popups;
 using static Common.Utilities.CalbedexUtil;
-using Field.Resources;
 using Field.Service;
 using Field.Caching;
 using Field.ModuleFileStore.ViewModels;

@@ -8,7 +8,7 @@ using Common.Utilities;
 using Common.Views;
 using Common.Views.Popups;
 using Rg.Plugins.Popup.Extensions;
-using Field.Services.WS;
+using Field.Services;
 using Common.Models;
 using Field.ModuleFreeBIM.Views.Popups;
 using Field.Views.Popups;

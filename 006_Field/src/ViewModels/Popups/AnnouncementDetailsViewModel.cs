@@ -4,7 +4,7 @@ using Common.DependencyServices;
 using Common.Utilities;
 using Common.ViewModels;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Xamarin.Forms;
 using System;
 using System.Net;

@@ -695,7 +695,7 @@ namespace Field.ViewModels.Popups
 
             // The summary header and message come from the four failure counters; the drawing
             // failure is shown on its own when it happens.
-            var (header, message) = OfflineUtilities.GetErrorMessage(tasksFailed, checklistsFailed, controlPlanRegistrationsFailed, draftsFailed);
+            var (header, message) = OfflineUtilities.GetErrorMessage(tasksFailed, checklistsFailed, controlPlanRegistrationsFailed, draftsFailed, 0);
             HeaderLabel = header;
             Label = message;
             ShowButton = true;

@@ -20,7 +20,7 @@ using Xamarin.Forms;
 namespace Field.ViewModels.Popups
 {
   using Common.FieldHelpers;
-  using Field.Services.WS;
+  using Field.Services;
 
   internal class ElementInfoViewModel : ViewModelBase
   {

@@ -1,6 +1,6 @@
 using BimServer.Shared.Lucene;
 using Common.BimEngine;
-using Common.BimEngine.Loader;
+using static Common.BimEngine.Loader;
 using Common.BimEngine.Model;
 using Common.Controls;
 using Common.Extensions;

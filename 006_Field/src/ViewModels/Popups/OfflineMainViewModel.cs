@@ -165,13 +165,13 @@ namespace Field.ViewModels.Popups
 
             ProjectCache.Instance.ClearDashboardCache(ProjectID);
             
-            ProjectCache.Instance.GetTaskListCache(ProjectID, null).Clear();
+            ProjectCache.Instance.GetTaskListCache(ProjectID).Clear();
             ProjectCache.Instance.GetTaskCache(ProjectID).Clear();
             ProjectCache.Instance.TaskConfiguration.Clear();
             ProjectCache.Instance.TaskFolder.Clear();
             ProjectCache.Instance.LatestTasks.Clear();
             
-            ProjectCache.Instance.GetChecklistListCache(ProjectID, null).Clear();
+            ProjectCache.Instance.GetChecklistListCache(ProjectID).Clear();
             ProjectCache.Instance.GetChecklistCache(ProjectID).Clear();
             ProjectCache.Instance.ChecklistConfiguration.Clear();
             ProjectCache.Instance.ChecklistFolder.Clear();

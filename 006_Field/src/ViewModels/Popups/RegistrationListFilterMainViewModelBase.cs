@@ -8,8 +8,6 @@ using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
 using Field.Utilities;
-using Field.Views.Pages.Registration.Camera;
-using Field.Views.Pages.Registration.Chat.GroupChat;
 using Xamarin.Forms;
 
 namespace Field.ViewModels.Popups

@@ -2,8 +2,6 @@ using System;
 using Field.Service;
 using Common.ViewModels;
 using Common.Utilities;
-using Field.Views.Pages.Registration.Chat.GroupChat;
-using Field.Views.Pages.Registration.Chat;
 using Field.Caching;
 
 namespace Field.ViewModels.Popups

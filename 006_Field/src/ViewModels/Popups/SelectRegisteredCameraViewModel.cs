@@ -6,7 +6,6 @@ using Field.Models;
 using Field.Caching;
 using Common.ViewModels;
 using Common.Utilities;
-using Field.Views.Pages.Registration.Camera;
 using Common.DependencyServices;
 using Xamarin.Forms;
 using Common.Views.Popups;

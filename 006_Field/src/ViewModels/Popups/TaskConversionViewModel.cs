@@ -118,9 +118,9 @@ namespace Field.ViewModels.Popups
             {
                 try
                 {
-                    // Blocks on the async load because this method is synchronous; forceNetwork
-                    // bypasses the cache that just came up empty.
-                    var result = Cache.LoadReportAsync(OriginalTask.TaskID, forceNetwork: true).Result;
+                    // Blocks on the async load because this method is synchronous; the load asks
+                    // the service, bypassing the cache that just came up empty.
+                    var result = Cache.LoadReportAsync(OriginalTask.TaskID).Result;
                     report = result.Item1;
                     originalTask = result.Item2;
 

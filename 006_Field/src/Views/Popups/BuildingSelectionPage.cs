@@ -87,7 +87,7 @@ namespace Field.Views.Popups
                 // The cache is empty, so an update is started without blocking the constructor;
                 // raiseCacheChanged makes Cache_CacheChanged fill the list when the update
                 // finishes.
-                Task.Run(() => ProjectCache.Instance.Bim.Update(withForceRefresh: false, raiseCacheChanged: true));
+                Task.Run(() => ProjectCache.Instance.Bim.Update(loadFromCache: false, remote: true));
                 // Shows the loading or no-data state until the update raises CacheChanged or
                 // Failed.
                 UpdateStatus();
@@ -212,7 +212,7 @@ namespace Field.Views.Popups
 
         private void PullToRefresh(object sender, EventArgs e)
         {
-            ProjectCache.Instance.Bim.Update(withForceRefresh: false, raiseCacheChanged: true);
+            ProjectCache.Instance.Bim.Update(loadFromCache: false, remote: true);
         }
 
         #endregion

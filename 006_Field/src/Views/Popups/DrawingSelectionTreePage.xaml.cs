@@ -49,7 +49,7 @@ namespace Field.Views.Popups
             }
 
             // Filtering is not supported for zone checklists.
-            if (mode != Mode.Normal)
+            if (mode != Mode.ViewRegistrations)
             {
                 itemToCount = null;
             }
@@ -105,7 +105,7 @@ namespace Field.Views.Popups
                 {
                     // The wanted building is not in the cache yet, so a reload is requested and
                     // the tree is filled later by Cache_CacheChanged or reported by Cache_Failed.
-                    ProjectCache.Instance.Bim.Update(projectReload: false, areaClassificationReload: true);
+                    ProjectCache.Instance.Bim.Update(loadFromCache: false, remote: true);
                     ProjectCache.Instance.Bim.CacheChanged += Cache_CacheChanged;
                     ProjectCache.Instance.Bim.Failed += Cache_Failed;
                 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Common;
 using Common.BimEngine;
-using Common.BimEngine.Loader;
+using static Common.BimEngine.Loader;
 using Common.Controls;
 using Common.Controls.Form;
 using Common.Controls.Form.Entries;

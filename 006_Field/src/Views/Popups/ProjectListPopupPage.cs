@@ -8,7 +8,7 @@ using Field.Caching;
 using Field.ModuleFreeBIM.Views;
 using Field.Models;
 using Field.Service;
-using Field.Services.WS;
+using Field.Services;
 using Field.Utilities;
 using System;
 using System.Linq;

@@ -498,7 +498,7 @@ namespace Field.Views.Popups
                 DisplayAlert(L.T("Could not retrieve forms"), L.T("Please try again later."), L.T("OK"));
                 // After a failed load, a new load is started in the background; its task is not
                 // awaited, so the user has to try again later.
-                var task = ProjectCache.Instance.ChecklistConfiguration.Update(force: false, requestSecondUpdateAttemptIfFailed: true, isUserTriggered: true);
+                var task = ProjectCache.Instance.ChecklistConfiguration.Update(loadFromCache: false, remote: true, overrideCooldown: true);
                 return;
             }
 

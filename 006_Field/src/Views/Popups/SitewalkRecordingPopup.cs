@@ -5,7 +5,6 @@ using Common.Controls;
 using Common.Utilities;
 using Common.Controls.Buttons;
 using Common;
-using Field.Views.Pages;
 using Common.Models;
 using Common.Services;
 using Common.Controls.OSC;

@@ -1,22 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Common.BimEngine;
 using RalsaRo.Geometry3D;
 
 namespace BimServer.Rendering
 {
     /// <summary>
     /// One part of a building's 3D model as the viewer loads it: the model file holding its
-    /// geometry and the box it occupies in site space. The platform renderer uploads the geometry
-    /// and keeps its GPU state with the node.
+    /// geometry, where it is (World, and the box it occupies in site space), how it is drawn, and
+    /// the GPU buffers the platform renderer made for it. The element IDs inside a node are local;
+    /// IDOffset makes them global. All nodes together keep count of the GPU memory they use.
     /// </summary>
     public class SlimNode
     {
+        static long s_memoryUsageKb;
+
+        /// <summary>
+        /// GPU memory in use by all nodes' buffers.
+        /// </summary>
+        public static long MemoryUsageKb => System.Threading.Interlocked.Read(ref s_memoryUsageKb);
+
+        bool _memoryCounted;
+
         public string FilePath { get; set; }
+
+        /// <summary>
+        /// GPU memory the node's buffers take.
+        /// </summary>
+        public int SizeKb { get; set; }
+
+        public Double4x4 World { get; set; } = Double4x4.Identity;
 
         public AABB WorldBoundingBox { get; set; }
 
+        public BoundingSphere WorldBoundingSphere
+        {
+            get
+            {
+                if (WorldBoundingBox == null)
+                {
+                    return new BoundingSphere();
+                }
+                var center = WorldBoundingBox.Center;
+                return new BoundingSphere(new Float3((float)center.X, (float)center.Y, (float)center.Z), (float)(WorldBoundingBox.Size.Length() / 2));
+            }
+        }
+
+        public int MeshID { get; set; }
+        public int IDOffset { get; set; }
+        public int[] ContainedIDs { get; set; }
+        public bool IsTransparent { get; set; }
+        public SlimNodeGeometryMode GeometryMode { get; set; }
+        public Float4[] DiffuseColors { get; set; } = new Float4[0];
+
         /// <summary>
-        /// Size of the node's file, so the renderer can budget memory before loading it.
+        /// Pairs of (first, end) index positions to draw; null draws all.
         /// </summary>
-        public long MemoryUsageKb { get; set; }
+        public int[] VisibleIndexRanges { get; set; }
+
+        /// <summary>
+        /// Set by Cull: the clip plane passes through the node's box.
+        /// </summary>
+        public bool TouchesClipPlane { get; private set; }
 
         /// <summary>
         /// Set by the renderer when the node was hidden behind others in the last frame.
@@ -27,5 +73,146 @@ namespace BimServer.Rendering
         /// GPU buffers of the node, owned by the platform renderer.
         /// </summary>
         public object GPUBuffers { get; set; }
+
+        public SlimNodeGeometryMode GetGeometryMode() => GeometryMode;
+
+        public int GPUBufferSize() => SizeKb;
+
+        /// <summary>
+        /// Counts the node's buffers once they are on the GPU.
+        /// </summary>
+        public void IncrementMemory()
+        {
+            if (!_memoryCounted)
+            {
+                _memoryCounted = true;
+                System.Threading.Interlocked.Add(ref s_memoryUsageKb, SizeKb);
+            }
+        }
+
+        /// <summary>
+        /// Frees the node's GPU buffers and stops counting them.
+        /// </summary>
+        public void ReleaseMemory()
+        {
+            (GPUBuffers as IDisposable)?.Dispose();
+            GPUBuffers = null;
+            if (_memoryCounted)
+            {
+                _memoryCounted = false;
+                System.Threading.Interlocked.Add(ref s_memoryUsageKb, -SizeKb);
+            }
+        }
+
+        /// <summary>
+        /// Frees nodes' buffers until at most maxMemKb is in use: nodes hidden in the last frame
+        /// first, then the largest. Once per frame (firstInFrame) only, so a frame does not free
+        /// what it is about to draw.
+        /// </summary>
+        public static void PruneMemory(List<SlimNode> nodes, int maxMemKb, ref bool firstInFrame)
+        {
+            if (!firstInFrame || nodes == null)
+            {
+                return;
+            }
+            firstInFrame = false;
+            foreach (var node in nodes.Where(n => n.GPUBuffers != null).OrderByDescending(n => n.OccludedLastFrame).ThenByDescending(n => n.SizeKb).ToList())
+            {
+                if (MemoryUsageKb <= maxMemKb)
+                {
+                    break;
+                }
+                node.ReleaseMemory();
+            }
+        }
+
+        /// <summary>
+        /// Whether the node can be skipped: its box is outside the view, entirely on the cut-away
+        /// side of the clip plane (normal x, y, z and offset w; points with n.p + w below 0 are
+        /// cut away), or, with useOcclusion, it was hidden in the last frame.
+        /// </summary>
+        public bool Cull(ViewFrustum frustum, Float4? clipPlane, bool useOcclusion = false)
+        {
+            TouchesClipPlane = false;
+            if (WorldBoundingBox == null)
+            {
+                return false;
+            }
+            if (frustum != null && frustum.BBoxIntersecting(WorldBoundingBox) == ViewFrustum.IntersectStatus.OUTSIDE)
+            {
+                return true;
+            }
+            if (clipPlane.HasValue && clipPlane.Value != Float4.Zero)
+            {
+                var (min, max) = PlaneRange(clipPlane.Value);
+                if (max < 0)
+                {
+                    return true;
+                }
+                TouchesClipPlane = min < 0;
+            }
+            return useOcclusion && OccludedLastFrame;
+        }
+
+        /// <summary>
+        /// Whether the box lies entirely on the far side of one of the planes.
+        /// </summary>
+        public bool Cull(List<Float4> planes)
+        {
+            if (WorldBoundingBox == null || planes == null)
+            {
+                return false;
+            }
+            return planes.Any(p => PlaneRange(p).max < 0);
+        }
+
+        (double min, double max) PlaneRange(Float4 plane)
+        {
+            var box = WorldBoundingBox;
+            double Extreme(bool high) =>
+                plane.X * (plane.X >= 0 == high ? box.Max.X : box.Min.X)
+                + plane.Y * (plane.Y >= 0 == high ? box.Max.Y : box.Min.Y)
+                + plane.Z * (plane.Z >= 0 == high ? box.Max.Z : box.Min.Z)
+                + plane.W;
+            return (Extreme(false), Extreme(true));
+        }
+
+        /// <summary>
+        /// Whether the segment from a to b passes through the node's box; frac is where it enters,
+        /// as a fraction of the segment.
+        /// </summary>
+        public bool IntersectsRaySegment(Float3 a, Float3 b, ref float frac)
+        {
+            if (WorldBoundingBox == null)
+            {
+                return false;
+            }
+            double tMin = 0, tMax = 1;
+            var start = new[] { (double)a.X, a.Y, a.Z };
+            var delta = new[] { (double)b.X - a.X, b.Y - a.Y, b.Z - a.Z };
+            var lo = new[] { WorldBoundingBox.Min.X, WorldBoundingBox.Min.Y, WorldBoundingBox.Min.Z };
+            var hi = new[] { WorldBoundingBox.Max.X, WorldBoundingBox.Max.Y, WorldBoundingBox.Max.Z };
+            for (int axis = 0; axis < 3; axis++)
+            {
+                if (Math.Abs(delta[axis]) < 1e-12)
+                {
+                    if (start[axis] < lo[axis] || start[axis] > hi[axis])
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                double t1 = (lo[axis] - start[axis]) / delta[axis];
+                double t2 = (hi[axis] - start[axis]) / delta[axis];
+                tMin = Math.Max(tMin, Math.Min(t1, t2));
+                tMax = Math.Min(tMax, Math.Max(t1, t2));
+                if (tMin > tMax)
+                {
+                    return false;
+                }
+            }
+            frac = (float)tMin;
+            return true;
+        }
     }
 }

@@ -404,7 +404,7 @@ namespace Common.BimEngine
             {
                 foreach (var file in Directory.GetFiles(modelsPath).OrderBy(f => f, StringComparer.Ordinal))
                 {
-                    nodes.Add(new SlimNode { FilePath = file, MemoryUsageKb = (new FileInfo(file).Length + 1023) / 1024 });
+                    nodes.Add(new SlimNode { FilePath = file, SizeKb = (int)((new FileInfo(file).Length + 1023) / 1024) });
                 }
             }
 

@@ -226,7 +226,7 @@ namespace Common.BimEngine
         {
             foreach (var node in engine.Scene?.Nodes ?? new List<BimServer.Rendering.SlimNode>())
             {
-                node.GPUBuffers = null;
+                node.ReleaseMemory();
             }
             GPUBuffersDisposed?.Invoke(this, EventArgs.Empty);
         }

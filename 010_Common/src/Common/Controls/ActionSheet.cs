@@ -8,24 +8,33 @@ namespace Common.Controls
 {
 	/// <summary>
 	/// Shows a list of choices over the current page and returns the one picked, or null when the
-	/// sheet is cancelled or there is nothing to show it on.
+	/// sheet is cancelled or there is nothing to show it on. Missing (null) and disabled items can't
+	/// be picked.
 	/// </summary>
 	public static class ActionSheet
 	{
-		public static async Task<ActionSheetItem> Show(List<ActionSheetItem> items, string title = null)
+		public static async Task<ActionSheetItem> Show(List<ActionSheetItem> items, string title = null, ImageSource icon = null, string description = null)
 		{
+			var choices = GetChoices(items);
 			var page = Application.Current?.MainPage;
-			if (page == null || items == null || items.Count == 0)
+			if (page == null || choices.Count == 0)
 				return null;
 
 			while (page.Navigation?.ModalStack?.LastOrDefault() is Page modal && modal != page)
 				page = modal;
 
-			var destructive = items.FirstOrDefault(x => x.IsDestructive);
-			var buttons = items.Where(x => x != destructive).Select(x => x.Label).ToArray();
-			var result = await page.DisplayActionSheet(title, L.T("Cancel"), destructive?.Label, buttons);
+			var heading = string.IsNullOrEmpty(description) ? title : string.IsNullOrEmpty(title) ? description : $"{title}\n{description}";
+			var result = await page.DisplayActionSheet(heading, L.T("Cancel"), null, choices.Select(x => x.Label).ToArray());
 
-			return items.FirstOrDefault(x => x.Label == result);
+			return choices.FirstOrDefault(x => x.Label == result);
+		}
+
+		/// <summary>
+		/// The items that can be picked, in order.
+		/// </summary>
+		public static List<ActionSheetItem> GetChoices(IEnumerable<ActionSheetItem> items)
+		{
+			return items?.Where(x => x != null && !x.IsDisabled).ToList() ?? new List<ActionSheetItem>();
 		}
 	}
 }

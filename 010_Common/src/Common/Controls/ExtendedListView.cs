@@ -16,12 +16,20 @@ namespace Common.Controls
 		public bool DisableScrollBar { get { return (bool)GetValue(DisableScrollBarProperty); } set { SetValue(DisableScrollBarProperty, value); } }
 		public bool DisableHighlightingAndroid { get { return (bool)GetValue(DisableHighlightingAndroidProperty); } set { SetValue(DisableHighlightingAndroidProperty, value); } }
 
-		public ExtendedListView() : base(ListViewCachingStrategy.RecycleElement)
+		public ExtendedListView()
 		{
 		}
 
 		public ExtendedListView(ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
 		{
+		}
+
+		/// <summary>
+		/// Clears the highlighted row, so the same row can be chosen again.
+		/// </summary>
+		public void DeselectItem()
+		{
+			SelectedItem = null;
 		}
 	}
 }

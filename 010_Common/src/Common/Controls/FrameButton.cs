@@ -35,7 +35,7 @@ namespace Common.Controls
 
 		public event EventHandler ButtonClicked;
 
-		readonly StackLayout Layout;
+		readonly StackLayout ContentLayout;
 		readonly Image ImageView;
 		readonly Label TitleLabel;
 		readonly Label DetailLabel;
@@ -77,9 +77,9 @@ namespace Common.Controls
 			TitleLabel = new Label { VerticalTextAlignment = TextAlignment.Center };
 			DetailLabel = new Label { FontSize = 12, VerticalTextAlignment = TextAlignment.Center };
 			BadgeLabel = new Label { FontSize = 11, TextColor = Color.White, BackgroundColor = CalbedexColors.Blue, HorizontalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Start };
-			Layout = new StackLayout { Spacing = 4, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, Children = { ImageView, new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.Center, Children = { TitleLabel, DetailLabel } } } };
+			ContentLayout = new StackLayout { Spacing = 4, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, Children = { ImageView, new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.Center, Children = { TitleLabel, DetailLabel } } } };
 
-			var grid = new Grid { Children = { Layout, BadgeLabel } };
+			var grid = new Grid { Children = { ContentLayout, BadgeLabel } };
 			Content = grid;
 			GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(OnTapped) });
 			UpdateViews();
@@ -114,11 +114,11 @@ namespace Common.Controls
 
 		void UpdateViews()
 		{
-			if (Layout == null)
+			if (ContentLayout == null)
 				return;
 
-			Layout.Orientation = Orientation;
-			Layout.Padding = InnerPadding;
+			ContentLayout.Orientation = Orientation;
+			ContentLayout.Padding = InnerPadding;
 			ImageView.Source = Image;
 			ImageView.IsVisible = Image != null;
 			TitleLabel.Text = Title;

@@ -132,9 +132,9 @@ namespace Common.Controls
 		public Action<ListItem> MoreButtonClicked { get; set; }
 
 		/// <summary>
-		/// Why a disabled row can't be chosen, shown when it is tapped.
+		/// Why a disabled row can't be chosen (title and message), shown when it is tapped.
 		/// </summary>
-		public Func<string> DisabledMessageFunc { get; set; }
+		public Func<(string title, string message)> DisabledMessageFunc { get; set; }
 
 		public void InvokeMoreButtonClicked()
 		{

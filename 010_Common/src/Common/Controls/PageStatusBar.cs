@@ -7,7 +7,7 @@ namespace Common.Controls
 {
 	/// <summary>
 	/// A thin bar at the top of a page with a message. While listening to connectivity and the
-	/// device is offline it tells so instead. It shows only while enabled and having something to say.
+	/// device is offline it tells so instead. Its message shows only while the bar is enabled and has something to say.
 	/// </summary>
 	public class PageStatusBar : ContentView, IDisposable
 	{
@@ -81,7 +81,7 @@ namespace Common.Controls
 			MessageLabel.Text = DisplayedMessage;
 			MessageLabel.TextColor = offline ? Color.White : MessageColor;
 			BackgroundColor = offline ? CalbedexColors.GrayDark : MessageBackgroundColor;
-			IsVisible = IsEnabled && !string.IsNullOrEmpty(DisplayedMessage);
+			MessageLabel.IsVisible = IsEnabled && !string.IsNullOrEmpty(DisplayedMessage);
 		}
 
 		static bool IsInternetAvailable()

@@ -6,8 +6,8 @@ namespace Common.Controls
 {
 	/// <summary>
 	/// The state shown over a page's content while it has nothing else to show: a spinner while
-	/// loading, or a title, a detail and a retry button. It is visible only while it shows something,
-	/// and lets taps through otherwise.
+	/// loading, or a title, a detail and a retry button. While it shows nothing its content is hidden
+	/// and it lets taps through.
 	/// </summary>
 	public class PageStatusIndicator : ContentView
 	{
@@ -31,6 +31,7 @@ namespace Common.Controls
 		readonly Label TitleLabel;
 		readonly Label DetailLabel;
 		readonly Button Button;
+		readonly StackLayout StatusLayout;
 
 		public string Title { get { return (string)GetValue(TitleProperty); } set { SetValue(TitleProperty, value); } }
 		public string Detail { get { return (string)GetValue(DetailProperty); } set { SetValue(DetailProperty, value); } }
@@ -54,7 +55,7 @@ namespace Common.Controls
 					ButtonCommand.Execute(null);
 			};
 
-			Content = new StackLayout
+			Content = StatusLayout = new StackLayout
 			{
 				VerticalOptions = LayoutOptions.Center,
 				Padding = new Thickness(30, 0),
@@ -65,7 +66,7 @@ namespace Common.Controls
 
 		void Update()
 		{
-			if (Spinner == null)
+			if (StatusLayout == null)
 				return;
 
 			Spinner.IsRunning = Spinner.IsVisible = ShowActivityIndicator;
@@ -77,7 +78,7 @@ namespace Common.Controls
 			Button.IsVisible = ShowText && !ShowActivityIndicator && ButtonVisible;
 
 			var showing = ShowActivityIndicator || ShowText;
-			IsVisible = showing;
+			StatusLayout.IsVisible = showing;
 			InputTransparent = !showing;
 		}
 	}

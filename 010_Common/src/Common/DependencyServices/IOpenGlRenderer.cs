@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Common.Overlay;
+using RalsaRo.Geometry3D;
 
 namespace Common.DependencyServices
 {
@@ -16,5 +17,6 @@ namespace Common.DependencyServices
         void EnableInstrumentation();
         void DisableInstrumentation();
         IInstrumentation GetInstrumentation();
+        void RenderEquirectangularTexture(Double4x4 viewProjection, Texture texture, Double4 rotation, double scale = 1, double alpha = 1);
     }
 }

@@ -21,5 +21,7 @@ namespace Common.DependencyServices
         void EnableInstrumentation();
         void DisableInstrumentation();
         IInstrumentation GetInstrumentation();
+        void Render2DMeshes(Colored2DMeshBase[] meshes, object commandBuffer, bool doDepthTest, bool doBlending);
+        Colored2DMeshGPU UploadGpuMesh(Colored2DMesh mesh);
     }
 }

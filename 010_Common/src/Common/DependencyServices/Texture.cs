@@ -19,5 +19,30 @@ namespace Common.DependencyServices
         public string Source { get; protected set; }
 
         public abstract void Dispose();
+
+        /// <summary>
+        /// Set by the platform renderer: makes a GPU texture of width x height from an image
+        /// resource.
+        /// </summary>
+        public static Func<int, int, string, Texture> PlaceHolderFactory { get; set; }
+
+        /// <summary>
+        /// A texture to show until the real one exists; without a renderer it holds only its size.
+        /// </summary>
+        public static Texture CreatePlaceHolderTexture(int width, int height, string resource)
+        {
+            return PlaceHolderFactory?.Invoke(width, height, resource) ?? new PlaceHolderTexture(width, height, resource);
+        }
+
+        sealed class PlaceHolderTexture : Texture
+        {
+            public PlaceHolderTexture(int width, int height, string source) : base(width, height, source)
+            {
+            }
+
+            public override void Dispose()
+            {
+            }
+        }
     }
 }

@@ -141,6 +141,18 @@ namespace Common.Models
             });
         }
 
+        /// <summary>
+        /// Runs the action on every extended node below this one, parents before children.
+        /// </summary>
+        public void ForEach(Action<ExtendedTreeNode> action)
+        {
+            base.ForEach(node =>
+            {
+                if (node is ExtendedTreeNode extendedNode)
+                    action(extendedNode);
+            });
+        }
+
         protected override bool MatchesSearch(string searchString)
         {
             return base.MatchesSearch(searchString) || Detail?.IndexOf(searchString, StringComparison.CurrentCultureIgnoreCase) >= 0;

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Common.DependencyServices;
+using Xamarin.Forms;
 
 namespace Common.Models
 {
@@ -33,6 +36,22 @@ namespace Common.Models
             if (data.TryGetValue("silent", out var flag))
                 return string.Equals(flag, "true", StringComparison.OrdinalIgnoreCase) || flag == "1";
             return !data.ContainsKey("title") && !data.ContainsKey("body") && !data.ContainsKey("message");
+        }
+
+        /// <summary>
+        /// Registers the device with the notification hub for the given tags.
+        /// </summary>
+        public static Task Start(string hubName, string connectionString, params string[] tags)
+        {
+            return DependencyService.Get<IPushNotificationService>()?.Start(hubName, connectionString, tags) ?? Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Unregisters the device, so no more notifications arrive.
+        /// </summary>
+        public static Task Stop(string hubName, string connectionString)
+        {
+            return DependencyService.Get<IPushNotificationService>()?.Stop(hubName, connectionString) ?? Task.CompletedTask;
         }
 
         public static void ReceivedSilentNotification(Dictionary<string, string> data)

@@ -1,10 +1,10 @@
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using Common.Controls.Form;
 
 namespace Common.Models
 {
     public class ReportLinkedTasks : IReportGroupItem
     {
-        public List<TaskAttachmentData> LinkedTasks { get; set; } = new List<TaskAttachmentData>();
+        public ObservableCollection<TaskAttachmentData> LinkedTasks { get; set; } = new ObservableCollection<TaskAttachmentData>();
     }
 }

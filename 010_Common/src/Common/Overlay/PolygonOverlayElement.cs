@@ -55,18 +55,18 @@ namespace Common.Overlay
         /// vertices is a triangle list, or with triangulate an outline to fill. The stroke follows
         /// vertices in order, back to the first one when closePath is set.
         /// </summary>
-        public PolygonOverlayElement(TileProviderBase provider, List<Double2> vertices, bool triangulate, uint? color = null, uint? strokeColor = null,
+        public PolygonOverlayElement(TileProviderBase provider, List<Double2> vertices, bool triangulate, uint? fillColor = null, uint? strokeColor = null,
             bool closePath = false, MeshUtilities.LineSmoothingLevel smoothingLevel = MeshUtilities.LineSmoothingLevel.None)
             : base(provider)
         {
             vertices = vertices ?? new List<Double2>();
             SmoothingLevel = smoothingLevel;
-            Color = color ?? 0;
+            Color = fillColor ?? 0;
             StrokeColor = strokeColor;
-            HasFill = color.HasValue;
+            HasFill = fillColor.HasValue;
 
             TriangleVertices = new List<Double2>();
-            if (color.HasValue)
+            if (fillColor.HasValue)
             {
                 TriangleVertices.AddRange(triangulate ? MeshUtilities.TriangulatePolygon(vertices) : vertices.Take(vertices.Count - vertices.Count % 3));
             }
@@ -89,17 +89,17 @@ namespace Common.Overlay
         /// An indexed shape: indices pick triangles from vertices, and each list of
         /// outlineIndices is one stroke path.
         /// </summary>
-        public PolygonOverlayElement(TileProviderBase provider, List<Double2> vertices, List<int> indices, List<List<int>> outlineIndices, uint? color = null, uint? strokeColor = null,
+        public PolygonOverlayElement(TileProviderBase provider, List<Double2> vertices, List<int> indices, List<List<int>> outlineIndices, uint? fillColor = null, uint? strokeColor = null,
             bool closePath = false)
             : base(provider)
         {
             vertices = vertices ?? new List<Double2>();
-            Color = color ?? 0;
+            Color = fillColor ?? 0;
             StrokeColor = strokeColor;
-            HasFill = color.HasValue;
+            HasFill = fillColor.HasValue;
 
             TriangleVertices = new List<Double2>();
-            if (color.HasValue && indices != null)
+            if (fillColor.HasValue && indices != null)
             {
                 for (int i = 0; i + 2 < indices.Count; i += 3)
                 {

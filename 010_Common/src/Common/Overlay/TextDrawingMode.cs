@@ -2,13 +2,16 @@ namespace Common.Overlay
 {
     /// <summary>
     /// How text signs are drawn: not at all, as a dot at the sign's position, as full text on a
-    /// plate, or as bare text along its line (markup labels).
+    /// plate, as bare text along its line (markup labels), as a dot on a stem (lollipop) or as a
+    /// plate without its text.
     /// </summary>
     public enum TextDrawingMode
     {
         None,
         Dot,
         Full,
-        Line
+        Line,
+        Lollipop,
+        NoText
     }
 }

@@ -9,8 +9,8 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.DependencyServices;
-using Common.Extensions;
 using Common.Models;
+using RalsaRo.RPC;
 using Xamarin.Forms;
 
 namespace Common.Utilities
@@ -118,11 +118,11 @@ namespace Common.Utilities
             }
         }
 
-        public static ScreenOrientation GetScreenOrientation(double width, double height)
+        public static Common.Views.ScreenOrientation GetScreenOrientation(double width, double height)
         {
             if (width <= 0 || height <= 0)
-                return ScreenOrientation.Unknown;
-            return width > height ? ScreenOrientation.Landscape : ScreenOrientation.Portrait;
+                return Common.Views.ScreenOrientation.Unknown;
+            return width > height ? Common.Views.ScreenOrientation.Landscape : Common.Views.ScreenOrientation.Portrait;
         }
 
         /// <summary>
@@ -136,6 +136,14 @@ namespace Common.Utilities
         public static string Join(this string separator, IEnumerable<string> values)
         {
             return string.Join(separator, (values ?? Enumerable.Empty<string>()).Where(v => !string.IsNullOrWhiteSpace(v)));
+        }
+
+        /// <summary>
+        /// Joins the values that aren't blank with the separator, e.g. names.Join(", ").
+        /// </summary>
+        public static string Join(this IEnumerable<string> values, string separator)
+        {
+            return Join(separator, values);
         }
 
         /// <summary>
@@ -164,7 +172,7 @@ namespace Common.Utilities
             for (var e = exception; e != null; e = e.InnerException)
             {
                 if (e is WebException || e is HttpRequestException || e is SocketException || e is TimeoutException
-                    || e.GetType().Name == "NetworkException")
+                    || e is BaseClient.NetworkException)
                     return true;
                 if (IsInternetConnectivityError(e.Message))
                     return true;
@@ -176,6 +184,25 @@ namespace Common.Utilities
         {
             return !string.IsNullOrEmpty(message)
                 && s_connectivityErrorTexts.Any(text => message.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        /// <summary>
+        /// True when the server refused the input with a message for the user (result code
+        /// "InvalidInput" or "InvalidUserInput"); <paramref name="message"/> is that message.
+        /// </summary>
+        public static bool IsInvalidUserInputException(this Exception exception, out string message)
+        {
+            for (var e = exception; e != null; e = e.InnerException)
+            {
+                if (e is BaseClient.ServerException serverException
+                    && (serverException.ResultCode == "InvalidInput" || serverException.ResultCode == "InvalidUserInput"))
+                {
+                    message = Language.FixNewLines(serverException.Message);
+                    return true;
+                }
+            }
+            message = null;
+            return false;
         }
 
         /// <summary>

@@ -66,6 +66,25 @@ namespace Common.Utilities
         }
 
         /// <summary>
+        /// The details a checklist's line in a list shows: "name: value" for each of the given
+        /// template items that has a value in the checklist, in the items' order.
+        /// </summary>
+        public static List<string> GetChecklistDetail(ChecklistManagerBase checklistManager, IEnumerable<ChecklistTemplateItemBase> items, ChecklistBase checklist)
+        {
+            var details = new List<string>();
+            if (checklistManager == null || checklist == null || items == null)
+                return details;
+            foreach (var item in items)
+            {
+                var valueItem = checklistManager.GetValueItem(item, checklist, null, false);
+                var detail = GetDetailItem(item.Name, valueItem == null ? null : checklistManager.GetDisplayValue(item, valueItem, false));
+                if (detail != null)
+                    details.Add(detail);
+            }
+            return details;
+        }
+
+        /// <summary>
         /// True when the options fit a segmented control (see <see cref="MaximumSegmentedOptions"/>).
         /// </summary>
         public static bool CanShowSegmentedControl(List<SegmentedControlOption> options)

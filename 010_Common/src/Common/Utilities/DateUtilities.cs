@@ -59,7 +59,7 @@ namespace Common.Utilities
         /// "Today, 2:30 PM", "Yesterday, 2:30 PM", else the date with its time. A UTC time
         /// (<paramref name="isLocalTime"/> false) is shown in local time.
         /// </summary>
-        public static string FormatDateDifferenceDetailed(this DateTime date, bool isLocalTime)
+        public static string FormatDateDifferenceDetailed(this DateTime date, bool isLocalTime = false)
         {
             var local = isLocalTime ? date : DateTime.SpecifyKind(date, DateTimeKind.Utc).ToLocalTime();
             var time = local.ToStringUserCulture(TimeFormat);

@@ -300,14 +300,6 @@ namespace Common.ViewModels
 		}
 
 		/// <summary>
-		/// Asks for a permission the view model needs.
-		/// </summary>
-		protected Task<bool> CheckPermission(Permission permission)
-		{
-			return PermissionUtil.CheckPermission(permission);
-		}
-
-		/// <summary>
 		/// Runs the refresh command the view model set, as the refresh button would.
 		/// </summary>
 		public void Refresh()

@@ -363,6 +363,20 @@ namespace Common.ViewModels
 		}
 
 		/// <summary>
+		/// Runs the action on every item of the list (in every group).
+		/// </summary>
+		public void UpdateItems(Action<T> action)
+		{
+			var items = GroupItems
+				? GroupedItems?.SelectMany(group => group) ?? Enumerable.Empty<T>()
+				: UngroupedItems ?? Enumerable.Empty<T>();
+			foreach (var item in items.ToList())
+			{
+				action(item);
+			}
+		}
+
+		/// <summary>
 		/// Drops the groups that have no items left.
 		/// </summary>
 		protected void RemoveEmptyGroups()

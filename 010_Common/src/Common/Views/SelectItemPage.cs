@@ -105,7 +105,7 @@ namespace Common.Views
 			viewModel.PageTitle = title;
 		}
 
-		public SelectItemPage(SelectItemViewModel viewModel, DataTemplate itemTemplate)
+		public SelectItemPage(SelectItemViewModel viewModel, DataTemplate itemTemplate = null)
 		{
 			this.SetBinding(TitleProperty, nameof(SelectItemViewModel.PageTitle));
 

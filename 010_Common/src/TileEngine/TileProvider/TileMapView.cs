@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BimServer.Rendering.DC2;
 using Common.BitmapFont;
 using Common.DependencyServices;
 using Common.Overlay;
@@ -13,7 +14,7 @@ namespace TileEngine.TileProvider
     /// gestures come from rendererView; the tiles and overlays are drawn by the platform renderer
     /// (OpenGL or Vulkan), which calls back into OnPreRender, OnDisplay and OnPostRender.
     /// </summary>
-    public class TileMapView : ContentView, IDisposable
+    public class TileMapView : ContentView, IDisposable, IApplicationRendererInterface
     {
         public const double DefaultMagnifierZoomFactor = 2;
 
@@ -345,6 +346,11 @@ namespace TileEngine.TileProvider
         protected virtual void OnDisplay(IVulkanRenderer renderer, Rectangle rect, object commandBuffer)
         {
             FrameDisplayed(rect);
+        }
+
+        void IApplicationRendererInterface.OnDisplay(Rectangle rect, object commandBuffer)
+        {
+            OnDisplay(VulkanRenderer, rect, commandBuffer);
         }
 
         protected virtual void OnDisplay(IOpenGlRenderer renderer, Rectangle rect)

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common.DependencyServices;
 using Common.Overlay;
+using RalsaRo.Geometry3D;
 using RalsaRo.Geometry2D;
 
 namespace TileEngine.TileProvider
@@ -153,6 +155,41 @@ namespace TileEngine.TileProvider
                 {
                     _overlayElements.Remove(element);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Draws the zones that mask the drawing (into the stencil the renderer has set up): each
+        /// zone's fill as a mesh in clip space, uploaded and drawn without depth test or blending.
+        /// </summary>
+        public void DrawZoneMasks(object commandBuffer, double pixelScale, Action<Colored2DMeshBase[], object, bool, bool> render2DMeshes,
+            List<PolygonOverlayElement> maskElements, Func<Colored2DMesh, Colored2DMeshGPU> uploadGpuMesh)
+        {
+            if (maskElements == null || maskElements.Count == 0 || Width <= 0 || Height <= 0)
+            {
+                return;
+            }
+
+            var meshes = new List<Colored2DMeshBase>();
+            foreach (var element in maskElements.Where(e => e != null && e.TriangleVertices.Count > 0))
+            {
+                var mesh = new Colored2DMesh
+                {
+                    Color = element.Color,
+                    Depth = element.Depth,
+                    Topology = Colored2DMeshBase.PrimitiveTopology.Triangle,
+                    TriangleVertices = element.TriangleVertices.Select(v =>
+                    {
+                        var canvas = MapToCanvasSpace(v);
+                        return new Float3((float)(canvas.X / Width * 2 - 1), (float)(1 - canvas.Y / Height * 2), 0f);
+                    }).ToArray()
+                };
+                meshes.Add(uploadGpuMesh != null ? (Colored2DMeshBase)uploadGpuMesh(mesh) : mesh);
+            }
+            render2DMeshes?.Invoke(meshes.ToArray(), commandBuffer, false, false);
+            foreach (var mesh in meshes)
+            {
+                mesh.Dispose();
             }
         }
 

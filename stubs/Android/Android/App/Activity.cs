@@ -10,14 +10,13 @@ using Android.Runtime;
 namespace Android.App
 {
 	[Register ("android/app/Activity", DoNotGenerateAcw = true)]
-	public partial class Activity : ContextWrapper
+	public partial class Activity : Android.Views.ContextThemeWrapper
 	{
 		internal static readonly List<Application.IActivityLifecycleCallbacks> LifecycleCallbacks = new List<Application.IActivityLifecycleCallbacks> ();
 
 		Intent intent;
 
 		public Activity ()
-			: base ((Context) null)
 		{
 		}
 
@@ -48,23 +47,32 @@ namespace Android.App
 				call (callback);
 		}
 
-		protected internal virtual void OnCreate (Bundle savedInstanceState) => Tell (c => c.OnActivityCreated (this, savedInstanceState));
-		protected internal virtual void OnStart () => Tell (c => c.OnActivityStarted (this));
-		protected internal virtual void OnResume () => Tell (c => c.OnActivityResumed (this));
-		protected internal virtual void OnPause () => Tell (c => c.OnActivityPaused (this));
-		protected internal virtual void OnStop () => Tell (c => c.OnActivityStopped (this));
+		// What the system calls (see Instrumentation), as Android's performCreate and the like.
+		internal void PerformCreate (Bundle icicle) => OnCreate (icicle);
+		internal void PerformStart () => OnStart ();
+		internal void PerformResume () => OnResume ();
+		internal void PerformPause () => OnPause ();
+		internal void PerformStop () => OnStop ();
+		internal void PerformDestroy () => OnDestroy ();
+		internal void PerformNewIntent (Intent intent) => OnNewIntent (intent);
 
-		protected internal virtual void OnDestroy ()
+		protected virtual void OnCreate (Bundle savedInstanceState) => Tell (c => c.OnActivityCreated (this, savedInstanceState));
+		protected virtual void OnStart () => Tell (c => c.OnActivityStarted (this));
+		protected virtual void OnResume () => Tell (c => c.OnActivityResumed (this));
+		protected virtual void OnPause () => Tell (c => c.OnActivityPaused (this));
+		protected virtual void OnStop () => Tell (c => c.OnActivityStopped (this));
+
+		protected virtual void OnDestroy ()
 		{
 			IsDestroyed = true;
 			Tell (c => c.OnActivityDestroyed (this));
 		}
 
-		protected internal virtual void OnNewIntent (Intent intent)
+		protected virtual void OnNewIntent (Intent intent)
 		{
 		}
 
-		protected internal virtual void OnActivityResult (int requestCode, Result resultCode, Intent data)
+		protected virtual void OnActivityResult (int requestCode, Result resultCode, Intent data)
 		{
 		}
 
@@ -75,6 +83,17 @@ namespace Android.App
 		public virtual void OnTrimMemory ([GeneratedEnum] TrimMemory level)
 		{
 		}
+
+		public virtual bool OnKeyDown ([GeneratedEnum] Android.Views.Keycode keyCode, Android.Views.KeyEvent e)
+		{
+			if (keyCode == Android.Views.Keycode.Back) {
+				OnBackPressed ();
+				return true;
+			}
+			return false;
+		}
+
+		public virtual bool OnKeyUp ([GeneratedEnum] Android.Views.Keycode keyCode, Android.Views.KeyEvent e) => false;
 
 		public virtual void OnBackPressed ()
 		{
@@ -134,6 +153,9 @@ namespace Android.App
 		}
 
 		public virtual Android.Views.View CurrentFocus => null;
+
+		/// <summary>Sends the broadcast; no app of this machine listens for system broadcasts, it is written to the output.</summary>
+		public virtual void SendBroadcast (Intent intent) => Console.WriteLine ($"Broadcast: {intent.Action} {intent.DataString}");
 
 		public void RunOnUiThread (Action action)
 		{

@@ -15,12 +15,12 @@ namespace Android.App
 			Looper.MainLooper.SynchronizationContext.Send (_ => runner (), null);
 		}
 
-		public virtual void CallActivityOnCreate (Activity activity, Bundle icicle) => activity.OnCreate (icicle);
-		public virtual void CallActivityOnStart (Activity activity) => activity.OnStart ();
-		public virtual void CallActivityOnResume (Activity activity) => activity.OnResume ();
-		public virtual void CallActivityOnPause (Activity activity) => activity.OnPause ();
-		public virtual void CallActivityOnStop (Activity activity) => activity.OnStop ();
-		public virtual void CallActivityOnDestroy (Activity activity) => activity.OnDestroy ();
-		public virtual void CallActivityOnNewIntent (Activity activity, Android.Content.Intent intent) => activity.OnNewIntent (intent);
+		public virtual void CallActivityOnCreate (Activity activity, Bundle icicle) => activity.PerformCreate (icicle);
+		public virtual void CallActivityOnStart (Activity activity) => activity.PerformStart ();
+		public virtual void CallActivityOnResume (Activity activity) => activity.PerformResume ();
+		public virtual void CallActivityOnPause (Activity activity) => activity.PerformPause ();
+		public virtual void CallActivityOnStop (Activity activity) => activity.PerformStop ();
+		public virtual void CallActivityOnDestroy (Activity activity) => activity.PerformDestroy ();
+		public virtual void CallActivityOnNewIntent (Activity activity, Android.Content.Intent intent) => activity.PerformNewIntent (intent);
 	}
 }

@@ -41,6 +41,7 @@ namespace Android.App
 			internal Android.Net.Uri sound;
 			internal long [] vibrate;
 			internal Style style;
+			internal int color;
 
 			public Builder (Context context)
 			{
@@ -62,6 +63,7 @@ namespace Android.App
 			public Builder SetSound (Android.Net.Uri sound) { this.sound = sound; return this; }
 			public Builder SetVibrate (long [] pattern) { vibrate = pattern; return this; }
 			public Builder SetStyle (Style style) { this.style = style; return this; }
+			public Builder SetColor (int argb) { color = argb; return this; }
 			public Builder SetChannelId (string channelId) { this.channelId = channelId; return this; }
 
 			public Notification Build () => new Notification (this);

@@ -14,5 +14,7 @@ namespace Android.Content
 		ClearTop = 67108864,
 		ClearTask = 32768,
 		ReorderToFront = 131072,
+		NewDocument = 524288,
+		ExcludeFromRecents = 8388608,
 	}
 }

@@ -13,5 +13,10 @@ namespace Android.Content
 		public ClipData PrimaryClip { get; set; }
 
 		public bool HasPrimaryClip => PrimaryClip != null;
+
+		public string Text {
+			get => PrimaryClip == null || PrimaryClip.ItemCount == 0 ? null : PrimaryClip.GetItemAt (0).Text;
+			set => PrimaryClip = new ClipData ("text", new [] { "text/plain" }, new ClipData.Item (value));
+		}
 	}
 }

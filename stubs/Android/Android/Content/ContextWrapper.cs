@@ -72,6 +72,7 @@ namespace Android.Content
 			case TelephonyService: return new Android.Telephony.TelephonyManager ();
 			case LocationService: return new Android.Locations.LocationManager ();
 			case ClipboardService: return new ClipboardManager ();
+			case CameraService: return new Android.Hardware.Camera2.CameraManager ();
 			default: return null;
 			}
 		}
@@ -91,9 +92,9 @@ namespace Android.Content
 				var activity = (Android.App.Activity) Activator.CreateInstance (intent.ComponentType);
 				activity.Intent = intent;
 				new Android.OS.Handler (Android.OS.Looper.MainLooper).Post (() => {
-					activity.OnCreate (null);
-					activity.OnStart ();
-					activity.OnResume ();
+					activity.PerformCreate (null);
+					activity.PerformStart ();
+					activity.PerformResume ();
 				});
 				return;
 			}

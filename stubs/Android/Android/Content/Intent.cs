@@ -148,6 +148,15 @@ namespace Android.Content
 
 		public string GetStringExtra (string name) => extras.GetString (name);
 
+		public Java.Lang.Object GetParcelableExtra (string name) => extras.Get (name);
+
+		public Intent PutExtras (Bundle extras)
+		{
+			foreach (var key in extras.KeySet ())
+				this.extras.Put (key, extras.Get (key));
+			return this;
+		}
+
 		public bool GetBooleanExtra (string name, bool defaultValue) => extras.GetBoolean (name, defaultValue);
 
 		public int GetIntExtra (string name, int defaultValue) => extras.GetInt (name, defaultValue);

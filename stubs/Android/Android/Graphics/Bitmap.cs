@@ -36,6 +36,8 @@ namespace Android.Graphics
 			return new Bitmap (width, height, config);
 		}
 
+		public static Bitmap CreateBitmap (Android.Util.DisplayMetrics display, int width, int height, Config config) => CreateBitmap (width, height, config);
+
 		public static Bitmap CreateBitmap (Bitmap source) => new Bitmap (source.Width, source.Height, source.BitmapConfig, (int []) source.pixels.Clone ());
 
 		public static Bitmap CreateBitmap (Bitmap source, int x, int y, int width, int height)
@@ -123,6 +125,8 @@ namespace Android.Graphics
 				return false;
 			return true;
 		}
+
+		public System.Threading.Tasks.Task<bool> CompressAsync (CompressFormat format, int quality, Stream stream) => System.Threading.Tasks.Task.Run (() => Compress (format, quality, stream));
 
 		public void Recycle () => IsRecycled = true;
 

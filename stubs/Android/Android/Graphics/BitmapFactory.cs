@@ -77,6 +77,7 @@ namespace Android.Graphics
 			public bool InJustDecodeBounds;
 			public int InSampleSize;
 			public bool InMutable;
+			public bool InPremultiplied = true;
 			public Bitmap.Config InPreferredConfig = Bitmap.Config.Argb8888;
 			public int OutWidth;
 			public int OutHeight;

@@ -124,6 +124,18 @@ namespace Android.Graphics
 			PostTranslate (dx, dy);
 		}
 
+		/// <summary>Maps the rectangle to the bounds of its mapped corners; true when it stays a rectangle.</summary>
+		public bool MapRect (RectF rect)
+		{
+			var pts = new [] { rect.Left, rect.Top, rect.Right, rect.Top, rect.Left, rect.Bottom, rect.Right, rect.Bottom };
+			MapPoints (pts);
+			rect.Left = Math.Min (Math.Min (pts [0], pts [2]), Math.Min (pts [4], pts [6]));
+			rect.Right = Math.Max (Math.Max (pts [0], pts [2]), Math.Max (pts [4], pts [6]));
+			rect.Top = Math.Min (Math.Min (pts [1], pts [3]), Math.Min (pts [5], pts [7]));
+			rect.Bottom = Math.Max (Math.Max (pts [1], pts [3]), Math.Max (pts [5], pts [7]));
+			return b == 0 && d == 0 || a == 0 && e == 0;
+		}
+
 		public void MapPoints (float [] pts)
 		{
 			for (int i = 0; i + 1 < pts.Length; i += 2) {

@@ -24,6 +24,9 @@ namespace Android.Net
 
 		public Network BoundNetworkForProcess { get; private set; }
 
+		[Obsolete ("deprecated")]
+		public NetworkInfo ActiveNetworkInfo => IsUp ? new NetworkInfo (ConnectivityType.Wifi, true) : null;
+
 		public NetworkCapabilities GetNetworkCapabilities (Network network) => network == s_machineNetwork && IsUp ? new NetworkCapabilities (TransportType.Wifi, NetCapability.Internet, NetCapability.Validated) : null;
 
 		public bool BindProcessToNetwork (Network network)

@@ -16,6 +16,11 @@ namespace Android.Net
 			this.capabilities = new HashSet<NetCapability> (capabilities);
 		}
 
+		/// <summary>No bandwidth estimate is made on this machine (0, as Android reports when it has none).</summary>
+		public int LinkUpstreamBandwidthKbps => 0;
+
+		public int LinkDownstreamBandwidthKbps => 0;
+
 		public bool HasTransport (TransportType transportType) => transport == transportType;
 
 		public bool HasCapability (NetCapability capability) => capabilities.Contains (capability);

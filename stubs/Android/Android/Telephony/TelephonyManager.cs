@@ -10,7 +10,7 @@ namespace Android.Telephony
 		{
 		}
 
-		public DataConnectionStatus DataState => DataConnectionStatus.Disconnected;
+		public DataState DataState => DataState.Disconnected;
 
 		public SimState SimState => SimState.Absent;
 

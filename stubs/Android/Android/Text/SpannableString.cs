@@ -37,6 +37,30 @@ namespace Android.Text
 
 		public int SpanCount => spans.Count;
 
+		/// <summary>The first offset after start and up to limit where a span of the kind begins or ends; limit if none.</summary>
+		public int NextSpanTransition (int start, int limit, Java.Lang.Class type)
+		{
+			var next = limit;
+			foreach (var span in spans) {
+				if (type != null && !type.IsInstance (span.What))
+					continue;
+				if (span.Start > start && span.Start < next)
+					next = span.Start;
+				if (span.End > start && span.End < next)
+					next = span.End;
+			}
+			return next;
+		}
+
+		public Java.Lang.Object [] GetSpans (int queryStart, int queryEnd, Java.Lang.Class kind)
+		{
+			var found = new List<Java.Lang.Object> ();
+			foreach (var span in spans)
+				if ((kind == null || kind.IsInstance (span.What)) && span.Start < queryEnd && span.End > queryStart)
+					found.Add (span.What);
+			return found.ToArray ();
+		}
+
 		public IEnumerator<char> GetEnumerator () => text.GetEnumerator ();
 		IEnumerator IEnumerable.GetEnumerator () => text.GetEnumerator ();
 	}

@@ -14,5 +14,7 @@ namespace Android.Views
 		TextHandleMove = 9,
 		Confirm = 16,
 		Reject = 17,
+		GestureStart = 12,
+		GestureEnd = 13,
 	}
 }

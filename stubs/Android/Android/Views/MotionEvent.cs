@@ -39,6 +39,17 @@ namespace Android.Views
 		public float GetY (int pointerIndex) => ys [pointerIndex];
 		public int GetPointerId (int pointerIndex) => pointerIndex;
 
+		public float GetAxisValue (Axis axis) => GetAxisValue (axis, 0);
+
+		public float GetAxisValue (Axis axis, int pointerIndex)
+		{
+			switch (axis) {
+			case Axis.X: return xs [pointerIndex];
+			case Axis.Y: return ys [pointerIndex];
+			default: return 0;
+			}
+		}
+
 		public void SetAction (MotionEventActions action) => Action = action;
 
 		public void OffsetLocation (float deltaX, float deltaY)

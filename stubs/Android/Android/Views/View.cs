@@ -97,6 +97,12 @@ namespace Android.Views
 		public virtual ImportantForAutofill ImportantForAutofill { get; set; }
 		public virtual TextAlignment TextAlignment { get; set; }
 		public virtual bool ClipToOutline { get; set; }
+		public virtual bool HorizontalScrollBarEnabled { get; set; }
+		public virtual bool VerticalScrollBarEnabled { get; set; } = true;
+
+		public static readonly int [] EmptyStateSet = new int [0];
+
+		public void SetClipToOutline (bool clipToOutline) => ClipToOutline = clipToOutline;
 
 		public IViewParent Parent { get; internal set; }
 
@@ -130,6 +136,9 @@ namespace Android.Views
 		public int PaddingEnd => PaddingRight;
 
 		public bool IsAttachedToWindow { get; private set; }
+
+		/// <summary>The insets of the system bars: a 24dp status bar and a 48dp navigation bar at this stand-in's density.</summary>
+		public WindowInsets RootWindowInsets => IsAttachedToWindow ? new WindowInsets (0, 63, 0, 126) : null;
 
 		public Android.OS.IBinder WindowToken => IsAttachedToWindow ? s_windowToken : null;
 
@@ -191,6 +200,9 @@ namespace Android.Views
 		public void GetLocationInWindow (int [] outLocation) => GetLocationOnScreen (outLocation);
 
 		public void GetDrawingRect (Rect outRect) => outRect.Set (0, 0, Width, Height);
+
+		/// <summary>The part of the window not covered by the system bars: the whole 1080 x 1920 screen of this stand-in.</summary>
+		public void GetWindowVisibleDisplayFrame (Rect outRect) => outRect.Set (0, 0, 1080, 1920);
 
 		public bool GetGlobalVisibleRect (Rect r)
 		{

@@ -145,6 +145,13 @@ namespace Android.Views
 			return null;
 		}
 
+		/// <summary>Moves the rectangle from the descendant's coordinates into this group's.</summary>
+		public void OffsetDescendantRectToMyCoords (View descendant, Android.Graphics.Rect rect)
+		{
+			for (var view = descendant; view != null && view != this; view = view.Parent as View)
+				rect.Offset (view.Left, view.Top);
+		}
+
 		public virtual void RequestDisallowInterceptTouchEvent (bool disallowIntercept)
 		{
 			this.disallowIntercept = disallowIntercept;

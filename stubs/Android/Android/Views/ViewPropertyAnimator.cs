@@ -48,6 +48,8 @@ namespace Android.Views
 			return this;
 		}
 
+		public ViewPropertyAnimator WithEndAction (Java.Lang.IRunnable runnable) => WithEndAction (runnable.Run);
+
 		public void Start ()
 		{
 			var run = apply + (() => endAction?.Invoke ());

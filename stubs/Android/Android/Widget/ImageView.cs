@@ -41,6 +41,14 @@ namespace Android.Widget
 
 		public virtual bool AdjustViewBounds { get; set; }
 
+		public int MaxWidth { get; private set; } = int.MaxValue;
+
+		public int MaxHeight { get; private set; } = int.MaxValue;
+
+		public virtual void SetMaxWidth (int maxWidth) => MaxWidth = maxWidth;
+
+		public virtual void SetMaxHeight (int maxHeight) => MaxHeight = maxHeight;
+
 		public ScaleType GetScaleType () => scaleType;
 
 		ScaleType scaleType = ScaleType.FitCenter;

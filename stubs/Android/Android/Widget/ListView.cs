@@ -9,7 +9,7 @@ using Android.Views;
 namespace Android.Widget
 {
 	[Register ("android/widget/ListView", DoNotGenerateAcw = true)]
-	public class ListView : ViewGroup
+	public class ListView : AdapterView
 	{
 		public ListView (Context context)
 			: base (context)
@@ -32,6 +32,8 @@ namespace Android.Widget
 
 		public virtual bool DrawSelectorOnTop { get; set; }
 
+		public virtual IListAdapter Adapter { get; set; }
+
 		public virtual void SetSelector (int resID) => Selector = resID == 0 ? null : Resources.GetDrawable (resID, null);
 
 		public virtual void SetSelector (Drawable sel) => Selector = sel;
@@ -39,6 +41,10 @@ namespace Android.Widget
 		public virtual void SetDrawSelectorOnTop (bool onTop) => DrawSelectorOnTop = onTop;
 
 		public int SelectedItemPosition { get; private set; } = -1;
+
+		public int CheckedItemPosition { get; private set; } = -1;
+
+		public void SetItemChecked (int position) => CheckedItemPosition = position;
 
 		public virtual void SetSelection (int position) => SelectedItemPosition = position;
 

@@ -67,6 +67,20 @@ namespace Android.Widget
 			CheckedChange?.Invoke (this, new CheckedChangeEventArgs (id));
 		}
 
+		[Register ("android/widget/RadioGroup$LayoutParams", DoNotGenerateAcw = true)]
+		public new class LayoutParams : LinearLayout.LayoutParams
+		{
+			public LayoutParams (int w, int h)
+				: base (w, h)
+			{
+			}
+
+			public LayoutParams (int w, int h, float initWeight)
+				: base (w, h, initWeight)
+			{
+			}
+		}
+
 		public class CheckedChangeEventArgs : EventArgs
 		{
 			public CheckedChangeEventArgs (int checkedId)

@@ -194,6 +194,14 @@ namespace Android.Widget
 
 		public Drawable [] CompoundDrawablesRelative { get; private set; } = new Drawable [4];
 
+		Drawable [] compoundDrawables = new Drawable [4];
+
+		public Drawable [] GetCompoundDrawables () => (Drawable []) compoundDrawables.Clone ();
+
+		public virtual void SetCompoundDrawables (Drawable left, Drawable top, Drawable right, Drawable bottom) => compoundDrawables = new [] { left, top, right, bottom };
+
+		public virtual void SetCompoundDrawablesWithIntrinsicBounds (Drawable left, Drawable top, Drawable right, Drawable bottom) => SetCompoundDrawables (left, top, right, bottom);
+
 		public virtual void SetCompoundDrawablesRelativeWithIntrinsicBounds (Drawable start, Drawable top, Drawable end, Drawable bottom)
 		{
 			CompoundDrawablesRelative = new [] { start, top, end, bottom };
@@ -247,23 +255,5 @@ namespace Android.Widget
 		{
 			bool OnEditorAction (TextView v, ImeAction actionId, KeyEvent e);
 		}
-	}
-
-	sealed class EditableText : Java.Lang.Object, IEditable
-	{
-		readonly TextView view;
-
-		public EditableText (TextView view)
-		{
-			this.view = view;
-		}
-
-		public char CharAt (int index) => view.Text [index];
-		public int Length () => view.Text.Length;
-		public ICharSequence SubSequenceFormatted (int start, int end) => new SpannableString (view.Text.Substring (start, end - start));
-		public override string ToString () => view.Text;
-		public void Clear () => view.Text = "";
-		public IEnumerator<char> GetEnumerator () => view.Text.GetEnumerator ();
-		IEnumerator IEnumerable.GetEnumerator () => view.Text.GetEnumerator ();
 	}
 }

@@ -31,6 +31,17 @@ namespace Java.IO
 		public bool IsDirectory => System.IO.Directory.Exists (Path);
 		public bool IsFile => System.IO.File.Exists (Path);
 
+		/// <summary>The bytes free for this app on the file system of the path.</summary>
+		public long UsableSpace {
+			get {
+				try {
+					return new System.IO.DriveInfo (System.IO.Path.GetPathRoot (AbsolutePath)).AvailableFreeSpace;
+				} catch (Exception) {
+					return 0;
+				}
+			}
+		}
+
 		public bool Exists () => System.IO.File.Exists (Path) || System.IO.Directory.Exists (Path);
 
 		public long Length () => System.IO.File.Exists (Path) ? new System.IO.FileInfo (Path).Length : 0;

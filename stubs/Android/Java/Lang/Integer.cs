@@ -16,6 +16,8 @@ namespace Java.Lang
 
 		public int IntValue () => value;
 
+		public static explicit operator int (Integer value) => value.value;
+
 		public override string ToString () => value.ToString (System.Globalization.CultureInfo.InvariantCulture);
 
 		public override bool Equals (object obj) => obj is Integer other && Equals (other.value, value);

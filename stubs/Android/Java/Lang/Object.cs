@@ -116,5 +116,15 @@ namespace Java.Lang
 		public static implicit operator Object (bool value) => new Boolean (value);
 
 		public static explicit operator string (Object value) => value?.ToString ();
+
+		public static explicit operator int (Object value) => value is Integer i ? i.IntValue () : throw new InvalidCastException ($"Unable to convert instance of type '{value?.GetType ()}' to type 'int'.");
+
+		public static explicit operator long (Object value) => value is Long l ? l.LongValue () : value is Integer i ? i.IntValue () : throw new InvalidCastException ($"Unable to convert instance of type '{value?.GetType ()}' to type 'long'.");
+
+		public static explicit operator bool (Object value) => value is Boolean b ? b.BooleanValue () : throw new InvalidCastException ($"Unable to convert instance of type '{value?.GetType ()}' to type 'bool'.");
+
+		public static explicit operator float (Object value) => value is Float f ? f.FloatValue () : throw new InvalidCastException ($"Unable to convert instance of type '{value?.GetType ()}' to type 'float'.");
+
+		public static explicit operator double (Object value) => value is Double d ? d.DoubleValue () : value is Float f ? f.FloatValue () : throw new InvalidCastException ($"Unable to convert instance of type '{value?.GetType ()}' to type 'double'.");
 	}
 }

@@ -25,7 +25,7 @@ namespace Syncfusion.Pdf.Parsing
             var rect = (widgets.Count > 0 ? widgets[0] : dictionary).Elements.GetRectangle("/Rect");
             if (Page != null && !rect.IsZero)
                 base.Bounds = new RectangleF((float)rect.X1, (float)(Page.Top - rect.Y2), (float)rect.Width, (float)rect.Height);
-            base.Font = PdfFont.FromDefaultAppearance(Inherited("/DA")?.ToString().Trim('(', ')'));
+            base.Font = PdfFont.FromDefaultAppearance((Inherited("/DA") as PdfString)?.Value);
         }
 
         internal PdfDictionary Dictionary { get; }

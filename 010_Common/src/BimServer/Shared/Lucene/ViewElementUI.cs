@@ -20,10 +20,31 @@ namespace BimServer.Shared.Lucene
             public string Value { get; set; }
         }
 
+        /// <summary>
+        /// A named group of element parameters.
+        /// </summary>
+        [Obfuscation(Feature = "renaming", Exclude = true, ApplyToMembers = true)]
+        public class PropertyGroup
+        {
+            public string Name { get; set; }
+            public List<KeyValue> Properties { get; set; }
+        }
+
         public int ID { get; set; }
         public string UniqueID { get; set; }
         public string Name { get; set; }
         public List<KeyValue> Properties { get; set; } = new List<KeyValue>();
         public List<KeyValue> NativesProperties { get; set; } = new List<KeyValue>();
+
+        /// <summary>
+        /// Links of the element to other objects (documents, systems), shown apart.
+        /// </summary>
+        public List<KeyValue> References { get; set; } = new List<KeyValue>();
+
+        /// <summary>
+        /// The parameters in the groups the model puts them in; empty when the model has none, and
+        /// Properties is shown as one group then.
+        /// </summary>
+        public List<PropertyGroup> PropertyGroups { get; set; } = new List<PropertyGroup>();
     }
 }

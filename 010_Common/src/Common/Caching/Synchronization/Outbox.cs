@@ -12,8 +12,9 @@ namespace Common.Caching.Synchronization
     /// <summary>
     /// The queue of actions of one kind waiting to be sent. Actions are rows of a SQLite table, so
     /// they survive a restart; an action is removed once it was sent. Fire sends the current
-    /// user's actions one after another, oldest first; failed actions stay (Failed, ErrorMessage)
-    /// until they are sent again with Fire(true) or deleted.
+    /// user's actions one after another, oldest first; failed actions stay (Failed, ErrorMessage).
+    /// One that failed for want of a connection is tried again on the next Fire, one the server
+    /// refused only with Fire(true).
     /// </summary>
     public class Outbox<T> : IOutbox, ICache where T : class, ISynchronizable, new()
     {
@@ -50,6 +51,7 @@ namespace Common.Caching.Synchronization
         readonly HashSet<string> processingGuids = new HashSet<string>();
         bool firing;
         bool fireAgain;
+        bool forceAgain;
 
         /// <summary>
         /// Raised for every change of an action: added, being sent, sent, failed or deleted.
@@ -300,14 +302,18 @@ namespace Common.Caching.Synchronization
         }
 
         /// <summary>
-        /// Sends the current user's waiting actions, one at a time. Failed actions are only sent
-        /// again with forceNow; locked actions (being edited) and disabled ones are skipped. A Fire
-        /// while sending makes the running pass look again when it is done.
+        /// Sends the current user's waiting actions, one at a time. Actions the server refused
+        /// are only sent again with forceNow, which also releases the locks; locked actions (being
+        /// edited) and disabled ones are skipped. A Fire while sending makes the running pass look
+        /// again when it is done.
         /// </summary>
         public void Fire(bool forceNow = false)
         {
             lock (fireLock)
             {
+                // Sending everything again includes the actions left locked by an editor.
+                if (forceNow)
+                    lockedGuids.Clear();
                 if (firing)
                 {
                     fireAgain = true;
@@ -320,8 +326,6 @@ namespace Common.Caching.Synchronization
             }
             Task.Run(() => RunFire(forceNow));
         }
-
-        bool forceAgain;
 
         async Task RunFire(bool retryFailed)
         {
@@ -373,8 +377,23 @@ namespace Common.Caching.Synchronization
                     !lockedGuids.Contains(x.ObjectGuid) &&
                     !processingGuids.Contains(x.ObjectGuid) &&
                     !x.DisableProcessing &&
-                    (retryFailed || !x.Failed));
+                    (retryFailed || !x.Failed || IsConnectionFailure(x)));
             }
+        }
+
+        static readonly HashSet<string> s_connectionErrors = new HashSet<string>
+        {
+            "HttpRequestException", "WebException", "SocketException", "IOException", "TimeoutException",
+            "TaskCanceledException", "OperationCanceledException", "NetworkException"
+        };
+
+        /// <summary>
+        /// An action that failed for want of a connection is sent again on every Fire; one the
+        /// server refused waits for Fire(true).
+        /// </summary>
+        static bool IsConnectionFailure(T action)
+        {
+            return action.ErrorCode != null && s_connectionErrors.Contains(action.ErrorCode);
         }
 
         async Task Send(T action)

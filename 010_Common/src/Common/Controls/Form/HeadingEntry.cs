@@ -26,7 +26,7 @@ namespace Common.Controls.Form
 		/// <summary>
 		/// Run when the info (or delete) button is tapped.
 		/// </summary>
-		public Action ButtonClick { get; set; }
+		public Action ButtonClick { get; set; } = () => { };
 
 		public HeadingEntry()
 		{

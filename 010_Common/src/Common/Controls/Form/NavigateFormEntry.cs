@@ -43,6 +43,15 @@ namespace Common.Controls.Form
 			CellAccessory = AccessoryType.DisclosureIndicator;
 		}
 
+		/// <summary>
+		/// A row with a fixed label and value.
+		/// </summary>
+		public NavigateFormEntry(string label, string value) : this()
+		{
+			Label = label;
+			Value = value;
+		}
+
 		public NavigateFormEntry(BindableViewModel bindingContext, string propertyName, string visiblePropertyName = null)
 			: base(bindingContext, propertyName, visiblePropertyName)
 		{

@@ -13,6 +13,7 @@ namespace Common.Controls.Form
 	public class TablePopupPage : ExtendedPopupPage
 	{
 		public FormView Table { get; }
+		public PageStatusIndicator PageStatusIndicator { get; }
 		readonly PopupFrame Frame;
 		readonly StackLayout Buttons;
 		readonly Label FooterLabel;
@@ -50,6 +51,8 @@ namespace Common.Controls.Form
 				Padding = 0,
 				Content = new StackLayout { Spacing = 0, Children = { Table, Buttons } }
 			};
+			PageStatusIndicator = new PageStatusIndicator();
+			Frame.Content = new Grid { Children = { Frame.Content, PageStatusIndicator } };
 			Content = Frame;
 		}
 

@@ -42,7 +42,7 @@ namespace Common.Controls.Tree
 			set { SetValue(AccountForSafeAreaProperty, value); }
 		}
 
-		public TreeView() : base(ListViewCachingStrategy.RecycleElement)
+		public TreeView()
 		{
 			ItemTemplate = new DataTemplate(typeof(TreeViewCell));
 			Refreshing += (s, e) => PulledToRefresh?.Invoke(this, EventArgs.Empty);

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
+using Common.Controls.Form;
 using Common.ViewModels;
+using Xamarin.Forms;
 
 namespace Common.Models.Checklist
 {
@@ -62,6 +66,31 @@ namespace Common.Models.Checklist
             }
         }
 
+        public string Comment
+        {
+            get => ChecklistItem?.Comment;
+            set
+            {
+                if (ChecklistItem == null || ChecklistItem.Comment == value)
+                    return;
+                ChecklistItem.Comment = value;
+                ChecklistItem.IsChanged = true;
+                OnPropertyChanged();
+                OnPropertyChanged(nameof(HasExistingComment));
+            }
+        }
+
+        /// <summary>
+        /// The item's attachments as the photo entry shows them; adding or removing one here
+        /// adds it to (or marks it deleted in) the checklist's attachments.
+        /// </summary>
+        public ObservableCollection<DocumentFile> Photos { get; }
+
+        /// <summary>
+        /// The item's tasks as the task entry shows them.
+        /// </summary>
+        public ObservableCollection<TaskAttachmentData> TaskAttachments { get; }
+
         /// <summary>
         /// The files attached to this item.
         /// </summary>
@@ -81,6 +110,65 @@ namespace Common.Models.Checklist
             ChecklistItemTasks = (tasks ?? new List<ChecklistTask>())
                 .Where(x => x.Key == TemplateItemKey && (string.IsNullOrEmpty(x.DynamicInstanceID) ? string.IsNullOrEmpty(DynamicInstanceID) : x.DynamicInstanceID == DynamicInstanceID))
                 .ToList();
+            TaskAttachments = new ObservableCollection<TaskAttachmentData>(ChecklistItemTasks.Select(ToAttachment));
+            Photos = new ObservableCollection<DocumentFile>(DocumentAttachments);
+            Photos.CollectionChanged += Photos_CollectionChanged;
+        }
+
+        /// <summary>
+        /// Adds a task made from this item.
+        /// </summary>
+        public void AddTask(ChecklistTask task)
+        {
+            if (task == null)
+                return;
+            ChecklistItemTasks.Add(task);
+            TaskAttachments.Add(ToAttachment(task));
+        }
+
+        static TaskAttachmentData ToAttachment(ChecklistTask task)
+        {
+            var color = Color.FromUint((uint)task.FillColor | 0xFF000000u);
+            return new TaskAttachmentData
+            {
+                TaskID = task.TaskID,
+                Guid = task.TaskGuid,
+                IdentificationField = task.IdentificationField,
+                IconColor = color,
+                StrokeColor = color
+            };
+        }
+
+        void Photos_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (ChecklistManager == null)
+                return;
+            if (e.NewItems != null)
+            {
+                foreach (DocumentFile file in e.NewItems)
+                {
+                    if (ChecklistManager.ChecklistPhotos.Any(x => x.DocumentFile == file))
+                        continue;
+                    var photo = new ChecklistPhoto(file, ChecklistItem) { ID = 0, IsDeletedChecklistAttachment = false };
+                    ChecklistManager.ChecklistPhotos.Add(photo);
+                }
+            }
+            if (e.OldItems != null)
+            {
+                foreach (DocumentFile file in e.OldItems)
+                {
+                    foreach (var photo in ChecklistManager.ChecklistPhotos.Where(x => x.DocumentFile == file).ToList())
+                    {
+                        // A file the server has is sent as deleted; one never sent is just dropped.
+                        if (photo.ID != 0 || (photo.DocumentFile?.IsRemoteFile ?? false))
+                            photo.IsDeletedChecklistAttachment = true;
+                        else
+                            ChecklistManager.ChecklistPhotos.Remove(photo);
+                    }
+                }
+            }
+            if (ChecklistItem != null)
+                ChecklistItem.IsChanged = true;
         }
 
         /// <summary>

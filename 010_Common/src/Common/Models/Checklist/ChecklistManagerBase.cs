@@ -123,10 +123,10 @@ namespace Common.Models.Checklist
 
         static string ColorValue(string value, bool colorAsFilename)
         {
-            if (string.IsNullOrEmpty(value))
+            var color = ColorRGYUtilities.DataStringToColor(value);
+            if (color == ColorRGY.None)
                 return string.Empty;
-            var name = value.Trim().ToLowerInvariant();
-            return colorAsFilename ? "Circle" + char.ToUpperInvariant(name[0]) + name.Substring(1) + ".png" : value;
+            return colorAsFilename ? ColorRGYUtilities.DataStringToIcon(value) : color.ToString();
         }
 
         /// <summary>

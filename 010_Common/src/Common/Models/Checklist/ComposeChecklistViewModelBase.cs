@@ -26,6 +26,11 @@ namespace Common.Models.Checklist
         public event EventHandler InfoTextTapped;
 
         public ChecklistManagerBase ChecklistManager { get; }
+
+        /// <summary>
+        /// The app's file cache (attachments are stored under their URL without credentials).
+        /// </summary>
+        protected DataCache DataCache => DataCache.Instance;
         public ChecklistBase Checklist => ChecklistManager.Checklist;
         public ChecklistTemplateBase Template => ChecklistManager.Template;
 

@@ -66,6 +66,9 @@ namespace Android.Content.Res
 
 			public Resources Resources => resources;
 
+			/// <summary>The values of the attributes in this theme: none is packaged here, so each reads its default.</summary>
+			public TypedArray ObtainStyledAttributes (int [] attrs) => new TypedArray (attrs.Length);
+
 			/// <summary>No theme is packaged here: an attribute resolves to nothing.</summary>
 			public bool ResolveAttribute (int resid, TypedValue outValue, bool resolveRefs) => false;
 		}

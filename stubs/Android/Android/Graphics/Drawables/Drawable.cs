@@ -40,5 +40,22 @@ namespace Android.Graphics.Drawables
 		public virtual Drawable Mutate () => this;
 
 		public abstract void Draw (Canvas canvas);
+
+		public ICallback Callback { get; set; }
+
+		public virtual void InvalidateSelf () => Callback?.InvalidateDrawable (this);
+
+		/// <summary>The image file at the path as a drawable; null when there is no image there.</summary>
+		public static Drawable CreateFromPath (string pathName)
+		{
+			var bitmap = BitmapFactory.DecodeFile (pathName);
+			return bitmap == null ? null : new BitmapDrawable (Android.Content.Res.Resources.System, bitmap);
+		}
+
+		[Register ("android/graphics/drawable/Drawable$Callback", "", "Android.Graphics.Drawables.Drawable/ICallbackInvoker")]
+		public interface ICallback : IJavaObject
+		{
+			void InvalidateDrawable (Drawable who);
+		}
 	}
 }

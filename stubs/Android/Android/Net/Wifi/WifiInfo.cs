@@ -15,5 +15,6 @@ namespace Android.Net.Wifi
 		public int NetworkId => -1;
 		public int Frequency => -1;
 		public int Rssi => -127;
+		public int IpAddress => 0;
 	}
 }

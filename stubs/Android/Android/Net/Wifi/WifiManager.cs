@@ -18,7 +18,7 @@ namespace Android.Net.Wifi
 
 		public IList<WifiConfiguration> ConfiguredNetworks => new List<WifiConfiguration> ();
 
-		public bool Is5GHzBandSupported => false;
+		public bool Is5GHzBandSupported () => false;
 
 		public int AddNetwork (WifiConfiguration config) => -1;
 

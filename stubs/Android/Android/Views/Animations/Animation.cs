@@ -8,13 +8,21 @@ namespace Android.Views.Animations
 	[Register ("android/view/animation/Animation", DoNotGenerateAcw = true)]
 	public abstract class Animation : Java.Lang.Object
 	{
+		public const int Infinite = -1;
+
 		public long Duration { get; set; }
+
+		public IInterpolator Interpolator { get; set; }
 		public bool FillAfter { get; set; }
 		public long StartOffset { get; set; }
 		public int RepeatCount { get; set; }
 
 		public event EventHandler<AnimationStartEventArgs> AnimationStart;
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
+
+		public bool HasEnded { get; private set; }
+
+		public void Cancel () => HasEnded = true;
 
 		internal void Run (View view)
 		{

@@ -15,6 +15,6 @@ namespace AndroidX.Core.Content
 		public static int GetColor (Context context, int id) => context.Resources.GetColor (id, context.Theme).ToArgb ();
 
 		/// <summary>This machine has no runtime permissions to refuse: every permission is granted.</summary>
-		public static int CheckSelfPermission (Context context, string permission) => (int) Permission.Granted;
+		public static Permission CheckSelfPermission (Context context, string permission) => Permission.Granted;
 	}
 }

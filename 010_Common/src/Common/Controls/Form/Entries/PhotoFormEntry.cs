@@ -118,7 +118,7 @@ namespace Common.Controls.Form.Entries
 			if (IsReadOnly || photo == null || !photo.IsDeletable)
 				return;
 
-			var delete = new ActionSheetItem(L.T("Delete"), "Trash.png", true);
+			var delete = new ActionSheetItem(L.T("Delete"), "Trash.png");
 			if (await ActionSheet.Show(new List<ActionSheetItem> { delete }) == delete)
 				DeletePhoto(photo);
 		}

@@ -39,7 +39,12 @@ namespace Google.Android.Material.Navigation
 
 		public virtual int LabelVisibilityMode { get; set; } = LabelVisibilityAuto;
 
-		public virtual int SelectedItemId { get; private set; }
+		int selectedItemId;
+
+		public virtual int SelectedItemId {
+			get => selectedItemId;
+			set => SetSelectedItemId (value);
+		}
 
 		public virtual global::Android.Content.Res.ColorStateList ItemIconTintList { get; set; }
 
@@ -55,12 +60,12 @@ namespace Google.Android.Material.Navigation
 			var item = Menu.FindItem (itemId);
 			if (item == null)
 				return;
-			if (itemId == SelectedItemId) {
+			if (itemId == selectedItemId) {
 				reselectedListener?.OnNavigationItemReselected (item);
 				return;
 			}
 			if (selectedListener == null || selectedListener.OnNavigationItemSelected (item)) {
-				SelectedItemId = itemId;
+				selectedItemId = itemId;
 				item.SetChecked (true);
 			}
 		}

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class ActivityIndicatorRenderer : ViewRenderer<ActivityIndicator, global::Android.Widget.ProgressBar>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use ActivityIndicatorRenderer(Context) instead.")]
+		public ActivityIndicatorRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public ActivityIndicatorRenderer (Context context)
 			: base (context)
 		{

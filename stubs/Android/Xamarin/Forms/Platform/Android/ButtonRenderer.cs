@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class ButtonRenderer : ViewRenderer<Button, global::Android.Widget.Button>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use ButtonRenderer(Context) instead.")]
+		public ButtonRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public ButtonRenderer (Context context)
 			: base (context)
 		{

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class EditorRenderer : ViewRenderer<Editor, FormsEditText>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use EditorRenderer(Context) instead.")]
+		public EditorRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public EditorRenderer (Context context)
 			: base (context)
 		{

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class EntryRenderer : ViewRenderer<Entry, FormsEditText>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use EntryRenderer(Context) instead.")]
+		public EntryRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public EntryRenderer (Context context)
 			: base (context)
 		{

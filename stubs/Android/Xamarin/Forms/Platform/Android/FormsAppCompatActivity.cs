@@ -27,7 +27,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		public static int TabLayoutResource { get; set; }
 
-		protected internal override void OnCreate (Bundle savedInstanceState)
+		protected override void OnCreate (Bundle savedInstanceState)
 		{
 			base.OnCreate (savedInstanceState);
 		}
@@ -50,7 +50,7 @@ namespace Xamarin.Forms.Platform.Android
 				Title = application.MainPage?.Title;
 		}
 
-		protected internal override void OnResume ()
+		protected override void OnResume ()
 		{
 			base.OnResume ();
 			if (application == null)
@@ -62,13 +62,13 @@ namespace Xamarin.Forms.Platform.Android
 				application.SendResume ();
 		}
 
-		protected internal override void OnPause ()
+		protected override void OnPause ()
 		{
 			application?.SendSleep ();
 			base.OnPause ();
 		}
 
-		protected internal override void OnDestroy ()
+		protected override void OnDestroy ()
 		{
 			if (application != null)
 				application.PropertyChanged -= OnApplicationPropertyChanged;

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class ImageButtonRenderer : VisualElementRenderer<ImageButton>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use ImageButtonRenderer(Context) instead.")]
+		public ImageButtonRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public ImageButtonRenderer (Context context)
 			: base (context)
 		{

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class ImageRenderer : ViewRenderer<Image, FormsImageView>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use ImageRenderer(Context) instead.")]
+		public ImageRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public ImageRenderer (Context context)
 			: base (context)
 		{

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class LabelRenderer : ViewRenderer<Label, global::Android.Widget.TextView>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use LabelRenderer(Context) instead.")]
+		public LabelRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public LabelRenderer (Context context)
 			: base (context)
 		{

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class ListViewRenderer : ViewRenderer<ListView, global::Android.Widget.ListView>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use ListViewRenderer(Context) instead.")]
+		public ListViewRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public ListViewRenderer (Context context)
 			: base (context)
 		{

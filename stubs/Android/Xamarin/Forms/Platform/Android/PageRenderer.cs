@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class PageRenderer : VisualElementRenderer<Page>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use PageRenderer(Context) instead.")]
+		public PageRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public PageRenderer (Context context)
 			: base (context)
 		{

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class SearchBarRenderer : ViewRenderer<SearchBar, global::Android.Widget.SearchView>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use SearchBarRenderer(Context) instead.")]
+		public SearchBarRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public SearchBarRenderer (Context context)
 			: base (context)
 		{

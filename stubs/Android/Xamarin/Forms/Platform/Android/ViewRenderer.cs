@@ -10,6 +10,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : AView
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use ViewRenderer(Context) instead.")]
+		protected ViewRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		protected ViewRenderer (Context context)
 			: base (context)
 		{

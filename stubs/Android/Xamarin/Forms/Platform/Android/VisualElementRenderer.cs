@@ -14,6 +14,13 @@ namespace Xamarin.Forms.Platform.Android
 	{
 		VisualElementTracker tracker;
 
+
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use VisualElementRenderer(Context) instead.")]
+		protected VisualElementRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		protected VisualElementRenderer (Context context)
 			: base (context)
 		{

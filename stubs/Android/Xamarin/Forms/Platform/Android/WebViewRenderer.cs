@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use WebViewRenderer(Context) instead.")]
+		public WebViewRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public WebViewRenderer (Context context)
 			: base (context)
 		{

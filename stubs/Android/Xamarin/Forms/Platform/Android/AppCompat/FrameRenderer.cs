@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 {
 	public class FrameRenderer : VisualElementRenderer<Frame>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use FrameRenderer(Context) instead.")]
+		public FrameRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public FrameRenderer (Context context)
 			: base (context)
 		{

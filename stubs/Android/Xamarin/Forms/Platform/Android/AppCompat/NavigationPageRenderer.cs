@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 {
 	public class NavigationPageRenderer : VisualElementRenderer<NavigationPage>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use NavigationPageRenderer(Context) instead.")]
+		public NavigationPageRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public NavigationPageRenderer (Context context)
 			: base (context)
 		{

@@ -7,6 +7,12 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 {
 	public class TabbedPageRenderer : VisualElementRenderer<TabbedPage>
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use TabbedPageRenderer(Context) instead.")]
+		public TabbedPageRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		public TabbedPageRenderer (Context context)
 			: base (context)
 		{

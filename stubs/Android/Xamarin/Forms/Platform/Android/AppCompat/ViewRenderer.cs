@@ -8,6 +8,12 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 {
 	public abstract class ViewRenderer<TView, TControl> : Xamarin.Forms.Platform.Android.ViewRenderer<TView, TControl> where TView : View where TControl : AView
 	{
+		[Obsolete ("This constructor is obsolete as of version 2.5. Please use ViewRenderer(Context) instead.")]
+		protected ViewRenderer ()
+			: this (Forms.Context)
+		{
+		}
+
 		protected ViewRenderer (Context context)
 			: base (context)
 		{

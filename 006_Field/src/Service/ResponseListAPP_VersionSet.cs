@@ -1,0 +1,28 @@
+using System;
+using System.Runtime.Serialization;
+using System.Collections.Generic;
+
+namespace Field.Service
+{
+    /// <summary>
+    /// Envelope carrying a list of APP_VersionSet.
+    /// </summary>
+    [System.Reflection.Obfuscation(Feature =
+        "renaming", Exclude = true, ApplyToMembers = true)]
+    public class ResponseListAPP_VersionSet
+    {
+        [DataMember(IsRequired = false)]
+        public RemoteResponseExecutionResultEnum Result { get; set; }
+
+        public List<APP_VersionSet> Value { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string ContentHash { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public DateTime TimeStamp { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Runtime.Serialization;
+using System.Collections.Generic;
+
+namespace Field.Service
+{
+    /// <summary>
+    /// Envelope carrying the file store's folder result.
+    /// </summary>
+    [System.Reflection.Obfuscation(Feature =
+        "renaming", Exclude = true, ApplyToMembers = true)]
+    public class ResponseResult
+    {
+        [DataMember(IsRequired = false)]
+        public RemoteResponseExecutionResultEnum Result { get; set; }
+
+        public APP_FileStoreFolderResult Value { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string ContentHash { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public DateTime TimeStamp { get; set; }
+
+        [DataMember(IsRequired = false)]
+        public string Message { get; set; }
+    }
+}

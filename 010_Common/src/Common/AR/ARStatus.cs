@@ -1,0 +1,12 @@
+namespace Common.AR
+{
+    /// <summary>
+    /// Why augmented reality could not start.
+    /// </summary>
+    public enum ARStatus
+    {
+        NoCameraFound,
+        InstallARError,
+        InitError
+    }
+}

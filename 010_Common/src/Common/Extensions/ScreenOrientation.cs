@@ -1,9 +1,0 @@
-namespace Common.Extensions
-{
-    public enum ScreenOrientation
-    {
-        Unknown,
-        Portrait,
-        Landscape,
-    }
-}

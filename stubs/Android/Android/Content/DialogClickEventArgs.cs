@@ -1,0 +1,15 @@
+// Stands in for Android.Content.DialogClickEventArgs of Mono.Android.
+using System;
+
+namespace Android.Content
+{
+	public class DialogClickEventArgs : EventArgs
+	{
+		public DialogClickEventArgs (int which)
+		{
+			Which = which;
+		}
+
+		public int Which { get; }
+	}
+}
