@@ -120,10 +120,6 @@ namespace BimServer.Rendering.SceneElements
 {
 }
 
-namespace BimServer.Shared.DrawingGridCell
-{
-}
-
 namespace BimServer.Shared.LUCENEINDEXMODELLib
 {
 }

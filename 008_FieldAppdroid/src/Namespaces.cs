@@ -42,3 +42,11 @@ namespace Android.Graphics.Drawables.Shapes
 namespace RalsaRo.DraftVisionFormats.BaramVision.Mesh
 {
 }
+
+namespace Vulkan.Xlib
+{
+}
+
+namespace XamVK.Binding
+{
+}

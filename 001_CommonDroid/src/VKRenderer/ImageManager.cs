@@ -5,7 +5,7 @@ using Android.Graphics;
 using Common.Droid.VKRenderer.DVkCore;
 using Common.Utilities;
 using Vulkan;
-using XamVK.VMA;
+using static XamVK.VMA;
 
 namespace Common.Droid.VKRenderer
 {

@@ -4,7 +4,7 @@ using System.Numerics;
 using Vulkan;
 using Common.Droid.VKRenderer.DVkCore;
 using StbImageSharp;
-using XamVK.VMA;
+using static XamVK.VMA;
 
 namespace Common.Droid.VKRenderer
 {

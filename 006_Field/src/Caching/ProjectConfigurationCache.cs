@@ -3,6 +3,7 @@ using Common.Enums;
 using Common.Models;
 using Common.Utilities;
 using RalsaRo.Logging;
+using Field.Models;
 using Field.Service;
 using Field.Services;
 using Field.Utilities;

@@ -6,6 +6,7 @@ using Common.Utilities;
 using Common.ViewModels;
 using NordeBexLib.Domain;
 using Field.Definitions;
+using Field.Caching.Synchronization;
 using Field.Service;
 using Field.Utilities;
 using static Common.Utilities.L;

@@ -95,7 +95,7 @@ namespace Field.Utilities
             };
         }
 
-        public static APP_PostCaptureLocationPoint From(APP_CaptureCompactItem compactItem)
+        public static APP_PostCaptureLocationPoint From(this APP_CaptureCompactItem compactItem)
         {
             return new APP_PostCaptureLocationPoint
             {
@@ -378,7 +378,7 @@ namespace Field.Utilities
             return UnsupportedAutoCameraConnectionManufacturerList.Contains(deviceManufacturer);
         }
 
-        public static bool ShouldProcessVideo(int videoFps)
+        public static bool ShouldProcessVideo(this int videoFps)
         {
             // A localized recording fps of zero or less disables processing entirely; otherwise
             // only videos above 30 fps are processed.

@@ -74,7 +74,7 @@ namespace Field.Utilities
 		/// Looks up each distinct type once rather than once per item. Null gives false, empty
 		/// gives false.
 		/// </summary>
-		public static bool AnyChecklistCompactItemsWithWriteAccess(IEnumerable<ChecklistCompactItem> items)
+		public static bool AnyChecklistCompactItemsWithWriteAccess(this IEnumerable<ChecklistCompactItem> items)
 		{
 			if (items == null)
 			{
@@ -88,7 +88,7 @@ namespace Field.Utilities
 		/// Unlike the check above, a null sequence throws here, and the template is looked up once
 		/// per item.
 		/// </summary>
-		public static List<ChecklistCompactItem> GetItemsWithWriteAccess(IEnumerable<ChecklistCompactItem> items)
+		public static List<ChecklistCompactItem> GetItemsWithWriteAccess(this IEnumerable<ChecklistCompactItem> items)
 		{
 			return items.Where(item => HasWriteAccessToExistingChecklists(ProjectCache.Instance.ChecklistConfiguration.GetTemplate(item.TypeID))).ToList();
 		}
@@ -932,7 +932,7 @@ namespace Field.Utilities
 		/// Expects the exact enum names as produced by ToString on the status, not the localised
 		/// labels; anything else throws.
 		/// </summary>
-		public static ChecklistStatusEnum ToChecklistStatus(string type)
+		public static ChecklistStatusEnum ToChecklistStatus(this string type)
 		{
 			if (type == ChecklistStatusEnum.Completed.ToString()) return ChecklistStatusEnum.Completed;
 			if (type == ChecklistStatusEnum.Started.ToString()) return ChecklistStatusEnum.Started;

@@ -131,7 +131,7 @@ namespace Field.Utilities
         /// <summary>
         /// Not perfect, but used enough to be a helper method.
         /// </summary>
-        public static APP_PostLocation ToPostLocation(LocationCompactItem location)
+        public static APP_PostLocation ToPostLocation(this LocationCompactItem location)
         {
             if (location == null)
                 return null;

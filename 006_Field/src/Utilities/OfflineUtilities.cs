@@ -34,7 +34,7 @@ using Syncfusion.PdfViewer.Parser.Functions;
 
 namespace Field.Utilities
 {
-    class OfflineUtilities
+    static class OfflineUtilities
     {
         public static async Task DownloadDrawingAsync(BimDrawing drawing, HttpClient client = null)
         {
@@ -218,7 +218,7 @@ namespace Field.Utilities
             return (reports?.SelectMany(GetPhotos).ToList()) ?? new List<string>();
         }
 
-        public static List<string> GetThumbnails(IEnumerable<TaskOfflineItem> items)
+        public static List<string> GetThumbnails(this IEnumerable<TaskOfflineItem> items)
         {
             var photos = new List<string>();
             foreach (var item in items)
@@ -258,7 +258,7 @@ namespace Field.Utilities
             return photos;
         }
 
-        public static List<string> GetPhotos(List<Checklist> checklists)
+        public static List<string> GetPhotos(this List<Checklist> checklists)
         {
             return (checklists?.SelectMany(GetPhotos).ToList()) ?? new List<string>();
         }
@@ -287,7 +287,7 @@ namespace Field.Utilities
             return photos;
         }
 
-        public static List<string> GetFiles(List<ChecklistTemplate> templates)
+        public static List<string> GetFiles(this List<ChecklistTemplate> templates)
         {
             return (templates?.SelectMany(GetFiles).ToList()) ?? new List<string>();
         }
@@ -307,7 +307,7 @@ namespace Field.Utilities
             return (registrations?.SelectMany(GetPhotos).ToList()) ?? new List<string>();
         }
 
-        public static List<string> GetPhotos(APP_ControlPlanRegistration registration)
+        public static List<string> GetPhotos(this APP_ControlPlanRegistration registration)
         {
             var photos = new List<string>();
             if (registration == null)

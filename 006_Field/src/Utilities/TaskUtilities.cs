@@ -502,7 +502,7 @@ namespace Field.Utilities
         /// <summary>
         /// Flattens the property tree depth first. A null list gives an empty result.
         /// </summary>
-        public static IEnumerable<ViewPropertyDefinition> GetChildrenRecursively(List<ViewPropertyDefinition> properties)
+        public static IEnumerable<ViewPropertyDefinition> GetChildrenRecursively(this List<ViewPropertyDefinition> properties)
         {
             var allProperties = new List<ViewPropertyDefinition>();
             foreach (var child in properties ?? new List<ViewPropertyDefinition>())
@@ -1058,7 +1058,7 @@ namespace Field.Utilities
         /// Every result carries the attachment ID in its data, so edits can be matched back to the
         /// daily log entry.
         /// </summary>
-        public static IEnumerable<DocumentFile> ConvertDailyLogAttachmentsToDocumentFiles(List<APP_TaskReportEntryAttachment> dailyLogAttachments)
+        public static IEnumerable<DocumentFile> ConvertDailyLogAttachmentsToDocumentFiles(this List<APP_TaskReportEntryAttachment> dailyLogAttachments)
         {
             return dailyLogAttachments.Select(attachment =>
             {

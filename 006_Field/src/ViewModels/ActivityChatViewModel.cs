@@ -481,7 +481,7 @@ namespace Field.ViewModels
                 {
                     var chatListItem = new ChatListItem();
 
-                    if (activityComment.Type == APP_ActivityCommentTypeEnum.ActivityStatus)
+                    if (activityComment.Type == APP_ActivityCommentTypeEnum.Change)
                     {
                         chatListItem.IsStatusChange = true;
                         chatListItem.StatusText = activityComment.Content;

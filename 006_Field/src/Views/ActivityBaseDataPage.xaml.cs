@@ -55,7 +55,7 @@ namespace Field.Views
                         // navigation arrow, even though they are NavigateFormEntry items.
                         CellAccessory = AccessoryType.None,
                         Label = L.T("Condition(state)"),
-                        Value = baseData.Condition == ActivityBaseConditionTypeEnum.ActivateDeactivate ? 
+                        Value = baseData.Condition == ActivityConditionEnum.Draft ? 
                                 L.T("Deactivated") : L.T("Activated")
                     },
                     new NavigateFormEntry {

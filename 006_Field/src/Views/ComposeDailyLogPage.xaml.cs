@@ -708,7 +708,8 @@ namespace Field.Views
       switch (propertyDefinition.ValueType)
       {
         case PropertyTypeEnum.Text:
-        case PropertyTypeEnum.Number:
+        case PropertyTypeEnum.Integer:
+        case PropertyTypeEnum.Float:
         case PropertyTypeEnum.DateTime:
         case PropertyTypeEnum.Enum:
         case PropertyTypeEnum.ProjectCompany:

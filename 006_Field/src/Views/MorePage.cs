@@ -27,6 +27,11 @@ using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using TaskOutbox = Common.Caching.Synchronization.Outbox<Field.Caching.Synchronization.TaskAction>;
+using ChecklistOutbox = Common.Caching.Synchronization.Outbox<Field.Caching.Synchronization.ChecklistAction>;
+using ControlPlanRegistrationOutbox = Common.Caching.Synchronization.Outbox<Field.Caching.Synchronization.ControlPlanRegistrationAction>;
+using CaptureOutbox = Common.Caching.Synchronization.Outbox<Field.Caching.Synchronization.CaptureAction>;
+using CaptureVideoWalkOutbox = Common.Caching.Synchronization.Outbox<Field.Caching.Synchronization.CaptureSiteWalkAction>;
 
 namespace Field.Views
 {

@@ -1,7 +1,7 @@
 using System;
 using Vulkan;
 using Vulkan.Xlib;
-using XamVK.VMA;
+using static XamVK.VMA;
 using static Vulkan.VulkanNative;
 
 namespace Common.Droid.VKRenderer.DVkCore

@@ -5,6 +5,7 @@ namespace Field.Models.Checklist
     using Field.Utilities;
     using System.Collections.Generic;
     using System.Linq;
+    using static Common.Utilities.UrlUtilities;
 
     public class ChecklistTemplate : ChecklistTemplateBase
     {

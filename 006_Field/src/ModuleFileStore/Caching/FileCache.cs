@@ -14,6 +14,7 @@ using Field.Utilities;
 using Field.Utilities.ExtensionMethods;
 using Microsoft.AppCenter.Crashes;
 using SQLite;
+using static Common.Utilities.UrlUtilities;
 
 namespace Field.ModuleFileStore.Caching
 {

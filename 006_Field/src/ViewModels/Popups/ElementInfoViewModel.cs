@@ -20,7 +20,7 @@ using Xamarin.Forms;
 namespace Field.ViewModels.Popups
 {
   using Common.FieldHelpers;
-  using Field.Services;
+  using static Field.Services.WS;
 
   internal class ElementInfoViewModel : ViewModelBase
   {

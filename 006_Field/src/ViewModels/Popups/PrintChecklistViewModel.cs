@@ -176,15 +176,15 @@ namespace Field.ViewModels.Popups
                     // Reads ExtraLargeImages, the checklist image option, not
                     // ExtraLargeImagesTask; ExtraLargeImagesTask is not read in this class.
                     checklistExportChecklistTaskPrintTypeEnum = ExtraLargeImages
-                        ? ChecklistExportChecklistTaskPrintTypeEnum.SingleReportExtraLargeImages
+                        ? ChecklistExportChecklistTaskPrintTypeEnum.SingleReportLargeImages
                         : ChecklistExportChecklistTaskPrintTypeEnum.SingleReport;
                     break;
                 case PrintTaskTypes.WorkerReport:
                     // The simple option only matters for worker reports; otherwise the complete
                     // worker report is used.
                     checklistExportChecklistTaskPrintTypeEnum = IsWorkerReportSimple
-                        ? ChecklistExportChecklistTaskPrintTypeEnum.WorkerReportSimple
-                        : ChecklistExportChecklistTaskPrintTypeEnum.WorkerReportComplete;
+                        ? ChecklistExportChecklistTaskPrintTypeEnum.CorrespondanceReportSimple
+                        : ChecklistExportChecklistTaskPrintTypeEnum.CorrespondanceReport;
                     break;
                 case PrintTaskTypes.OverviewDrawing:
                     checklistExportChecklistTaskPrintTypeEnum = ChecklistExportChecklistTaskPrintTypeEnum.OverviewDrawing;

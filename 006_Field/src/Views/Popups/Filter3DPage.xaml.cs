@@ -305,7 +305,7 @@ namespace Field.Views.Popups
                         // With no property filters yet, the user goes straight to property search
                         // instead of an empty list.
                         ViewModel.SwitchView(ViewModel.PropertyFilters.Any()
-                            ? Filter3DViewModel.FilterViewMode.Properties
+                            ? Filter3DViewModel.FilterViewMode.Property
                             : Filter3DViewModel.FilterViewMode.PropertySearch);
 
                     }

@@ -9,6 +9,7 @@ using Field.ModuleFreeBIM.Views;
 using Field.Models;
 using Field.Service;
 using Field.Services;
+using static Field.Services.WS;
 using Field.Utilities;
 using System;
 using System.Linq;

@@ -71,11 +71,11 @@ namespace Field.Views.Popups
             // Only show drawing modes for which we have access (form without Forms enabled for project; photo without access)
             var project = UserCache.Instance.ProjectItemCache.CurrentProject;
             var isFormsEnabled = project?.FormsEnabled == true;
-            var hasImage360Access = CaptureUtilities.GetAccessLevel(CaptureTypeEnum.Image360) != CaptureAccessLevelEnum.NoAccess;
-            var hasPhotoAccess = CaptureUtilities.GetAccessLevel(CaptureTypeEnum.Photo) != CaptureAccessLevelEnum.NoAccess;
+            var hasImage360Access = CaptureUtilities.GetAccessLevel(CaptureTypeEnum.Image360) != APP_CaptureAccessLevelEnum.NoAccess;
+            var hasPhotoAccess = CaptureUtilities.GetAccessLevel(CaptureTypeEnum.Photo) != APP_CaptureAccessLevelEnum.NoAccess;
             var isTestPlanEnabled = project?.TestPlansEnabled == true;
             var isInspectionPlanEnabled = project?.InspectionPlansEnabled == true;
-            var hasSiteWalkAccess = CaptureUtilities.GetAccessLevel(CaptureTypeEnum.SiteWalk) != CaptureAccessLevelEnum.NoAccess;
+            var hasSiteWalkAccess = CaptureUtilities.GetAccessLevel(CaptureTypeEnum.SiteWalk) != APP_CaptureAccessLevelEnum.NoAccess;
             var options = RegistrationUtilities.GetSegmentedControlOptions(shortNames: true, isFormsEnabled, hasImage360Access, hasPhotoAccess, isTestPlanEnabled, isInspectionPlanEnabled, hasSiteWalkAccess);
             // With one option or none there is nothing to choose between, so the selector row is
             // collapsed to zero height and hidden instead of showing a single button.

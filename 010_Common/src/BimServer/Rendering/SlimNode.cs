@@ -72,7 +72,25 @@ namespace BimServer.Rendering
         /// <summary>
         /// GPU buffers of the node, owned by the platform renderer.
         /// </summary>
-        public object GPUBuffers { get; set; }
+        public ISlimNodeGPU GPUBuffers { get; set; }
+
+        /// <summary>
+        /// Distance from the eye to the nearest point of the node's box, as of the last
+        /// UpdateMinCameraDist; nodes are drawn nearest first.
+        /// </summary>
+        public double MinCameraDist { get; private set; }
+
+        public void UpdateMinCameraDist(Float3 eye)
+        {
+            if (WorldBoundingBox == null)
+            {
+                MinCameraDist = double.MaxValue;
+                return;
+            }
+            var e = new Double3(eye.X, eye.Y, eye.Z);
+            var nearest = Double3.Max(WorldBoundingBox.Min, Double3.Min(WorldBoundingBox.Max, e));
+            MinCameraDist = (nearest - e).Length();
+        }
 
         public SlimNodeGeometryMode GetGeometryMode() => GeometryMode;
 
@@ -95,7 +113,7 @@ namespace BimServer.Rendering
         /// </summary>
         public void ReleaseMemory()
         {
-            (GPUBuffers as IDisposable)?.Dispose();
+            GPUBuffers?.Dispose();
             GPUBuffers = null;
             if (_memoryCounted)
             {

@@ -7,7 +7,7 @@ namespace Common.DependencyServices
     /// level and device pixels per layout unit, and which swapchain image and frame slot the
     /// frame is recorded for.
     /// </summary>
-    public struct Drawing2DInfo
+    public class Drawing2DInfo
     {
         public AABS MapSpaceBBox { get; set; }
         public double ZoomLevel { get; set; }

@@ -10,6 +10,7 @@ namespace Common.DependencyServices
     public interface IOpenGlRenderer
     {
         void RequestRefresh();
+        void RunInContext(System.Action action);
         double PhysicalPixelScale();
         void SetStencilHandler(List<PolygonOverlayElement> zonePolygons);
         Texture BackbufferToTexture();

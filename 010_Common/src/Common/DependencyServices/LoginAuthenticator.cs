@@ -5,16 +5,21 @@ namespace Common.DependencyServices
     public static class LoginAuthenticator
     {
         /// <summary>
-        /// The URI scheme the app registers for login callbacks.
+        /// The URI scheme the app registers for login callbacks; when not set, any app scheme
+        /// (not http or https) is taken.
         /// </summary>
         public static string CallbackScheme { get; set; }
 
         /// <summary>
-        /// A callback is valid when it comes back on the app's own scheme.
+        /// A callback is valid when it comes back on the app's own scheme, not as a web page.
         /// </summary>
         public static bool IsValidCallbackUrl(Uri uri)
         {
-            return uri != null && !string.IsNullOrEmpty(CallbackScheme) && string.Equals(uri.Scheme, CallbackScheme, StringComparison.OrdinalIgnoreCase);
+            if (uri == null || !uri.IsAbsoluteUri)
+                return false;
+            if (!string.IsNullOrEmpty(CallbackScheme))
+                return string.Equals(uri.Scheme, CallbackScheme, StringComparison.OrdinalIgnoreCase);
+            return uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps;
         }
     }
 }

@@ -97,7 +97,15 @@ namespace Common.Views
 			if (result == null)
 			{
 				_showingError = true;
-				await DisplayAlert(L.T("Unknown QR code"), L.T("The QR code could not be read by the app."), L.T("OK"));
+				try
+				{
+					await DisplayAlert(L.T("Unknown QR code"), L.T("The QR code could not be read by the app."), L.T("OK"));
+				}
+				catch (Exception e)
+				{
+					// Nothing awaits this handler, so a failing alert must not end the app.
+					CrashReporting.ReportError(e);
+				}
 				_showingError = false;
 				return;
 			}

@@ -1,0 +1,13 @@
+// Stands in for the enum Vulkan.VkCommandBufferResetFlags of XamVK (the Xamarin build of the Vulkan binding the renderer uses). This machine has no
+// Vulkan driver: the types carry values only, and every call answers as a device without Vulkan would.
+using System;
+
+namespace Vulkan
+{
+	[Flags]
+	public enum VkCommandBufferResetFlags
+	{
+		None = 0,
+		ReleaseResources = 0x1,
+	}
+}

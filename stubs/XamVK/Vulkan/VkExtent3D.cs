@@ -1,0 +1,13 @@
+// Stands in for the struct Vulkan.VkExtent3D of XamVK (the Xamarin build of the Vulkan binding the renderer uses). This machine has no
+// Vulkan driver: the types carry values only, and every call answers as a device without Vulkan would.
+using System;
+
+namespace Vulkan
+{
+	public partial struct VkExtent3D
+	{
+		public uint width;
+		public uint height;
+		public uint depth;
+	}
+}

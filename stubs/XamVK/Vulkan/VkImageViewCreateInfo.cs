@@ -1,0 +1,18 @@
+// Stands in for the struct Vulkan.VkImageViewCreateInfo of XamVK (the Xamarin build of the Vulkan binding the renderer uses). This machine has no
+// Vulkan driver: the types carry values only, and every call answers as a device without Vulkan would.
+using System;
+
+namespace Vulkan
+{
+	public unsafe partial struct VkImageViewCreateInfo
+	{
+		public VkStructureType sType;
+		public void* pNext;
+		public uint flags;
+		public VkImage image;
+		public VkImageViewType viewType;
+		public VkFormat format;
+		public VkComponentMapping components;
+		public VkImageSubresourceRange subresourceRange;
+	}
+}

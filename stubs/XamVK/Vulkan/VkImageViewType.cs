@@ -1,0 +1,14 @@
+// Stands in for the enum Vulkan.VkImageViewType of XamVK (the Xamarin build of the Vulkan binding the renderer uses). This machine has no
+// Vulkan driver: the types carry values only, and every call answers as a device without Vulkan would.
+using System;
+
+namespace Vulkan
+{
+	public enum VkImageViewType
+	{
+		Image1D = 0,
+		Image2D = 1,
+		Image3D = 2,
+		ImageCube = 3,
+	}
+}

@@ -1,0 +1,14 @@
+// Stands in for the struct Vulkan.VkQueueFamilyProperties of XamVK (the Xamarin build of the Vulkan binding the renderer uses). This machine has no
+// Vulkan driver: the types carry values only, and every call answers as a device without Vulkan would.
+using System;
+
+namespace Vulkan
+{
+	public partial struct VkQueueFamilyProperties
+	{
+		public VkQueueFlags queueFlags;
+		public uint queueCount;
+		public uint timestampValidBits;
+		public VkExtent3D minImageTransferGranularity;
+	}
+}

@@ -1,0 +1,15 @@
+// Stands in for the struct Vulkan.VkSubresourceLayout of XamVK (the Xamarin build of the Vulkan binding the renderer uses). This machine has no
+// Vulkan driver: the types carry values only, and every call answers as a device without Vulkan would.
+using System;
+
+namespace Vulkan
+{
+	public partial struct VkSubresourceLayout
+	{
+		public ulong offset;
+		public ulong size;
+		public ulong rowPitch;
+		public ulong arrayPitch;
+		public ulong depthPitch;
+	}
+}

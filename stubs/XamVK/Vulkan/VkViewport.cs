@@ -1,0 +1,16 @@
+// Stands in for the struct Vulkan.VkViewport of XamVK (the Xamarin build of the Vulkan binding the renderer uses). This machine has no
+// Vulkan driver: the types carry values only, and every call answers as a device without Vulkan would.
+using System;
+
+namespace Vulkan
+{
+	public partial struct VkViewport
+	{
+		public float x;
+		public float y;
+		public float width;
+		public float height;
+		public float minDepth;
+		public float maxDepth;
+	}
+}
