@@ -124,7 +124,7 @@ namespace Common.Droid.VKRenderer
             };
 
             DVkHelpers.AssertSuccess(
-                VulkanNative.vkAllocateCommandBuffers(_dVkInstance.Device, ref allocInfo, ref commandBuffers[0]),
+                VulkanNative.vkAllocateCommandBuffers(_dVkInstance.Device, ref allocInfo, out commandBuffers[0]),
                 "Failed to allocate command buffers!");
             foreach (var commandBuffer in commandBuffers)
             {

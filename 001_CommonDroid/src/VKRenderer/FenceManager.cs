@@ -35,7 +35,7 @@ namespace Common.Droid.VKRenderer
             };
 
             VkFence fence = default;
-            DVkHelpers.AssertSuccess(VulkanNative.vkCreateFence(_dVkInstance.Device, &createInfo, IntPtr.Zero, ref fence), "Failed to create semaphore!");
+            DVkHelpers.AssertSuccess(VulkanNative.vkCreateFence(_dVkInstance.Device, &createInfo, IntPtr.Zero, out fence), "Failed to create semaphore!");
             
             _fences[index] = new DVkFence(_dVkInstance, new VkFence[]{ fence });
         }

@@ -62,6 +62,19 @@ namespace Vulkan
 			_items[_count++] = item;
 		}
 
+		public void RemoveAt(uint index)
+		{
+			if (index >= _count)
+				throw new ArgumentOutOfRangeException(nameof(index));
+			for (uint i = index; i + 1 < _count; i++)
+			{
+				_items[i] = _items[i + 1];
+			}
+			_count--;
+		}
+
+		public void RemoveAt(int index) => RemoveAt((uint)index);
+
 		public void Clear() => _count = 0;
 
 		public T[] ToArray() => new ReadOnlySpan<T>(_items, (int)_count).ToArray();

@@ -9,6 +9,6 @@ namespace Vulkan
 		public VkStructureType sType;
 		public void* pNext;
 		public VkCommandBufferUsageFlags flags;
-		public IntPtr pInheritanceInfo;
+		public void* pInheritanceInfo;
 	}
 }

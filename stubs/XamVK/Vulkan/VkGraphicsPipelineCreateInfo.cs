@@ -14,11 +14,11 @@ namespace Vulkan
 		public VkPipelineVertexInputStateCreateInfo* pVertexInputState;
 		public VkPipelineInputAssemblyStateCreateInfo* pInputAssemblyState;
 		public IntPtr pTessellationState;
-		public VkPipelineViewportStateCreateInfo* pViewportState;
-		public VkPipelineRasterizationStateCreateInfo* pRasterizationState;
-		public VkPipelineMultisampleStateCreateInfo* pMultisampleState;
-		public VkPipelineDepthStencilStateCreateInfo* pDepthStencilState;
-		public VkPipelineColorBlendStateCreateInfo* pColorBlendState;
+		public void* pViewportState;
+		public void* pRasterizationState;
+		public void* pMultisampleState;
+		public void* pDepthStencilState;
+		public void* pColorBlendState;
 		public VkPipelineDynamicStateCreateInfo* pDynamicState;
 		public VkPipelineLayout layout;
 		public VkRenderPass renderPass;

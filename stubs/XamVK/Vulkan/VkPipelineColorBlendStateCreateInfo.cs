@@ -12,7 +12,7 @@ namespace Vulkan
 		public VkBool32 logicOpEnable;
 		public VkLogicOp logicOp;
 		public uint attachmentCount;
-		public VkPipelineColorBlendAttachmentState* pAttachments;
+		public void* pAttachments;
 		public float blendConstants_0;
 		public float blendConstants_1;
 		public float blendConstants_2;

@@ -10,8 +10,8 @@ namespace Vulkan
 		public void* pNext;
 		public uint flags;
 		public uint viewportCount;
-		public VkViewport* pViewports;
+		public void* pViewports;
 		public uint scissorCount;
-		public VkRect2D* pScissors;
+		public void* pScissors;
 	}
 }

@@ -14,5 +14,9 @@ namespace Vulkan
 		Rotate270KHR = 0x8,
 		HorizontalMirrorKHR = 0x10,
 		InheritKHR = 0x100,
+		Identity = IdentityKHR,
+		Rotate90 = Rotate90KHR,
+		Rotate180 = Rotate180KHR,
+		Rotate270 = Rotate270KHR,
 	}
 }

@@ -14,6 +14,8 @@ namespace Vulkan
 	{
 		private const VkResult s_noDevice = VkResult.ErrorInitializationFailed;
 
+		public const uint SUBPASS_EXTERNAL = ~0u;
+
 		public static VkResult vkAcquireNextImageKHR(VkDevice device, VkSwapchainKHR swapchain, ulong timeout, VkSemaphore semaphore, VkFence fence, out uint pImageIndex)
 		{
 			pImageIndex = default;

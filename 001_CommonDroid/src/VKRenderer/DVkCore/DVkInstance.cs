@@ -87,7 +87,7 @@ namespace Common.Droid.VKRenderer.DVkCore
 
             VkFormatProperties swapChainFormatProps = default;
             VulkanNative.vkGetPhysicalDeviceFormatProperties(PhysicalDevice, Swapchain.SwapChainImageFormat,
-                ref swapChainFormatProps);
+                out swapChainFormatProps);
             // HasBlitSupport starts true and only these checks clear it.
             if ((swapChainFormatProps.optimalTilingFeatures & VkFormatFeatureFlags.BlitSrc) == 0)
             {
@@ -97,7 +97,7 @@ namespace Common.Droid.VKRenderer.DVkCore
 
             VkFormatProperties linearFormatProps = default;
             VulkanNative.vkGetPhysicalDeviceFormatProperties(PhysicalDevice, VkFormat.R8g8b8a8Unorm,
-                ref linearFormatProps);
+                out linearFormatProps);
             if ((linearFormatProps.optimalTilingFeatures & VkFormatFeatureFlags.BlitDst) == 0)
             {
                 System.Console.WriteLine("Device does not support blitting to linear tiled images!");
@@ -265,7 +265,7 @@ namespace Common.Droid.VKRenderer.DVkCore
                 throw new Exception("A device must be selected before retrieving its properties!");
 
             VkPhysicalDeviceProperties physicalDeviceProperties = default;
-            VulkanNative.vkGetPhysicalDeviceProperties(PhysicalDevice, ref physicalDeviceProperties);
+            VulkanNative.vkGetPhysicalDeviceProperties(PhysicalDevice, out physicalDeviceProperties);
 
             DeviceProperties = physicalDeviceProperties;
         }
