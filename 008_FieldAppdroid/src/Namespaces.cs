@@ -50,3 +50,47 @@ namespace Vulkan.Xlib
 namespace XamVK.Binding
 {
 }
+
+namespace BimServer.Rendering.Base
+{
+}
+
+namespace OpenTK.Graphics
+{
+}
+
+namespace Common.Droid.VKRenderer.DVkCore.PipelineObjects
+{
+}
+
+namespace SharpFormsMintComponents
+{
+}
+
+namespace Common.Droid.Activities
+{
+}
+
+namespace Common.Droid.Fragments
+{
+}
+
+namespace Common.Droid.Helpers
+{
+}
+
+namespace Common.Droid.Controls.ArGallery
+{
+}
+
+namespace Common.Presentation
+{
+}
+
+namespace Common.States
+{
+}
+
+namespace Common.Utilities.Extensions
+{
+}

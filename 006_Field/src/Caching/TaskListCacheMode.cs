@@ -5,7 +5,6 @@ using Common.Utilities;
 using Common.Helpers;
 using Field.Models;
 using Common.Strings;
-using static Field.ModuleFileStore.Caching.FileCache.DownloadRequestQueueItem;
 using Common.Models;
 using Field.Services;
 

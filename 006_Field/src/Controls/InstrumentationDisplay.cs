@@ -8,7 +8,6 @@ using BimServer.Shared.Service;
 using Common.Utilities;
 using Common;
 using Common.Resources.Translator;
-using static Field.ModuleFileStore.Utilities.DownloadQueueItem;
 using Common.Services;
 using Common.Services.Auth;
 

@@ -19,6 +19,7 @@ using Field.Utilities;
 using Field.Utilities.ExtensionMethods;
 using Xamarin.Forms;
 using BimSelectionBase = Common.Models.BimSelectionBase;
+using KeyValue = BimServer.Shared.Lucene.ViewElementUI.KeyValue;
 
 namespace Field.Models
 {
@@ -279,6 +280,15 @@ namespace Field.Models
 			{
 				base.Level = this.BuildingData?.Levels?.FirstOrDefault();
 			}
+		}
+
+		/// <summary>
+		/// Reloads the building, drawing and level from the cache by the IDs the selection holds,
+		/// so a drawing that changed or went away shows after a refresh.
+		/// </summary>
+		public void Update()
+		{
+			this.Update(base.BuildingBaseID > 0 ? base.BuildingBaseID : (int?)null, base.DrawingExternalID, base.LevelExternalID);
 		}
 
 		public void Update(APP_DrawingLink link)

@@ -9,6 +9,7 @@ using Common.Utilities;
 using RalsaRo.Xml;
 using Field.Service;
 using Field.Services;
+using ViewElementFilter = BIMProxy.ViewElementFilter;
 
 namespace Field.Models
 {

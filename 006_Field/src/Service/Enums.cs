@@ -79,6 +79,8 @@ namespace Field.Service
         DistributionList,
         VersionSet,
         SharedFiles,
+        Incoming,
+        BIM,
     }
 
     [System.Reflection.Obfuscation(Feature = "renaming", Exclude = true, ApplyToMembers = true)]
@@ -89,6 +91,7 @@ namespace Field.Service
         AwaitingApproval,
         ApprovedFollowup,
         All,
+        UnifiedInboxAttachedFilter,
     }
 
     [System.Reflection.Obfuscation(Feature = "renaming", Exclude = true, ApplyToMembers = true)]

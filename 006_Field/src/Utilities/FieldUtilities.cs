@@ -76,7 +76,7 @@ namespace Field.Utilities
         /// empty list otherwise means "None". When all is null a list that is not null is needed,
         /// or Any() throws.
         /// </summary>
-        public static string GetListLabel<T>(List<T> list, Func<T, string> label, bool? all = null)
+        public static string GetListLabel<T>(this List<T> list, Func<T, string> label, bool? all = null)
         {
             if (all == null && list == null || (all != null && all.Value))
                 return L.T("All");
@@ -211,7 +211,7 @@ namespace Field.Utilities
             if (HasBoxEnabled && !isCurrentPagePhotoAnnotationPage)
                 actions.Add(actionBox);
 
-            if (CaptureUtilities.GetAccessLevel(CaptureTypeEnum.Photo) != AccessLevelEnum.NoAccess) //Photos cannot be added when user has read only access
+            if (CaptureUtilities.GetAccessLevel(CaptureTypeEnum.Photo) != APP_CaptureAccessLevelEnum.NoAccess) //Photos cannot be added when user has read only access
                 actions.Add(actionPhotoAlbum);
 
             return actions;

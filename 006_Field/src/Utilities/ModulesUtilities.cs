@@ -32,7 +32,7 @@ namespace Field.Utilities
             return null; // no drawing page found
         }
 
-        public static string TabName(this ModulesTabbedPage.FieldTab fieldTab, bool withEndpoint = true)
+        public static string TabName(this ModulesTabbedPage.FieldTab fieldTab, bool useDefaultTitle = true)
         {
             // Tabs without a case, such as Activities, keep this name.
             string name = "Unnamed";
@@ -72,7 +72,7 @@ namespace Field.Utilities
 
             // Appends the endpoint in brackets when one is set, for example "Tasks (test)" for
             // endpoint "test".
-            if (withEndpoint)
+            if (useDefaultTitle)
             {
                 name = GetNameWithEndPoint(name);
             }

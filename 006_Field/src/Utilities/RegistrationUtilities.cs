@@ -200,7 +200,7 @@ namespace Field.Utilities
             return RegistrationModes.FirstOrDefault(e => e?.Mode == mode)?.Label;
         }
 
-        public static RegistrationMode ToRegistrationType(string type)
+        public static RegistrationMode ToRegistrationType(this string type)
         {
             // Matches on the enum name, which is the value used by the segmented control options
             // above. Unknown or null text gives None.

@@ -61,6 +61,9 @@ namespace Field.ViewModels
         public bool IsRecordingChanged;
         public bool IsLocationChanged;
         public RecordingResult RecordingResult;
+        public double ProcessingFileProgress;
+        public string RecordingFileName;
+        public string RecordingThumbnailPath;
 
         public MiraTro.Shared.SiteWalkMetadata Metadata = new MiraTro.Shared.SiteWalkMetadata();
         public Action Action;
@@ -688,6 +691,19 @@ namespace Field.ViewModels
             var camera = await oscClient.TryGetCamera();
             LoadingPopup.Hide();
             return camera;
+        }
+
+        /// <summary>
+        /// The camera is found over Bluetooth LE, which needs the location permission; it is asked
+        /// for when missing, and a refusal is explained with a way to the settings.
+        /// </summary>
+        public async void CheckLocationBluetooth()
+        {
+            if (await PermissionUtil.HasLocationAccess())
+                return;
+
+            if (!await PermissionUtil.RequestPermission(Permission.Location))
+                PermissionUtil.ShowPermissionDeniedAlert(Permission.Location);
         }
 
         public async Task<bool> HasRequiredPermissionForAutoConnecting()

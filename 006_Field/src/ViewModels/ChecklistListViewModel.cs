@@ -152,7 +152,7 @@ namespace Field.ViewModels {
             Filter = new ChecklistFilter {
                 IgnoreIdentifiers = true,
                 Building = zoneOnMap ? FilterBuildingItem.Map : FilterBuildingItem.From(building),
-                Zones = zoneName != null ? new[] { zoneName } : null,
+                Zones = zoneName != null ? new List<string> { zoneName } : null,
                 RoomExternalID = roomExternalID,
                 ElementUniqueID = elementUniqueID,
                 ZoneSelectionType = zoneName != null ? FilterSelectionType.ShowSelectedItems : FilterSelectionType.ShowAll,
@@ -404,7 +404,7 @@ namespace Field.ViewModels {
             TypeID = action.TypeID;
             WorkPackageID = action.WorkPackageID;
             WorkFlowID = action.WorkFlowID;
-            ControlPlanItemIDs = new int[] { action.ControlPlanItemID };
+            ControlPlanItemIDs = new List<int> { action.ControlPlanItemID };
             ID = action.ObjectID;
             Guid = action.ObjectGuid;
             // A planned ID takes precedence over the closed flag when picking the status.

@@ -1,5 +1,6 @@
 namespace Field.ViewModels
 {
+	using Common.Caching;
 	using Common.Caching.Synchronization;
 	using Common.Controls;
 	using Common.DependencyServices;

@@ -210,7 +210,7 @@ namespace Field.ViewModels
             };
         }
 
-        private void Bim_StatusChanged(object sender, EventArgs e)
+        private void Bim_StatusChanged(object sender, bool failed)
         {
             UpdateBusy();
         }

@@ -40,7 +40,7 @@ namespace Field.ViewModels
                 {
                     // The selected icon shows when either the filter reports active filtering or
                     // the folder filters were changed.
-                    if(!(Filter?.IsFiltering(true) ?? false) && !IsFilteringByFolder)
+                    if(!(TaskFilter?.IsFiltering(true) ?? false) && !IsFilteringByFolder)
                         return "Filter.png";
                     return "FilterSelected.png";
                 }

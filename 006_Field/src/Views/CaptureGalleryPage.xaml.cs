@@ -122,7 +122,7 @@ namespace Field.Views
             }   
         }
         
-        private void ToolbarTitleClicked(VisualElement sender)
+        private void ToolbarTitleClicked(Xamarin.Forms.VisualElement sender)
         {
             var popup = new SelectRegistrationTypePage(null, null, ViewModel.CaptureType.ToRegistrationType(), ViewModel.Location,
                 RegistrationSentCallback)

@@ -590,7 +590,7 @@ namespace Field.Views
 			if (result.Client != null)
 			{
 				ViewModel.RecordingResult.Client = result.Client;
-				ViewModel.OscInfo = result.OscInfo;
+				ViewModel.DeviceInfo = result.OscInfo;
 			}
 
 			if (result.IsSuccessful)

@@ -76,7 +76,7 @@ namespace Field.Views
                 if(!altProcessing)
                 {
                     //draft is waiting
-                    page = new ComposeTaskPage(((Serializable<APP_PostTask>)altAction).Data, alteredTask: true, cacheAction: altAction);
+                    page = new ComposeTaskPage(((SyncAction<APP_PostTask>)altAction).Data, associatedAction: altAction);
                 }
             }
             else

@@ -194,7 +194,7 @@ namespace Field.Views
         {
             // Unsubscribe from events to avoid memory leaks
             ViewModel.DrawingSelectionClicked -= ViewModel_DrawingSelectionClicked;
-            ViewModel.DrawingTypeClicked -= ViewModel_DrawingSwitchTypeClicked;
+            ViewModel.DrawingTypeClicked -= ViewModel_BimSelectionApplied;
             ViewModel.LocationClicked -= ViewModel_LocationClicked;
             ViewModel.RegistrationsChanged -= ViewModelRegistrationsChanged;
             ViewModel.Opening3D -= ViewModel_Opening3D;

@@ -153,7 +153,7 @@ namespace Field.Views
         /// Presents whether to create a new checklist or edit an existing linked checklist.
         /// </summary>
         /// <param name="page"></param>
-        async Task<Page> ShowCreateChecklistActionSheet(Page page)
+        async Task<Page> CheckForLinkedChecklistPage(Page page)
         {
             var (linkedElementType, linkedElementID, checklistID, title, selectMessage) = ViewModel.GetLinkedChecklistsDetails();
 

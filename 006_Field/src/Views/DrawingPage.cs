@@ -186,7 +186,7 @@ namespace Field.Views
 
 			// 2D Events
 			ViewModel.DrawingSelectionClicked += ViewModel_DrawingSelectionClicked;
-			ViewModel.DrawingTypeClicked += ViewModel_DrawingSwitchTypeClicked;
+			ViewModel.DrawingTypeClicked += ViewModel_BimSelectionApplied;
 			ViewModel.LocationClicked += ViewModel_LocationClicked;
 			ViewModel.RegistrationsChanged += ViewModelRegistrationsChanged;
 
@@ -347,6 +347,11 @@ namespace Field.Views
 			}
 		}
 
+#if DRAWINGPAGE_DRAWING_TYPE_SHEET
+		// A drawing/map switch of another version of this page: it calls project assignments, a
+		// view-mode setting and a settable ShowingMap no file holds. The drawing-type button goes
+		// to ViewModel_BimSelectionApplied (DrawingPage.7), which switches through the view model's
+		// previous drawing and map selections.
 		private async void ViewModel_DrawingSwitchTypeClicked(object sender, EventArgs e)
 		{
 			var isShowingMap = ViewModel.ShowingMap;
@@ -497,6 +502,7 @@ namespace Field.Views
 				}
 			}
 		}
+#endif
 
 		private async void GotDrawingSelection(BimSelection selection)
 		{
@@ -666,7 +672,7 @@ namespace Field.Views
 		{
 			// Passing null clears the selected GIS groups, and the flag tells the tile view to
 			// redraw them.
-			ViewModel.Selection?.Update(null);
+			ViewModel.Selection?.Update((List<GisGroupData>)null);
 			if (TileView != null)
 			{
 				TileView.SelectedGisGroupsUpdated = true;

@@ -28,15 +28,12 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static Common.Resources.ResourceManager;
-using Type = Common.Resources.ResourceManager.Type;
-using Clipboard = Xamarin.Forms.Clipboard;
 using Color = Xamarin.Forms.Color;
 using Point = Xamarin.Forms.Point;
 using RectangleF = RalsaRo.Geometry2D.RectangleF;
 using Double2 = RalsaRo.Geometry2D.Double2;
 using Double3 = RalsaRo.Geometry3D.Double3;
 using LocationLinkTypeEnum = Field.Service.LocationLinkTypeEnum;
-using DrawingFile = Field.ViewModels.DrawingViewModel.DrawingFile;
 using Common.Services.Navigation;
 using Field.Service;
 using Type = Common.Resources.ResourceManager.Type;
@@ -89,7 +86,7 @@ namespace Field.Views
         /// Cutting and measuring are turned off before the provider changes, since cutting lines
         /// and measurements belong to the previous drawing.
         /// </summary>
-        private async void ViewModel_ProviderChanged(object sender, TileProvider.TileProviderBase provider)
+        private async void ViewModel_ProviderChanged(object sender, TileEngine.TileProvider.TileProviderBase provider)
         {
             ViewModel.IsCutting = false;
             ViewModel.IsMeasuring = false;
@@ -121,6 +118,9 @@ namespace Field.Views
             return null;
         }
 
+#if DRAWINGPAGE_TILEVIEW_TAPPED
+        // A tap handler of another version of this page: it calls a filter bar, cutting lines and
+        // page types no file holds. The tile view's taps go to TileView_Tap (DrawingPage.7).
         private async void TileView_Tapped(object sender, MR.Gestures.TapEventArgs e)
         {
             // Taps are ignored while loading, while a popup is open, or while cutting without a
@@ -283,12 +283,13 @@ namespace Field.Views
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Sets the tile view
         /// </summary>
         /// <param name="provider"></param>
-        private void SetProvider(TileProvider.TileProviderBase provider)
+        private void SetProvider(TileEngine.TileProvider.TileProviderBase provider)
         {
             if (TileView == null)
             {
@@ -312,7 +313,7 @@ namespace Field.Views
                     TileView.SetBinding(DrawingTileMapView.GisLayersProperty, "GisLayers");
                     TileView.SetBinding(DrawingTileMapView.EnableInstrumentationProperty, "ShowInstrumentation");
 
-                    TileView.Tapped += TileView_Tapped;
+                    TileView.Tapped += TileView_Tap;
                     TileView.OtherThanTappedDetected += TileView_OtherGestureDetected;
                     TileView.ScreenshotTaken += TileView_ScreenshotTaken;
                     TileView.SizeChanged += TileView_SizeChanged;
@@ -513,7 +514,7 @@ namespace Field.Views
             // In free mode the view is redrawn so the newly marked element shows at once.
             if (CubeView?.FreeMode ?? false) CubeView?.RequestRefresh(true);
             Device.BeginInvokeOnMainThread(() => {
-                ViewModel.RegistrationManager.BimElementClicked(ElementFilter.Lookup(element), TileView.ViewportMin, TileView.ViewportSize);
+                OpenFolders(element);
             });
         }
 

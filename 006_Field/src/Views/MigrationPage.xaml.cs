@@ -5,7 +5,7 @@ using Xamarin.Forms;
 using Common.Controls;
 using Xamarin.Forms.Xaml;
 using System.Threading;
-using NordeBex.ClientLib;
+using NordeBex.ClientLib.UserService;
 using System.Threading.Tasks;
 
 using Common.Models;
@@ -63,9 +63,9 @@ namespace Field.Views
                     // access token, and stored actions are re-stamped with it.
                     if (auth.StartsWith(UserData.Email))
                     {
-                        var userSession = Login.UserSessionGet(new UserService.UserIdentity()
+                        var userSession = Login.UserSessionGet(new UserIdentity()
                         {
-                            ValueType = UserService.UserIdentityTypeEnum.Email,
+                            ValueType = UserIdentityTypeEnum.LegacyAuth,
                             Value = auth
                         });
                         auth = userSession.AccessToken;

@@ -636,7 +636,7 @@ namespace Field.Views
             {
                 // A one hour timeout allows large files such as the outbox zip to finish
                 // uploading.
-                var service = Field.Services.WS.GetFieldService(timeout: 3600);
+                var service = Field.Services.WS.GetFieldService(timeOutSeconds: 3600);
 
                 // All files upload in parallel on pool threads, so failed may be set from several
                 // threads at once; it only ever goes from false to true. Alerts are marshalled

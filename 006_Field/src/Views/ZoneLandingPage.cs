@@ -55,7 +55,7 @@ namespace Field.Views
 
             try
             {
-                EPDM<APP_LandingData> remoteData = await WS.Field.GetZoneLandingDataAsync(zoneName);
+                ResponseAPP_LandingData remoteData = await WS.Field.GetZoneLandingDataAsync(zoneName);
 
                 APP_LandingData landingData = remoteData.Value;
                 // A null Value keeps whatever landing data is already shown.

@@ -179,6 +179,12 @@ namespace Vulkan
 			return s_noDevice;
 		}
 
+		public static VkResult vkCreateFramebuffer(VkDevice device, VkFramebufferCreateInfo* pCreateInfo, VkAllocationCallbacks* pAllocator, out VkFramebuffer pFramebuffer)
+		{
+			pFramebuffer = default;
+			return s_noDevice;
+		}
+
 		public static VkResult vkCreateFramebuffer(VkDevice device, ref VkFramebufferCreateInfo pCreateInfo, VkAllocationCallbacks* pAllocator, ref VkFramebuffer pFramebuffer)
 		{
 			pFramebuffer = default;
@@ -228,6 +234,12 @@ namespace Vulkan
 		}
 
 		public static VkResult vkCreateRenderPass(VkDevice device, VkRenderPassCreateInfo* pCreateInfo, IntPtr pAllocator, ref VkRenderPass pRenderPass)
+		{
+			pRenderPass = default;
+			return s_noDevice;
+		}
+
+		public static VkResult vkCreateRenderPass(VkDevice device, VkRenderPassCreateInfo* pCreateInfo, VkAllocationCallbacks* pAllocator, out VkRenderPass pRenderPass)
 		{
 			pRenderPass = default;
 			return s_noDevice;

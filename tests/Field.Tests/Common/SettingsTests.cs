@@ -12,7 +12,11 @@ namespace Field.Tests.CommonLibrary
 		[Fact]
 		public void UserDataSurvivesAReloadAndLogOutKeepsTheInstallationID()
 		{
-			TestAppSettings.Install();
+			var store = TestAppSettings.Install();
+			var saved = new System.Collections.Generic.Dictionary<string, object>(store.Values);
+			var (email, auth, endPoint, projectID, soldUnitID) = (UserData.Email, UserData.Auth, UserData.EndPoint, UserData.ProjectID, UserData.SoldUnitID);
+			try
+			{
 			UserData.LoadSettings();
 			var guid = UserData.Guid;
 			UserData.Email = "site@example.com";
@@ -42,6 +46,14 @@ namespace Field.Tests.CommonLibrary
 			Assert.False(UserData.IsLoggedIn);
 			Assert.Equal(0, UserData.ProjectID);
 			Assert.Equal(guid, UserData.Guid);
+			}
+			finally
+			{
+				store.Values.Clear();
+				foreach (var value in saved)
+					store.Values[value.Key] = value.Value;
+				(UserData.Email, UserData.Auth, UserData.EndPoint, UserData.ProjectID, UserData.SoldUnitID) = (email, auth, endPoint, projectID, soldUnitID);
+			}
 		}
 
 		class CameraSettings : SettingsBase

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
 using RalsaRo.Geometry2D;
+using TileEngine.Core;
 using TileEngine.TileProvider;
 using Xunit;
 

@@ -64,7 +64,7 @@ namespace Field.Caching.Synchronization
 			var service = GetFieldService(180);
 			// Data.Items is replaced by the posted objects from the local binary items, keyed to
 			// their file paths for reading the bytes.
-			Dictionary<APP_PostCaptureItem, string> dict = GetBinaryItems().ToDictionary(x => x.PostObject, y => y.LocalFilePath);
+			Dictionary<APP_PostCaptureItem, string> dict = GetBinaryItems<APP_PostCaptureItem>().ToDictionary(x => x.PostObject, y => y.LocalFilePath);
 			Data.Items = dict.Keys.ToList();
 
 			await CommitAttachments(service, Data.Items,

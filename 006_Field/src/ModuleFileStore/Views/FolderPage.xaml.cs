@@ -204,7 +204,7 @@ namespace Field.ModuleFileStore.Views
 					var galleryItems = file.GetFileClass() == FileClass.Picture ?
 							ViewModel.GalleryItems :
 							null;
-					var page = FileStoreUtilities.GetFilePage(file, galleryItems: galleryItems);
+					var page = FileStoreUtilities.GetFilePage(file, relatedGalleryItems: galleryItems);
 					if (page is GalleryPage gallery)
 						gallery.Closed += FolderPage_Closed;
 					if (page is DrawingPage drawPage)

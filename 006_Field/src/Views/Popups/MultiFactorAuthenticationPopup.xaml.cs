@@ -236,13 +236,13 @@ namespace Field.Views.Popups
 
                 var identity = new UserIdentity
                 {
-                    ValueType = UserIdentityTypeEnum.EMail,
+                    ValueType = UserIdentityTypeEnum.Bearer,
                     Value = UserData.Auth
                 };
 
                 var input = new UserAuthenticationInput
                 {
-                    CodeType = UserAuthenticationInputTypeEnum.EotpCode,
+                    CodeType = UserAuthenticationInputTypeEnum.EmailOnetimePassword,
                     Code = OtpPostfix
                 };
 
@@ -267,7 +267,7 @@ namespace Field.Views.Popups
                 var alertTitle = e.Message;
 
                 // A login password failure here means the code was rejected.
-                if (e is Login.LoginPasswordException)
+                if (e is NordeBex.ClientLib.Login.LoginPasswordException)
                 {
                     alertTitle = L.T("Wrong code");
                 }

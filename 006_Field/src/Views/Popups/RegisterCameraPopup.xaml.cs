@@ -32,9 +32,9 @@ namespace Field.Views.Popups
         public RegisterCameraPopup(bool canConnect, RegisteredCamera camera = null)
         {
             _viewModel = new RegisterCameraViewModel(camera);
-            SetViewModel(_viewModel);
+            this.SetViewModel(_viewModel);
             InitializeComponent();
-            On<iOS>().SetUseSafeArea(true);
+            On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             // Characters in the serial number are capitalized as they are typed.
             SerialNumberEntry.Keyboard = Keyboard.Create(KeyboardFlags.CapitalizeCharacter);
             PasswordEntry.Keyboard = Keyboard.Create(KeyboardFlags.None);
@@ -60,7 +60,7 @@ namespace Field.Views.Popups
     
             var info = new Image()
             {
-                Source = ImageSource.FromResource("Field.Resources.ThetaX_SerialNumber_Cropped.png", null),
+                Source = ImageSource.FromResource("Field.Resources.ThetaX_SerialNumber_Cropped.png", (System.Reflection.Assembly)null),
                 VerticalOptions = LayoutOptions.Center
             };
 
@@ -317,7 +317,7 @@ namespace Field.Views.Popups
             // where location permission is missing.
             if (!permission.HasLocalNetworkPermission && !permission.HasLocationPermission)
             {
-                if(!DependencyService.Get<ICheckPermissionService>().CheckIfServiceEnabled(Service.Location))
+                if(!DependencyService.Get<ICheckPermissionService>().CheckIfServiceEnabled(Common.DependencyServices.Service.Location))
                 {
                     openSettingsButton = new AlertButton(L.T("Change access"), AlertButton.Type.Dangerous, PermissionUtil.OpenLocationSettings);
                 }
@@ -326,7 +326,7 @@ namespace Field.Views.Popups
             }
             else if (!permission.HasLocationPermission)
             {
-                if (!DependencyService.Get<ICheckPermissionService>().CheckIfServiceEnabled(Service.Location))
+                if (!DependencyService.Get<ICheckPermissionService>().CheckIfServiceEnabled(Common.DependencyServices.Service.Location))
                 {
                     openSettingsButton = new AlertButton(L.T("Change access"), AlertButton.Type.Dangerous, PermissionUtil.OpenLocationSettings);
                 }

@@ -14,12 +14,12 @@ namespace BimServer.Rendering
     /// </summary>
     public class SlimNode
     {
-        static long s_memoryUsageKb;
+        static int s_memoryUsageKb;
 
         /// <summary>
         /// GPU memory in use by all nodes' buffers.
         /// </summary>
-        public static long MemoryUsageKb => System.Threading.Interlocked.Read(ref s_memoryUsageKb);
+        public static int MemoryUsageKb => System.Threading.Volatile.Read(ref s_memoryUsageKb);
 
         bool _memoryCounted;
 
@@ -32,7 +32,7 @@ namespace BimServer.Rendering
 
         public Double4x4 World { get; set; } = Double4x4.Identity;
 
-        public AABB WorldBoundingBox { get; set; }
+        public BoundingBox WorldBoundingBox { get; set; }
 
         public BoundingSphere WorldBoundingSphere
         {
@@ -42,8 +42,8 @@ namespace BimServer.Rendering
                 {
                     return new BoundingSphere();
                 }
-                var center = WorldBoundingBox.Center;
-                return new BoundingSphere(new Float3((float)center.X, (float)center.Y, (float)center.Z), (float)(WorldBoundingBox.Size.Length() / 2));
+                var center = (WorldBoundingBox.Min + WorldBoundingBox.Max) * 0.5f;
+                return new BoundingSphere(center, (WorldBoundingBox.Max - WorldBoundingBox.Min).Length() / 2);
             }
         }
 
@@ -75,6 +75,17 @@ namespace BimServer.Rendering
         public ISlimNodeGPU GPUBuffers { get; set; }
 
         /// <summary>
+        /// The node's geometry in its model file: vertex positions (four normalized shorts per
+        /// vertex), per-vertex element IDs (32 bits: the local element ID in the low 24 bits, the
+        /// colour index in the top 8), triangle indices (16 bits each) and, for lines, the colour
+        /// table.
+        /// </summary>
+        public DataSet VertexBuffer { get; set; }
+        public DataSet VertexIDBuffer { get; set; }
+        public DataSet IndexBuffer { get; set; }
+        public DataSet ColorBuffer { get; set; }
+
+        /// <summary>
         /// Distance from the eye to the nearest point of the node's box, as of the last
         /// UpdateMinCameraDist; nodes are drawn nearest first.
         /// </summary>
@@ -88,7 +99,7 @@ namespace BimServer.Rendering
                 return;
             }
             var e = new Double3(eye.X, eye.Y, eye.Z);
-            var nearest = Double3.Max(WorldBoundingBox.Min, Double3.Min(WorldBoundingBox.Max, e));
+            var nearest = Double3.Max(WorldBoundingBox.Min.ToDouble3(), Double3.Min(WorldBoundingBox.Max.ToDouble3(), e));
             MinCameraDist = (nearest - e).Length();
         }
 
@@ -145,6 +156,80 @@ namespace BimServer.Rendering
         }
 
         /// <summary>
+        /// Takes the element mask (one entry per global element ID; an entry whose top byte is 0
+        /// hides its element) into each triangle node's VisibleIndexRanges: the runs of triangles
+        /// whose element is shown, or null when all are (or the geometry can't be read).
+        /// </summary>
+        public static void UpdateMask(List<SlimNode> nodes, uint[] mask)
+        {
+            if (nodes == null)
+            {
+                return;
+            }
+            foreach (var node in nodes)
+            {
+                node.VisibleIndexRanges = mask == null ? null : node.GetVisibleIndexRanges(mask);
+            }
+        }
+
+        int[] GetVisibleIndexRanges(uint[] mask)
+        {
+            if (GeometryMode != SlimNodeGeometryMode.Trianglestrip || IndexBuffer == null || VertexIDBuffer == null)
+            {
+                return null;
+            }
+            ushort[] indices;
+            int[] vertexIDs;
+            try
+            {
+                indices = IndexBuffer.ReadShortIndices();
+                vertexIDs = VertexIDBuffer.ReadIndices();
+            }
+            catch (System.IO.IOException)
+            {
+                return null;
+            }
+
+            bool Shown(int vertex)
+            {
+                if (vertex >= vertexIDs.Length)
+                {
+                    return true;
+                }
+                long id = (vertexIDs[vertex] & 0xFFFFFF) + (long)IDOffset;
+                return id < 0 || id >= mask.Length || (mask[id] & 0xFF000000) != 0;
+            }
+
+            var ranges = new List<int>();
+            int start = -1;
+            int end = indices.Length - indices.Length % 3;
+            for (int i = 0; i < end; i += 3)
+            {
+                bool shown = Shown(indices[i]);
+                if (shown && start < 0)
+                {
+                    start = i;
+                }
+                else if (!shown && start >= 0)
+                {
+                    ranges.Add(start);
+                    ranges.Add(i);
+                    start = -1;
+                }
+            }
+            if (start == 0)
+            {
+                return null;
+            }
+            if (start > 0)
+            {
+                ranges.Add(start);
+                ranges.Add(end);
+            }
+            return ranges.ToArray();
+        }
+
+        /// <summary>
         /// Whether the node can be skipped: its box is outside the view, entirely on the cut-away
         /// side of the clip plane (normal x, y, z and offset w; points with n.p + w below 0 are
         /// cut away), or, with useOcclusion, it was hidden in the last frame.
@@ -156,7 +241,7 @@ namespace BimServer.Rendering
             {
                 return false;
             }
-            if (frustum != null && frustum.BBoxIntersecting(WorldBoundingBox) == ViewFrustum.IntersectStatus.OUTSIDE)
+            if (frustum != null && frustum.BBoxIntersecting(WorldBoundingBox.ToAABB()) == ViewFrustum.IntersectStatus.OUTSIDE)
             {
                 return true;
             }

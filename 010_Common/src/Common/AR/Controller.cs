@@ -1,4 +1,5 @@
 using System;
+using Common.BimEngine;
 using RalsaRo.Geometry2D;
 using RalsaRo.Geometry3D;
 
@@ -9,7 +10,7 @@ namespace Common.AR
     /// tracking reports it), its field of view and clip distances, and the matrices made from
     /// them. Matrices work on row vectors (view times projection). Angles are in radians.
     /// </summary>
-    public class Controller
+    public class Controller : Camera
     {
         Double3 _apiTranslation;
 
@@ -17,8 +18,6 @@ namespace Common.AR
         {
             APIQuaternion = new Double4(0, 0, 0, 1);
         }
-
-        public virtual Double3 EyePos { get; set; }
 
         /// <summary>
         /// The camera position the tracking reported; it moves the eye with it.
@@ -38,22 +37,12 @@ namespace Common.AR
         /// </summary>
         public Double4 APIQuaternion { get; set; }
 
-        public double Near { get; set; } = 0.05;
-        public double Far { get; set; } = 1000;
-        public double FieldOfViewY { get; set; } = Math.PI / 3;
-
         /// <summary>
         /// The camera image's fields of view and width/height aspect, as the tracking reports them.
         /// </summary>
         public double BaseHFOV { get; set; } = Math.PI / 2;
         public double BaseVFOV { get; set; } = Math.PI / 3;
         public double CamAspect { get; set; } = 1;
-
-        /// <summary>
-        /// Size of the render target in pixels, and of the view in layout units.
-        /// </summary>
-        public Double2 ScreenResolution { get; set; }
-        public Double2 ViewSize { get; set; }
 
         public UIRotation UIRotation { get; set; }
 
@@ -70,21 +59,12 @@ namespace Common.AR
             return RotationFromQuaternion(APIQuaternion) * Double4x4.CreateTranslation(EyePos);
         }
 
-        public Double4x4 GetViewMatrix()
+        public override Double4x4 GetViewMatrix()
         {
             return Double4x4.Invert(Phone2World());
         }
 
-        public Double4x4 GetProjectionMatrix()
-        {
-            double aspect = ViewSize.Y > 0 ? ViewSize.X / ViewSize.Y : ScreenResolution.Y > 0 ? ScreenResolution.X / ScreenResolution.Y : CamAspect;
-            return GetProjectionMatrix(aspect);
-        }
-
-        public Double4x4 GetProjectionMatrix(double aspect)
-        {
-            return Viewing.ProjectionFOV(FieldOfViewY, aspect, Near, Far);
-        }
+        protected override double DefaultAspect => ViewSize.Y > 0 || ScreenResolution.Y > 0 ? base.DefaultAspect : CamAspect;
 
         /// <summary>
         /// Fits the camera image to a target of width x height pixels so it fills the target

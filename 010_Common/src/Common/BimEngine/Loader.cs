@@ -68,17 +68,13 @@ namespace Common.BimEngine
         }
 
         /// <summary>
-        /// The rooms folder of a building whose rooms were downloaded; FileNotFoundException
-        /// otherwise.
+        /// The folders holding the downloaded room properties of a building: its rooms folder, or
+        /// none when the rooms were not downloaded.
         /// </summary>
-        public static string GetAllRoomsPropertiesDirForOfflineBuilding(int buildingBaseID)
+        public static List<string> GetAllRoomsPropertiesDirForOfflineBuilding(int buildingBaseID)
         {
             var dir = Path.Combine(BuildingPath(buildingBaseID), RoomsFolder);
-            if (!File.Exists(Path.Combine(dir, RoomsFile)))
-            {
-                throw new FileNotFoundException("The building's rooms are not downloaded", dir);
-            }
-            return dir;
+            return File.Exists(Path.Combine(dir, RoomsFile)) ? new List<string> { dir } : new List<string>();
         }
 
         /// <summary>
@@ -415,7 +411,7 @@ namespace Common.BimEngine
                 var max = new Double3(elements.Values.Max(e => e.CenterX + e.SizeX / 2), elements.Values.Max(e => e.MaxY), elements.Values.Max(e => e.CenterZ + e.SizeZ / 2));
                 foreach (var node in nodes)
                 {
-                    node.WorldBoundingBox = new AABB(min, max);
+                    node.WorldBoundingBox = new BoundingBox(min.ToFloat3(), max.ToFloat3());
                 }
             }
 

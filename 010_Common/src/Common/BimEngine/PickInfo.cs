@@ -9,7 +9,7 @@ namespace Common.BimEngine
     public class PickInfo
     {
         public int ID { get; set; }
-        public Double3 Position { get; set; }
-        public Double3 Normal { get; set; }
+        public Float3 Position { get; set; }
+        public Float3 Normal { get; set; }
     }
 }

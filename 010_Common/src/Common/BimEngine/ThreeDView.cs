@@ -245,7 +245,7 @@ namespace Common.BimEngine
         /// </summary>
         public Double3 GetModelCenterPoint()
         {
-            var boxes = (engine.Scene?.Nodes ?? new List<BimServer.Rendering.SlimNode>()).Where(n => n.WorldBoundingBox != null).Select(n => n.WorldBoundingBox).ToList();
+            var boxes = (engine.Scene?.Nodes ?? new List<BimServer.Rendering.SlimNode>()).Where(n => n.WorldBoundingBox != null).Select(n => n.WorldBoundingBox.ToAABB()).ToList();
             if (boxes.Count == 0)
             {
                 return Double3.Zero;
@@ -266,7 +266,7 @@ namespace Common.BimEngine
                 try
                 {
                     var hit = Pick(Position, direction, maxDistance);
-                    result.TrySetResult(Tuple.Create(hit?.ID ?? 0, hit?.Normal ?? Double3.Zero));
+                    result.TrySetResult(Tuple.Create(hit?.ID ?? 0, hit?.Normal.ToDouble3() ?? Double3.Zero));
                 }
                 catch (Exception e)
                 {
@@ -280,7 +280,7 @@ namespace Common.BimEngine
         /// </summary>
         public Task<PickInfo> GetFloorYPos()
         {
-            return Task.Run(() => Pick(Position, new Double3(0, -1, 0), double.PositiveInfinity) ?? new PickInfo { Position = Position, Normal = new Double3(0, 1, 0) });
+            return Task.Run(() => Pick(Position, new Double3(0, -1, 0), double.PositiveInfinity) ?? new PickInfo { Position = Position.ToFloat3(), Normal = new Float3(0, 1, 0) });
         }
 
         /// <summary>
@@ -309,7 +309,7 @@ namespace Common.BimEngine
                 if (RayBox(origin, direction, min, max, out var t, out var normal) && t <= bestT)
                 {
                     bestT = t;
-                    best = new PickInfo { ID = element.ElementID, Position = origin + direction * t, Normal = normal };
+                    best = new PickInfo { ID = element.ElementID, Position = (origin + direction * t).ToFloat3(), Normal = normal.ToFloat3() };
                 }
             }
             return best;
@@ -436,7 +436,7 @@ namespace Common.BimEngine
             catch (System.IO.IOException)
             {
             }
-            ClickPosition = hit?.Position ?? Position;
+            ClickPosition = hit?.Position.ToDouble3() ?? Position;
             Tapped?.Invoke(this, point);
             if (hit != null && hit.ID > 0)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Common.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -14,6 +15,12 @@ namespace Common.Controls
 		public event EventHandler Popped;
 
 		public bool IsDisposed { get; private set; }
+
+		/// <summary>
+		/// Whether the back button closes the popup (the default). When false the press is taken and
+		/// the popup stays open, so it closes only through its own buttons.
+		/// </summary>
+		public bool CloseWhenBackButtonIsClicked { get; set; } = true;
 
 		/// <summary>
 		/// The page's view model as the bindable base type.
@@ -42,6 +49,17 @@ namespace Common.Controls
 			PopupNavigation.Instance.Popped -= PopupNavigation_Popped;
 			Popped?.Invoke(this, EventArgs.Empty);
 			DisposePage();
+		}
+
+		/// <summary>
+		/// Closes the popup when <see cref="CloseWhenBackButtonIsClicked"/>; the press is always taken,
+		/// so it never reaches the page below.
+		/// </summary>
+		protected override bool OnBackButtonPressed()
+		{
+			if (CloseWhenBackButtonIsClicked && PopupNavigation.Instance.PopupStack.Contains(this))
+				_ = PopupNavigation.Instance.RemovePageAsync(this);
+			return true;
 		}
 
 		protected virtual void DisposePage()

@@ -12,7 +12,7 @@ namespace Common.DependencyServices
         public AABS MapSpaceBBox { get; set; }
         public double ZoomLevel { get; set; }
         public double PixelScale { get; set; }
-        public int SwapchainImageIndex { get; set; }
-        public int FrameInFlightIndex { get; set; }
+        public uint SwapchainImageIndex { get; set; }
+        public uint FrameInFlightIndex { get; set; }
     }
 }

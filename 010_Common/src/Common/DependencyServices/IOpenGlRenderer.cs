@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using Common.Overlay;
 using RalsaRo.Geometry3D;
 
@@ -9,7 +10,14 @@ namespace Common.DependencyServices
     /// </summary>
     public interface IOpenGlRenderer
     {
+        /// <summary>
+        /// Makes the view the renderer draws into; onDisplay draws each frame.
+        /// </summary>
+        MR.Gestures.ContentView Init(System.Action<Xamarin.Forms.Rectangle> onDisplay, bool depthBuffer, System.Action onPostRender = null);
         void RequestRefresh();
+        void Clear(float r, float g, float b, bool depthstencil);
+        Texture CreateTexture(Stream data, string source);
+        void Render3DDisks(Double4x4 viewProjection, List<Double3> positions, double scale, Xamarin.Forms.Color color);
         void RunInContext(System.Action action);
         double PhysicalPixelScale();
         void SetStencilHandler(List<PolygonOverlayElement> zonePolygons);

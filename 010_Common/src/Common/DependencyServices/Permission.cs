@@ -2,6 +2,7 @@ namespace Common.DependencyServices
 {
     public enum Permission
     {
+        Bluetooth,
         Camera,
         Location,
         PhotoGallery,

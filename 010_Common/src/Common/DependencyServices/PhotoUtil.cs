@@ -1,7 +1,11 @@
+using Common.Models;
+using Common.Utilities;
+
 namespace Common.DependencyServices
 {
     /// <summary>
-    /// Photo settings of the app.
+    /// Photo settings of the app, and the platform's photo service (<see cref="IPhotoUtil"/>) for
+    /// shared code.
     /// </summary>
     public static class PhotoUtil
     {
@@ -14,6 +18,14 @@ namespace Common.DependencyServices
         {
             get => AppSettings.GetBoolean(AutoSaveToAlbumKey);
             set => AppSettings.SetBoolean(AutoSaveToAlbumKey, value);
+        }
+
+        /// <summary>
+        /// A photo file made from image bytes by the platform's photo service.
+        /// </summary>
+        public static PhotoFile CreatePhotoFile(byte[] imageBytes, FileType imageFormat = FileType.Jpeg, byte[] imageBytesOriginal = null)
+        {
+            return DependencyServiceFactory.PhotoUtil.CreatePhotoFile(imageBytes, imageFormat, imageBytesOriginal);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using StbImageSharp;
 
 namespace Common.DependencyServices
 {
@@ -32,6 +34,39 @@ namespace Common.DependencyServices
         public static Texture CreatePlaceHolderTexture(int width, int height, string resource)
         {
             return PlaceHolderFactory?.Invoke(width, height, resource) ?? new PlaceHolderTexture(width, height, resource);
+        }
+
+        /// <summary>
+        /// Decodes an image (png, jpeg, ...) in its own channels; source names it in the error
+        /// when it can't be read.
+        /// </summary>
+        public static ImageResult DecodeImageStream(Stream stream, in string source)
+        {
+            var name = source;
+            return DecodeImageStream(stream, ref name, ColorComponents.Default);
+        }
+
+        /// <summary>
+        /// Decodes an image into the given channels; an unnamed source is named "stream".
+        /// </summary>
+        public static ImageResult DecodeImageStream(Stream stream, ref string source, ColorComponents components)
+        {
+            if (string.IsNullOrEmpty(source))
+            {
+                source = "stream";
+            }
+            if (stream == null)
+            {
+                throw new InvalidDataException($"No image data for {source}");
+            }
+            try
+            {
+                return ImageResult.FromStream(stream, components);
+            }
+            catch (Exception e) when (!(e is InvalidDataException))
+            {
+                throw new InvalidDataException($"The image {source} can't be read: {e.Message}", e);
+            }
         }
 
         sealed class PlaceHolderTexture : Texture

@@ -75,6 +75,24 @@ namespace Common.Extensions
         }
 
         /// <summary>
+        /// The items of an untyped sequence (a list view's ItemsSource) as a list; empty for null.
+        /// </summary>
+        public static List<object> GetList(this System.Collections.IEnumerable items)
+        {
+            return items?.Cast<object>().ToList() ?? new List<object>();
+        }
+
+        /// <summary>
+        /// Runs the action on one batch after the other (e.g. a delete for each 50 IDs, so the IN
+        /// clause stays short).
+        /// </summary>
+        public static void BatchForEach<T>(this IEnumerable<T> items, int batchSize, Action<List<T>> action)
+        {
+            foreach (var batch in items.Batch(batchSize))
+                action(batch);
+        }
+
+        /// <summary>
         /// Runs the action on one batch after the other. Before each batch
         /// <paramref name="shouldStop"/> is asked: the batches go on only while it returns true.
         /// </summary>

@@ -8,6 +8,29 @@ namespace Common.Extensions
     public static class ToolbarExtensions
     {
         /// <summary>
+        /// The command run when the title in a page's navigation bar is tapped (e.g. to pick
+        /// another project or folder); the platform's navigation renderer makes the title tappable
+        /// when a page has one.
+        /// </summary>
+        public static readonly BindableProperty ToolbarTitleCommandProperty =
+            BindableProperty.CreateAttached("ToolbarTitleCommand", typeof(ICommand), typeof(ToolbarExtensions), null);
+
+        public static void SetToolbarTitleCommand(this Page page, ICommand command)
+        {
+            page.SetValue(ToolbarTitleCommandProperty, command);
+        }
+
+        public static ICommand GetToolbarTitleCommand(this Page page)
+        {
+            return (ICommand)page.GetValue(ToolbarTitleCommandProperty);
+        }
+
+        public static bool HasToolbarTitleCommand(this Page page)
+        {
+            return page.GetToolbarTitleCommand() != null;
+        }
+
+        /// <summary>
         /// The button that closes a page: "Close", or a cross icon with <paramref name="useIcon"/>;
         /// shown first in the bar with <paramref name="isFirst"/>.
         /// </summary>

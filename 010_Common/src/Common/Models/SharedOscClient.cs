@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 using Common.Extensions;
+using Common.Utilities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -185,6 +186,38 @@ namespace Common.Models
         public async Task StopCapture()
         {
             await Execute("camera.stopCapture", null);
+        }
+
+        /// <summary>
+        /// Stops the recording and gathers what the camera says about the new video: its URL,
+        /// size, frame rate and length (from the camera's file list), the options, state and
+        /// device info. Null when the camera names no new video.
+        /// </summary>
+        public async Task<RecordingResult> StopCaptureWithResults()
+        {
+            var stopResult = await Execute("camera.stopCapture", null);
+            var results = stopResult["results"] as JObject;
+            var fileUrl = (results?["fileUrls"] as JArray)?.FirstOrDefault()?.Value<string>() ?? results?.Value<string>("fileUrl");
+            if (string.IsNullOrEmpty(fileUrl))
+                return null;
+
+            var files = await Execute("camera.listFiles", new JObject { ["fileType"] = "video", ["entryCount"] = 1000, ["maxThumbSize"] = 0, ["_detail"] = true });
+            var entry = (files["results"]?["entries"] as JArray)?.OfType<JObject>().FirstOrDefault(e => e.Value<string>("fileUrl") == fileUrl);
+            var options = await GetOptions("captureMode", "fileFormat", "remainingVideoSeconds", "remainingSpace", "totalSpace");
+
+            return new RecordingResult
+            {
+                Client = this,
+                FileUrl = fileUrl,
+                FileExtension = Path.GetExtension(new Uri(fileUrl, UriKind.RelativeOrAbsolute).IsAbsoluteUri ? new Uri(fileUrl).LocalPath : fileUrl),
+                FileSizeInBytes = entry?.Value<long?>("size") ?? 0,
+                VideoFps = entry?.Value<int?>("_frameRate") ?? 0,
+                RecordingDurationInSeconds = entry?.Value<double?>("_recordTime") ?? 0,
+                RemainingVideoSeconds = options.Value<int?>("remainingVideoSeconds") ?? 0,
+                AllOptions = new JObject { ["options"] = options },
+                State = await PostJson("/osc/state", new JObject()),
+                DeviceInfo = await GetInfo(),
+            };
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using Common.DependencyServices;
+using NordeBex.ClientLib.UserService;
 
 namespace Common.Models
 {
@@ -47,6 +49,28 @@ namespace Common.Models
         {
             ProjectID = projectID;
             SoldUnitID = soldUnitID;
+            SaveSettings();
+        }
+
+        /// <summary>
+        /// Takes over a user the user service returned (with the auth to use) and the claims of
+        /// its session: an admin acting as the user (impersonating) is named in the claims, and
+        /// admin rights make a super admin. The values are saved.
+        /// </summary>
+        public static void SetUser(LoginUser user, UserSessionClaims claims)
+        {
+            Email = user.EMail;
+            Auth = user.Auth;
+            UserID = user.ID;
+            DisplayedName = $"{user.FirstName} {user.LastName}".Trim();
+            PhoneNumber = user.Phone;
+            Company = user.Company;
+
+            var superAdmin = claims?.Meta?.SuperAdminUser;
+            IsImpersonator = superAdmin != null;
+            ImpersonatorEmail = superAdmin?.EMail;
+            IsSuperAdmin = IsImpersonator || claims?.Meta?.GrantedPermissions?.Any(p => p == PermissionEnum.AdminRead || p == PermissionEnum.AdminWrite) == true;
+
             SaveSettings();
         }
 

@@ -13,9 +13,9 @@ namespace Common.Overlay
     public class PolygonOverlayElement : OverlayElementBase
     {
         /// <summary>
-        /// Fill colour as 0xAARRGGBB.
+        /// Fill colour as 0xAARRGGBB; null for no fill.
         /// </summary>
-        public uint Color { get; set; }
+        public uint? Color { get; set; }
 
         public uint? StrokeColor { get; set; }
 
@@ -29,7 +29,7 @@ namespace Common.Overlay
         /// </summary>
         public bool HasZoomIndependentStrokeWidth { get; set; }
 
-        public bool HasFill { get; }
+        public bool HasFill => Color.HasValue;
 
         public MeshUtilities.LineSmoothingLevel SmoothingLevel { get; }
 
@@ -61,9 +61,8 @@ namespace Common.Overlay
         {
             vertices = vertices ?? new List<Double2>();
             SmoothingLevel = smoothingLevel;
-            Color = fillColor ?? 0;
+            Color = fillColor;
             StrokeColor = strokeColor;
-            HasFill = fillColor.HasValue;
 
             TriangleVertices = new List<Double2>();
             if (fillColor.HasValue)
@@ -94,9 +93,8 @@ namespace Common.Overlay
             : base(provider)
         {
             vertices = vertices ?? new List<Double2>();
-            Color = fillColor ?? 0;
+            Color = fillColor;
             StrokeColor = strokeColor;
-            HasFill = fillColor.HasValue;
 
             TriangleVertices = new List<Double2>();
             if (fillColor.HasValue && indices != null)

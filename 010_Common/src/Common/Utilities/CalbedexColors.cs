@@ -45,7 +45,7 @@ namespace Common.Utilities
         /// <summary>
         /// Packs a colour as 0xAARRGGBB, the form colours are stored in the cache.
         /// </summary>
-        public static uint ColorToUInt(Color color)
+        public static uint ColorToUInt(this Color color)
         {
             uint a = (uint)System.Math.Round(color.A * 255);
             uint r = (uint)System.Math.Round(color.R * 255);
@@ -57,7 +57,7 @@ namespace Common.Utilities
         /// <summary>
         /// Unpacks 0xAARRGGBB; the inverse of <see cref="ColorToUInt"/>.
         /// </summary>
-        public static Color UIntToColor(uint value)
+        public static Color UIntToColor(this uint value)
         {
             return Color.FromRgba((int)((value >> 16) & 0xFF), (int)((value >> 8) & 0xFF), (int)(value & 0xFF), (int)((value >> 24) & 0xFF));
         }

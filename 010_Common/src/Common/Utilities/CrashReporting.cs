@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.DependencyServices;
 using Microsoft.AppCenter.Crashes;
 using NLog;
@@ -53,6 +54,14 @@ namespace Common.Utilities
             }
         }
 
+        /// <summary>
+        /// The one-argument form, so the method group fits an <c>Action&lt;Exception&gt;</c> error handler.
+        /// </summary>
+        public static void ReportError(this Exception exception)
+        {
+            ReportError(exception, new string[0]);
+        }
+
         public static void ReportError(this Exception exception, params string[] additionalInfo)
         {
             Report(exception, (additionalInfo ?? new string[0]).Select(info => (string.Empty, info)).ToArray());
@@ -61,6 +70,33 @@ namespace Common.Utilities
         public static void ReportError(string message, params string[] additionalInfo)
         {
             ReportError(new Exception(message), additionalInfo);
+        }
+
+        /// <summary>
+        /// Reports the error a task ended with: <c>task.ContinueWith(CrashReporting.ReportError,
+        /// TaskContinuationOptions.OnlyOnFaulted)</c>. A task that did not fault reports nothing.
+        /// </summary>
+        public static void ReportError(Task task)
+        {
+            var exception = GetTaskException(task);
+            if (exception != null)
+                ReportError(exception);
+        }
+
+        /// <summary>
+        /// Reports the error a task ended with, under the given message.
+        /// </summary>
+        public static void ReportError(string message, Task task)
+        {
+            ReportError(GetTaskException(task) ?? new Exception(message), message);
+        }
+
+        private static Exception GetTaskException(Task task)
+        {
+            var aggregate = task?.Exception;
+            if (aggregate == null)
+                return null;
+            return aggregate.InnerExceptions.Count == 1 ? aggregate.InnerException : aggregate;
         }
 
         private static void Report(Exception exception, (string heading, string text)[] additionalInfo)

@@ -1,8 +1,9 @@
 namespace Common.Utilities
 {
     /// <summary>
-    /// Short hand for the texts: <c>L.T("Cancel")</c> or <c>"Cancel".T()</c> gives the text in the
-    /// current language (see <see cref="Language"/>).
+    /// Short hand for the texts: <c>L.T("Cancel")</c>, <c>T("Cancel")</c> (with <c>using static</c>) or
+    /// <c>"Cancel".T()</c> (<see cref="StringExtensions.T"/>) gives the text in the current language
+    /// (see <see cref="Language"/>).
     /// </summary>
     public static class L
     {
@@ -18,7 +19,7 @@ namespace Common.Utilities
             DeletingDraft,
         }
 
-        public static string T(this string text)
+        public static string T(string text)
         {
             return Language.Translate(text);
         }
@@ -36,6 +37,11 @@ namespace Common.Utilities
         public static string T(Action action)
         {
             return Language.Translate(GetText(action));
+        }
+
+        public static string T(ETranslationTag tag)
+        {
+            return Language.Translate(tag.ToString().Replace('_', ' '));
         }
 
         private static string GetText(Action action)

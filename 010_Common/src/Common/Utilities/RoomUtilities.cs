@@ -68,7 +68,7 @@ namespace Common.Utilities
         /// <summary>
         /// "Number Name" (e.g. "1.04 Kitchen"), or whichever of the two the room has; else its ID.
         /// </summary>
-        public static string GetDisplayName(LuceneRoom room)
+        public static string GetDisplayName(this LuceneRoom room)
         {
             if (room == null)
                 return null;

@@ -17,5 +17,24 @@ namespace Common.Utilities
                 return null;
             return s_numberRegex.Replace(text, m => m.Value.PadLeft(10, '0'));
         }
+
+        public static bool IsNullOrEmpty(this string text)
+        {
+            return string.IsNullOrEmpty(text);
+        }
+
+        public static bool IsNullOrWhiteSpace(this string text)
+        {
+            return string.IsNullOrWhiteSpace(text);
+        }
+
+        /// <summary>
+        /// <c>"Cancel".T()</c>: the text in the current language (<see cref="L.T(string)"/>). Written here,
+        /// not in <see cref="L"/>, so that <c>using static Common.Utilities.L</c> can call <c>T("...")</c>.
+        /// </summary>
+        public static string T(this string text)
+        {
+            return L.T(text);
+        }
     }
 }

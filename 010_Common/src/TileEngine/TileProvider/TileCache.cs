@@ -50,12 +50,29 @@ namespace TileEngine.TileProvider
         }
 
         /// <summary>
-        /// Downloads url (again), stores it and opens the stored file.
+        /// What DownloadAndAddAsync stored: where, and its content in memory.
         /// </summary>
-        public new async Task<StreamResult> DownloadAndAddAsync(string url)
+        public class DownloadResult
+        {
+            public DownloadResult(string url, string localPath, MemoryStream stream)
+            {
+                Url = url;
+                LocalPath = localPath;
+                Stream = stream;
+            }
+
+            public string Url { get; }
+            public string LocalPath { get; }
+            public MemoryStream Stream { get; }
+        }
+
+        /// <summary>
+        /// Downloads url (again), stores it and reads the stored file into memory.
+        /// </summary>
+        public new async Task<DownloadResult> DownloadAndAddAsync(string url)
         {
             await base.DownloadAndAddAsync(url);
-            return await GetOrDownload(url);
+            return new DownloadResult(url, GetLocalFilePath(url), new MemoryStream(Get(url)));
         }
     }
 }

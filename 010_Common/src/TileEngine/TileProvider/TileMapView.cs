@@ -5,6 +5,7 @@ using Common.BitmapFont;
 using Common.DependencyServices;
 using Common.Overlay;
 using RalsaRo.Geometry2D;
+using TileEngine.Core;
 using Xamarin.Forms;
 
 namespace TileEngine.TileProvider
@@ -192,11 +193,11 @@ namespace TileEngine.TileProvider
             return tileRender?.CanvasToMapSpace(new Double2(p.X * scale, p.Y * scale)) ?? new Double2(p.X, p.Y);
         }
 
-        public Point MapToPixelSpace(Double2 p)
+        public Double2 MapToPixelSpace(Double2 p)
         {
             var scale = PixelScale();
             var canvas = tileRender?.MapToCanvasSpace(p) ?? p;
-            return new Point(canvas.X / scale, canvas.Y / scale);
+            return new Double2(canvas.X / scale, canvas.Y / scale);
         }
 
         /// <summary>

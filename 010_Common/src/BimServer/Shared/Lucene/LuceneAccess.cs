@@ -103,23 +103,40 @@ namespace BimServer.Shared.Lucene
         }
 
         /// <summary>
-        /// The distinct property names of the index, sorted; parameters and/or built-in values.
+        /// The property fields of the index, parameters and/or built-in values, keyed "P:" or
+        /// "N:" and the property name (a parameter and a built-in value may share a name), each
+        /// with the distinct values the elements have for it.
         /// </summary>
-        public static List<string> GetAllFieldNames(string elementsDirName, bool includeProperties, bool includeNative)
+        public static Dictionary<string, LuceneField> GetAllFieldNames(string elementsDirName, bool includeProperties, bool includeNative)
         {
-            var names = new SortedSet<string>(StringComparer.Ordinal);
+            var values = new SortedDictionary<string, (string name, SortedSet<string> values)>(StringComparer.Ordinal);
+            void Add(string prefix, Dictionary<string, string> properties)
+            {
+                foreach (var property in properties)
+                {
+                    var key = prefix + property.Key;
+                    if (!values.TryGetValue(key, out var field))
+                    {
+                        values[key] = field = (property.Key, new SortedSet<string>(StringComparer.Ordinal));
+                    }
+                    if (property.Value != null)
+                    {
+                        field.values.Add(property.Value);
+                    }
+                }
+            }
             foreach (var element in GetIndex(elementsDirName).Values)
             {
                 if (includeProperties)
                 {
-                    names.UnionWith(element.Properties.Keys);
+                    Add("P:", element.Properties);
                 }
                 if (includeNative)
                 {
-                    names.UnionWith(element.NativeProperties.Keys);
+                    Add("N:", element.NativeProperties);
                 }
             }
-            return names.ToList();
+            return values.ToDictionary(v => v.Key, v => new LuceneField { Name = v.Value.name, Values = v.Value.values.ToList() });
         }
     }
 }

@@ -14,7 +14,11 @@ namespace Common.Controls.Form
 		public enum CellOrientation
 		{
 			Horizontal,
-			Vertical
+			Vertical,
+			/// <summary>
+			/// The value under the label, over as many lines as it takes.
+			/// </summary>
+			Multiline
 		}
 
 		public Action Clicked { get; set; }

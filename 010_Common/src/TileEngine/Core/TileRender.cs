@@ -5,8 +5,9 @@ using Common.DependencyServices;
 using Common.Overlay;
 using RalsaRo.Geometry3D;
 using RalsaRo.Geometry2D;
+using TileEngine.TileProvider;
 
-namespace TileEngine.TileProvider
+namespace TileEngine.Core
 {
     /// <summary>
     /// The state of one tile map on screen: which provider, where the view is centred and at what
@@ -175,7 +176,7 @@ namespace TileEngine.TileProvider
             {
                 var mesh = new Colored2DMesh
                 {
-                    Color = element.Color,
+                    Color = element.Color ?? 0,
                     Depth = element.Depth,
                     Topology = Colored2DMeshBase.PrimitiveTopology.Triangle,
                     TriangleVertices = element.TriangleVertices.Select(v =>

@@ -1,6 +1,6 @@
 using System;
 
-namespace Common.Models
+namespace Common.Utilities
 {
     /// <summary>
     /// Lets a click through only when the last one let through is at least the given time ago, so

@@ -1,0 +1,15 @@
+// Stands in for the enum OpenTK.Graphics.ES20.All of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
+// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+using System;
+
+namespace OpenTK.Graphics.ES20
+{
+	public enum All
+	{
+		Texture2D = 3553,
+		UnsignedInt = 5125,
+		DepthComponent = 6402,
+		QueryResultAvailableExt = 34919,
+		AnySamplesPassedExt = 35887,
+	}
+}

@@ -1,0 +1,13 @@
+// Stands in for the enum OpenTK.Graphics.ES20.TextureUnit of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
+// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+using System;
+
+namespace OpenTK.Graphics.ES20
+{
+	public enum TextureUnit
+	{
+		Texture0 = 33984,
+		Texture1 = 33985,
+		Texture2 = 33986,
+	}
+}

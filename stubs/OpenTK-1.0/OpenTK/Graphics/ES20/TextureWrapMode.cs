@@ -1,0 +1,12 @@
+// Stands in for the enum OpenTK.Graphics.ES20.TextureWrapMode of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
+// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+using System;
+
+namespace OpenTK.Graphics.ES20
+{
+	public enum TextureWrapMode
+	{
+		Repeat = 10497,
+		ClampToEdge = 33071,
+	}
+}

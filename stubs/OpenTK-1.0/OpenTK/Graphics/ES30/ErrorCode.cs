@@ -1,0 +1,15 @@
+// Stands in for the enum OpenTK.Graphics.ES30.ErrorCode of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
+// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+using System;
+
+namespace OpenTK.Graphics.ES30
+{
+	public enum ErrorCode
+	{
+		NoError = 0,
+		InvalidEnum = 1280,
+		InvalidValue = 1281,
+		InvalidOperation = 1282,
+		OutOfMemory = 1285,
+	}
+}

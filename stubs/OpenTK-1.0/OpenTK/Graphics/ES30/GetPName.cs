@@ -1,0 +1,15 @@
+// Stands in for the enum OpenTK.Graphics.ES30.GetPName of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
+// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+using System;
+
+namespace OpenTK.Graphics.ES30
+{
+	public enum GetPName
+	{
+		Viewport = 2978,
+		DrawFramebufferBinding = 36006,
+		FramebufferBinding = 36006,
+		ReadFramebufferBinding = 36010,
+		MaxSamples = 36183,
+	}
+}

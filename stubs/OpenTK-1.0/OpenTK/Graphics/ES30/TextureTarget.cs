@@ -1,0 +1,12 @@
+// Stands in for the enum OpenTK.Graphics.ES30.TextureTarget of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
+// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+using System;
+
+namespace OpenTK.Graphics.ES30
+{
+	public enum TextureTarget
+	{
+		Texture2D = 3553,
+		Texture3D = 32879,
+	}
+}
