@@ -275,7 +275,7 @@ namespace Common.Droid
         /// </summary>
         public static async void SaveToAlbum(PhotoFile photoFile, Action onSaveSucceeded = null, Action onSaveFailed = null)
         {
-            var haveAccess = await PermissionUtil.RequestPermission(DependencyServices.Permission.Storage);
+            var haveAccess = await PermissionUtil.RequestPermission(Common.DependencyServices.Permission.Storage);
 
             if (!haveAccess)
             {

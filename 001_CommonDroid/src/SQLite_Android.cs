@@ -4,7 +4,7 @@ using System.IO;
 [assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.SQLite_Android))]
 namespace Common.Droid
 {
-	public class SQLite_Android : DependencyServices.ISQLite
+	public class SQLite_Android : Common.DependencyServices.ISQLite
 	{
 		public SQLite_Android()
 		{

@@ -636,7 +636,7 @@ namespace Common.Droid.Controls
                     if (bitmap != null)
                     {
                         var squaredBitmap = GetSquaredBitmap(bitmap);
-                        var photoFile = PhotoUtils.CreatePhotoFile(squaredBitmap, FileType.Png, quality: ImageQuality);
+                        var photoFile = PhotoUtils.CreatePhotoFile(squaredBitmap, FileType.Png, imageQuality: ImageQuality);
                         InvokePhotoSaved(photoFile);
 
                         if (Common.DependencyServices.PhotoUtil.AutoSaveToAlbumEnabled)

@@ -3,6 +3,7 @@ using Android.OS;
 using Android.Runtime;
 using Android.Text;
 using Android.Util;
+using Android.Views;
 using Android.Widget;
 using Common.Utilities;
 using Xamarin.Forms.Platform.Android;

@@ -15,6 +15,7 @@ using static System.Net.Mime.MediaTypeNames;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using Font = Xamarin.Forms.Font;
 using Xamarin.Forms.Platform.Android;
 using System.Reflection;
 using Common.Utilities;

@@ -1,5 +1,6 @@
 using Android.Content;
 using Common.Controls;
+using Common.Droid.Controls;
 using Common.Droid.Controls.QrScanner;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -181,7 +181,7 @@ namespace Common.Droid.DependencyServices
 			var location = new int[2];
 			androidView.GetLocationOnScreen(location);
 			int x = location[0], y = location[1];
-			float density = Resources.System.DisplayMetrics.Density;
+			float density = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
 
 			// Pixel values are divided by density to give device-independent units. Example: 300
 			// px at density 2 gives 150.

@@ -50,9 +50,9 @@ namespace Common.Droid.DependencyServices
         /// <summary>
         /// Only the location service is checked; every other Service reports false.
         /// </summary>
-        public bool CheckIfServiceEnabled(Service service)
+        public bool CheckIfServiceEnabled(Common.DependencyServices.Service service)
         {
-            if (service == Service.Location)
+            if (service == Common.DependencyServices.Service.Location)
             {
                 var locationManager = (LocationManager)Android.App.Application.Context.GetSystemService(Context.LocationService);
                 try
@@ -115,7 +115,7 @@ namespace Common.Droid.DependencyServices
 
             // A location request is refused outright while GPS is off, so no permission dialog
             // appears in that case.
-            if (permission == Permission.Location && !CheckIfServiceEnabled(Service.Location))
+            if (permission == Permission.Location && !CheckIfServiceEnabled(Common.DependencyServices.Service.Location))
             {
                 return false;
             }

@@ -18,7 +18,7 @@ using ExifLib;
 using Android.OS;
 using Common.Views;
 using Android.Content.Res;
-using static Common.Droid.Controls.PhotoUtils;
+using static Common.Droid.PhotoUtils;
 using System.Linq;
 
 [assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.DependencyServices.PhotoUtil_Android))]

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
+using Vulkan;
 
 namespace Common.Droid.GLRenderer
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Numerics;
+using Vulkan;
 using Al = OpenTK.Graphics.ES30.All;
 using Java.Nio;
 using StbImageSharp;

@@ -234,7 +234,7 @@ class IndexedMeshWithVertexBufferTableExpanded : Mesh
 
     internal IndexedMeshWithVertexBufferTableExpanded(StreamedDataSet positionsAndTableIndices, StreamedDataSet indices, uint quadVertexCount)
     {
-        PositionsBuffer = new VertexBuffer(indices.GetBuffer(vec: true))
+        PositionsBuffer = new VertexBuffer(indices.GetBuffer(force32Bit: true))
         {
             VertexAttribIntegerType = VertexAttribIntegerType.UnsignedInt,
             Stride = 4,

@@ -267,7 +267,7 @@ namespace Common.Droid.GLRenderer
 		private void RenderResolvePass()
 		{
 			GL.BindFramebuffer(FramebufferTarget.Framebuffer, 0);
-			ResolvePassRenderer.Render(RenderTarget.ColorTexture, ES30Available ? ((RenderTargetES30)RenderTarget).DepthTexture : null);
+			ResolvePassRenderer.Render((GLTexture)RenderTarget.ColorTexture, ES30Available ? (GLTexture)((RenderTargetES30)RenderTarget).DepthTexture : null);
 		}
 
 		public void Dispose()
@@ -419,7 +419,7 @@ namespace Common.Droid.GLRenderer
 				{
 					Color = 0xFFFFFFFF, // render texture as is
 					Texture = backgroundTexture,
-					Topology = Colored2DMeshBase.PrimitiveTopology.TriangleList,
+					Topology = Colored2DMeshBase.PrimitiveTopology.Triangle,
 					TriangleVertices = new Float3[]
 					{
 						new Float3(-1.0f, -1.0f, 0.0f),

@@ -97,7 +97,7 @@ namespace Common.Droid.GLRenderer
 			SiteWalkDiskRenderer?.Dispose();
 		}
 
-		DependencyServices.Drawing2DInfo Drawing2DInfo;
+		Common.DependencyServices.Drawing2DInfo Drawing2DInfo;
 
 		public MR.Gestures.ContentView Init(Action<Rectangle> onDisplay, bool depthBuffer, Action onPostRender = null)
 		{
@@ -295,12 +295,12 @@ namespace Common.Droid.GLRenderer
 			GLengine.Clear(ClearBufferMask.ColorBufferBit | (depthstencil ? ClearBufferMask.DepthBufferBit : 0));
 		}
 
-		public DependencyServices.Texture CreateTexture(Stream data, string source)
+		public Common.DependencyServices.Texture CreateTexture(Stream data, string source)
 		{
 			return GLTexture.Create(new Stream[] { data }, source);
 		}
 
-		public DependencyServices.Texture CreateCubeTexture(Stream[] datas, string source)
+		public Common.DependencyServices.Texture CreateCubeTexture(Stream[] datas, string source)
 		{
 			// A cube map needs exactly six face streams.
 			if (datas.Length != 6)
@@ -338,7 +338,7 @@ namespace Common.Droid.GLRenderer
 
 		public void SetDrawing2DInfo(RalsaRo.Geometry2D.AABS bounds, double zoomLevel, double scale)
 		{
-			Drawing2DInfo = new DependencyServices.Drawing2DInfo()
+			Drawing2DInfo = new Common.DependencyServices.Drawing2DInfo()
 			{
 				MapSpaceBBox = bounds,
 				ZoomLevel = zoomLevel,
@@ -376,7 +376,7 @@ namespace Common.Droid.GLRenderer
 			return ((result & 0x000000FF) << 16) + (result & 0x0000FF00) + ((result & 0x00FF0000) >> 16);
 		}
 
-		public DependencyServices.Texture BackbufferToTexture()
+		public Common.DependencyServices.Texture BackbufferToTexture()
 		{
 			int newname = GLengine.GenTexture();
 
@@ -385,7 +385,7 @@ namespace Common.Droid.GLRenderer
 			GLengine.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMinFilter.Linear);
 			GLengine.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
 			GLengine.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
-			var gltexture = new GLTexture(newname, width, height, Resource.GetResource(Resource.Type.GlBackBuffer), TextureTarget.Texture2D);
+			var gltexture = new GLTexture(newname, width, height, global::Common.Resources.ResourceManager.GetResource(global::Common.Resources.ResourceManager.Type.GlBackBuffer), TextureTarget.Texture2D);
 
 			// The new texture is still bound, so this fills it with the current framebuffer as RGB
 			// at the stored size.
@@ -524,7 +524,7 @@ namespace Common.Droid.GLRenderer
 			mesh3drender?.Render(meshes, worldviewprojection);
 		}
 
-		double DependencyServices.IOpenGlRenderer.PhysicalPixelScale()
+		double Common.DependencyServices.IOpenGlRenderer.PhysicalPixelScale()
 		{
 			return Common.Droid.Utilities.Utils.PixelDensity;
 		}
@@ -588,7 +588,7 @@ namespace Common.Droid.GLRenderer
 			return (int)(mi.AvailMem / 1024) - 150000 - (mi.LowMemory ? 100000 : 0);
 		}
 
-		public DependencyServices.IInstrumentation GetInstrumentation()
+		public Common.DependencyServices.IInstrumentation GetInstrumentation()
 		{
 			return null;
 		}

@@ -501,7 +501,7 @@ namespace Common.Droid.GLRenderer
                 "gl_Position = vec4(mix(positions.xy, positions.zw, inpos), 1, 1);\n" +
                 "tc=mix(uvs.xy, uvs.zw, inpos.xy);\n" +
                 "}\n";
-            var fragmentShaderWireframe = Common.Droid.GLHelper.GetEmbeddedResourceString(typeof(Common.Droid.GLHelper).Assembly, "AR_wireframe.frag");
+            var fragmentShaderWireframe = GLHelper.GetEmbeddedResourceString(typeof(GLHelper).Assembly, "AR_wireframe.frag");
             wireframeProgram = GLHelper.CreateProgram(vertexShader, fragmentShaderWireframe, false, null, "");
 
             PerformanceController = new PerformanceController();

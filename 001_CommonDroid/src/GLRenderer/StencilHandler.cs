@@ -43,8 +43,8 @@ namespace Common.Droid.GLRenderer
 				var triangleVertices = _PolygonOverlayElements.SelectMany(p => p.TriangleVertices).ToList();
 				foreach (var t in triangleVertices)
 				{
-					vData.Add(t.X);
-					vData.Add(t.Y);
+					vData.Add((float)t.X);
+					vData.Add((float)t.Y);
 				}
 
 				GL.BindBuffer(BufferTarget.ArrayBuffer, VBO);

@@ -37,6 +37,7 @@ namespace Common.Droid.Utilities
             s_activity = activity;
             s_activityManager = (ActivityManager)activity.GetSystemService(Context.ActivityService);
             PixelDensity = activity.Resources.DisplayMetrics.Density;
+            Xamarin.Essentials.Platform.Init(activity, bundle);
         }
 
         static Context Context => (Context)s_activity ?? Android.App.Application.Context;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Common.Droid.VKRenderer.DVkCore;
 using Common.DependencyServices;
 using RalsaRo.DraftVisionFormats.BaramVision.Mesh;

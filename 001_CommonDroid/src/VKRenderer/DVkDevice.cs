@@ -140,5 +140,20 @@ namespace Common.Droid.VKRenderer
         }
 
         public static implicit operator VkDevice(DVkDevice dVkDevice) => dVkDevice.Device;
+
+        /// <summary>
+        /// The raw handle of the logical device, as the allocator's create info takes it.
+        /// </summary>
+        public IntPtr Handle => Device.Handle;
+
+        public unsafe VkResult CreateRenderPass(VkRenderPassCreateInfo createInfo, out VkRenderPass renderPass)
+        {
+            return VulkanNative.vkCreateRenderPass(Device, &createInfo, null, out renderPass);
+        }
+
+        public unsafe VkResult CreateFramebuffer(VkFramebufferCreateInfo createInfo, out VkFramebuffer framebuffer)
+        {
+            return VulkanNative.vkCreateFramebuffer(Device, &createInfo, null, out framebuffer);
+        }
     }
 }

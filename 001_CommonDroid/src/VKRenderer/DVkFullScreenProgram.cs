@@ -1,3 +1,4 @@
+using System;
 using Common.Droid.VKRenderer.DVkCore;
 using Vulkan;
 using static Vulkan.VulkanNative;

@@ -65,7 +65,7 @@ namespace Common.Droid.VKRenderer
         }
 
 
-        public void Render(DependencyServices.TexturedQuad[] quads, VkCommandBuffer cmdBuffer)
+        public void Render(Common.DependencyServices.TexturedQuad[] quads, VkCommandBuffer cmdBuffer)
         {
             // Nothing is recorded until a swapchain exists.
             if (VulkanSwapchain == null) return;
@@ -73,7 +73,7 @@ namespace Common.Droid.VKRenderer
             RenderNoShader(quads, _spotProgram, false, cmdBuffer);
         }
 
-        internal unsafe void RenderNoShader(DependencyServices.TexturedQuad[] texturedQuads,
+        internal unsafe void RenderNoShader(Common.DependencyServices.TexturedQuad[] texturedQuads,
             DVkQuadProgram currentProgram, bool pointSampled, VkCommandBuffer cmdBuffer)
         {
             vkCmdBindPipeline(cmdBuffer, VkPipelineBindPoint.Graphics, (VkPipeline) currentProgram.Pipeline);

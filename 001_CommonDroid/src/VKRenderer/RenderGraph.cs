@@ -149,7 +149,7 @@ namespace Common.Droid.VKRenderer
         {
             if (!_scheduledRenderPasses.Any()) return (null, null);
 
-            var commandPool = _dVkInstance.Device.CommandPoolManager.RequestCommandPool();
+            var commandPool = _dVkInstance.Device.CommandPoolManager.RequestCommandPool((int)frameInFlightIndex);
             var commandBuffer = commandPool.RequestCommandBuffer();
 
             // The pooled command buffer may hold commands from an earlier frame, so it is reset
@@ -239,7 +239,7 @@ namespace Common.Droid.VKRenderer
             {
                 // Command buffers and framebuffers are tied to the frame's fence so they are
                 // reused only after the GPU has finished with them.
-                _dVkInstance.Device.CommandPoolManager.RequestCommandPool().ReturnCommandBuffer(buffer, renderingCompleteFence);
+                _dVkInstance.Device.CommandPoolManager.RequestCommandPool((int)frameInFlightIndex).ReturnCommandBuffer(buffer, renderingCompleteFence);
             }
 
             foreach (var frameBuffers in framebuffersUsedInFlight)

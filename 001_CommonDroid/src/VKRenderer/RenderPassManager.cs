@@ -270,7 +270,7 @@ public class RenderPassManager : IDisposable
 
         foreach (RenderPassAttachment colorAttachment in subpass.ColorAttachments)
         {
-            ulong physicalImageResourceHash = colorAttachment.ImageResource.PhysicalImageResource.GetHash();
+            ulong physicalImageResourceHash = colorAttachment.ImageResource.PhysicalImageResource.GetHash(0, 0);
 
             if (!attachmentDescriptionsByPhysicalResourceHash.Keys().Contains(physicalImageResourceHash))
             {
@@ -311,7 +311,7 @@ public class RenderPassManager : IDisposable
             return false;
         }
 
-        ulong physicalImageResourceHash = subpass.DepthAttachment.ImageResource.PhysicalImageResource.GetHash();
+        ulong physicalImageResourceHash = subpass.DepthAttachment.ImageResource.PhysicalImageResource.GetHash(0, 0);
 
         if (!attachmentDescriptionsByPhysicalResourceHash.Keys().Contains(physicalImageResourceHash))
         {
@@ -351,7 +351,7 @@ public class RenderPassManager : IDisposable
             return false;
         }
 
-        ulong physicalImageResourceHash = subpass.ResolveAttachment.ImageResource.PhysicalImageResource.GetHash();
+        ulong physicalImageResourceHash = subpass.ResolveAttachment.ImageResource.PhysicalImageResource.GetHash(0, 0);
 
         if (!attachmentDescriptionsByPhysicalResourceHash.Keys().Contains(physicalImageResourceHash))
         {
@@ -388,7 +388,7 @@ public class RenderPassManager : IDisposable
     private static void CreateInputAttachmentDescriptionAndReference(RenderPass subpass,
         IndexedDictionary<ulong, DVkAttachment> attachmentDescriptionsByPhysicalResourceHash, out VkAttachmentReference inputAttachmentReference)
     {
-        ulong physicalImageResourceHash = subpass.InputAttachment.ImageResource.PhysicalImageResource.GetHash();
+        ulong physicalImageResourceHash = subpass.InputAttachment.ImageResource.PhysicalImageResource.GetHash(0, 0);
         
         inputAttachmentReference = new VkAttachmentReference
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.Caching;
 using Common.Extensions;
+using Common.Utilities;
 using Field.Models;
 using Field.Service;
 using Field.Utilities;

@@ -16,7 +16,7 @@ namespace Field.Models
         {
             BaseURL = customMapType.DataURL;
             TileSize = customMapType.TileSize;
-            ProjectionType = customMapType.ProjectionType;
+            ProjectionType = (ProjectionTypeMap)customMapType.ProjectionType;
             // Throws if DataURL is not an absolute URI.
             var uri = new Uri(BaseURL);
             BaseURLWithoutQuery = uri.GetLeftPart(UriPartial.Path);

@@ -20,6 +20,17 @@ namespace Field.Models
 
         public int AttributeCount { get; set; }
 
+        /// <summary>
+        /// A group of the given layer: named and coloured after the layer.
+        /// </summary>
+        public GisGroupData(GisLayerData layer, GisGeometryGroup group)
+        {
+            LayerName = layer.Item?.Title;
+            Color = layer.Item?.Color ?? 0;
+            Group = group;
+            AttributeCount = group?.Attributes?.Count ?? 0;
+        }
+
 
     }
 }

@@ -22,5 +22,10 @@ namespace Field.Models
         /// </summary>
         public int ID => Item.ID;
 
+        /// <summary>
+        /// True once the layer's geometry is loaded, so its groups can be drawn and tapped.
+        /// </summary>
+        public bool IsActive => Layer != null;
+
     }
 }

@@ -30,7 +30,7 @@ namespace Field.Models
             TileHeight = customMapType.TileHeight;
             TileWidth = customMapType.TileWidth;
             PixelSizeLevel0 = customMapType.PixelSizeLevel0;
-            ProjectionType = customMapType.ProjectionType;
+            ProjectionType = (ProjectionTypeMap)customMapType.ProjectionType;
             Zone = customMapType.Zone;
         }
 

@@ -12,7 +12,7 @@ using Xamarin.Forms;
 
 namespace Field.Utilities
 {
-    class CrashReportingUtilities
+    static class CrashReportingUtilities
     {
         /// <summary>
         /// Non-Field products fall back to the Inspect secrets.
@@ -102,7 +102,7 @@ namespace Field.Utilities
         /// Matched by text in the full exception string, including inner exceptions and stack,
         /// since platforms raise different types.
         /// </summary>
-        public static bool IsDiskFullException(Exception exception)
+        public static bool IsDiskFullException(this Exception exception)
         {
             var exceptionString = exception.ToString();
             if (string.IsNullOrWhiteSpace(exceptionString))

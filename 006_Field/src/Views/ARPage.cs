@@ -1,3 +1,4 @@
+using BIMProxy;
 using Common.Caching;
 using Common.Collections;
 using Common.Controls;

@@ -16,6 +16,7 @@ using Common.Extensions;
 using Common.Utilities;
 using Common.Views;
 using Common.Views.Popups;
+using Common.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Vulkan;
 
 namespace Common.Droid.VKRenderer.DVkCore
 {

@@ -70,7 +70,7 @@ namespace Common.Droid.VKRenderer.DVkCore
             return queueFamilies.IsComplete() && CheckExtensionSupport(device, extensions) && swapChainSupport.IsAdequate();
         }
 
-        public static unsafe QueueFamilies FindQueueFamilies(VkPhysicalDevice device, VkSurfaceKHR surface)
+        public static unsafe QueueFamilies FindQueueFamilies(this VkPhysicalDevice device, VkSurfaceKHR surface)
         {
             QueueFamilies families = default;
             uint queueFamilyCount = 0u;

@@ -20,7 +20,7 @@ namespace Common.Controls
 		/// <summary>
 		/// Fades a view in (and shows it) or out (and then hides it).
 		/// </summary>
-		public static async Task FadeToVisible(VisualElement view, bool visible, uint length = 150)
+		public static async Task FadeToVisible(this VisualElement view, bool visible, uint length = 150)
 		{
 			if (view == null)
 				return;

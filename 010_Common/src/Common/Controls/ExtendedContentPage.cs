@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -87,6 +88,14 @@ namespace Common.Controls
 				Navigation.RemovePage(page);
 			if (stack.Count > index + 1)
 				Navigation.PopAsync(false);
+		}
+
+		/// <summary>
+		/// The page's action sheet, shown from the main thread (<see cref="Extensions.PageExtensions.DisplayActionSheetFixed"/>).
+		/// </summary>
+		public Task<string> DisplayActionSheetFixed(string title, string cancel, string destruction, params string[] buttons)
+		{
+			return Extensions.PageExtensions.DisplayActionSheetFixed(this, title, cancel, destruction, buttons);
 		}
 
 		/// <summary>

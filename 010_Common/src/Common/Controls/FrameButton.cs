@@ -105,6 +105,15 @@ namespace Common.Controls
 		}
 
 		/// <summary>
+		/// The same space on each side between the button's edge and its image and texts
+		/// (<see cref="InnerPadding"/>).
+		/// </summary>
+		public void SetPadding(double padding)
+		{
+			InnerPadding = new Thickness(padding);
+		}
+
+		/// <summary>
 		/// Padding around the detail line.
 		/// </summary>
 		public void SetButtonDetailLabelPadding(Thickness padding)

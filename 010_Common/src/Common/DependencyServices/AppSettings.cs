@@ -79,5 +79,22 @@ namespace Common.DependencyServices
         {
             Settings.SetString(key, values == null ? "" : string.Join(ListSeparator, values));
         }
+
+        /// <summary>
+        /// A list kept as one text, its items parted by <paramref name="separator"/> and each read
+        /// back through <paramref name="parse"/>; empty when nothing is kept.
+        /// </summary>
+        public static List<T> GetList<T>(string key, Func<string, T> parse, char separator)
+        {
+            var text = Settings.GetString(key, "");
+            if (string.IsNullOrEmpty(text))
+                return new List<T>();
+            return text.Split(separator).Select(parse).ToList();
+        }
+
+        public static void SetList<T>(string key, IEnumerable<T> values, char separator)
+        {
+            Settings.SetString(key, values == null ? "" : string.Join(separator.ToString(), values));
+        }
     }
 }

@@ -40,7 +40,7 @@ namespace Common.DependencyServices
         Size MeasureTextSize(string text, double fontSize, FontAttributes fontAttributes = FontAttributes.None, float? width = null, float? height = null, string fontName = null);
         void PerformHapticFeedback(HapticFeedbackLevel level);
         void DisableDeviceAutolock(bool disable);
-        Thickness GetSafeAreaInset(bool isPortraitView = false);
+        Thickness GetSafeAreaInset(bool onlyForScreenEdge = false);
         bool OpenPhone(string number);
         void DisplayAlert(string title, string message, params AlertButton[] buttons);
         bool IsCameraFlashAvailable();

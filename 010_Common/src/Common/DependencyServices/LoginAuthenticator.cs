@@ -11,6 +11,16 @@ namespace Common.DependencyServices
         public static string CallbackScheme { get; set; }
 
         /// <summary>
+        /// The URL the login page sends the user back to, on the app's own scheme; that scheme is
+        /// then the one <see cref="IsValidCallbackUrl"/> accepts.
+        /// </summary>
+        public static string GetCallbackUrl(string scheme)
+        {
+            CallbackScheme = scheme;
+            return scheme + "://login";
+        }
+
+        /// <summary>
         /// A callback is valid when it comes back on the app's own scheme, not as a web page.
         /// </summary>
         public static bool IsValidCallbackUrl(Uri uri)

@@ -75,6 +75,39 @@ namespace Common.Extensions
         }
 
         /// <summary>
+        /// The items of a tree in depth-first order: each item, then its children (from
+        /// <paramref name="children"/>) at any depth.
+        /// </summary>
+        public static IEnumerable<T> Flatten<T>(this IEnumerable<T> items, Func<T, IEnumerable<T>> children)
+        {
+            if (items == null)
+                yield break;
+            foreach (var item in items)
+            {
+                yield return item;
+                foreach (var child in children(item).Flatten(children))
+                    yield return child;
+            }
+        }
+
+        /// <summary>
+        /// Joins three sequences item by item; ends with the shortest.
+        /// </summary>
+        public static IEnumerable<TResult> Zip<T1, T2, T3, TResult>(this IEnumerable<T1> first, IEnumerable<T2> second, IEnumerable<T3> third, Func<T1, T2, T3, TResult> resultSelector)
+        {
+            return first.Zip(second, (a, b) => (a, b)).Zip(third, (ab, c) => resultSelector(ab.a, ab.b, c));
+        }
+
+        /// <summary>
+        /// Adds the items to the queue's end, in order.
+        /// </summary>
+        public static void AddRange<T>(this Queue<T> queue, IEnumerable<T> items)
+        {
+            foreach (var item in items ?? Enumerable.Empty<T>())
+                queue.Enqueue(item);
+        }
+
+        /// <summary>
         /// The items of an untyped sequence (a list view's ItemsSource) as a list; empty for null.
         /// </summary>
         public static List<object> GetList(this System.Collections.IEnumerable items)

@@ -26,6 +26,14 @@ namespace Common.Extensions
         }
 
         /// <summary>
+        /// Adds the click handling; the tapped view's background flashes <paramref name="backgroundColorOnTouch"/>.
+        /// </summary>
+        public static void AddClickGesture(this View view, Action<VisualElement> clicked, Color backgroundColorOnTouch)
+        {
+            view.AddClickGesture(clicked, highlightColor: backgroundColorOnTouch);
+        }
+
+        /// <summary>
         /// Adds the click (and long press) handling. The tapped view's background flashes
         /// <paramref name="highlightColor"/> (the list selection colour by default) when
         /// <paramref name="highlightBackground"/> is set or a colour is given, then goes back to

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Common.Controls;
 using Common.Services.Navigation;
 using Common.ViewModels;
 using Rg.Plugins.Popup.Contracts;
@@ -97,7 +99,11 @@ namespace Common.Extensions
             });
         }
 
-        public static Task PushPopupAsyncFixed(this INavigation navigation, PopupPage page, bool animate = true)
+        /// <summary>
+        /// Shows the popup. <paramref name="setDummyRendererLock"/> asks the iOS head to keep the page
+        /// below from laying out again while the popup opens; the other heads have no such lock.
+        /// </summary>
+        public static Task PushPopupAsyncFixed(this INavigation navigation, PopupPage page, bool animate = true, bool setDummyRendererLock = false)
         {
             return PopupNavigation.Instance.PushAsyncFixed(page, animate);
         }
@@ -130,6 +136,52 @@ namespace Common.Extensions
         public static Task RemovePageAsyncFixed(this IPopupNavigation popupNavigation, PopupPage page, bool animate = true)
         {
             return RunLocked(() => popupNavigation.PopupStack.Contains(page) ? popupNavigation.RemovePageAsync(page, animate) : Task.CompletedTask);
+        }
+
+        /// <summary>
+        /// The name the page is tracked under in the usage analytics: each time it appears, a
+        /// screen view of that name is tracked.
+        /// </summary>
+        public static readonly BindableProperty AnalyticsViewNameProperty =
+            BindableProperty.CreateAttached("AnalyticsViewName", typeof(string), typeof(PageExtensions), null);
+
+        public static void SetAnalyticsViewName(this Page page, string name)
+        {
+            page.SetValue(AnalyticsViewNameProperty, name);
+            page.Appearing -= TrackAnalyticsView;
+            page.Appearing += TrackAnalyticsView;
+        }
+
+        static void TrackAnalyticsView(object sender, EventArgs e)
+        {
+            if (sender is Page page && page.GetValue(AnalyticsViewNameProperty) is string name && !string.IsNullOrEmpty(name))
+                Utilities.Analytics.TrackScreen(name);
+        }
+
+        /// <summary>
+        /// Lets go of a page that leaves for good: an app page raises Popped and disposes itself
+        /// (once); a navigation or tabbed page does so for the pages it holds.
+        /// </summary>
+        public static void DisposePage(this Page page)
+        {
+            switch (page)
+            {
+                case ExtendedContentPage extendedPage:
+                    extendedPage.InvokePopped();
+                    break;
+                case NavigationPage navigationPage:
+                    navigationPage.Navigation.NavigationStack.ToList().DisposePages();
+                    break;
+                case MultiPage<Page> multiPage:
+                    multiPage.Children.ToList().DisposePages();
+                    break;
+            }
+        }
+
+        public static void DisposePages(this IEnumerable<Page> pages)
+        {
+            foreach (var page in pages?.ToList() ?? new List<Page>())
+                page?.DisposePage();
         }
 
         /// <summary>

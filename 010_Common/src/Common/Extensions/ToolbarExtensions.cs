@@ -31,20 +31,21 @@ namespace Common.Extensions
         }
 
         /// <summary>
-        /// The button that closes a page: "Close", or a cross icon with <paramref name="useIcon"/>;
-        /// shown first in the bar with <paramref name="isFirst"/>.
+        /// The button that closes a page: "Close", shown first in the bar (on the left) with
+        /// <paramref name="showOnLeft"/>; the general close button (<paramref name="isGeneral"/>) is
+        /// the cross icon.
         /// </summary>
-        public static ExtendedToolbarItem CreateCloseButton(ICommand command, bool useIcon = false, bool isFirst = false)
+        public static ExtendedToolbarItem CreateCloseButton(ICommand command, bool showOnLeft = false, bool isGeneral = false)
         {
             var item = new ExtendedToolbarItem
             {
                 Text = L.T("Close"),
                 Order = ToolbarItemOrder.Primary,
-                Priority = isFirst ? -1 : 0,
+                Priority = showOnLeft ? -1 : 0,
                 Command = command,
                 AutomationId = "CloseButton",
             };
-            if (useIcon)
+            if (isGeneral)
                 item.IconImageSource = "Close.png";
             return item;
         }

@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Common.Controls;
+using Common.Models.Checklist;
+using Common.Utilities;
 
 namespace Common.Models
 {
@@ -29,6 +34,23 @@ namespace Common.Models
         {
             var color = DataStringToColor(data);
             return color == ColorRGY.None ? null : "Circle" + color + ".png";
+        }
+
+        /// <summary>
+        /// The answers of a colour item as segmented control options: red and green for
+        /// <see cref="TemplateValueType.RG"/>, else red, yellow and green. ID and Data are the stored
+        /// text ("red" ...), the icon its circle.
+        /// </summary>
+        public static List<SegmentedControlOption> GetColorSegmentedControlOptions(TemplateValueType valueType)
+        {
+            var colors = valueType == TemplateValueType.RG
+                ? new[] { ColorRGY.Red, ColorRGY.Green }
+                : new[] { ColorRGY.Red, ColorRGY.Yellow, ColorRGY.Green };
+            return colors.Select(color =>
+            {
+                var data = color.ToString().ToLowerInvariant();
+                return new SegmentedControlOption(data, L.T(color.ToString())) { Data = data, Icon = DataStringToIcon(data) };
+            }).ToList();
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Common.Models
 {
@@ -21,6 +23,14 @@ namespace Common.Models
         /// <summary>
         /// Deletes the document temp folder and everything in it; files still open are left.
         /// </summary>
+        /// <summary>
+        /// The files as a list of document files (a photo is one).
+        /// </summary>
+        public static List<DocumentFile> AsDocumentFiles<T>(this IEnumerable<T> files) where T : DocumentFile
+        {
+            return files?.Cast<DocumentFile>().ToList() ?? new List<DocumentFile>();
+        }
+
         public static void CleanUpDocumentFileTempDirectory()
         {
             var folder = DocumentFile.DocumentFileTempDirectoryPath;

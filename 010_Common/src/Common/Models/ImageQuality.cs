@@ -3,6 +3,7 @@ namespace Common.Models
     public enum ImageQuality
     {
         Low,
-        High
+        High,
+        Normal
     }
 }

@@ -39,11 +39,17 @@ namespace Common.Utilities
                 Tracker?.SetUserID(id);
         }
 
-        public static void TrackEvent(string category, string action, string label = null, float? value = null)
+        /// <summary>
+        /// Queues an event; with <paramref name="dispatchNow"/> the queue is sent at once instead of
+        /// at the next dispatch interval.
+        /// </summary>
+        public static void TrackEvent(string category, string action, string label = null, float? value = null, bool dispatchNow = false)
         {
             if (!trackUser)
                 return;
             Tracker?.TrackEvent(category, action, label, value);
+            if (dispatchNow)
+                Tracker?.Dispatch();
         }
 
         public static void TrackScreen(string screenName)

@@ -103,18 +103,19 @@ namespace Common.Utilities
         }
 
         /// <summary>
-        /// The value for the platform the app runs on (iOS, Android, other).
+        /// The value for the platform the app runs on (iOS, Android, other: UWP, or Android's
+        /// when none is given).
         /// </summary>
-        public static T OnPlatform<T>(T iOS, T android, T other = default)
+        public static T OnPlatform<T>(T iOS, T Android, T UWP = default)
         {
             switch (Device.RuntimePlatform)
             {
                 case Device.iOS:
                     return iOS;
                 case Device.Android:
-                    return android;
+                    return Android;
                 default:
-                    return other == null ? android : other;
+                    return UWP == null ? Android : UWP;
             }
         }
 
@@ -150,7 +151,7 @@ namespace Common.Utilities
         /// True when every word of the search text is found (ignoring case) in one of the texts.
         /// A blank search text matches everything.
         /// </summary>
-        public static bool ContainsWords(string searchText, params string[] texts)
+        public static bool ContainsWords(this string searchText, params string[] texts)
         {
             if (string.IsNullOrWhiteSpace(searchText))
                 return true;
@@ -252,13 +253,16 @@ namespace Common.Utilities
         }
 
         /// <summary>
-        /// Runs the tasks, at most <paramref name="maxConcurrency"/> at a time, and ends when all have.
+        /// Runs the tasks, at most <paramref name="maxConcurrentTasks"/> at a time, and ends when all
+        /// have. <paramref name="progressHandler"/> hears the share done (0..1) after each task.
         /// </summary>
-        public static async Task RunConcurrently(this IEnumerable<Func<Task>> tasks, int maxConcurrency = 4)
+        public static async Task RunConcurrently(this IEnumerable<Func<Task>> tasks, int maxConcurrentTasks = 4, Action<double> progressHandler = null)
         {
-            using (var semaphore = new SemaphoreSlim(Math.Max(1, maxConcurrency)))
+            var list = tasks.ToList();
+            var done = 0;
+            using (var semaphore = new SemaphoreSlim(Math.Max(1, maxConcurrentTasks)))
             {
-                var running = tasks.Select(async start =>
+                var running = list.Select(async start =>
                 {
                     await semaphore.WaitAsync().ConfigureAwait(false);
                     try
@@ -268,6 +272,7 @@ namespace Common.Utilities
                     finally
                     {
                         semaphore.Release();
+                        progressHandler?.Invoke((double)Interlocked.Increment(ref done) / list.Count);
                     }
                 }).ToList();
                 await Task.WhenAll(running).ConfigureAwait(false);

@@ -32,9 +32,9 @@ namespace Common.Utilities
         /// <summary>
         /// As <see cref="FormatDate(DateTime, bool)"/>; empty for no date.
         /// </summary>
-        public static string FormatDate(this DateTime? date, bool withTime = false)
+        public static string FormatDate(this DateTime? date, bool includeTime = false)
         {
-            return date.HasValue ? FormatDate(date.Value, withTime) : string.Empty;
+            return date.HasValue ? FormatDate(date.Value, includeTime) : string.Empty;
         }
 
         /// <summary>
@@ -109,10 +109,15 @@ namespace Common.Utilities
         }
 
         /// <summary>
-        /// An EXIF time ("yyyy:MM:dd HH:mm:ss", local to the camera) as a UTC time; null when the
-        /// text isn't one.
+        /// An EXIF time ("yyyy:MM:dd HH:mm:ss", local to the camera) as a UTC time; the current UTC
+        /// time when the text isn't one (a photo without a capture time counts as taken now).
         /// </summary>
-        public static DateTime? ConvertExifDateTimeToDateTimeUTC(this string exifDateTime)
+        public static DateTime ConvertExifDateTimeToDateTimeUTC(this string exifDateTime)
+        {
+            return ParseExifDateTimeUTC(exifDateTime) ?? DateTime.UtcNow;
+        }
+
+        static DateTime? ParseExifDateTimeUTC(string exifDateTime)
         {
             if (string.IsNullOrWhiteSpace(exifDateTime)
                 || !DateTime.TryParseExact(exifDateTime.Trim(), "yyyy:MM:dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var local))
@@ -122,7 +127,7 @@ namespace Common.Utilities
 
         public static string ConvertExifDateTimeToCalbedexDateTimeStringUTC(this string exifDateTime)
         {
-            return exifDateTime.ConvertExifDateTimeToDateTimeUTC()?.ToCalbedexDateTimeString();
+            return ParseExifDateTimeUTC(exifDateTime)?.ToCalbedexDateTimeString();
         }
     }
 }

@@ -114,7 +114,7 @@ namespace Common.Utilities
         /// A size in bytes as text with the largest unit that keeps it at 1 or more, e.g.
         /// 1536 gives "1.5 KB". Units step by 1024.
         /// </summary>
-        public static string FormatFileSize(double bytes)
+        public static string FormatFileSize(this double bytes)
         {
             string[] units = { "B", "KB", "MB", "GB", "TB" };
             int unit = 0;

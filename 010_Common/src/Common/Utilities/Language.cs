@@ -95,7 +95,7 @@ namespace Common.Utilities
         /// <summary>
         /// The singular text for 1, else the plural one with the number put in for {0}.
         /// </summary>
-        public static string TranslateNumber(int number, string singular, string plural)
+        public static string TranslateNumber(this int number, string singular, string plural)
         {
             return number == 1 ? Translate(singular) : string.Format(Translate(plural), number);
         }
@@ -103,7 +103,7 @@ namespace Common.Utilities
         /// <summary>
         /// As <see cref="TranslateNumber(int, string, string)"/>, with a text of its own for 0.
         /// </summary>
-        public static string TranslateNumber(int number, string zero, string singular, string plural)
+        public static string TranslateNumber(this int number, string zero, string singular, string plural)
         {
             return number == 0 ? string.Format(Translate(zero), number) : TranslateNumber(number, singular, plural);
         }

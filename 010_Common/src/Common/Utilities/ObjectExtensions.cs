@@ -22,5 +22,10 @@ namespace Common.Utilities
         {
             return values != null && values.Contains(value);
         }
+
+        public static bool IsNull<T>(this T value) where T : class
+        {
+            return value == null;
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace Common.Utilities
 
         public static int GetQuadraticPhotoSideLength(ImageQuality quality)
         {
-            return quality == ImageQuality.High ? 4096 : 2048;
+            return quality == ImageQuality.High ? 4096 : quality == ImageQuality.Normal ? 3072 : 2048;
         }
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace Common.Utilities
         /// </summary>
         public static int GetJpegCompression(ImageQuality quality)
         {
-            return quality == ImageQuality.High ? 90 : 75;
+            return quality == ImageQuality.High ? 90 : quality == ImageQuality.Normal ? 85 : 75;
         }
     }
 }

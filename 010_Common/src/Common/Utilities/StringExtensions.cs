@@ -18,6 +18,14 @@ namespace Common.Utilities
             return s_numberRegex.Replace(text, m => m.Value.PadLeft(10, '0'));
         }
 
+        /// <summary>
+        /// <c>string.Format</c> with the text as the format, in the current language's culture.
+        /// </summary>
+        public static string FormatWith(this string format, params object[] args)
+        {
+            return string.Format(Language.Culture, format, args);
+        }
+
         public static bool IsNullOrEmpty(this string text)
         {
             return string.IsNullOrEmpty(text);

@@ -21,14 +21,20 @@ namespace Common.ViewModels
 		{
 			/// <summary>The work ended and the user (or the work itself) closed the popup.</summary>
 			Done,
-			/// <summary>The work succeeded; its result can be read from the view model.</summary>
+			/// <summary>
+			/// The work succeeded; its result can be read from the view model. The popup is still
+			/// shown, and the caller that waited for it takes it off the screen.
+			/// </summary>
 			ResultAvailable,
-			/// <summary>The user cancelled the work.</summary>
+			/// <summary>The user cancelled the work, or the popup went off the screen before a result.</summary>
 			Cancel,
-			/// <summary>The popup was taken off the screen (back button, closed from outside).</summary>
-			Popped,
 			/// <summary>The popup was hidden while the work goes on.</summary>
 			Hidden,
+			/// <summary>
+			/// The other name callers give the outcome with a result (the popup is done and ready to
+			/// be popped): the same value as <see cref="ResultAvailable"/>.
+			/// </summary>
+			Popped = ResultAvailable,
 		}
 
 		/// <summary>

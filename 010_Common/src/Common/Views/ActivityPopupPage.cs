@@ -11,7 +11,8 @@ namespace Common.Views
 	/// Progress popup of an ActivityPopupViewModelBase: header, text, progress bar and the buttons.
 	/// The work starts when the popup is shown (or when Start is called). Succeeded is raised when
 	/// the work succeeded, Closed when the popup is to close (by a button, or, with closeOnDone, after
-	/// success); the caller takes the popup off the screen.
+	/// success); the caller takes the popup off the screen. Start ends with ResultAvailable (also
+	/// named Popped) while the popup is still shown, so the caller pops it after reading the result.
 	/// </summary>
 	public class ActivityPopupPage : ExtendedPopupPage
 	{
@@ -170,8 +171,9 @@ namespace Common.Views
 			ViewModel.Succeeded -= ViewModel_Succeeded;
 			ViewModel.Closed -= ViewModel_Closed;
 			ViewModel.PopupClosed();
-			// The popup went away without a result: whoever waits is told it was popped.
-			Finish(ClosedEvent.Popped);
+			// The popup went away without a result: whoever waits is told the work was cancelled
+			// (Popped is the result outcome; see ClosedEvent).
+			Finish(ClosedEvent.Cancel);
 			base.DisposePage();
 		}
 	}

@@ -236,9 +236,9 @@ namespace Common.Views
 					if (templateItem.ValueType == TemplateValueType.DateTime)
 						checklistItem.DateTimeValue = date;
 					else
-						checklistItem.DateValue = date.Date;
+						checklistItem.DateValue = date?.Date;
 				}
-				ViewModel.UpdateItem(checklistItem, date.ToString("o", CultureInfo.InvariantCulture));
+				ViewModel.UpdateItem(checklistItem, date?.ToString("o", CultureInfo.InvariantCulture));
 			};
 			entry.SegmentedControlValueChanged = option => ChecklistItem_SegmentedValueChanged(entry, templateItem, checklistItem, option);
 			entry.RedGreenCounterValueChanged = counter => ChecklistItem_CounterValueChanged(entry, counter, templateItem, checklistItem);

@@ -9,6 +9,16 @@ namespace Android.Widget
 	[Register ("android/widget/NumberPicker", DoNotGenerateAcw = true)]
 	public partial class NumberPicker : LinearLayout
 	{
+		/// <summary>Turns a picker value into the text shown for it.</summary>
+		public interface IFormatter : global::Android.Runtime.IJavaObject
+		{
+			string Format (int value);
+		}
+
+		IFormatter formatter;
+
+		public void SetFormatter (IFormatter formatter) => this.formatter = formatter;
+
 		int value;
 		int minValue;
 		int maxValue;

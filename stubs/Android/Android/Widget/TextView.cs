@@ -19,6 +19,9 @@ namespace Android.Widget
 	[Register ("android/widget/TextView", DoNotGenerateAcw = true)]
 	public partial class TextView : View
 	{
+		/// <summary>The text's layout: null until the view has been laid out, which never happens on this host.</summary>
+		public new global::Android.Text.Layout Layout => null;
+
 		string text = "";
 		ICharSequence textFormatted;
 

@@ -98,12 +98,12 @@ namespace Common.Controls.Form
 
 		/// <summary>
 		/// A Cancel button (asking <see cref="CanCancel"/> first) and an accept button with the given
-		/// text that runs <see cref="AcceptHandler"/>.
+		/// text ("OK" when none) that runs <see cref="AcceptHandler"/>.
 		/// </summary>
-		public void AddOKCancelButtons(string acceptText)
+		public void AddOKCancelButtons(string acceptText = null)
 		{
 			CancelButton = new ExtendedToolbarItem { Text = L.T("Cancel"), Priority = -1, Command = new ClickCommand(CancelHandler) };
-			AcceptButton = new ExtendedToolbarItem { Text = acceptText, Command = new ClickCommand(AcceptHandler) };
+			AcceptButton = new ExtendedToolbarItem { Text = acceptText ?? L.T("OK"), Command = new ClickCommand(AcceptHandler) };
 			SetToolbarItems(new[] { CancelButton, AcceptButton });
 		}
 

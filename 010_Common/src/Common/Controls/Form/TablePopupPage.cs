@@ -14,6 +14,13 @@ namespace Common.Controls.Form
 	{
 		public FormView Table { get; }
 		public PageStatusIndicator PageStatusIndicator { get; }
+
+		/// <summary>
+		/// The grid inside the card that holds the form and the status; views added here (a
+		/// floating button) lie over the form.
+		/// </summary>
+		protected Grid MainGrid { get; }
+
 		readonly PopupFrame Frame;
 		readonly StackLayout Buttons;
 		readonly Label FooterLabel;
@@ -52,7 +59,8 @@ namespace Common.Controls.Form
 				Content = new StackLayout { Spacing = 0, Children = { Table, Buttons } }
 			};
 			PageStatusIndicator = new PageStatusIndicator();
-			Frame.Content = new Grid { Children = { Frame.Content, PageStatusIndicator } };
+			MainGrid = new Grid { Children = { Frame.Content, PageStatusIndicator } };
+			Frame.Content = MainGrid;
 			Content = Frame;
 		}
 
@@ -66,10 +74,16 @@ namespace Common.Controls.Form
 			Table.Items = GetListItems();
 		}
 
-		public void SetHeaderTemplate(DataTemplate template)
+		/// <summary>
+		/// The view above the entries, made from <paramref name="template"/>; bound to
+		/// <paramref name="bindingContext"/> when one is given, else to the page's.
+		/// </summary>
+		public void SetHeaderTemplate(DataTemplate template, object bindingContext = null)
 		{
 			Table.HeaderTemplate = template;
 			Table.Header = template?.CreateContent();
+			if (bindingContext != null && Table.Header is BindableObject header)
+				header.BindingContext = bindingContext;
 			Table.NotifyItemsChanged();
 		}
 

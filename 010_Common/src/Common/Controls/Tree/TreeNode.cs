@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Common.ViewModels;
 
 namespace Common.Controls.Tree
@@ -88,12 +89,16 @@ namespace Common.Controls.Tree
 			get { return Children.Count == 0; }
 		}
 
+		bool? _DescendantIncluded;
+
 		/// <summary>
-		/// Whether the node has children (drawn with an expander).
+		/// Whether the node's children are offered (drawn with an expander): by default when it has
+		/// children; set false to keep a node that has children closed (a disabled level).
 		/// </summary>
 		public bool DescendantIncluded
 		{
-			get { return Children.Count > 0; }
+			get { return _DescendantIncluded ?? Children.Count > 0; }
+			set { _DescendantIncluded = value; OnPropertyChanged(); OnPropertyChanged(nameof(IsExpandable)); }
 		}
 
 		public virtual bool IsExpandable
@@ -185,12 +190,13 @@ namespace Common.Controls.Tree
 		/// Filters the tree: a node shows when it or a descendant matches; while searching, nodes
 		/// with a matching descendant show their children. An empty search shows everything again.
 		/// </summary>
-		public virtual void PerformSearch(string searchString)
+		public virtual Task PerformSearch(string searchString)
 		{
 			var root = Root;
 			root._CurrentSearchString = string.IsNullOrWhiteSpace(searchString) ? null : searchString.Trim();
 			root.UpdateSearchMatch(root._CurrentSearchString);
 			root.RaiseTreeChanged();
+			return Task.CompletedTask;
 		}
 
 		bool UpdateSearchMatch(string searchString)

@@ -214,11 +214,11 @@ namespace Common.Models.Checklist
         /// The value of the model element property the item is filled from; null when the
         /// location has no such property.
         /// </summary>
-        public string GetBIMPropertyValue(ChecklistTemplateItemBase templateItem)
+        public static string GetBIMPropertyValue(BimSelectionBase location, ChecklistTemplateItemBase templateItem)
         {
             if (string.IsNullOrEmpty(templateItem?.BimPropertyName))
                 return null;
-            return Location?.ElementProperties?.FirstOrDefault(x => x.Key == templateItem.BimPropertyName)?.Value;
+            return location?.ElementProperties?.FirstOrDefault(x => x.Key == templateItem.BimPropertyName)?.Value;
         }
 
         /// <summary>

@@ -19,13 +19,13 @@ namespace Google.AR.Core
 			q = new [] { rotation [0], rotation [1], rotation [2], rotation [3] };
 		}
 
-		public float Tx => t [0];
-		public float Ty => t [1];
-		public float Tz => t [2];
-		public float Qx => q [0];
-		public float Qy => q [1];
-		public float Qz => q [2];
-		public float Qw => q [3];
+		public float Tx () => t [0];
+		public float Ty () => t [1];
+		public float Tz () => t [2];
+		public float Qx () => q [0];
+		public float Qy () => q [1];
+		public float Qz () => q [2];
+		public float Qw () => q [3];
 
 		public static Pose MakeTranslation (float tx, float ty, float tz) => new Pose (new [] { tx, ty, tz }, new float [] { 0, 0, 0, 1 });
 

@@ -29,7 +29,7 @@ namespace Common.Controls.Form.Entries
 		public Action InfoClicked { get; set; }
 		public Action ListButtonClicked { get; set; }
 		public Action QuickAddActionClicked { get; set; }
-		public Action<DateTime> DateChanged { get; set; } = date => { };
+		public Action<DateTime?> DateChanged { get; set; } = date => { };
 		public Action<RegistrationItemTextData> TextValueChanged { get; set; }
 		public Action<SegmentedControlOption> SegmentedControlValueChanged { get; set; }
 		public Action<RedGreenCounterValue> RedGreenCounterValueChanged { get; set; }

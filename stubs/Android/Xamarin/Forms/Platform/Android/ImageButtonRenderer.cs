@@ -1,6 +1,7 @@
 // Stands in for Xamarin.Forms.Platform.Android.ImageButtonRenderer: the renderer of a ImageButton.
 using System;
 using Android.Content;
+using Android.Graphics.Drawables;
 using Android.Runtime;
 
 namespace Xamarin.Forms.Platform.Android
@@ -22,5 +23,10 @@ namespace Xamarin.Forms.Platform.Android
 			: base (javaReference, transfer)
 		{
 		}
+
+		/// <summary>The image the button shows (the AppCompatImageButton's drawable).</summary>
+		public Drawable Drawable { get; private set; }
+
+		public void SetImageDrawable (Drawable drawable) => Drawable = drawable;
 	}
 }

@@ -9,7 +9,7 @@ namespace Xamarin.Forms.Platform.Android
 {
 	public static class ResourceManager
 	{
-		public static int GetDrawableByName (string name)
+		public static int GetDrawableByName (this string name)
 		{
 			if (string.IsNullOrEmpty (name))
 				return 0;

@@ -1,7 +1,9 @@
-// Stands in for Xamarin.Forms.Platform.Android.AppCompat.FrameRenderer: the renderer of a Frame.
+// Stands in for Xamarin.Forms.Platform.Android.AppCompat.FrameRenderer: the renderer of a Frame. The real one is
+// itself the CardView it draws (Control => this); here the card is a separate CardView the renderer holds.
 using System;
 using Android.Content;
 using Android.Runtime;
+using AndroidX.CardView.Widget;
 
 namespace Xamarin.Forms.Platform.Android.AppCompat
 {
@@ -22,5 +24,10 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 			: base (javaReference, transfer)
 		{
 		}
+
+		CardView control;
+
+		/// <summary>The native card the frame is drawn as.</summary>
+		protected CardView Control => control ??= new CardView (Context);
 	}
 }
