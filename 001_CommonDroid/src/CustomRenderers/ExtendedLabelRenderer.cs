@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using static Android.Print.PrintAttributes;
 using static Android.Views.ContextThemeWrapper;
-using static Common.Utilities.PageHelper;
 using static System.Net.Mime.MediaTypeNames;
 using System;
 using System.Collections.Generic;

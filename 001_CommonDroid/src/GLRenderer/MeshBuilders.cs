@@ -8,7 +8,6 @@ using RalsaRo.Geometry3D;
 using Matrix4 = OpenTK.Matrix4;
 
 using static ExtensionMethods;
-using static Services.ServiceRegistry;
 
 /// <summary>
 /// Draws a 360° photo on the inside of a unit sphere; the fragment shader maps each direction to

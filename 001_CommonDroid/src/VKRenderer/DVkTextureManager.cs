@@ -72,8 +72,8 @@ namespace Common.Droid.VKRenderer
         /// <param name="type">Descriptor type (image/sampler)</param>
         /// <param name="stage">Shader stage</param>
         /// <returns></returns>
-        public VkTexture RegisterTexture(string src, byte[] data, uint width, uint height, VkDescriptorType type,
-            VkShaderStageFlags stage)
+        public VkTexture RegisterTexture(string src, byte[] data, uint width, uint height, VkDescriptorType type = VkDescriptorType.CombinedImageSampler,
+            VkShaderStageFlags stage = VkShaderStageFlags.FragmentBit)
         {
             if (!_textures.ContainsKey(src))
             {
@@ -117,7 +117,7 @@ namespace Common.Droid.VKRenderer
         /// <param name="texture">Vulkan texture</param>
         /// <param name="type">Descriptor type (image/sampler)</param>
         /// <param name="stage">Shader stage</param>
-        public void RegisterTexture(VkTexture texture, VkDescriptorType type, VkShaderStageFlags stage)
+        public void RegisterTexture(VkTexture texture, VkDescriptorType type = VkDescriptorType.CombinedImageSampler, VkShaderStageFlags stage = VkShaderStageFlags.FragmentBit)
         {
             var src = texture.Source;
             if (!_textures.ContainsKey(src))

@@ -588,13 +588,13 @@ namespace Common.Droid.VKRenderer
         {
             // Only a 270-degree pre-rotation is transformed back to identity before the pixels are
             // read.
-            var bytes = VulkanInstance.ReadPixels(_imageIndex, transformToIdentity: VulkanInstance.TransformFlag == SurfaceTransformFlagsKHR.Rotate270);
-            return bytes.SaveAsJpeg((int) VulkanInstance.Width, (int) VulkanInstance.Height);
+            var bytes = DVkHelpers.ReadPixels(VulkanInstance, _imageIndex, invertedY: false, invertedX: VulkanInstance.TransformFlag == SurfaceTransformFlagsKHR.Rotate270);
+            return GLTexture.SaveAsJpeg(bytes, (int) VulkanInstance.Width, (int) VulkanInstance.Height);
         }
 
         public Texture BackBufferToTexture()
         {
-            var pixels = VulkanInstance.ReadPixels(_imageIndex, transformToIdentity: VulkanInstance.TransformFlag == SurfaceTransformFlagsKHR.Rotate270);
+            var pixels = DVkHelpers.ReadPixels(VulkanInstance, _imageIndex, invertedY: false, invertedX: VulkanInstance.TransformFlag == SurfaceTransformFlagsKHR.Rotate270);
 
             // Sets every fourth byte, the alpha of each RGBA pixel, to 255 so the captured texture
             // is fully opaque.
@@ -630,7 +630,7 @@ namespace Common.Droid.VKRenderer
                 return;
             }
 
-            _quadRenderer ??= new QuadRenderer(VulkanInstance);
+            _quadRenderer ??= new QuadRenderer(VulkanInstance, false);
             _quadRenderer.Render(quads, (VkCommandBuffer)commandBuffer);
         }
 

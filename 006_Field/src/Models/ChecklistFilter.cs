@@ -223,7 +223,7 @@ namespace Field.Models
             // label short.
             var count = BuildingCount + ZoneCount + LevelCount + RoomCount + ModifiedByCount + CreatedByCount;
             if (count == 0) return "";
-            if (count > 3) return T(nameof(filtered));
+            if (count > 3) return T("filtered");
 
             var sep = ", ";
             var createdBy = ", ".Join(CreatedBy?.Select(x => x.Name));

@@ -185,7 +185,7 @@ namespace Field.Models
             // text.
             var count = RegistrationTypeCount + StatusCount + ZoneCount + BuildingCount + LevelCount;
             if (count == 0) return "";
-            if (count > 3) return T(nameof(filtered));
+            if (count > 3) return T("filtered");
 
             string sep = ", ";
             var comboSep = ", ";

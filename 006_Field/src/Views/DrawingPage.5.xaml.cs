@@ -30,7 +30,7 @@ using TileEngine.TileProvider;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static BIM.Utilities.BimExtensions;
+using static Field.Utilities.ExtensionMethods.BimExtensions;
 using Common.Extensions;
 using Field.Communication;
 

@@ -7,6 +7,7 @@ namespace Vulkan
 	public partial struct VkPhysicalDeviceLimits
 	{
 		public uint maxImageDimension1D;
+		public float timestampPeriod;
 		public uint maxImageDimension2D;
 		public uint maxPushConstantsSize;
 		public uint maxMemoryAllocationCount;

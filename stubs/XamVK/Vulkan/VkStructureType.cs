@@ -11,6 +11,7 @@ namespace Vulkan
 		DeviceQueueCreateInfo = 2,
 		DeviceCreateInfo = 3,
 		SubmitInfo = 4,
+		QueryPoolCreateInfo = 11,
 		MemoryAllocateInfo = 5,
 		FenceCreateInfo = 8,
 		SemaphoreCreateInfo = 9,

@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Field.Tests.Caching
 {
+    [Collection("OscCamera")]
     public class SharedOscClientTests
     {
         /// <summary>

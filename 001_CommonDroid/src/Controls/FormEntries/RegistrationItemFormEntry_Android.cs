@@ -20,7 +20,6 @@ using Android.Text.Method;
 using Android.Text.Style;
 using Common.Presentation;
 using Android.Text.Format;
-using AlertDialog = Common.DependencyServices.AlertDialog;
 using AlertButton = Common.DependencyServices.AlertButton;
 using Android.Graphics;
 using Android.Runtime;

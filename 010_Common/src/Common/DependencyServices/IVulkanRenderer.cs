@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using BimServer.Rendering.DC2;
 using Common.Overlay;
+using Xamarin.Forms;
 
 namespace Common.DependencyServices
 {
@@ -8,6 +10,8 @@ namespace Common.DependencyServices
     /// </summary>
     public interface IVulkanRenderer
     {
+        void OnInstanceReady();
+        void OnDisplay(Rectangle rect, IApplicationRendererInterface applicationRenderer, IRenderGraph renderGraph);
         void RequestRefresh();
         double PhysicalPixelScale();
         void PauseRenderLoop();

@@ -159,7 +159,7 @@ namespace Common.Controls.Tree
 		/// <summary>
 		/// A tap on the node: reported on the root unless the node is disabled.
 		/// </summary>
-		public virtual void OnClicked(object sender)
+		public virtual void OnClicked(object sender = null)
 		{
 			if (!IsEnabled)
 				return;
