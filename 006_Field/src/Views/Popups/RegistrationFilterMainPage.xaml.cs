@@ -76,7 +76,7 @@ namespace Field.Views.Popups
             var isTestPlanEnabled = project?.TestPlansEnabled == true;
             var isInspectionPlanEnabled = project?.InspectionPlansEnabled == true;
             var hasSiteWalkAccess = CaptureUtilities.GetAccessLevel(CaptureTypeEnum.SiteWalk) != APP_CaptureAccessLevelEnum.NoAccess;
-            var options = RegistrationUtilities.GetSegmentedControlOptions(shortNames: true, isFormsEnabled, hasImage360Access, hasPhotoAccess, isTestPlanEnabled, isInspectionPlanEnabled, hasSiteWalkAccess);
+            var options = RegistrationUtilities.GetSegmentedControlOptions(includeTasks: true, isFormsEnabled, hasImage360Access, hasPhotoAccess, isTestPlanEnabled, isInspectionPlanEnabled, hasSiteWalkAccess);
             // With one option or none there is nothing to choose between, so the selector row is
             // collapsed to zero height and hidden instead of showing a single button.
             if (options.Count > 1)
@@ -276,7 +276,7 @@ namespace Field.Views.Popups
         void SelectRoom()
         {
             var filter = ViewModel.RegistrationFilter;
-            FilterUtilities.ShowSelectRoomPage(ViewModel.Rooms, ViewModel.Selection.Building, filter.RoomSelectionType, onPop: filterResultRooms =>
+            FilterUtilities.ShowSelectRoomPage(ViewModel.Rooms, ViewModel.Selection.Building, filter.RoomSelectionType, ViewModel.Selection.Level, filterResultRooms =>
             {
                 switch (ViewModel.RegistrationMode)
                 {
@@ -782,7 +782,7 @@ namespace Field.Views.Popups
             FilterUtilities.ShowSelectRegistrationTypePage(ViewModel.RegistrationType, result =>
             {
                 ViewModel.RegistrationType = result.SelectedItems;
-            }, onlyInspections: ViewModel.ControlPlanRegistrationFilter.PlanType == ControlPlanTypeEnum.InspectionPlan);
+            }, showTaskType: ViewModel.ControlPlanRegistrationFilter.PlanType == ControlPlanTypeEnum.InspectionPlan);
         }
 
         /// <summary>
