@@ -16,6 +16,8 @@ using BimServer.Shared;
 using TileEngine.TileProvider;
 using RalsaRo.Geometry2D;
 using RalsaRo.Geometry3D;
+using BIMProxy;
+using static BimServer.Shared.DrawingGridCell;
 
 namespace Field.Utilities
 {
