@@ -267,7 +267,7 @@ namespace Field.Controls
                         // In view mode, the Create button and the extra plus button appear only
                         // when a registration type is known and the project is not a sold-unit
                         // project.
-                        showCreateText = (NewRegistrationInformation.Type != ObjectTypeEnum.Unknown && !IsSoldUnitProject);
+                        showCreateText = (NewRegistrationInformation.Type != RegistrationType.None && !IsSoldUnitProject);
                     }
 
                     // The primary button changes to Create for the planned or default type, and a

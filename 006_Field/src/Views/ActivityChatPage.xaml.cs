@@ -180,7 +180,7 @@ namespace Field.Views
 						Data = ModuleFileStore.Utilities.FileStoreAttachment.From(f.AreaFileRevisionID),
 						OverlayImage = "FileStoreGray.png"
 					};
-					ViewModel.AddAttachmentsFromBox(new[]{ fi });
+					ViewModel.AddAttachmentsFromBox(new List<DocumentFile> { fi });
 					// Returning true from this callback tells the folder page a file was taken.
 					return true;
 				});

@@ -195,7 +195,7 @@ namespace Field.Views
 
 		private async void ShowRegisteredCameras()
 		{
-			await SelectRegisteredCameraPopup.Show(showScanOption: false);
+			await SelectRegisteredCameraPopup.Show(canConnect: false);
 		}
 		private async void ShowCamera360Videos_OnClicked()
 		{

@@ -1,7 +1,6 @@
 using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Utility = MR.Gestures.Utility;
 using Newtonsoft.Json;
 using MiraTro.Shared;
 using MiraTro.Shared.Model;

@@ -21,7 +21,7 @@ namespace Field.Views.Popups
         public static readonly string DisposeThumbnailTag = "dispose_thumbnail_tag";
 
         CaptureRecordingListViewModel ViewModel = null;
-        Camera360 SelectedCamera360 = null;
+        Camera360 SelectedCamera360;
 
         public CaptureRecordingListPage(Camera360 selectedCamera360)
         {

@@ -160,6 +160,15 @@ namespace Common.Utilities
             return words.All(word => candidates.Any(text => text.IndexOf(word, StringComparison.CurrentCultureIgnoreCase) >= 0));
         }
 
+        /// <summary>
+        /// True when two texts are the same, a missing text counting as an empty one, so clearing a
+        /// field that was never set is no change.
+        /// </summary>
+        public static bool IsEqual(this string text, string other)
+        {
+            return string.Equals(text ?? string.Empty, other ?? string.Empty, StringComparison.Ordinal);
+        }
+
         public static bool IsValidEmailAddress(string email)
         {
             return !string.IsNullOrWhiteSpace(email) && s_emailRegex.IsMatch(email.Trim());
