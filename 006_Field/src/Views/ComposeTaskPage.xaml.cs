@@ -557,7 +557,7 @@ namespace Field.Views
 
             formSections.Add(section);
 
-            formSections.Add(new FormSection { Children = GetAdditionalFieldsFormEntries() });
+            formSections.Add(new FormSection { Children = GetPropertyDefinitionFormEntries() });
 
             formSections.Add(new FormSection
             {

@@ -97,13 +97,13 @@ namespace Field.Views.Popups
                     IsDestructive = LogOutOnCancel,
                     ClickedCommand = new ClickCommand(Cancel_Clicked)
                 },
-                AcceptButton = new PopupButton
+                (AcceptButton = new PopupButton
                 {
                     IsPrimary = true,
                     Title = L.T("Verify"),
                     ClickedCommand = new ClickCommand(Accept_Clicked),
                     IsEnabled = false
-                }
+                })
             };
 
             Buttons = buttons;

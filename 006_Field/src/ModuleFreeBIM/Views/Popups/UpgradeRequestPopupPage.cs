@@ -83,7 +83,7 @@ namespace Field.ModuleFreeBIM.Views.Popups
 				Title = L.T("Your information"),
 				Children = new List<FormEntry>
 				{
-					EmailEntry = new TextFormEntry
+					(EmailEntry = new TextFormEntry
 					{
 						Label = L.T("Email"),
 						Value = UserData.IsDemoUser ? null : UserData.Email,
@@ -91,26 +91,26 @@ namespace Field.ModuleFreeBIM.Views.Popups
 						Keyboard = Keyboard.Email,
 						AutoCorrect = false,
 						IsRequired = true
-					},
-					PhoneNumberEntry = new TextFormEntry
+					}),
+					(PhoneNumberEntry = new TextFormEntry
 					{
 						Label = L.T("Phone number"),
 						Value = UserData.IsDemoUser ? null : UserData.PhoneNumber,
 						Keyboard = Keyboard.Telephone,
 						IsRequired = true
-					},
-					RoleEntry = new NavigateFormEntry
+					}),
+					(RoleEntry = new NavigateFormEntry
 					{
 						Label = L.T("Role"),
 						Clicked = SelectRole,
 						IsRequired = true
-					},
-					CountryEntry = new NavigateFormEntry
+					}),
+					(CountryEntry = new NavigateFormEntry
 					{
 						Label = L.T("Country"),
 						Clicked = SelectCountry,
 						IsRequired = true
-					}
+					})
 				}
 			};
 
@@ -121,10 +121,10 @@ namespace Field.ModuleFreeBIM.Views.Popups
 				Title = L.T("Message"),
 				Children = new List<FormEntry>
 				{
-					MessageEntry = new TextMultiLineFormEntry
+					(MessageEntry = new TextMultiLineFormEntry
 					{
 						MinimumLines = 3
-					}
+					})
 				}
 			};
 			items.Add(messageSection);
