@@ -10,10 +10,16 @@ namespace Field.Utilities
 	public static class GisUtilities
 	{
 		/// <summary>
-		/// Returns each group within range of the location with its nearest distance; a location
-		/// inside a polygon gives 0.
+		/// How near (metres) a tap must fall to a GIS group to select it; no figure in the code gives
+		/// it, so this is a chosen value.
 		/// </summary>
-		public static List<(GisGeometryGroup, double)> GetNearbyGeometryGroups(this GisGeometryLayer layer, Double2 latLon, double range)
+		public const double TapRange = 10;
+
+		/// <summary>
+		/// Returns each group within range (metres; by default how near a tap must fall) of the
+		/// location with its nearest distance; a location inside a polygon gives 0.
+		/// </summary>
+		public static List<(GisGeometryGroup, double)> GetNearbyGeometryGroups(this GisGeometryLayer layer, Double2 latLon, double range = TapRange)
 		{
 			var groups = new List<(GisGeometryGroup, double)>();
 
