@@ -71,8 +71,14 @@ namespace Common.ViewModels
 			{
 				_ShowNoData = value;
 				OnPropertyChanged();
+				OnPropertyChanged(nameof(ShowData));
 			}
 		}
+
+		/// <summary>
+		/// Whether the page shows its data: whenever the status indicator doesn't show no-data.
+		/// </summary>
+		public bool ShowData => !ShowNoData;
 
 		string _NoDataText;
 		public string NoDataText
