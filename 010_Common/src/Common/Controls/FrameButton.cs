@@ -17,6 +17,8 @@ namespace Common.Controls
 		public static readonly BindableProperty ImageProperty = Create(nameof(Image), typeof(ImageSource), null);
 		public static readonly BindableProperty TitleColorProperty = Create(nameof(TitleColor), typeof(Color), CalbedexColors.GrayDark);
 		public static readonly BindableProperty TitleFontSizeProperty = Create(nameof(TitleFontSize), typeof(double), 14d);
+		public static readonly BindableProperty DetailColorProperty = Create(nameof(DetailColor), typeof(Color), Color.Default);
+		public static readonly BindableProperty DetailFontSizeProperty = Create(nameof(DetailFontSize), typeof(double), 12d);
 		public static readonly BindableProperty TitleFontAttributesProperty = Create(nameof(TitleFontAttributes), typeof(FontAttributes), FontAttributes.None);
 		public static readonly BindableProperty TintColorProperty = Create(nameof(TintColor), typeof(Color), Color.Default);
 		public static readonly BindableProperty OrientationProperty = Create(nameof(Orientation), typeof(StackOrientation), StackOrientation.Vertical);
@@ -48,6 +50,14 @@ namespace Common.Controls
 
 		[TypeConverter(typeof(FontSizeConverter))]
 		public double TitleFontSize { get { return (double)GetValue(TitleFontSizeProperty); } set { SetValue(TitleFontSizeProperty, value); } }
+
+		/// <summary>
+		/// The detail's colour; by default the title's.
+		/// </summary>
+		public Color DetailColor { get { return (Color)GetValue(DetailColorProperty); } set { SetValue(DetailColorProperty, value); } }
+
+		[TypeConverter(typeof(FontSizeConverter))]
+		public double DetailFontSize { get { return (double)GetValue(DetailFontSizeProperty); } set { SetValue(DetailFontSizeProperty, value); } }
 
 		public FontAttributes TitleFontAttributes { get { return (FontAttributes)GetValue(TitleFontAttributesProperty); } set { SetValue(TitleFontAttributesProperty, value); } }
 		public Color TintColor { get { return (Color)GetValue(TintColorProperty); } set { SetValue(TintColorProperty, value); } }
@@ -139,7 +149,8 @@ namespace Common.Controls
 			TitleLabel.LineBreakMode = LineBreakMode;
 			DetailLabel.Text = Detail;
 			DetailLabel.IsVisible = !string.IsNullOrEmpty(Detail);
-			DetailLabel.TextColor = TitleColor;
+			DetailLabel.TextColor = DetailColor == Color.Default ? TitleColor : DetailColor;
+			DetailLabel.FontSize = DetailFontSize;
 			DetailLabel.HorizontalTextAlignment = HorizontalTextAlignment;
 			BadgeLabel.Text = Badge;
 			BadgeLabel.IsVisible = !string.IsNullOrEmpty(Badge);
