@@ -28,8 +28,29 @@ namespace Common.Controls
 			get { return false; }
 		}
 
-		public string Title { get { return TitleLabel.Text; } set { TitleLabel.Text = value; } }
-		public string Message { get { return MessageLabel.Text; } set { MessageLabel.Text = value; } }
+		public static readonly BindableProperty TitleProperty = Create(nameof(Title), typeof(string), null, (card, value) => card.TitleLabel.Text = (string)value);
+		public static readonly BindableProperty DescriptionProperty = Create(nameof(Description), typeof(string), null, (card, value) => card.MessageLabel.Text = (string)value);
+		public static readonly BindableProperty FirstButtonTextProperty = Create(nameof(FirstButtonText), typeof(string), null, (card, value) => card.YesButton.Text = (string)value ?? L.T("Yes"));
+		public static readonly BindableProperty SecondButtonTextProperty = Create(nameof(SecondButtonText), typeof(string), null, (card, value) => card.NoButton.Text = (string)value ?? L.T("No"));
+		public static readonly BindableProperty NoButtonShownProperty = Create(nameof(NoButtonShown), typeof(bool), false, (card, value) => card.NoButton.IsVisible = (bool)value);
+
+		static BindableProperty Create(string name, Type type, object defaultValue, Action<AlertCard, object> apply)
+		{
+			return BindableProperty.Create(name, type, typeof(AlertCard), defaultValue, propertyChanged: (b, o, n) => apply((AlertCard)b, n));
+		}
+
+		public string Title { get { return (string)GetValue(TitleProperty); } set { SetValue(TitleProperty, value); } }
+		/// <summary>
+		/// The message under the title (XAML names it Description).
+		/// </summary>
+		public string Message { get { return Description; } set { Description = value; } }
+		public string Description { get { return (string)GetValue(DescriptionProperty); } set { SetValue(DescriptionProperty, value); } }
+		/// <summary>
+		/// The texts of the Yes and No buttons; the No button shows only with <see cref="NoButtonShown"/>.
+		/// </summary>
+		public string FirstButtonText { get { return (string)GetValue(FirstButtonTextProperty); } set { SetValue(FirstButtonTextProperty, value); } }
+		public string SecondButtonText { get { return (string)GetValue(SecondButtonTextProperty); } set { SetValue(SecondButtonTextProperty, value); } }
+		public bool NoButtonShown { get { return (bool)GetValue(NoButtonShownProperty); } set { SetValue(NoButtonShownProperty, value); } }
 
 		public AlertCard()
 		{
