@@ -94,3 +94,7 @@ namespace Common.States
 namespace Common.Utilities.Extensions
 {
 }
+
+namespace Field.Controls.FormEntries
+{
+}

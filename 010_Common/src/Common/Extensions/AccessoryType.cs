@@ -19,5 +19,6 @@ namespace Common.Extensions
         Plus,
         Badge,
         Custom,
+        More,
     }
 }

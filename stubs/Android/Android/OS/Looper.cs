@@ -99,19 +99,19 @@ namespace Android.OS
 					return;
 				}
 				using (var done = new ManualResetEventSlim ()) {
-					Exception error = null;
+					System.Runtime.ExceptionServices.ExceptionDispatchInfo error = null;
 					looper.Post (() => {
 						try {
 							d (state);
 						} catch (Exception e) {
-							error = e;
+							error = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture (e);
 						} finally {
 							done.Set ();
 						}
 					}, 0);
 					done.Wait ();
 					if (error != null)
-						throw error;
+						error.Throw ();
 				}
 			}
 

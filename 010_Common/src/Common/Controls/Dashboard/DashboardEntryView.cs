@@ -1,4 +1,5 @@
 using System;
+using Common.Extensions;
 using Common.Utilities;
 using Common.ViewModels;
 using Xamarin.Forms;
@@ -16,7 +17,7 @@ namespace Common.Controls.Dashboard
 		public static readonly BindableProperty HorizontalDetailProperty = Create(nameof(HorizontalDetail), typeof(string), null);
 		public static readonly BindableProperty VerticalDetailProperty = Create(nameof(VerticalDetail), typeof(string), null);
 		public static readonly BindableProperty RightContentViewProperty = Create(nameof(RightContentView), typeof(View), null);
-		public static readonly BindableProperty AccessoryProperty = Create(nameof(Accessory), typeof(DashboardEntryAccessory), DashboardEntryAccessory.None);
+		public static readonly BindableProperty AccessoryProperty = Create(nameof(Accessory), typeof(AccessoryType), AccessoryType.None);
 
 		static BindableProperty Create(string name, Type type, object defaultValue)
 		{
@@ -36,7 +37,7 @@ namespace Common.Controls.Dashboard
 		public string HorizontalDetail { get { return (string)GetValue(HorizontalDetailProperty); } set { SetValue(HorizontalDetailProperty, value); } }
 		public string VerticalDetail { get { return (string)GetValue(VerticalDetailProperty); } set { SetValue(VerticalDetailProperty, value); } }
 		public View RightContentView { get { return (View)GetValue(RightContentViewProperty); } set { SetValue(RightContentViewProperty, value); } }
-		public DashboardEntryAccessory Accessory { get { return (DashboardEntryAccessory)GetValue(AccessoryProperty); } set { SetValue(AccessoryProperty, value); } }
+		public AccessoryType Accessory { get { return (AccessoryType)GetValue(AccessoryProperty); } set { SetValue(AccessoryProperty, value); } }
 
 		public DashboardEntryView()
 		{
@@ -61,7 +62,7 @@ namespace Common.Controls.Dashboard
 
 		public void OnMoreTapped()
 		{
-			if (Accessory == DashboardEntryAccessory.More)
+			if (Accessory == AccessoryType.More)
 				MoreButtonTapped?.Invoke(this, BindingContext as DashboardItem);
 			else
 				OnTapped();
@@ -78,8 +79,8 @@ namespace Common.Controls.Dashboard
 			VerticalDetailLabel.Text = VerticalDetail;
 			VerticalDetailLabel.IsVisible = !string.IsNullOrEmpty(VerticalDetail);
 			RightContentHost.Content = RightContentView;
-			AccessoryImage.Source = Accessory == DashboardEntryAccessory.More ? "More.png" : Accessory == DashboardEntryAccessory.DisclosureIndicator ? "DisclosureIndicator.png" : null;
-			AccessoryImage.IsVisible = Accessory != DashboardEntryAccessory.None;
+			AccessoryImage.Source = Accessory == AccessoryType.More ? "More.png" : Accessory == AccessoryType.DisclosureIndicator ? "DisclosureIndicator.png" : null;
+			AccessoryImage.IsVisible = AccessoryImage.Source != null;
 		}
 	}
 }
