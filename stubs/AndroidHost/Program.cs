@@ -23,6 +23,9 @@ namespace AndroidHost
 				return 1;
 			}
 
+			// As on Android, the app's Personal folder is its files folder.
+			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Application.Context.FilesDir.AbsolutePath);
+
 			var instrumentation = new Instrumentation();
 			instrumentation.RunOnMainSync(() =>
 			{
@@ -34,7 +37,9 @@ namespace AndroidHost
 			instrumentation.RunOnMainSync(() => { });
 
 			var page = Xamarin.Forms.Application.Current?.MainPage;
-			Console.WriteLine(page == null ? "No page is shown." : $"{page.GetType().FullName}: {page.Title}");
+			// A navigation page shows the page on top of its stack.
+			var shown = (page as Xamarin.Forms.NavigationPage)?.CurrentPage ?? page;
+			Console.WriteLine(page == null ? "No page is shown." : $"{page.GetType().FullName} shows {shown.GetType().FullName}: {shown.Title}");
 			return page == null ? 1 : 0;
 		}
 	}

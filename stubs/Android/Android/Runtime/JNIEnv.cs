@@ -1,6 +1,6 @@
 // Stands in for Android.Runtime.JNIEnv of Mono.Android. References are handles of the stand-in's reference table
 // (PeerTable): strings and arrays handed across come back unchanged; a call into Java runs nothing (no Java VM
-// here) and gives Java's zero value.
+// here) and gives Java's zero value, or a new empty object where it returns one (PeerTable.NewResult).
 using System;
 using Java.Interop;
 
@@ -86,15 +86,15 @@ namespace Android.Runtime
 		public static unsafe int CallIntMethod (IntPtr jobject, IntPtr jmethod, JValue* parms) => 0;
 		public static unsafe long CallLongMethod (IntPtr jobject, IntPtr jmethod, JValue* parms) => 0;
 		public static unsafe float CallFloatMethod (IntPtr jobject, IntPtr jmethod, JValue* parms) => 0;
-		public static unsafe IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, JValue* parms) => IntPtr.Zero;
+		public static unsafe IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, JValue* parms) => PeerTable.NewResult (PeerTable.NameOf (jmethod));
 		public static void CallVoidMethod (IntPtr jobject, IntPtr jmethod) { }
 		public static bool CallBooleanMethod (IntPtr jobject, IntPtr jmethod) => false;
 		public static int CallIntMethod (IntPtr jobject, IntPtr jmethod) => 0;
 		public static long CallLongMethod (IntPtr jobject, IntPtr jmethod) => 0;
-		public static IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod) => IntPtr.Zero;
+		public static IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod) => PeerTable.NewResult (PeerTable.NameOf (jmethod));
 		public static unsafe void CallVoidMethod (IntPtr jobject, IntPtr jmethod, JValue [] parms) { }
 		public static unsafe bool CallBooleanMethod (IntPtr jobject, IntPtr jmethod, JValue [] parms) => false;
-		public static unsafe IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, JValue [] parms) => IntPtr.Zero;
+		public static unsafe IntPtr CallObjectMethod (IntPtr jobject, IntPtr jmethod, JValue [] parms) => PeerTable.NewResult (PeerTable.NameOf (jmethod));
 
 		public static IntPtr NewArray<T> (T [] array) => array == null ? IntPtr.Zero : PeerTable.AddValue (array.Clone ());
 

@@ -33,6 +33,19 @@ namespace Android.Runtime
 			}
 		}
 
+		/// <summary>
+		/// What a call into Java hands back when it returns an object: with no Java VM to run the method, a new,
+		/// empty Java object (its peer is made as the caller asks for it), so builder and factory chains go on;
+		/// a string, an array or a name that gives no return type hands back null.
+		/// </summary>
+		public static IntPtr NewResult (string encodedMember)
+		{
+			var returns = encodedMember == null ? null : encodedMember.Substring (encodedMember.LastIndexOf (')') + 1);
+			if (returns == null || !returns.StartsWith ("L") || returns == "Ljava/lang/String;" || returns == "Ljava/lang/CharSequence;")
+				return IntPtr.Zero;
+			return NewHandle ();
+		}
+
 		public static IntPtr AddValue (object value)
 		{
 			if (value == null)

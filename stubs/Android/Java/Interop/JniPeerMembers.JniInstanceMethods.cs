@@ -1,5 +1,6 @@
 // Stands in for Java.Interop.JniPeerMembers.JniInstanceMethods: construction gives a new peer handle; a call into
-// Java runs nothing (no Java VM here) and gives Java's zero value.
+// Java runs nothing (no Java VM here) and gives Java's zero value, or a new empty object where it returns one
+// (PeerTable.NewResult).
 using System;
 using Android.Runtime;
 
@@ -25,9 +26,9 @@ namespace Java.Interop
 			{
 			}
 
-			public unsafe JniObjectReference InvokeVirtualObjectMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default;
-			public unsafe JniObjectReference InvokeNonvirtualObjectMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default;
-			public unsafe JniObjectReference InvokeAbstractObjectMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => default;
+			public unsafe JniObjectReference InvokeVirtualObjectMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => new JniObjectReference (PeerTable.NewResult (encodedMember));
+			public unsafe JniObjectReference InvokeNonvirtualObjectMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => new JniObjectReference (PeerTable.NewResult (encodedMember));
+			public unsafe JniObjectReference InvokeAbstractObjectMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => new JniObjectReference (PeerTable.NewResult (encodedMember));
 			public unsafe void InvokeVirtualVoidMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) { }
 			public unsafe void InvokeNonvirtualVoidMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) { }
 			public unsafe void InvokeAbstractVoidMethod (string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) { }

@@ -1,5 +1,5 @@
 // Stands in for Java.Interop.JniPeerMembers.JniStaticMethods: a static call into Java runs nothing (no Java VM
-// here) and gives Java's zero value.
+// here) and gives Java's zero value, or a new empty object where it returns one (PeerTable.NewResult).
 using System;
 
 namespace Java.Interop
@@ -15,7 +15,7 @@ namespace Java.Interop
 				this.members = members;
 			}
 
-			public unsafe JniObjectReference InvokeObjectMethod (string encodedMember, JniArgumentValue* parameters) => default;
+			public unsafe JniObjectReference InvokeObjectMethod (string encodedMember, JniArgumentValue* parameters) => new JniObjectReference (Android.Runtime.PeerTable.NewResult (encodedMember));
 			public unsafe void InvokeVoidMethod (string encodedMember, JniArgumentValue* parameters) { }
 			public unsafe bool InvokeBooleanMethod (string encodedMember, JniArgumentValue* parameters) => false;
 			public unsafe int InvokeInt32Method (string encodedMember, JniArgumentValue* parameters) => 0;
