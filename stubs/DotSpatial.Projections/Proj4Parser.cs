@@ -97,6 +97,16 @@ namespace DotSpatial.Projections
             var parameters = new List<ProjectionParameter>();
             string className;
             void Add(string name, double value) => parameters.Add(new ProjectionParameter(name, value));
+            void Origin(double latitude, double longitude)
+            {
+                Add("latitude_of_origin", latitude);
+                Add("central_meridian", longitude);
+            }
+            void Center(double latitude, double longitude)
+            {
+                Add("latitude_of_center", latitude);
+                Add("longitude_of_center", longitude);
+            }
             double x0 = Number(p, "x_0", 0), y0 = Number(p, "y_0", 0);
             double lat0 = Number(p, "lat_0", 0), lon0 = Number(p, "lon_0", 0);
 
@@ -106,96 +116,63 @@ namespace DotSpatial.Projections
                     if (!p.TryGetValue("zone", out var zone) || zone == null)
                         throw new ArgumentException("+proj=utm needs +zone");
                     className = "transverse_mercator";
-                    Add("latitude_of_origin", 0);
-                    Add("central_meridian", int.Parse(zone, CultureInfo.InvariantCulture) * 6 - 183);
+                    Origin(0, int.Parse(zone, CultureInfo.InvariantCulture) * 6 - 183);
                     Add("scale_factor", 0.9996);
-                    Add("false_easting", 500000);
-                    Add("false_northing", p.ContainsKey("south") ? 10000000 : 0);
+                    x0 = 500000;
+                    y0 = p.ContainsKey("south") ? 10000000 : 0;
                     break;
                 case "tmerc":
                 case "etmerc":
-                    className = "transverse_mercator";
-                    Add("latitude_of_origin", lat0);
-                    Add("central_meridian", lon0);
+                case "sterea":
+                    className = proj == "sterea" ? "oblique_stereographic" : "transverse_mercator";
+                    Origin(lat0, lon0);
                     Add("scale_factor", ScaleFactor(p));
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
                     break;
                 case "merc":
                     className = p.ContainsKey("lat_ts") ? "mercator_2sp" : "mercator_1sp";
-                    Add("latitude_of_origin", 0);
-                    Add("central_meridian", lon0);
+                    Origin(0, lon0);
                     if (p.ContainsKey("lat_ts"))
                         Add("standard_parallel_1", Number(p, "lat_ts", 0));
                     else
                         Add("scale_factor", ScaleFactor(p));
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
                     break;
                 case "lcc":
                     className = "lambert_conformal_conic_2sp";
                     var lat1 = Number(p, "lat_1", lat0);
-                    Add("latitude_of_origin", lat0);
-                    Add("central_meridian", lon0);
+                    Origin(lat0, lon0);
                     Add("standard_parallel_1", lat1);
                     Add("standard_parallel_2", Number(p, "lat_2", lat1));
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
                     break;
                 case "aea":
                     className = "albers";
-                    Add("latitude_of_center", lat0);
-                    Add("longitude_of_center", lon0);
+                    Center(lat0, lon0);
                     Add("standard_parallel_1", Number(p, "lat_1", 0));
                     Add("standard_parallel_2", Number(p, "lat_2", 0));
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
-                    break;
-                case "sterea":
-                    className = "oblique_stereographic";
-                    Add("latitude_of_origin", lat0);
-                    Add("central_meridian", lon0);
-                    Add("scale_factor", ScaleFactor(p));
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
                     break;
                 case "cass":
-                    className = "cassini_soldner";
-                    Add("latitude_of_origin", lat0);
-                    Add("central_meridian", lon0);
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
-                    break;
                 case "poly":
-                    className = "polyconic";
-                    Add("latitude_of_origin", lat0);
-                    Add("central_meridian", lon0);
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
+                    className = proj == "cass" ? "cassini_soldner" : "polyconic";
+                    Origin(lat0, lon0);
                     break;
                 case "krovak":
                     className = "krovak";
-                    Add("latitude_of_center", lat0);
-                    Add("longitude_of_center", lon0);
+                    Center(lat0, lon0);
                     Add("azimuth", Number(p, "alpha", 30.28813972222222));
                     Add("pseudo_standard_parallel_1", 78.5);
                     Add("scale_factor", ScaleFactor(p));
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
                     break;
                 case "omerc":
                     className = "hotine_oblique_mercator";
-                    Add("latitude_of_center", lat0);
-                    Add("longitude_of_center", Number(p, "lonc", lon0));
+                    Center(lat0, Number(p, "lonc", lon0));
                     Add("azimuth", Number(p, "alpha", 0));
                     Add("rectified_grid_angle", Number(p, "gamma", Number(p, "alpha", 0)));
                     Add("scale_factor", ScaleFactor(p));
-                    Add("false_easting", x0);
-                    Add("false_northing", y0);
                     break;
                 default:
                     throw new NotSupportedException("The projection '+proj=" + proj + "' is not supported");
             }
+            Add("false_easting", x0);
+            Add("false_northing", y0);
 
             var projection = s_factory.CreateProjection(proj, className, parameters);
             return s_factory.CreateProjectedCoordinateSystem(proj, geographic, projection, LinearUnitOf(p),

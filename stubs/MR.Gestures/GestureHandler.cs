@@ -3,11 +3,13 @@
 // Down/Up per finger, Tapping on each tap and Tapped once no further tap follows within
 // Settings.MsUntilTapped, DoubleTapped, LongPressing/LongPressed after Settings.MsUntilLongPress,
 // Panning/Panned once the touches moved more than Settings.MinimumPanDistance, Swiped when a pan ends fast,
-// Pinching/Pinched and Rotating/Rotated while two fingers move.
+// Pinching/Pinched and Rotating/Rotated while two fingers move. It also holds the view's gesture events and
+// the command properties every gesture view shares, so that the views only hand on to it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace MR.Gestures
@@ -41,9 +43,59 @@ namespace MR.Gestures
         private DateTime _lastTapTime;
         private Point[] _lastTapTouches = new Point[0];
 
+        // The gesture events of the view, by gesture, and what raises each with its own event args type.
+        private readonly Dictionary<GestureKind, Delegate> _handlers = new Dictionary<GestureKind, Delegate>();
+        private readonly Dictionary<GestureKind, Action<BaseGestureEventArgs>> _raisers = new Dictionary<GestureKind, Action<BaseGestureEventArgs>>();
+
+        // The views' gesture command properties (DownCommand ... SwipedCommand), one per gesture, shared by every view.
+        private static readonly BindableProperty[] s_commandProperties = ((GestureKind[])Enum.GetValues(typeof(GestureKind)))
+            .Select(kind => BindableProperty.Create(kind + "Command", typeof(ICommand), typeof(IGestureAwareControl)))
+            .ToArray();
+
         public GestureHandler(IGestureAwareControl control)
         {
             _control = control;
+        }
+
+        /// <summary>The bindable property of the view's command for the gesture.</summary>
+        public static BindableProperty CommandProperty(GestureKind kind) => s_commandProperties[(int)kind];
+
+        /// <summary>Adds a handler to the view's event of the gesture.</summary>
+        public void AddHandler<T>(GestureKind kind, EventHandler<T> value) where T : BaseGestureEventArgs
+        {
+            lock (_handlers)
+            {
+                _handlers.TryGetValue(kind, out var current);
+                SetHandler(kind, (EventHandler<T>)Delegate.Combine(current, value));
+            }
+        }
+
+        /// <summary>Takes a handler from the view's event of the gesture.</summary>
+        public void RemoveHandler<T>(GestureKind kind, EventHandler<T> value) where T : BaseGestureEventArgs
+        {
+            lock (_handlers)
+            {
+                _handlers.TryGetValue(kind, out var current);
+                SetHandler(kind, (EventHandler<T>)Delegate.Remove(current, value));
+            }
+        }
+
+        private void SetHandler<T>(GestureKind kind, EventHandler<T> handler) where T : BaseGestureEventArgs
+        {
+            _handlers[kind] = handler;
+            _raisers[kind] = e => handler?.Invoke(_control, (T)e);
+        }
+
+        /// <summary>Raises the view's event of the gesture, then runs the view's command for it.</summary>
+        public void Raise(GestureKind kind, BaseGestureEventArgs e)
+        {
+            Action<BaseGestureEventArgs> raise;
+            lock (_handlers)
+                _raisers.TryGetValue(kind, out raise);
+            raise?.Invoke(e);
+            var command = (ICommand)((BindableObject)_control).GetValue(CommandProperty(kind));
+            if (command != null && command.CanExecute(e))
+                command.Execute(e);
         }
 
         public int NumberOfTouches

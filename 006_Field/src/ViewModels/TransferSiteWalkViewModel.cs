@@ -501,7 +501,7 @@ namespace Field.ViewModels
                     }
 
                     // If all bytes has been chunked, handle the reminder of bytes that have not been chunked.
-                    if (totalChunk.Length != 0)
+                    if (copyIdx != 0)
                     {
                         byte[] lastChunkArray = new byte[copyIdx];
                         Array.Copy(totalChunk, lastChunkArray, copyIdx);
@@ -559,7 +559,7 @@ namespace Field.ViewModels
             _fileParts.Add(filePart);
 
             var binaryItem = new ActionBinaryItem<APP_CaptureSiteWalkFilePart>(filePart, chunkArray, action.VideoFileExtension);
-            action.AddBinaryItems(binaryItem.LYield());
+            action.AddBinaryItems(binaryItem.LYield(), false);
         }
 
         public async Task<bool> CheckConnection(CaptureSiteWalkAction action, CancellationTokenSource downloadCts)

@@ -596,6 +596,15 @@ namespace Field.Views
 			if (result.IsSuccessful)
             {
 				ViewModel.RecordingFileName = result.FileName;
+				// The action keeps where the video lies on which camera, and the metadata what it
+				// is, for the transfer.
+				ViewModel.Action.StoreCaptureInfo(recordingResult);
+				ViewModel.Action.IsRecordingChanged = true;
+				ViewModel.Metadata.FileExtension = recordingResult.FileExtension;
+				ViewModel.Metadata.Fps = recordingResult.VideoFps.ToString();
+				ViewModel.Metadata.DurationSeconds = recordingResult.RecordingDurationInSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				ViewModel.Metadata.FileCreationTime = DateTime.UtcNow.ToString("o");
+				ViewModel.SetVideoRecorded((int)recordingResult.RecordingDurationInSeconds);
 
 				if (!string.IsNullOrEmpty(result.ThumbnailPath))
 				{
@@ -606,6 +615,8 @@ namespace Field.Views
 			}
 			else
 			{
+				ViewModel.IsProcessingRecording = false;
+				ViewModel.HasProcessingFailed = true;
 				// On failure any partial video and thumbnail files are deleted so they do not stay
 				// on the device.
 				if (!string.IsNullOrEmpty(result.FileName))

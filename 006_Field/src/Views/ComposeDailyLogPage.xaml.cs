@@ -799,7 +799,7 @@ namespace Field.Views
           continue;
         }
 
-        var isVisible = visibleProperties.Any(item => entry.UID.Contains(item.MasterID.ToString()));
+        var isVisible = DailyLogUtilities.IsValidInstanceID(entry.UID) && visibleProperties.Any(item => DailyLogUtilities.ParseInstanceID(entry.UID).viewPropertyMasterID == item.MasterID);
 
         if (isVisible)
         {

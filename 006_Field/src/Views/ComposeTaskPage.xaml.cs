@@ -757,7 +757,7 @@ namespace Field.Views
             }
 
             var page = new SelectResponsiblePage(ViewModel.GetResponsibleList(), 
-                ViewModel.NewTask.ResponsibleRoleID, ViewModel.NewTask.WorkDescriptionID);
+                ViewModel.NewTask.ResponsibleRoleID, NumberUtilities.ZeroToNull(ViewModel.NewTask.WorkDescriptionID));
             page.ItemSelected += SelectResponsiblePage_OnSelected;
             page.Popped += SelectResponsiblePage_OnPopped;
             await Navigation.PushAsyncFixed(page);

@@ -32,8 +32,8 @@ namespace Field.Views
 
         protected Dictionary<int, List<int>> ControlPlanToItemIDs;
 
-        protected List<ListItem> InfoItems;
-        protected List<ListItem> RegistrationItems;
+        protected List<ListItem> InfoItems = new List<ListItem>();
+        protected List<ListItem> RegistrationItems = new List<ListItem>();
         protected List<ListItem> InspectionPlanItems;
         protected List<ListItem> TestPlanItems;
 
@@ -53,7 +53,7 @@ namespace Field.Views
         protected bool ShowRegistrations;
         protected bool OpenedWithQR;
 
-        protected bool IsFirstLoad;
+        protected bool IsFirstLoad = true;
 
         protected abstract void ShowElementInfo();
         protected abstract void ShowControlPlan(APP_ControlPlan controlPlan);

@@ -13,6 +13,19 @@ namespace Common
 
         public bool IsAppInForeground { get; private set; }
 
+        /// <summary>
+        /// The app-wide resources: the converters that views built on their own (the dashboard
+        /// cards) name in their XAML without declaring them.
+        /// </summary>
+        public ExtendedApplication()
+        {
+            Resources = new ResourceDictionary
+            {
+                { "Inverter", new Converters.NegateBooleanConverter() },
+                { "LanguageConverter", new Utilities.LanguageConverter() },
+            };
+        }
+
         protected override void OnStart()
         {
             base.OnStart();

@@ -140,5 +140,14 @@ namespace Rg.Plugins.Popup.Pages
         {
             return CloseWhenBackgroundIsClicked;
         }
+
+        /// <summary>
+        /// A popup closes on the back button unless its page says otherwise; Page's own answer would pop
+        /// the application's modal stack instead.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return false;
+        }
     }
 }

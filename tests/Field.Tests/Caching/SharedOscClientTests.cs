@@ -1,11 +1,7 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Models;
+using Field.Tests.CommonLibrary;
 using Xunit;
 
 namespace Field.Tests.Caching
@@ -13,68 +9,22 @@ namespace Field.Tests.Caching
     [Collection("OscCamera")]
     public class SharedOscClientTests
     {
-        /// <summary>
-        /// A camera on this machine answering the OSC calls the client makes.
-        /// </summary>
-        sealed class FakeCamera : IDisposable
-        {
-            readonly HttpListener listener = new HttpListener();
-            public string Address { get; }
-            public int StatusPolls;
-
-            public FakeCamera()
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Address = "http://127.0.0.1:" + port + "/";
-                listener.Prefixes.Add(Address);
-                listener.Start();
-                Task.Run(Serve);
-            }
-
-            async Task Serve()
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = await listener.GetContextAsync(); } catch { return; }
-                    string body;
-                    using (var reader = new StreamReader(context.Request.InputStream))
-                        body = reader.ReadToEnd();
-                    var path = context.Request.Url.AbsolutePath;
-                    string answer;
-                    if (path == "/osc/info")
-                        answer = "{\"model\":\"RICOH THETA X\",\"serialNumber\":\"12345678\"}";
-                    else if (path == "/osc/state")
-                        answer = "{\"state\":{\"batteryLevel\":0.1,\"_batteryState\":\"disconnect\",\"_captureStatus\":\"shooting\"}}";
-                    else if (path == "/osc/commands/execute" && body.Contains("camera.stopCapture"))
-                        answer = "{\"name\":\"camera.stopCapture\",\"state\":\"inProgress\",\"id\":\"7\"}";
-                    else if (path == "/osc/commands/status")
-                        answer = Interlocked.Increment(ref StatusPolls) < 2
-                            ? "{\"state\":\"inProgress\",\"id\":\"7\"}"
-                            : "{\"state\":\"done\",\"results\":{\"fileUrls\":[\"http://cam/video.mp4\"]}}";
-                    else
-                        answer = "{\"state\":\"done\"}";
-                    var bytes = Encoding.UTF8.GetBytes(answer);
-                    context.Response.ContentType = "application/json";
-                    await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            }
-
-            public void Dispose()
-            {
-                listener.Stop();
-                listener.Close();
-            }
-        }
-
         [Fact]
         public async Task CameraIsNamedLikeTheRecordingItMadeAndItsStateIsRead()
         {
-            using var camera = new FakeCamera();
+            var statusPolls = 0;
+            using var camera = new FakeOscCamera((path, body) =>
+            {
+                if (path == "/osc/state")
+                    return "{\"state\":{\"batteryLevel\":0.1,\"_batteryState\":\"disconnect\",\"_captureStatus\":\"shooting\"}}";
+                if (path == "/osc/commands/execute" && body.Contains("camera.stopCapture"))
+                    return "{\"name\":\"camera.stopCapture\",\"state\":\"inProgress\",\"id\":\"7\"}";
+                if (path == "/osc/commands/status")
+                    return Interlocked.Increment(ref statusPolls) < 2
+                        ? "{\"state\":\"inProgress\",\"id\":\"7\"}"
+                        : "{\"state\":\"done\",\"results\":{\"fileUrls\":[\"http://cam/video.mp4\"]}}";
+                return null;
+            });
             SharedOscClient.CameraAddress = camera.Address;
             using var client = new SharedOscClient(Camera360.RicohThetaX);
 
@@ -85,7 +35,7 @@ namespace Field.Tests.Caching
             Assert.True(state.IsBatteryLevelTooLowToStart(Camera360.RicohThetaX));
 
             await client.StopCapture();
-            Assert.Equal(2, camera.StatusPolls);
+            Assert.Equal(2, statusPolls);
         }
     }
 }

@@ -1,8 +1,3 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using Common.Models;
 using Newtonsoft.Json.Linq;
@@ -17,68 +12,26 @@ namespace Field.Tests.CommonLibrary
 	[Collection("OscCamera")]
 	public class OscRecordingTests
 	{
-		sealed class RecordingCamera : IDisposable
+		/// <summary>A camera whose stopCapture gives stopResults, and whose list holds an older video and the new one.</summary>
+		static FakeOscCamera RecordingCamera(string stopResults) => new FakeOscCamera((path, body) =>
 		{
-			readonly HttpListener listener = new HttpListener();
-			readonly string stopResults;
-			public string Address { get; }
-
-			public RecordingCamera(string stopResults)
-			{
-				this.stopResults = stopResults;
-				var probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				Address = "http://127.0.0.1:" + port + "/";
-				listener.Prefixes.Add(Address);
-				listener.Start();
-				Task.Run(Serve);
-			}
-
-			async Task Serve()
-			{
-				while (listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = await listener.GetContextAsync(); } catch { return; }
-					string body;
-					using (var reader = new StreamReader(context.Request.InputStream))
-						body = reader.ReadToEnd();
-					var path = context.Request.Url.AbsolutePath;
-					string answer;
-					if (path == "/osc/info")
-						answer = "{\"model\":\"RICOH THETA X\",\"serialNumber\":\"12345678\"}";
-					else if (path == "/osc/state")
-						answer = "{\"state\":{\"batteryLevel\":0.8,\"_captureStatus\":\"idle\"}}";
-					else if (body.Contains("camera.stopCapture"))
-						answer = "{\"state\":\"done\",\"results\":" + stopResults + "}";
-					else if (body.Contains("camera.listFiles"))
-						answer = "{\"state\":\"done\",\"results\":{\"entries\":["
-							+ "{\"fileUrl\":\"http://cam/old.MP4\",\"size\":1,\"_frameRate\":2,\"_recordTime\":3},"
-							+ "{\"fileUrl\":\"http://cam/100RICOH/R0010042.MP4\",\"size\":734003200,\"_frameRate\":30,\"_recordTime\":95}]}}";
-					else if (body.Contains("camera.getOptions"))
-						answer = "{\"state\":\"done\",\"results\":{\"options\":{\"remainingVideoSeconds\":1200,\"fileFormat\":{\"type\":\"mp4\",\"_frameRate\":30}}}}";
-					else
-						answer = "{\"state\":\"done\"}";
-					var bytes = Encoding.UTF8.GetBytes(answer);
-					context.Response.ContentType = "application/json";
-					await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
-					context.Response.Close();
-				}
-			}
-
-			public void Dispose()
-			{
-				listener.Stop();
-				listener.Close();
-			}
-		}
+			if (path == "/osc/state")
+				return "{\"state\":{\"batteryLevel\":0.8,\"_captureStatus\":\"idle\"}}";
+			if (body.Contains("camera.stopCapture"))
+				return "{\"state\":\"done\",\"results\":" + stopResults + "}";
+			if (body.Contains("camera.listFiles"))
+				return "{\"state\":\"done\",\"results\":{\"entries\":["
+					+ "{\"fileUrl\":\"http://cam/old.MP4\",\"size\":1,\"_frameRate\":2,\"_recordTime\":3},"
+					+ "{\"fileUrl\":\"http://cam/100RICOH/R0010042.MP4\",\"size\":734003200,\"_frameRate\":30,\"_recordTime\":95}]}}";
+			if (body.Contains("camera.getOptions"))
+				return "{\"state\":\"done\",\"results\":{\"options\":{\"remainingVideoSeconds\":1200,\"fileFormat\":{\"type\":\"mp4\",\"_frameRate\":30}}}}";
+			return null;
+		});
 
 		[Fact]
 		public async Task StoppingARecordingGathersTheNewVideoAndNoVideoGivesNoResult()
 		{
-			using (var camera = new RecordingCamera("{\"fileUrls\":[\"http://cam/100RICOH/R0010042.MP4\"]}"))
+			using (var camera = RecordingCamera("{\"fileUrls\":[\"http://cam/100RICOH/R0010042.MP4\"]}"))
 			{
 				SharedOscClient.CameraAddress = camera.Address;
 				using (var client = new SharedOscClient(Camera360.RicohThetaX))
@@ -93,7 +46,7 @@ namespace Field.Tests.CommonLibrary
 				}
 			}
 
-			using (var camera = new RecordingCamera("{\"fileUrls\":[]}"))
+			using (var camera = RecordingCamera("{\"fileUrls\":[]}"))
 			{
 				SharedOscClient.CameraAddress = camera.Address;
 				using (var client = new SharedOscClient(Camera360.RicohThetaX))

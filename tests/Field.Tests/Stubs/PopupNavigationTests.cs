@@ -86,7 +86,8 @@ namespace Field.Tests.Stubs
 			var activityHandled = false;
 
 			var taken = Popup.SendBackPressed(() => activityHandled = true);
-			await Task.Delay(50);
+			for (var i = 0; i < 100 && PopupNavigation.Instance.PopupStack.Contains(page); i++)
+				await Task.Delay(50);
 
 			Assert.True(taken);
 			Assert.False(activityHandled);

@@ -53,7 +53,8 @@ namespace RalsaRo.Geometry2D
 		/// <summary>
 		/// The point where segments a1-a2 and b1-b2 cross, or null when they do not. Parallel
 		/// segments (cross product within epsilon) count as not crossing; the segment ends are
-		/// widened by epsilon, so touching ends count as crossing.
+		/// narrowed by epsilon, so segments that only touch at an end (the neighbouring edges of
+		/// an outline) do not count as crossing.
 		/// </summary>
 		public static Double2? LineSegmentLineSegmentIntersection(Double2 a1, Double2 a2, Double2 b1, Double2 b2, double epsilon)
 		{
@@ -64,7 +65,7 @@ namespace RalsaRo.Geometry2D
 				return null;
 			var t = Double2.Cross(b1 - a1, s) / denominator;
 			var u = Double2.Cross(b1 - a1, r) / denominator;
-			if (t < -epsilon || t > 1 + epsilon || u < -epsilon || u > 1 + epsilon)
+			if (t <= epsilon || t >= 1 - epsilon || u <= epsilon || u >= 1 - epsilon)
 				return null;
 			return a1 + r * t;
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -52,6 +53,13 @@ namespace RalsaRo.RPC
 			Timeout = Timeout.InfiniteTimeSpan
 		};
 		private static readonly Serializer s_serializer = new Serializer();
+
+		/// <summary>
+		/// Addresses the app names for servers that are not on this machine, each with the address a
+		/// run or test serves it at instead (the server replacement, stubs/FieldServer): a command for
+		/// a listed address is posted to its setting.
+		/// </summary>
+		public static readonly ConcurrentDictionary<string, string> AddressSettings = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
 		/// The address commands are posted to. A subclass may move it (see WrongEndpointHandler).
@@ -238,7 +246,7 @@ namespace RalsaRo.RPC
 				content = new ByteArrayContent(body);
 			}
 			content.Headers.ContentType = new MediaTypeHeaderValue(ContentType) { CharSet = "utf-8" };
-			return new HttpRequestMessage(HttpMethod.Post, URL) { Content = content };
+			return new HttpRequestMessage(HttpMethod.Post, AddressSettings.TryGetValue(URL, out var setting) ? setting : URL) { Content = content };
 		}
 
 		private XElement Post(CommandBuilder cb)

@@ -10,35 +10,9 @@ namespace Common.Caching
     /// Local data is read with LoadFromCache and written with SaveToCache after each successful
     /// remote load.
     /// </summary>
-    public abstract class ProgramCacheBase : CacheBase, ICache, IDisposable
+    public abstract class ProgramCacheBase : ProgramCacheCore
     {
-        /// <summary>
-        /// A remote load is not repeated within this time unless the caller overrides it.
-        /// </summary>
-        public static TimeSpan UpdateCooldown = TimeSpan.FromSeconds(5);
-
-        /// <summary>
-        /// Poke only goes to the server when the data is older than this.
-        /// </summary>
-        public static TimeSpan PokeInterval = TimeSpan.FromMinutes(5);
-
-        const string LastUpdatedKey = "LastUpdated";
-
-        readonly object stateLock = new object();
-        TaskCompletionSource<bool> remoteLoad;
-        Task localLoad;
-        bool localLoaded;
-
-        public event EventHandler CacheChanged;
-        public event EventHandler<bool> StatusChanged;
-        public event EventHandler Failed;
-
-        public bool Updating { get; protected set; }
-        public bool LoadingLocalData { get; private set; }
-        public bool UpdateFailed { get; private set; }
-        public bool DataLoaded { get; private set; }
-        public DateTime? LastUpdated { get; protected set; }
-        public bool IsDisposed { get; private set; }
+        TaskCompletionSource<bool> remoteLoadSource;
 
         protected ProgramCacheBase(ExtendedSQLiteConnection database) : base(database)
         {
@@ -48,97 +22,23 @@ namespace Common.Caching
         protected abstract void SaveToCache();
         protected abstract bool LoadFromCache();
 
-        /// <summary>
-        /// Loads the stored data (when loadFromCache), then fetches from the server (when remote).
-        /// A fetch running already is joined; one that ran less than UpdateCooldown ago is not
-        /// repeated unless overrideCooldown.
-        /// </summary>
-        public async Task Update(bool loadFromCache = true, bool remote = true, bool overrideCooldown = false)
+        private protected override Task<bool> ReadStoredData()
         {
-            if (IsDisposed)
-                return;
-            if (loadFromCache)
-                await LoadLocal(true);
-            if (remote)
-                await LoadRemote(overrideCooldown);
+            bool found = LoadFromCache();
+            if (found && LastUpdated == null)
+                LastUpdated = LoadValue<DateTime?>(LastUpdatedKey);
+            return Task.FromResult(found);
         }
 
-        /// <summary>
-        /// Makes sure the stored data is loaded (again when forceCacheLoad), and when canUpdate
-        /// fetches from the server if the data is older than PokeInterval.
-        /// </summary>
-        public async Task Poke(bool canUpdate = true, bool forceCacheLoad = false)
+        private protected override Task BeginRemoteLoad()
         {
-            if (IsDisposed)
-                return;
-            await LoadLocal(forceCacheLoad);
-            if (canUpdate && (LastUpdated == null || DateTime.Now - LastUpdated.Value > PokeInterval))
-                await LoadRemote(false);
+            remoteLoadSource = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            return remoteLoadSource.Task;
         }
 
-        /// <summary>
-        /// Waits for the stored data (and a fetch under way) and tells whether there is data.
-        /// </summary>
-        public async Task<bool> IsCacheDataReady()
+        private protected override void RemoteLoadBegun()
         {
-            if (!localLoaded)
-                await Poke();
-            Task running;
-            lock (stateLock)
-                running = remoteLoad?.Task;
-            if (running != null)
-                await running;
-            return DataLoaded;
-        }
-
-        Task LoadLocal(bool force)
-        {
-            lock (stateLock)
-            {
-                if (localLoad != null && !localLoad.IsCompleted)
-                    return localLoad;
-                if (localLoaded && !force)
-                    return Task.CompletedTask;
-                LoadingLocalData = true;
-                localLoad = Task.Run(() =>
-                {
-                    bool found = false;
-                    try
-                    {
-                        found = LoadFromCache();
-                        if (found && LastUpdated == null)
-                            LastUpdated = LoadValue<DateTime?>(LastUpdatedKey);
-                    }
-                    catch (Exception e)
-                    {
-                        System.Diagnostics.Debug.WriteLine("Loading " + GetType().Name + " from the cache failed: " + e);
-                    }
-                    localLoaded = true;
-                    LoadingLocalData = false;
-                    if (found)
-                    {
-                        DataLoaded = true;
-                        DispatchCacheChanged();
-                    }
-                });
-                return localLoad;
-            }
-        }
-
-        Task LoadRemote(bool overrideCooldown)
-        {
-            TaskCompletionSource<bool> load;
-            lock (stateLock)
-            {
-                if (remoteLoad != null)
-                    return remoteLoad.Task;
-                if (!overrideCooldown && LastUpdated != null && DateTime.Now - LastUpdated.Value < UpdateCooldown)
-                    return Task.CompletedTask;
-                load = remoteLoad = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-                Updating = true;
-                UpdateFailed = false;
-            }
-            StatusChanged?.Invoke(this, false);
+            RaiseStatusChanged(false);
             try
             {
                 LoadRemoteData();
@@ -147,7 +47,6 @@ namespace Common.Caching
             {
                 LoadRemoteFailed(e);
             }
-            return load.Task;
         }
 
         /// <summary>
@@ -188,7 +87,7 @@ namespace Common.Caching
                 System.Diagnostics.Debug.WriteLine("Updating " + GetType().Name + " failed: " + exception);
             UpdateFailed = true;
             EndRemoteLoad(true);
-            Failed?.Invoke(this, EventArgs.Empty);
+            RaiseFailed();
         }
 
         protected void LoadRemoteFailed(Exception exception)
@@ -201,19 +100,13 @@ namespace Common.Caching
             TaskCompletionSource<bool> load;
             lock (stateLock)
             {
-                load = remoteLoad;
+                load = remoteLoadSource;
+                remoteLoadSource = null;
                 remoteLoad = null;
                 Updating = false;
             }
-            StatusChanged?.Invoke(this, failed);
+            RaiseStatusChanged(failed);
             load?.TrySetResult(!failed);
-        }
-
-        protected void DispatchCacheChanged()
-        {
-            if (IsDisposed)
-                return;
-            CacheChanged?.Invoke(this, EventArgs.Empty);
         }
 
         protected void SaveValue(string key, object value)
@@ -224,28 +117,6 @@ namespace Common.Caching
         protected T LoadValue<T>(string key)
         {
             return LoadValueLocked<T>(key);
-        }
-
-        /// <summary>
-        /// Forgets the data in memory, so the next Poke reads it again.
-        /// </summary>
-        public virtual void Reset()
-        {
-            lock (stateLock)
-            {
-                localLoaded = false;
-                DataLoaded = false;
-                LastUpdated = null;
-                UpdateFailed = false;
-            }
-        }
-
-        public virtual void Dispose()
-        {
-            IsDisposed = true;
-            CacheChanged = null;
-            StatusChanged = null;
-            Failed = null;
         }
     }
 }

@@ -13,7 +13,10 @@ namespace Common.Models
         YI,
         RicohThetaX,
         RicohThetaZ1,
-        RicohTheta360,
-        RicohTheta360X
+        /// <summary>
+        /// The site-walk guide's names for the Z1 and the X.
+        /// </summary>
+        RicohTheta360 = RicohThetaZ1,
+        RicohTheta360X = RicohThetaX
     }
 }

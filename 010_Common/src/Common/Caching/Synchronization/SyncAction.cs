@@ -146,13 +146,16 @@ namespace Common.Caching.Synchronization
         }
 
         /// <summary>
-        /// The server's error code when the exception carries one in its Data ("ErrorCode" or
-        /// "Code"), else the exception's type name.
+        /// The server's result code ("InvalidInput", ...) when the service refused the command,
+        /// or the code the exception carries in its Data ("ErrorCode" or "Code"), else the
+        /// exception's type name.
         /// </summary>
         static string GetErrorCode(Exception exception)
         {
             if (exception == null)
                 return null;
+            if (exception is RalsaRo.RPC.BaseClient.ServerException serverException && !string.IsNullOrEmpty(serverException.ResultCode))
+                return serverException.ResultCode;
             foreach (var key in new[] { "ErrorCode", "Code" })
             {
                 if (exception.Data != null && exception.Data.Contains(key))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Common.Utilities;
 using Common.ViewModels;
@@ -94,6 +95,17 @@ namespace Common.Controls.Form
 		public void SetListItems()
 		{
 			Table.Items = GetListItems();
+		}
+
+		/// <summary>
+		/// A page that shows no sections yet (derived pages build them from what their own
+		/// constructor set up) shows them when it appears.
+		/// </summary>
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+			if (!Table.Items.Any())
+				SetListItems();
 		}
 
 		/// <summary>

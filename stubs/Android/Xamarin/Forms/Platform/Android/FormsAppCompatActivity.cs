@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: the activity that hosts a Xamarin.Forms
-// Application. It makes the application current, starts it on the first resume and resumes/sleeps it after; with no
-// native views here it renders nothing.
+// Application. It makes the application current, hands it the link of a VIEW intent, starts it on the first resume
+// and resumes/sleeps it after; with no native views here it renders nothing.
 using System;
 using System.ComponentModel;
 using Android.OS;
@@ -42,6 +42,23 @@ namespace Xamarin.Forms.Platform.Android
 			global::Xamarin.Forms.Application.SetCurrentApplication (application);
 			application.PropertyChanged += OnApplicationPropertyChanged;
 			Title = application.MainPage?.Title;
+			CheckForAppLink (Intent);
+		}
+
+		protected override void OnNewIntent (global::Android.Content.Intent intent)
+		{
+			base.OnNewIntent (intent);
+			CheckForAppLink (intent);
+		}
+
+		// As Xamarin.Forms does: a VIEW intent's link (a web or app link the activity was opened
+		// with) is handed to the application.
+		void CheckForAppLink (global::Android.Content.Intent intent)
+		{
+			if (intent?.Action != global::Android.Content.Intent.ActionView || string.IsNullOrWhiteSpace (intent.DataString))
+				return;
+			if (Uri.TryCreate (intent.DataString, UriKind.Absolute, out var link))
+				application?.SendOnAppLinkRequestReceived (link);
 		}
 
 		void OnApplicationPropertyChanged (object sender, PropertyChangedEventArgs e)

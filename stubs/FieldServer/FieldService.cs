@@ -1,0 +1,661 @@
+// Stands in for the app's service (Field.Service.FieldServiceMobileClient's server, EntryPoints/Mobile/
+// FieldServiceMobile.aspx). Every command carries requestInfo (the session's auth), projectID and soldUnitID: the
+// auth must be a session the server holds and the project one the user is a member of. The commands the app calls
+// from login through the dashboard, the task list and sending a task are served from ServerData.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Field.Service;
+
+namespace FieldServer
+{
+	public class FieldService : RpcService
+	{
+		const uint InboxColor = 0xFFE53935;
+		const uint OngoingColor = 0xFFFFB300;
+		const uint ClosedColor = 0xFF43A047;
+
+		readonly Func<string> serviceBaseUrl;
+
+		ServerUser user;
+		ServerProject project;
+		ProjectMember member;
+		int soldUnitID;
+
+		public FieldService(ServerData data, Func<string> serviceBaseUrl) : base(data)
+		{
+			this.serviceBaseUrl = serviceBaseUrl;
+		}
+
+		protected override void BeginCommand(MethodInfo method, IReadOnlyDictionary<string, XElement> arguments)
+		{
+			var requestInfo = Read<BasicRequestInfo>(arguments, "requestInfo");
+			user = Data.FindSession(requestInfo?.Session?.Auth) ?? throw new CommandFailure(UnknownAuthentication, "unrecognized auth");
+			soldUnitID = Read<int>(arguments, "soldUnitID");
+			project = null;
+			member = null;
+			if (method.GetCustomAttribute<AnyProjectAttribute>() != null)
+				return;
+			var projectID = Read<int>(arguments, "projectID");
+			project = Data.FindProject(projectID);
+			member = project?.Member(user);
+			if (member == null)
+				throw new CommandFailure(AccessViolation, "no access to project " + projectID);
+		}
+
+		#region Project
+
+		public ResponseProject2 GetProject3()
+		{
+			return new ResponseProject2
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				Project = ProjectItem(),
+				UserLanguageID = user.Language,
+				UseProjectLanguage = false,
+				TimeStamp = DateTime.UtcNow,
+			};
+		}
+
+		[AnyProject]
+		public ResponseString GetProjectServiceBaseUrl(int requestedProjectID)
+		{
+			if (Data.FindProject(requestedProjectID)?.Member(user) == null)
+				throw new CommandFailure(AccessViolation, "no access to project " + requestedProjectID);
+			return new ResponseString { Result = RemoteResponseExecutionResultEnum.Success, Value = serviceBaseUrl() };
+		}
+
+		public ResponseAPP_ProjectConfiguration GetProjectConfiguration()
+		{
+			return new ResponseAPP_ProjectConfiguration
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_ProjectConfiguration
+				{
+					Project = ProjectItem(),
+					LanguageID = project.LanguageID,
+					UserLanguageID = user.Language,
+					UseProjectLanguage = false,
+					ZoneLayers = new List<APP_ZoneLayer>(),
+					WhitelistedProperties = new APP_PropertyWhitelist { RoomProperties = new List<string>(), ElementProperties = new List<string>() },
+					UserProfileData = new UserProfileData { FirstName = user.FirstName, LastName = user.LastName, Company = user.Company?.Name, Phone = user.Phone },
+					AddressBook2 = new APP_AddressBook
+					{
+						Users = project.Members.Select(m => new APP_AddressBookUser
+						{
+							UserGuid = m.User.Guid,
+							SiteUserID = m.SiteUserID,
+							Name = m.User.DisplayName,
+							Email = m.User.Email,
+							Phone = m.User.Phone,
+							Company = m.User.Company?.Name,
+							Active = true,
+						}).ToList(),
+						Companies = project.Roles.Select(r => r.Company).Distinct().Select(c => new APP_AddressBookCompany { ID = c.ID, Name = c.Name }).ToList(),
+					},
+				},
+			};
+		}
+
+		ProjectItem ProjectItem()
+		{
+			return new ProjectItem
+			{
+				ID = project.ID,
+				SoldUnitID = soldUnitID,
+				SiteRightsID = project.ID,
+				Name = project.Name,
+				ProjectNumber = project.Number,
+				LanguageID = project.LanguageID,
+				Created = project.Created,
+				Modules = project.Modules.ToList(),
+				HasModuleFreeBim = project.Modules.Contains(CalbedexFieldModuleEnum.FreeBim),
+				SiteUserID = member.SiteUserID,
+				HasTasks = project.Modules.Contains(CalbedexFieldModuleEnum.Field),
+				CanCreateTasks = project.Modules.Contains(CalbedexFieldModuleEnum.Field),
+				FormsEnabled = project.Modules.Contains(CalbedexFieldModuleEnum.QualityAssurance),
+				CanCreateChecklists = project.Modules.Contains(CalbedexFieldModuleEnum.QualityAssurance),
+				HasAnnouncements = project.Announcements.Count > 0,
+				ServiceBaseUrl = serviceBaseUrl(),
+				UnsupportedDC2HardwareList = new List<string>(),
+				UnsupportedVulkanHardwareList = new List<string>(),
+				SupportedVulkanHardwareList = new List<string>(),
+				UnsupportedAutoCameraConnectionManufacturerList = new List<string>(),
+				DailyLogCreatorRoleIDs = new List<int>(),
+			};
+		}
+
+		/// <summary>
+		/// The files that hold the given drawings; the seed's projects have no drawings, so none are mapped.
+		/// </summary>
+		public ResponseListDrawingFileMapping FileStoreGetDrawingFileMappings(List<int> drawingIDs)
+		{
+			return new ResponseListDrawingFileMapping { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = new List<DrawingFileMapping>() };
+		}
+
+		#endregion
+
+		#region Configuration
+
+		public ResponseAPP_TaskConfiguration GetTaskConfiguration()
+		{
+			var roles = project.Roles.Select(AppRole).ToList();
+			return new ResponseAPP_TaskConfiguration
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_TaskConfiguration
+				{
+					Roles = roles,
+					Subordinates = roles.Where(r => r.ParentID != 0).Select(r => new APP_Subordinate { Role = r }).ToList(),
+					Templates = project.TaskTemplates.ToList(),
+					WorkPackages = new List<APP_WorkPackage>(),
+					QuickFields = new List<ViewQuickField>(),
+					TaskTypePermissionsList = project.TaskTemplates.Select(t => new TaskTypePermissions { TaskTypeID = t.TypeID, SiteUserCreateAllowed = true, ProjectWideDisabledDisciplines = new List<int>() }).ToList(),
+					PropertyDefinitions = new List<ViewPropertyDefinition>(),
+					RolePropertyDefinitionsRfi = new List<APP_RolePropertyDefinitions>(),
+				},
+			};
+		}
+
+		/// <summary>
+		/// The member's role is the root the other roles hang under; only it may create tasks.
+		/// </summary>
+		APP_Role AppRole(ServerRole role)
+		{
+			var root = member.Role;
+			return new APP_Role
+			{
+				RoleID = role.ID,
+				ParentID = role == root ? 0 : root.ID,
+				RootRoleID = root.ID,
+				RoleType = RoleTypeEnum.Task,
+				AllowCreateTask = role == root,
+				UserOnRole = project.Members.Any(m => m.User == user && m.Role == role),
+				DisplayName = role.Name,
+				DisplayDetail = role.Company?.Name,
+			};
+		}
+
+		public ResponseAPP_ChecklistConfiguration GetChecklistConfiguration()
+		{
+			return new ResponseAPP_ChecklistConfiguration
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_ChecklistConfiguration
+				{
+					Templates = new List<APP_ChecklistTemplate>(),
+					WorkDescriptions = new List<ViewWorkDescription>(),
+					HoldPointRoles = new List<APP_ChecklistHoldPointRole>(),
+				},
+			};
+		}
+
+		public ResponseAPP_ControlPlanConfiguration GetControlPlanConfiguration()
+		{
+			return new ResponseAPP_ControlPlanConfiguration
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_ControlPlanConfiguration { ControlPlans = new List<APP_ControlPlan>() },
+			};
+		}
+
+		public ResponseAPP_ChecklistFolderResult GetChecklistFolders3()
+		{
+			return new ResponseAPP_ChecklistFolderResult
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_ChecklistFolderResult { Folders = new List<APP_ChecklistFolder>(), CustomFilterFolders = new List<APP_CustomChecklistFilterFolder>() },
+			};
+		}
+
+		#endregion
+
+		#region Dashboard
+
+		public ResponseAPP_DashboardAnnouncementCard GetDashboardAnnouncementCard()
+		{
+			var announcements = project.Announcements.Where(a => a.IsActive).OrderByDescending(a => a.CreatedDate).ToList();
+			return new ResponseAPP_DashboardAnnouncementCard
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DashboardAnnouncementCard { Announcements = announcements, BadgeCount = announcements.Count },
+			};
+		}
+
+		public ResponseAPP_DashboardInboxCard GetDashboardInboxCard()
+		{
+			var inbox = VisibleTasks().Where(t => FolderOf(t) == FolderFilterKindEnum.Inbox).OrderByDescending(t => t.Modified).Select(CompactItem).ToList();
+			return new ResponseAPP_DashboardInboxCard
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DashboardInboxCard { Tasks = inbox, BadgeCount = inbox.Count },
+			};
+		}
+
+		public ResponseAPP_DashboardActivitiesCard GetDashboardActivitiesCard()
+		{
+			return new ResponseAPP_DashboardActivitiesCard
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DashboardActivitiesCard { Activities = new List<APP_ActivityItem>() },
+			};
+		}
+
+		public ResponseAPP_DashboardDailyLogCard GetDashboardDailyLogCard()
+		{
+			return new ResponseAPP_DashboardDailyLogCard
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DashboardDailyLogCard { Logs = new List<APP_CompactDailyLog>() },
+			};
+		}
+
+		/// <summary>
+		/// The project's latest files; the seed's projects have no files in the file store yet.
+		/// </summary>
+		public ResponseAPP_DashboardLatestFilesCard GetDashboardLatestFilesCard(bool isBoxOnlyProject)
+		{
+			return new ResponseAPP_DashboardLatestFilesCard
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DashboardLatestFilesCard { LatestFilesList = new List<APP_FileStoreFile>() },
+			};
+		}
+
+		#endregion
+
+		#region Tasks
+
+		public ResponseAPP_TaskFolderResult GetTaskFolders2()
+		{
+			var tasks = VisibleTasks().ToList();
+			APP_TaskFolder Folder(string name, APP_TaskFolderTypeEnum type, FolderFilterKindEnum filter) => new APP_TaskFolder
+			{
+				Name = name,
+				FolderType = type,
+				Filters = new List<FolderFilterKindEnum> { filter },
+				Count = tasks.Count(t => Matches(t, filter)),
+			};
+			return new ResponseAPP_TaskFolderResult
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_TaskFolderResult
+				{
+					Folders = new List<APP_TaskFolder>
+					{
+						Folder("Inbox", APP_TaskFolderTypeEnum.Inbox, FolderFilterKindEnum.Inbox),
+						Folder("Ongoing", APP_TaskFolderTypeEnum.Ongoing, FolderFilterKindEnum.Ongoing),
+						Folder("Closed", APP_TaskFolderTypeEnum.Closed, FolderFilterKindEnum.UnifiedClosed),
+						Folder("All", APP_TaskFolderTypeEnum.All, FolderFilterKindEnum.All),
+					},
+					CustomFilterFolders = new List<APP_CustomTaskFilterFolder>(),
+					DraftCount = MyDrafts().Count(),
+					HasDrafts = MyDrafts().Any(),
+				},
+			};
+		}
+
+		/// <summary>
+		/// The tasks in any of the folders the filters name (all of them for All or no filter).
+		/// </summary>
+		public ResponseListTaskCompactItem GetTaskCompactItems4(List<FolderFilterKindEnum> filters)
+		{
+			var tasks = VisibleTasks().Where(t => filters == null || filters.Count == 0 || filters.Any(f => Matches(t, f)));
+			return TaskList(tasks);
+		}
+
+		public ResponseListTaskCompactItem GetTaskCompactItemsByTaskIDs(List<int> taskIDs)
+		{
+			return TaskList(VisibleTasks().Where(t => taskIDs?.Contains(t.ID) == true));
+		}
+
+		public ResponseListAPP_Task GetTasks(List<int> taskIDs)
+		{
+			return new ResponseListAPP_Task
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = VisibleTasks().Where(t => taskIDs?.Contains(t.ID) == true).Select(AppTask).ToList(),
+			};
+		}
+
+		/// <summary>
+		/// A new task (TaskID 0) is created for the member's role and given to the responsible role; a task with the
+		/// same Guid is not created twice (a resent outbox action gets the task back). A later post acts on the task
+		/// named by TaskID, on its latest revision.
+		/// </summary>
+		public ResponseAPP_Task CommitTask5(APP_PostTask task)
+		{
+			if (task == null)
+				throw new CommandFailure(InvalidInput, "no task");
+			if (task.ProjectID != 0 && task.ProjectID != project.ID)
+				throw new CommandFailure(AccessViolation, "the task belongs to project " + task.ProjectID);
+
+			var existing = task.TaskID != 0
+				? project.Tasks.FirstOrDefault(t => t.ID == task.TaskID)
+				: project.Tasks.FirstOrDefault(t => task.Guid != null && t.Guid == task.Guid);
+			if (task.TaskID != 0 && existing == null)
+				throw new CommandFailure(InvalidInput, "unknown task " + task.TaskID);
+			if (existing != null && task.TaskID == 0)
+				return TaskResponse(existing);
+			if (existing != null && task.LastRevisionID != 0 && task.LastRevisionID != existing.RevisionID)
+				throw new CommandFailure(InvalidInput, "the task has changed since revision " + task.LastRevisionID);
+
+			var responsible = project.Role(task.ResponsibleRoleID);
+			if (responsible == null && (existing == null || task.Action == TaskActionEnum.Assign))
+				throw new CommandFailure(InvalidInput, "unknown responsible role " + task.ResponsibleRoleID);
+
+			var attachments = Attachments(task.Photos);
+			var now = DateTime.UtcNow;
+			if (existing == null)
+			{
+				var template = project.TaskTemplates.FirstOrDefault(t => t.TypeID == task.TypeID && t.IsActive)
+					?? throw new CommandFailure(InvalidInput, "unknown task type " + task.TypeID);
+				existing = new ServerTask
+				{
+					ID = Data.NextTaskID(),
+					Project = project,
+					Guid = task.Guid ?? Guid.NewGuid().ToString(),
+					Template = template,
+					Prefix = template.Prefix,
+					Number = project.Tasks.Count(t => t.Template == template) + 1,
+					CreatedForRole = project.Role(task.CreatedForRoleID ?? 0) ?? member.Role,
+					Created = now,
+					SoldUnitID = task.SoldUnitID,
+				};
+				project.Tasks.Add(existing);
+			}
+
+			if (!string.IsNullOrWhiteSpace(task.Title))
+				existing.Title = task.Title;
+			if (task.Description != null)
+				existing.Description = task.Description;
+			existing.Deadline = existing.Template.HasDeadline ? task.Deadline : null;
+			if (task.Locations != null && (task.LocationChanged || existing.RevisionID == 0))
+				existing.Locations = task.Locations;
+			if (task.Properties != null)
+				existing.Properties = task.Properties;
+			switch (task.Action)
+			{
+				case TaskActionEnum.Reject:
+					existing.ResponsibleRole = existing.CreatedForRole;
+					break;
+				case TaskActionEnum.ApproveClose:
+				case TaskActionEnum.DiscontinuedClose:
+					break;
+				default:
+					existing.ResponsibleRole = responsible ?? existing.ResponsibleRole;
+					break;
+			}
+			if (task.DraftGuid != null)
+				project.Drafts.RemoveAll(d => d.Owner == user && d.Guid == task.DraftGuid);
+			existing.LastAction = task.Action;
+			existing.RevisionID++;
+			existing.Modified = now;
+			existing.Entries.Add(new APP_TaskReportEntry
+			{
+				Title = task.Action + " by " + user.DisplayName + " (" + member.Role.Name + ")",
+				DateString = now.ToString("yyyy-MM-dd HH:mm"),
+				Lines = new List<APP_TaskReportEntryLine>(),
+				Attachments = attachments,
+			});
+			return TaskResponse(existing);
+		}
+
+		/// <summary>
+		/// Empty slots in the binary store for the caller to upload files into (binaryupload.aspx, Upload3).
+		/// </summary>
+		[AnyProject]
+		public ResponseListString CreateBinaryStoreUploadSlots2(int numberOfSlots)
+		{
+			if (numberOfSlots < 1 || numberOfSlots > 100)
+				throw new CommandFailure(InvalidInput, "cannot hand out " + numberOfSlots + " upload slots");
+			var guids = new List<string>();
+			for (int i = 0; i < numberOfSlots; i++)
+			{
+				var slot = new UploadSlot { Guid = Guid.NewGuid().ToString(), Owner = user };
+				Data.UploadSlots[slot.Guid] = slot;
+				guids.Add(slot.Guid);
+			}
+			return new ResponseListString { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = guids };
+		}
+
+		/// <summary>
+		/// The posted photos that were uploaded (their slot filled by this user), as the revision's attachments.
+		/// </summary>
+		List<APP_TaskReportEntryAttachment> Attachments(List<PostTaskPhoto> photos)
+		{
+			var attachments = new List<APP_TaskReportEntryAttachment>();
+			foreach (var photo in photos ?? new List<PostTaskPhoto>())
+			{
+				if (photo.BinaryStoreGuid == null)
+					continue;
+				if (!Data.UploadSlots.TryGetValue(photo.BinaryStoreGuid, out var slot) || slot.Owner != user || slot.Data == null)
+					throw new CommandFailure(InvalidInput, "no uploaded file " + photo.BinaryStoreGuid);
+				attachments.Add(new APP_TaskReportEntryAttachment
+				{
+					ID = attachments.Count + 1,
+					DataUrl = serviceBaseUrl() + "files/" + slot.Guid,
+					RemoteFileUrl = serviceBaseUrl() + "files/" + slot.Guid,
+					ThumbnailUrl = serviceBaseUrl() + "files/" + slot.Guid,
+					Caption = photo.FileName ?? slot.FileName,
+				});
+			}
+			return attachments;
+		}
+
+		#endregion
+
+		#region Drafts
+
+		/// <summary>
+		/// Keeps the user's draft (a new one, or the one with the same DraftGuid).
+		/// </summary>
+		public ResponseAPP_Draft SaveDraft3(APP_PostTask draft)
+		{
+			if (draft == null)
+				throw new CommandFailure(InvalidInput, "no draft");
+			var saved = MyDrafts().FirstOrDefault(d => draft.DraftGuid != null && d.Guid == draft.DraftGuid);
+			if (saved == null)
+			{
+				saved = new ServerDraft { ID = Data.NextDraftID(), Guid = draft.DraftGuid ?? Guid.NewGuid().ToString(), Owner = user, Project = project };
+				project.Drafts.Add(saved);
+			}
+			draft.DraftGuid = saved.Guid;
+			draft.ProjectID = project.ID;
+			saved.Task = draft;
+			saved.Modified = DateTime.UtcNow;
+			return new ResponseAPP_Draft { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = AppDraft(saved) };
+		}
+
+		public ResponseListAPP_Draft GetDrafts2()
+		{
+			return new ResponseListAPP_Draft { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = MyDrafts().OrderByDescending(d => d.Modified).Select(AppDraft).ToList() };
+		}
+
+		public ResponseData GetDraft(int draftID)
+		{
+			var draft = MyDrafts().FirstOrDefault(d => d.ID == draftID) ?? throw new CommandFailure(InvalidInput, "unknown draft " + draftID);
+			return new ResponseData { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = DraftData(draft) };
+		}
+
+		public ResponseListData GetDraftsData(List<int> draftIDs)
+		{
+			return new ResponseListData { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = MyDrafts().Where(d => draftIDs?.Contains(d.ID) == true).Select(DraftData).ToList() };
+		}
+
+		public RemoteResponse DeleteDraft(string draftGuid)
+		{
+			var draft = MyDrafts().FirstOrDefault(d => d.Guid == draftGuid) ?? throw new CommandFailure(InvalidInput, "unknown draft " + draftGuid);
+			project.Drafts.Remove(draft);
+			return new RemoteResponse { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow };
+		}
+
+		IEnumerable<ServerDraft> MyDrafts() => project.Drafts.Where(d => d.Owner == user);
+
+		APP_Draft AppDraft(ServerDraft draft)
+		{
+			return new APP_Draft
+			{
+				DraftID = draft.ID,
+				TaskID = draft.Task.TaskID,
+				DraftGuid = draft.Guid,
+				Title = draft.Task.Title,
+				Detail = project.TaskTemplates.FirstOrDefault(t => t.TypeID == draft.Task.TypeID)?.Name,
+				Modified = draft.Modified,
+				Location = new LocationCompactItem { Zones = new List<string>() },
+				IsPersonal = true,
+				TypeID = draft.Task.TypeID,
+			};
+		}
+
+		static APP_DraftData DraftData(ServerDraft draft)
+		{
+			return new APP_DraftData { DraftID = draft.ID, DraftGuid = draft.Guid, Modified = draft.Modified, Task2 = draft.Task, FileStoreFileData = new List<APP_DraftFileStoreFileInformation>() };
+		}
+
+		#endregion
+
+		#region Task replies
+
+		ResponseAPP_Task TaskResponse(ServerTask task)
+		{
+			return new ResponseAPP_Task { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = AppTask(task) };
+		}
+
+		ResponseListTaskCompactItem TaskList(IEnumerable<ServerTask> tasks)
+		{
+			return new ResponseListTaskCompactItem
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = tasks.OrderByDescending(t => t.Modified).Select(CompactItem).ToList(),
+			};
+		}
+
+		/// <summary>
+		/// The tasks of the project (or of the client's sold unit, when it names one).
+		/// </summary>
+		IEnumerable<ServerTask> VisibleTasks()
+		{
+			return project.Tasks.Where(t => soldUnitID == 0 || t.SoldUnitID == soldUnitID);
+		}
+
+		/// <summary>
+		/// Closed tasks are in Approved; open ones are in the Inbox of the role they are with, and Ongoing for the
+		/// others.
+		/// </summary>
+		FolderFilterKindEnum FolderOf(ServerTask task)
+		{
+			if (task.IsClosed)
+				return FolderFilterKindEnum.Approved;
+			return task.ResponsibleRole == member.Role ? FolderFilterKindEnum.Inbox : FolderFilterKindEnum.Ongoing;
+		}
+
+		bool Matches(ServerTask task, FolderFilterKindEnum filter)
+		{
+			var folder = FolderOf(task);
+			switch (filter)
+			{
+				case FolderFilterKindEnum.All:
+					return true;
+				case FolderFilterKindEnum.UnifiedInbox:
+					return folder == FolderFilterKindEnum.Inbox;
+				case FolderFilterKindEnum.UnifiedClosed:
+				case FolderFilterKindEnum.Completed:
+					return folder == FolderFilterKindEnum.Approved;
+				default:
+					return folder == filter;
+			}
+		}
+
+		TaskCompactItem CompactItem(ServerTask task)
+		{
+			var folder = FolderOf(task);
+			return new TaskCompactItem
+			{
+				TaskID = task.ID,
+				TypeID = task.Template.TypeID,
+				TypeUsage = CommentTypeUsageEnum.Normal,
+				Folder = folder,
+				IdentificationField = task.IdentificationField,
+				TaskTitle = task.Title,
+				DescriptionHistory = task.Description,
+				CreatedDate = task.Created,
+				ModifiedDate = task.Modified,
+				Deadline = task.Deadline,
+				StatusColor = folder == FolderFilterKindEnum.Approved ? ClosedColor : folder == FolderFilterKindEnum.Inbox ? InboxColor : OngoingColor,
+				CombinedCheckStatusColor = 0,
+				Location = new LocationCompactItem { Zones = new List<string>() },
+				LatestRevisionID = task.RevisionID,
+				CreatedForRoleID = task.CreatedForRole.ID,
+				RecentUserRoleID = member.Role.ID,
+				AssignedToRoleID = task.ResponsibleRole?.ID,
+				ResponsibleName = task.ResponsibleRole?.Name,
+				ResponsibleCompany = task.ResponsibleRole?.Company?.Name,
+			};
+		}
+
+		APP_Task AppTask(ServerTask task)
+		{
+			return new APP_Task
+			{
+				Item = CompactItem(task),
+				Report = new APP_TaskReport
+				{
+					Title = task.Title,
+					TypeName = task.Template.Name,
+					IdentificationField = task.IdentificationField,
+					LastRevisionID = task.RevisionID,
+					ColumnA = new List<APP_TaskReportProperty>
+					{
+						new APP_TaskReportProperty { Key = "Responsible", Value = task.ResponsibleRole?.Name },
+						new APP_TaskReportProperty { Key = "Created for", Value = task.CreatedForRole.Name },
+					},
+					ColumnB = new List<APP_TaskReportProperty>
+					{
+						new APP_TaskReportProperty { Key = "Deadline", Value = task.Deadline?.ToString("yyyy-MM-dd") ?? "" },
+					},
+					CustomPropertiesColumnA = new List<APP_TaskReportProperty>(),
+					CustomPropertiesColumnB = new List<APP_TaskReportProperty>(),
+					Entries = task.Entries.ToList(),
+					LinkedTasks = new List<APP_TaskReportLinkedTaskItem>(),
+				},
+				Task2 = new APP_PostTask
+				{
+					ProjectID = project.ID,
+					Title = task.Title,
+					Guid = task.Guid,
+					TaskID = task.ID,
+					Action = TaskActionEnum.Update,
+					TypeID = task.Template.TypeID,
+					Locations = task.Locations,
+					ResponsibleRoleID = task.ResponsibleRole?.ID ?? 0,
+					Deadline = task.Deadline,
+					LastRevisionID = task.RevisionID,
+					Description = task.Description,
+					CreatedForRoleID = task.CreatedForRole.ID,
+					RecentUserRoleID = member.Role.ID,
+					Properties = task.Properties,
+					Photos = new List<PostTaskPhoto>(),
+					SoldUnitID = task.SoldUnitID,
+				},
+			};
+		}
+
+		#endregion
+	}
+}

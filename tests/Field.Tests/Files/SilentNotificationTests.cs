@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Common.Models;
+using Field.Tests.CommonLibrary;
+using Field.Utilities;
+using Xunit;
+using static Field.Utilities.FieldPushNotifications;
+
+namespace Field.Tests.Files
+{
+	public class SilentNotificationTests
+	{
+		static Dictionary<string, string> Push(string project, string types, string ids = null, string checklistType = null)
+		{
+			var data = new Dictionary<string, string> { ["action"] = "update_cache", ["project_id"] = project };
+			if (types != null)
+				data["cache_types"] = types;
+			if (ids != null)
+				data["cachelist_ids"] = ids;
+			if (checklistType != null)
+				data["checklist_typeid"] = checklistType;
+			return data;
+		}
+
+		[Theory]
+		[InlineData("42", "TaskListCache,200,nonsense", null, "TaskListCache|TaskFolderCache")]
+		[InlineData("41", "TaskListCache", null, null)]
+		[InlineData("x", "TaskListCache", null, null)]
+		[InlineData("42", null, null, null)]
+		[InlineData("42", "ChecklistListCache", "7", "ChecklistListCache")]
+		[InlineData("42", "ChecklistListCache", "seven", null)]
+		public void OnlyWellFormedPushesForTheOpenProjectAreTakenIn(string project, string types, string checklistType, string taken)
+		{
+			TestAppSettings.Install();
+			UserData.SetProject(42, 0);
+
+			var notification = FieldSilentNotification.From(Push(project, types, checklistType: checklistType));
+
+			Assert.Equal(taken, notification == null ? null : (notification.TryGetCacheTypes(out var cacheTypes) ? string.Join("|", cacheTypes) : ""));
+			if (notification != null)
+				Assert.True(notification.IsUpdateCachesAndHasCacheType(CacheTypes.TaskListCache) == taken.StartsWith("TaskListCache"));
+		}
+
+		[Fact]
+		public void PushesForTheSameListArriveTogetherAsOneWithAllTheirIDs()
+		{
+			TestAppSettings.Install();
+			UserData.SetProject(42, 0);
+			// Dashboards and lists of earlier tests still listen to these pushes (weakly) and read the current
+			// app; one that throws would keep the push from the handlers after it, so they are let go first.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.Collect();
+			var restore = new List<System.Action>();
+			TestDevice.Use<Xamarin.Forms.Internals.ISystemResourcesProvider>(new TestSystemResources(), restore);
+			var application = Xamarin.Forms.Application.Current;
+			Xamarin.Forms.Application.Current = new Common.ExtendedApplication();
+			var received = new List<FieldSilentNotification>();
+			void Handler(object sender, FieldSilentNotification n) { lock (received) received.Add(n); }
+			SilentNotificationReceived += Handler;
+
+			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache", "1,2"))));
+			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache", "2,3"))));
+			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "ChecklistListCache", "9"))));
+			Assert.False(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskFolderCache"))));
+			Assert.Empty(received);
+
+			FileStoreTests.WaitFor(() => { lock (received) return received.Count == 2; });
+			SilentNotificationReceived -= Handler;
+			Xamarin.Forms.Application.Current = application;
+			restore.ForEach(r => r());
+			var tasks = received.Single(n => n.IsUpdateCachesAndHasCacheType(CacheTypes.TaskListCache));
+			Assert.True(tasks.TryGetIDs(DataKeys.CACHELISTIDS, out var ids));
+			Assert.Equal(new[] { 1, 2, 3 }, ids);
+			Assert.True(received.Single(n => n != tasks).TryGetIDs(DataKeys.CACHELISTIDS, out var checklistIDs));
+			Assert.Equal(new[] { 9 }, checklistIDs);
+		}
+	}
+}
