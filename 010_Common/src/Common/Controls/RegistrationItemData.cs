@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Common.Models;
+using Common.Models.Checklist;
 
 namespace Common.Controls
 {
@@ -34,6 +35,45 @@ namespace Common.Controls
 			Color = RedGreen,
 			RedGreenCounter,
 			Photos
+		}
+
+		/// <summary>
+		/// The editor a checklist template item gets, the same on the checklist and on the item's own page.
+		/// </summary>
+		public static ValueType TypeOf(TemplateValueType valueType)
+		{
+			switch (valueType)
+			{
+				case TemplateValueType.Integer:
+				case TemplateValueType.SafetyIndex:
+					return ValueType.Integer;
+				case TemplateValueType.Float:
+				case TemplateValueType.Calculation:
+					return ValueType.Double;
+				case TemplateValueType.Date:
+					return ValueType.DateValue;
+				case TemplateValueType.DateTime:
+					return ValueType.TimeValue;
+				case TemplateValueType.List:
+				case TemplateValueType.MultiSelectList:
+				case TemplateValueType.Person:
+				case TemplateValueType.MultiSelectPerson:
+				case TemplateValueType.Company:
+				case TemplateValueType.WorkDescription:
+				case TemplateValueType.Weather:
+				case TemplateValueType.Conditional:
+					return ValueType.List;
+				case TemplateValueType.RGY:
+				case TemplateValueType.RG:
+					return ValueType.RedGreen;
+				case TemplateValueType.SafetyCount:
+					return ValueType.RedGreenCounter;
+				case TemplateValueType.Attachment:
+				case TemplateValueType.Signature:
+					return ValueType.Photos;
+				default:
+					return ValueType.Text;
+			}
 		}
 
 		public enum IntegerOperation

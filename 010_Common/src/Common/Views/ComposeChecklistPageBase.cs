@@ -191,7 +191,7 @@ namespace Common.Views
 
 			var data = new RegistrationItemData
 			{
-				Type = GetDataType(templateItem.ValueType),
+				Type = RegistrationItemData.TypeOf(templateItem.ValueType),
 				Value = ViewModel.ChecklistManager.GetDisplayValue(templateItem, checklistItem, false),
 				DateValue = checklistItem?.DateTimeValue ?? checklistItem?.DateValue,
 				AddSubtractButtons = templateItem.AddSubtractButtons,
@@ -245,41 +245,6 @@ namespace Common.Views
 			entry.ListButtonClicked = () => ShowList(entry, templateItem, checklistItem);
 			entry.QuickAddActionClicked = () => ShowQuickActions(templateItem, checklistItem);
 			return entry;
-		}
-
-		static RegistrationItemData.ValueType GetDataType(TemplateValueType valueType)
-		{
-			switch (valueType)
-			{
-				case TemplateValueType.Integer:
-				case TemplateValueType.SafetyIndex:
-					return RegistrationItemData.ValueType.Integer;
-				case TemplateValueType.Float:
-				case TemplateValueType.Calculation:
-					return RegistrationItemData.ValueType.Double;
-				case TemplateValueType.Date:
-					return RegistrationItemData.ValueType.DateValue;
-				case TemplateValueType.DateTime:
-					return RegistrationItemData.ValueType.TimeValue;
-				case TemplateValueType.List:
-				case TemplateValueType.MultiSelectList:
-				case TemplateValueType.Person:
-				case TemplateValueType.MultiSelectPerson:
-				case TemplateValueType.Company:
-				case TemplateValueType.Weather:
-				case TemplateValueType.Conditional:
-					return RegistrationItemData.ValueType.List;
-				case TemplateValueType.RGY:
-				case TemplateValueType.RG:
-					return RegistrationItemData.ValueType.RedGreen;
-				case TemplateValueType.SafetyCount:
-					return RegistrationItemData.ValueType.RedGreenCounter;
-				case TemplateValueType.Attachment:
-				case TemplateValueType.Signature:
-					return RegistrationItemData.ValueType.Photos;
-				default:
-					return RegistrationItemData.ValueType.Text;
-			}
 		}
 
 		/// <summary>

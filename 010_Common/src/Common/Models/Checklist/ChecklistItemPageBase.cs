@@ -98,7 +98,7 @@ namespace Common.Models.Checklist
         {
             var data = new RegistrationItemData
             {
-                Type = GetDataType(templateItem.ValueType),
+                Type = RegistrationItemData.TypeOf(templateItem.ValueType),
                 Value = checklistItem.Value,
                 AddSubtractButtons = templateItem.AddSubtractButtons,
                 HasComment = !string.IsNullOrWhiteSpace(checklistItem.Comment),
@@ -125,36 +125,6 @@ namespace Common.Models.Checklist
                     break;
             }
             return data;
-        }
-
-        static RegistrationItemData.ValueType GetDataType(TemplateValueType valueType)
-        {
-            switch (valueType)
-            {
-                case TemplateValueType.Integer:
-                    return RegistrationItemData.ValueType.Integer;
-                case TemplateValueType.Float:
-                case TemplateValueType.Calculation:
-                    return RegistrationItemData.ValueType.Double;
-                case TemplateValueType.Date:
-                    return RegistrationItemData.ValueType.DateValue;
-                case TemplateValueType.DateTime:
-                    return RegistrationItemData.ValueType.TimeValue;
-                case TemplateValueType.List:
-                case TemplateValueType.MultiSelectList:
-                case TemplateValueType.Person:
-                case TemplateValueType.MultiSelectPerson:
-                case TemplateValueType.Company:
-                case TemplateValueType.WorkDescription:
-                    return RegistrationItemData.ValueType.List;
-                case TemplateValueType.RGY:
-                case TemplateValueType.RG:
-                    return RegistrationItemData.ValueType.RedGreen;
-                case TemplateValueType.SafetyCount:
-                    return RegistrationItemData.ValueType.RedGreenCounter;
-                default:
-                    return RegistrationItemData.ValueType.Text;
-            }
         }
 
         void OpenList()
