@@ -1,13 +1,14 @@
 // Stands in for the app's service (Field.Service.FieldServiceMobileClient's server, EntryPoints/Mobile/
 // FieldServiceMobile.aspx). Every command carries requestInfo (the session's auth), projectID and soldUnitID: the
 // auth must be a session the server holds and the project one the user is a member of. The commands the app calls
-// from login through the dashboard, the task list and sending a task are served from ServerData.
+// from login through the dashboard, the task list, sending a task and daily logs are served from ServerData.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Field.Service;
+using Field.Utilities.ExtensionMethods;
 
 namespace FieldServer
 {
@@ -124,7 +125,9 @@ namespace FieldServer
 				UnsupportedVulkanHardwareList = new List<string>(),
 				SupportedVulkanHardwareList = new List<string>(),
 				UnsupportedAutoCameraConnectionManufacturerList = new List<string>(),
-				DailyLogCreatorRoleIDs = new List<int>(),
+				CanReadDailyLogs = project.Modules.Contains(CalbedexFieldModuleEnum.DailyLog),
+				CanCreateDailyLogs = project.Modules.Contains(CalbedexFieldModuleEnum.DailyLog),
+				DailyLogCreatorRoleIDs = project.Modules.Contains(CalbedexFieldModuleEnum.DailyLog) ? new List<int> { member.Role.ID } : new List<int>(),
 			};
 		}
 
@@ -257,7 +260,7 @@ namespace FieldServer
 			{
 				Result = RemoteResponseExecutionResultEnum.Success,
 				TimeStamp = DateTime.UtcNow,
-				Value = new APP_DashboardDailyLogCard { Logs = new List<APP_CompactDailyLog>() },
+				Value = new APP_DashboardDailyLogCard { Logs = project.DailyLogs.Where(l => l.State != DailyLogStateEnum.DraftDailyLog).OrderByDescending(l => l.EntryDate).Select(CompactDailyLog).ToList() },
 			};
 		}
 
@@ -343,6 +346,8 @@ namespace FieldServer
 				throw new CommandFailure(InvalidInput, "no task");
 			if (task.ProjectID != 0 && task.ProjectID != project.ID)
 				throw new CommandFailure(AccessViolation, "the task belongs to project " + task.ProjectID);
+			if (task.IsDailyLog)
+				return CommitDailyLog(task);
 
 			var existing = task.TaskID != 0
 				? project.Tasks.FirstOrDefault(t => t.ID == task.TaskID)
@@ -525,6 +530,151 @@ namespace FieldServer
 		static APP_DraftData DraftData(ServerDraft draft)
 		{
 			return new APP_DraftData { DraftID = draft.ID, DraftGuid = draft.Guid, Modified = draft.Modified, Task2 = draft.Task, FileStoreFileData = new List<APP_DraftFileStoreFileInformation>() };
+		}
+
+		#endregion
+
+		#region Daily logs
+
+		const int DailyLogTypeID = 900;
+		const uint DraftColor = 0xFF9E9E9E;
+
+		/// <summary>
+		/// The daily log form: the entry date (a project-wide property), the work packages (the roles under the
+		/// member's) a log can be written for, and the dates each already has a log on.
+		/// </summary>
+		public ResponseAPP_DailyLogTemplate GetDailyLogTemplate()
+		{
+			var today = DateTime.UtcNow.Date;
+			return new ResponseAPP_DailyLogTemplate
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DailyLogTemplate
+				{
+					TypeID = DailyLogTypeID,
+					MinimumDate = project.Created.Date,
+					MaximumDate = today,
+					EntryDateViewPropertyDefinition = EntryDateDefinition(),
+					TypeTemplates = new List<APP_DailyLogTypeTemplate>(),
+					Subordinates = WorkPackages().Select(r => new APP_DailyLogSubordinate
+					{
+						IsActive = true,
+						WritePermission = true,
+						Subordinate = new APP_Subordinate { Role = AppRole(r) },
+					}).ToList(),
+					DailyLogEntryWorkPackageAssociation = project.DailyLogs.GroupBy(l => l.EntryDate.Date).Select(g => new APP_DailyLogEntryWorkPackageAssociation
+					{
+						EntryDate = g.Key,
+						WorkPackageIDs = g.Select(l => l.ResponsibleRole.ID).Distinct().ToList(),
+					}).ToList(),
+				},
+			};
+		}
+
+		/// <summary>
+		/// The project's daily logs by state; drafts only the author's own.
+		/// </summary>
+		public ResponseAPP_DailyLogList GetDailyLogList()
+		{
+			var logs = project.DailyLogs.Where(l => l.State != DailyLogStateEnum.DraftDailyLog || l.Author == user).ToList();
+			List<APP_CompactDailyLog> In(DailyLogStateEnum state) => logs.Where(l => l.State == state).OrderByDescending(l => l.EntryDate).Select(CompactDailyLog).ToList();
+			return new ResponseAPP_DailyLogList
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DailyLogList
+				{
+					SubmittedDailyLogs = In(DailyLogStateEnum.SubmittedDailyLog),
+					ApprovedDailyLogs = In(DailyLogStateEnum.ApprovedDailyLog),
+					RejectedDailyLogs = In(DailyLogStateEnum.RejectedDailyLog),
+					DraftDailyLogs = In(DailyLogStateEnum.DraftDailyLog),
+				},
+			};
+		}
+
+		public ResponseAPP_DailyLog GetDailyLog(int taskID)
+		{
+			var log = project.DailyLogs.FirstOrDefault(l => l.ID == taskID && (l.State != DailyLogStateEnum.DraftDailyLog || l.Author == user))
+				?? throw new CommandFailure(InvalidInput, "unknown daily log " + taskID);
+			return new ResponseAPP_DailyLog
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_DailyLog
+				{
+					DailyLogState = log.State,
+					PropertyValues = log.Properties,
+					Attachments = log.Attachments,
+					ResponsibleRoleID = log.ResponsibleRole.ID,
+					Description = log.Description,
+					RejectedDescription = "",
+				},
+			};
+		}
+
+		/// <summary>
+		/// A daily log posted through CommitTask5: for a work package of the member's, with an entry date; one log per
+		/// work package and date. Saved as a draft (SaveDraftDailyLog) it stays the author's until submitted. A resent
+		/// outbox action (same Guid) is not stored twice.
+		/// </summary>
+		ResponseAPP_Task CommitDailyLog(APP_PostTask task)
+		{
+			if (!project.Modules.Contains(CalbedexFieldModuleEnum.DailyLog))
+				throw new CommandFailure(AccessViolation, "project " + project.ID + " has no daily logs");
+			var reply = new ResponseAPP_Task { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = new APP_Task() };
+			var existing = task.TaskID != 0
+				? project.DailyLogs.FirstOrDefault(l => l.ID == task.TaskID)
+				: project.DailyLogs.FirstOrDefault(l => task.Guid != null && l.Guid == task.Guid);
+			if (task.TaskID != 0 && (existing == null || existing.State == DailyLogStateEnum.DraftDailyLog && existing.Author != user))
+				throw new CommandFailure(InvalidInput, "unknown daily log " + task.TaskID);
+			if (existing != null && task.TaskID == 0)
+				return reply;
+			if (existing != null && existing.State == DailyLogStateEnum.ApprovedDailyLog)
+				throw new CommandFailure(AccessViolation, "the daily log is approved");
+
+			var workPackage = WorkPackages().FirstOrDefault(r => r.ID == task.ResponsibleRoleID)
+				?? throw new CommandFailure(InvalidInput, "unknown work package " + task.ResponsibleRoleID);
+			var entryDate = task.Properties?.FirstOrDefault(p => p.MasterID == EntryDateDefinition().MasterID && string.IsNullOrEmpty(p.InstanceID))?.DateValue?.ToDateTime()
+				?? throw new CommandFailure(InvalidInput, "the daily log has no date");
+			if (project.DailyLogs.Any(l => l != existing && l.ResponsibleRole == workPackage && l.EntryDate.Date == entryDate.Date))
+				throw new CommandFailure(InvalidInput, "there is a daily log for " + workPackage.Name + " on " + entryDate.ToString("yyyy-MM-dd"));
+
+			if (existing == null)
+			{
+				existing = new ServerDailyLog { ID = Data.NextTaskID(), Guid = task.Guid ?? Guid.NewGuid().ToString(), Author = user, CreatorRole = member.Role };
+				project.DailyLogs.Add(existing);
+			}
+			existing.ResponsibleRole = workPackage;
+			existing.EntryDate = entryDate.Date;
+			existing.Description = task.Description;
+			existing.Properties = task.Properties;
+			existing.Attachments.AddRange(Attachments(task.Photos));
+			existing.State = task.Action == TaskActionEnum.SaveDraftDailyLog ? DailyLogStateEnum.DraftDailyLog : DailyLogStateEnum.SubmittedDailyLog;
+			existing.Modified = DateTime.UtcNow;
+			return reply;
+		}
+
+		/// <summary>The roles under the member's: the work packages daily logs are written for.</summary>
+		IEnumerable<ServerRole> WorkPackages() => project.Roles.Where(r => r != member.Role);
+
+		ViewPropertyDefinition EntryDateDefinition()
+		{
+			return new ViewPropertyDefinition { MasterID = project.ID * 10 + 9, Name = "Date", ValueType = PropertyTypeEnum.Date, IsActive = true, IsRequired = true };
+		}
+
+		APP_CompactDailyLog CompactDailyLog(ServerDailyLog log)
+		{
+			var draft = log.State == DailyLogStateEnum.DraftDailyLog;
+			return new APP_CompactDailyLog
+			{
+				ID = log.ID,
+				CreatorRoleID = log.CreatorRole.ID,
+				StatusColor = draft ? DraftColor : log.State == DailyLogStateEnum.ApprovedDailyLog ? ClosedColor : OngoingColor,
+				StatusText = log.State.ToString(),
+				WorkPackageText = log.ResponsibleRole.Name,
+				EntryDate = log.EntryDate,
+			};
 		}
 
 		#endregion

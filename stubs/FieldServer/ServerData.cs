@@ -56,7 +56,7 @@ namespace FieldServer
 		/// <summary>
 		/// One company; the user Jane (UserEmail / UserPassword) on two projects; the demo user, whose session is the
 		/// app's demo auth, on the second project only. Each project has a site-management role (the members') and a
-		/// subcontractor's role, one task type and one announcement.
+		/// subcontractor's role (the daily logs' work package), one task type and one announcement.
 		/// </summary>
 		public static ServerData Seed()
 		{
@@ -86,6 +86,7 @@ namespace FieldServer
 			var project = new ServerProject { ID = id, Name = name, Number = number, Created = created };
 			project.Modules.Add(CalbedexFieldModuleEnum.Field);
 			project.Modules.Add(CalbedexFieldModuleEnum.QualityAssurance);
+			project.Modules.Add(CalbedexFieldModuleEnum.DailyLog);
 			var management = new ServerRole { ID = id * 10 + 1, Name = "Site management", Company = company };
 			var electric = new ServerRole { ID = id * 10 + 2, Name = "Electrical works", Company = subcontractor };
 			project.Roles.Add(management);

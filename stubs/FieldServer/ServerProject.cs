@@ -1,5 +1,5 @@
 // Stands in for the app's servers: a project: its members and roles, the task types it offers, its announcements,
-// tasks and drafts.
+// tasks, drafts and daily logs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +21,7 @@ namespace FieldServer
 		public List<APP_Announcement> Announcements = new List<APP_Announcement>();
 		public List<ServerTask> Tasks = new List<ServerTask>();
 		public List<ServerDraft> Drafts = new List<ServerDraft>();
+		public List<ServerDailyLog> DailyLogs = new List<ServerDailyLog>();
 
 		public ProjectMember Member(ServerUser user) => Members.FirstOrDefault(m => m.User == user);
 
