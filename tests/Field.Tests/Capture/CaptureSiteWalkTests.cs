@@ -67,7 +67,10 @@ namespace Field.Tests.Capture
 			CaptureSiteWalkAction next = null;
 			viewModel.RecordAnotherSiteWalk += (s, action) => next = action;
 
-			// The recording popup hands the camera over when the user finishes recording.
+			// The recording popup hands the camera over when the user finishes recording; popups other tests
+			// left open would stay after the page closes it.
+			if (PopupNavigation.Instance.PopupStack.Count > 0)
+				await PopupNavigation.Instance.PopAllAsync(false);
 			await PopupNavigation.Instance.PushAsync(new PopupPage());
 			page.GetType().GetMethod("Popup_RecordingFinished", BindingFlags.NonPublic | BindingFlags.Instance)
 				.Invoke(page, new object[] { null, new SharedOscClient(Camera360.RicohThetaX) });

@@ -68,12 +68,14 @@ namespace Field.Tests.Files
 			var old = new FolderViewModel(APP_FileStoreFolderTypeEnum.Files, 4);
 			Assert.True(drawings.ShowOfflineButton && drawings.ChangeOfflineStatusEnabled && !drawings.IsSelectedForOffline);
 			drawings.ToggleOffline();
-			// Fired as the pages fire it, again whenever a pass that began before the choice ends.
+			// Fired as a pull to refresh fires it, again whenever a pass that began before the choice
+			// ends: such a pass (the pages' own, at their start) has already taken the latest log ID,
+			// and a pass without reset asks again only for a newer one.
 			WaitFor(() =>
 			{
 				var done = FileOfflineManager.Instance.IsFailed(section.AreaFileRevisionID) && !FileOfflineManager.Instance.IsBusy;
 				if (!done)
-					FileOfflineManager.Instance.Fire();
+					FileOfflineManager.Instance.Fire(true);
 				return done;
 			});
 

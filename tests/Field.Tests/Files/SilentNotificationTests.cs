@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Common.Models;
 using Field.Tests.CommonLibrary;
@@ -50,9 +51,15 @@ namespace Field.Tests.Files
 			UserData.SetProject(42, 0);
 			// Dashboards and lists of earlier tests still listen to these pushes (weakly) and read the current
 			// app; one that throws would keep the push from the handlers after it, so they are let go first.
+			// Singletons of those tests (project caches, outboxes) may still hold some of them, so
+			// the handlers left after a collection are dropped too.
 			GC.Collect();
 			GC.WaitForPendingFinalizers();
 			GC.Collect();
+			var manager = typeof(FieldPushNotifications).GetField("SilentNotificationReceivedWeakEventManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var subscriptions = (System.Collections.IList)manager.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+			lock (manager.GetType().GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))
+				subscriptions.Clear();
 			var restore = new List<System.Action>();
 			TestDevice.Use<Xamarin.Forms.Internals.ISystemResourcesProvider>(new TestSystemResources(), restore);
 			var application = Xamarin.Forms.Application.Current;

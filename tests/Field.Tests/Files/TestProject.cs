@@ -32,6 +32,43 @@ namespace Field.Tests.Files
 	}
 
 	/// <summary>
+	/// Runs posted work on the thread pool, as no context would, but an exception thrown there
+	/// (the end of an async void method) is kept instead of ending the process.
+	/// </summary>
+	sealed class BackgroundContext : System.Threading.SynchronizationContext
+	{
+		readonly System.Collections.Concurrent.ConcurrentQueue<Exception> errors;
+
+		public BackgroundContext(System.Collections.Concurrent.ConcurrentQueue<Exception> errors) { this.errors = errors; }
+
+		public override void Post(System.Threading.SendOrPostCallback d, object state) =>
+			System.Threading.ThreadPool.UnsafeQueueUserWorkItem(_ => Run(d, state), null);
+
+		public override void Send(System.Threading.SendOrPostCallback d, object state) => Run(d, state);
+
+		public override System.Threading.SynchronizationContext CreateCopy() => this;
+
+		void Run(System.Threading.SendOrPostCallback d, object state)
+		{
+			var previous = Current;
+			SetSynchronizationContext(this);
+			try
+			{
+				d(state);
+			}
+			catch (Exception e)
+			{
+				errors.Enqueue(e);
+				Console.Error.WriteLine("Background work failed: " + e);
+			}
+			finally
+			{
+				SetSynchronizationContext(previous);
+			}
+		}
+	}
+
+	/// <summary>
 	/// A logged-in user with one cached project, set up as the app does after login
 	/// (UserCache.SetUser, the project item saved, ProjectCache.SetProject), its service pointed
 	/// at a loopback server.
@@ -49,8 +86,10 @@ namespace Field.Tests.Files
 		public TestProject(Func<System.Xml.Linq.XElement, string> reply, Action<ProjectItem> configure = null)
 		{
 			// Pages start async void work (loads, alerts) the app never waits for; xunit's context
-			// would wait for all of it at the end of the test.
-			System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+			// would wait for all of it at the end of the test. Without any context a throw in such
+			// work after the test ended (its app state restored) would end the whole test run, so
+			// it goes to the thread pool through a context that keeps such errors with the others.
+			System.Threading.SynchronizationContext.SetSynchronizationContext(new BackgroundContext(Errors));
 			TestAppSettings.Install();
 			TestDevice.Use<ISystemResourcesProvider>(new TestSystemResources(), restore);
 			var application = Application.Current;

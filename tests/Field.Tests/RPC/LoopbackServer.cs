@@ -45,16 +45,26 @@ namespace Field.Tests.RPC
 				{
 					return;
 				}
-				string body;
-				using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
-					body = reader.ReadToEnd();
-				var request = XElement.Parse(body, LoadOptions.PreserveWhitespace);
-				Requests.Enqueue(request);
-				var answer = Encoding.UTF8.GetBytes(Reply(request));
-				context.Response.ContentType = "text/xml; charset=utf-8";
-				context.Response.ContentLength64 = answer.Length;
-				context.Response.OutputStream.Write(answer, 0, answer.Length);
-				context.Response.Close();
+				// A client that gave up (or a test's answer that threw) fails that request only;
+				// the server goes on answering the next ones.
+				try
+				{
+					string body;
+					using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+						body = reader.ReadToEnd();
+					var request = XElement.Parse(body, LoadOptions.PreserveWhitespace);
+					Requests.Enqueue(request);
+					var answer = Encoding.UTF8.GetBytes(Reply(request));
+					context.Response.ContentType = "text/xml; charset=utf-8";
+					context.Response.ContentLength64 = answer.Length;
+					context.Response.OutputStream.Write(answer, 0, answer.Length);
+					context.Response.Close();
+				}
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("Loopback request failed: " + e.Message);
+					try { context.Response.Abort(); } catch (Exception) { }
+				}
 			}
 		}
 

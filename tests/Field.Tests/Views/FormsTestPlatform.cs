@@ -18,6 +18,12 @@ namespace Field.Tests.Views
 		static readonly object s_lock = new object();
 		static bool s_initialized;
 
+		/// <summary>
+		/// Errors of async void work started from background threads.
+		/// </summary>
+		public static readonly System.Collections.Concurrent.ConcurrentQueue<Exception> BackgroundErrors = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+		static readonly SynchronizationContext s_background = new Files.BackgroundContext(BackgroundErrors);
+
 		public static void Init()
 		{
 			lock (s_lock)
@@ -64,7 +70,26 @@ namespace Field.Tests.Views
 			public bool IsInvokeRequired => false;
 			public string RuntimePlatform => "Test";
 			public OSAppTheme RequestedTheme => OSAppTheme.Light;
-			public void BeginInvokeOnMainThread(Action action) => action();
+			// Background work (cache loads, sends) posts async lambdas here; run without a context,
+			// one that throws after its test ended (its app state restored) would end the whole
+			// test run, so they run in a context that writes such errors out instead.
+			public void BeginInvokeOnMainThread(Action action)
+			{
+				if (SynchronizationContext.Current != null)
+				{
+					action();
+					return;
+				}
+				SynchronizationContext.SetSynchronizationContext(s_background);
+				try
+				{
+					action();
+				}
+				finally
+				{
+					SynchronizationContext.SetSynchronizationContext(null);
+				}
+			}
 			public Ticker CreateTicker() => new NoTicker();
 			public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
 			public string GetHash(string input) => input;
