@@ -9,7 +9,7 @@ using BIMProxy;
 
 namespace FieldServer
 {
-	public class BimProxyService : RpcService
+	public partial class BimProxyService : RpcService
 	{
 		ServerProject project;
 

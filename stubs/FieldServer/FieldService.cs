@@ -12,7 +12,7 @@ using Field.Utilities.ExtensionMethods;
 
 namespace FieldServer
 {
-	public class FieldService : RpcService
+	public partial class FieldService : RpcService
 	{
 		const uint InboxColor = 0xFFE53935;
 		const uint OngoingColor = 0xFFFFB300;
@@ -101,9 +101,15 @@ namespace FieldServer
 			};
 		}
 
+		// Each area of the server sets its part of the project item in a file of its own.
+		partial void SetLocationFlags(ProjectItem item);
+		partial void SetFormFlags(ProjectItem item);
+		partial void SetFileFlags(ProjectItem item);
+		partial void SetCaptureFlags(ProjectItem item);
+
 		ProjectItem ProjectItem()
 		{
-			return new ProjectItem
+			var item = new ProjectItem
 			{
 				ID = project.ID,
 				SoldUnitID = soldUnitID,
@@ -129,6 +135,11 @@ namespace FieldServer
 				CanCreateDailyLogs = project.Modules.Contains(CalbedexFieldModuleEnum.DailyLog),
 				DailyLogCreatorRoleIDs = project.Modules.Contains(CalbedexFieldModuleEnum.DailyLog) ? new List<int> { member.Role.ID } : new List<int>(),
 			};
+			SetLocationFlags(item);
+			SetFormFlags(item);
+			SetFileFlags(item);
+			SetCaptureFlags(item);
+			return item;
 		}
 
 		/// <summary>

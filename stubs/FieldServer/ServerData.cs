@@ -9,7 +9,7 @@ using Field.Utilities;
 
 namespace FieldServer
 {
-	public class ServerData
+	public partial class ServerData
 	{
 		/// <summary>The seed's user and the password the login page takes for them.</summary>
 		public const string UserEmail = "jane@example.test";
@@ -78,8 +78,18 @@ namespace FieldServer
 
 			data.Projects.Add(SeedProject(1001, "Harbour Offices", "HO-01", company, subcontractor, created, jane));
 			data.Projects.Add(SeedProject(1002, "School Extension", "SE-02", company, subcontractor, created, jane, demo));
+			SeedLocations(data);
+			SeedForms(data);
+			SeedFiles(data);
+			SeedCaptures(data);
 			return data;
 		}
+
+		// Each area of the server adds its part of the seed in a file of its own.
+		static partial void SeedLocations(ServerData data);
+		static partial void SeedForms(ServerData data);
+		static partial void SeedFiles(ServerData data);
+		static partial void SeedCaptures(ServerData data);
 
 		static ServerProject SeedProject(int id, string name, string number, ServerCompany company, ServerCompany subcontractor, DateTime created, params ServerUser[] members)
 		{

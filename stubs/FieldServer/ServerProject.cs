@@ -7,7 +7,7 @@ using Field.Service;
 
 namespace FieldServer
 {
-	public class ServerProject
+	public partial class ServerProject
 	{
 		public int ID;
 		public string Name;

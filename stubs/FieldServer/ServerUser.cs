@@ -6,7 +6,7 @@ using System.Text;
 
 namespace FieldServer
 {
-	public class ServerUser
+	public partial class ServerUser
 	{
 		public int ID;
 		public string Guid;
