@@ -1,6 +1,6 @@
 // Stands in for the BIM proxy (BIMProxy.ProxyClient's server, EntryPoints/Mobile/BIMProxy.aspx): the site behind a
-// project's site rights and its buildings. The seed's projects have a site each (site ID and site rights ID are the
-// project's ID) and no buildings or drawings yet.
+// project's site rights. The seed's projects have a site each (site ID and site rights ID are the project's ID); its
+// buildings, drawings, rooms and 3D model files are served in BimProxyService.Buildings.cs.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -47,15 +47,6 @@ namespace FieldServer
 		}
 
 		/// <summary>
-		/// Changes with the site's BIM data; the seed's sites have none, so their tag stays the same.
-		/// </summary>
-		public string CacheTagGet2(int siteID, int? buildingBaseID)
-		{
-			CheckSite(siteID);
-			return "site-" + project.ID + (buildingBaseID.HasValue ? "-building-" + buildingBaseID : "") + "-empty";
-		}
-
-		/// <summary>
 		/// No GIS mapping is set up for the seed's sites (no tag, so the app fetches no grid).
 		/// </summary>
 		public string CacheTagGISMappingGet(int siteID)
@@ -64,26 +55,10 @@ namespace FieldServer
 			return null;
 		}
 
-		public List<ViewBuilding> BuildingGetForSite2(int siteID, bool onlyLatestRevisions, string bimTag, bool includeDeleted)
-		{
-			CheckSite(siteID);
-			return new List<ViewBuilding>();
-		}
-
 		public List<ViewBuildingTransform> BuildingTransformGetForSite(int siteID)
 		{
 			CheckSite(siteID);
 			return new List<ViewBuildingTransform>();
-		}
-
-		public ViewDrawing DrawingGet(int drawingID, int? buildingBaseID)
-		{
-			throw new CommandFailure(InvalidInput, "unknown drawing " + drawingID);
-		}
-
-		public List<ViewDrawing> DrawingGetFromExternalIDs(int drawingAreaID, List<string> externalIDs)
-		{
-			return new List<ViewDrawing>();
 		}
 	}
 }

@@ -2,7 +2,7 @@
 // service (EntryPoints/Mobile/FieldServiceMobile.aspx), the unified product service
 // (entrypoints/unifiedProduct/unifiedproductservice.aspx), the BIM proxy (EntryPoints/Mobile/BIMProxy.aspx), the user
 // service (id/service.aspx) with its login page (id/login), sign-up (mobile/freeBim/signup), the binary upload service
-// (binaryupload.aspx) and the uploaded files (files/<guid>), all from one ServerData. The app's endpoint "local" (WS)
+// (binaryupload.aspx), the uploaded files (files/<guid>) and the drawing and map tiles (TileServer), all from one ServerData. The app's endpoint "local" (WS)
 // is port 54799; tests may also start it in-process on a free port.
 using System;
 using System.IO;
@@ -37,6 +37,7 @@ namespace FieldServer
 		readonly UserService userService;
 		readonly LoginPage loginPage;
 		readonly SignupService signupService;
+		readonly TileServer tileServer;
 
 		public ServerData Data { get; }
 
@@ -56,7 +57,8 @@ namespace FieldServer
 			BaseUrl = "http://localhost:" + port + "/";
 			fieldService = new FieldService(data, () => BaseUrl);
 			productService = new ProductService(data);
-			bimProxyService = new BimProxyService(data);
+			bimProxyService = new BimProxyService(data) { BaseUrl = () => BaseUrl };
+			tileServer = new TileServer(data);
 			binaryUploadService = new BinaryUploadService(data);
 			userService = new UserService(data, () => BaseUrl + LoginPagePath);
 			loginPage = new LoginPage(data);
@@ -127,6 +129,8 @@ namespace FieldServer
 					ServeFile(context, path.Substring(FilesPath.Length));
 					return;
 				}
+				else if (context.Request.HttpMethod == "GET" && tileServer.Answer(context, path))
+					return;
 				else if (Is(path, SignupPath) && context.Request.HttpMethod == "POST")
 				{
 					var answer = Encoding.UTF8.GetBytes(signupService.Handle(ReadBody(context.Request)));

@@ -42,6 +42,21 @@ namespace Common.Caching
 
         static readonly HttpClient s_httpClient = new HttpClient { Timeout = TimeSpan.FromMinutes(5) };
 
+        /// <summary>
+        /// Server addresses as the app names them (scheme, host and port, e.g.
+        /// "https://localhost:54799/") → where they are fetched from instead; a setting, so runs can
+        /// point them at this machine. A file stays cached under the URL the app named.
+        /// </summary>
+        public static readonly ConcurrentDictionary<string, string> AddressSettings = new ConcurrentDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        static string FetchAddress(string url)
+        {
+            foreach (var setting in AddressSettings)
+                if (url.StartsWith(setting.Key, StringComparison.OrdinalIgnoreCase))
+                    return setting.Value + url.Substring(setting.Key.Length);
+            return url;
+        }
+
         readonly ConcurrentDictionary<string, SemaphoreSlim> downloadLocks = new ConcurrentDictionary<string, SemaphoreSlim>();
 
         public string FolderPath { get; }
@@ -280,7 +295,7 @@ namespace Common.Caching
         {
             try
             {
-                using (var request = new HttpRequestMessage(HttpMethod.Head, url))
+                using (var request = new HttpRequestMessage(HttpMethod.Head, FetchAddress(url)))
                 using (var response = await s_httpClient.SendAsync(request))
                     return response.IsSuccessStatusCode;
             }
@@ -329,7 +344,7 @@ namespace Common.Caching
             {
                 if (!force && File.Exists(path))
                     return;
-                var data = await s_httpClient.GetByteArrayAsync(url);
+                var data = await s_httpClient.GetByteArrayAsync(FetchAddress(url));
                 Add(url, data);
             }
             finally
