@@ -80,7 +80,7 @@ namespace FieldServer
 					LanguageID = project.LanguageID,
 					UserLanguageID = user.Language,
 					UseProjectLanguage = false,
-					ZoneLayers = new List<APP_ZoneLayer>(),
+					ZoneLayers = project.ZoneLayers,
 					WhitelistedProperties = new APP_PropertyWhitelist { RoomProperties = new List<string>(), ElementProperties = new List<string>() },
 					UserProfileData = new UserProfileData { FirstName = user.FirstName, LastName = user.LastName, Company = user.Company?.Name, Phone = user.Phone },
 					AddressBook2 = new APP_AddressBook
@@ -143,11 +143,12 @@ namespace FieldServer
 		}
 
 		/// <summary>
-		/// The files that hold the given drawings; the seed's projects have no drawings, so none are mapped.
+		/// The files that hold the given drawings (each drawing's upload, ServerDrawing.AreaFileID).
 		/// </summary>
 		public ResponseListDrawingFileMapping FileStoreGetDrawingFileMappings(List<int> drawingIDs)
 		{
-			return new ResponseListDrawingFileMapping { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = new List<DrawingFileMapping>() };
+			return new ResponseListDrawingFileMapping { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = project.Drawings.Where(d => drawingIDs?.Contains(d.Drawing.ID) == true)
+				.Select(d => new DrawingFileMapping { DrawingID = d.Drawing.ID, AreaFileID = d.AreaFileID, AreaFileRevisionID = d.AreaFileRevisionID }).ToList() };
 		}
 
 		#endregion
@@ -532,7 +533,7 @@ namespace FieldServer
 				Title = draft.Task.Title,
 				Detail = project.TaskTemplates.FirstOrDefault(t => t.TypeID == draft.Task.TypeID)?.Name,
 				Modified = draft.Modified,
-				Location = new LocationCompactItem { Zones = new List<string>() },
+				Location = CompactLocation(draft.Task.Locations),
 				IsPersonal = true,
 				TypeID = draft.Task.TypeID,
 			};
@@ -760,7 +761,7 @@ namespace FieldServer
 				Deadline = task.Deadline,
 				StatusColor = folder == FolderFilterKindEnum.Approved ? ClosedColor : folder == FolderFilterKindEnum.Inbox ? InboxColor : OngoingColor,
 				CombinedCheckStatusColor = 0,
-				Location = new LocationCompactItem { Zones = new List<string>() },
+				Location = CompactLocation(task.Locations),
 				LatestRevisionID = task.RevisionID,
 				CreatedForRoleID = task.CreatedForRole.ID,
 				RecentUserRoleID = member.Role.ID,
