@@ -22,6 +22,7 @@ using Field.ViewModels;
 using Field.Views;
 using FieldServer;
 using RalsaRo.RPC;
+using TileEngine.TileProvider;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -75,6 +76,10 @@ namespace Field.Tests.Server
 			settings = new[] { (WS.IDEndpoint, Server.UserServiceUrl), (WS.BinaryStoreEndpoint, Server.BinaryUploadUrl) };
 			foreach (var (address, setting) in settings)
 				BaseClient.AddressSettings[address] = setting;
+			// The app fetches the server's files (drawing tiles) over https (HTTPSify); they are served here over http.
+			DataCache.AddressSettings[Server.BaseUrl.HTTPSify()] = Server.BaseUrl;
+			DataCache.Instance = null;
+			TileCache.Instance = null;
 		}
 
 		static void ResetOutboxes()
@@ -160,6 +165,9 @@ namespace Field.Tests.Server
 			Server.Dispose();
 			foreach (var (address, _) in settings)
 				BaseClient.AddressSettings.TryRemove(address, out _);
+			DataCache.AddressSettings.TryRemove(Server.BaseUrl.HTTPSify(), out _);
+			DataCache.Instance = null;
+			TileCache.Instance = null;
 			WS.SetEndPoint(endPoint);
 			UserData.EndPoint = "";
 			ResetOutboxes();
@@ -225,7 +233,8 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// The device's utilities: online; every other member answers its type's default.
+		/// The device's utilities: online; hashes as the Android device does (MD5, base 64: drawings' tile folders);
+		/// every other member answers its type's default.
 		/// </summary>
 		public class OnlineDevice : DispatchProxy
 		{
@@ -233,6 +242,8 @@ namespace Field.Tests.Server
 			{
 				if (targetMethod.Name == nameof(IAppUtils.IsInternetAvailable))
 					return true;
+				if (targetMethod.Name == nameof(IAppUtils.HashMD5))
+					return Convert.ToBase64String(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes((string)args[0])));
 				var type = targetMethod.ReturnType;
 				return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
 			}
