@@ -5,12 +5,16 @@ using System.Threading.Tasks;
 using BIMProxy;
 using Common.BimEngine;
 using Common.Caching.Synchronization;
+using Common.Controls;
 using Common.Models;
+using Common.ViewModels;
 using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.ViewModels;
 using Field.ViewModels.Popups;
+using FieldServer;
+using Field.Views;
 using Field.Views.Popups;
 using RalsaRo.Geometry2D;
 using TileEngine.TileProvider;
@@ -39,14 +43,7 @@ namespace Field.Tests.Server
 			levels[0].Children.Cast<Common.Models.ExtendedTreeNode>().Single(d => d.Title == "A-100 Ground floor plan").OnClicked();
 			Assert.Equal("A-100 Ground floor plan", chosen?.BimDrawing?.Name);
 
-			var place = BimSelection.From(chosen.Drawing);
-			place.MapPosition = new Double2(8, 7);
-			var compose = new ComposeTaskViewModel(place);
-			compose.NewTask.TypeID = 1;
-			compose.Title = "Crack in classroom floor";
-			compose.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single(r => r.Role.DisplayName == "Electrical works");
-			await compose.ValidateAndSend();
-			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 0, "the outbox to send the task");
+			await PlaceTask(chosen.Drawing, new Double2(8, 7));
 
 			var drawing = new DrawingViewModel(Mode.ViewRegistrations, false, SelectionMode.Normal);
 			TileProviderBase tiles = null;
@@ -57,6 +54,103 @@ namespace Field.Tests.Server
 			await LocalServerApp.Until(() => drawing.GetRegistrationItems().Any(), "the task on the drawing");
 			var sign = Assert.Single(drawing.GetRegistrationItems());
 			Assert.Equal(("DEF1", new Double2(8, 7)), (sign.Text, sign.Position));
+		}
+
+		/// <summary>
+		/// The compose page sends a task placed at a point of a drawing (and at an element, when one is named).
+		/// </summary>
+		static async Task PlaceTask(ViewDrawing drawing, Double2 point, string elementUniqueID = null)
+		{
+			var place = BimSelection.From(drawing);
+			place.MapPosition = point;
+			place.ElementUniqueID = elementUniqueID;
+			var compose = new ComposeTaskViewModel(place);
+			compose.NewTask.TypeID = 1;
+			compose.Title = "Crack in classroom floor";
+			compose.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single(r => r.Role.DisplayName == "Electrical works");
+			await compose.ValidateAndSend();
+			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 0, "the outbox to send the task");
+		}
+
+		/// <summary>
+		/// The QR codes of a room, an element and a zone open their landing pages, which show the place's
+		/// information and the task placed in the room and zone at the door.
+		/// </summary>
+		[Fact]
+		public async Task QrLandingPagesOfARoomAnElementAndAZoneShowTheirData()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			await PlaceTask(ProjectCache.Instance.Bim.GetDrawing("A-100-1002"), new Double2(8, 7), "door-D01-1002");
+
+			foreach (var (code, information) in new[]
+			{
+				("LandingPage|?1002|?Room|?10020|?R001-1002|?Classroom", "Room information"),
+				("LandingPage|?1002|?Element3D|?10020|?door-D01-1002|?Door D-01", "Element information"),
+				("LandingPage|?1002|?Zone|?North wing|?10027|?10028|?NW", "Zone information"),
+			})
+			{
+				var page = Assert.IsAssignableFrom<LandingPage>(GenericQRParser.GetQRLandingPage(GenericQRParser.ParseQR(code)));
+				var registrations = await Group(page, "Registrations");
+				Assert.Equal(new[] { ("Tasks", "1") }, registrations.Select(i => (i.Name, i.Detail)));
+				Assert.Equal(new[] { "Properties", "Location" }, (await Group(page, information)).Select(i => i.Name));
+			}
+		}
+
+		/// <summary>
+		/// The 3D button's download gets the building's model files, element index and rooms from the BIM proxy,
+		/// and the 3D view opens the downloaded model with its elements.
+		/// </summary>
+		[Fact]
+		public async Task The3DModelsFilesAreDownloadedAndOpened()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var building = ProjectCache.Instance.Bim.Buildings.Single().Building;
+			var download = new ModelDownloadViewModel(BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-1002")));
+			var done = new TaskCompletionSource<bool>();
+			download.Succeeded += (s, e) => done.TrySetResult(true);
+
+			download.Start();
+
+			await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
+			var model = Loader.Load(building.BaseID);
+			Assert.Equal(building.ID, model.BuildingID);
+			Assert.Single(model.Nodes);
+			Assert.Equal(new[] { "Door D-01", "Wall W-01" }, BimServer.Shared.Lucene.LuceneAccess.GetIndex(model.ElementsDirName).Values.Select(e => e.Name));
+			Assert.Equal(new[] { "Classroom", "Corridor" }, Loader.LoadRooms(building.BaseID).Select(r => r.Name));
+		}
+
+		/// <summary>
+		/// A drawing of a project the user is not on (an app link or a cached ID of another site) is refused by the
+		/// BIM proxy and not cached.
+		/// </summary>
+		[Fact]
+		public async Task ADrawingOfAProjectTheUserIsNotOnIsRefused()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var other = app.Server.Data.FindProject(1001);
+			other.Members.Clear();
+			var drawingID = other.Drawings.First().Drawing.ID;
+
+			var refused = await Assert.ThrowsAnyAsync<Exception>(() => ProjectCache.Instance.Bim.LoadDrawingFromID(drawingID));
+
+			Assert.Contains("no access to drawing " + drawingID, refused.Message);
+			Assert.False(ProjectCache.Instance.Bim.TryGetDrawingFromCache(drawingID, out _));
+		}
+
+		static async Task<ViewModelSearchable<ListItem>.ItemGroup> Group(LandingPage page, string name)
+		{
+			var deadline = DateTime.UtcNow.AddSeconds(10);
+			while (DateTime.UtcNow < deadline)
+			{
+				var group = page.ViewModel.GroupedItems?.FirstOrDefault(g => g.Name == name);
+				if (group != null)
+					return group;
+				await Task.Delay(50);
+			}
+			throw new TimeoutException("no group " + name + " on " + page.GetType().Name + ": " + string.Join(",", page.ViewModel.GroupedItems?.Select(g => g.Name + "=" + string.Join("/", g.Select(i => i.Name))) ?? new string[0]));
 		}
 	}
 }

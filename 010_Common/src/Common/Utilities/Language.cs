@@ -69,7 +69,7 @@ namespace Common.Utilities
 
         /// <summary>
         /// The translation of <paramref name="key"/>, or <paramref name="fallback"/> when the
-        /// language has none.
+        /// language has none (the key itself when no fallback is given, as for a text).
         /// </summary>
         public static string Translate(string key, string fallback)
         {
@@ -85,7 +85,7 @@ namespace Common.Utilities
                 {
                     if (key.Length > 0)
                         s_untranslatedKeys.Add(key);
-                    return fallback;
+                    return fallback ?? key;
                 }
             }
 
