@@ -1,7 +1,7 @@
-// Stands in for the app's servers: the seed's locations. Each project's BIM site has one building with two levels:
+// Stands in for the app's servers: the seed's locations. School Extension's BIM site has one building with two levels:
 // the ground floor (placed, with rooms and a drawing cut from the 3D model) and the first floor (from the model, a
 // plain drawing); a door and a wall in the 3D model; a zone layer with one zone on the ground floor; a markup and a
-// link to the first floor on the ground floor plan. School Extension (1002) shows the map.
+// link to the first floor on the ground floor plan; it shows the map. Harbour Offices' site stays empty.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -14,9 +14,9 @@ namespace FieldServer
 	{
 		static partial void SeedLocations(ServerData data)
 		{
-			foreach (var project in data.Projects)
-				SeedBuilding(project);
-			data.FindProject(1002).MapEnabled = true;
+			var school = data.FindProject(1002);
+			SeedBuilding(school);
+			school.MapEnabled = true;
 		}
 
 		/// <summary>

@@ -129,10 +129,10 @@ namespace Field.Tests.Server
 		public async Task ADrawingOfAProjectTheUserIsNotOnIsRefused()
 		{
 			using var app = new LocalServerApp();
-			await app.OpenProject(Project);
-			var other = app.Server.Data.FindProject(1001);
-			other.Members.Clear();
-			var drawingID = other.Drawings.First().Drawing.ID;
+			await app.OpenProject(1001);
+			var school = app.Server.Data.FindProject(Project);
+			school.Members.RemoveAll(m => m.User.Email == ServerData.UserEmail);
+			var drawingID = school.Drawings.First().Drawing.ID;
 
 			var refused = await Assert.ThrowsAnyAsync<Exception>(() => ProjectCache.Instance.Bim.LoadDrawingFromID(drawingID));
 
