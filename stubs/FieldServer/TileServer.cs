@@ -17,8 +17,6 @@ namespace FieldServer
 	public class TileServer
 	{
 		public const int TileSize = 256;
-		public const string DrawingsPath = "bim/drawings/";
-		public const string MapsPath = "maps/";
 
 		static readonly Regex s_drawingFile = new Regex(@"^bim/drawings/(\d+)/(MapProperties\.xml|ImageProperties\.xml|TileGroup\d+/(\d+)-(\d+)-(\d+)\.(jpg|png))$", RegexOptions.IgnoreCase);
 		static readonly Regex s_mapTile = new Regex(@"^maps/(standard|satellite)/(\d+)/(\d+)/(\d+)\.png$", RegexOptions.IgnoreCase);
