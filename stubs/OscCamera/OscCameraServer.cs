@@ -1,6 +1,7 @@
 // Stands in for a 360° camera (a RICOH THETA on its own Wi-Fi) as the app's SharedOscClient reaches it over the Open
 // Spherical Camera HTTP API: GET /osc/info, POST /osc/state, /osc/commands/execute (camera.setOptions, getOptions,
-// takePicture, startCapture, stopCapture, listFiles, delete), /osc/commands/status, and GET /files/<folder>/<name>.
+// takePicture, startCapture, stopCapture, listFiles, delete), /osc/commands/status, and GET /files/<folder>/<name>
+// (?type=thumb: its thumbnail).
 // An HttpListener on 127.0.0.1; the options it is given are kept, and each picture or video it takes is a small
 // generated file (a JPEG gradient; a video whose tail holds the motion data block the app checks for).
 using System;
@@ -171,6 +172,8 @@ namespace OscCamera
 					Log?.WriteLine("GET " + path + ": " + (file == null ? "404" : file.Data.Length + " bytes"));
 					if (file == null)
 						Reply(context, 404, Error("invalidParameterValue", "no file " + path));
+					else if (context.Request.QueryString["type"] == "thumb")
+						Reply(context, 200, Photo(file.Data.Length), "image/jpeg");
 					else
 						Reply(context, 200, file.Data, file.IsVideo ? "video/mp4" : "image/jpeg");
 					return;
@@ -352,7 +355,7 @@ namespace OscCamera
 						entry["_frameRate"] = f.FrameRate;
 					}
 					if (thumbs)
-						entry["thumbnail"] = Convert.ToBase64String(Photo(f.Name.GetHashCode()));
+						entry["thumbnail"] = Convert.ToBase64String(Photo(f.Data.Length));
 					return entry;
 				})),
 				["totalEntries"] = listed.Count,

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using BIMProxy;
+using Common.Caching.Synchronization;
+using Common.Models;
+using Common.Utilities;
+using Field.Caching;
+using Field.Caching.Synchronization;
+using Field.Models;
+using Field.Service;
+using Field.Tests.Server;
+using Field.Utilities;
+using Field.ViewModels;
+using Field.ViewModels.Popups;
+using Field.Views;
+using OscCamera;
+using Rg.Plugins.Popup.Services;
+using Xunit;
+
+namespace Field.Tests.Capture
+{
+	/// <summary>
+	/// Photo albums, 360° photos and site walks from the app's pages to the server replacement (School Extension lets
+	/// its members add them, Harbour Offices does not), the 360° camera being the stand-in in stubs/OscCamera.
+	/// </summary>
+	[Collection("OscCamera")]
+	public class CaptureServerTests : IDisposable
+	{
+		const int Project = 1002;
+		readonly string cameraAddress = SharedOscClient.CameraAddress;
+		readonly OscCameraServer camera = OscCameraServer.Start(0);
+
+		public CaptureServerTests()
+		{
+			SharedOscClient.CameraAddress = camera.Address;
+			// The phone's Wi-Fi, as the existing capture tests have it.
+			Xamarin.Forms.DependencyService.RegisterSingleton<Common.DependencyServices.IWiFiManager>(new TestWiFiManager());
+		}
+
+		public void Dispose()
+		{
+			SharedOscClient.CameraAddress = cameraAddress;
+			camera.Dispose();
+		}
+
+		static BimSelection OnDrawing()
+		{
+			var selection = BimSelection.From(3);
+			selection.LocationType = LocationType.Point;
+			selection.WorldPosition = new RalsaRo.Geometry3D.Double3(1, 2, 3);
+			return selection;
+		}
+
+		/// <summary>
+		/// A point on a placed level seen as a cut, where a site walk may start or end.
+		/// </summary>
+		static BimSelection OnLevel(double x)
+		{
+			var level = new ViewLevel { ID = 7, ExternalID = "LVL-7", Name = "Level 7", Type = LevelTypeEnum.Placed };
+			var selection = BimSelection.From(3);
+			selection.Level = level;
+			selection.BimDrawing = new BimDrawing(level);
+			selection.LocationType = LocationType.NonWall;
+			selection.WorldPosition = new RalsaRo.Geometry3D.Double3(x, 0, 0);
+			return selection;
+		}
+
+		static Task Sent<T>() where T : class, ISynchronizable, new() =>
+			LocalServerApp.Until(() => Outbox<T>.Instance.GetActions().Count == 0, "the outbox to send the " + typeof(T).Name);
+
+		static async Task<CaptureListCache> CaptureList()
+		{
+			var list = ProjectCache.Instance.GetCaptureListCache(Project);
+			await list.Update(loadFromCache: false, remote: true, overrideCooldown: true);
+			return list;
+		}
+
+		static byte[] Uploaded(LocalServerApp app, APP_CaptureItem item) => app.Server.Data.UploadSlots[item.ImageURL.Split('/').Last()].Data;
+
+		[Theory]
+		[InlineData(1002, true)]
+		[InlineData(1001, false)]
+		public async Task NewRegistrationOffersPhotosAndSiteWalksOnlyWhereTheProjectAllowsThem(int projectID, bool offered)
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(projectID);
+
+			var modes = new SelectRegistrationTypeViewModel(null, null, RegistrationType.None, null, false, null, null, null).AllowedRegistrationModes.Select(m => m.Mode).ToList();
+
+			Assert.Equal(offered, modes.Contains(RegistrationMode.CapturePhotos));
+			Assert.Equal(offered, modes.Contains(RegistrationMode.CaptureSiteWalk));
+			Assert.Contains(RegistrationMode.Task, modes);
+			Assert.Equal(offered, await RegistrationUtilities.GetNewCapturePage(CaptureTypeEnum.Image360, null) != null);
+		}
+
+		/// <summary>
+		/// Two photos picked into a new album go through the capture outbox (each to the binary store first); the
+		/// capture list has the album, and opened from it the gallery shows both photos.
+		/// </summary>
+		[Fact]
+		public async Task PhotoAlbumWithTwoPhotosIsSentAndListed()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var page = (CaptureGalleryPage)await RegistrationUtilities.GetNewCapturePage(CaptureTypeEnum.Photo, null);
+			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
+			var photos = new[] { OscCameraServer.Photo(1), OscCameraServer.Photo(2) };
+			var folder = Directory.CreateTempSubdirectory("album").FullName;
+			viewModel.AddCapturePhotoItems(photos.Select((bytes, i) =>
+			{
+				var path = Path.Combine(folder, "photo" + i + ".jpg");
+				File.WriteAllBytes(path, bytes);
+				return new PhotoFile { OriginalPath = path, ThumbnailPath = path };
+			}).ToList());
+			viewModel.LocationChanged = true;
+			viewModel.Location = OnDrawing();
+			viewModel.LocationPointName = "Stair core";
+
+			viewModel.SaveCommand.Execute(null);
+			await Sent<CaptureAction>();
+
+			var stored = Assert.Single(app.Server.Data.FindProject(Project).CapturePoints);
+			Assert.Equal(("Stair core", CaptureTypeEnum.Photo), (stored.Name, stored.Type));
+			Assert.Equal(photos.Select(Convert.ToBase64String).OrderBy(b => b), stored.Items.Select(item => Convert.ToBase64String(Uploaded(app, item))).OrderBy(b => b));
+			var listed = Assert.Single((await CaptureList()).CapturePhotoAlbumItems);
+			Assert.Equal(("Stair core", "2"), (listed.Name, listed.CountString));
+			var gallery = new CaptureGalleryViewModel(listed, CaptureTypeEnum.Photo);
+			gallery.Initialize();
+			await LocalServerApp.Until(() => gallery.Items.Count == 2, "the album's photos");
+			Assert.Equal(stored.Items.Select(i => i.ImageURL).OrderBy(u => u), gallery.Items.Select(i => i.ImageURL).OrderBy(u => u));
+		}
+
+		/// <summary>
+		/// A 360° photo taken with the camera is sent and shows in the gallery opened from the capture list.
+		/// </summary>
+		[Fact]
+		public async Task Photo360TakenWithTheCameraIsSentAndShownInTheGallery()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var page = (CaptureGalleryPage)await RegistrationUtilities.GetNewCapturePage(CaptureTypeEnum.Image360, OnDrawing());
+			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
+
+			typeof(CaptureGalleryPage).GetMethod("AddNewItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+			await LocalServerApp.Until(() => viewModel.HasItems, "the photo from the camera");
+			viewModel.LocationPointName = "Lobby";
+			viewModel.SaveCommand.Execute(null);
+			await Sent<CaptureAction>();
+
+			var taken = Assert.Single(camera.Files);
+			var stored = Assert.Single(Assert.Single(app.Server.Data.FindProject(Project).CapturePoints).Items);
+			Assert.Equal(taken.Data, Uploaded(app, stored));
+			var listed = Assert.Single((await CaptureList()).Capture360Items);
+			Assert.Equal("Lobby", listed.Name);
+			var gallery = new CaptureGalleryViewModel(listed, CaptureTypeEnum.Image360);
+			gallery.Initialize();
+			await LocalServerApp.Until(() => gallery.Current360Item != null, "the 360° photo");
+			Assert.Equal(stored.ID, gallery.Current360Item.ID);
+		}
+
+		/// <summary>
+		/// A walk recorded with the camera from one point of a level to another, its video fetched from the camera in
+		/// parts, uploaded part by part and committed: the project's site walks list it.
+		/// </summary>
+		[Fact]
+		public async Task SiteWalkIsRecordedTransferredInPartsAndListed()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			camera.VideoLength = 10484320 + 5000;
+			var page = (CaptureSiteWalkPage)await RegistrationUtilities.GetNewCapturePage(CaptureTypeEnum.SiteWalk, OnLevel(1));
+			var viewModel = (CaptureSiteWalkViewModel)page.BindingContext;
+			string next = null;
+			viewModel.RecordAnotherSiteWalk += (s, action) => next = action.ObjectGuid;
+
+			await (Task)typeof(CaptureSiteWalkPage).GetMethod("PushRecordingPopUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { Camera360.RicohThetaX });
+			var recording = (SitewalkRecordingViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+			await LocalServerApp.Until(() => recording.ButtonLabel == L.T("Start (singular)"), "the camera to be ready");
+			recording.ButtonCommand.Execute(null);
+			await LocalServerApp.Until(() => camera.IsShooting, "the recording to start");
+			// The Finish button takes 15 s of recording; the test finishes as the button does after them.
+			var finished = (MulticastDelegate)typeof(SitewalkRecordingViewModel).GetField("RecordingFinished", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recording);
+			finished.DynamicInvoke(recording, typeof(SitewalkRecordingViewModel).GetField("VideoRecordingClient", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recording));
+			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && PopupNavigation.Instance.PopupStack.Count == 0, "the recording to be handled");
+			viewModel.EndLocation = OnLevel(20);
+			viewModel.PrimaryButtonCommand.Execute(null);
+			await LocalServerApp.Until(() => next != null, "the walk to be saved");
+
+			var transfer = (TransferSiteWalkViewModel)new TransferSiteWalkPage(viewModel.SiteWalkBatchUploadGuid, false).BindingContext;
+			await LocalServerApp.Until(() => transfer.FinishedDownloadingAllFiles, "the video to be fetched");
+			await Sent<CaptureSiteWalkAction>();
+
+			var video = Assert.Single(camera.Files).Data;
+			var project = app.Server.Data.FindProject(Project);
+			var walk = Assert.Single(project.SiteWalks);
+			Assert.Equal(2, walk.FileNames.Count);
+			Assert.Equal(video, walk.FileNames.SelectMany(name => project.SiteWalkParts[walk.Guid][name]).ToArray());
+			Assert.Equal((1.0, 20.0), (walk.Start.WorldX, walk.End.WorldX));
+			var list = ProjectCache.Instance.GetCaptureSiteWalkListCache(Project);
+			await list.Update(loadFromCache: false, remote: true, overrideCooldown: true);
+			Assert.Equal(walk.ID, Assert.Single(list.CaptureItems).ID);
+		}
+	}
+}
