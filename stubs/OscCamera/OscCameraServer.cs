@@ -43,6 +43,8 @@ namespace OscCamera
 		/// <summary>The size of each video the camera records.</summary>
 		public int VideoLength = 256 * 1024;
 		public long TotalSpace = 64L * 1024 * 1024 * 1024;
+		/// <summary>While set, the storage cannot be read: every file download fails (404) though the files are listed.</summary>
+		public bool FilesUnreadable;
 
 		/// <summary>The body of every command executed, in order.</summary>
 		public readonly List<string> Commands = new List<string>();
@@ -170,7 +172,7 @@ namespace OscCamera
 					lock (files)
 						file = files.FirstOrDefault(f => f.Path == path);
 					Log?.WriteLine("GET " + path + ": " + (file == null ? "404" : file.Data.Length + " bytes"));
-					if (file == null)
+					if (file == null || FilesUnreadable)
 						Reply(context, 404, Error("invalidParameterValue", "no file " + path));
 					else if (context.Request.QueryString["type"] == "thumb")
 						Reply(context, 200, Photo(file.Data.Length), "image/jpeg");
@@ -245,6 +247,7 @@ namespace OscCamera
 					["_batteryState"] = "disconnect",
 					["_captureStatus"] = shootingSince != null ? "shooting" : "idle",
 					["_recordedTime"] = shootingSince != null ? (int)(DateTime.UtcNow - shootingSince.Value).TotalSeconds : 0,
+					["_recordableTime"] = OptionValue("remainingVideoSeconds"),
 					["_latestFileUrl"] = files.Count > 0 ? Url(files[files.Count - 1]) : "",
 					["storageUri"] = "http://127.0.0.1/files/",
 				},

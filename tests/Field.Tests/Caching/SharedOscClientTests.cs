@@ -1,7 +1,7 @@
-using System.Threading;
+using System.Linq;
 using System.Threading.Tasks;
 using Common.Models;
-using Field.Tests.CommonLibrary;
+using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Caching
@@ -10,32 +10,25 @@ namespace Field.Tests.Caching
     public class SharedOscClientTests
     {
         [Fact]
-        public async Task CameraIsNamedLikeTheRecordingItMadeAndItsStateIsRead()
+        public async Task CameraIsNamedItsStateReadAndAPictureFollowedUntilItIsTaken()
         {
-            var statusPolls = 0;
-            using var camera = new FakeOscCamera((path, body) =>
-            {
-                if (path == "/osc/state")
-                    return "{\"state\":{\"batteryLevel\":0.1,\"_batteryState\":\"disconnect\",\"_captureStatus\":\"shooting\"}}";
-                if (path == "/osc/commands/execute" && body.Contains("camera.stopCapture"))
-                    return "{\"name\":\"camera.stopCapture\",\"state\":\"inProgress\",\"id\":\"7\"}";
-                if (path == "/osc/commands/status")
-                    return Interlocked.Increment(ref statusPolls) < 2
-                        ? "{\"state\":\"inProgress\",\"id\":\"7\"}"
-                        : "{\"state\":\"done\",\"results\":{\"fileUrls\":[\"http://cam/video.mp4\"]}}";
-                return null;
-            });
+            using var camera = OscCameraServer.Start(0);
+            camera.BatteryLevel = 0.1;
             SharedOscClient.CameraAddress = camera.Address;
             using var client = new SharedOscClient(Camera360.RicohThetaX);
 
             Assert.True(await client.Init(CaptureType.Video));
             Assert.Equal("YR12345678", await client.GetConnectedCameraName());
+            await client.StartCapture();
             var state = await client.GetState();
             Assert.True(state.IsShooting());
             Assert.True(state.IsBatteryLevelTooLowToStart(Camera360.RicohThetaX));
-
             await client.StopCapture();
-            Assert.Equal(2, statusPolls);
+
+            // The camera answers a picture "inProgress"; the client follows it to the new file.
+            Assert.True(await client.Init(CaptureType.Photo));
+            var fileUrl = await client.TakePicture();
+            Assert.Equal(camera.Url(camera.Files.Last()), fileUrl);
         }
     }
 }

@@ -74,24 +74,6 @@ namespace Field.Tests.Capture
 			page.GetType().GetMethod("Add360Photo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
 
 		[Fact]
-		public void PhotoTakenWithTheConnectedCameraIsAddedToThe360Gallery()
-		{
-			using var camera = new TestOscCamera();
-			camera.Files["/files/100RICOH/R0010005.JPG"] = s_photo;
-			camera.Results["camera.takePicture"] = "{\"fileUrl\":\"" + camera.Address + "files/100RICOH/R0010005.JPG\"}";
-			var page = CaptureTestApp.Shown(new global::Field.Views.CaptureGalleryPage(Drawing(), CaptureTypeEnum.Image360));
-			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
-
-			TakePhoto(page);
-
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.HasItems));
-			var photo = Assert.Single(viewModel.Items);
-			Assert.Equal(s_photo, File.ReadAllBytes(photo.ImageURL));
-			Assert.Same(photo, viewModel.Current360Item);
-			Assert.True(viewModel.IsChanged);
-		}
-
-		[Fact]
 		public void NoPhotoIsAddedWhenNoCameraAnswers()
 		{
 			Common.Models.SharedOscClient.CameraAddress = "http://127.0.0.1:1/";

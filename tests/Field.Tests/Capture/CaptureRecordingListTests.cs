@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.Models;
 using Field.ViewModels;
+using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Capture
@@ -16,27 +17,22 @@ namespace Field.Tests.Capture
 
 		public void Dispose() => CaptureTestApp.End();
 
-		static string Entry(string name) =>
-			"{\"name\":\"" + name + "\",\"fileUrl\":\"http://127.0.0.1/files/" + name + "\",\"size\":3000000,\"dateTimeZone\":\"2024:03:05 14:30:00+01:00\",\"_recordTime\":70,\"thumbnail\":\"" + Convert.ToBase64String(new byte[] { 1, 2 }) + "\"}";
-
 		[Fact]
 		public async Task CameraVideosAreListedAndTheSelectedOnesDeleted()
 		{
-			using var camera = new TestOscCamera();
-			camera.Results["camera.listFiles"] = "{\"entries\":[" + Entry("R001.MP4") + "," + Entry("R002.MP4") + "]}";
-			camera.Results["camera.getOptions"] = "{\"options\":{\"remainingVideoSeconds\":1200}}";
+			using var camera = OscCameraServer.Start(0);
+			SharedOscClient.CameraAddress = camera.Address;
+			camera.AddFile("R001.MP4", new byte[] { 1, 2, 3 }, 70, 30);
+			camera.AddFile("R002.MP4", new byte[] { 4, 5, 6 }, 80, 30);
 			var viewModel = new CaptureRecordingListViewModel(Camera360.RicohThetaX);
 			Assert.True(CaptureTestApp.WaitFor(() => viewModel.UngroupedItems?.Count == 2 && !viewModel.IsBusy));
 			Assert.False(viewModel.DeleteButtonEnabled);
 
 			viewModel.ToggleSelectedItems();
 			Assert.True(viewModel.DeleteButtonEnabled);
-			camera.Results["camera.listFiles"] = "{\"entries\":[]}";
 			await viewModel.DeleteSelectedItems();
 
-			var delete = camera.Commands.Single(c => c.Contains("camera.delete"));
-			Assert.Contains("http://127.0.0.1/files/R001.MP4", delete);
-			Assert.Contains("http://127.0.0.1/files/R002.MP4", delete);
+			Assert.Empty(camera.Files);
 			Assert.Empty(viewModel.UngroupedItems);
 			Assert.Equal("No videos", viewModel.NoDataText);
 		}

@@ -177,6 +177,8 @@ namespace Field.Tests.Capture
 			string next = null;
 			viewModel.RecordAnotherSiteWalk += (s, action) => next = action.ObjectGuid;
 
+			if (PopupNavigation.Instance.PopupStack.Count > 0)
+				await PopupNavigation.Instance.PopAllAsync(false);
 			await (Task)typeof(CaptureSiteWalkPage).GetMethod("PushRecordingPopUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { Camera360.RicohThetaX });
 			var recording = (SitewalkRecordingViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
 			await LocalServerApp.Until(() => recording.ButtonLabel == L.T("Start (singular)"), "the camera to be ready");
@@ -200,6 +202,8 @@ namespace Field.Tests.Capture
 			Assert.Equal(2, walk.FileNames.Count);
 			Assert.Equal(video, walk.FileNames.SelectMany(name => project.SiteWalkParts[walk.Guid][name]).ToArray());
 			Assert.Equal((1.0, 20.0), (walk.Start.WorldX, walk.End.WorldX));
+			var metadata = MiraTro.Shared.SiteWalkMetadata.FromJson(walk.MetadataJson);
+			Assert.Equal(("30", "12345678", ".MP4"), (metadata.Fps, metadata.SerialNumber, metadata.FileExtension));
 			var list = ProjectCache.Instance.GetCaptureSiteWalkListCache(Project);
 			await list.Update(loadFromCache: false, remote: true, overrideCooldown: true);
 			Assert.Equal(walk.ID, Assert.Single(list.CaptureItems).ID);

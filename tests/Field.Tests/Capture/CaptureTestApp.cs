@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Caching;
@@ -226,86 +223,5 @@ namespace Field.Tests.Capture
 		public bool Is5GHzAvailableForDevice() => Has5GHz;
 		public bool SupportsInAppWifiConnection() => true;
 		public Task<IDisposable> RequestsOnlyOnWiFi() => Task.FromResult<IDisposable>(null);
-	}
-
-	/// <summary>
-	/// A 360 camera on this machine answering the OSC calls: its info, options, commands and the
-	/// files it holds. Records every command body it gets.
-	/// </summary>
-	sealed class TestOscCamera : IDisposable
-	{
-		readonly HttpListener listener = new HttpListener();
-		public string Address { get; }
-		public string Model = "RICOH THETA X";
-		public string SerialNumber = "12345678";
-		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
-		public readonly List<string> Commands = new List<string>();
-
-		/// <summary>
-		/// The "results" the camera gives a command (by name); "{}" for the others.
-		/// </summary>
-		public readonly Dictionary<string, string> Results = new Dictionary<string, string>();
-
-		public TestOscCamera()
-		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			Address = "http://127.0.0.1:" + port + "/";
-			listener.Prefixes.Add(Address);
-			listener.Start();
-			SharedOscClient.CameraAddress = Address;
-			Task.Run(Serve);
-		}
-
-		async Task Serve()
-		{
-			while (listener.IsListening)
-			{
-				HttpListenerContext context;
-				try { context = await listener.GetContextAsync(); } catch { return; }
-				string body;
-				using (var reader = new StreamReader(context.Request.InputStream))
-					body = reader.ReadToEnd();
-				var path = context.Request.Url.AbsolutePath;
-				byte[] answer;
-				if (Files.TryGetValue(path, out var file))
-				{
-					answer = file;
-				}
-				else if (path.StartsWith("/files/"))
-				{
-					answer = new byte[0];
-					context.Response.StatusCode = 404;
-				}
-				else
-				{
-					if (path == "/osc/commands/execute")
-						lock (Commands)
-							Commands.Add(body);
-					var name = path == "/osc/commands/execute" ? Newtonsoft.Json.Linq.JObject.Parse(body).Value<string>("name") : "";
-					var text = path == "/osc/info"
-						? "{\"model\":\"" + Model + "\",\"serialNumber\":\"" + SerialNumber + "\"}"
-						: "{\"state\":\"done\",\"results\":" + (Results.TryGetValue(name, out var results) ? results : "{}") + "}";
-					answer = Encoding.UTF8.GetBytes(text);
-					context.Response.ContentType = "application/json";
-				}
-				try
-				{
-					await context.Response.OutputStream.WriteAsync(answer, 0, answer.Length);
-					context.Response.Close();
-				}
-				catch (Exception)
-				{
-				}
-			}
-		}
-
-		public void Dispose()
-		{
-			listener.Stop();
-			listener.Close();
-		}
 	}
 }

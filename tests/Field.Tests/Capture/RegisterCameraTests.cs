@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Field.Models;
 using Field.ViewModels.Popups;
 using Field.Tests.CommonLibrary;
+using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Capture
@@ -98,13 +99,14 @@ namespace Field.Tests.Capture
 		[InlineData(false, false)]
 		public async Task RegisteringFor5GHzSwitchesTheCameraOnlyWhenThePhoneHasIt(bool phoneHas5GHz, bool switched)
 		{
-			using var camera = new TestOscCamera();
+			using var camera = OscCameraServer.Start(0);
+			Common.Models.SharedOscClient.CameraAddress = camera.Address;
 			CaptureTestApp.WiFi.Has5GHz = phoneHas5GHz;
 			var register = new RegisterCameraViewModel { SerialNo = "YN12345678", UseDefaultPassword = true, Use5GConnectivity = true };
 
 			Assert.True(await register.RegisterDevice());
 
-			Assert.Equal(switched, camera.Commands.Any(c => c.Contains("_wlanFrequency") && c.Contains("5.0")));
+			Assert.Equal(switched ? 5.0 : 2.4, (double)camera.Option("_wlanFrequency"));
 			Assert.Single(RegisteredCameraData.Instance.GetRegisteredCameras());
 		}
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Common.Models;
 using Field.ViewModels;
+using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Capture
@@ -21,16 +22,16 @@ namespace Field.Tests.Capture
 		[InlineData(5.0, "Disable fast download?", "2.4")]
 		public void FastDownloadSwitchesTheCameraToTheOtherBand(double band, string question, string switchedTo)
 		{
-			using var camera = new TestOscCamera();
-			camera.Results["camera.getOptions"] = "{\"options\":{\"_wlanFrequency\":" + band.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}}";
+			using var camera = OscCameraServer.Start(0);
+			SharedOscClient.CameraAddress = camera.Address;
+			camera.SetOption("_wlanFrequency", band);
 			var viewModel = new SiteWalkWlanFrequencySetupViewModel(Camera360.RicohThetaX);
 			Assert.True(CaptureTestApp.WaitFor(() => viewModel.HeaderLabel == question));
 
 			viewModel.ButtonCommand.Execute(null);
 
 			Assert.True(CaptureTestApp.WaitFor(() => viewModel.HeaderLabel == "Restart the camera"));
-			var set = camera.Commands.Single(c => c.Contains("camera.setOptions") && c.Contains("_wlanFrequency"));
-			Assert.Contains("\"_wlanFrequency\":" + switchedTo, set);
+			Assert.Equal(switchedTo, camera.Option("_wlanFrequency").ToString(Newtonsoft.Json.Formatting.None));
 		}
 	}
 }

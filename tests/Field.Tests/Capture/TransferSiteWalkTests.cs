@@ -10,6 +10,7 @@ using Field.Service;
 using Field.ViewModels;
 using MiraTro.Shared;
 using Newtonsoft.Json.Linq;
+using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Capture
@@ -17,7 +18,6 @@ namespace Field.Tests.Capture
 	public class TransferSiteWalkTests : IDisposable
 	{
 		const int PartSize = 10484320;
-		const string VideoPath = "/files/100RICOH/R0010042.MP4";
 
 		public TransferSiteWalkTests()
 		{
@@ -53,13 +53,14 @@ namespace Field.Tests.Capture
 		/// <summary>
 		/// A site walk saved after its recording, waiting for its video, in batch "batch".
 		/// </summary>
-		static CaptureSiteWalkAction QueueWalk(TestOscCamera camera, byte[] video, string deviceModel = "RICOH THETA X")
+		static CaptureSiteWalkAction QueueWalk(OscCameraServer camera, byte[] video, string deviceModel = "RICOH THETA X")
 		{
-			camera.Files[VideoPath] = video;
+			SharedOscClient.CameraAddress = camera.Address;
+			var fileUrl = camera.AddFile("R0010042.MP4", video, 70, 30);
 			var action = new CaptureSiteWalkAction(CaptureTestApp.ProjectID, Guid.NewGuid().ToString(), "batch");
 			action.StoreCaptureInfo(new RecordingResult
 			{
-				FileUrl = camera.Address.TrimEnd('/') + VideoPath,
+				FileUrl = fileUrl,
 				FileExtension = ".MP4",
 				FileSizeInBytes = video.Length,
 				DeviceInfo = new JObject { ["model"] = deviceModel, ["serialNumber"] = "12345678" },
@@ -90,7 +91,7 @@ namespace Field.Tests.Capture
 		[InlineData(2 * PartSize, new[] { PartSize, PartSize })]
 		public void RecordedVideoIsFetchedFromTheCameraAndQueuedInParts(int length, int[] partLengths)
 		{
-			using var camera = new TestOscCamera();
+			using var camera = OscCameraServer.Start(0);
 			var video = Video(length);
 			var action = QueueWalk(camera, video);
 
@@ -121,7 +122,7 @@ namespace Field.Tests.Capture
 		[Fact]
 		public void VideoWithoutMotionDataIsMarkedForRecording()
 		{
-			using var camera = new TestOscCamera();
+			using var camera = OscCameraServer.Start(0);
 			var action = QueueWalk(camera, Video(300000, withMotionData: false));
 
 			var viewModel = Transfer();
@@ -139,7 +140,7 @@ namespace Field.Tests.Capture
 		[InlineData(null, CaptureSiteWalkError.Connection, "No connection")]
 		public void VideoStaysQueuedWhenItsCameraIsNotTheOneConnected(string connectedModel, CaptureSiteWalkError error, string heading)
 		{
-			using var camera = new TestOscCamera();
+			using var camera = OscCameraServer.Start(0);
 			var action = QueueWalk(camera, Video(300000));
 			if (connectedModel == null)
 				SharedOscClient.CameraAddress = "http://127.0.0.1:1/";
