@@ -132,6 +132,7 @@ namespace Field.Tests.Capture
 			gallery.Initialize();
 			await LocalServerApp.Until(() => gallery.Items.Count == 2, "the album's photos");
 			Assert.Equal(stored.Items.Select(i => i.ImageURL).OrderBy(u => u), gallery.Items.Select(i => i.ImageURL).OrderBy(u => u));
+			Directory.Delete(folder, true);
 		}
 
 		/// <summary>
@@ -184,9 +185,10 @@ namespace Field.Tests.Capture
 			await LocalServerApp.Until(() => recording.ButtonLabel == L.T("Start (singular)"), "the camera to be ready");
 			recording.ButtonCommand.Execute(null);
 			await LocalServerApp.Until(() => camera.IsShooting, "the recording to start");
-			// The Finish button takes 15 s of recording; the test finishes as the button does after them.
-			var finished = (MulticastDelegate)typeof(SitewalkRecordingViewModel).GetField("RecordingFinished", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recording);
-			finished.DynamicInvoke(recording, typeof(SitewalkRecordingViewModel).GetField("VideoRecordingClient", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recording));
+			// Finish takes 15 s of recording: the recording's clock is set back by 20 s, and the next tick shows them.
+			typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20));
+			await LocalServerApp.Until(() => recording.Label.StartsWith("00:2"), "20 s of recording");
+			recording.ButtonCommand.Execute(null);
 			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && PopupNavigation.Instance.PopupStack.Count == 0, "the recording to be handled");
 			viewModel.EndLocation = OnLevel(20);
 			viewModel.PrimaryButtonCommand.Execute(null);
