@@ -261,7 +261,7 @@ namespace FieldServer
 			{
 				Result = RemoteResponseExecutionResultEnum.Success,
 				TimeStamp = DateTime.UtcNow,
-				Value = new APP_DashboardActivitiesCard { Activities = new List<APP_ActivityItem>() },
+				Value = new APP_DashboardActivitiesCard { Activities = DashboardActivities(), BadgeCount = DashboardActivities().Count },
 			};
 		}
 
@@ -276,7 +276,7 @@ namespace FieldServer
 		}
 
 		/// <summary>
-		/// The project's latest files; the seed's projects have no files in the file store yet.
+		/// The project's latest files in the file store.
 		/// </summary>
 		public ResponseAPP_DashboardLatestFilesCard GetDashboardLatestFilesCard(bool isBoxOnlyProject)
 		{
@@ -284,7 +284,7 @@ namespace FieldServer
 			{
 				Result = RemoteResponseExecutionResultEnum.Success,
 				TimeStamp = DateTime.UtcNow,
-				Value = new APP_DashboardLatestFilesCard { LatestFilesList = new List<APP_FileStoreFile>() },
+				Value = new APP_DashboardLatestFilesCard { LatestFilesList = StoreFolders(APP_FileStoreFolderTypeEnum.Files).SelectMany(f => project.Files.Where(file => file.Folder == f)).OrderByDescending(f => f.LogID).Take(5).Select(AppFile).ToList() },
 			};
 		}
 

@@ -1,7 +1,8 @@
 // Stands in for the user service (NordeBex.ClientLib.UserService.BackendServiceClient's server): the external login
 // (a login page in the browser, then the app trades its temporary session token for the session's auth) and the
-// user behind an auth.
+// user behind an auth and the claims of its session.
 using System;
+using System.Collections.Generic;
 using NordeBex.ClientLib.UserService;
 
 namespace FieldServer
@@ -70,6 +71,27 @@ namespace FieldServer
 			if (user == null)
 				return new ResponseLoginAuthentication { Result = RemoteResponseExecutionResultEnum.TokenFail, Message = "unrecognized auth" };
 			return new ResponseLoginAuthentication { Result = RemoteResponseExecutionResultEnum.Success, Auth = auth, User = View(user), MetaData = new Metadata() };
+		}
+
+		/// <summary>
+		/// The claims of a session (the migration page reads them): the user, logged in by password, with no admin
+		/// rights and no one acting for them.
+		/// </summary>
+		public ResponseSessionClaims GetSessionClaims(string bearerAuth)
+		{
+			var user = Data.FindSession(bearerAuth);
+			if (user == null)
+				return new ResponseSessionClaims { Result = RemoteResponseExecutionResultEnum.TokenFail, Message = "unrecognized auth" };
+			return new ResponseSessionClaims
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				Value = new UserSessionClaims
+				{
+					AuthenticationMethods = new List<AuthenticationMethodReferenceEnum> { AuthenticationMethodReferenceEnum.Password },
+					User = View(user),
+					Meta = new Metadata { GrantedPermissions = new List<PermissionEnum>() },
+				},
+			};
 		}
 
 		public RemoteResponse InvalidateSession(string auth)
