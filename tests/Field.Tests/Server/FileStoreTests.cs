@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Field.ModuleFileStore.ViewModels;
+using Field.ModuleFileStore.Views;
+using Field.Service;
+using FieldServer;
+using Xunit;
+
+namespace Field.Tests.Server
+{
+	public class FileStoreTests
+	{
+		const int Project = 1002;
+
+		static FolderViewModelBase Browse(FolderPage page, string footer)
+		{
+			var folder = (FolderViewModelBase)page.BindingContext;
+			LocalServerApp.Until(() => folder.FooterText == footer, "the folder: " + footer).Wait();
+			return folder;
+		}
+
+		/// <summary>
+		/// The Files tab lists the root's folders and files, and a folder's link opens that folder with its files.
+		/// </summary>
+		[Fact]
+		public async Task TheFilesTabAndAFoldersLinkListTheServersFoldersAndFiles()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+
+			var root = Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files), "3 folders, 1 file");
+			Assert.Equal(new[] { "Drawings", "Photos", "Reports" }, root.GroupedItems[0].Select(i => i.Text));
+			Assert.Equal("site-rules.txt", Assert.Single(root.GroupedItems[1]).Text);
+
+			var drawings = Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files, folderID: 10022), "1 file");
+			Assert.Equal("ground-floor.pdf", Assert.Single(drawings.GroupedItems.SelectMany(g => g)).Text);
+		}
+
+		/// <summary>
+		/// Searching all folders finds files by caption and, in documents, by their text; each result names its folder.
+		/// </summary>
+		[Theory]
+		[InlineData("floor plan", "ground-floor.pdf", "Drawings")]
+		[InlineData("guard rail", "inspection-notes.txt", "Reports")]
+		public async Task SearchFindsFilesByCaptionOrTextAndNamesTheirFolders(string query, string file, string folder)
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files), "3 folders, 1 file");
+
+			var search = new FileSearchViewModel(APP_FileStoreFolderTypeEnum.Files, 10021, "Files") { Query = query, Mode = FileSearchViewModel.FolderMode.AllFolders };
+			search.StartSearch();
+			search.UpdateSearch();
+			await LocalServerApp.Until(() => !search.IsBusy && search.Results.Count > 0, "the search");
+
+			var found = Assert.Single(search.Results);
+			Assert.Equal((file, folder), (found.Text, found.Detail));
+		}
+
+		/// <summary>
+		/// A file's link opens its information from the server, and its address gives the file's bytes (a PDF).
+		/// </summary>
+		[Fact]
+		public async Task AFilesLinkOpensItsInformationAndItsAddressGivesThePdf()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var plan = app.Server.Data.FindProject(Project).Files.Single(f => f.FileName == "ground-floor.pdf");
+
+			var info = (FileInfoViewModel)new FileInfoPage(plan.RevisionID).BindingContext;
+			await LocalServerApp.Until(() => info.File != null && !info.IsBusy, "the file's information");
+
+			Assert.Equal(("ground-floor.pdf", "Ground floor plan", "Jane Builder"), (info.File.Filename, info.File.Caption, info.File.Author));
+			// The app asks for the file over https (FieldUtilities.GetURL); the server here serves http only.
+			using var client = new HttpClient();
+			var bytes = await client.GetByteArrayAsync(info.File.DownloadURL3);
+			Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(bytes, 0, 4));
+		}
+
+		/// <summary>
+		/// A file opened in the app is uploaded to the folder chosen from those the server offers, and is listed there.
+		/// </summary>
+		[Fact]
+		public async Task AnUploadedFileIsStoredInTheChosenFolderAndListedThere()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var file = Path.Combine(Directory.CreateTempSubdirectory("field-upload").FullName, "Façade.jpg");
+			File.WriteAllBytes(file, new byte[] { 255, 216, 255 });
+
+			var upload = (UploadFileViewModel)new UploadFilePage(file, 10023).BindingContext;
+			await LocalServerApp.Until(() => !upload.IsBusy && upload.Folders != null, "the upload's folders");
+			Assert.Equal("Photos", upload.FolderName);
+			Assert.DoesNotContain("Reports", upload.Folders.Select(f => f.Name));
+			Assert.Null(await upload.Upload());
+			Directory.Delete(Path.GetDirectoryName(file), true);
+
+			var stored = app.Server.Data.FindProject(Project).Files.Single(f => f.Folder.Name == "Photos");
+			Assert.Equal(("Façade.jpg".Normalize(), ServerData.UserEmail), (stored.FileName, stored.Author.Email));
+			Assert.Equal(new byte[] { 255, 216, 255 }, stored.Content.Data);
+			var photos = Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files, folderID: 10023), "1 file");
+			Assert.Equal("Façade.jpg".Normalize(), Assert.Single(photos.GroupedItems.SelectMany(g => g)).Text);
+		}
+	}
+}

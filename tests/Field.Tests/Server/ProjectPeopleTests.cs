@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Common.Controls;
+using Common.Models;
+using Field.ViewModels;
+using Field.ViewModels.Popups;
+using Field.Views;
+using Field.Views.Popups;
+using Xamarin.Forms;
+using FieldServer;
+using Xunit;
+
+namespace Field.Tests.Server
+{
+	public class ProjectPeopleTests
+	{
+		const int Project = 1002;
+
+		/// <summary>
+		/// An announcement opened from its link (as the dashboard's card does) shows the server's announcement.
+		/// </summary>
+		[Fact]
+		public async Task AnAnnouncementOpensWithTheServersText()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var announcement = app.Server.Data.FindProject(Project).Announcements.Single();
+
+			var details = (AnnouncementDetailsViewModel)new AnnouncementDetailsPage(announcement.ID).BindingContext;
+			await LocalServerApp.Until(() => details.Title != null && !details.IsBusy, "the announcement");
+
+			Assert.Equal(("Welcome to School Extension", announcement.CreatedString, false), (details.Title, details.CreatedString, details.IsInactive));
+		}
+
+		[Fact]
+		public async Task TheGroupsPageListsTheProjectsGroups()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+
+			var page = new GroupListPage();
+			await LocalServerApp.Until(() => page.ViewModel.GetItemCount() == 2, "the groups");
+
+			var groups = page.ViewModel.GroupedItems.SelectMany(g => g).Cast<ListItem>().ToList();
+			Assert.Equal(new[] { "Project managers", "Site crew" }, groups.Select(g => g.Name).OrderBy(n => n));
+		}
+
+		/// <summary>
+		/// The profile is refused while a required field is empty (the app says which); filled in, it is saved on the
+		/// server.
+		/// </summary>
+		[Fact]
+		public async Task TheProfileIsSavedOnceItsRequiredFieldsAreFilled()
+		{
+			// The page asks the device whether it has a camera (the app's photo utilities), which this app has no head for.
+			var restore = new List<System.Action>();
+			Files.TestDevice.Register<Common.DependencyServices.IPhotoUtil>(restore);
+			var alerts = new List<string>();
+			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(alerts, Page.AlertSignalName, (page, alert) =>
+			{
+				lock (alerts)
+					alerts.Add(alert.Title + ": " + alert.Message);
+				alert.SetResult(false);
+			});
+			try
+			{
+				using var app = new LocalServerApp();
+				await app.OpenProject(Project);
+				var page = new EditUserProfilePage();
+				var profile = (EditUserProfileViewModel)page.BindingContext;
+				await LocalServerApp.Until(() => page.Table.Items?.Any() == true, "the profile form");
+				Assert.Equal(("Jane", "+45 1234 5678"), (profile.FirstName, profile.Phone));
+
+				profile.FirstName = "Janet";
+				profile.Phone = " ";
+				Assert.False(await profile.Save());
+				Assert.Equal("Please fill the required fields: Phone", Assert.Single(alerts));
+				Assert.Equal("Jane", app.Server.Data.FindUser(ServerData.UserEmail).FirstName);
+
+				profile.Phone = "+45 8765 4321";
+				Assert.True(await profile.Save());
+				var user = app.Server.Data.FindUser(ServerData.UserEmail);
+				Assert.Equal(("Janet", "+45 8765 4321"), (user.FirstName, user.Phone));
+			}
+			finally
+			{
+				MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(alerts, Page.AlertSignalName);
+				restore.ForEach(r => r());
+			}
+		}
+	}
+}
