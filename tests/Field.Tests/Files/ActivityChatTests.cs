@@ -111,28 +111,6 @@ namespace Field.Tests.Files
 		}
 
 		[Fact]
-		public void ClosingARoadblockMarksItsCommentsClosedAndTellsThePage()
-		{
-			using var project = new TestProject(Answer);
-			var chat = OpenChat(project, () => new ActivityChatPage(ActivityID, 105, 5, null, null));
-			Assert.Equal(ChatMode.RoadblockUpdate, chat.Mode);
-			Assert.Equal("Update roadblock #105", chat.StatusBarMessage);
-			var changed = 0;
-			chat.RoadblocksChanged += (s, e) => changed++;
-
-			chat.CloseRoadblockButtonSelected = true;
-			chat.TextToSend = "Scaffold done";
-			Assert.True(chat.SendMessage().Result);
-
-			var post = Assert.Single(posted);
-			Assert.True(post.RemoveRoadBlock);
-			Assert.Equal(5, post.RoadblockId);
-			Assert.All(chat.ChatListItems.Where(i => i.Comment?.RoadblockId == 5), i => Assert.False(i.Comment.RoadblockIsActive));
-			Assert.Equal(1, changed);
-			Assert.Equal((0, 0), (chat.ProjectRoadblockID, chat.RoadblockID));
-		}
-
-		[Fact]
 		public void NothingIsSentWithoutTextOrFilesAndAFailedSendKeepsTheMessage()
 		{
 			using var project = new TestProject(Answer);

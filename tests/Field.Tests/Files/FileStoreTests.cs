@@ -52,21 +52,6 @@ namespace Field.Tests.Files
 			}
 		}
 
-		[Fact]
-		public void FileStoreTabListsTheRootFoldersSubfoldersAndFiles()
-		{
-			using var project = new TestProject(Answer, p => p.Modules.Add(CalbedexFieldModuleEnum.FileStore));
-
-			var page = new FolderPage(APP_FileStoreFolderTypeEnum.Files);
-			var viewModel = (FolderViewModelBase)page.BindingContext;
-			WaitFor(() => viewModel.FooterText == "2 folders, 1 file", state: () => viewModel.FooterText + " / " + string.Join(",", viewModel.GroupedItems?.Select(g => g.Count) ?? new int[0]));
-
-			Assert.True(viewModel.IsRoot);
-			var groups = viewModel.GroupedItems.ToList();
-			Assert.Equal(new[] { "Drawings", "Photos" }, groups[0].Select(i => i.Text));
-			Assert.Equal(new[] { "plan.pdf" }, groups[1].Select(i => i.Text));
-		}
-	
 		static TestProject LoadedStore(Func<XElement, string> search = null)
 		{
 			var project = new TestProject(c => (string)c.Attribute("Name") == "FileStoreSearch3" && search != null ? search(c) : Answer(c),
@@ -101,33 +86,6 @@ namespace Field.Tests.Files
 			Assert.Equal(expected, string.Join("|", search.Results.Select(r => r.Text)));
 			Assert.Equal(footer, search.FooterText);
 			Assert.NotNull(search.FooterDetailText);
-		}
-
-		[Theory]
-		[InlineData(true, "true")]
-		[InlineData(false, "false")]
-		public void OnlineSearchAsksTheServerForFilesAndNamesTheirFolders(bool thisFolder, string onlyThisFolder)
-		{
-			XElement asked = null;
-			using var project = LoadedStore(c =>
-			{
-				asked = c;
-				return Reply(new ResponseAPP_FileStoreSearch { Value = new APP_FileStoreSearch { Files = new List<APP_FileStoreFile>
-				{
-					new APP_FileStoreFile { AreaFileID = 31, Filename = "section.dwg", FolderID = 4, FolderType = APP_FileStoreFolderTypeEnum.Files },
-				} } });
-			});
-
-			var search = new FileSearchViewModel(APP_FileStoreFolderTypeEnum.Files, 2, "Drawings") { Query = "sect", Mode = thisFolder ? FileSearchViewModel.FolderMode.ThisFolder : FileSearchViewModel.FolderMode.AllFolders };
-			Search(search);
-
-			Assert.Equal("sect", Argument(asked, "search"));
-			Assert.Equal("2", Argument(asked, "containerID"));
-			Assert.Equal(onlyThisFolder, Argument(asked, "onlyThisFolder"));
-			var file = Assert.Single(search.Results);
-			Assert.Equal("section.dwg", file.Text);
-			Assert.Equal("Old drawings", file.Detail);
-			Assert.Equal("1 file", search.FooterText);
 		}
 
 		[Fact]

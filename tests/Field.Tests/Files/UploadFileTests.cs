@@ -53,41 +53,6 @@ namespace Field.Tests.Files
 		}
 
 		[Fact]
-		public void AFileOpenedInTheAppIsUploadedToTheChosenFolderAsTheServerSuggests()
-		{
-			using var project = new TestProject(Answer, p => p.Modules.Add(CalbedexFieldModuleEnum.FileStore));
-			var upload = Open(3);
-
-			Assert.Equal("Photos", upload.FolderName);
-			Assert.True(upload.UploadEnabled);
-			var root = Assert.Single(upload.GetFolderNodes());
-			Assert.Equal(new[] { "Drawings", "Photos" }, root.Children.Select(c => c.Title));
-			Assert.True(((Common.Models.ExtendedTreeNode)root.Children.Single(c => c.Title == "Photos")).IsSelected);
-			Assert.Equal("Old", root.Children.First().Children.Single().Title);
-
-			upload.FolderID = 4;
-			Assert.Null(upload.Upload().Result);
-
-			var sent = Assert.Single(uploads);
-			Assert.Equal(4, sent.FolderID);
-			Assert.Equal("Façade.pdf".Normalize(), sent.FileName);
-			Assert.Equal(new byte[] { 37, 80, 68, 70 }, sent.FileData);
-			Assert.Equal(AssetTypeEnum.Drawing, sent.Type);
-		}
-
-		[Theory]
-		[InlineData(null, "Files", true)]
-		[InlineData(99, "Files", false)]
-		public void WithoutAKnownFolderTheRootIsChosenOrUploadIsOff(int? folderID, string folderName, bool enabled)
-		{
-			using var project = new TestProject(Answer);
-			var upload = Open(folderID);
-
-			Assert.Equal(folderName, upload.FolderName);
-			Assert.Equal(enabled, upload.UploadEnabled);
-		}
-
-		[Fact]
 		public void AFailedUploadGivesTheServersMessageAndOfflineNothingIsRead()
 		{
 			using var project = new TestProject(Answer);

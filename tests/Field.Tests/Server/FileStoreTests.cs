@@ -40,24 +40,29 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// Searching all folders finds files by caption and, in documents, by their text; each result names its folder.
+		/// Searching finds files by caption and, in documents, by their text, in all folders or in the chosen one and
+		/// those under it; each result names its folder.
 		/// </summary>
 		[Theory]
-		[InlineData("floor plan", "ground-floor.pdf", "Drawings")]
-		[InlineData("guard rail", "inspection-notes.txt", "Reports")]
-		public async Task SearchFindsFilesByCaptionOrTextAndNamesTheirFolders(string query, string file, string folder)
+		[InlineData("floor plan", false, 10021, "ground-floor.pdf", "Drawings")]
+		[InlineData("guard rail", false, 10021, "inspection-notes.txt", "Reports")]
+		[InlineData("guard rail", true, 10022, null, null)]
+		public async Task SearchFindsFilesByCaptionOrTextAndNamesTheirFolders(string query, bool thisFolder, int containerID, string file, string folder)
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
 			Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files), "3 folders, 1 file");
 
-			var search = new FileSearchViewModel(APP_FileStoreFolderTypeEnum.Files, 10021, "Files") { Query = query, Mode = FileSearchViewModel.FolderMode.AllFolders };
+			var search = new FileSearchViewModel(APP_FileStoreFolderTypeEnum.Files, containerID, "Files")
+			{
+				Query = query,
+				Mode = thisFolder ? FileSearchViewModel.FolderMode.ThisFolder : FileSearchViewModel.FolderMode.AllFolders,
+			};
 			search.StartSearch();
 			search.UpdateSearch();
-			await LocalServerApp.Until(() => !search.IsBusy && search.Results.Count > 0, "the search");
+			await LocalServerApp.Until(() => !search.IsBusy && search.FooterText != "Searching...", "the search");
 
-			var found = Assert.Single(search.Results);
-			Assert.Equal((file, folder), (found.Text, found.Detail));
+			Assert.Equal(file == null ? "" : file + " in " + folder, string.Join("|", search.Results.Select(r => r.Text + " in " + r.Detail)));
 		}
 
 		/// <summary>
@@ -103,6 +108,26 @@ namespace Field.Tests.Server
 			Assert.Equal(new byte[] { 255, 216, 255 }, stored.Content.Data);
 			var photos = Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files, folderID: 10023), "1 file");
 			Assert.Equal("Façade.jpg".Normalize(), Assert.Single(photos.GroupedItems.SelectMany(g => g)).Text);
+		}
+
+		/// <summary>
+		/// With no folder given the upload goes to the root; a folder the server does not offer turns upload off.
+		/// </summary>
+		[Theory]
+		[InlineData(null, "Files", true)]
+		[InlineData(99, "Files", false)]
+		public async Task WithoutAKnownFolderTheRootIsChosenOrUploadIsOff(int? folderID, string folderName, bool enabled)
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var file = Path.Combine(Directory.CreateTempSubdirectory("field-upload").FullName, "notes.txt");
+			File.WriteAllText(file, "notes");
+
+			var upload = (UploadFileViewModel)new UploadFilePage(file, folderID).BindingContext;
+			await LocalServerApp.Until(() => !upload.IsBusy && upload.Folders != null, "the upload's folders");
+			Directory.Delete(Path.GetDirectoryName(file), true);
+
+			Assert.Equal((folderName, enabled), (upload.FolderName, upload.UploadEnabled));
 		}
 	}
 }

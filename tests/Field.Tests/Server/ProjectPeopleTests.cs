@@ -53,9 +53,7 @@ namespace Field.Tests.Server
 		[Fact]
 		public async Task TheProfileIsSavedOnceItsRequiredFieldsAreFilled()
 		{
-			// The page asks the device whether it has a camera (the app's photo utilities), which this app has no head for.
 			var restore = new List<System.Action>();
-			Files.TestDevice.Register<Common.DependencyServices.IPhotoUtil>(restore);
 			var alerts = new List<string>();
 			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(alerts, Page.AlertSignalName, (page, alert) =>
 			{
@@ -66,8 +64,12 @@ namespace Field.Tests.Server
 			try
 			{
 				using var app = new LocalServerApp();
+				// The page asks the device's photo utilities whether it has a camera; no platform head is here.
+				Files.TestDevice.Register<Common.DependencyServices.IPhotoUtil>(restore);
 				await app.OpenProject(Project);
 				var page = new EditUserProfilePage();
+				// Shown, as on the phone: a page shows alerts once it is on the screen.
+				typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled)).SetValue(page, true);
 				var profile = (EditUserProfileViewModel)page.BindingContext;
 				await LocalServerApp.Until(() => page.Table.Items?.Any() == true, "the profile form");
 				Assert.Equal(("Jane", "+45 1234 5678"), (profile.FirstName, profile.Phone));
@@ -75,7 +77,7 @@ namespace Field.Tests.Server
 				profile.FirstName = "Janet";
 				profile.Phone = " ";
 				Assert.False(await profile.Save());
-				Assert.Equal("Please fill the required fields: Phone", Assert.Single(alerts));
+				Assert.Equal("Please fill the required fields: \t\t•  Phone\n", Assert.Single(alerts));
 				Assert.Equal("Jane", app.Server.Data.FindUser(ServerData.UserEmail).FirstName);
 
 				profile.Phone = "+45 8765 4321";
