@@ -18,7 +18,8 @@ namespace Field.Tests.Server
 		static FolderViewModelBase Browse(FolderPage page, string footer)
 		{
 			var folder = (FolderViewModelBase)page.BindingContext;
-			LocalServerApp.Until(() => folder.FooterText == footer, "the folder: " + footer).Wait();
+			var shown = LocalServerApp.Until(() => folder.FooterText == footer, "the folder: " + footer);
+			Assert.True(((IAsyncResult)shown).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(25)) && shown.IsCompletedSuccessfully, folder.FooterText + " / " + folder.NoDataText);
 			return folder;
 		}
 
