@@ -359,7 +359,7 @@ namespace Field.Views
 			}
 
 			// Compose the task
-			var newPage = new ComposeTaskPage(task, ViewModel.Selection, existingPhotos: ExistingPhotos, inspectionPoint: controlPlanItem, predefinedSafetyCategoryID: ViewModel.PredefinedSafetyCategoryID, checklistTypeIdentifier: ViewModel.PreviouslySelectedChecklistTypeIdentifier, createdFromSiteWalk: ViewModel.PreviouslyIsCreatedFromSiteWalk);
+			var newPage = new ComposeTaskPage(task, ViewModel.Selection, usePreviouslySelectedType: false, existingPhotos: ExistingPhotos, inspectionPoint: controlPlanItem, predefinedSafetyCategoryID: ViewModel.PredefinedSafetyCategoryID, checklistTypeIdentifier: ViewModel.PreviouslySelectedChecklistTypeIdentifier, createdFromSiteWalk: ViewModel.PreviouslyIsCreatedFromSiteWalk);
 
 			// Set is changed for the new page if the current page has chagned
 			// ComposeTaskPage uses an observable photo collection

@@ -66,7 +66,7 @@ namespace Common.Caching
         /// A fetch running already is joined; one that ran less than UpdateCooldown ago is not
         /// repeated unless overrideCooldown.
         /// </summary>
-        public async Task Update(bool loadFromCache = true, bool remote = true, bool overrideCooldown = false)
+        public async Task Update(bool loadFromCache = true, bool overrideCooldown = false, bool remote = true)
         {
             if (IsDisposed)
                 return;
