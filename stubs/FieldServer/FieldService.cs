@@ -312,7 +312,7 @@ namespace FieldServer
 					{
 						Folder("Inbox", APP_TaskFolderTypeEnum.Inbox, FolderFilterKindEnum.Inbox),
 						Folder("Ongoing", APP_TaskFolderTypeEnum.Ongoing, FolderFilterKindEnum.Ongoing),
-						Folder("Closed", APP_TaskFolderTypeEnum.Closed, FolderFilterKindEnum.UnifiedClosed),
+						Folder("Closed", APP_TaskFolderTypeEnum.Closed, FolderFilterKindEnum.Approved),
 						Folder("All", APP_TaskFolderTypeEnum.All, FolderFilterKindEnum.All),
 					},
 					CustomFilterFolders = new List<APP_CustomTaskFilterFolder>(),
@@ -425,7 +425,8 @@ namespace FieldServer
 			{
 				Title = task.Action + " by " + user.DisplayName + " (" + member.Role.Name + ")",
 				DateString = now.ToString("yyyy-MM-dd HH:mm"),
-				Lines = new List<APP_TaskReportEntryLine>(),
+				Lines = string.IsNullOrWhiteSpace(task.Description) ? new List<APP_TaskReportEntryLine>()
+					: new List<APP_TaskReportEntryLine> { new APP_TaskReportEntryLine { Key = "Description", Value = task.Description, IsDescription = true } },
 				Attachments = attachments,
 			});
 			return TaskResponse(existing);
