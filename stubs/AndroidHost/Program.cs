@@ -1,7 +1,8 @@
 // Stands in for the Android host: it does what Android does when the app is launched and no more. As Android reads
 // the launcher activity from the app's manifest ([Activity (MainLauncher = true)] of FieldApp.Droid), it finds that
 // activity, creates it and has the system's Instrumentation run OnCreate(new Bundle ()) and OnResume () on the main
-// thread; then it prints the page that Application.Current.MainPage shows.
+// thread; then it prints the page that Application.Current.MainPage shows. Before that it points the app's fixed
+// service addresses where the app's settings on this machine say.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -12,6 +13,8 @@ namespace AndroidHost
 {
 	public static class Program
 	{
+		const string AddressSettingPrefix = "BaseClient.AddressSettings:";
+
 		public static int Main(string[] args)
 		{
 			var launcher = Assembly.Load("FieldApp.Droid").GetTypes()
@@ -25,6 +28,12 @@ namespace AndroidHost
 
 			// As on Android, the app's Personal folder is its files folder.
 			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Application.Context.FilesDir.AbsolutePath);
+
+			// The addresses the app fixes (the user service, the binary store) are served where the app's settings on this
+			// machine say: each string "BaseClient.AddressSettings:<address>" of its UserSettings preferences.
+			foreach (var setting in Application.Context.GetSharedPreferences("UserSettings", Android.Content.FileCreationMode.Private).All)
+				if (setting.Key.StartsWith(AddressSettingPrefix, StringComparison.Ordinal) && setting.Value is string address)
+					RalsaRo.RPC.BaseClient.AddressSettings[setting.Key.Substring(AddressSettingPrefix.Length)] = address;
 
 			var instrumentation = new Instrumentation();
 			instrumentation.RunOnMainSync(() =>
