@@ -126,8 +126,8 @@ namespace Android.App
 		}
 
 		/// <summary>
-		/// Starts the activity for a result. An implicit intent has no app to answer it on this machine: the result
-		/// comes back cancelled.
+		/// Starts the activity for a result. A photo pick or capture is answered by this machine's gallery (PhotoGallery);
+		/// any other implicit intent has no app to answer it on this machine: the result comes back cancelled.
 		/// </summary>
 		public virtual void StartActivityForResult (Intent intent, int requestCode)
 		{
@@ -136,7 +136,8 @@ namespace Android.App
 				return;
 			}
 			Console.WriteLine ($"Start activity for result {requestCode}: {intent.Action} {intent.DataString}");
-			new Handler (Looper.MainLooper).Post (() => OnActivityResult (requestCode, Result.Canceled, null));
+			var photo = PhotoGallery.Answer (intent);
+			new Handler (Looper.MainLooper).Post (() => OnActivityResult (requestCode, photo != null ? Result.Ok : Result.Canceled, photo));
 		}
 
 		/// <summary>This machine has no runtime permissions to refuse: every permission is granted.</summary>
