@@ -7,6 +7,7 @@ using Common.Controls;
 using Common.Controls.Form;
 using Common.Controls.Form.Entries;
 using Common.DependencyServices;
+using Common.Utilities;
 using Common.Droid.Controls;
 using Common.Droid.DependencyServices;
 using Field.Caching;
@@ -15,7 +16,9 @@ using Field.Models;
 using Field.Service;
 using Field.Utilities;
 using Field.ViewModels;
+using Field.ViewModels.Popups;
 using Field.Views;
+using Field.Views.Popups;
 using Xamarin.Forms;
 using Xunit;
 
@@ -88,6 +91,117 @@ namespace Field.Tests.Server
 					await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
 				Xamarin.Essentials.Platform.Init(null, null);
 			}
+		}
+
+		/// <summary>
+		/// The task page of a sent task shows its Reply button; the reply it offers is composed and sent, and the
+		/// server keeps it as the task's next entry with its description line.
+		/// </summary>
+		[Fact]
+		public async Task ReplyIsSentFromTheTaskPage()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var task = await Send(app, "Loose handrail");
+			string[] offered = null;
+			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
+			{
+				offered = sheet.Buttons.ToArray();
+				sheet.SetResult(offered.FirstOrDefault(b => b.Contains("Reply")));
+			});
+			try
+			{
+				CalbedexUtil.AppRater = new FieldAppRater(new Common.Models.AppRaterData());
+				var report = new ReportPage(new ReportViewModel(task.ID));
+				var navigation = new ExtendedNavigationPage(report);
+				typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled)).SetValue(navigation, true);
+				Application.Current.MainPage = navigation;
+				var reply = ((Grid)report.Content).Children.OfType<Button>().Single();
+				await LocalServerApp.Until(() => reply.IsVisible && report.ViewModel.Task != null, "the task page's Reply button");
+
+				reply.Command.Execute(null);
+
+				await LocalServerApp.Until(() => navigation.Navigation.ModalStack.LastOrDefault() is NavigationPage modal && modal.CurrentPage is ComposeTaskPage page && ViewModelOf(page).IsReady, "the reply's compose page (offered: " + string.Join(", ", offered ?? new string[0]) + ")");
+				var answer = ViewModelOf((ComposeTaskPage)((NavigationPage)navigation.Navigation.ModalStack.Last()).CurrentPage);
+				answer.Description = "Fixed with two new brackets";
+				await answer.ValidateAndSend();
+				await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 0 && task.Entries.Count == 2, "the outbox to send the reply");
+				Assert.Equal("Fixed with two new brackets", task.Entries[1].Lines.Single(l => l.IsDescription).Value);
+			}
+			finally
+			{
+				MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName);
+			}
+		}
+
+		/// <summary>
+		/// Prepare for offline with the Ongoing and Closed folders chosen runs every stage to its end and leaves the
+		/// tasks of both folders downloaded.
+		/// </summary>
+		[Fact]
+		public async Task OfflinePreparationDownloadsTheChosenFolders()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var open = await Send(app, "Socket missing cover");
+			var closed = await Send(app, "Door closer adjusted");
+			closed.LastAction = TaskActionEnum.ApproveClose;
+			await ProjectCache.Instance.TaskFolder.Update(loadFromCache: false, remote: true, overrideCooldown: true);
+			var page = new OfflineMainPage();
+			var choice = (OfflineMainViewModel)typeof(OfflineMainPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+			choice.TaskFolders = new[] { APP_TaskFolderTypeEnum.Ongoing, APP_TaskFolderTypeEnum.Closed }.Select(ProjectCache.Instance.TaskFolder.GetTaskFolder).ToList();
+
+			typeof(OfflineMainPage).GetMethod("AcceptHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+
+			await LocalServerApp.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<Common.Views.ActivityPopupPage>().Any(), "the download popup");
+			var download = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<Common.Views.ActivityPopupPage>().Single().ViewModel;
+			try
+			{
+				await LocalServerApp.Until(() => download.ShowButton || download.Failed, "offline preparation to finish (at: " + download.HeaderLabel + ")");
+				Assert.False(download.Failed, download.HeaderLabel + ": " + download.Label);
+				var tasks = ProjectCache.Instance.GetTaskCache(Project);
+				Assert.False(tasks.IsOutdatedOrIncomplete(open.ID, open.RevisionID));
+				Assert.False(tasks.IsOutdatedOrIncomplete(closed.ID, closed.RevisionID));
+			}
+			finally
+			{
+				await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
+			}
+		}
+
+		/// <summary>
+		/// A task closed on the server is counted in the Closed folder and listed there.
+		/// </summary>
+		[Fact]
+		public async Task ClosedFolderListsTheClosedTasks()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var task = await Send(app, "Paint touch-up in stairwell");
+			task.LastAction = TaskActionEnum.ApproveClose;
+
+			var folders = new TaskFoldersViewModel();
+			folders.Update();
+			await LocalServerApp.Until(() => ProjectCache.Instance.TaskFolder.GetTaskFolder(APP_TaskFolderTypeEnum.Closed)?.Count == 1, "the Closed folder's count");
+			var list = new TaskListViewModel(ProjectCache.Instance.TaskFolder.GetTaskFolder(APP_TaskFolderTypeEnum.Closed));
+			list.Update();
+
+			await LocalServerApp.Until(() => Listed(list).Any(), "the Closed list");
+			Assert.Equal(task.ID, Listed(list).Single().TaskID);
+		}
+
+		/// <summary>
+		/// A Defect for the electrical role, sent through the compose page's view model and the outbox; the server's copy.
+		/// </summary>
+		static async Task<FieldServer.ServerTask> Send(LocalServerApp app, string title)
+		{
+			var compose = new ComposeTaskViewModel((BimSelection)null);
+			compose.NewTask.TypeID = 1;
+			compose.Title = title;
+			compose.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single(r => r.Role.DisplayName == "Electrical works");
+			await compose.ValidateAndSend();
+			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 0, "the outbox to send the task");
+			return app.Server.Data.FindProject(Project).Tasks.Single(t => t.Title == title);
 		}
 
 		/// <summary>
