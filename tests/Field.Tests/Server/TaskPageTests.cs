@@ -50,6 +50,8 @@ namespace Field.Tests.Server
 			Xamarin.Essentials.Platform.Init(new ExtentedFormsAppCompatActivity(), null);
 			try
 			{
+				// A new session remembers no type (the setting is not stored).
+				ProjectCache.Instance.Settings.TaskTypeID = 0;
 				var empty = Assert.IsType<ComposeTaskPage>(await RegistrationUtilities.GetNewRegistrationPage(RegistrationMode.Task));
 				var navigation = new ExtendedNavigationPage(empty);
 				Application.Current.MainPage = navigation;
@@ -94,8 +96,8 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// The task page of a sent task shows its Reply button; the reply it offers is composed and sent, and the
-		/// server keeps it as the task's next entry with its description line.
+		/// The task page of a sent task shows its Reply button, which offers the task's actions; the creator adds
+		/// information, and the server keeps it as the task's next entry with its description line.
 		/// </summary>
 		[Fact]
 		public async Task ReplyIsSentFromTheTaskPage()
@@ -107,7 +109,7 @@ namespace Field.Tests.Server
 			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
 			{
 				offered = sheet.Buttons.ToArray();
-				sheet.SetResult(offered.FirstOrDefault(b => b.Contains("Reply")));
+				sheet.SetResult("Add information");
 			});
 			try
 			{
