@@ -1,5 +1,5 @@
 // Stands in for the app's service: task reminders (the reminder page's GetViewTaskReminder and NotifyTaskUsers). The
-// recipients are the project's other members; a reminder logged to the task becomes an entry of its report. No front
+// recipients are the project's members; a reminder logged to the task becomes an entry of its report. No front
 // page templates are served (the print service is not here).
 using System;
 using System.Collections.Generic;
@@ -68,6 +68,6 @@ namespace FieldServer
 			return tasks;
 		}
 
-		IEnumerable<ProjectMember> ReminderRecipients() => project.Members.Where(m => m != member);
+		IEnumerable<ProjectMember> ReminderRecipients() => project.Members;
 	}
 }

@@ -137,6 +137,31 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// The task page's reminder names the task and the project's members; one sent to a member is logged to the
+		/// task with its message.
+		/// </summary>
+		[Fact]
+		public async Task ReminderIsLoggedToTheTask()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var task = await Send(app, "Missing fire sign");
+			var reminder = new TaskReminderViewModel(task.ID);
+			bool? logged = null;
+			reminder.TaskReminderSent += (s, l) => logged = l;
+			reminder.Update();
+			await LocalServerApp.Until(() => reminder.ShowSendButton, "the reminder");
+			Assert.Equal("DEF1 Missing fire sign", reminder.TaskName);
+			reminder.SelectedRecipientSiteUserIDs = new System.Collections.Generic.List<int> { Assert.Single(reminder.Recipients).SiteUserID };
+			reminder.Message = "Please fix this week";
+
+			await reminder.Send();
+
+			Assert.True(logged);
+			Assert.Equal("Please fix this week", task.Entries.Last().Lines.Single(l => l.IsDescription).Value);
+		}
+
+		/// <summary>
 		/// Prepare for offline with the Ongoing and Closed folders chosen runs every stage to its end and leaves the
 		/// tasks of both folders downloaded.
 		/// </summary>
