@@ -45,8 +45,9 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			DependencyService.RegisterSingleton<IPhotoUtil>(new PhotoUtil_Android());
-			DependencyService.RegisterSingleton<ICheckPermissionService>(DispatchProxy.Create<ICheckPermissionService, Granted>());
+			var restore = new System.Collections.Generic.List<Action>();
+			Files.TestDevice.Use<IPhotoUtil>(new PhotoUtil_Android(), restore);
+			Files.TestDevice.Use(DispatchProxy.Create<ICheckPermissionService, Granted>(), restore);
 			Xamarin.Essentials.Platform.Init(new ExtentedFormsAppCompatActivity(), null);
 			try
 			{
@@ -92,6 +93,7 @@ namespace Field.Tests.Server
 				if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any())
 					await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
 				Xamarin.Essentials.Platform.Init(null, null);
+				restore.ForEach(r => r());
 			}
 		}
 
@@ -104,6 +106,9 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
+			var restore = new System.Collections.Generic.List<Action>();
+			// The device's notifications, which the app clears once its outbox is empty.
+			Files.TestDevice.Register<ILocalNotificationService>(restore);
 			var task = await Send(app, "Loose handrail");
 			string[] offered = null;
 			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
@@ -133,6 +138,7 @@ namespace Field.Tests.Server
 			finally
 			{
 				MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName);
+				restore.ForEach(r => r());
 			}
 		}
 
