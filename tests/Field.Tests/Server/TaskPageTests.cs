@@ -28,9 +28,24 @@ namespace Field.Tests.Server
 	/// Registrations and task pages of the app against the server replacement: the type picker, the compose page with
 	/// photos from the Android stand-in's gallery (through the Android head's photo picker), the task page.
 	/// </summary>
-	public class TaskPageTests
+	public class TaskPageTests : IDisposable
 	{
 		const int Project = 1001;
+		readonly System.Collections.Generic.List<Action> restore = new System.Collections.Generic.List<Action>();
+
+		/// <summary>
+		/// The device's notifications, which the app clears once its outbox is empty.
+		/// </summary>
+		public TaskPageTests()
+		{
+			Views.FormsTestPlatform.Init();
+			Files.TestDevice.Register<ILocalNotificationService>(restore);
+		}
+
+		public void Dispose()
+		{
+			restore.ForEach(r => r());
+		}
 
 		static ComposeTaskViewModel ViewModelOf(ComposeTaskPage page) =>
 			(ComposeTaskViewModel)typeof(ComposeTaskPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
@@ -45,7 +60,6 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			var restore = new System.Collections.Generic.List<Action>();
 			Files.TestDevice.Use<IPhotoUtil>(new PhotoUtil_Android(), restore);
 			Files.TestDevice.Use(DispatchProxy.Create<ICheckPermissionService, Granted>(), restore);
 			Xamarin.Essentials.Platform.Init(new ExtentedFormsAppCompatActivity(), null);
@@ -93,7 +107,6 @@ namespace Field.Tests.Server
 				if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any())
 					await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
 				Xamarin.Essentials.Platform.Init(null, null);
-				restore.ForEach(r => r());
 			}
 		}
 
@@ -106,9 +119,6 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			var restore = new System.Collections.Generic.List<Action>();
-			// The device's notifications, which the app clears once its outbox is empty.
-			Files.TestDevice.Register<ILocalNotificationService>(restore);
 			var task = await Send(app, "Loose handrail");
 			string[] offered = null;
 			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, sheet) =>
@@ -138,7 +148,6 @@ namespace Field.Tests.Server
 			finally
 			{
 				MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Page.ActionSheetSignalName);
-				restore.ForEach(r => r());
 			}
 		}
 

@@ -83,8 +83,9 @@ namespace Common.Utilities
             if (page == null)
                 return null;
 
+            // A page inside the top modal (its navigation page's current page) is already the one shown.
             var modalStack = page.Navigation?.ModalStack;
-            if (modalStack != null && modalStack.Count > 0 && modalStack.Last() != page)
+            if (modalStack != null && modalStack.Count > 0 && modalStack.Last() != page && !IsWithin(page, modalStack.Last()))
                 return GetVisiblePage(modalStack.Last());
 
             switch (page)
@@ -100,6 +101,13 @@ namespace Common.Utilities
                 default:
                     return page;
             }
+        }
+
+        private static bool IsWithin(Element element, Page container)
+        {
+            while (element != null && element != container)
+                element = element.Parent;
+            return element != null;
         }
 
         /// <summary>
