@@ -44,12 +44,14 @@ namespace Field.Views
 
 		/// <summary>
 		/// Lists the subordinates to choose the responsible from; the current responsible is
-		/// marked. A picked row is passed on as its subordinate through ItemSelected.
+		/// marked. A picked row is passed on as its subordinate through ItemSelected; a row's more
+		/// button offers its details.
 		/// </summary>
 		public SelectResponsiblePage(List<APP_Subordinate> subordinates, int currentResponsibleRoleID, int? currentWorkDescriptionID)
 			: base(new SelectResponsibleViewModel(subordinates, currentResponsibleRoleID, currentWorkDescriptionID))
 		{
 			base.ItemSelected += OnItemSelected;
+			ViewModel.Dropdown_Clicked += OnDropdownClicked;
 		}
 
 		#endregion

@@ -93,12 +93,12 @@ namespace Common.Controls
 		/// </summary>
 		public void OnButtonTapped(GroupButtonItem item)
 		{
-			ButtonClicked?.Invoke(this, item);
 			if (item?.ID != null && item.ID != SelectedButtonID)
 			{
 				SelectedButtonID = item.ID;
 				ValueChanged?.Invoke(this, item);
 			}
+			ButtonClicked?.Invoke(this, item);
 		}
 
 		public FrameButton GetViewButtonFromItem(GroupButtonItem item)

@@ -84,7 +84,7 @@ namespace Common.Utilities
                 return null;
 
             var modalStack = page.Navigation?.ModalStack;
-            if (modalStack != null && modalStack.Count > 0 && modalStack.Last() != page)
+            if (page == Application.Current?.MainPage && modalStack != null && modalStack.Count > 0)
                 return GetVisiblePage(modalStack.Last());
 
             switch (page)

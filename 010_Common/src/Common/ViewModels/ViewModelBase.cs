@@ -60,13 +60,14 @@ namespace Common.ViewModels
 			}
 		}
 
-		bool _ShowNoData;
+		bool? _ShowNoData;
 		/// <summary>
-		/// Whether the status indicator shows its no-data text (title, detail and refresh button).
+		/// Whether the status indicator shows its no-data text (title, detail and refresh button):
+		/// until a caller sets it, whenever there is no data and the page is not busy.
 		/// </summary>
 		public bool ShowNoData
 		{
-			get { return _ShowNoData; }
+			get { return _ShowNoData ?? (NoData && !IsBusy); }
 			set
 			{
 				_ShowNoData = value;

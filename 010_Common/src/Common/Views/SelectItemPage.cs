@@ -307,7 +307,7 @@ namespace Common.Views
 		#region Views
 
 		/// <summary>
-		/// Row of a ListItem: icon, name, detail beside and under it, and a check mark.
+		/// Row of a ListItem: icon, name, detail beside and under it, a check mark and its more button.
 		/// </summary>
 		internal static DataTemplate CreateItemTemplate()
 		{
@@ -331,12 +331,16 @@ namespace Common.Views
 				var check = new Label { Text = "✓", VerticalOptions = LayoutOptions.Center, TextColor = Color.FromHex("#0A7BC2") };
 				check.SetBinding(IsVisibleProperty, nameof(ListItem.Checked));
 
+				var more = new ImageButton { Source = "More.png", WidthRequest = 24, HeightRequest = 24, BackgroundColor = Color.Transparent, VerticalOptions = LayoutOptions.Center };
+				more.SetBinding(IsVisibleProperty, nameof(ListItem.ShowMoreButton));
+				more.Clicked += (s, e) => (more.BindingContext as ListItem)?.InvokeMoreButtonClicked();
+
 				var texts = new StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.FillAndExpand, Children = { name, verticalDetail } };
 				var row = new StackLayout
 				{
 					Orientation = StackOrientation.Horizontal,
 					Padding = new Thickness(16, 10),
-					Children = { image, texts, detail, check },
+					Children = { image, texts, detail, check, more },
 				};
 				row.SetBinding(OpacityProperty, nameof(ListItem.IsEnabled), converter: new EnabledOpacityConverter());
 				return new ViewCell { View = row };

@@ -22,7 +22,7 @@ namespace Common.Caching.Synchronization
         static readonly object s_instanceLock = new object();
 
         /// <summary>
-        /// The outbox of the app's "outbox" database (ISQLite), created on first use.
+        /// The outbox of the app's "Outbox" database (ISQLite), created on first use.
         /// </summary>
         public static Outbox<T> Instance
         {
@@ -42,7 +42,7 @@ namespace Common.Caching.Synchronization
             }
         }
 
-        public const string DatabaseName = "outbox";
+        public const string DatabaseName = "Outbox";
 
         public readonly ExtendedSQLiteConnection database;
 

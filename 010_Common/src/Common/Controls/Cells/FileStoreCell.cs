@@ -22,9 +22,10 @@ namespace Common.Controls.Cells
 		public static readonly BindableProperty ShowStatusIconProperty = BindableProperty.Create(nameof(ShowStatusIcon), typeof(bool), typeof(FileStoreCell), false);
 
 		/// <summary>
-		/// The drop-down button was tapped; the sender is the cell, whose binding context is the row.
+		/// The drop-down button was tapped; the sender is the cell, the second argument its binding
+		/// context, the row.
 		/// </summary>
-		public event EventHandler MoreButtonClicked;
+		public event EventHandler<object> MoreButtonClicked;
 
 		public string Icon { get { return (string)GetValue(IconProperty); } set { SetValue(IconProperty, value); } }
 		public Color IconTintColor { get { return (Color)GetValue(IconTintColorProperty); } set { SetValue(IconTintColorProperty, value); } }
@@ -45,7 +46,7 @@ namespace Common.Controls.Cells
 		{
 			if (bindingContext != null && BindingContext != bindingContext)
 				BindingContext = bindingContext;
-			MoreButtonClicked?.Invoke(this, EventArgs.Empty);
+			MoreButtonClicked?.Invoke(this, BindingContext);
 		}
 	}
 }
