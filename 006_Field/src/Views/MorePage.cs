@@ -115,6 +115,16 @@ namespace Field.Views
                 {
                     Children =
                     [
+                        new NavigateFormEntry { Label = ModulesTabbedPage.FieldTab.Tasks.TabName(false), Clicked = this.ShowTasksPage, Visible = this.ViewModel.ShowTasks },
+                        new NavigateFormEntry { Label = ModulesTabbedPage.FieldTab.Forms.TabName(false), Clicked = this.ShowFormsPage, Visible = this.ViewModel.ShowForms },
+                        new NavigateFormEntry { Label = L.T("Inspection plans"), Clicked = this.ShowInspectionPlanPage, Visible = this.ViewModel.ShowInspectionPlans },
+                        new NavigateFormEntry { Label = L.T("Test plans"), Clicked = this.ShowTestPlansPage, Visible = this.ViewModel.ShowTestPlans },
+                    ]
+                },
+                new()
+                {
+                    Children =
+                    [
                         new NavigateFormEntry
                         {
                             Label = L.T("Contacts"),

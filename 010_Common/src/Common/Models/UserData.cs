@@ -122,11 +122,11 @@ namespace Common.Models
         }
 
         /// <summary>
-        /// Logs out: every value but <see cref="Guid"/> goes back to empty, and that is saved.
+        /// Logs out: every value but <see cref="Guid"/> and the e-mail (which the login page offers
+        /// again) goes back to empty, and that is saved.
         /// </summary>
         public static void ClearSettings()
         {
-            Email = null;
             Auth = null;
             EndPoint = null;
             UserID = 0;

@@ -27,11 +27,11 @@ namespace Common.Utilities
         /// <summary>
         /// The text of <paramref name="key"/> in the current language, or
         /// <paramref name="defaultText"/> when the language has none (keys such as "dateformat"
-        /// that aren't English texts themselves).
+        /// that aren't English texts themselves); without a default, as <see cref="T(string)"/>.
         /// </summary>
         public static string T(string key, string defaultText)
         {
-            return Language.Translate(key, defaultText);
+            return Language.Translate(key, defaultText ?? key);
         }
 
         public static string T(Action action)

@@ -67,6 +67,17 @@ namespace Xamarin.Forms.Platform.Android
 				Title = application.MainPage?.Title;
 		}
 
+		// As Xamarin.Forms does: the back key goes to the top modal page or else the main page (a navigation page pops,
+		// a modal page closes); the activity finishes only when none of them takes it.
+		public override void OnBackPressed ()
+		{
+			var modals = application?.MainPage?.Navigation.ModalStack;
+			var page = modals?.Count > 0 ? modals [modals.Count - 1] : application?.MainPage;
+			if (page != null && page.SendBackButtonPressed ())
+				return;
+			base.OnBackPressed ();
+		}
+
 		protected override void OnResume ()
 		{
 			base.OnResume ();
