@@ -151,5 +151,23 @@ namespace Field.Tests.Files
 			Search(search);
 			Assert.Equal(new[] { "roof", "Plans" }, search.Results.Select(r => r.Text));
 		}
+	
+		/// <summary>
+		/// A file the server can't give shows its error over the file-info page, which covers the share and
+		/// open-in-browser buttons that have no file to act on.
+		/// </summary>
+		[Fact]
+		public async System.Threading.Tasks.Task FileInfoErrorShowsOverTheButtons()
+		{
+			using var app = new Server.LocalServerApp();
+			await app.OpenProject(1002);
+
+			var page = new FileInfoPage(999999);
+			var status = Views.FormsTestPlatform.Find<Common.Controls.PageStatusIndicator>(page);
+			await Server.LocalServerApp.Until(() => !((FileInfoViewModel)page.BindingContext).IsBusy && status.Title != null, "the file's error");
+
+			Assert.True(status.ShowText);
+			Assert.False(status.InputTransparent);
+		}
 	}
 }

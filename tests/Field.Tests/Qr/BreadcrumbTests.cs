@@ -1,9 +1,11 @@
 using System.Linq;
+using System.Threading.Tasks;
 using BIMProxy;
 using Field.Models;
 using Field.Service;
 using Field.Tests.Views;
 using Field.Utilities;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Field.Tests.Qr
@@ -46,6 +48,34 @@ namespace Field.Tests.Qr
 
 			Assert.Equal("Select drawing", DrawingUtilities.GetFormattedDrawingBreadCrumb(null).Spans.Single().Text);
 			Assert.Equal("Select drawing", DrawingUtilities.GetFormattedDrawingBreadCrumb(file).Spans.Single().Text);
+		}
+	
+		/// <summary>
+		/// A page pushed inside a modal navigation page names the page under it as the way back; asking for the
+		/// visible page from there does not go round the modal stack.
+		/// </summary>
+		[Fact]
+		public async Task PageInAModalNavigationPageNamesTheWayBack()
+		{
+			FormsTestPlatform.Init();
+			DependencyService.Register<Xamarin.Forms.Internals.ISystemResourcesProvider, Files.TestSystemResources>();
+			var application = Xamarin.Forms.Application.Current;
+			try
+			{
+				Xamarin.Forms.Application.Current = new Common.ExtendedApplication { MainPage = new NavigationPage(new ContentPage()) };
+				var list = new ContentPage { Title = "Registrations" };
+				var modal = new NavigationPage(list);
+				await Xamarin.Forms.Application.Current.MainPage.Navigation.PushModalAsync(modal);
+				await modal.PushAsync(new ContentPage { Title = "Location" });
+
+				BreadcrumbUtilities.UpdateBreadcrumb();
+
+				Assert.Equal("Registrations", NavigationPage.GetBackButtonTitle(list));
+			}
+			finally
+			{
+				Xamarin.Forms.Application.Current = application;
+			}
 		}
 	}
 }
