@@ -4,11 +4,13 @@ using System.Threading.Tasks;
 using Common.Controls;
 using Common.Models;
 using Field.ModuleFreeBIM.ViewModels;
+using Field.ModuleFreeBIM.Views;
 using Field.Services;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.Views.Popups;
 using FieldServer;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Field.Tests.Server
@@ -69,6 +71,35 @@ namespace Field.Tests.Server
 			Assert.Equal(("Email", "Is already signed up"), (await refused.Task.WaitAsync(TimeSpan.FromSeconds(20))).ToValueTuple());
 			Assert.False(form.SignUpSucceeded);
 			Assert.Equal(2, app.Server.Data.Users.Count);
+		}
+	
+		/// <summary>
+		/// The sign-up page's form, filled in field by field, can be sent once a language is picked on the page.
+		/// </summary>
+		[Fact]
+		public void SignUpIsEnabledOnceALanguageIsPicked()
+		{
+			Views.FormsTestPlatform.Init();
+			var restore = new System.Collections.Generic.List<Action>();
+			Files.TestDevice.Register<Common.DependencyServices.IAppUtils>(restore);
+			try
+			{
+				var page = new SignupPage();
+				var form = (SignupViewModel)page.BindingContext;
+				(form.FirstName, form.LastName, form.CompanyName, form.CompanyType) = ("Ada", "Mason", "Mason Renovations", "Contractor");
+				(form.Email, form.Password, form.ConfirmPassword) = ("ada@example.test", Password, Password);
+				form.UpdateSignUpEnabled();
+				Assert.False(form.SignUpEnabled);
+
+				var companyType = Views.FormsTestPlatform.Find<Picker>(page);
+				((StackLayout)companyType.Parent).Children.OfType<Picker>().Last().SelectedIndex = 0;
+
+				Assert.True(form.SignUpEnabled);
+			}
+			finally
+			{
+				restore.ForEach(undo => undo());
+			}
 		}
 	}
 }
