@@ -169,5 +169,36 @@ namespace Field.Tests.Files
 			Assert.True(status.ShowText);
 			Assert.False(status.InputTransparent);
 		}
+	
+		/// <summary>
+		/// A folder row's drop-down on a folder page offers that folder's actions.
+		/// </summary>
+		[Fact]
+		public async System.Threading.Tasks.Task FolderRowsDropDownOffersTheFolder()
+		{
+			using var app = new Server.LocalServerApp();
+			await app.OpenProject(1002);
+			var page = new FolderPage(new APP_DistributionList { ID = -1, Name = "Handover" });
+			var main = Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(page);
+			typeof(Xamarin.Forms.VisualElement).GetProperty(nameof(Xamarin.Forms.VisualElement.IsPlatformEnabled)).SetValue(main, true);
+			string offered = null;
+			Xamarin.Forms.MessagingCenter.Subscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Xamarin.Forms.Page.ActionSheetSignalName, (p, sheet) =>
+			{
+				offered = sheet.Title;
+				sheet.SetResult(sheet.Cancel);
+			});
+			try
+			{
+				var cell = (Common.Controls.Cells.FileStoreCell)Views.FormsTestPlatform.Find<Xamarin.Forms.ListView>(page).ItemTemplate.CreateContent();
+				cell.InvokeMoreButtonClicked(FileStoreListItem.From(new APP_FileStoreFolder { ID = 7, Name = "Drawings", FolderType = APP_FileStoreFolderTypeEnum.Files }, APP_FileStoreFolderTypeEnum.Files));
+
+				await Server.LocalServerApp.Until(() => offered != null, "the folder's actions");
+				Assert.Equal("Drawings", offered);
+			}
+			finally
+			{
+				Xamarin.Forms.MessagingCenter.Unsubscribe<Xamarin.Forms.Page, Xamarin.Forms.Internals.ActionSheetArguments>(this, Xamarin.Forms.Page.ActionSheetSignalName);
+			}
+		}
 	}
 }

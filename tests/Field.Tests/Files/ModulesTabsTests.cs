@@ -52,5 +52,22 @@ namespace Field.Tests.Files
 			var folder = ((NavigationPage)page.CurrentPage).RootPage;
 			Assert.Equal(opened, ((FolderViewModelBase)folder.BindingContext).FolderType);
 		}
+	
+		/// <summary>
+		/// The More tab offers the registrations the project has (School Extension: tasks and forms, no plans).
+		/// </summary>
+		[Fact]
+		public async System.Threading.Tasks.Task TheMoreTabOffersTheProjectsRegistrations()
+		{
+			using var app = new Server.LocalServerApp();
+			var page = await app.OpenProject(1002);
+
+			var more = (MorePage)((NavigationPage)page.Children.Last()).RootPage;
+			var sections = (System.Collections.Generic.List<Common.Controls.Form.FormSection>)typeof(MorePage)
+				.GetMethod("GetListItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(more, null);
+			var rows = sections.SelectMany(s => s.Children).OfType<Common.Controls.Form.NavigateFormEntry>().Where(e => e.Visible).Select(e => e.Label);
+
+			Assert.Equal(new[] { "Tasks", "Forms" }, rows.Intersect(new[] { "Tasks", "Forms", "Inspection plans", "Test plans" }));
+		}
 	}
 }
