@@ -1,6 +1,6 @@
 // Stands in for the user service (NordeBex.ClientLib.UserService.BackendServiceClient's server): the external login
 // (a login page in the browser, then the app trades its temporary session token for the session's auth) and the
-// user behind an auth.
+// user behind an auth and the claims of its session.
 using System;
 using NordeBex.ClientLib.UserService;
 
@@ -70,6 +70,17 @@ namespace FieldServer
 			if (user == null)
 				return new ResponseLoginAuthentication { Result = RemoteResponseExecutionResultEnum.TokenFail, Message = "unrecognized auth" };
 			return new ResponseLoginAuthentication { Result = RemoteResponseExecutionResultEnum.Success, Auth = auth, User = View(user), MetaData = new Metadata() };
+		}
+
+		/// <summary>
+		/// The claims of the session behind an auth: its user, acted for by no admin and with no admin rights.
+		/// </summary>
+		public ResponseSessionClaims GetSessionClaims(string bearerAuth)
+		{
+			var user = Data.FindSession(bearerAuth);
+			if (user == null)
+				return new ResponseSessionClaims { Result = RemoteResponseExecutionResultEnum.TokenFail, Message = "unrecognized auth" };
+			return new ResponseSessionClaims { Result = RemoteResponseExecutionResultEnum.Success, Value = new UserSessionClaims { User = View(user), Meta = new Metadata() } };
 		}
 
 		public RemoteResponse InvalidateSession(string auth)

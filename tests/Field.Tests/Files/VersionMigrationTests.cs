@@ -76,5 +76,28 @@ namespace Field.Tests.Files
 			Assert.Equal(installed.Substring("field-".Length), AppData.VersionNumber);
 			Assert.Equal("77", AppData.VersionCode);
 		}
+	
+		/// <summary>
+		/// After an update has cleared the caches and the login, the migration page logs the user in again from what
+		/// the migration kept and opens their project.
+		/// </summary>
+		[Fact]
+		public async System.Threading.Tasks.Task MigrationPageLogsInAgainAndOpensTheProject()
+		{
+			using var app = new Server.LocalServerApp();
+			await app.OpenProject(1002);
+			Language.LanguageFolder = Path.Combine(folder, "LanguageFiles");
+			var (cleared, migration) = VersionMigration.Run(forceDeleteCaches: true);
+			Assert.True(cleared && !UserData.IsLoggedIn);
+			var page = new global::Field.Views.MigrationPage(migration);
+			var finished = new System.Threading.Tasks.TaskCompletionSource();
+			page.Finished += (s, e) => finished.TrySetResult();
+
+			page.SendAppearing();
+
+			await finished.Task.WaitAsync(TimeSpan.FromSeconds(30));
+			Assert.True(UserData.IsLoggedIn);
+			Assert.Equal(1002, UserData.ProjectID);
+		}
 	}
 }
