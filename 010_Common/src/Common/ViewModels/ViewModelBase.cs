@@ -180,6 +180,7 @@ namespace Common.ViewModels
 			OnPropertyChanged(nameof(IsBusy));
 			OnPropertyChanged(nameof(NoData));
 			OnPropertyChanged(nameof(ShowNoData));
+			OnPropertyChanged(nameof(ShowData));
 			OnPropertyChanged(nameof(NoDataText));
 			OnPropertyChanged(nameof(NoDataDetail));
 			OnPropertyChanged(nameof(ShowActivityIndicator));
