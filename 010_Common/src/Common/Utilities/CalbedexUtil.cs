@@ -83,9 +83,9 @@ namespace Common.Utilities
             if (page == null)
                 return null;
 
-            // A page inside the top modal (its navigation page's current page) is already the one shown.
+            // The modal stack is the app's: only the main page looks above itself.
             var modalStack = page.Navigation?.ModalStack;
-            if (modalStack != null && modalStack.Count > 0 && modalStack.Last() != page && !IsWithin(page, modalStack.Last()))
+            if (page == Application.Current?.MainPage && modalStack != null && modalStack.Count > 0)
                 return GetVisiblePage(modalStack.Last());
 
             switch (page)
@@ -101,13 +101,6 @@ namespace Common.Utilities
                 default:
                     return page;
             }
-        }
-
-        private static bool IsWithin(Element element, Page container)
-        {
-            while (element != null && element != container)
-                element = element.Parent;
-            return element != null;
         }
 
         /// <summary>
