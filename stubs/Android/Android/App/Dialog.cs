@@ -1,6 +1,8 @@
 // Stands in for Android.App.Dialog of Mono.Android: a window over the activity. Nobody sees it on this machine; it is
-// showing from Show to Dismiss, and its title is written to the output when shown.
+// showing from Show to Dismiss, and its title is written to the output when shown. Showing lists the dialogs open now,
+// so that whoever stands for the user (a test, the host) can see them and press their buttons.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Runtime;
 
@@ -9,6 +11,16 @@ namespace Android.App
 	[Register ("android/app/Dialog", DoNotGenerateAcw = true)]
 	public class Dialog : Java.Lang.Object, IDialogInterface
 	{
+		static readonly List<Dialog> s_showing = new List<Dialog> ();
+
+		/// <summary>The dialogs showing now, the latest last.</summary>
+		public static IReadOnlyList<Dialog> Showing {
+			get {
+				lock (s_showing)
+					return s_showing.ToArray ();
+			}
+		}
+
 		public Dialog (Context context)
 		{
 			Context = context;
@@ -37,6 +49,9 @@ namespace Android.App
 
 		public virtual void Show ()
 		{
+			lock (s_showing)
+				if (!IsShowing)
+					s_showing.Add (this);
 			IsShowing = true;
 			Console.WriteLine ("Dialog shown: " + Title);
 		}
@@ -46,6 +61,8 @@ namespace Android.App
 			if (!IsShowing)
 				return;
 			IsShowing = false;
+			lock (s_showing)
+				s_showing.Remove (this);
 			DismissEvent?.Invoke (this, EventArgs.Empty);
 		}
 

@@ -16,10 +16,13 @@ namespace Android.Net
 			this.capabilities = new HashSet<NetCapability> (capabilities);
 		}
 
-		/// <summary>No bandwidth estimate is made on this machine (0, as Android reports when it has none).</summary>
-		public int LinkUpstreamBandwidthKbps => 0;
+		/// <summary>
+		/// The bandwidth estimate of a connected network. Android's wifi gives a connected network 1048576 kbps each way
+		/// until it measures one; the machine's network (capabilities are made only while an interface is up) gets the same.
+		/// </summary>
+		public int LinkUpstreamBandwidthKbps => 1024 * 1024;
 
-		public int LinkDownstreamBandwidthKbps => 0;
+		public int LinkDownstreamBandwidthKbps => 1024 * 1024;
 
 		public bool HasTransport (TransportType transportType) => transport == transportType;
 

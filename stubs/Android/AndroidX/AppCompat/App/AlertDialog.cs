@@ -37,8 +37,8 @@ namespace AndroidX.AppCompat.App
 			public Builder SetPositiveButton (string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton (DialogButtonType.Positive, text, handler); return this; }
 			public Builder SetNegativeButton (string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton (DialogButtonType.Negative, text, handler); return this; }
 			public Builder SetNeutralButton (string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton (DialogButtonType.Neutral, text, handler); return this; }
-			public Builder SetSingleChoiceItems (string [] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) { dialog.SetChoiceItems (checkedItem, handler); return this; }
-			public Builder SetItems (string [] items, EventHandler<DialogClickEventArgs> handler) { dialog.SetChoiceItems (-1, handler); return this; }
+			public Builder SetSingleChoiceItems (string [] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) { dialog.SetChoiceItems (items, checkedItem, handler, false); return this; }
+			public Builder SetItems (string [] items, EventHandler<DialogClickEventArgs> handler) { dialog.SetChoiceItems (items, -1, handler, true); return this; }
 
 			public AlertDialog Create () => dialog;
 

@@ -1,6 +1,7 @@
 // Stands in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: the activity that hosts a Xamarin.Forms
 // Application. It makes the application current, hands it the link of a VIEW intent, starts it on the first resume
-// and resumes/sleeps it after; with no native views here it renders nothing.
+// and resumes/sleeps it after. Its platform shows the application's MainPage (the page appears once the activity's
+// views are attached, after the first resume) and the activity shows the pages' alerts as dialogs.
 using System;
 using System.ComponentModel;
 using Android.OS;
@@ -12,6 +13,7 @@ namespace Xamarin.Forms.Platform.Android
 	public class FormsAppCompatActivity : AppCompatActivity
 	{
 		global::Xamarin.Forms.Application application;
+		Platform platform;
 		bool started;
 
 		public FormsAppCompatActivity ()
@@ -38,10 +40,17 @@ namespace Xamarin.Forms.Platform.Android
 				throw new ArgumentNullException (nameof (application));
 			if (this.application != null)
 				this.application.PropertyChanged -= OnApplicationPropertyChanged;
+			platform?.Detach ();
+			PopupManager.Unsubscribe (this);
 			this.application = application;
 			global::Xamarin.Forms.Application.SetCurrentApplication (application);
 			application.PropertyChanged += OnApplicationPropertyChanged;
 			Title = application.MainPage?.Title;
+			PopupManager.Subscribe (this, application);
+			platform = new Platform (application);
+			platform.SetPage (application.MainPage);
+			if (started)
+				platform.Attach ();
 			CheckForAppLink (Intent);
 		}
 
@@ -63,8 +72,10 @@ namespace Xamarin.Forms.Platform.Android
 
 		void OnApplicationPropertyChanged (object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == nameof (global::Xamarin.Forms.Application.MainPage))
+			if (e.PropertyName == nameof (global::Xamarin.Forms.Application.MainPage)) {
 				Title = application.MainPage?.Title;
+				platform.SetPage (application.MainPage);
+			}
 		}
 
 		protected override void OnResume ()
@@ -75,6 +86,7 @@ namespace Xamarin.Forms.Platform.Android
 			if (!started) {
 				started = true;
 				application.SendStart ();
+				platform.Attach ();
 			} else
 				application.SendResume ();
 		}
@@ -89,6 +101,8 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			if (application != null)
 				application.PropertyChanged -= OnApplicationPropertyChanged;
+			platform?.Detach ();
+			PopupManager.Unsubscribe (this);
 			base.OnDestroy ();
 		}
 	}
