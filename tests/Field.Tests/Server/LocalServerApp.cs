@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -6,57 +7,58 @@ using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.App;
 using Common;
 using Common.Caching;
 using Common.Caching.Synchronization;
+using Common.Controls;
 using Common.DependencyServices;
 using Common.Models;
-using Common.Utilities;
+using Common.Views;
 using Field.Caching;
 using Field.Caching.Synchronization;
-using Field.Services;
-using Field.Tests.CommonLibrary;
 using Field.Tests.Views;
+using Field.Services;
 using Field.Utilities;
-using Field.ViewModels;
 using Field.Views;
+using Field.Views.Popups;
 using FieldServer;
 using RalsaRo.RPC;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
+using AlertDialog = Android.App.AlertDialog;
+using LoginPage = Common.Views.LoginPage;
 
 namespace Field.Tests.Server
 {
 	/// <summary>
-	/// The app on this machine against the server replacement (stubs/FieldServer) started in-process. The app's
-	/// endpoint "local" is http://localhost:54799/, so the server takes that port (waiting while another test run
-	/// holds it); the user service and the binary store are reached through BaseClient.AddressSettings. Databases and files go
-	/// to a fresh folder; the device is online; the browser of the login is a stand-in that fills in the login page.
+	/// The app started as Android starts it (stubs/AndroidHost's path: the launcher activity through the Android
+	/// stand-in, OnCreate(new Android.OS.Bundle()), OnResume(), in this process) with the program's own dependency services and
+	/// renderers, against the server replacement (stubs/FieldServer) started in-process. The app's endpoint "local" is
+	/// http://localhost:54799/, so the server takes that port (waiting while another test run holds it); the user service
+	/// and the binary store are reached through BaseClient.AddressSettings. The app's data (home, files, preferences,
+	/// databases) is in a fresh folder. There is no browser here: the login's browser step is LoginBrowser, which fills in
+	/// the server's login page as the user would.
 	/// </summary>
 	sealed class LocalServerApp : IDisposable
 	{
 		public readonly ServerHost Server;
 		public readonly Browser LoginBrowser = new Browser();
 		readonly string folder = Directory.CreateTempSubdirectory("field-server").FullName;
-		readonly (string, string)[] settings;
+		(string, string)[] settings = Array.Empty<(string, string)>();
+		readonly Dictionary<string, string> environment = new[] { "HOME", "XDG_DATA_HOME", "XDG_CONFIG_HOME", "XDG_DOCUMENTS_DIR" }
+			.ToDictionary(v => v, Environment.GetEnvironmentVariable);
+		readonly Instrumentation instrumentation = new Instrumentation();
+		readonly Xamarin.Forms.Internals.IPlatformServices testPlatform;
+		readonly Xamarin.Forms.Internals.DeviceInfo testDevice;
+		Activity activity;
 		readonly string endPoint = WS.EndPoint;
-		ModulesTabbedPage modulesPage;
 
 		public LocalServerApp()
 		{
 			FormsTestPlatform.Init();
-			TestAppSettings.Install();
-			DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-			Application.Current = new ExtendedApplication();
-			DependencyService.RegisterSingleton<ISQLite>(new Databases(folder));
-			DependencyService.RegisterSingleton<IFileSystem>(new Files(folder));
-			DependencyService.RegisterSingleton<IAppUtils>(DispatchProxy.Create<IAppUtils, OnlineDevice>());
-			DependencyService.RegisterSingleton<ILoginAuthenticator>(LoginBrowser);
-			ResetOutboxes();
-			UserData.Auth = null;
-			UserData.Email = null;
-			UserData.SetProject(0, 0);
-
+			testPlatform = Device.PlatformServices;
+			testDevice = Device.Info;
 			var deadline = DateTime.UtcNow.AddMinutes(2);
 			while (true)
 			{
@@ -70,11 +72,68 @@ namespace Field.Tests.Server
 					Thread.Sleep(500);
 				}
 			}
+			try
+			{
+				Start();
+			}
+			catch
+			{
+				Dispose();
+				throw;
+			}
+		}
+
+		void Start()
+		{
 			// The user service and the binary store have fixed addresses in the app (WS); they are served here.
 			WS.SetEndPoint("local");
 			settings = new[] { (WS.IDEndpoint, Server.UserServiceUrl), (WS.BinaryStoreEndpoint, Server.BinaryUploadUrl) };
 			foreach (var (address, setting) in settings)
 				BaseClient.AddressSettings[address] = setting;
+
+			// A fresh install: the app's home and data folders are the test's own.
+			Environment.SetEnvironmentVariable("HOME", folder);
+			Directory.CreateDirectory(Path.Combine(folder, ".local", "share"));
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+			var launcher = Assembly.Load("FieldApp.Droid").GetTypes()
+				.Single(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+			// As Android does, the app's Personal folder is its files folder (stubs/AndroidHost does the same).
+			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Android.App.Application.Context.FilesDir.AbsolutePath);
+			RegisterDependencies(launcher.Assembly);
+			DependencyService.RegisterSingleton<ILoginAuthenticator>(LoginBrowser);
+			ClosePopups();
+			ResetOutboxes();
+			UserData.Auth = null;
+			UserData.Email = null;
+			UserData.ProjectID = UserData.SoldUnitID = 0;
+
+			OnMain(() =>
+			{
+				activity = (Activity)Activator.CreateInstance(launcher);
+				instrumentation.CallActivityOnCreate(activity, new Android.OS.Bundle());
+				instrumentation.CallActivityOnResume(activity);
+			});
+			OnMain(() => { });
+		}
+
+		/// <summary>
+		/// The dependency services the program declares ([assembly: Dependency]), registered for the interfaces and
+		/// base classes they implement as Xamarin.Forms finds them, over those earlier tests registered.
+		/// </summary>
+		static void RegisterDependencies(Assembly program)
+		{
+			var register = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 2);
+			foreach (var implementor in program.CustomAttributes.Where(a => a.AttributeType == typeof(DependencyAttribute)).Select(a => (Type)a.ConstructorArguments[0].Value))
+				for (var type = implementor; type != typeof(object) && type != typeof(Java.Lang.Object); type = type.BaseType)
+					foreach (var service in type.GetInterfaces().Where(i => i.Assembly != typeof(Java.Lang.Object).Assembly).Append(type))
+						register.MakeGenericMethod(service, implementor).Invoke(null, null);
+		}
+
+		static void ClosePopups()
+		{
+			if (PopupNavigation.Instance.PopupStack.Count > 0)
+				PopupNavigation.Instance.PopAllAsync(false).Wait();
 		}
 
 		static void ResetOutboxes()
@@ -88,37 +147,95 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// Logs in as the login page does it: the seed's user with their password, or the demo.
+		/// Runs the action on the app's main thread and waits for it, as a user's touch runs there.
+		/// </summary>
+		public void OnMain(Action action) => instrumentation.RunOnMainSync(action);
+
+		public static Page MainPage => Xamarin.Forms.Application.Current?.MainPage;
+
+		/// <summary>
+		/// The page the app shows: the top of a navigation page, the current tab of a tabbed page.
+		/// </summary>
+		public static Page Shown
+		{
+			get
+			{
+				var page = MainPage;
+				while (page is IPageContainer<Page> container && container.CurrentPage != null)
+					page = container.CurrentPage;
+				return page;
+			}
+		}
+
+		/// <summary>
+		/// Logs in on the login page the app shows, as the user does: the seed's user with their password (the browser
+		/// step), or a name and Try demo.
 		/// </summary>
 		public async Task LogIn(bool demo = false)
 		{
 			LoginBrowser.Password = ServerData.UserPassword;
-			var viewModel = new LoginViewModel { Email = "local/" + (demo ? "visitor" : ServerData.UserEmail) };
-			if (demo)
-				viewModel.TryDemoCommand.Execute(null);
-			else
-				await viewModel.PerformLogin();
+			await Until(() => Shown is LoginPage, "the login page");
+			var page = (LoginPage)Shown;
+			OnMain(() =>
+			{
+				page.ViewModel.Email = "local/" + (demo ? "visitor" : ServerData.UserEmail);
+				Press(page, demo ? page.ViewModel.TryDemoCommand : page.ViewModel.LoginCommand);
+			});
+			await Until(() => UserData.Auth != null || page.ViewModel.ErrorMessage?.Length > 0 && !page.ViewModel.IsBusy, "the login");
 			if (UserData.Auth == null)
-				throw new InvalidOperationException("not logged in: " + viewModel.ErrorMessage);
+				throw new InvalidOperationException("not logged in: " + page.ViewModel.ErrorMessage);
 		}
 
 		/// <summary>
-		/// Logs in and opens the project as the app does once it is chosen in the list: the project fetched and
-		/// cached, found in the cache and shown on the modules page, which points the project cache at it and
-		/// updates its caches. Returns when the task configuration, the task folders and the site's BIM data are in.
+		/// Presses the page's button bound to the command.
 		/// </summary>
-		public async Task<ModulesTabbedPage> OpenProject(int projectID)
+		static void Press(Element root, System.Windows.Input.ICommand command)
 		{
-			await LogIn();
-			await UserCache.Instance.ProjectItemCache.LoadProjectItemAsync(projectID, 0);
-			UserData.SetProject(projectID, 0);
-			if (!ModulesTabbedPage.TryGetProjectFromCache(out var project, projectID, 0))
-				throw new InvalidOperationException("project " + projectID + " is not cached");
-			var page = modulesPage = new ModulesTabbedPage(ModulesTabbedPage.FieldTab.Dashboard, project, null);
+			var button = ((IElementController)root).LogicalChildren.SelectMany(Descendants).OfType<Button>().First(b => b.Command == command);
+			((IButtonController)button).SendClicked();
+		}
+
+		static IEnumerable<Element> Descendants(Element element) =>
+			new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
+
+		/// <summary>
+		/// Logs in and chooses the project in the project list the app shows after login; returns the modules page the
+		/// app then shows, once the project's task configuration, task folders and BIM data are in.
+		/// </summary>
+		public async Task<ModulesTabbedPage> OpenProject(int projectID, bool demo = false)
+		{
+			await LogIn(demo);
+			var name = Server.Data.FindProject(projectID).Name;
+			ProjectListPopupPage popup = null;
+			await Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ProjectListPopupPage>().LastOrDefault()) != null
+				&& popup.ViewModel.SearchedItems?.Cast<ListItem>().Any(i => i.Name == name) == true, "the project list");
+			var items = popup.ViewModel.SearchedItems.Cast<ListItem>().ToList();
+			OnMain(() => FormsTestPlatform.Find<ListView>(popup).NotifyRowTapped(items.FindIndex(i => i.Name == name), null));
+			await Until(() => MainPage is ModulesTabbedPage, "the modules page");
 			await Until(() => ProjectCache.Instance.TaskConfiguration.DataLoaded && ProjectCache.Instance.TaskFolder.Folders != null
 				&& ProjectCache.Instance.Bim.DataLoaded && !ProjectCache.Instance.Bim.Updating, "the project's caches");
 			await Settle();
-			return page;
+			return (ModulesTabbedPage)MainPage;
+		}
+
+		/// <summary>
+		/// The dialogs the app shows now (alerts, action sheets, prompts).
+		/// </summary>
+		public static IEnumerable<AlertDialog> Dialogs => Dialog.Showing.OfType<AlertDialog>();
+
+		/// <summary>
+		/// Presses the button or list item of an open dialog that has the text, as the user does.
+		/// </summary>
+		public void PressDialog(string text)
+		{
+			var dialog = Dialogs.Last(d => d.ButtonTexts.Values.Contains(text) || d.Items?.Contains(text) == true);
+			OnMain(() =>
+			{
+				if (dialog.Items?.Contains(text) == true)
+					dialog.PerformItemClick(Array.IndexOf(dialog.Items, text));
+				else
+					dialog.PerformButtonClick(dialog.ButtonTexts.First(b => b.Value == text).Key);
+			});
 		}
 
 		/// <summary>
@@ -154,9 +271,20 @@ namespace Field.Tests.Server
 
 		public void Dispose()
 		{
-			// As the app does on logging out: the modules page lets go of the caches' events.
-			modulesPage?.Dispose();
-			Settle().Wait();
+			if (activity != null)
+			{
+				// As the app does on logging out: the modules page lets go of the caches' events.
+				OnMain(() => (MainPage as ModulesTabbedPage)?.Dispose());
+				Settle().Wait();
+				OnMain(() =>
+				{
+					foreach (var dialog in Dialogs)
+						dialog.Cancel();
+					instrumentation.CallActivityOnPause(activity);
+					instrumentation.CallActivityOnDestroy(activity);
+				});
+			}
+			ClosePopups();
 			Server.Dispose();
 			foreach (var (address, _) in settings)
 				BaseClient.AddressSettings.TryRemove(address, out _);
@@ -164,7 +292,12 @@ namespace Field.Tests.Server
 			UserData.EndPoint = "";
 			ResetOutboxes();
 			UserData.Auth = null;
-			UserData.SetProject(0, 0);
+			UserData.ProjectID = UserData.SoldUnitID = 0;
+			foreach (var (name, value) in environment)
+				Environment.SetEnvironmentVariable(name, value);
+			// The tests that build pages without the app run on the test platform.
+			Device.PlatformServices = testPlatform;
+			Device.Info = testDevice;
 			try { Directory.Delete(folder, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
 		}
 
@@ -192,49 +325,13 @@ namespace Field.Tests.Server
 					throw new TaskCanceledException();
 				var answer = await client.PostAsync(url.Split('?')[0], new FormUrlEncodedContent(new[]
 				{
-					new System.Collections.Generic.KeyValuePair<string, string>("token", token),
-					new System.Collections.Generic.KeyValuePair<string, string>("password", Password),
+					new KeyValuePair<string, string>("token", token),
+					new KeyValuePair<string, string>("password", Password),
 				}));
 				LastStatus = answer.StatusCode;
 				if (answer.Headers.Location == null)
 					throw new TaskCanceledException();
 				return new LoginAuthenticatorResult(answer.Headers.Location);
-			}
-		}
-
-		sealed class Databases : ISQLite
-		{
-			readonly string folder;
-			public Databases(string folder) { this.folder = folder; }
-			public ExtendedSQLiteConnection GetConnection(string file) => new ExtendedSQLiteConnection(Path.Combine(folder, file + ".db3"), true);
-			public string GetDatabaseFolderPath() => folder;
-		}
-
-		sealed class Files : IFileSystem
-		{
-			readonly string root;
-			public Files(string root) { this.root = root; }
-			public override string RootFolderPath => root;
-			public override string CacheFolderPath => root;
-			public override string PersistentCacheFolderPath => root;
-		}
-
-		sealed class SystemResources : ISystemResourcesProvider
-		{
-			public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-		}
-
-		/// <summary>
-		/// The device's utilities: online; every other member answers its type's default.
-		/// </summary>
-		public class OnlineDevice : DispatchProxy
-		{
-			protected override object Invoke(MethodInfo targetMethod, object[] args)
-			{
-				if (targetMethod.Name == nameof(IAppUtils.IsInternetAvailable))
-					return true;
-				var type = targetMethod.ReturnType;
-				return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
 			}
 		}
 	}

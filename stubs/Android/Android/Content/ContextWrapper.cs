@@ -101,15 +101,16 @@ namespace Android.Content
 			Console.WriteLine ($"Start activity: {intent.Action} {intent.DataString}");
 		}
 
-		/// <summary>One preferences file per name, kept for the process and stored under the app's data folder.</summary>
+		/// <summary>One preferences file per name under the app's data folder, kept for the process.</summary>
 		public override ISharedPreferences GetSharedPreferences (string name, FileCreationMode mode)
 		{
 			if (baseContext != null)
 				return baseContext.GetSharedPreferences (name, mode);
+			var path = System.IO.Path.Combine (DataDir, "shared_prefs", name + ".txt");
 			lock (s_preferences) {
-				if (!s_preferences.TryGetValue (name, out var preferences)) {
-					preferences = new SharedPreferences (System.IO.Path.Combine (DataDir, "shared_prefs", name + ".txt"));
-					s_preferences [name] = preferences;
+				if (!s_preferences.TryGetValue (path, out var preferences)) {
+					preferences = new SharedPreferences (path);
+					s_preferences [path] = preferences;
 				}
 				return preferences;
 			}

@@ -1,0 +1,55 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Common.Controls.Form;
+using Common.Droid.DependencyServices;
+using Common.Utilities;
+using Field.Tests.Server;
+using Field.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Field.Tests.Start
+{
+	public class AppStartTests
+	{
+		/// <summary>
+		/// From the start: the demo login, School Extension chosen in the project list; the modules page shows online
+		/// (no offline alert) and the More tab, filled as it appears, lists its entries.
+		/// </summary>
+		[Fact]
+		public async Task DemoLoginOpensSchoolExtensionOnlineWithTheMoreTabListed()
+		{
+			using var app = new LocalServerApp();
+
+			var modules = await app.OpenProject(1002, demo: true);
+
+			Assert.True(new AppUtils_Android().IsInternetAvailable());
+			Assert.Empty(LocalServerApp.Dialogs);
+			var more = modules.Children.OfType<NavigationPage>().Select(n => n.RootPage).OfType<MorePage>().Single();
+			app.OnMain(() => modules.CurrentPage = more.Parent as Page);
+			await LocalServerApp.Until(() => more.Table.Items.Any(), "the More tab's entries");
+			var entries = more.Table.Items.Where(s => s.Visible).SelectMany(s => s.Children).Where(e => e.Visible)
+				.Select(e => e.Label ?? (e as FormEntry<string>)?.Value);
+			Assert.Equal(new[] { "Project", "Contacts", "Groups", "Prepare for offline", "Scan QR code", "Help", "About", "Log out" }, entries);
+		}
+
+		/// <summary>
+		/// An alert the shown page asks for opens as a dialog and stays open; its task completes with the button pressed.
+		/// </summary>
+		[Fact]
+		public async Task AnAlertsTaskCompletesWhenItsButtonIsPressed()
+		{
+			using var app = new LocalServerApp();
+			Task<bool> answer = null;
+
+			app.OnMain(() => answer = LocalServerApp.Shown.DisplayAlert("Delete", "Delete the photo?", "Yes", "No"));
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the alert");
+			await Task.Delay(200);
+			Assert.False(answer.IsCompleted);
+			app.PressDialog("Yes");
+
+			Assert.True(await answer);
+			Assert.Empty(LocalServerApp.Dialogs);
+		}
+	}
+}
