@@ -103,6 +103,8 @@ namespace Field.Tests.Server
 			RegisterDependencies(launcher.Assembly);
 			DependencyService.RegisterSingleton<ILoginAuthenticator>(LoginBrowser);
 			ClosePopups();
+			foreach (var dialog in Dialog.Showing)
+				dialog.Dismiss();
 			ResetOutboxes();
 			UserData.Auth = null;
 			UserData.Email = null;
@@ -205,17 +207,32 @@ namespace Field.Tests.Server
 		public async Task<ModulesTabbedPage> OpenProject(int projectID, bool demo = false)
 		{
 			await LogIn(demo);
-			var name = Server.Data.FindProject(projectID).Name;
-			ProjectListPopupPage popup = null;
-			await Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ProjectListPopupPage>().LastOrDefault()) != null
-				&& popup.ViewModel.SearchedItems?.Cast<ListItem>().Any(i => i.Name == name) == true, "the project list");
-			var items = popup.ViewModel.SearchedItems.Cast<ListItem>().ToList();
-			OnMain(() => FormsTestPlatform.Find<ListView>(popup).NotifyRowTapped(items.FindIndex(i => i.Name == name), null));
+			TapProject(await ProjectList(), Server.Data.FindProject(projectID).Name);
 			await Until(() => MainPage is ModulesTabbedPage, "the modules page");
 			await Until(() => ProjectCache.Instance.TaskConfiguration.DataLoaded && ProjectCache.Instance.TaskFolder.Folders != null
 				&& ProjectCache.Instance.Bim.DataLoaded && !ProjectCache.Instance.Bim.Updating, "the project's caches");
 			await Settle();
 			return (ModulesTabbedPage)MainPage;
+		}
+
+		/// <summary>
+		/// The project list the app shows after login, once it lists the user's projects.
+		/// </summary>
+		public static async Task<ProjectListPopupPage> ProjectList()
+		{
+			ProjectListPopupPage popup = null;
+			await Until(() => (popup = PopupNavigation.Instance.PopupStack.OfType<ProjectListPopupPage>().LastOrDefault()) != null
+				&& popup.ViewModel.SearchedItems?.Cast<ListItem>().Any() == true, "the project list");
+			return popup;
+		}
+
+		/// <summary>
+		/// Taps the project in the list, as the user does.
+		/// </summary>
+		public void TapProject(ProjectListPopupPage popup, string name)
+		{
+			var items = popup.ViewModel.SearchedItems.Cast<ListItem>().ToList();
+			OnMain(() => FormsTestPlatform.Find<ListView>(popup).NotifyRowTapped(items.FindIndex(i => i.Name == name), null));
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace Field.Tests.Server
 	public class ProjectTests
 	{
 		/// <summary>
-		/// As the app does after login: the project list popup, a tap on a project, the project fetched and cached,
+		/// After login the app shows the project list popup; a tap on a project, the project fetched and cached,
 		/// then found in the cache for the modules page.
 		/// </summary>
 		[Fact]
@@ -24,13 +24,11 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.LogIn();
-			var popup = new ProjectListPopupPage(loadFromCache: false);
+			var popup = await LocalServerApp.ProjectList();
 			var selected = new TaskCompletionSource<(int, int)>();
 			popup.ProjectSelected += (s, ids) => selected.TrySetResult(ids);
-			await LocalServerApp.Until(() => popup.ViewModel.SearchedItems?.Cast<ListItem>().Any() == true, "the project list");
 
-			var items = popup.ViewModel.SearchedItems.Cast<ListItem>().ToList();
-			FormsTestPlatform.Find<ListView>(popup).NotifyRowTapped(items.FindIndex(i => i.Name == "Harbour Offices"), null);
+			app.TapProject(popup, "Harbour Offices");
 			var (projectID, soldUnitID) = await selected.Task.WaitAsync(TimeSpan.FromSeconds(20));
 
 			Assert.Equal((1001, 0), (projectID, soldUnitID));
