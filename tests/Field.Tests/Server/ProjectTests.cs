@@ -1,13 +1,9 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Common.Controls;
 using Common.Models;
 using Field.Caching;
-using Field.Tests.Views;
 using Field.Views;
-using Field.Views.Popups;
-using Xamarin.Forms;
 using Xunit;
 using static RalsaRo.RPC.BaseClient;
 
