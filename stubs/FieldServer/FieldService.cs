@@ -1,7 +1,8 @@
 // Stands in for the app's service (Field.Service.FieldServiceMobileClient's server, EntryPoints/Mobile/
 // FieldServiceMobile.aspx). Every command carries requestInfo (the session's auth), projectID and soldUnitID: the
 // auth must be a session the server holds and the project one the user is a member of. The commands the app calls
-// from login through the dashboard, the task list, sending a task and daily logs are served from ServerData.
+// from login through the dashboard, the task list, sending a task and daily logs are served from ServerData (forms,
+// plans and printing: FieldService.Forms.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -191,41 +192,8 @@ namespace FieldServer
 				UserOnRole = project.Members.Any(m => m.User == user && m.Role == role),
 				DisplayName = role.Name,
 				DisplayDetail = role.Company?.Name,
-			};
-		}
-
-		public ResponseAPP_ChecklistConfiguration GetChecklistConfiguration()
-		{
-			return new ResponseAPP_ChecklistConfiguration
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				TimeStamp = DateTime.UtcNow,
-				Value = new APP_ChecklistConfiguration
-				{
-					Templates = new List<APP_ChecklistTemplate>(),
-					WorkDescriptions = new List<ViewWorkDescription>(),
-					HoldPointRoles = new List<APP_ChecklistHoldPointRole>(),
-				},
-			};
-		}
-
-		public ResponseAPP_ControlPlanConfiguration GetControlPlanConfiguration()
-		{
-			return new ResponseAPP_ControlPlanConfiguration
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				TimeStamp = DateTime.UtcNow,
-				Value = new APP_ControlPlanConfiguration { ControlPlans = new List<APP_ControlPlan>() },
-			};
-		}
-
-		public ResponseAPP_ChecklistFolderResult GetChecklistFolders3()
-		{
-			return new ResponseAPP_ChecklistFolderResult
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				TimeStamp = DateTime.UtcNow,
-				Value = new APP_ChecklistFolderResult { Folders = new List<APP_ChecklistFolder>(), CustomFilterFolders = new List<APP_CustomChecklistFilterFolder>() },
+				WorkPackageID = project.WorkPackageOf(role)?.ID,
+				WorkPackageName = project.WorkPackageOf(role)?.Name,
 			};
 		}
 
@@ -577,7 +545,7 @@ namespace FieldServer
 					DailyLogEntryWorkPackageAssociation = project.DailyLogs.GroupBy(l => l.EntryDate.Date).Select(g => new APP_DailyLogEntryWorkPackageAssociation
 					{
 						EntryDate = g.Key,
-						WorkPackageIDs = g.Select(l => l.ResponsibleRole.ID).Distinct().ToList(),
+						WorkPackageIDs = g.Select(l => project.WorkPackageOf(l.ResponsibleRole)?.ID ?? 0).Distinct().ToList(),
 					}).ToList(),
 				},
 			};

@@ -1,8 +1,8 @@
 // Stands in for XamForms.Controls' Calendar: a month view with a title (month name between two arrow
 // buttons), weekday names and 42 date buttons. A click on an enabled date button selects that date and
 // raises DateClicked; the arrows move a month back or forth and raise LeftArrowClicked/RightArrowClicked.
-// A date is enabled when it lies within MinDate..MaxDate and either DisableAllDates is off or it is a
-// Selectable SpecialDate.
+// A date is enabled when it lies within MinDate..MaxDate and, if it is a SpecialDate, that is Selectable (a special
+// date that is not selectable is disabled, as the library does); other dates are enabled unless DisableAllDates is set.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -318,9 +318,9 @@ namespace XamForms.Controls
                 return false;
             if (MaxDate.HasValue && date > MaxDate.Value.Date)
                 return false;
-            if (DisableAllDates)
-                return special != null && special.Selectable;
-            return true;
+            if (special != null)
+                return special.Selectable;
+            return !DisableAllDates;
         }
 
         private void ApplyColors(CalendarButton button, SpecialDate special)

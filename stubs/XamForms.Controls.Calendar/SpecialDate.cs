@@ -1,5 +1,5 @@
-// Stands in for XamForms.Controls' SpecialDate: a date the calendar draws in its own colours and, when
-// Selectable, lets the user pick even while DisableAllDates is set.
+// Stands in for XamForms.Controls' SpecialDate: a date the calendar draws in its own colours; the user can pick it
+// only when it is Selectable (then even while DisableAllDates is set).
 using System;
 using Xamarin.Forms;
 

@@ -28,8 +28,8 @@ namespace Field.Views.Popups
         {
             OnDateSelected = onDateSelected;
             InitializeComponent();
-            // Unselectable dates are only greyed out here; nothing in this constructor disables
-            // them.
+            // Unselectable dates become special dates that are not selectable: the calendar greys
+            // them out and disables them.
             CalendarView.SpecialDates = unselectableDates
                 .Select(unselectableDate => new SpecialDate(unselectableDate)
                 {
