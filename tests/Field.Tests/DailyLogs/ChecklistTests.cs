@@ -11,7 +11,9 @@ using Field.Models.Checklist;
 using Field.Service;
 using Field.Utilities;
 using Field.ViewModels;
+using Field.Tests.Server;
 using Field.Views;
+using FieldServer;
 using Xamarin.Forms;
 using Xunit;
 
@@ -19,9 +21,9 @@ namespace Field.Tests.DailyLogs
 {
 	public class ChecklistTests : IDisposable
 	{
-		const int TypeID = 11;
+		const int TypeID = ServerData.HandoverTypeID;
+		const int Project = 1001;
 
-		readonly FieldTestApp app = new FieldTestApp();
 		readonly List<string> pageAlerts = new List<string>();
 
 		public ChecklistTests()
@@ -32,17 +34,6 @@ namespace Field.Tests.DailyLogs
 					pageAlerts.Add(alert.Title + ": " + alert.Message);
 				alert.SetResult(false);
 			});
-			app.Answers["GetProjectConfiguration"] = request => new ResponseAPP_ProjectConfiguration
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_ProjectConfiguration
-				{
-					AddressBook2 = new APP_AddressBook { Users = new List<APP_AddressBookUser> { new APP_AddressBookUser { SiteUserID = 3, Name = "Ada" } }, Companies = new List<APP_AddressBookCompany>() },
-					UserProfileData = new UserProfileData { FirstName = "Ada" },
-					ZoneLayers = new List<APP_ZoneLayer>()
-				}
-			};
-			app.Answers["CommitChecklist7"] = request => new ResponseChecklistCompactItem { Result = RemoteResponseExecutionResultEnum.Success };
 			ChecklistDataRecovery.Clear();
 		}
 
@@ -50,7 +41,6 @@ namespace Field.Tests.DailyLogs
 		{
 			MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
 			ChecklistDataRecovery.Clear();
-			app.Dispose();
 		}
 
 		static APP_ChecklistTemplate Template(Action<APP_ChecklistTemplate> change = null)
@@ -70,14 +60,23 @@ namespace Field.Tests.DailyLogs
 			return template;
 		}
 
-		async Task Configure(APP_ChecklistTemplate template)
+		/// <summary>
+		/// The app against the server replacement with the project open and its form templates loaded; the server's data
+		/// can be changed first.
+		/// </summary>
+		static async Task<LocalServerApp> Open(Action<ServerProject> change = null)
 		{
-			app.Answers["GetChecklistConfiguration"] = request => new ResponseAPP_ChecklistConfiguration
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_ChecklistConfiguration { Templates = new List<APP_ChecklistTemplate> { template }, WorkDescriptions = new List<ViewWorkDescription>(), HoldPointRoles = new List<APP_ChecklistHoldPointRole>() }
-			};
-			await ProjectCache.Instance.ChecklistConfiguration.Update(false, true, true);
+			var app = new LocalServerApp();
+			change?.Invoke(app.Server.Data.FindProject(Project));
+			await app.OpenProject(Project);
+			await LocalServerApp.Until(() => ProjectCache.Instance.ChecklistConfiguration.GetTemplate(TypeID) != null, "the form templates");
+			return app;
+		}
+
+		static T Shown<T>(T page) where T : Page
+		{
+			typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled)).SetValue(page, true);
+			return page;
 		}
 
 		static async Task Until(Func<bool> condition, string what)
@@ -90,120 +89,110 @@ namespace Field.Tests.DailyLogs
 		/// <summary>
 		/// What the checklist list's New button opens for the list's checklist type.
 		/// </summary>
-		async Task<ComposeChecklistViewModel> NewChecklist()
+		static async Task<ComposeChecklistViewModel> NewChecklist()
 		{
 			var (checklist, canCreate, title, message) = FieldChecklistUtilities.CanCreateChecklist(TypeID);
 			Assert.True(canCreate, message);
-			var page = app.Build(() => (ComposeChecklistPage)FieldChecklistUtilities.GetComposeChecklistPage(checklist, new ChecklistTypeIdentifier { TypeID = TypeID }));
+			var page = Shown((ComposeChecklistPage)FieldChecklistUtilities.GetComposeChecklistPage(checklist, new ChecklistTypeIdentifier { TypeID = TypeID }));
 			var viewModel = (ComposeChecklistViewModel)page.ViewModel;
 			await Until(() => viewModel.IsReady || viewModel.NoData, "the checklist did not load");
 			Assert.True(viewModel.IsReady, "the checklist could not be loaded");
 			return viewModel;
 		}
 
+		static void Fill(ComposeChecklistViewModel viewModel, string key, string value) => viewModel.UpdateItem(viewModel.GetValueItem(viewModel.Template.Items.Single(i => i.Key == key)), value);
+
+		/// <summary>
+		/// A new Handover form is refused once while its required item is empty, then sent through the outbox, listed
+		/// among the completed ones, and opened again from the list with its values.
+		/// </summary>
 		[Fact]
-		public async Task NewChecklistIsPostedWithItsValues()
+		public async Task FormIsFilledRefusedOnceSentListedAndOpenedAgain()
 		{
-			await Configure(Template());
-			var viewModel = await NewChecklist();
+			using var app = await Open();
+			var compose = await NewChecklist();
+			Fill(compose, "remarks", "Touch up in room 2");
+			compose.Closed = true;
 
-			var painted = viewModel.Template.Items.Single(i => i.Key == "painted");
-			viewModel.UpdateItem(viewModel.GetValueItem(painted), "Yes");
-			viewModel.Save();
+			compose.Save();
+			await Until(() => pageAlerts.Any(), "no alert named the missing item");
+			Assert.Contains("Doors fitted", Assert.Single(pageAlerts));
+			Fill(compose, "doors", "Yes");
+			compose.Save();
 
-			await Until(() => app.Sent("CommitChecklist7").Any(), "the checklist was not posted");
-			var posted = FieldTestApp.Argument<APP_PostChecklist>(app.Sent("CommitChecklist7").Single(), "checklist");
-			Assert.Equal(110, posted.TemplateID);
-			Assert.Equal(viewModel.Checklist.Guid, posted.Guid);
-			Assert.False(posted.Closed);
-			Assert.Equal("Yes", posted.Items.Single(i => i.Key == "painted").Value);
-			Assert.Empty(pageAlerts);
+			var stored = app.Server.Data.FindProject(Project).Checklists;
+			await LocalServerApp.Until(() => stored.Count == 1 && Outbox<ChecklistAction>.Instance.GetActions().Count == 0, "the form to be sent");
+			Assert.Equal(("HO-1", compose.Checklist.Guid, true, "Yes"), (stored[0].Title, stored[0].Guid, stored[0].Closed, stored[0].Items.Single(i => i.Key == "doors").Value));
+
+			var list = new ChecklistListViewModel(new ChecklistTypeIdentifier { TypeID = TypeID }) { Status = ChecklistStatusEnum.Completed };
+			await list.Update();
+			await Until(() => list.SearchedUngroupedItems?.Any(c => c.ID == stored[0].ID) == true, "the form is not listed");
+			var item = list.SearchedUngroupedItems.Single();
+			var again = (ComposeChecklistViewModel)((ComposeChecklistPage)Shown(FieldChecklistUtilities.GetChecklistPageWithOutboxCheck(item.TypeID, item.ID, item.Title, false))).ViewModel;
+			await Until(() => again.IsReady, "the form did not open again");
+			Assert.Equal(("Yes", "Touch up in room 2", true), (again.GetValueItem(again.Template.Items.Single(i => i.Key == "doors")).Value,
+				again.GetValueItem(again.Template.Items.Single(i => i.Key == "remarks")).Value, again.Closed));
+			list.Dispose();
 		}
 
 		[Fact]
 		public async Task UnsavedChecklistIsRecoveredAndSavedFromTheRecoveryCopy()
 		{
-			await Configure(Template());
+			using var app = await Open();
 			var viewModel = await NewChecklist();
-			var painted = viewModel.Template.Items.Single(i => i.Key == "painted");
-			viewModel.UpdateItem(viewModel.GetValueItem(painted), "Half");
+			Fill(viewModel, "remarks", "Half");
 			var recovery = await FieldTestApp.Recovered(() => ChecklistDataRecovery.HasData, ChecklistDataRecovery.Get);
 			Assert.Contains(recovery.Checklist.Items, i => i.Value == "Half");
 
-			var page = app.Build(() => new ComposeChecklistPage(recovery));
-			var again = (ComposeChecklistViewModel)page.ViewModel;
+			var again = (ComposeChecklistViewModel)Shown(new ComposeChecklistPage(recovery)).ViewModel;
 			await Until(() => again.IsReady, "the recovered checklist did not load");
-			Assert.Equal("Half", again.GetValueItem(again.Template.Items.Single(i => i.Key == "painted")).Value);
+			Assert.Equal("Half", again.GetValueItem(again.Template.Items.Single(i => i.Key == "remarks")).Value);
 			again.Save();
 
-			await Until(() => app.Sent("CommitChecklist7").Any(), "the recovered checklist was not posted");
-			var posted = FieldTestApp.Argument<APP_PostChecklist>(app.Sent("CommitChecklist7").Single(), "checklist");
-			Assert.Equal(viewModel.Checklist.Guid, posted.Guid);
-			Assert.Equal("Half", posted.Items.Single(i => i.Key == "painted").Value);
+			var stored = app.Server.Data.FindProject(Project).Checklists;
+			await Until(() => stored.Any(), "the recovered checklist was not sent");
+			Assert.Equal((viewModel.Checklist.Guid, "Half"), (Assert.Single(stored).Guid, stored[0].Items.Single(i => i.Key == "remarks").Value));
 			await Until(() => !ChecklistDataRecovery.HasData, "the recovery copy stayed after saving");
 		}
 
+		/// <summary>
+		/// The list shows the server's checklists of the chosen status, newest first, after the new ones the server has
+		/// not taken (here: refused once the user lost write access).
+		/// </summary>
 		[Fact]
 		public async Task ListShowsTheTypesChecklistsOfTheChosenStatusAndTheUnsentNewOnes()
 		{
-			await Configure(Template());
-			app.Answers["CommitChecklist7"] = request => null;
+			using var app = await Open();
+			var project = app.Server.Data.FindProject(Project);
+			var template = project.ChecklistTemplates.Single(t => t.TypeID == TypeID);
+			var sent = Enumerable.Range(1, 3).Select(n => new ServerChecklist { ID = 900 + n, Guid = "g" + n, Template = template, Number = n, Closed = n == 2, Author = project.Members[0], LastEditor = project.Members[0], Created = new DateTime(2026, 3, n), Modified = new DateTime(2026, 3, n) }).ToList();
+			project.Checklists.AddRange(sent);
+			template.HasWriteChecklistAccess = false;
 			var unsent = await NewChecklist();
-			unsent.UpdateItem(unsent.GetValueItem(unsent.Template.Items.Single(i => i.Key == "painted")), "Yes");
+			Fill(unsent, "remarks", "Yes");
 			unsent.Save();
 			await Until(() => Outbox<ChecklistAction>.Instance.GetActions().Any(a => a.Failed), "the new checklist did not stay in the outbox");
-			app.Answers["GetChecklistCompactItems5"] = request => new ResponseListChecklistCompactItem
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new List<ChecklistCompactItem>
-				{
-					new ChecklistCompactItem { ID = 1, TypeID = TypeID, Title = "HO-1", Status = ChecklistStatusEnum.Started, Modified = new DateTime(2026, 3, 1), ControlPlanItemIDs = new List<int>() },
-					new ChecklistCompactItem { ID = 2, TypeID = TypeID, Title = "HO-2", Status = ChecklistStatusEnum.Completed, Modified = new DateTime(2026, 3, 2), ControlPlanItemIDs = new List<int>() },
-					new ChecklistCompactItem { ID = 3, TypeID = TypeID, Title = "HO-3", Status = ChecklistStatusEnum.Started, Modified = new DateTime(2026, 3, 3), ControlPlanItemIDs = new List<int>() },
-				}
-			};
 			var list = new ChecklistListViewModel(new ChecklistTypeIdentifier { TypeID = TypeID }) { Status = ChecklistStatusEnum.Started };
 
 			await list.Update();
 			await Until(() => list.SearchedUngroupedItems?.Count >= 3, "the checklists did not load");
 
-			Assert.Equal(new[] { 0, 3, 1 }, list.SearchedUngroupedItems.Select(c => c.ID));
-			Assert.Equal(FieldTestApp.Argument<List<ChecklistTypeIdentifier>>(app.Sent("GetChecklistCompactItems5").Last(), "identifiers").Single().TypeID, TypeID);
+			Assert.Equal(new[] { 0, 903, 901 }, list.SearchedUngroupedItems.Select(c => c.ID));
 			list.Status = ChecklistStatusEnum.Completed;
-			Assert.Equal(new[] { 2 }, list.SearchedUngroupedItems.Select(c => c.ID));
+			Assert.Equal(new[] { 902 }, list.SearchedUngroupedItems.Select(c => c.ID));
+			list.Dispose();
 		}
-
-		[Fact]
-		public async Task CompletedChecklistNeedsItsRequiredItems()
-		{
-			await Configure(Template());
-			var viewModel = await NewChecklist();
-
-			viewModel.Closed = true;
-			viewModel.Save();
-
-			await Until(() => pageAlerts.Any(), "no alert named the missing item");
-			Assert.Contains("Painted", Assert.Single(pageAlerts));
-			await Task.Delay(300);
-			Assert.Empty(app.Sent("CommitChecklist7"));
-		}
-
-		static APP_ChecklistFolder Folder(string name, int? typeID, params APP_ChecklistFolder[] children) =>
-			new APP_ChecklistFolder { Name = name, ChecklistTypeID = typeID, Count = 3, Completed = 1, Children = children.ToList() };
 
 		[Theory]
-		[InlineData(true, new[] { "Structure", "Other checklists" })]
+		[InlineData(true, new[] { "Quality", "Other checklists" })]
 		[InlineData(false, new string[] { null })]
 		public async Task FoldersWithTypesUnderThemAreGroupsAndTheRestIsListedAsOther(bool withGroup, string[] groups)
 		{
-			var folders = new List<APP_ChecklistFolder> { Folder("Handover", TypeID) };
-			if (withGroup)
-				folders.Insert(0, Folder("Structure", null, Folder("Beams", 12), Folder("Slabs", 13)));
-			app.Answers["GetChecklistFolders3"] = request => new ResponseAPP_ChecklistFolderResult
+			using var app = await Open(project =>
 			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_ChecklistFolderResult { Folders = folders, CustomFilterFolders = new List<APP_CustomChecklistFilterFolder>() }
-			};
+				if (!withGroup)
+					project.ChecklistFolders.RemoveAt(0);
+			});
 			var viewModel = new ChecklistFoldersViewModel(null);
 
 			viewModel.Update();
@@ -212,13 +201,14 @@ namespace Field.Tests.DailyLogs
 			if (withGroup)
 			{
 				Assert.Equal(groups, viewModel.GroupedItems.Select(g => g.Name));
-				Assert.Equal(new[] { "Beams", "Slabs" }, viewModel.GroupedItems[0].Select(i => i.Name));
+				Assert.Equal(new[] { "Handover" }, viewModel.GroupedItems[0].Select(i => i.Name));
 			}
 			else
 			{
 				var item = Assert.Single(viewModel.UngroupedItems);
-				Assert.Equal(("Handover", TypeID, "1/3"), (item.Name, item.ID, item.Detail));
+				Assert.Equal(("Safety walk", ServerData.SafetyWalkTypeID, ""), (item.Name, item.ID, item.Detail));
 			}
+			viewModel.Dispose();
 		}
 
 		/// <summary>
@@ -284,13 +274,18 @@ namespace Field.Tests.DailyLogs
 		[InlineData(true, false, "permission")]
 		public async Task OnlyAnActiveTemplateWithWriteAccessMakesAChecklist(bool active, bool writeAccess, string refusal)
 		{
-			await Configure(Template(t => { t.IsActive = active; t.HasWriteChecklistAccess = writeAccess; }));
+			using var app = await Open(project =>
+			{
+				var template = project.ChecklistTemplates.Single(t => t.TypeID == TypeID);
+				template.IsActive = active;
+				template.HasWriteChecklistAccess = writeAccess;
+			});
 
 			var (checklist, canCreate, title, message) = FieldChecklistUtilities.CanCreateChecklist(TypeID);
 
 			Assert.Equal(refusal == null, canCreate);
 			if (refusal == null)
-				Assert.Equal(110, checklist.TemplateID);
+				Assert.Equal(Project * 10 + 1, checklist.TemplateID);
 			else
 				Assert.Contains(refusal, message);
 		}

@@ -3,11 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Common.Caching.Synchronization;
 using Field.Caching;
+using Field.Caching.Synchronization;
 using Field.Service;
 using Field.Utilities;
 using Field.ViewModels;
+using Field.Tests.Server;
 using Field.Views;
+using FieldServer;
 using Xamarin.Forms;
 using Xunit;
 
@@ -15,9 +19,9 @@ namespace Field.Tests.DailyLogs
 {
 	public class ControlPlanTests : IDisposable
 	{
-		const int ItemID = 501;
+		const int Project = 1002;
+		const int ItemID = Project * 100 + 1;
 
-		readonly FieldTestApp app = new FieldTestApp();
 		readonly List<string> pageAlerts = new List<string>();
 		bool accept;
 
@@ -29,12 +33,6 @@ namespace Field.Tests.DailyLogs
 					pageAlerts.Add(alert.Title);
 				alert.SetResult(accept);
 			});
-			app.Answers["GetControlPlanConfiguration"] = request => new ResponseAPP_ControlPlanConfiguration
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_ControlPlanConfiguration { ControlPlans = new List<APP_ControlPlan> { Plan(61, ControlPlanTypeEnum.InspectionPlan, ItemID, 502), Plan(62, ControlPlanTypeEnum.TestPlan, 503) } }
-			};
-			app.Answers["CommitControlPlanRegistration"] = request => new RemoteResponse { Result = RemoteResponseExecutionResultEnum.Success };
 			ControlPlanDataRecovery.Clear();
 		}
 
@@ -42,26 +40,20 @@ namespace Field.Tests.DailyLogs
 		{
 			MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
 			ControlPlanDataRecovery.Clear();
-			app.Dispose();
 		}
 
-		static APP_ControlPlan Plan(int id, ControlPlanTypeEnum type, params int[] itemIDs) => new APP_ControlPlan
+		/// <summary>
+		/// The app against the server replacement with School Extension open and its plans loaded; the server's data can
+		/// be changed first.
+		/// </summary>
+		static async Task<LocalServerApp> Open(Action<ServerProject> change = null)
 		{
-			ID = id, Name = "Plan " + id, PlanType = type, IsActive = true, CanCreateRegistrations = true,
-			ReflectedChecklistTypeID = 70 + id, ReflectedChecklistTemplateID = 700 + id, ReflectedChecklistPrefix = "IP",
-			WorkPackageID = 4, WorkPackageName = "Concrete",
-			Types = new List<APP_ControlPlanType>
-			{
-				new APP_ControlPlanType
-				{
-					Name = "Pour",
-					Groups = new List<APP_ControlPlanGroup>
-					{
-						new APP_ControlPlanGroup { Name = "Slab", Items = itemIDs.Select(i => new APP_ControlPlanItem { ID = i, ItemNumber = "1." + i, Subject = "Check " + i, Zones = new List<APP_ControlPlanItemZone> { new APP_ControlPlanItemZone { Name = "Z" + i } } }).ToList() }
-					}
-				}
-			}
-		};
+			var app = new LocalServerApp();
+			change?.Invoke(app.Server.Data.FindProject(Project));
+			await app.OpenProject(Project);
+			await ProjectCache.Instance.ControlPlanConfiguration.Update(false, true, true);
+			return app;
+		}
 
 		static async Task Until(Func<bool> condition, string what)
 		{
@@ -70,53 +62,64 @@ namespace Field.Tests.DailyLogs
 			Assert.True(condition(), what);
 		}
 
+		static ComposeControlPlanRegistrationViewModel ViewModelOf(ComposeControlPlanRegistrationPage page)
+		{
+			typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled)).SetValue(page, true);
+			return (ComposeControlPlanRegistrationViewModel)typeof(ComposeControlPlanRegistrationPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+		}
+
 		/// <summary>
 		/// What the registration list opens for a tapped inspection point.
 		/// </summary>
-		async Task<ComposeControlPlanRegistrationViewModel> NewRegistration(int itemID)
+		static async Task<ComposeControlPlanRegistrationViewModel> NewRegistration(int itemID)
 		{
-			await ProjectCache.Instance.ControlPlanConfiguration.Update(false, true, true);
 			var registration = ControlPlanUtilities.GetNewControlPlanRegistration(itemID);
 			var (hasPlan, canCreate, reason, detail) = ControlPlanUtilities.CanEditControlPlanRegistration(new List<int> { itemID });
 			Assert.True(hasPlan && canCreate, reason);
-			var page = app.Build(() => new ComposeControlPlanRegistrationPage(registration));
-			var viewModel = (ComposeControlPlanRegistrationViewModel)typeof(ComposeControlPlanRegistrationPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+			var viewModel = ViewModelOf(new ComposeControlPlanRegistrationPage(registration));
 			await Until(() => !viewModel.NoData, "the registration did not load");
 			return viewModel;
 		}
 
+		/// <summary>
+		/// School Extension shows its inspection plan on the dashboard; a registration on a point is sent through the
+		/// outbox for its plan and listed under the point.
+		/// </summary>
 		[Fact]
-		public async Task RegistrationOfAnInspectionPointIsPostedForItsPlan()
+		public async Task InspectionPlanRegistrationIsSentAndListed()
 		{
+			using var app = await Open();
+			Assert.True(new DashboardViewModel().ShowInspectionPlansCard);
 			var viewModel = await NewRegistration(ItemID);
 			Assert.Equal(new[] { ItemID }, viewModel.SelectedItemIDs);
-			viewModel.Comment = "Rebar checked";
+			viewModel.Comment = "Trays fixed on level 1";
 			accept = true;
 
 			Assert.True(await viewModel.Save());
 
-			await Until(() => app.Sent("CommitControlPlanRegistration").Any(), "the registration was not posted");
-			var posted = FieldTestApp.Argument<APP_PostControlPlanRegistration>(app.Sent("CommitControlPlanRegistration").Single(), "controlPlanRegistration");
-			Assert.Equal(61, posted.ControlPlanID);
-			Assert.Equal(131, posted.ChecklistTypeID);
-			Assert.Equal(761, posted.ChecklistTemplateID);
-			Assert.Equal("Pour", posted.ControlPlanType);
-			Assert.Equal(new[] { ItemID }, posted.ItemIDs);
-			Assert.Equal("Rebar checked", posted.Comment);
+			var stored = app.Server.Data.FindProject(Project).ControlPlanRegistrations;
+			await Until(() => stored.Any() && Outbox<ControlPlanRegistrationAction>.Instance.GetActions().Count == 0, "the registration was not sent");
+			var posted = Assert.Single(stored);
+			Assert.Equal(("Cable routes", ServerData.InspectionPlanChecklistTypeID, Project * 10 + 3, "Electrical installation"), (posted.Plan.Name, posted.Post.ChecklistTypeID, posted.Post.ChecklistTemplateID, posted.Post.ControlPlanType));
 			Assert.Equal(new[] { "No location" }, pageAlerts);
+			var list = new ControlPlanRegistrationListViewModel(ItemID, null, null, null, null, false);
+			await list.Update();
+			await Until(() => list.SearchedItems?.OfType<ControlPlanRegistrationCompactItem>().Any(r => r.ID == posted.ID) == true, "the registration is not listed");
+			Assert.Equal(("IP-1", "Trays fixed on level 1"), (posted.Title, list.SearchedItems.OfType<ControlPlanRegistrationCompactItem>().Single().Detail));
+			list.Dispose();
 		}
 
 		[Fact]
 		public async Task UnsavedRegistrationIsRecoveredAndSavedFromTheRecoveryCopy()
 		{
+			using var app = await Open();
 			var viewModel = await NewRegistration(ItemID);
 			viewModel.Comment = "Half poured";
 			viewModel.SaveRecoveryData();
 			var recovery = await FieldTestApp.Recovered(() => ControlPlanDataRecovery.HasData, ControlPlanDataRecovery.Get);
 			Assert.Equal("Half poured", recovery.PostControlPlan.Comment);
 
-			var page = app.Build(() => new ComposeControlPlanRegistrationPage(recovery));
-			var again = (ComposeControlPlanRegistrationViewModel)typeof(ComposeControlPlanRegistrationPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+			var again = ViewModelOf(new ComposeControlPlanRegistrationPage(recovery));
 			await Until(() => !again.NoData, "the recovered registration did not load");
 			Assert.True(again.Recovered);
 			Assert.Equal(new[] { ItemID }, again.SelectedItemIDs);
@@ -124,10 +127,9 @@ namespace Field.Tests.DailyLogs
 
 			Assert.True(await again.Save());
 
-			await Until(() => app.Sent("CommitControlPlanRegistration").Any(), "the recovered registration was not posted");
-			var posted = FieldTestApp.Argument<APP_PostControlPlanRegistration>(app.Sent("CommitControlPlanRegistration").Single(), "controlPlanRegistration");
-			Assert.Equal("Half poured", posted.Comment);
-			Assert.Equal(61, posted.ControlPlanID);
+			var stored = app.Server.Data.FindProject(Project).ControlPlanRegistrations;
+			await Until(() => stored.Any(), "the recovered registration was not sent");
+			Assert.Equal(("Half poured", Project * 10 + 1), (Assert.Single(stored).Post.Comment, stored[0].Plan.ID));
 			await Until(() => !ControlPlanDataRecovery.HasData, "the recovery copy stayed after saving");
 		}
 
@@ -136,6 +138,7 @@ namespace Field.Tests.DailyLogs
 		[InlineData("Rebar checked", false, "No location")]
 		public async Task RegistrationNeedsACommentAndAConfirmedMissingLocation(string comment, bool confirm, string refusal)
 		{
+			using var app = await Open();
 			var viewModel = await NewRegistration(ItemID);
 			viewModel.Comment = comment;
 			accept = confirm;
@@ -144,39 +147,41 @@ namespace Field.Tests.DailyLogs
 
 			Assert.Equal(refusal, Assert.Single(pageAlerts));
 			await Task.Delay(300);
-			Assert.Empty(app.Sent("CommitControlPlanRegistration"));
+			Assert.Empty(app.Server.Data.FindProject(Project).ControlPlanRegistrations);
+			Assert.Empty(Outbox<ControlPlanRegistrationAction>.Instance.GetActions());
 		}
 
 		[Theory]
-		[InlineData(ControlPlanTypeEnum.InspectionPlan, new[] { "Concrete: Plan 61", "Steel: Plan 64" })]
-		[InlineData(ControlPlanTypeEnum.TestPlan, new[] { "Concrete: Plan 62" })]
+		[InlineData(ControlPlanTypeEnum.InspectionPlan, new[] { "Electrical installation: Cable routes", "Steel: Beams" })]
+		[InlineData(ControlPlanTypeEnum.TestPlan, new[] { "Electrical installation: Circuit tests" })]
 		public async Task FoldersListTheActivePlansOfTheirTypeByWorkPackage(ControlPlanTypeEnum type, string[] plans)
 		{
-			var steel = Plan(64, ControlPlanTypeEnum.InspectionPlan, 504);
-			steel.WorkPackageID = 5;
-			steel.WorkPackageName = "Steel";
-			var inactive = Plan(65, ControlPlanTypeEnum.InspectionPlan, 505);
-			inactive.IsActive = false;
-			app.Answers["GetControlPlanConfiguration"] = request => new ResponseAPP_ControlPlanConfiguration
+			using var app = await Open(project =>
 			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_ControlPlanConfiguration { ControlPlans = new List<APP_ControlPlan> { steel, Plan(61, ControlPlanTypeEnum.InspectionPlan, ItemID), Plan(62, ControlPlanTypeEnum.TestPlan, 503), inactive } }
-			};
+				APP_ControlPlan Copy(int id, string name, bool active) => new APP_ControlPlan
+				{
+					ID = id, Name = name, PlanType = ControlPlanTypeEnum.InspectionPlan, IsActive = active, CanCreateRegistrations = true, WorkPackageID = 5, WorkPackageName = "Steel",
+					Types = new List<APP_ControlPlanType> { new APP_ControlPlanType { Name = "Steel", Groups = new List<APP_ControlPlanGroup> { new APP_ControlPlanGroup { Name = name, Items = new List<APP_ControlPlanItem> { new APP_ControlPlanItem { ID = id * 10, ItemNumber = "3.1", Subject = "Bolts", Zones = new List<APP_ControlPlanItemZone>() } } } } } },
+				};
+				project.ControlPlans.Insert(0, Copy(64, "Beams", true));
+				project.ControlPlans.Add(Copy(65, "Columns", false));
+			});
 			var viewModel = new ControlPlanFoldersViewModel(type);
 
 			viewModel.Update();
 			await Until(() => !viewModel.NoData && !viewModel.IsBusy, "the plans did not load");
 
 			Assert.Equal(plans, viewModel.GroupedItems.SelectMany(g => g.Select(i => g.Name + ": " + i.Name)));
+			viewModel.Dispose();
 		}
 
 		[Fact]
 		public async Task UnknownItemMakesNoRegistration()
 		{
-			await ProjectCache.Instance.ControlPlanConfiguration.Update(false, true, true);
+			using var app = await Open();
 
 			Assert.Null(ControlPlanUtilities.GetNewControlPlanRegistration(999));
-			Assert.Equal(ControlPlanTypeEnum.TestPlan, ProjectCache.Instance.ControlPlanConfiguration.GetControlPlanFromItemID(503).PlanType);
+			Assert.Equal(ControlPlanTypeEnum.TestPlan, ProjectCache.Instance.ControlPlanConfiguration.GetControlPlanFromItemID(Project * 100 + 3).PlanType);
 		}
 
 		[Theory]

@@ -3,43 +3,46 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Field.Service;
+using Field.Tests.Server;
+using FieldServer;
 using Field.Utilities;
 using Field.ViewModels;
 using Xunit;
 
 namespace Field.Tests.DailyLogs
 {
-	public class DailyLogListTests : IDisposable
+	public class DailyLogListTests
 	{
-		readonly FieldTestApp app = new FieldTestApp();
+		const int Project = 1001;
 
-		public void Dispose() => app.Dispose();
-
-		static APP_CompactDailyLog Log(int id, int day) => new APP_CompactDailyLog { ID = id, EntryDate = new DateTime(2026, 3, day), StatusText = "s", WorkPackageText = "Concrete" };
-
+		/// <summary>
+		/// The server's logs grouped by state (rejected, drafts, approved; none submitted), the newest first in each.
+		/// </summary>
 		[Fact]
 		public async Task LogsAreGroupedByStateWithTheNewestFirst()
 		{
-			app.Answers["GetDailyLogList"] = request => new ResponseAPP_DailyLogList
+			using var app = new LocalServerApp();
+			var project = app.Server.Data.FindProject(Project);
+			var jane = project.Members[0];
+			void Log(int id, int day, DailyLogStateEnum state) => project.DailyLogs.Add(new ServerDailyLog
 			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_DailyLogList
-				{
-					ApprovedDailyLogs = new List<APP_CompactDailyLog> { Log(1, 1), Log(2, 3), Log(3, 2) },
-					SubmittedDailyLogs = new List<APP_CompactDailyLog>(),
-					RejectedDailyLogs = new List<APP_CompactDailyLog> { Log(4, 5) },
-					DraftDailyLogs = new List<APP_CompactDailyLog> { Log(5, 6) },
-				}
-			};
+				ID = id, Guid = "log" + id, Author = jane.User, CreatorRole = jane.Role, ResponsibleRole = project.Roles[1], EntryDate = new DateTime(2026, 3, day), State = state,
+			});
+			Log(1, 1, DailyLogStateEnum.ApprovedDailyLog);
+			Log(2, 3, DailyLogStateEnum.ApprovedDailyLog);
+			Log(3, 2, DailyLogStateEnum.ApprovedDailyLog);
+			Log(4, 5, DailyLogStateEnum.RejectedDailyLog);
+			Log(5, 6, DailyLogStateEnum.DraftDailyLog);
+			await app.OpenProject(Project);
 
 			var viewModel = new DailyLogListViewModel();
-			for (var i = 0; i < 200 && viewModel.SearchedGroupedItems?.Any() != true; i++)
-				await Task.Delay(50);
+			await LocalServerApp.Until(() => viewModel.SearchedGroupedItems?.Count == 3, "the daily logs");
 
 			var groups = viewModel.SearchedGroupedItems;
 			Assert.Equal(new[] { "Rejected", "Drafts", "Approved" }, groups.Select(g => g.Name));
 			Assert.Equal(new[] { 2, 3, 1 }, groups[2].Select(item => ((DailyLogListItemAuxiliaryData)item.Data).DailyLogID));
 			Assert.False(viewModel.NoData);
+			viewModel.Dispose();
 		}
 
 		[Theory]
