@@ -4,6 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Common.Caching.Synchronization;
+using Common.Models;
+using Common.Utilities;
 using Common.Models.Checklist;
 using Field.Caching.Synchronization;
 using Field.Caching;
@@ -12,6 +14,7 @@ using Field.Service;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.Tests.Server;
+using Field.Tests.Views;
 using Field.Views;
 using FieldServer;
 using Xamarin.Forms;
@@ -25,6 +28,7 @@ namespace Field.Tests.DailyLogs
 		const int Project = 1001;
 
 		readonly List<string> pageAlerts = new List<string>();
+		bool opened;
 
 		public ChecklistTests()
 		{
@@ -34,13 +38,16 @@ namespace Field.Tests.DailyLogs
 					pageAlerts.Add(alert.Title + ": " + alert.Message);
 				alert.SetResult(false);
 			});
-			ChecklistDataRecovery.Clear();
+			FormsTestPlatform.Init();
+			// As the app does at its start.
+			CalbedexUtil.AppRater ??= new FieldAppRater(new AppRaterData());
 		}
 
 		public void Dispose()
 		{
 			MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
-			ChecklistDataRecovery.Clear();
+			if (opened)
+				ChecklistDataRecovery.Clear();
 		}
 
 		static APP_ChecklistTemplate Template(Action<APP_ChecklistTemplate> change = null)
@@ -64,9 +71,12 @@ namespace Field.Tests.DailyLogs
 		/// The app against the server replacement with the project open and its form templates loaded; the server's data
 		/// can be changed first.
 		/// </summary>
-		static async Task<LocalServerApp> Open(Action<ServerProject> change = null)
+		async Task<LocalServerApp> Open(Action<ServerProject> change = null)
 		{
 			var app = new LocalServerApp();
+			// The recovery copies are kept in the files folder the app is given first.
+			ChecklistDataRecovery.Clear();
+			opened = true;
 			change?.Invoke(app.Server.Data.FindProject(Project));
 			await app.OpenProject(Project);
 			await LocalServerApp.Until(() => ProjectCache.Instance.ChecklistConfiguration.GetTemplate(TypeID) != null, "the form templates");

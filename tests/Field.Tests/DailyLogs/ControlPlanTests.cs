@@ -10,6 +10,7 @@ using Field.Service;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.Tests.Server;
+using Field.Tests.Views;
 using Field.Views;
 using FieldServer;
 using Xamarin.Forms;
@@ -23,6 +24,7 @@ namespace Field.Tests.DailyLogs
 		const int ItemID = Project * 100 + 1;
 
 		readonly List<string> pageAlerts = new List<string>();
+		bool opened;
 		bool accept;
 
 		public ControlPlanTests()
@@ -33,22 +35,26 @@ namespace Field.Tests.DailyLogs
 					pageAlerts.Add(alert.Title);
 				alert.SetResult(accept);
 			});
-			ControlPlanDataRecovery.Clear();
+			FormsTestPlatform.Init();
 		}
 
 		public void Dispose()
 		{
 			MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
-			ControlPlanDataRecovery.Clear();
+			if (opened)
+				ControlPlanDataRecovery.Clear();
 		}
 
 		/// <summary>
 		/// The app against the server replacement with School Extension open and its plans loaded; the server's data can
 		/// be changed first.
 		/// </summary>
-		static async Task<LocalServerApp> Open(Action<ServerProject> change = null)
+		async Task<LocalServerApp> Open(Action<ServerProject> change = null)
 		{
 			var app = new LocalServerApp();
+			// The recovery copies are kept in the files folder the app is given first.
+			ControlPlanDataRecovery.Clear();
+			opened = true;
 			change?.Invoke(app.Server.Data.FindProject(Project));
 			await app.OpenProject(Project);
 			await ProjectCache.Instance.ControlPlanConfiguration.Update(false, true, true);
@@ -101,7 +107,7 @@ namespace Field.Tests.DailyLogs
 			await Until(() => stored.Any() && Outbox<ControlPlanRegistrationAction>.Instance.GetActions().Count == 0, "the registration was not sent");
 			var posted = Assert.Single(stored);
 			Assert.Equal(("Cable routes", ServerData.InspectionPlanChecklistTypeID, Project * 10 + 3, "Electrical installation"), (posted.Plan.Name, posted.Post.ChecklistTypeID, posted.Post.ChecklistTemplateID, posted.Post.ControlPlanType));
-			Assert.Equal(new[] { "No location" }, pageAlerts);
+			Assert.Empty(pageAlerts);
 			var list = new ControlPlanRegistrationListViewModel(ItemID, null, null, null, null, false);
 			await list.Update();
 			await Until(() => list.SearchedItems?.OfType<ControlPlanRegistrationCompactItem>().Any(r => r.ID == posted.ID) == true, "the registration is not listed");
@@ -133,19 +139,19 @@ namespace Field.Tests.DailyLogs
 			await Until(() => !ControlPlanDataRecovery.HasData, "the recovery copy stayed after saving");
 		}
 
-		[Theory]
-		[InlineData("", true, "Photo or comment is required")]
-		[InlineData("Rebar checked", false, "No location")]
-		public async Task RegistrationNeedsACommentAndAConfirmedMissingLocation(string comment, bool confirm, string refusal)
+		/// <summary>
+		/// (The seed's site has no buildings, so a registration without a location is not questioned.)
+		/// </summary>
+		[Fact]
+		public async Task RegistrationNeedsACommentOrAPhoto()
 		{
 			using var app = await Open();
 			var viewModel = await NewRegistration(ItemID);
-			viewModel.Comment = comment;
-			accept = confirm;
+			viewModel.Comment = "";
 
 			Assert.False(await viewModel.Save());
 
-			Assert.Equal(refusal, Assert.Single(pageAlerts));
+			Assert.Equal("Photo or comment is required", Assert.Single(pageAlerts));
 			await Task.Delay(300);
 			Assert.Empty(app.Server.Data.FindProject(Project).ControlPlanRegistrations);
 			Assert.Empty(Outbox<ControlPlanRegistrationAction>.Instance.GetActions());
