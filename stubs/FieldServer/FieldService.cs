@@ -535,7 +535,7 @@ namespace FieldServer
 					MinimumDate = project.Created.Date,
 					MaximumDate = today,
 					EntryDateViewPropertyDefinition = EntryDateDefinition(),
-					TypeTemplates = new List<APP_DailyLogTypeTemplate>(),
+					TypeTemplates = project.DailyLogTypeTemplates.ToList(),
 					Subordinates = WorkPackages().Select(r => new APP_DailyLogSubordinate
 					{
 						IsActive = true,

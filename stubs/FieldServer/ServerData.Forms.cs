@@ -1,6 +1,7 @@
 // Stands in for the app's servers: the forms part of the seed. Every project has two form templates (Handover, under
 // the folder Quality, and Safety walk) and its subcontractor's role works in the work package Electrical installation;
-// School Extension (1002) has an inspection plan and a test plan for that work package, each with two points.
+// School Extension (1002) has an inspection plan and a test plan for that work package, each with two points, and its
+// daily logs hold weather entries (a sky that, when rain, asks for the rainfall, and a required note).
 using System.Collections.Generic;
 using System.Linq;
 using Field.Service;
@@ -13,6 +14,10 @@ namespace FieldServer
 		public const int SafetyWalkTypeID = 12;
 		public const int InspectionPlanChecklistTypeID = 71;
 		public const int TestPlanChecklistTypeID = 72;
+		public const int WeatherTypeID = 5;
+		public const int WeatherSkyMasterID = 20;
+		public const int WeatherRainfallMasterID = 201;
+		public const int WeatherNoteMasterID = 30;
 
 		static partial void SeedForms(ServerData data)
 		{
@@ -39,6 +44,7 @@ namespace FieldServer
 
 				if (project.ID != 1002)
 					continue;
+				project.DailyLogTypeTemplates.Add(Weather());
 				project.ControlPlans.Add(Plan(project.ID * 10 + 1, ControlPlanTypeEnum.InspectionPlan, "Cable routes", "IP", InspectionPlanChecklistTypeID, project.ID * 10 + 3, workPackage,
 					PlanItem(project.ID * 100 + 1, "1.1", "Cable trays fixed", "Level 1"),
 					PlanItem(project.ID * 100 + 2, "1.2", "Fire stopping at penetrations", "Level 2")));
@@ -46,6 +52,21 @@ namespace FieldServer
 					PlanItem(project.ID * 100 + 3, "2.1", "Insulation resistance", "Level 1"),
 					PlanItem(project.ID * 100 + 4, "2.2", "RCD trip times", "Level 1")));
 			}
+		}
+
+		static APP_DailyLogTypeTemplate Weather()
+		{
+			ViewPropertyDefinition Property(int masterID, string name, PropertyTypeEnum type, params ViewPropertyDefinition[] children) => new ViewPropertyDefinition
+			{
+				MasterID = masterID, Name = name, ValueType = type, IsActive = true, Children = children.ToList(), EnumListItems = new List<EnumerationItem>(),
+			};
+			var sky = Property(WeatherSkyMasterID, "Sky", PropertyTypeEnum.Enum, Property(21, null, PropertyTypeEnum.Conditional, Property(WeatherRainfallMasterID, "Rainfall", PropertyTypeEnum.Text)));
+			sky.Children[0].ValueDefinition = "rain";
+			sky.EnumListItems.Add(new EnumerationItem { Key = "sun", Value = "Sun" });
+			sky.EnumListItems.Add(new EnumerationItem { Key = "rain", Value = "Rain" });
+			var note = Property(WeatherNoteMasterID, "Note", PropertyTypeEnum.Text);
+			note.IsRequired = true;
+			return new APP_DailyLogTypeTemplate { ID = WeatherTypeID, Name = "Weather", AddByDefault = true, IsMultiEntry = true, Properties = new List<ViewPropertyDefinition> { sky, note } };
 		}
 
 		static APP_ChecklistTemplate Template(int id, int typeID, string name, string prefix, params APP_ChecklistTemplateItem[] items)

@@ -1,6 +1,6 @@
 // Stands in for the app's servers: a project's forms (checklist templates, the folders they are listed in and the
 // checklists sent), its inspection and test plans with the registrations sent on their points, and the work package
-// each role works in (daily logs are written per work package).
+// each role works in (daily logs are written per work package) and the kinds of entries a daily log holds.
 using System.Collections.Generic;
 using System.Linq;
 using Field.Service;
@@ -15,6 +15,8 @@ namespace FieldServer
 		public List<ServerChecklist> Checklists = new List<ServerChecklist>();
 		public List<APP_ControlPlan> ControlPlans = new List<APP_ControlPlan>();
 		public List<ServerControlPlanRegistration> ControlPlanRegistrations = new List<ServerControlPlanRegistration>();
+		/// <summary>The kinds of entries a daily log can hold (weather, notes, ...).</summary>
+		public List<APP_DailyLogTypeTemplate> DailyLogTypeTemplates = new List<APP_DailyLogTypeTemplate>();
 		/// <summary>Role → the work package it works in.</summary>
 		public Dictionary<ServerRole, APP_WorkPackage> RoleWorkPackages = new Dictionary<ServerRole, APP_WorkPackage>();
 

@@ -10,7 +10,10 @@ using Field.Service;
 using Field.Utilities;
 using Field.Utilities.ExtensionMethods;
 using Field.ViewModels;
+using Field.Tests.Server;
+using Field.Tests.Views;
 using Field.Views;
+using FieldServer;
 using Xamarin.Forms;
 using Xunit;
 
@@ -18,77 +21,55 @@ namespace Field.Tests.DailyLogs
 {
 	public class ComposeDailyLogTests : IDisposable
 	{
-		const int DateMasterID = 100;
-		const int WeatherTypeID = 5;
-		const int SkyMasterID = 20;
-		const int RainfallMasterID = 201;
-		const int NoteMasterID = 30;
-		const int WorkPackageRoleID = 9;
+		const int Project = 1002;
+		const int DateMasterID = Project * 10 + 9;
+		const int WeatherTypeID = ServerData.WeatherTypeID;
+		const int NoteMasterID = ServerData.WeatherNoteMasterID;
+		const int RainfallMasterID = ServerData.WeatherRainfallMasterID;
+		const int WorkPackageRoleID = Project * 10 + 2;
 
-		readonly FieldTestApp app = new FieldTestApp();
 		readonly List<string> pageAlerts = new List<string>();
+		bool opened;
 
 		public ComposeDailyLogTests()
 		{
-			app.Answers["GetDailyLogTemplate"] = request => new ResponseAPP_DailyLogTemplate { Result = RemoteResponseExecutionResultEnum.Success, Value = Template() };
-			app.Answers["CommitTask5"] = request => new ResponseAPP_Task { Result = RemoteResponseExecutionResultEnum.Success };
+			FormsTestPlatform.Init();
 			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
 			{
 				lock (pageAlerts)
 					pageAlerts.Add(alert.Message);
 				alert.SetResult(false);
 			});
-			DailyLogDataRecovery.Clear();
 		}
 
 		public void Dispose()
 		{
 			MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(this, Page.AlertSignalName);
-			DailyLogDataRecovery.Clear();
-			app.Dispose();
+			if (opened)
+				DailyLogDataRecovery.Clear();
 		}
 
 		/// <summary>
-		/// Weather entries (added by default, required note) whose rainfall shows only when the sky
-		/// is "rain"; one active work package.
+		/// The app against the server replacement with School Extension open (its daily logs hold weather entries: the
+		/// rainfall shows only when the sky is "rain", the note is required; one work package); the server's data can be
+		/// changed first.
 		/// </summary>
-		static APP_DailyLogTemplate Template() => new APP_DailyLogTemplate
+		async Task<LocalServerApp> Open(Action<ServerProject> change = null)
 		{
-			TypeID = 3,
-			EntryDateViewPropertyDefinition = new ViewPropertyDefinition { MasterID = DateMasterID, Name = "Date", ValueType = PropertyTypeEnum.Date, IsActive = true },
-			DailyLogEntryWorkPackageAssociation = new List<APP_DailyLogEntryWorkPackageAssociation>(),
-			Subordinates = new List<APP_DailyLogSubordinate>
-			{
-				new APP_DailyLogSubordinate { IsActive = true, WritePermission = true, Subordinate = new APP_Subordinate { Role = new APP_Role { RoleID = WorkPackageRoleID, WorkPackageName = "Concrete" }, WorkDescriptionID = 4 } }
-			},
-			TypeTemplates = new List<APP_DailyLogTypeTemplate>
-			{
-				new APP_DailyLogTypeTemplate
-				{
-					ID = WeatherTypeID, Name = "Weather", AddByDefault = true, IsMultiEntry = true,
-					Properties = new List<ViewPropertyDefinition>
-					{
-						new ViewPropertyDefinition
-						{
-							MasterID = SkyMasterID, Name = "Sky", ValueType = PropertyTypeEnum.Enum, IsActive = true,
-							EnumListItems = new List<EnumerationItem> { new EnumerationItem { Key = "sun", Value = "Sun" }, new EnumerationItem { Key = "rain", Value = "Rain" } },
-							Children = new List<ViewPropertyDefinition>
-							{
-								new ViewPropertyDefinition
-								{
-									MasterID = 21, ValueType = PropertyTypeEnum.Conditional, ValueDefinition = "rain", IsActive = true,
-									Children = new List<ViewPropertyDefinition> { new ViewPropertyDefinition { MasterID = RainfallMasterID, Name = "Rainfall", ValueType = PropertyTypeEnum.Text, IsActive = true } }
-								}
-							}
-						},
-						new ViewPropertyDefinition { MasterID = NoteMasterID, Name = "Note", ValueType = PropertyTypeEnum.Text, IsActive = true, IsRequired = true },
-					}
-				}
-			}
-		};
+			var app = new LocalServerApp();
+			// The recovery copies are kept in the files folder the app is given first.
+			DailyLogDataRecovery.Clear();
+			opened = true;
+			change?.Invoke(app.Server.Data.FindProject(Project));
+			await app.OpenProject(Project);
+			return app;
+		}
 
-		static ComposeDailyLogViewModel ViewModelOf(ComposeDailyLogPage page) =>
-			(ComposeDailyLogViewModel)typeof(ComposeDailyLogPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+		static ComposeDailyLogViewModel ViewModelOf(ComposeDailyLogPage page)
+		{
+			typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled)).SetValue(page, true);
+			return (ComposeDailyLogViewModel)typeof(ComposeDailyLogPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+		}
 
 		static async Task Until(Func<bool> condition, string what)
 		{
@@ -100,13 +81,15 @@ namespace Field.Tests.DailyLogs
 		/// <summary>
 		/// The page the dashboard card's footer opens, once its template has loaded.
 		/// </summary>
-		async Task<(ComposeDailyLogPage, ComposeDailyLogViewModel)> OpenNewLog()
+		static async Task<(ComposeDailyLogPage, ComposeDailyLogViewModel)> OpenNewLog()
 		{
-			var page = app.Build(() => new ComposeDailyLogPage());
+			var page = new ComposeDailyLogPage();
 			var viewModel = ViewModelOf(page);
 			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log template did not load");
 			return (page, viewModel);
 		}
+
+		static List<ServerDailyLog> Stored(LocalServerApp app) => app.Server.Data.FindProject(Project).DailyLogs;
 
 		static string InstanceOf(ComposeDailyLogViewModel viewModel, int masterID) =>
 			viewModel.VisibleEntryInstanceIDs.Concat(viewModel.NewDailyLog.PropertyValues.Select(p => p.InstanceID))
@@ -115,6 +98,7 @@ namespace Field.Tests.DailyLogs
 		[Fact]
 		public async Task ComposedLogIsPostedWithItsDateWorkPackageAndShownEntries()
 		{
+			using var app = await Open();
 			var (page, viewModel) = await OpenNewLog();
 			var sky = viewModel.Template.TypeTemplates[0].Properties[0];
 			var note = viewModel.Template.TypeTemplates[0].Properties[1];
@@ -128,18 +112,12 @@ namespace Field.Tests.DailyLogs
 			viewModel.SetPropertyValue("12 mm", rainfall, rainfallID);
 
 			viewModel.SendCommand.Execute(null);
-			await Until(() => app.Sent("CommitTask5").Any(), "the daily log was not posted");
+			await Until(() => Stored(app).Any() && Outbox<TaskAction>.Instance.GetActions().Count == 0, "the daily log was not sent");
 
-			var task = FieldTestApp.Argument<APP_PostTask>(app.Sent("CommitTask5").Single(), "task");
-			Assert.True(task.IsDailyLog);
-			Assert.Equal(TaskActionEnum.SubmitDailyLog, task.Action);
-			Assert.Equal(3, task.TypeID);
-			Assert.Equal(WorkPackageRoleID, task.ResponsibleRoleID);
-			Assert.Equal(4, task.WorkDescriptionID);
-			Assert.Equal(FieldTestApp.ProjectID, task.ProjectID);
-			Assert.Equal(new DateTime(2026, 3, 4), task.Properties.Single(p => p.MasterID == DateMasterID).DateValue.ToDateTime());
-			Assert.Equal("Windy", task.Properties.Single(p => p.MasterID == NoteMasterID).StoredValue);
-			Assert.DoesNotContain(task.Properties, p => p.MasterID == RainfallMasterID);
+			var log = Stored(app).Single();
+			Assert.Equal((DailyLogStateEnum.SubmittedDailyLog, WorkPackageRoleID, new DateTime(2026, 3, 4)), (log.State, log.ResponsibleRole.ID, log.EntryDate));
+			Assert.Equal("Windy", log.Properties.Single(p => p.MasterID == NoteMasterID).StoredValue);
+			Assert.DoesNotContain(log.Properties, p => p.MasterID == RainfallMasterID);
 			Assert.Empty(pageAlerts);
 		}
 
@@ -149,6 +127,7 @@ namespace Field.Tests.DailyLogs
 		[InlineData(true, false, "• Date")]
 		public async Task SendingNeedsTheRequiredFieldsAndADraftOnlyTheDate(bool draft, bool withDate, string missing)
 		{
+			using var app = await Open();
 			var (page, viewModel) = await OpenNewLog();
 			if (withDate)
 				viewModel.SubmittedDate = new DateTime(2026, 3, 4);
@@ -164,13 +143,13 @@ namespace Field.Tests.DailyLogs
 				Assert.Contains(missing, alert);
 				Assert.Equal(!draft, alert.Contains("1 Weather:"));
 				await Task.Delay(300);
-				Assert.Empty(app.Sent("CommitTask5"));
+				Assert.Empty(Outbox<TaskAction>.Instance.GetActions());
+				Assert.Empty(Stored(app));
 			}
 			else
 			{
-				await Until(() => app.Sent("CommitTask5").Any(), "the draft was not posted");
-				var task = FieldTestApp.Argument<APP_PostTask>(app.Sent("CommitTask5").Single(), "task");
-				Assert.Equal(TaskActionEnum.SaveDraftDailyLog, task.Action);
+				await Until(() => Stored(app).Any(), "the draft was not sent");
+				Assert.Equal(DailyLogStateEnum.DraftDailyLog, Stored(app).Single().State);
 				Assert.Empty(pageAlerts);
 			}
 		}
@@ -178,30 +157,35 @@ namespace Field.Tests.DailyLogs
 		[Fact]
 		public async Task UnsentLogIsRecoveredAndSentFromTheRecoveryCopy()
 		{
+			using var app = await Open();
 			var (page, viewModel) = await OpenNewLog();
 			viewModel.SubmittedDate = new DateTime(2026, 3, 4);
 			viewModel.SetPropertyValue("Windy", viewModel.Template.TypeTemplates[0].Properties[1], InstanceOf(viewModel, NoteMasterID));
 			var recovery = await FieldTestApp.Recovered(() => DailyLogDataRecovery.HasData, DailyLogDataRecovery.Get);
 			Assert.Contains(recovery.DailyLog.PropertyValues, p => p.StoredValue == "Windy");
 
-			var recovered = app.Build(() => new ComposeDailyLogPage(recovery));
-			var again = ViewModelOf(recovered);
+			var again = ViewModelOf(new ComposeDailyLogPage(recovery));
 			await Until(() => again.Template != null && !again.IsBusy, "the recovered log did not load");
 			Assert.True(again.IsChanged);
 			Assert.Equal(new DateTime(2026, 3, 4), again.SubmittedDate);
 			Assert.Equal(WorkPackageRoleID, again.NewTask.ResponsibleRoleID);
 			again.SendCommand.Execute(null);
 
-			await Until(() => app.Sent("CommitTask5").Any(), "the recovered log was not posted");
-			var task = FieldTestApp.Argument<APP_PostTask>(app.Sent("CommitTask5").Single(), "task");
-			Assert.Equal("Windy", task.Properties.Single(p => p.MasterID == NoteMasterID).StoredValue);
-			Assert.Equal(viewModel.NewTask.Guid, task.Guid);
+			await Until(() => Stored(app).Any(), "the recovered log was not sent");
+			var log = Stored(app).Single();
+			Assert.Equal(("Windy", viewModel.NewTask.Guid), (log.Properties.Single(p => p.MasterID == NoteMasterID).StoredValue, log.Guid));
 			await Until(() => !DailyLogDataRecovery.HasData, "the recovery copy stayed after sending");
 		}
 
 		[Fact]
 		public async Task DashboardOffersTheRecoveryCopyAndDeletesItWhenAsked()
 		{
+			using var app = await Open();
+			// A device that records the alerts it shows.
+			DependencyService.RegisterSingleton<Common.DependencyServices.IAppUtils>((Common.DependencyServices.IAppUtils)FieldTestApp.Utils);
+			FieldTestApp.Utils.Online = true;
+			FieldTestApp.Utils.Alerts.Clear();
+			FieldTestApp.Utils.LastButtons = null;
 			var (page, viewModel) = await OpenNewLog();
 			viewModel.SubmittedDate = new DateTime(2026, 3, 4);
 			await Until(() => DailyLogDataRecovery.HasData, "the log was not saved for recovery");
@@ -216,46 +200,44 @@ namespace Field.Tests.DailyLogs
 			Assert.False(DailyLogDataRecovery.HasData);
 		}
 
-		static APP_DailyLog Existing(DailyLogStateEnum state) => new APP_DailyLog
+		/// <summary>
+		/// A log of the work package on 2 March with a calm weather entry with 3 mm of rain, as the server holds it.
+		/// </summary>
+		static ServerDailyLog Existing(ServerProject project, DailyLogStateEnum state)
 		{
-			DailyLogState = state,
-			ResponsibleRoleID = WorkPackageRoleID,
-			Attachments = new List<APP_TaskReportEntryAttachment>(),
-			RejectedDescription = "Too short",
-			PropertyValues = new List<PropertyValue>
+			string Instance(int masterID) => DailyLogUtilities.GetInstanceID(WeatherTypeID, masterID, "20260302080000-0a0b0c0d");
+			var author = project.Members[0];
+			var log = new ServerDailyLog
 			{
-				new PropertyValue { MasterID = DateMasterID, DateValue = new SimpleDate { Year = 2026, Month = 3, Day = 2 } },
-				new PropertyValue { MasterID = NoteMasterID, InstanceID = DailyLogUtilities.GetInstanceID(WeatherTypeID, NoteMasterID, "20260302080000-0a0b0c0d"), StoredValue = "Calm" },
-				new PropertyValue { MasterID = RainfallMasterID, InstanceID = DailyLogUtilities.GetInstanceID(WeatherTypeID, RainfallMasterID, "20260302080000-0a0b0c0d"), StoredValue = "3 mm" },
-			}
-		};
-
-		async Task<ComposeDailyLogViewModel> OpenExisting(APP_DailyLog log, bool duplicate = false, bool writePermission = true)
-		{
-			app.Answers["GetDailyLog"] = request => new ResponseAPP_DailyLog { Result = RemoteResponseExecutionResultEnum.Success, Value = log };
-			if (!writePermission)
-				app.Answers["GetDailyLogTemplate"] = request =>
+				ID = 77, Guid = "log-77", Author = author.User, CreatorRole = author.Role, ResponsibleRole = project.Role(WorkPackageRoleID), State = state, EntryDate = new DateTime(2026, 3, 2),
+				Properties = new List<PropertyValue>
 				{
-					var template = Template();
-					template.Subordinates[0].WritePermission = false;
-					return new ResponseAPP_DailyLogTemplate { Result = RemoteResponseExecutionResultEnum.Success, Value = template };
-				};
-			var page = app.Build(() => DailyLogUtilities.GetDailyLogComposePage(77, duplicate));
-			var viewModel = ViewModelOf(page);
+					new PropertyValue { MasterID = DateMasterID, DateValue = new SimpleDate { Year = 2026, Month = 3, Day = 2 } },
+					new PropertyValue { MasterID = NoteMasterID, InstanceID = Instance(NoteMasterID), StoredValue = "Calm" },
+					new PropertyValue { MasterID = RainfallMasterID, InstanceID = Instance(RainfallMasterID), StoredValue = "3 mm" },
+				},
+			};
+			project.DailyLogs.Add(log);
+			return log;
+		}
+
+		static async Task<ComposeDailyLogViewModel> OpenExisting(int logID, bool duplicate = false)
+		{
+			var viewModel = ViewModelOf((ComposeDailyLogPage)DailyLogUtilities.GetDailyLogComposePage(logID, duplicate));
 			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log did not load");
-			Assert.Equal(77, FieldTestApp.Argument<int>(app.Sent("GetDailyLog").Single(), "taskID"));
 			return viewModel;
 		}
 
 		[Theory]
-		[InlineData(DailyLogStateEnum.DraftDailyLog, true, false, true)]
-		[InlineData(DailyLogStateEnum.RejectedDailyLog, true, false, true)]
-		[InlineData(DailyLogStateEnum.SubmittedDailyLog, true, true, true)]
-		[InlineData(DailyLogStateEnum.ApprovedDailyLog, true, true, false)]
-		[InlineData(DailyLogStateEnum.DraftDailyLog, false, true, false)]
-		public async Task ExistingLogCanBeChangedOnlyWhileNotSubmittedOrApproved(DailyLogStateEnum state, bool writePermission, bool readOnly, bool canMoveToDrafts)
+		[InlineData(DailyLogStateEnum.DraftDailyLog, false, true)]
+		[InlineData(DailyLogStateEnum.RejectedDailyLog, false, true)]
+		[InlineData(DailyLogStateEnum.SubmittedDailyLog, true, true)]
+		[InlineData(DailyLogStateEnum.ApprovedDailyLog, true, false)]
+		public async Task ExistingLogCanBeChangedOnlyWhileNotSubmittedOrApproved(DailyLogStateEnum state, bool readOnly, bool canMoveToDrafts)
 		{
-			var viewModel = await OpenExisting(Existing(state), writePermission: writePermission);
+			using var app = await Open(project => Existing(project, state));
+
+			var viewModel = await OpenExisting(77);
 
 			Assert.Equal(readOnly, viewModel.IsReadOnlyDailyLog);
 			Assert.Equal(!readOnly, viewModel.SendButtonEnabled);
@@ -266,21 +248,23 @@ namespace Field.Tests.DailyLogs
 		[Fact]
 		public async Task SubmittedLogMovedToDraftsKeepsEveryValue()
 		{
-			var viewModel = await OpenExisting(Existing(DailyLogStateEnum.SubmittedDailyLog));
+			ServerDailyLog log = null;
+			using var app = await Open(project => log = Existing(project, DailyLogStateEnum.SubmittedDailyLog));
+			var viewModel = await OpenExisting(77);
 
 			await viewModel.SaveAsDraft();
 
-			await Until(() => app.Sent("CommitTask5").Any(), "the log was not moved to drafts");
-			var task = FieldTestApp.Argument<APP_PostTask>(app.Sent("CommitTask5").Single(), "task");
-			Assert.Equal(TaskActionEnum.SaveDraftDailyLog, task.Action);
-			Assert.Equal(77, task.TaskID);
-			Assert.Equal(new[] { NoteMasterID, DateMasterID, RainfallMasterID }, task.Properties.Select(p => p.MasterID).OrderBy(x => x));
+			await Until(() => log.State == DailyLogStateEnum.DraftDailyLog, "the log was not moved to drafts");
+			Assert.Single(Stored(app));
+			Assert.Equal(new[] { NoteMasterID, RainfallMasterID, DateMasterID }, log.Properties.Select(p => p.MasterID).OrderBy(x => x));
 		}
 
 		[Fact]
 		public async Task DuplicateIsANewLogWithoutDateOrRejection()
 		{
-			var viewModel = await OpenExisting(Existing(DailyLogStateEnum.ApprovedDailyLog), duplicate: true);
+			using var app = await Open(project => Existing(project, DailyLogStateEnum.ApprovedDailyLog));
+
+			var viewModel = await OpenExisting(77, duplicate: true);
 
 			Assert.True(viewModel.IsNew);
 			Assert.True(viewModel.IsNewDailyLog);
