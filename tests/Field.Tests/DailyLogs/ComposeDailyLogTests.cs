@@ -79,12 +79,23 @@ namespace Field.Tests.DailyLogs
 		}
 
 		/// <summary>
+		/// Builds a page with the server's answers held back until it is built (the server answers one command at a time,
+		/// holding its data): on the phone the page's loads go on on the main thread, so their data never reaches a page
+		/// half made.
+		/// </summary>
+		static ComposeDailyLogViewModel Build(LocalServerApp app, Func<Page> make)
+		{
+			lock (app.Server.Data)
+				return ViewModelOf((ComposeDailyLogPage)make());
+		}
+
+		/// <summary>
 		/// The page the dashboard card's footer opens, once its template has loaded.
 		/// </summary>
-		static async Task<(ComposeDailyLogPage, ComposeDailyLogViewModel)> OpenNewLog()
+		static async Task<(ComposeDailyLogPage, ComposeDailyLogViewModel)> OpenNewLog(LocalServerApp app)
 		{
-			var page = new ComposeDailyLogPage();
-			var viewModel = ViewModelOf(page);
+			ComposeDailyLogPage page = null;
+			var viewModel = Build(app, () => page = new ComposeDailyLogPage());
 			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log template did not load");
 			return (page, viewModel);
 		}
@@ -99,7 +110,7 @@ namespace Field.Tests.DailyLogs
 		public async Task ComposedLogIsPostedWithItsDateWorkPackageAndShownEntries()
 		{
 			using var app = await Open();
-			var (page, viewModel) = await OpenNewLog();
+			var (page, viewModel) = await OpenNewLog(app);
 			var sky = viewModel.Template.TypeTemplates[0].Properties[0];
 			var note = viewModel.Template.TypeTemplates[0].Properties[1];
 			var rainfall = sky.Children[0].Children[0];
@@ -128,7 +139,7 @@ namespace Field.Tests.DailyLogs
 		public async Task SendingNeedsTheRequiredFieldsAndADraftOnlyTheDate(bool draft, bool withDate, string missing)
 		{
 			using var app = await Open();
-			var (page, viewModel) = await OpenNewLog();
+			var (page, viewModel) = await OpenNewLog(app);
 			if (withDate)
 				viewModel.SubmittedDate = new DateTime(2026, 3, 4);
 
@@ -158,13 +169,13 @@ namespace Field.Tests.DailyLogs
 		public async Task UnsentLogIsRecoveredAndSentFromTheRecoveryCopy()
 		{
 			using var app = await Open();
-			var (page, viewModel) = await OpenNewLog();
+			var (page, viewModel) = await OpenNewLog(app);
 			viewModel.SubmittedDate = new DateTime(2026, 3, 4);
 			viewModel.SetPropertyValue("Windy", viewModel.Template.TypeTemplates[0].Properties[1], InstanceOf(viewModel, NoteMasterID));
 			var recovery = await FieldTestApp.Recovered(() => DailyLogDataRecovery.HasData, DailyLogDataRecovery.Get);
 			Assert.Contains(recovery.DailyLog.PropertyValues, p => p.StoredValue == "Windy");
 
-			var again = ViewModelOf(new ComposeDailyLogPage(recovery));
+			var again = Build(app, () => new ComposeDailyLogPage(recovery));
 			await Until(() => again.Template != null && !again.IsBusy, "the recovered log did not load");
 			Assert.True(again.IsChanged);
 			Assert.Equal(new DateTime(2026, 3, 4), again.SubmittedDate);
@@ -186,7 +197,7 @@ namespace Field.Tests.DailyLogs
 			FieldTestApp.Utils.Online = true;
 			FieldTestApp.Utils.Alerts.Clear();
 			FieldTestApp.Utils.LastButtons = null;
-			var (page, viewModel) = await OpenNewLog();
+			var (page, viewModel) = await OpenNewLog(app);
 			viewModel.SubmittedDate = new DateTime(2026, 3, 4);
 			await Until(() => DailyLogDataRecovery.HasData, "the log was not saved for recovery");
 
@@ -221,9 +232,9 @@ namespace Field.Tests.DailyLogs
 			return log;
 		}
 
-		static async Task<ComposeDailyLogViewModel> OpenExisting(int logID, bool duplicate = false)
+		static async Task<ComposeDailyLogViewModel> OpenExisting(LocalServerApp app, int logID, bool duplicate = false)
 		{
-			var viewModel = ViewModelOf((ComposeDailyLogPage)DailyLogUtilities.GetDailyLogComposePage(logID, duplicate));
+			var viewModel = Build(app, () => DailyLogUtilities.GetDailyLogComposePage(logID, duplicate));
 			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log did not load");
 			return viewModel;
 		}
@@ -237,7 +248,7 @@ namespace Field.Tests.DailyLogs
 		{
 			using var app = await Open(project => Existing(project, state));
 
-			var viewModel = await OpenExisting(77);
+			var viewModel = await OpenExisting(app, 77);
 
 			Assert.Equal(readOnly, viewModel.IsReadOnlyDailyLog);
 			Assert.Equal(!readOnly, viewModel.SendButtonEnabled);
@@ -250,7 +261,7 @@ namespace Field.Tests.DailyLogs
 		{
 			ServerDailyLog log = null;
 			using var app = await Open(project => log = Existing(project, DailyLogStateEnum.SubmittedDailyLog));
-			var viewModel = await OpenExisting(77);
+			var viewModel = await OpenExisting(app, 77);
 
 			await viewModel.SaveAsDraft();
 
@@ -264,7 +275,7 @@ namespace Field.Tests.DailyLogs
 		{
 			using var app = await Open(project => Existing(project, DailyLogStateEnum.ApprovedDailyLog));
 
-			var viewModel = await OpenExisting(77, duplicate: true);
+			var viewModel = await OpenExisting(app, 77, duplicate: true);
 
 			Assert.True(viewModel.IsNew);
 			Assert.True(viewModel.IsNewDailyLog);

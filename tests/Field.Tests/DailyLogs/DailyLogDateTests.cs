@@ -46,7 +46,10 @@ namespace Field.Tests.DailyLogs
 			var taken = DateTime.Today;
 			var electric = project.Roles.Single(r => r.Name == "Electrical works");
 			project.DailyLogs.Add(new ServerDailyLog { ID = 1, Guid = "other", Author = project.Members[0].User, CreatorRole = project.Members[0].Role, ResponsibleRole = electric, EntryDate = taken, State = DailyLogStateEnum.SubmittedDailyLog });
-			var page = Shown(new ComposeDailyLogPage());
+			ComposeDailyLogPage page;
+			// Built with the server's answers held back, as the phone's main thread does.
+			lock (app.Server.Data)
+				page = Shown(new ComposeDailyLogPage());
 			var compose = (ComposeDailyLogViewModel)typeof(ComposeDailyLogPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 			await LocalServerApp.Until(() => compose.Template != null && !compose.IsBusy, "the daily log form");
 			Assert.Equal("Electrical installation", compose.Responsible?.Role.WorkPackageName);
