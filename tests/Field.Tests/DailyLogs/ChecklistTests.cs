@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Common.Caching.Synchronization;
 using Common.Models;
 using Common.Utilities;
+using Common.Views;
 using Common.Models.Checklist;
 using Field.Caching.Synchronization;
 using Field.Caching;
@@ -143,6 +144,27 @@ namespace Field.Tests.DailyLogs
 			Assert.Equal(("Yes", "Touch up in room 2", true), (again.GetValueItem(again.Template.Items.Single(i => i.Key == "doors")).Value,
 				again.GetValueItem(again.Template.Items.Single(i => i.Key == "remarks")).Value, again.Closed));
 			list.Dispose();
+		}
+
+		/// <summary>
+		/// A form of a type the user may no longer change opens as the server's print of it: a PDF of its values.
+		/// </summary>
+		[Fact]
+		public async Task FormWithoutWriteAccessOpensAsItsPrint()
+		{
+			using var app = await Open(project =>
+			{
+				var template = project.ChecklistTemplates.Single(t => t.TypeID == TypeID);
+				template.HasWriteChecklistAccess = false;
+				project.Checklists.Add(new ServerChecklist { ID = 901, Guid = "g1", Template = template, Number = 1, Author = project.Members[0], LastEditor = project.Members[0], Items = { new PostChecklistItem { Key = "doors", Value = "Yes" } } });
+			});
+
+			var viewer = Assert.IsType<PDFViewerPage>(FieldChecklistUtilities.GetChecklistPage(TypeID, 901, "HO-1", false)).ViewModel;
+			viewer.Update();
+
+			await Until(() => viewer.FilePath != null, "the print did not arrive");
+			Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(viewer.FilePath), 0, 4));
+			Assert.Contains(app.Server.Data.UploadSlots.Values, slot => slot.FileName == "HO-1 Handover.pdf");
 		}
 
 		[Fact]
