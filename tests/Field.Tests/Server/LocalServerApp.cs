@@ -14,6 +14,7 @@ using Common.Caching.Synchronization;
 using Common.Controls;
 using Common.DependencyServices;
 using Common.Models;
+using Common.Utilities;
 using Common.Views;
 using Field.Caching;
 using Field.Caching.Synchronization;
