@@ -107,7 +107,8 @@ namespace Field.Tests.DailyLogs
 			await Until(() => stored.Any() && Outbox<ControlPlanRegistrationAction>.Instance.GetActions().Count == 0, "the registration was not sent");
 			var posted = Assert.Single(stored);
 			Assert.Equal(("Cable routes", ServerData.InspectionPlanChecklistTypeID, Project * 10 + 3, "Electrical installation"), (posted.Plan.Name, posted.Post.ChecklistTypeID, posted.Post.ChecklistTemplateID, posted.Post.ControlPlanType));
-			Assert.Empty(pageAlerts);
+			// The site has buildings, so a registration without a location is asked about once.
+			Assert.Equal(new[] { "No location" }, pageAlerts);
 			var list = new ControlPlanRegistrationListViewModel(ItemID, null, null, null, null, false);
 			await list.Update();
 			await Until(() => list.SearchedItems?.OfType<ControlPlanRegistrationCompactItem>().Any(r => r.ID == posted.ID) == true, "the registration is not listed");

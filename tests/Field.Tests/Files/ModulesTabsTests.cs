@@ -54,7 +54,7 @@ namespace Field.Tests.Files
 		}
 	
 		/// <summary>
-		/// The More tab offers the registrations the project has (School Extension: tasks and forms, no plans).
+		/// The More tab offers the registrations the project has (School Extension: tasks, forms and both plans).
 		/// </summary>
 		[Fact]
 		public async System.Threading.Tasks.Task TheMoreTabOffersTheProjectsRegistrations()
@@ -67,7 +67,7 @@ namespace Field.Tests.Files
 				.GetMethod("GetListItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(more, null);
 			var rows = sections.SelectMany(s => s.Children).OfType<Common.Controls.Form.NavigateFormEntry>().Where(e => e.Visible).Select(e => e.Label);
 
-			Assert.Equal(new[] { "Tasks", "Forms" }, rows.Intersect(new[] { "Tasks", "Forms", "Inspection plans", "Test plans" }));
+			Assert.Equal(new[] { "Tasks", "Forms", "Inspection plans", "Test plans" }, rows.Intersect(new[] { "Tasks", "Forms", "Inspection plans", "Test plans" }));
 		}
 	}
 }

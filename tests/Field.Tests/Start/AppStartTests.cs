@@ -30,7 +30,7 @@ namespace Field.Tests.Start
 			await LocalServerApp.Until(() => more.Table.Items.Any(), "the More tab's entries");
 			var entries = more.Table.Items.Where(s => s.Visible).SelectMany(s => s.Children).Where(e => e.Visible)
 				.Select(e => e.Label ?? (e as FormEntry<string>)?.Value);
-			Assert.Equal(new[] { "Project", "Contacts", "Groups", "Prepare for offline", "Scan QR code", "Help", "About", "Log out" }, entries);
+			Assert.Equal(new[] { "Project", "Tasks", "Forms", "Inspection plans", "Test plans", "Contacts", "Groups", "Prepare for offline", "Scan QR code", "Help", "About", "Log out" }, entries);
 		}
 
 		/// <summary>
