@@ -3,6 +3,8 @@ using Common.Utilities;
 using Xamarin.Forms.Platform.Android;
 using ActivityIndicatorRenderer = Xamarin.Forms.Platform.Android.ActivityIndicatorRenderer;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ActivityIndicator), typeof(Common.Droid.CustomRenderers.ActivityIndicatorColorFixRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
     public class ActivityIndicatorColorFixRenderer : ActivityIndicatorRenderer

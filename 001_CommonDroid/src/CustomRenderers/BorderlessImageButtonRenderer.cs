@@ -9,6 +9,8 @@ using Xamarin.Forms.Platform.Android;
 using ColorExtensions = Xamarin.Forms.Platform.Android.ColorExtensions;
 using View = Android.Views.View;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.BorderlessImageButton), typeof(Common.Droid.CustomRenderers.BorderlessImageButtonRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
     public class BorderlessImageButtonRenderer : ViewRenderer<BorderlessImageButton, BorderlessImageButton_Android>

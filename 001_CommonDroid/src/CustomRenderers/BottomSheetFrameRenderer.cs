@@ -5,6 +5,8 @@ using Common.Controls;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using Frame = Xamarin.Forms.Frame;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.BottomSheet), typeof(Common.Droid.CustomRenderers.BottomSheetFrameRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
     public class BottomSheetFrameRenderer : FrameRenderer

@@ -6,6 +6,8 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 using ButtonRenderer = Xamarin.Forms.Platform.Android.ButtonRenderer;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Button), typeof(Common.Droid.CustomRenderers.ButtonFixRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
     public class ButtonFixRenderer : ButtonRenderer

@@ -13,6 +13,8 @@ using FFImageLoading.Forms.Platform;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(FFImageLoading.Forms.CachedImage), typeof(Common.Droid.CustomRenderers.CachedImageFixRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
     public class CachedImageFixRenderer : CachedImageRenderer

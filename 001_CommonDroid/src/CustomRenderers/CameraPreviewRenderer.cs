@@ -19,6 +19,8 @@ using Math = System.Math;
 using TextView = Android.Widget.TextView;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.CameraPreview), typeof(Common.Droid.CustomRenderers.CameraPreviewRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CameraPreviewRenderer : Xamarin.Forms.Platform.Android.ViewRenderer<CameraPreview, CameraPreview_Android>

@@ -5,6 +5,8 @@ using Common.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.CameraShutterButton), typeof(Common.Droid.CustomRenderers.CameraShutterButtonRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CameraShutterButtonRenderer : ViewRenderer<CameraShutterButton, CameraShutterButton_Android>

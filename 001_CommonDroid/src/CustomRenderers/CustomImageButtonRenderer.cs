@@ -5,6 +5,8 @@ using Common.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ImageButton), typeof(Common.Droid.CustomRenderers.CustomImageButtonRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CustomImageButtonRenderer : ImageButtonRenderer

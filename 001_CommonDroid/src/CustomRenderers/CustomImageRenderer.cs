@@ -10,6 +10,8 @@ using Common.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Image), typeof(Common.Droid.CustomRenderers.CustomImageRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CustomImageRenderer : ImageRenderer

@@ -4,6 +4,8 @@ using Common.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.CustomListView), typeof(Common.Droid.CustomRenderers.CustomListViewRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CustomListViewRenderer : ListViewRenderer

@@ -7,6 +7,8 @@ using Common.Droid.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.CustomLoginEntry), typeof(Common.Droid.CustomRenderers.CustomLoginEntryRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CustomLoginEntryRenderer : EntryRenderer

@@ -13,6 +13,8 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 using View = Android.Views.View;
 using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.NavigationPage), typeof(Common.Droid.CustomRenderers.CustomNavigationRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CustomNavigationRenderer : NavigationPageRenderer, View.IOnClickListener

@@ -3,6 +3,8 @@ using AndroidX.Core.Content;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.SearchBar), typeof(Common.Droid.CustomRenderers.CustomSearchBarRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class CustomSearchBarRenderer : SearchBarRenderer

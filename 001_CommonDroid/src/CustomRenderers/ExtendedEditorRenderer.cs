@@ -3,6 +3,8 @@ using Common.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.ExtendedEditor), typeof(Common.Droid.CustomRenderers.ExtendedEditorRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class ExtendedEditorRenderer : EditorRenderer

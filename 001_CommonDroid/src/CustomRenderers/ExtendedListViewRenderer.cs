@@ -9,6 +9,8 @@ using Common.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.ExtendedListView), typeof(Common.Droid.CustomRenderers.ExtendedListViewRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class ExtendedListViewRenderer : ListViewRenderer

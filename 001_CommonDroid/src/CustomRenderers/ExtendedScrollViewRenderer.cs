@@ -9,6 +9,8 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using Common.Utilities;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.ExtendedScrollView), typeof(Common.Droid.CustomRenderers.ExtendedScrollViewRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	//We can't use native ScrollView user scrolling disable because it disables all Touch Events (like ImageButtonClick)

@@ -16,6 +16,8 @@ using Xamarin.Forms.Internals;
 using Google.Android.Material.Navigation;
 using Android.Content.Res;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.ExtendedTabbedPage), typeof(Common.Droid.CustomRenderers.ExtendedTabbedPageRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
     /// <summary>

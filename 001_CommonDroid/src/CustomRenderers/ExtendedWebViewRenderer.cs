@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using static Android.Graphics.ColorSpace;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.ExtendedWebView), typeof(Common.Droid.CustomRenderers.ExtendedWebViewRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	/// <summary>

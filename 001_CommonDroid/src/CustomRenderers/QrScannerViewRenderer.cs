@@ -5,6 +5,8 @@ using Common.Droid.Controls.QrScanner;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.QrScannerView), typeof(Common.Droid.CustomRenderers.QrScannerViewRenderer))]
+
 namespace Common.Droid.CustomRenderers
 {
 	public class QrScannerViewRenderer : ViewRenderer<QrScannerView, QrScannerView_Android>

@@ -1,6 +1,8 @@
 using Android.Content;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.SingleLineLabel), typeof(Common.Droid.CustomRenderers.SingleLineLabelRenderer))]
+
 namespace Common.Droid.CustomRenderers {
 
 	public class SingleLineLabelRenderer : LabelRenderer {

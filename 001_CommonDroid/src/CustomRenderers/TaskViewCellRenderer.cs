@@ -9,6 +9,8 @@ using Common.Utilities;
 using Common.Droid.Utilities;
 using static Android.Graphics.Drawables.ColorDrawable;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.TaskViewCell), typeof(Common.Droid.CustomRenderers.TaskViewCellRenderer))]
+
 namespace Common.Droid.CustomRenderers {
 	/// <summary>
 	/// Reuses a recycled TaskViewCellView when the list hands one back, and otherwise builds a new

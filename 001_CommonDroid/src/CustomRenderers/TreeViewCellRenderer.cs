@@ -5,6 +5,8 @@ using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 using System;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.TreeViewCell), typeof(Common.Droid.CustomRenderers.TreeViewCellRenderer))]
+
 namespace Common.Droid.CustomRenderers {
 	/// <summary>
 	/// Inflates a new row on every call and never reuses convertView.

@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.Tree.TreeView), typeof(Common.Droid.CustomRenderers.TreeViewRenderer))]
+
 namespace Common.Droid.CustomRenderers {
 	public class TreeViewRenderer : Xamarin.Forms.Platform.Android.ListViewRenderer {
 

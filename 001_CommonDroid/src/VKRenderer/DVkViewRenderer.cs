@@ -14,6 +14,8 @@ using Runtime = Android.Runtime;
 
 #endregion
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.DVkView<Common.Droid.VKRenderer.DVkCore.DVkInstance>), typeof(Common.Droid.VKRenderer.DVkViewRenderer))]
+
 namespace Common.Droid.VKRenderer
 {
     /// <summary>

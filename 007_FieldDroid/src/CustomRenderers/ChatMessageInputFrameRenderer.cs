@@ -12,6 +12,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AndroidX.Core.View;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Field.Controls.ChatMessageInputFrame), typeof(Field.Droid.CustomRenderers.ChatMessageInputFrameRenderer))]
+
 namespace Field.Droid.CustomRenderers
 {
     /// <summary>

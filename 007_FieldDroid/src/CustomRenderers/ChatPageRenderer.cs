@@ -12,6 +12,8 @@ using View = Android.Views.View;
 using Rect = Android.Graphics.Rect;
 using Point = Android.Graphics.Point;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Field.Views.ActivityChatPage), typeof(Field.Droid.CustomRenderers.ChatPageRenderer))]
+
 namespace Field.Droid.CustomRenderers
 {
     /// <summary>

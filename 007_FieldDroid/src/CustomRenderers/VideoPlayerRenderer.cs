@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Field.Controls.VideoPlayer), typeof(Field.Droid.CustomRenderers.VideoPlayerRenderer))]
+
 namespace Field.Droid.CustomRenderers
 {
 	using System.ComponentModel;

@@ -16,6 +16,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = System.Drawing.Color;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.Cells.ExtendedTreeViewCell), typeof(Common.Droid.CustomRenderers.Cells.ExtendedTreeViewCellRenderer))]
+
 namespace Common.Droid.CustomRenderers.Cells {
 	/// <summary>
 	/// Subscribes to the bound node's changes and updates the row live; only the most recently

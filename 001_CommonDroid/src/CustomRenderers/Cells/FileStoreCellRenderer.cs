@@ -9,6 +9,8 @@ using Common.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.Cells.FileStoreCell), typeof(Common.Droid.CustomRenderers.Cells.FileStoreCellRenderer))]
+
 namespace Common.Droid.CustomRenderers.Cells {
 	/// <summary>
 	/// Reuses a recycled FileStoreCellViewGroup when one is handed back, and sends later property

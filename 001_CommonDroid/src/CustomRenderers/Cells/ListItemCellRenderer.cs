@@ -8,6 +8,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ListView = Android.Widget.ListView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Common.Controls.ListItemCell), typeof(Common.Droid.CustomRenderers.Cells.ListItemCellRenderer))]
+
 namespace Common.Droid.CustomRenderers.Cells
 {
     /// <summary>
