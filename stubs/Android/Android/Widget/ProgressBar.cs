@@ -38,7 +38,8 @@ namespace Android.Widget
 
 		public virtual bool Indeterminate { get; set; }
 
-		public virtual Android.Graphics.Drawables.Drawable IndeterminateDrawable { get; set; }
+		// As the default progress bar style does, the bar comes with its spinner drawable.
+		public virtual Android.Graphics.Drawables.Drawable IndeterminateDrawable { get; set; } = new Android.Graphics.Drawables.GradientDrawable ();
 
 		public virtual int Max { get; set; } = 100;
 

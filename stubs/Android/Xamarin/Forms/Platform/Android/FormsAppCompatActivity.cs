@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: the activity that hosts a Xamarin.Forms
 // Application. It makes the application current, hands it the link of a VIEW intent, starts it on the first resume
-// and resumes/sleeps it after; with no native views here it renders nothing.
+// and resumes/sleeps it after; a page it shows (main page, modal page) gets the registered renderers of its elements.
 using System;
 using System.ComponentModel;
 using Android.OS;
@@ -36,12 +36,16 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			if (application == null)
 				throw new ArgumentNullException (nameof (application));
-			if (this.application != null)
+			if (this.application != null) {
 				this.application.PropertyChanged -= OnApplicationPropertyChanged;
+				this.application.ModalPushed -= OnModalPushed;
+			}
 			this.application = application;
 			global::Xamarin.Forms.Application.SetCurrentApplication (application);
 			application.PropertyChanged += OnApplicationPropertyChanged;
+			application.ModalPushed += OnModalPushed;
 			Title = application.MainPage?.Title;
+			ShowPage (application.MainPage);
 			CheckForAppLink (Intent);
 		}
 
@@ -63,8 +67,19 @@ namespace Xamarin.Forms.Platform.Android
 
 		void OnApplicationPropertyChanged (object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == nameof (global::Xamarin.Forms.Application.MainPage))
+			if (e.PropertyName == nameof (global::Xamarin.Forms.Application.MainPage)) {
 				Title = application.MainPage?.Title;
+				ShowPage (application.MainPage);
+			}
+		}
+
+		void OnModalPushed (object sender, ModalPushedEventArgs e) => ShowPage (e.Modal);
+
+		// As the platform does for a page it shows: the page's elements get their registered renderers.
+		void ShowPage (Page page)
+		{
+			if (page != null)
+				Platform.CreateRenderers (page, this);
 		}
 
 		protected override void OnResume ()
@@ -87,8 +102,10 @@ namespace Xamarin.Forms.Platform.Android
 
 		protected override void OnDestroy ()
 		{
-			if (application != null)
+			if (application != null) {
 				application.PropertyChanged -= OnApplicationPropertyChanged;
+				application.ModalPushed -= OnModalPushed;
+			}
 			base.OnDestroy ();
 		}
 	}

@@ -1,5 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android.Platform: which renderer shows which element, and renderer creation.
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Android.Content;
 using Xamarin.Forms.Internals;
@@ -28,13 +29,42 @@ namespace Xamarin.Forms.Platform.Android
 
 		/// <summary>
 		/// A renderer of the type registered (ExportRenderer) for the element's type or its nearest base, made with the
-		/// context and given the element; null when none is registered.
+		/// context and given the element; as on Android, a page with none registered gets a PageRenderer and a view a
+		/// DefaultRenderer.
 		/// </summary>
 		public static IVisualElementRenderer CreateRendererWithContext (VisualElement element, Context context)
 		{
-			var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer> (element, context);
+			var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer> (element, context)
+				?? (element is Page ? new PageRenderer (context) : element is View ? new DefaultRenderer (context) : null);
 			renderer?.SetElement (element);
 			return renderer;
+		}
+
+		/// <summary>
+		/// As the platform and the renderers' packagers do for a page that is shown: makes the registered renderer of
+		/// the element, or else of each element below it that is on screen (a navigation page's top page, a multi
+		/// page's current page); a renderer made here makes those below its element. An element that has a renderer
+		/// keeps it, and one with none registered goes on without one.
+		/// </summary>
+		public static void CreateRenderers (Element element, Context context)
+		{
+			if (element is VisualElement visual && GetRenderer (visual) == null && Registrar.Registered.GetHandlerType (element.GetType ()) != null) {
+				CreateRendererWithContext (visual, context);
+				return;
+			}
+			CreateChildRenderers (element, context);
+		}
+
+		internal static void CreateChildRenderers (Element element, Context context)
+		{
+			IEnumerable<Element> children = element switch {
+				NavigationPage navigation => new Element [] { navigation.CurrentPage },
+				MultiPage<Page> multi => new Element [] { multi.CurrentPage },
+				_ => ((IElementController) element).LogicalChildren,
+			};
+			foreach (var child in children)
+				if (child != null)
+					CreateRenderers (child, context);
 		}
 	}
 }

@@ -53,6 +53,7 @@ namespace Xamarin.Forms.Platform.Android
 				tracker = new VisualElementTracker (this);
 			element.PropertyChanged += HandlePropertyChanged;
 			Platform.SetRenderer (element, this);
+			Platform.CreateChildRenderers (element, Context);
 			OnElementChanged (new VisualElementChangedEventArgs (oldElement, element));
 		}
 

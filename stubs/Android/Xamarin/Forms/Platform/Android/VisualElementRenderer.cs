@@ -68,6 +68,8 @@ namespace Xamarin.Forms.Platform.Android
 				tracker = new VisualElementTracker (this);
 			element.PropertyChanged += OnElementPropertyChangedHandler;
 			Platform.SetRenderer (element, this);
+			if (AutoPackage)
+				Platform.CreateChildRenderers (element, Context);
 			OnElementChanged (new ElementChangedEventArgs<TElement> (oldElement, element));
 		}
 

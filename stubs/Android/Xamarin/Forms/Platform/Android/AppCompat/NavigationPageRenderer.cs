@@ -1,5 +1,7 @@
-// Stands in for Xamarin.Forms.Platform.Android.AppCompat.NavigationPageRenderer: the renderer of a NavigationPage.
+// Stands in for Xamarin.Forms.Platform.Android.AppCompat.NavigationPageRenderer: the renderer of a NavigationPage; the
+// page that comes on top (pushed or popped to) gets its renderers.
 using System;
+using System.ComponentModel;
 using Android.Content;
 using Android.Runtime;
 
@@ -21,6 +23,13 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 		protected NavigationPageRenderer (IntPtr javaReference, JniHandleOwnership transfer)
 			: base (javaReference, transfer)
 		{
+		}
+
+		protected override void OnElementPropertyChanged (object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == NavigationPage.CurrentPageProperty.PropertyName && Element?.CurrentPage != null)
+				Platform.CreateRenderers (Element.CurrentPage, Context);
+			base.OnElementPropertyChanged (sender, e);
 		}
 	}
 }
