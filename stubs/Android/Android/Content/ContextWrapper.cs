@@ -9,7 +9,7 @@ namespace Android.Content
 	[Register ("android/content/ContextWrapper", DoNotGenerateAcw = true)]
 	public partial class ContextWrapper : Context
 	{
-		internal const string DefaultPackageName = "com.calbedex.field";
+		internal static string DefaultPackageName => Android.Content.PM.PackageManager.AppPackageName;
 
 		static readonly Dictionary<string, ISharedPreferences> s_preferences = new Dictionary<string, ISharedPreferences> ();
 

@@ -1,4 +1,4 @@
-// Stands in for Android.Content.PM.PackageManager of Mono.Android: the app's own package and this device's features
+// Stands in for Android.Content.PM.PackageManager of Mono.Android: the app's own package (named by its manifest) and this device's features
 // (a phone without a camera, flash or other sensors on this machine).
 using System;
 using System.Reflection;
@@ -21,6 +21,20 @@ namespace Android.Content.PM
 		}
 
 		public bool HasSystemFeature (string name) => false;
+
+		/// <summary>
+		/// The app's package name, which Android takes from the app's manifest: here the AndroidManifest.xml that
+		/// the app ships beside the program.
+		/// </summary>
+		internal static string AppPackageName => s_appPackageName.Value;
+
+		static readonly Lazy<string> s_appPackageName = new Lazy<string> (() => {
+			var path = System.IO.Path.Combine (AppContext.BaseDirectory, "AndroidManifest.xml");
+			if (!System.IO.File.Exists (path))
+				throw new InvalidOperationException ("The app's AndroidManifest.xml is not beside the program: " + path);
+			return System.Xml.Linq.XDocument.Load (path).Root?.Attribute ("package")?.Value
+				?? throw new InvalidOperationException ("The app's manifest names no package: " + path);
+		});
 
 		/// <summary>The app's package: its version is that of the program that was started.</summary>
 		public PackageInfo GetPackageInfo (string packageName, PackageInfoFlags flags)
