@@ -47,13 +47,42 @@ namespace Android.App
 				call (callback);
 		}
 
+		// The activities created and not yet destroyed, for the system to hand an intent to a running one.
+		internal static readonly List<Activity> Running = new List<Activity> ();
+
+		internal bool IsResumed { get; private set; }
+
 		// What the system calls (see Instrumentation), as Android's performCreate and the like.
-		internal void PerformCreate (Bundle icicle) => OnCreate (icicle);
+		internal void PerformCreate (Bundle icicle)
+		{
+			lock (Running)
+				Running.Add (this);
+			OnCreate (icicle);
+		}
+
 		internal void PerformStart () => OnStart ();
-		internal void PerformResume () => OnResume ();
-		internal void PerformPause () => OnPause ();
+
+		internal void PerformResume ()
+		{
+			IsResumed = true;
+			OnResume ();
+		}
+
+		internal void PerformPause ()
+		{
+			IsResumed = false;
+			OnPause ();
+		}
+
 		internal void PerformStop () => OnStop ();
-		internal void PerformDestroy () => OnDestroy ();
+
+		internal void PerformDestroy ()
+		{
+			lock (Running)
+				Running.Remove (this);
+			OnDestroy ();
+		}
+
 		internal void PerformNewIntent (Intent intent) => OnNewIntent (intent);
 
 		protected virtual void OnCreate (Bundle savedInstanceState) => Tell (c => c.OnActivityCreated (this, savedInstanceState));

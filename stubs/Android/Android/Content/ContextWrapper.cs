@@ -78,9 +78,11 @@ namespace Android.Content
 		}
 
 		/// <summary>
-		/// Starts the activity the intent names: an explicit intent's activity type is made and created on the main
-		/// thread; an implicit intent (a viewer, a share, the settings) has no app to go to on this machine and is
-		/// written to the output.
+		/// Starts the activity the intent names: an explicit intent's activity, or the app's activity whose intent
+		/// filter takes an implicit one (as Android resolves it). A single-task activity that runs already gets the
+		/// intent as a new one (paused, OnNewIntent, resumed); otherwise one is made and created on the main thread.
+		/// An implicit intent that no activity of the app takes (a viewer, a share, the settings) has no app to go to
+		/// on this machine and is written to the output.
 		/// </summary>
 		public override void StartActivity (Intent intent)
 		{
@@ -88,8 +90,22 @@ namespace Android.Content
 				baseContext.StartActivity (intent);
 				return;
 			}
-			if (intent.ComponentType != null && typeof (Android.App.Activity).IsAssignableFrom (intent.ComponentType)) {
-				var activity = (Android.App.Activity) Activator.CreateInstance (intent.ComponentType);
+			var type = intent.ComponentType ?? IntentResolver.FindActivity (intent);
+			if (type != null && typeof (Android.App.Activity).IsAssignableFrom (type)) {
+				Android.App.Activity running;
+				lock (Android.App.Activity.Running)
+					running = Android.App.Activity.Running.Find (a => a.GetType () == type && !a.IsFinishing);
+				if (running != null && IntentResolver.IsSingleTask (type)) {
+					new Android.OS.Handler (Android.OS.Looper.MainLooper).Post (() => {
+						var resumed = running.IsResumed;
+						if (resumed)
+							running.PerformPause ();
+						running.PerformNewIntent (intent);
+						running.PerformResume ();
+					});
+					return;
+				}
+				var activity = (Android.App.Activity) Activator.CreateInstance (type);
 				activity.Intent = intent;
 				new Android.OS.Handler (Android.OS.Looper.MainLooper).Post (() => {
 					activity.PerformCreate (null);

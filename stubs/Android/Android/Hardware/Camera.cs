@@ -19,7 +19,8 @@ namespace Android.Hardware
 
 		public static int NumberOfCameras => 0;
 
-		public static Camera Open () => Open (0);
+		// As Android's Camera.open(): the first back-facing camera, null when the device has none.
+		public static Camera Open () => NumberOfCameras > 0 ? Open (0) : null;
 
 		public static Camera Open (int cameraId)
 		{

@@ -20,11 +20,12 @@ namespace Xamarin.Forms
 		public static void Init (Context activity, Bundle bundle)
 		{
 			s_context = activity;
+			// As Xamarin.Forms does on each Init, the platform services are those of the activity given.
+			Device.PlatformServices = new AndroidPlatformServices (activity);
+			Device.Info = new AndroidDeviceInfo ();
 			if (IsInitialized)
 				return;
 
-			Device.PlatformServices = new AndroidPlatformServices (activity);
-			Device.Info = new AndroidDeviceInfo ();
 			Device.SetIdiom (TargetIdiom.Phone);
 			Device.SetFlowDirection (FlowDirection.LeftToRight);
 			DependencyService.Register<ISystemResourcesProvider, AndroidSystemResourcesProvider> ();
