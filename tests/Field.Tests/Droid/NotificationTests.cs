@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Common.Caching.Synchronization;
+using Common.Controls;
+using Common.Droid.DependencyServices;
+using Field.Caching.Synchronization;
+using Field.Tests.Server;
+using Field.Utilities;
+using Field.Views;
+using Firebase.Messaging;
+using Xunit;
+
+namespace Field.Tests.Droid
+{
+	public class NotificationTests
+	{
+		const int Project = 1002;
+
+		static NotificationManager Notifications => (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
+
+		/// <summary>
+		/// A visible push reaches the app's messaging service, which shows it under the app's package (from its
+		/// manifest); the tap opens, through the launcher activity's intent, the outbox of the project it names.
+		/// </summary>
+		[Fact]
+		public async Task APushIsShownAndItsTapOpensTheOutbox()
+		{
+			using var app = new DroidApp();
+			var page = await app.StartInProject(Project);
+
+			new FCMService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string>
+			{
+				["title"] = "Outbox", ["body"] = "Registrations are waiting", ["action"] = "open_outbox", ["project_id"] = Project.ToString(),
+			}));
+
+			var shown = Assert.Single(Notifications.GetActiveNotifications());
+			Assert.Equal(("air.dk.calbedex.daluxqa", "Outbox", "Registrations are waiting"), (shown.PackageName, shown.Notification.Title, shown.Notification.Text));
+			Assert.True(Notifications.Tap(shown.Id));
+			await LocalServerApp.Until(() => page.Navigation.ModalStack.LastOrDefault() is ExtendedNavigationPage { CurrentPage: OutboxPage }, "the outbox");
+			Assert.Empty(Notifications.GetActiveNotifications());
+		}
+
+		/// <summary>
+		/// Left with an unsent registration, the app on going to sleep sets the outbox reminder; when it is due it
+		/// is shown under the app's package.
+		/// </summary>
+		[Fact]
+		public async Task SleepingWithAnUnsentRegistrationShowsTheOutboxReminder()
+		{
+			using var app = new DroidApp();
+			await app.StartInProject(Project);
+			FieldPushNotifications.NotificationsEnabled = true;
+			Outbox<TaskAction>.Instance.AddAction(new TaskAction { ProjectID = Project, Title = "Cable tray loose", TypeID = 1 });
+
+			app.OnMain(() => app.Instrumentation.CallActivityOnPause(app.Activity));
+			var alarms = (AlarmManager)Android.App.Application.Context.GetSystemService(Context.AlarmService);
+			Assert.Empty(Notifications.GetActiveNotifications());
+			alarms.Elapse(TimeSpan.FromMinutes(15));
+			await LocalServerApp.Until(() => Notifications.GetActiveNotifications().Any(), "the outbox reminder");
+
+			var shown = Assert.Single(Notifications.GetActiveNotifications());
+			Assert.Equal(FieldPushNotifications.OutboxNotificationID, shown.Id);
+			Assert.Equal(("air.dk.calbedex.daluxqa", "Outbox", "You have 1 unsent registration in your outbox."), (shown.PackageName, shown.Notification.Title, shown.Notification.Text));
+		}
+	}
+}
