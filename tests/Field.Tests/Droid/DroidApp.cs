@@ -32,28 +32,41 @@ namespace Field.Tests.Droid
 		public App App => (App)Application.Current;
 
 		/// <summary>
-		/// Logs in, caches and chooses the project, starts the activity and waits for the modules page.
+		/// As for a user who has the app installed and started it once: the app is started and left, the user is
+		/// logged in with the project cached and chosen, and the app started again; it opens on the modules page.
 		/// </summary>
 		public async Task<ModulesTabbedPage> StartInProject(int projectID)
 		{
-			await Local.LogIn();
-			await UserCache.Instance.ProjectItemCache.LoadProjectItemAsync(projectID, 0);
-			UserData.SetProject(projectID, 0);
 			// The app's own device services (FieldApp.Droid's [Dependency] types), where the test has none of its own.
 			var register = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 1);
 			var implementor = typeof(DependencyAttribute).GetProperty("Implementor", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 			foreach (var dependency in typeof(FieldApp.Droid.MainActivity).Assembly.GetCustomAttributes<DependencyAttribute>())
 				register.MakeGenericMethod((Type)implementor.GetValue(dependency)).Invoke(null, null);
-			Instrumentation.RunOnMainSync(() =>
-			{
-				Activity = new FieldApp.Droid.MainActivity();
-				Instrumentation.CallActivityOnCreate(Activity, new Bundle());
-				Instrumentation.CallActivityOnResume(Activity);
-			});
-			try { await LocalServerApp.Until(() => Application.Current?.MainPage is ModulesTabbedPage, "the modules page"); }
-			catch (TimeoutException) { throw new TimeoutException("DEBUG " + Application.Current?.MainPage + " " + ((Application.Current?.MainPage as NavigationPage)?.CurrentPage) + " " + UserData.IsLoggedIn + " " + UserData.ProjectID); }
+			Start();
+			Stop();
+			await Local.LogIn();
+			await UserCache.Instance.ProjectItemCache.LoadProjectItemAsync(projectID, 0);
+			UserData.SetProject(projectID, 0);
+			Start();
+			await LocalServerApp.Until(() => Application.Current?.MainPage is ModulesTabbedPage, "the modules page");
 			return (ModulesTabbedPage)Application.Current.MainPage;
 		}
+
+		/// <summary>The launcher activity created and resumed, as the host starts the app.</summary>
+		void Start() => OnMain(() =>
+		{
+			Activity = new FieldApp.Droid.MainActivity();
+			Instrumentation.CallActivityOnCreate(Activity, new Bundle());
+			Instrumentation.CallActivityOnResume(Activity);
+		});
+
+		/// <summary>The activity left (paused) and destroyed.</summary>
+		void Stop() => OnMain(() =>
+		{
+			Instrumentation.CallActivityOnPause(Activity);
+			Instrumentation.CallActivityOnDestroy(Activity);
+			(Application.Current?.MainPage as ModulesTabbedPage)?.Dispose();
+		});
 
 		/// <summary>Runs the action on the main looper and waits for it.</summary>
 		public void OnMain(Action action) => Instrumentation.RunOnMainSync(action);
@@ -62,12 +75,7 @@ namespace Field.Tests.Droid
 		{
 			if (Activity != null)
 			{
-				OnMain(() =>
-				{
-					Instrumentation.CallActivityOnPause(Activity);
-					Instrumentation.CallActivityOnDestroy(Activity);
-					(Application.Current?.MainPage as ModulesTabbedPage)?.Dispose();
-				});
+				Stop();
 				var notifications = (NotificationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.NotificationService);
 				notifications.CancelAll();
 				var alarms = (AlarmManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.AlarmService);

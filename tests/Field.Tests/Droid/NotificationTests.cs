@@ -24,7 +24,8 @@ namespace Field.Tests.Droid
 
 		/// <summary>
 		/// A visible push reaches the app's messaging service, which shows it under the app's package (from its
-		/// manifest); the tap opens, through the launcher activity's intent, the outbox of the project it names.
+		/// manifest); the tap hands its data to the running launcher activity as a new intent, which opens the outbox
+		/// of the project it names.
 		/// </summary>
 		[Fact]
 		public async Task APushIsShownAndItsTapOpensTheOutbox()
@@ -35,6 +36,8 @@ namespace Field.Tests.Droid
 			new FCMService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string>
 			{
 				["title"] = "Outbox", ["body"] = "Registrations are waiting", ["action"] = "open_outbox", ["project_id"] = Project.ToString(),
+				// The activity takes a tapped notification's data only with this marker, which the app's notifications carry.
+				["DLXNOTIFICATION"] = "DLXNOTIFICATION",
 			}));
 
 			var shown = Assert.Single(Notifications.GetActiveNotifications());

@@ -6,6 +6,7 @@ using Common.Droid.CustomRenderers;
 using Field.Tests.Views;
 using Field.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 
@@ -15,23 +16,25 @@ namespace Field.Tests.Droid
 	{
 		/// <summary>
 		/// The project opens on its modules page: the platform makes the tabbed page's registered renderer, which
-		/// shows the More tab's navigation page through its own renderer, and the More page's form gets its
-		/// FormViewRenderer, whose FormView_Android draws the form's sections.
+		/// shows the current tab's navigation page through its own renderer; the More page's form gets its
+		/// FormViewRenderer, whose FormView_Android draws the sections the page fills in when it appears.
 		/// </summary>
 		[Fact]
 		public async Task TheModulesPageAndTheMoreFormAreRendered()
 		{
 			using var app = new DroidApp();
 			var page = await app.StartInProject(1002);
+			var more = ((NavigationPage)page.CurrentPage).CurrentPage;
+			var form = FormsTestPlatform.Find<FormView>(more);
 
-			var form = FormsTestPlatform.Find<FormView>(((NavigationPage)page.CurrentPage).CurrentPage);
-			await Server.LocalServerApp.Until(() => Platform.GetRenderer(form) != null && form.Items.Any(), "the More page's form");
 			Assert.IsType<ExtendedTabbedPageRenderer>(Platform.GetRenderer(page));
 			Assert.IsType<CustomNavigationRenderer>(Platform.GetRenderer(page.CurrentPage));
 			var renderer = Assert.IsType<FormViewRenderer>(Platform.GetRenderer(form));
-			FormView_Android view = null;
-			app.OnMain(() => view = renderer.Control);
-			Assert.True(view.ChildCount > 0);
+			// As the platform does when the page comes on screen.
+			app.OnMain(() => ((IPageController)more).SendAppearing());
+			var sections = (Android.Views.ViewGroup)renderer.Control.GetChildAt(0);
+			await Server.LocalServerApp.Until(() => sections.ChildCount > 0, "the form's sections");
+			Assert.All(Enumerable.Range(0, sections.ChildCount), i => Assert.IsType<FormSection_Android>(sections.GetChildAt(i)));
 		}
 	}
 }
