@@ -18,7 +18,7 @@ namespace FieldServer
 {
 	public sealed class ServerHost : IDisposable
 	{
-		public const int LocalPort = 54811;
+		public const int LocalPort = 54799;
 		public const string FieldServicePath = "EntryPoints/Mobile/FieldServiceMobile.aspx";
 		public const string ProductServicePath = "entrypoints/unifiedProduct/unifiedproductservice.aspx";
 		public const string BimProxyPath = "EntryPoints/Mobile/BIMProxy.aspx";

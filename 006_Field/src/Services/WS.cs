@@ -159,7 +159,7 @@ namespace Field.Services
                     case "hotfix":
                         return DevServer + "/build/hotfix/public/service/";
                     case "local":
-                        return "http://localhost:54811/";
+                        return "http://localhost:54799/";
                     case TrunkNightlyEndPoint:
                         return DevServer + "/build/trunknightly/public/service/";
                     case "bimstage":
