@@ -152,8 +152,8 @@ namespace Android.Content
 
 		public Intent PutExtras (Bundle extras)
 		{
-			foreach (var key in extras.KeySet ())
-				this.extras.Put (key, extras.Get (key));
+			// The values as they were put (a string stays a string), as Android copies a bundle.
+			this.extras.PutAll (extras);
 			return this;
 		}
 

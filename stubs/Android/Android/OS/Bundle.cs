@@ -28,6 +28,12 @@ namespace Android.OS
 		public void PutBundle (string key, Bundle value) => values [key] = value;
 		internal void Put (string key, object value) => values [key] = value;
 
+		public void PutAll (Bundle bundle)
+		{
+			foreach (var entry in bundle.values)
+				values [entry.Key] = entry.Value;
+		}
+
 		public string GetString (string key) => values.TryGetValue (key, out var value) ? value as string : null;
 		public string GetString (string key, string defaultValue) => GetString (key) ?? defaultValue;
 		public int GetInt (string key, int defaultValue = 0) => values.TryGetValue (key, out var value) && value is int i ? i : defaultValue;
