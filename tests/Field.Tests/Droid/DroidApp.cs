@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
+using Common.DependencyServices;
+using Common.Droid.DependencyServices;
 using Common.Models;
 using Field.Caching;
 using Field.Tests.Server;
@@ -28,6 +30,7 @@ namespace Field.Tests.Droid
 		public Activity Activity { get; private set; }
 		readonly IPlatformServices platformServices = Device.PlatformServices;
 		readonly DeviceInfo deviceInfo = Device.Info;
+		ILocalNotificationService notificationService;
 
 		public App App => (App)Application.Current;
 
@@ -42,6 +45,9 @@ namespace Field.Tests.Droid
 			var implementor = typeof(DependencyAttribute).GetProperty("Implementor", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 			foreach (var dependency in typeof(FieldApp.Droid.MainActivity).Assembly.GetCustomAttributes<DependencyAttribute>())
 				register.MakeGenericMethod((Type)implementor.GetValue(dependency)).Invoke(null, null);
+			// Tests before may have left a double of the notification service registered: the app's own is used here.
+			notificationService = DependencyService.Get<ILocalNotificationService>();
+			DependencyService.RegisterSingleton<ILocalNotificationService>(new LocalNotificationService_Android());
 			Start();
 			Stop();
 			await Local.LogIn();
@@ -82,6 +88,8 @@ namespace Field.Tests.Droid
 				foreach (var (operation, _) in alarms.Alarms)
 					alarms.Cancel(operation);
 			}
+			if (notificationService != null)
+				DependencyService.RegisterSingleton(notificationService);
 			Device.PlatformServices = platformServices;
 			Device.Info = deviceInfo;
 			Local.Dispose();
