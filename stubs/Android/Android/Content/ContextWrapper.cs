@@ -97,8 +97,7 @@ namespace Android.Content
 					running = Android.App.Activity.Running.Find (a => a.GetType () == type && !a.IsFinishing);
 				if (running != null && IntentResolver.IsSingleTask (type)) {
 					new Android.OS.Handler (Android.OS.Looper.MainLooper).Post (() => {
-						var resumed = running.IsResumed;
-						if (resumed)
+						if (running.IsResumed)
 							running.PerformPause ();
 						running.PerformNewIntent (intent);
 						running.PerformResume ();

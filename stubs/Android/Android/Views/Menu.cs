@@ -8,6 +8,9 @@ namespace Android.Views
 	{
 		readonly List<Item> items = new List<Item> ();
 
+		// Told when items are added or cleared, for a view that shows the menu.
+		internal System.Action Changed;
+
 		public int Size () => items.Count;
 
 		public IMenuItem Add (int groupId, int itemId, int order, string title)
@@ -15,6 +18,7 @@ namespace Android.Views
 			var item = new Item (itemId, order, title);
 			var at = items.FindIndex (i => i.Order > order);
 			items.Insert (at < 0 ? items.Count : at, item);
+			Changed?.Invoke ();
 			return item;
 		}
 
@@ -22,7 +26,11 @@ namespace Android.Views
 
 		public IMenuItem FindItem (int id) => items.Find (i => i.ItemId == id);
 
-		public void Clear () => items.Clear ();
+		public void Clear ()
+		{
+			items.Clear ();
+			Changed?.Invoke ();
+		}
 
 		sealed class Item : Java.Lang.Object, IMenuItem
 		{

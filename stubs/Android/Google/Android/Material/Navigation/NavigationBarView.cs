@@ -1,5 +1,5 @@
 // Stands in for Google.Android.Material.Navigation.NavigationBarView (Xamarin.Google.Android.Material): a bar of menu
-// items; selecting one tells the listeners.
+// items, shown by a menu view of item views; selecting one tells the listeners.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -23,11 +23,30 @@ namespace Google.Android.Material.Navigation
 		protected NavigationBarView (Context context)
 			: base (context)
 		{
+			AddMenuView ();
 		}
 
 		protected NavigationBarView (Context context, IAttributeSet attrs)
 			: base (context, attrs)
 		{
+			AddMenuView ();
+		}
+
+		// As the Material bar is laid out: its first child is the menu view, which holds one item view (the icon and
+		// the label) a menu item, in order.
+		void AddMenuView ()
+		{
+			var menuView = new LinearLayout (Context);
+			AddView (menuView);
+			((global::Android.Views.Menu) Menu).Changed = () => {
+				menuView.RemoveAllViews ();
+				for (int i = 0; i < Menu.Size (); i++) {
+					var itemView = new FrameLayout (Context);
+					itemView.AddView (new ImageView (Context));
+					itemView.AddView (new TextView (Context) { Text = Menu.GetItem (i).TitleFormatted });
+					menuView.AddView (itemView);
+				}
+			};
 		}
 
 		protected NavigationBarView (IntPtr javaReference, JniHandleOwnership transfer)
