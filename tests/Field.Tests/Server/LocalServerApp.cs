@@ -50,10 +50,10 @@ namespace Field.Tests.Server
 		(string, string)[] settings = Array.Empty<(string, string)>();
 		readonly Dictionary<string, string> environment = new[] { "HOME", "XDG_DATA_HOME", "XDG_CONFIG_HOME", "XDG_DOCUMENTS_DIR" }
 			.ToDictionary(v => v, Environment.GetEnvironmentVariable);
-		readonly Instrumentation instrumentation = new Instrumentation();
+		public readonly Instrumentation Instrumentation = new Instrumentation();
 		readonly Xamarin.Forms.Internals.IPlatformServices testPlatform;
 		readonly Xamarin.Forms.Internals.DeviceInfo testDevice;
-		Activity activity;
+		public Activity Activity { get; private set; }
 		readonly string endPoint = WS.EndPoint;
 
 		public LocalServerApp()
@@ -118,9 +118,9 @@ namespace Field.Tests.Server
 
 			OnMain(() =>
 			{
-				activity = (Activity)Activator.CreateInstance(launcher);
-				instrumentation.CallActivityOnCreate(activity, new Android.OS.Bundle());
-				instrumentation.CallActivityOnResume(activity);
+				Activity = (Activity)Activator.CreateInstance(launcher);
+				Instrumentation.CallActivityOnCreate(Activity, new Android.OS.Bundle());
+				Instrumentation.CallActivityOnResume(Activity);
 			});
 			OnMain(() => { });
 		}
@@ -157,7 +157,7 @@ namespace Field.Tests.Server
 		/// <summary>
 		/// Runs the action on the app's main thread and waits for it, as a user's touch runs there.
 		/// </summary>
-		public void OnMain(Action action) => instrumentation.RunOnMainSync(action);
+		public void OnMain(Action action) => Instrumentation.RunOnMainSync(action);
 
 		public static Page MainPage => Xamarin.Forms.Application.Current?.MainPage;
 
@@ -294,7 +294,7 @@ namespace Field.Tests.Server
 
 		public void Dispose()
 		{
-			if (activity != null)
+			if (Activity != null)
 			{
 				// As the app does on logging out: the modules page lets go of the caches' events.
 				OnMain(() => (MainPage as ModulesTabbedPage)?.Dispose());
@@ -303,9 +303,15 @@ namespace Field.Tests.Server
 				{
 					foreach (var dialog in Dialogs)
 						dialog.Cancel();
-					instrumentation.CallActivityOnPause(activity);
-					instrumentation.CallActivityOnDestroy(activity);
+					Instrumentation.CallActivityOnPause(Activity);
+					Instrumentation.CallActivityOnDestroy(Activity);
 				});
+				// What the app posted to the device's notifications and alarms goes with it.
+				var context = Android.App.Application.Context;
+				((NotificationManager)context.GetSystemService(Android.Content.Context.NotificationService)).CancelAll();
+				var alarms = (AlarmManager)context.GetSystemService(Android.Content.Context.AlarmService);
+				foreach (var (operation, _) in alarms.Alarms)
+					alarms.Cancel(operation);
 			}
 			ClosePopups();
 			Server.Dispose();
