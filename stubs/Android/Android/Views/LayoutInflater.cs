@@ -1,6 +1,6 @@
 // Stands in for Android.Views.LayoutInflater of Mono.Android: makes the views of a layout. The layouts ship as XML
 // under the app's Resources/layout folder (beside the program); each element names a view class (Android.Widget,
-// Android.Views or a full class name) and android:id="@+id/name" gives it the id of that name.
+// Android.Views or a full class name, .NET or Java) and android:id="@+id/name" gives it the id of that name.
 using System;
 using System.IO;
 using System.Reflection;
@@ -95,6 +95,11 @@ namespace Android.Views
 				if (type != null)
 					return type;
 			}
+			// A Java class name (com.google.android.material...) names the view registered under it.
+			var java = name.Replace ('.', '/');
+			foreach (var type in mine.GetTypes ())
+				if (type.GetCustomAttribute<RegisterAttribute> (false)?.Name == java && typeof (View).IsAssignableFrom (type))
+					return type;
 			return null;
 		}
 	}
