@@ -29,6 +29,7 @@ namespace Field.Tests.Capture
 		static readonly object s_lock = new object();
 		static readonly object s_alertSubscriber = new object();
 		static (IFileSystem files, ISQLite databases, IAppUtils utils) s_previous;
+		static string s_documents;
 		public static readonly string Root = Path.Combine(Path.GetTempPath(), "capture-tests-" + Guid.NewGuid());
 
 		static CaptureTestApp()
@@ -58,6 +59,10 @@ namespace Field.Tests.Capture
 				Directory.CreateDirectory(Root);
 				s_previous = (DependencyService.Get<IFileSystem>(), DependencyService.Get<ISQLite>(), DependencyService.Get<IAppUtils>());
 				DependencyService.RegisterSingleton<IFileSystem>(new TestFileSystem());
+				// The data recovery keeps the file system it found first; where the app ran before, that is the
+				// phone's, whose files folder is the Personal folder: here, this test folder.
+				s_documents = Environment.GetEnvironmentVariable("XDG_DOCUMENTS_DIR");
+				Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Root);
 				DependencyService.RegisterSingleton<ISQLite>(new TestSQLite());
 				DependencyService.RegisterSingleton<IWiFiManager>(new TestWiFiManager());
 				TestAppUtils.Online = false;
@@ -104,6 +109,7 @@ namespace Field.Tests.Capture
 			// The services found before Init are given back; where there were none, the phone goes
 			// online.
 			TestAppUtils.Online = true;
+			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", s_documents);
 			if (s_previous.files != null)
 				DependencyService.RegisterSingleton(s_previous.files);
 			if (s_previous.databases != null)
