@@ -2,7 +2,7 @@
 // the launcher activity from the app's manifest ([Activity (MainLauncher = true)] of FieldApp.Droid), it finds that
 // activity, creates it and has the system's Instrumentation run OnCreate(new Bundle ()) and OnResume () on the main
 // thread; then it prints the page that Application.Current.MainPage shows. Before that it points the app's fixed
-// service addresses where the app's settings on this machine say.
+// service addresses and the server addresses its files are fetched from where the app's settings on this machine say.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -14,6 +14,7 @@ namespace AndroidHost
 	public static class Program
 	{
 		const string AddressSettingPrefix = "BaseClient.AddressSettings:";
+		const string CacheAddressSettingPrefix = "DataCache.AddressSettings:";
 
 		public static int Main(string[] args)
 		{
@@ -30,10 +31,16 @@ namespace AndroidHost
 			System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Application.Context.FilesDir.AbsolutePath);
 
 			// The addresses the app fixes (the user service, the binary store) are served where the app's settings on this
-			// machine say: each string "BaseClient.AddressSettings:<address>" of its UserSettings preferences.
+			// machine say: each string "BaseClient.AddressSettings:<address>" of its UserSettings preferences; the files
+			// it fetches from a server address (over https) where each "DataCache.AddressSettings:<address>" says.
 			foreach (var setting in Application.Context.GetSharedPreferences("UserSettings", Android.Content.FileCreationMode.Private).All)
-				if (setting.Key.StartsWith(AddressSettingPrefix, StringComparison.Ordinal) && setting.Value is string address)
-					RalsaRo.RPC.BaseClient.AddressSettings[setting.Key.Substring(AddressSettingPrefix.Length)] = address;
+				if (setting.Value is string address)
+				{
+					if (setting.Key.StartsWith(AddressSettingPrefix, StringComparison.Ordinal))
+						RalsaRo.RPC.BaseClient.AddressSettings[setting.Key.Substring(AddressSettingPrefix.Length)] = address;
+					else if (setting.Key.StartsWith(CacheAddressSettingPrefix, StringComparison.Ordinal))
+						Common.Caching.DataCache.AddressSettings[setting.Key.Substring(CacheAddressSettingPrefix.Length)] = address;
+				}
 
 			var instrumentation = new Instrumentation();
 			instrumentation.RunOnMainSync(() =>

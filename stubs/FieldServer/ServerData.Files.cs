@@ -1,6 +1,7 @@
 // Stands in for the app's servers: the seed and stored state of planning, the file store, groups, profiles,
 // diagnostics and the viewer product: School Extension (1002) gets planning's activities (with a chat), the
-// FileStore module with a folder tree of small generated files (one PDF), and two groups.
+// FileStore module with a folder tree of small generated files (one PDF), and two groups; Jane also has the viewer
+// project Riverside Homes (1003).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -130,6 +131,16 @@ namespace FieldServer
 			var demoMember = project.Member(demo);
 			project.Groups.Add(new ServerGroup { ID = 4101, Name = "Project managers", Type = GroupsTypeEnum.ProjectManager, Members = { janeMember }, Admins = { janeMember } });
 			project.Groups.Add(new ServerGroup { ID = 4102, Name = "Site crew", Type = GroupsTypeEnum.User, Members = { demoMember }, Admins = { janeMember } });
+
+			// A viewer-product project (the FreeBim module alone, as sign-up makes one) with Jane as its administrator.
+			var viewer = new ServerProject { ID = 1003, Name = "Riverside Homes", Number = "RH-03", Created = project.Created };
+			viewer.Modules.Add(CalbedexFieldModuleEnum.FreeBim);
+			var viewerRole = new ServerRole { ID = viewer.ID * 10 + 1, Name = "Site management", Company = jane.Company };
+			viewer.Roles.Add(viewerRole);
+			var viewerAdmin = new ProjectMember { User = jane, SiteUserID = viewer.ID * 100 + 1, Role = viewerRole };
+			viewer.Members.Add(viewerAdmin);
+			viewer.Groups.Add(new ServerGroup { ID = 4103, Name = "Administrators", Type = GroupsTypeEnum.Administrator, Members = { viewerAdmin }, Admins = { viewerAdmin } });
+			data.Projects.Add(viewer);
 		}
 
 		/// <summary>

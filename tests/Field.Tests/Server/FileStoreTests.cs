@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Field.ModuleFileStore.ViewModels;
 using Field.ModuleFileStore.Views;
@@ -67,23 +66,25 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// A file's link opens its information from the server, and its address gives the file's bytes (a PDF).
+		/// A file's link opens its information from the server, and its share button downloads the file (the app asks
+		/// for it over https, DataCache.AddressSettings points that at the server here) and hands the server's bytes on.
 		/// </summary>
 		[Fact]
-		public async Task AFilesLinkOpensItsInformationAndItsAddressGivesThePdf()
+		public async Task AFilesLinkOpensItsInformationAndSharingItHandsOnTheServersFile()
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
 			var plan = app.Server.Data.FindProject(Project).Files.Single(f => f.FileName == "ground-floor.pdf");
 
-			var info = (FileInfoViewModel)new FileInfoPage(plan.RevisionID).BindingContext;
+			var page = new FileInfoPage(plan.RevisionID);
+			var info = (FileInfoViewModel)page.BindingContext;
 			await LocalServerApp.Until(() => info.File != null && !info.IsBusy, "the file's information");
-
 			Assert.Equal(("ground-floor.pdf", "Ground floor plan", "Jane Builder"), (info.File.Filename, info.File.Caption, info.File.Author));
-			// The app asks for the file over https (FieldUtilities.GetURL); the server here serves http only.
-			using var client = new HttpClient();
-			var bytes = await client.GetByteArrayAsync(info.File.DownloadURL3);
-			Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(bytes, 0, 4));
+
+			var shared = Path.Combine(Common.DependencyServices.DependencyServiceFactory.FileSystem.CacheFolderPath, "ShareSheet", "ground-floor.pdf");
+			app.OnMain(() => Views.FormsTestPlatform.Find<RoundFrameButton>(page).OnTapped());
+			await LocalServerApp.Until(() => File.Exists(shared), "the share sheet");
+			Assert.Equal(plan.Content.Data, File.ReadAllBytes(shared));
 		}
 
 		/// <summary>

@@ -49,7 +49,7 @@ namespace Field.Tests.Server
 			Assert.Equal("Jane Builder", UserData.DisplayedName);
 			Assert.Equal("local", UserData.EndPoint);
 			Assert.Same(app.Server.Data.FindUser(ServerData.UserEmail), app.Server.Data.FindSession(UserData.Auth));
-			Assert.Equal(new[] { "Harbour Offices", "School Extension" }, (await ProjectList()).OrderBy(n => n).ToArray());
+			Assert.Equal(new[] { "Harbour Offices", "Riverside Homes", "School Extension" }, (await ProjectList()).OrderBy(n => n).ToArray());
 		}
 
 		/// <summary>
