@@ -1,6 +1,7 @@
 // Stands in for the app's service: the file store (the Files folder tree of a project with its files: listing,
 // search, a file's information, the offline manager's log and updates, uploading a file) and the file-store flags of
-// the project item. A file's bytes are served at files/<guid> (ServerHost), where DownloadURL3 points.
+// the project item. A file's bytes are served at files/<guid>/<file name> (ServerHost), where DownloadURL3 points: the
+// app keeps and shares a downloaded file with the extension of its address.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -239,7 +240,7 @@ namespace FieldServer
 				Caption = file.Caption,
 				Description = file.Description,
 				Detail = file.Author?.DisplayName,
-				DownloadURL3 = serviceBaseUrl() + ServerHost.FilesPath + file.Content.Guid,
+				DownloadURL3 = serviceBaseUrl() + ServerHost.FilesPath + file.Content.Guid + "/" + Uri.EscapeDataString(file.FileName),
 				SizeString = size < 1024 ? size + " B" : (size / 1024.0).ToString("0.0") + " KB",
 				FileSize = size,
 				Uploaded = file.Uploaded,

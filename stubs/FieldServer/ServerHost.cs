@@ -2,8 +2,9 @@
 // service (EntryPoints/Mobile/FieldServiceMobile.aspx), the unified product service
 // (entrypoints/unifiedProduct/unifiedproductservice.aspx), the BIM proxy (EntryPoints/Mobile/BIMProxy.aspx), the user
 // service (id/service.aspx) with its login page (id/login), sign-up (mobile/freeBim/signup), the binary upload service
-// (binaryupload.aspx), the uploaded files (files/<guid>) and the drawing and map tiles (TileServer), all from one
-// ServerData. The app's endpoint "local" (WS) is port 54799; tests may also start it in-process on a free port.
+// (binaryupload.aspx), the uploaded files (files/<guid>, or files/<guid>/<file name>) and the drawing and map tiles
+// (TileServer), all from one ServerData. The app's endpoint "local" (WS) is port 54799; tests may also start it
+// in-process on a free port.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -126,7 +127,7 @@ namespace FieldServer
 				}
 				else if (path.StartsWith(FilesPath, StringComparison.OrdinalIgnoreCase) && context.Request.HttpMethod == "GET")
 				{
-					ServeFile(context, path.Substring(FilesPath.Length));
+					ServeFile(context, path.Substring(FilesPath.Length).Split('/')[0]);
 					return;
 				}
 				else if (context.Request.HttpMethod == "GET" && tileServer.Answer(context, path))
