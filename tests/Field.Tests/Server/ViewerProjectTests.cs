@@ -40,7 +40,7 @@ namespace Field.Tests.Server
 			var project = app.Server.Data.FindProject(Viewer);
 
 			var users = modules.Children.OfType<NavigationPage>().Select(n => n.RootPage).OfType<UserListPage>().Single();
-			app.OnMain(() => modules.CurrentPage = users.Parent as Page);
+			app.OnMain(() => modules.SetCurrentPage(modules.Children.IndexOf((Page)users.Parent)));
 			var list = (UserListViewModel)users.BindingContext;
 			string Listed() => string.Join("|", list.GroupedItems?.Select(g => g.Name + ": " + string.Join(", ", g.Select(u => u.Name))) ?? new string[0]);
 			await LocalServerApp.Until(() => Listed() != "", "the project's users");
@@ -56,7 +56,7 @@ namespace Field.Tests.Server
 			Assert.Equal("Administrators: Jane Builder|Users: ole@example.test (invited)", Listed());
 
 			var upgrade = modules.Children.OfType<UpgradePage>().Single();
-			app.OnMain(() => modules.CurrentPage = upgrade);
+			app.OnMain(() => modules.SetCurrentPage(modules.Children.IndexOf(upgrade)));
 			var form = Descendants(upgrade).OfType<FormView>().Single();
 			await LocalServerApp.Until(() => form.Items?.Any() == true, "the promotion");
 			Assert.Equal("Design: Model checking, Clash reports", string.Join("|", form.Items.Select(s => s.Title + ": " + string.Join(", ", s.Children.Select(e => e.Label)))));

@@ -71,7 +71,23 @@ namespace Common.Controls.Form
 
 		public void SetListItems()
 		{
+			listItemsSet = true;
 			Table.Items = GetListItems();
+		}
+
+		bool listItemsSet;
+
+		/// <summary>
+		/// A form its page has not filled yet (with SetListItems) is filled from GetListItems when it
+		/// first appears, once the page's own constructor has run.
+		/// </summary>
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+			if (!listItemsSet)
+			{
+				SetListItems();
+			}
 		}
 
 		/// <summary>
