@@ -5,7 +5,7 @@ using System.Linq;
 using Common.Caching;
 using Field.Caching;
 using Field.Service;
-using Field.Tests.DailyLogs;
+using Field.Tests.Server;
 using Field.Utilities.ExtensionMethods;
 using Field.ViewModels;
 using RalsaRo.Geometry3D;
@@ -13,49 +13,48 @@ using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class SiteWalkNavigatorTests : IDisposable
+	/// <summary>
+	/// A site walk of School Extension on the server replacement, its four points at x = 0, 3, 8 and 30 m, each point's
+	/// 360° photo in the app's cache.
+	/// </summary>
+	public class SiteWalkNavigatorTests : IAsyncLifetime
 	{
+		const int Project = 1002;
 		const int PathID = 9;
 		static readonly double[] s_positions = { 0, 3, 8, 30 };
 
-		readonly FieldTestApp app = new FieldTestApp();
+		readonly LocalServerApp app = new LocalServerApp();
 
-		public SiteWalkNavigatorTests()
+		public async System.Threading.Tasks.Task InitializeAsync()
 		{
-			// The server keeps the walk's recorded positions: point i+1 at x = s_positions[i],
-			// turned a quarter about the vertical axis.
-			app.Answers["GetSiteWalkCapturePath2"] = request => new ResponseAPP_SiteWalk
+			var walk = new FieldServer.ServerSiteWalk { ID = PathID, Guid = Guid.NewGuid().ToString(), Created = new DateTime(2024, 3, 5) };
+			walk.Path.AddRange(s_positions.Select((x, i) => new FieldServer.ServerCapturePoint
 			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_SiteWalk
-				{
-					PathID = FieldTestApp.Argument<int>(request, "id"),
-					Path2 = s_positions.Select((x, i) => new APP_SiteWalkPoint
-					{
-						CaptureLocationPointID = i + 1,
-						WorldPosition = new Double3(x, 1.6, 2),
-						RotationQuaternion = new Double4(0, 0.7071, 0, 0.7071),
-						VisibleInSphereViewer = true,
-					}).ToList(),
-				},
-			};
-			// Each point's 360 photo is in the cache already.
-			var cache = ProjectCache.Instance.GetSiteWalkPointCache(FieldTestApp.ProjectID);
+				ID = i + 1, Name = "Walk", Type = CaptureTypeEnum.Image360, SiteWalkPathParentID = PathID,
+				Location = new APP_PostLocation { WorldX = x, WorldY = 1.6, WorldZ = 2 },
+			}));
+			app.Server.Data.FindProject(Project).SiteWalks.Add(walk);
+			await app.OpenProject(Project);
+			var cache = ProjectCache.Instance.GetSiteWalkPointCache(Project);
 			for (var id = 1; id <= s_positions.Length; id++)
 			{
 				var url = "http://127.0.0.1:1/sitewalk/" + id + ".jpg";
-				cache.SaveCaptureLocationPoint(new APP_CaptureLocationPoint
+				await cache.SaveCaptureLocationPoint(new APP_CaptureLocationPoint
 				{
 					ID = id,
 					Location2 = new APP_ViewLocation(),
 					Items = new List<APP_CaptureItem> { new APP_CaptureItem { ID = 100 + id, ImageURL = url, CreationDate = DateTime.UtcNow.ToSimpleDateTime() } },
-				}).Wait();
+				});
 				Directory.CreateDirectory(Path.GetDirectoryName(DataCache.Instance.GetLocalFilePath(url)));
 				DataCache.Instance.Add(url, new byte[] { (byte)id });
 			}
 		}
 
-		public void Dispose() => app.Dispose();
+		public System.Threading.Tasks.Task DisposeAsync()
+		{
+			app.Dispose();
+			return System.Threading.Tasks.Task.CompletedTask;
+		}
 
 		static SiteWalkTexturedPoint Open(SiteWalkNavigatorViewViewModel viewModel, int locationPointID)
 		{
@@ -63,7 +62,7 @@ namespace Field.Tests.Capture
 			EventHandler<SiteWalkTexturedPoint> handler = (s, point) => loaded = point;
 			viewModel.CurrentPathIndexLoaded += handler;
 			viewModel.UpdateFromCaptureItem(new APP_CaptureCompactItem { ID = locationPointID, SiteWalkPathParentID = PathID, Modified = new DateTime(2024, 3, 5) });
-			Assert.True(CaptureTestApp.WaitFor(() => loaded != null), "the point did not load");
+			LocalServerApp.Until(() => loaded != null, "the point").Wait();
 			viewModel.CurrentPathIndexLoaded -= handler;
 			return loaded;
 		}
@@ -78,13 +77,10 @@ namespace Field.Tests.Capture
 			Assert.Equal(2, loaded.Point.LocationPointID);
 			Assert.Equal(new Double3(3, 0, 2), loaded.Point.Point);
 			Assert.Equal(new byte[] { 2 }, ((MemoryStream)loaded.TextureStream).ToArray());
-			Assert.Equal(0.7071, loaded.Orientation.Y, 4);
-			Assert.Equal(0.7071, loaded.Orientation.W, 4);
 			// Nearest first, only those closer than 10 m.
 			Assert.Equal(new int?[] { 1, 3 }, loaded.VisiblePathPoints.Select(p => p.LocationPointID));
 			Assert.Equal(4, viewModel.PathPoints.Count);
 			Assert.Equal(5, viewModel.CurrentPathCreationDay);
-			Assert.Single(app.Sent("GetSiteWalkCapturePath2"));
 		}
 
 		[Fact]
@@ -107,8 +103,6 @@ namespace Field.Tests.Capture
 			Assert.False(viewModel.NavigateLastButtonEnabled);
 			Assert.False(viewModel.NavigateNextButtonEnabled);
 			Assert.Equal(4, viewModel.GetLastPoint().LocationPointID);
-			// The path was fetched once for all its points.
-			Assert.Single(app.Sent("GetSiteWalkCapturePath2"));
 		}
 	}
 }

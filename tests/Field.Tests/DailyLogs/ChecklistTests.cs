@@ -173,7 +173,7 @@ namespace Field.Tests.DailyLogs
 			using var app = await Open();
 			var viewModel = await NewChecklist();
 			Fill(viewModel, "remarks", "Half");
-			var recovery = await FieldTestApp.Recovered(() => ChecklistDataRecovery.HasData, ChecklistDataRecovery.Get);
+			var recovery = await LocalServerApp.Recovered(() => ChecklistDataRecovery.HasData, ChecklistDataRecovery.Get);
 			Assert.Contains(recovery.Checklist.Items, i => i.Value == "Half");
 
 			var again = (ComposeChecklistViewModel)Shown(new ComposeChecklistPage(recovery)).ViewModel;

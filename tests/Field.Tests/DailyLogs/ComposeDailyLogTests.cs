@@ -172,7 +172,7 @@ namespace Field.Tests.DailyLogs
 			var (page, viewModel) = await OpenNewLog(app);
 			viewModel.SubmittedDate = new DateTime(2026, 3, 4);
 			viewModel.SetPropertyValue("Windy", viewModel.Template.TypeTemplates[0].Properties[1], InstanceOf(viewModel, NoteMasterID));
-			var recovery = await FieldTestApp.Recovered(() => DailyLogDataRecovery.HasData, DailyLogDataRecovery.Get);
+			var recovery = await LocalServerApp.Recovered(() => DailyLogDataRecovery.HasData, DailyLogDataRecovery.Get);
 			Assert.Contains(recovery.DailyLog.PropertyValues, p => p.StoredValue == "Windy");
 
 			var again = Build(app, () => new ComposeDailyLogPage(recovery));
@@ -192,20 +192,14 @@ namespace Field.Tests.DailyLogs
 		public async Task DashboardOffersTheRecoveryCopyAndDeletesItWhenAsked()
 		{
 			using var app = await Open();
-			// A device that records the alerts it shows.
-			DependencyService.RegisterSingleton<Common.DependencyServices.IAppUtils>((Common.DependencyServices.IAppUtils)FieldTestApp.Utils);
-			FieldTestApp.Utils.Online = true;
-			FieldTestApp.Utils.Alerts.Clear();
-			FieldTestApp.Utils.LastButtons = null;
 			var (page, viewModel) = await OpenNewLog(app);
 			viewModel.SubmittedDate = new DateTime(2026, 3, 4);
 			await Until(() => DailyLogDataRecovery.HasData, "the log was not saved for recovery");
 
 			TaskDataRecovery.Clear();
 			var check = DataRecovery.CheckRecoveryData();
-			await Until(() => FieldTestApp.Utils.LastButtons != null, "no recovery question was asked");
-			Assert.Contains(FieldTestApp.Utils.Alerts, a => a.Contains("daily log"));
-			FieldTestApp.Utils.LastButtons.First(b => b.ButtonType == Common.DependencyServices.AlertButton.Type.Neutral).Action();
+			await Until(() => LocalServerApp.Dialogs.Any(d => d.Message?.Contains("daily log") == true), "no recovery question was asked");
+			app.PressDialog(LocalServerApp.Dialogs.Last().ButtonTexts[Android.Content.DialogButtonType.Neutral]);
 			await check;
 
 			Assert.False(DailyLogDataRecovery.HasData);

@@ -123,7 +123,7 @@ namespace Field.Tests.DailyLogs
 			var viewModel = await NewRegistration(ItemID);
 			viewModel.Comment = "Half poured";
 			viewModel.SaveRecoveryData();
-			var recovery = await FieldTestApp.Recovered(() => ControlPlanDataRecovery.HasData, ControlPlanDataRecovery.Get);
+			var recovery = await LocalServerApp.Recovered(() => ControlPlanDataRecovery.HasData, ControlPlanDataRecovery.Get);
 			Assert.Equal("Half poured", recovery.PostControlPlan.Comment);
 
 			var again = ViewModelOf(new ComposeControlPlanRegistrationPage(recovery));

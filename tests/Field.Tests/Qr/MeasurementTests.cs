@@ -6,7 +6,6 @@ using Common.Overlay;
 using Field.Controls;
 using Field.Models;
 using Field.Service;
-using Field.Tests.DailyLogs;
 using Field.Utilities;
 using RalsaRo.Geometry2D;
 using TileEngine.TileProvider;
@@ -46,7 +45,6 @@ namespace Field.Tests.Qr
 		[InlineData(null, "6.00 m²")]
 		public void AreaOfTheOutlineIsShownInSquareMetres(double? scale, string label)
 		{
-			using var app = new FieldTestApp();
 			var view = new MeasureView();
 			var measurement = new DrawingAreaMeasurement(view.TileProvider, view.Font, view, Drawing(scale));
 
@@ -64,7 +62,6 @@ namespace Field.Tests.Qr
 		[InlineData(0, 0, 2, 0, 2, 0, 0, 2)]
 		public void OutlineThatIsNoPolygonHasNoArea(double x1, double y1, double x2, double y2, double x3, double y3, double x4, double y4)
 		{
-			using var app = new FieldTestApp();
 			var view = new MeasureView();
 			var measurement = new DrawingAreaMeasurement(view.TileProvider, view.Font, view, Drawing(1));
 
@@ -77,7 +74,6 @@ namespace Field.Tests.Qr
 		[Fact]
 		public void TargetBackOnTheFirstCornerClosesTheOutline()
 		{
-			using var app = new FieldTestApp();
 			var view = new MeasureView();
 			var measurement = new DrawingAreaMeasurement(view.TileProvider, view.Font, view, Drawing(1));
 

@@ -126,6 +126,23 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// The app closed and started again from its launcher, as Android does when the user opens it anew (its data,
+		/// preferences and the process's state are kept).
+		/// </summary>
+		public void Restart()
+		{
+			OnMain(() =>
+			{
+				Instrumentation.CallActivityOnPause(Activity);
+				Instrumentation.CallActivityOnDestroy(Activity);
+				Activity = (Activity)Activator.CreateInstance(Activity.GetType());
+				Instrumentation.CallActivityOnCreate(Activity, new Android.OS.Bundle());
+				Instrumentation.CallActivityOnResume(Activity);
+			});
+			OnMain(() => { });
+		}
+
+		/// <summary>
 		/// The dependency services the program declares ([assembly: Dependency]), registered for the interfaces and
 		/// base classes they implement as Xamarin.Forms finds them, over those earlier tests registered.
 		/// </summary>
@@ -290,6 +307,17 @@ namespace Field.Tests.Server
 					throw new TimeoutException(what);
 				await Task.Delay(50);
 			}
+		}
+
+		/// <summary>
+		/// The recovery copy once the saves begun in the background are written (reading it while one is written would
+		/// find it broken, and a broken copy is thrown away).
+		/// </summary>
+		public static async Task<T> Recovered<T>(Func<bool> hasData, Func<T> get)
+		{
+			await Until(hasData, "the recovery copy");
+			await Task.Delay(1000);
+			return get();
 		}
 
 		public void Dispose()

@@ -152,8 +152,8 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// The task page's reminder names the task and the project's members; one sent to a member is logged to the
-		/// task with its message.
+		/// The task page's reminder names the task and the project's members; it is not sent before someone is chosen,
+		/// and one sent to a member is logged to the task with its message.
 		/// </summary>
 		[Fact]
 		public async Task ReminderIsLoggedToTheTask()
@@ -167,6 +167,11 @@ namespace Field.Tests.Server
 			reminder.Update();
 			await LocalServerApp.Until(() => reminder.ShowSendButton, "the reminder");
 			Assert.Equal("DEF1 Missing fire sign", reminder.TaskName);
+			(string, string)? failure = null;
+			reminder.Failed += (s, f) => failure = f;
+			await reminder.Send();
+			Assert.Equal("Recipients", failure?.Item2);
+			Assert.Single(task.Entries);
 			reminder.SelectedRecipientSiteUserIDs = new System.Collections.Generic.List<int> { Assert.Single(reminder.Recipients).SiteUserID };
 			reminder.Message = "Please fix this week";
 

@@ -7,34 +7,23 @@ using Common.Models;
 using Common.Utilities;
 using Field.Caching.Synchronization;
 using Field.Service;
-using Field.Tests.DailyLogs;
+using Field.Tests.Server;
 using Field.Utilities;
 using Xunit;
 
 namespace Field.Tests.Tasks
 {
-	public class OutboxActionTests : IDisposable
+	public class OutboxActionTests
 	{
-		readonly FieldTestApp app = new FieldTestApp();
-
-		public OutboxActionTests()
-		{
-			TaskScreens.Start();
-		}
-
-		public void Dispose()
-		{
-			TaskScreens.Settle();
-			app.Dispose();
-			TaskScreens.Stop();
-		}
+		const int Project = 1001;
 
 		static APP_PostTask NewTask(string title) => new APP_PostTask
 		{
 			Title = title,
-			ProjectID = FieldTestApp.ProjectID,
+			ProjectID = Project,
 			SoldUnitID = null,
-			TypeID = 3,
+			TypeID = 1,
+			ResponsibleRoleID = 10012,
 			Guid = Guid.NewGuid().ToString(),
 			Properties = new List<PropertyValue>(),
 			Photos = new List<PostTaskPhoto>(),
@@ -63,36 +52,37 @@ namespace Field.Tests.Tasks
 
 			Assert.Equal("DEF-7", action.Title);
 			Assert.Equal(0, action.SoldUnitID);
-			Assert.Equal(FieldTestApp.ProjectID, action.ProjectID);
+			Assert.Equal(Project, action.ProjectID);
 			Assert.Equal(task.Guid, action.ObjectGuid);
 			Assert.Equal(L.T("This task can be accessed once it has been sent."), action.ProcessingMessage);
 		}
 
+		/// <summary>
+		/// The server refuses the task while the user is off the project: it stays failed with the server's message
+		/// and is not sent again on its own; once the user is back, a forced send stores it once.
+		/// </summary>
 		[Fact]
-		public void RefusedTaskStaysWithTheServersWholeMessageAndIsSentOnceWhenForced()
+		public async System.Threading.Tasks.Task RefusedTaskStaysWithTheServersMessageAndIsSentOnceWhenForced()
 		{
-			var refusal = "The responsible role was removed from the project. Please choose another responsible and send the task again.";
-			var refuse = true;
-			app.Answers["CommitTask5"] = request => new ResponseAPP_Task { Result = RemoteResponseExecutionResultEnum.Success };
-			var answer = app.Server.Reply;
-			app.Server.Reply = request => refuse && (string)request.Attribute("Name") == "CommitTask5"
-				? "<Response Result=\"InvalidInput\" Message=\"" + refusal + "\"/>"
-				: answer(request);
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var project = app.Server.Data.FindProject(Project);
+			var members = project.Members.ToList();
+			project.Members.Clear();
 			Outbox<TaskAction>.Instance.AddAction(new TaskAction(NewTask("Socket loose"), "DEF", null, null, null, false, false));
 
 			FireAndWait();
 			var failed = Assert.Single(Outbox<TaskAction>.Instance.GetActions());
 			Assert.True(failed.Failed);
-			Assert.Equal(refusal, failed.GetErrorMessage());
+			Assert.Equal("no access to project 1001", failed.GetErrorMessage());
+			project.Members.AddRange(members);
 			FireAndWait();
-			Assert.Single(app.Sent("CommitTask5"));
+			Assert.Empty(project.Tasks);
 
-			refuse = false;
 			FireAndWait(force: true);
 			FireAndWait(force: true);
 			Assert.Empty(Outbox<TaskAction>.Instance.GetActions());
-			Assert.Equal(2, app.Sent("CommitTask5").Count);
-			Assert.Equal("Socket loose", FieldTestApp.Argument<APP_PostTask>(app.Sent("CommitTask5").Last(), "task").Title);
+			Assert.Equal("Socket loose", Assert.Single(project.Tasks).Title);
 		}
 	}
 }

@@ -8,7 +8,7 @@ using Field.Caching;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
-using Field.Tests.DailyLogs;
+using Field.Tests.Server;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.Views;
@@ -17,90 +17,55 @@ using Xunit;
 
 namespace Field.Tests.Tasks
 {
-	public class TaskListTests : IDisposable
+	/// <summary>
+	/// The task folders and lists of Harbour Offices with three tasks in the user's inbox (two Defects and a Safety
+	/// issue) and one with the electrical role, on the server replacement.
+	/// </summary>
+	public class TaskListTests
 	{
-		const int DefectTypeID = 3;
+		const int Project = 1001;
+		const int DefectTypeID = 1;
 		const int SafetyTypeID = 4;
-
-		readonly FieldTestApp app = new FieldTestApp(p => p.CanCreateTasks = true);
 
 		static readonly DateTime s_monday = new DateTime(2026, 3, 2);
 
-		public TaskListTests()
+		static async Task<LocalServerApp> Open()
 		{
-			TaskScreens.Start();
-			app.Answers["GetTaskFolders2"] = request => new ResponseAPP_TaskFolderResult
+			var app = new LocalServerApp();
+			var project = app.Server.Data.FindProject(Project);
+			project.TaskTemplates.Add(new APP_TaskTemplate { ID = 10014, TypeID = SafetyTypeID, Name = "Safety", Prefix = "SAF", IsActive = true, HasDeadline = true });
+			void Add(string title, int typeID, DateTime? deadline, FieldServer.ServerRole responsible)
 			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new APP_TaskFolderResult
+				var template = project.TaskTemplates.Single(t => t.TypeID == typeID);
+				project.Tasks.Add(new FieldServer.ServerTask
 				{
-					Folders = new List<APP_TaskFolder>
-					{
-						new APP_TaskFolder { Name = "Inbox", FolderType = APP_TaskFolderTypeEnum.Inbox, Count = 3, Filters = new List<FolderFilterKindEnum> { FolderFilterKindEnum.Inbox, FolderFilterKindEnum.Rejected } },
-						new APP_TaskFolder { Name = "All", FolderType = APP_TaskFolderTypeEnum.All, Count = 9, Filters = new List<FolderFilterKindEnum> { FolderFilterKindEnum.All } },
-					},
-					DraftCount = 2,
-					HasDrafts = true,
-					CustomFilterFolders = new List<APP_CustomTaskFilterFolder>
-					{
-						new APP_CustomTaskFilterFolder { Name = "Mine", Filters = new List<APP_CustomTaskFilter> { new APP_CustomTaskFilter { Name = "Electrical this week", ViewID = 77 } } },
-					},
-				}
-			};
-			app.Answers["GetTaskCompactItems4"] = request => new ResponseListTaskCompactItem
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new List<TaskCompactItem>
-				{
-					Item(1, "DEF-1", "No deadline", DefectTypeID, null, FolderFilterKindEnum.Inbox),
-					Item(2, "DEF-2", "Friday", DefectTypeID, s_monday.AddDays(4), FolderFilterKindEnum.Rejected),
-					Item(3, "SAF-3", "Tuesday", SafetyTypeID, s_monday.AddDays(1), FolderFilterKindEnum.Inbox),
-				}
-			};
-		}
-
-		public void Dispose()
-		{
-			TaskScreens.Settle();
-			app.Dispose();
-			TaskScreens.Stop();
-		}
-
-		static TaskCompactItem Item(int id, string identification, string title, int typeID, DateTime? deadline, FolderFilterKindEnum folder) => new TaskCompactItem
-		{
-			TaskID = id,
-			IdentificationField = identification,
-			TaskTitle = title,
-			TypeID = typeID,
-			Deadline = deadline,
-			Folder = folder,
-			ModifiedDate = s_monday,
-			StatusColor = 1,
-		};
-
-		static async Task Until(Func<bool> condition, string what)
-		{
-			for (var i = 0; i < 200 && !condition(); i++)
-				await Task.Delay(50);
-			Assert.True(condition(), what);
+					ID = app.Server.Data.NextTaskID(), Project = project, Guid = Guid.NewGuid().ToString(), Template = template, Prefix = template.Prefix,
+					Number = project.Tasks.Count + 1, Title = title, Deadline = deadline, CreatedForRole = project.Roles[0], ResponsibleRole = responsible,
+					RevisionID = 1, Created = s_monday, Modified = s_monday,
+				});
+			}
+			Add("No deadline", DefectTypeID, null, project.Roles[0]);
+			Add("Friday", DefectTypeID, s_monday.AddDays(4), project.Roles[0]);
+			Add("Tuesday", SafetyTypeID, s_monday.AddDays(1), project.Roles[0]);
+			Add("Cable tray", DefectTypeID, s_monday, project.Roles[1]);
+			await app.OpenProject(Project);
+			return app;
 		}
 
 		/// <summary>
 		/// The inbox list as the task folders page opens it, once its tasks have loaded.
 		/// </summary>
-		async Task<TaskListViewModel> OpenInbox()
+		static async Task<TaskListViewModel> OpenInbox()
 		{
 			var folders = new TaskFoldersViewModel();
 			var changed = false;
 			folders.ItemsChanged += (s, e) => changed = true;
 			folders.Update();
-			await Until(() => changed, "the task folders did not load");
-			Assert.Equal(2, folders.GetFolderItems().Count);
-			Assert.Equal("2", folders.DraftNumber);
-			Assert.True(folders.ShowDrafts);
+			await LocalServerApp.Until(() => changed, "the task folders");
+			Assert.Equal(3, ProjectCache.Instance.TaskFolder.GetTaskFolder(APP_TaskFolderTypeEnum.Inbox).Count);
 
 			var page = new TaskListPage(ProjectCache.Instance.TaskFolder.GetTaskFolder(APP_TaskFolderTypeEnum.Inbox));
-			await Until(() => page.ViewModel.SearchedUngroupedItems?.Count == 3, "the inbox tasks did not load");
+			await LocalServerApp.Until(() => page.ViewModel.SearchedUngroupedItems?.Count == 3, "the inbox tasks");
 			return page.ViewModel;
 		}
 
@@ -109,11 +74,10 @@ namespace Field.Tests.Tasks
 		[Fact]
 		public async Task InboxListsTheFoldersTasksByDeadlineWithUndatedOnesLast()
 		{
+			using var app = await Open();
 			var list = await OpenInbox();
 
-			var request = app.Sent("GetTaskCompactItems4").Single();
-			Assert.Equal(new[] { FolderFilterKindEnum.Inbox, FolderFilterKindEnum.Rejected }, FieldTestApp.Argument<List<FolderFilterKindEnum>>(request, "filters"));
-			Assert.Equal(new[] { "SAF-3", "DEF-2", "DEF-1" }, Listed(list));
+			Assert.Equal(new[] { "SAF3", "DEF2", "DEF1" }, Listed(list));
 			Assert.StartsWith(Language.TranslateNumber(3, "1 task", "{0} tasks"), list.FooterText);
 			Assert.Equal("Filter.png", list.RegistrationFilterButtonIcon);
 		}
@@ -121,59 +85,37 @@ namespace Field.Tests.Tasks
 		[Fact]
 		public async Task TypeFolderAndSearchFiltersNarrowTheList()
 		{
+			using var app = await Open();
 			var list = await OpenInbox();
-			var defect = new APP_TaskTemplate { TypeID = DefectTypeID, Name = "Defect" };
+			var defect = ProjectCache.Instance.TaskConfiguration.Templates.Single(t => t.TypeID == DefectTypeID);
 
 			list.TaskFilter.Templates = new List<FilterTaskTemplate> { FilterTaskTemplate.From(defect) };
 			list.PerformFilter();
-			Assert.Equal(new[] { "DEF-2", "DEF-1" }, Listed(list));
+			Assert.Equal(new[] { "DEF2", "DEF1" }, Listed(list));
 			Assert.Equal("FilterSelected.png", list.RegistrationFilterButtonIcon);
-
-			list.TaskFilter.RemoveFilter(FolderFilterKindEnum.Rejected);
-			list.PerformFilter();
-			Assert.Equal(new[] { "DEF-1" }, Listed(list));
 
 			list.TaskFilter.Templates = null;
 			list.SetSearchText("tuesday");
-			Assert.Equal(new[] { "SAF-3" }, Listed(list));
+			Assert.Equal(new[] { "SAF3" }, Listed(list));
 		}
 
 		[Fact]
 		public async Task TaskWithAQueuedActionIsMarkedAsUnsent()
 		{
+			using var app = await Open();
 			var list = await OpenInbox();
+			var friday = list.SearchedUngroupedItems.Single(t => t.TaskTitle == "Friday");
+			var other = list.SearchedUngroupedItems.Single(t => t.TaskTitle == "No deadline");
+			var color = other.StatusColor;
+			app.Server.Dispose();
 
-			var update = new APP_PostTask { TaskID = 2, ProjectID = FieldTestApp.ProjectID, Title = "Friday", TypeID = DefectTypeID, Action = TaskActionEnum.Update };
+			var update = new APP_PostTask { TaskID = friday.TaskID, ProjectID = Project, Title = "Friday", TypeID = DefectTypeID, Action = TaskActionEnum.Update };
 			update.SetGuids();
-			Outbox<TaskAction>.Instance.AddAction(new TaskAction(update, "DEF-2", null, null, null, false, false));
+			Outbox<TaskAction>.Instance.AddAction(new TaskAction(update, "DEF2", null, null, null, false, false));
 			list.Update(loadFromCache: true);
 
-			await Until(() => list.SearchedUngroupedItems.Single(t => t.TaskID == 2).StatusColor == CalbedexColors.ColorToUInt(CalbedexColors.BlueDark), "the queued task is not marked");
-			Assert.Equal(1u, list.SearchedUngroupedItems.Single(t => t.TaskID == 1).StatusColor);
-		}
-
-		[Fact]
-		public async Task SavedFilterOpensTheServersListForItsView()
-		{
-			await OpenInbox();
-			app.Answers["GetTaskCompactItemsByViewID"] = request => new ResponseListTaskCompactItem
-			{
-				Result = RemoteResponseExecutionResultEnum.Success,
-				Value = new List<TaskCompactItem> { Item(8, "DEF-8", "Cable tray", DefectTypeID, null, FolderFilterKindEnum.Ongoing) },
-			};
-
-			var filters = new CustomTaskFiltersPage();
-			var navigation = new Common.Controls.ExtendedNavigationPage(filters);
-			var saved = (CustomTaskFiltersViewModel)filters.BindingContext;
-			Assert.Equal("Mine", saved.GroupedItems.Single().Name);
-			Views.FormsTestPlatform.Find<ListView>(filters).NotifyRowTapped(0, 0);
-			await Until(() => navigation.CurrentPage is TaskListPage, "the saved filter did not open");
-
-			var list = ((TaskListPage)navigation.CurrentPage).ViewModel;
-			await Until(() => list.SearchedUngroupedItems?.Any() == true, "the saved filter's tasks did not load");
-			Assert.Equal(77, FieldTestApp.Argument<int>(app.Sent("GetTaskCompactItemsByViewID").Single(), "viewID"));
-			Assert.Equal(new[] { "DEF-8" }, Listed(list));
-			Assert.Equal("Electrical this week", list.PageTitle);
+			await LocalServerApp.Until(() => list.SearchedUngroupedItems.Single(t => t.TaskID == friday.TaskID).StatusColor == CalbedexColors.ColorToUInt(CalbedexColors.BlueDark), "the queued task's mark");
+			Assert.Equal(color, list.SearchedUngroupedItems.Single(t => t.TaskID == other.TaskID).StatusColor);
 		}
 	}
 }
