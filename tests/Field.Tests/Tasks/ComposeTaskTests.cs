@@ -57,12 +57,15 @@ namespace Field.Tests.Tasks
 			viewModel.Title = title;
 			viewModel.Responsible = clearResponsible ? null : ProjectCache.Instance.TaskConfiguration.Subordinates.Single();
 
-			await viewModel.ValidateAndSend();
+			var sending = viewModel.ValidateAndSend();
 
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the alert");
 			var shown = Assert.Single(LocalServerApp.Dialogs);
 			Assert.Equal(alert, shown.Title);
 			if (missing != null)
 				Assert.EndsWith("• " + missing, shown.Message);
+			app.PressDialog(shown.ButtonTexts.Values.Single());
+			await sending;
 			Assert.Empty(Outbox<TaskAction>.Instance.GetActions());
 			Assert.Empty(app.Server.Data.FindProject(Project).Tasks);
 		}
@@ -80,9 +83,7 @@ namespace Field.Tests.Tasks
 			viewModel.Title = "Socket loose";
 			viewModel.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single();
 			app.Server.Data.FindProject(Project).Members.Clear();
-			viewModel.SendCommand.Execute(null);
-			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "No location"), "the location question");
-			app.PressDialog("Send without location");
+			await viewModel.ValidateAndSend();
 			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Any(a => a.Failed), "the refusal");
 
 			var outbox = new OutboxViewModel();
