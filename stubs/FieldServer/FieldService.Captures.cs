@@ -164,8 +164,8 @@ namespace FieldServer
 		}
 
 		/// <summary>
-		/// The walk's path from its start to its end, looking along it. The video is not processed here, so its
-		/// points carry no images.
+		/// The walk's path from its start to its end, looking along it. The video is not processed here, so only points
+		/// given photos are shown in the sphere viewer.
 		/// </summary>
 		public ResponseAPP_SiteWalk GetSiteWalkCapturePath2(int id)
 		{
@@ -189,7 +189,7 @@ namespace FieldServer
 						ViewDir = direction,
 						RotationQuaternion = new Double4(0, 0, 0, 1),
 						CaptureLocationPointID = p.ID,
-						VisibleInSphereViewer = false,
+						VisibleInSphereViewer = p.Items.Count > 0,
 					}).ToList(),
 				},
 			};

@@ -32,7 +32,10 @@ namespace Field.Tests.Capture
 			{
 				ID = i + 1, Name = "Walk", Type = CaptureTypeEnum.Image360, SiteWalkPathParentID = PathID,
 				Location = new APP_PostLocation { WorldX = x, WorldY = 1.6, WorldZ = 2 },
+				Items = { new APP_CaptureItem { ID = 101 + i, ImageURL = "http://127.0.0.1:1/sitewalk/" + (i + 1) + ".jpg" } },
 			}));
+			walk.Start = walk.Path[0].Location;
+			walk.End = walk.Path[^1].Location;
 			app.Server.Data.FindProject(Project).SiteWalks.Add(walk);
 			await app.OpenProject(Project);
 			var cache = ProjectCache.Instance.GetSiteWalkPointCache(Project);

@@ -12,13 +12,17 @@ namespace Field.Tests.Qr
 	{
 		/// <summary>
 		/// A notification pressed while the app was not running is kept by the platform until the app starts; the app
-		/// then opens the notification's project (School Extension) instead of the last one (Harbour Offices).
+		/// then opens the notification's project (School Extension, opened before) instead of the last one (Harbour
+		/// Offices).
 		/// </summary>
 		[Fact]
 		public async Task NotificationPressedBeforeTheStartOpensItsProject()
 		{
 			using var app = new LocalServerApp();
-			await app.OpenProject(1001);
+			var tabs = await app.OpenProject(1002);
+			app.OnMain(() => ModulesTabbedPage.ShowProjectListPage(tabs));
+			app.TapProject(await LocalServerApp.ProjectList(), "Harbour Offices");
+			await LocalServerApp.Until(() => ProjectCache.Instance?.ProjectID == 1001 && UserData.ProjectID == 1001, "Harbour Offices: " + UserData.ProjectID);
 			app.OnMain(() =>
 			{
 				PushNotifications.NotificationReceived = null;
