@@ -199,7 +199,7 @@ namespace Field.Tests.DailyLogs
 			TaskDataRecovery.Clear();
 			var check = DataRecovery.CheckRecoveryData();
 			await Until(() => LocalServerApp.Dialogs.Any(d => d.Message?.Contains("daily log") == true), "no recovery question was asked");
-			app.PressDialog(LocalServerApp.Dialogs.Last().ButtonTexts[Android.Content.DialogButtonType.Neutral]);
+			app.PressDialog("Delete data");
 			await check;
 
 			Assert.False(DailyLogDataRecovery.HasData);
