@@ -1,65 +1,92 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using Common.Models;
+using Field.Caching;
 using Field.ModuleFileStore.ViewModels;
 using Field.Service;
+using Field.Tests.Server;
 using Field.Views;
 using Xamarin.Forms;
 using Xunit;
-using static Field.Tests.Files.FileStoreTests;
 
 namespace Field.Tests.Files
 {
 	public class ModulesTabsTests
 	{
-		[Theory]
-		[InlineData("field", ModulesTabbedPage.FieldTab.FileStore, "Home|Locations|Box|More", 2)]
-		[InlineData("field", ModulesTabbedPage.FieldTab.Modules, "Home|Locations|Box|More", 3)]
-		[InlineData("freebim", ModulesTabbedPage.FieldTab.Dashboard, "Locations|Users|More", 0)]
-		[InlineData("soldunit", ModulesTabbedPage.FieldTab.SoldUnitFiles, "Home|Locations|Files|More", 2)]
-		[InlineData("soldunit", ModulesTabbedPage.FieldTab.FileStore, "Home|Locations|Files|More", 0)]
-		public void TheProjectsModulesGiveItsTabsAndTheRequestedTabIsShownWhenThereIsOne(string kind, ModulesTabbedPage.FieldTab requested, string tabs, int shown)
+		/// <summary>
+		/// School Extension's project item as the app cached it, with the flags a kind of project has.
+		/// </summary>
+		static ProjectItem Project(string kind, Action<ProjectItem> flags = null)
 		{
-			using var project = new TestProject(c => Unknown, p =>
-			{
-				if (kind == "field")
-					p.Modules.Add(CalbedexFieldModuleEnum.FileStore);
-				p.HasModuleFreeBim = kind == "freebim";
-				p.IsSoldUnitProject = kind == "soldunit";
-			});
-
-			var page = new ModulesTabbedPage(requested, project.Project, null);
-
-			Assert.Equal(tabs, string.Join("|", page.Children.Select(c => c.Title)));
-			Assert.Equal(shown, page.Children.IndexOf(page.CurrentPage));
+			var project = UserCache.Instance.ProjectItemCache.CurrentProject;
+			project.Modules = new List<CalbedexFieldModuleEnum> { CalbedexFieldModuleEnum.Field };
+			if (kind == "field")
+				project.Modules.Add(CalbedexFieldModuleEnum.FileStore);
+			project.HasModuleFreeBim = kind == "freebim";
+			project.IsSoldUnitProject = kind == "soldunit";
+			flags?.Invoke(project);
+			return project;
 		}
 
-		[Theory]
-		[InlineData(true, true, true, APP_FileStoreFolderTypeEnum.Files)]
-		[InlineData(false, true, true, APP_FileStoreFolderTypeEnum.PublishedFiles)]
-		[InlineData(false, false, true, APP_FileStoreFolderTypeEnum.SharedFiles)]
-		[InlineData(false, false, false, APP_FileStoreFolderTypeEnum.Files)]
-		public void TheBoxTabOpensTheFirstFileAreaTheProjectHas(bool files, bool published, bool shared, APP_FileStoreFolderTypeEnum opened)
+		[Fact]
+		public async Task TheProjectsModulesGiveItsTabsAndTheRequestedTabIsShownWhenThereIsOne()
 		{
-			using var project = new TestProject(c => Unknown, p =>
+			using var app = new LocalServerApp();
+			await app.OpenProject(1002);
+			foreach (var (kind, requested, tabs, shown) in new[]
 			{
-				p.Modules.Add(CalbedexFieldModuleEnum.FileStore);
-				p.FilesEnabled = files;
-				p.PublishedFilesEnabled = published;
-				p.SharedFilesEnabled = shared;
-			});
+				("field", ModulesTabbedPage.FieldTab.FileStore, "Home|Locations|Box|More", 2),
+				("field", ModulesTabbedPage.FieldTab.Modules, "Home|Locations|Box|More", 3),
+				("freebim", ModulesTabbedPage.FieldTab.Dashboard, "Locations|Users|More", 0),
+				("soldunit", ModulesTabbedPage.FieldTab.SoldUnitFiles, "Home|Locations|Files|More", 2),
+				("soldunit", ModulesTabbedPage.FieldTab.FileStore, "Home|Locations|Files|More", 0),
+			})
+			{
+				ModulesTabbedPage page = null;
+				app.OnMain(() => page = new ModulesTabbedPage(requested, Project(kind), null));
 
-			var page = new ModulesTabbedPage(ModulesTabbedPage.FieldTab.FileStore, project.Project, null);
-
-			var folder = ((NavigationPage)page.CurrentPage).RootPage;
-			Assert.Equal(opened, ((FolderViewModelBase)folder.BindingContext).FolderType);
+				Assert.Equal(tabs, string.Join("|", page.Children.Select(c => c.Title)));
+				Assert.Equal(shown, page.Children.IndexOf(page.CurrentPage));
+				app.OnMain(page.Dispose);
+			}
 		}
-	
+
+		[Fact]
+		public async Task TheBoxTabOpensTheFirstFileAreaTheProjectHas()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(1002);
+			foreach (var (files, published, shared, opened) in new[]
+			{
+				(true, true, true, APP_FileStoreFolderTypeEnum.Files),
+				(false, true, true, APP_FileStoreFolderTypeEnum.PublishedFiles),
+				(false, false, true, APP_FileStoreFolderTypeEnum.SharedFiles),
+				(false, false, false, APP_FileStoreFolderTypeEnum.Files),
+			})
+			{
+				ModulesTabbedPage page = null;
+				app.OnMain(() => page = new ModulesTabbedPage(ModulesTabbedPage.FieldTab.FileStore, Project("field", p =>
+				{
+					p.FilesEnabled = files;
+					p.PublishedFilesEnabled = published;
+					p.SharedFilesEnabled = shared;
+				}), null));
+
+				var folder = ((NavigationPage)page.CurrentPage).RootPage;
+				Assert.Equal(opened, ((FolderViewModelBase)folder.BindingContext).FolderType);
+				app.OnMain(page.Dispose);
+			}
+		}
+
 		/// <summary>
 		/// The More tab offers the registrations the project has (School Extension: tasks, forms and both plans).
 		/// </summary>
 		[Fact]
-		public async System.Threading.Tasks.Task TheMoreTabOffersTheProjectsRegistrations()
+		public async Task TheMoreTabOffersTheProjectsRegistrations()
 		{
-			using var app = new Server.LocalServerApp();
+			using var app = new LocalServerApp();
 			var page = await app.OpenProject(1002);
 
 			var more = (MorePage)((NavigationPage)page.Children.Last()).RootPage;

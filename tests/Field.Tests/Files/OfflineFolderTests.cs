@@ -1,96 +1,60 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Common.DependencyServices;
+using System.Threading.Tasks;
 using Field.Caching;
 using Field.ModuleFileStore.Caching;
 using Field.ModuleFileStore.ViewModels;
 using Field.Service;
-using RalsaRo.Xml;
-using Xamarin.Forms;
+using Field.Tests.Server;
+using FieldServer;
 using Xunit;
-using static Field.Tests.Files.FileStoreTests;
 
 namespace Field.Tests.Files
 {
+	/// <summary>
+	/// School Extension's Drawings folder with a subfolder Old drawings holding the ground-floor plan, on the server
+	/// replacement.
+	/// </summary>
 	public class OfflineFolderTests
 	{
-		readonly List<APP_FileStoreUpdatedFilesData> asked = new List<APP_FileStoreUpdatedFilesData>();
-
-		class Folders : IFileSystem
-		{
-			readonly string root = Directory.CreateTempSubdirectory("field-offline").FullName;
-			public override string RootFolderPath => root;
-			public override string CacheFolderPath => Path.Combine(root, "cache");
-			public override string PersistentCacheFolderPath => Path.Combine(root, "persistent");
-		}
-
-		public OfflineFolderTests()
-		{
-			Views.FormsTestPlatform.Init();
-			if (DependencyService.Get<IFileSystem>() == null)
-				DependencyService.RegisterSingleton<IFileSystem>(new Folders());
-		}
-
-		APP_FileStoreFile Section => new APP_FileStoreFile
-		{
-			AreaFileID = 31, AreaFileRevisionID = 32, Filename = "section.dwg", FolderID = 4,
-			FolderType = APP_FileStoreFolderTypeEnum.Files, DownloadURL3 = "http://127.0.0.1:1/files/section.dwg",
-		};
+		const int Project = 1002;
 
 		[Fact]
-		public void AFolderKeptOfflineAsksForTheFilesOfItsSubfoldersUntilReleased()
+		public async Task AFolderKeptOfflineDownloadsTheFilesOfItsSubfoldersUntilReleased()
 		{
-			var section = Section;
-			using var project = new TestProject(c =>
-			{
-				switch ((string)c.Attribute("Name"))
-				{
-					case "FileStoreGetLatestLogID":
-						return Reply(new ResponseInt { Value = 5 });
-					case "FileStoreGetUpdatedFiles4":
-						var data = new Serializer().Deserialize<APP_FileStoreUpdatedFilesData>(c.Elements("Argument").Single(a => (string)a.Attribute("Name") == "data"));
-						lock (asked)
-							asked.Add(data);
-						var updated = data.FolderIDs?.Contains(section.FolderID) == true ? new List<APP_FileStoreFile> { section } : new List<APP_FileStoreFile>();
-						return Reply(new ResponseAPP_FileStoreUpdatedFiles { Value = new APP_FileStoreUpdatedFiles { UpdatedFiles = updated } });
-					default:
-						return FileStoreTests.Answer(c);
-				}
-			}, p => { p.Modules.Add(CalbedexFieldModuleEnum.FileStore); p.FilesEnabled = true; });
-			ProjectCache.Instance.FileStoreFolder.Update(false, true).Wait();
-			// The manager lives as long as the app and belongs to the project it first served; a
-			// test's app starts with none.
+			using var app = new LocalServerApp();
+			var project = app.Server.Data.FindProject(Project);
+			var old = new ServerFolder { ID = 10029, Name = "Old drawings", Parent = project.Folders.Single(f => f.ID == 10022) };
+			project.Folders.Add(old);
+			var plan = project.Files.Single(f => f.FileName == "ground-floor.pdf");
+			plan.Folder = old;
+			await app.OpenProject(Project);
+			await ProjectCache.Instance.FileStoreFolder.Update(false, true);
+			// The manager lives as long as the process and belongs to the project it first served; each app here starts
+			// with none.
 			typeof(FileOfflineManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			var section = new APP_FileStoreFile { AreaFileID = plan.ID, AreaFileRevisionID = plan.RevisionID, FolderID = old.ID, FolderType = APP_FileStoreFolderTypeEnum.Files };
 
-			var drawings = new FolderViewModel(APP_FileStoreFolderTypeEnum.Files, 2);
-			var old = new FolderViewModel(APP_FileStoreFolderTypeEnum.Files, 4);
+			var drawings = new FolderViewModel(APP_FileStoreFolderTypeEnum.Files, 10022);
+			var oldDrawings = new FolderViewModel(APP_FileStoreFolderTypeEnum.Files, old.ID);
 			Assert.True(drawings.ShowOfflineButton && drawings.ChangeOfflineStatusEnabled && !drawings.IsSelectedForOffline);
 			drawings.ToggleOffline();
-			// Fired as a pull to refresh fires it, again whenever a pass that began before the choice
-			// ends: such a pass (the pages' own, at their start) has already taken the latest log ID,
-			// and a pass without reset asks again only for a newer one.
-			WaitFor(() =>
+			// Fired as a pull to refresh fires it, again whenever a pass that began before the choice ends.
+			await LocalServerApp.Until(() =>
 			{
-				var done = FileOfflineManager.Instance.IsFailed(section.AreaFileRevisionID) && !FileOfflineManager.Instance.IsBusy;
-				if (!done)
+				var done = FileOfflineManager.Instance.GetStatus(section) == OfflineStatus.Done && !FileOfflineManager.Instance.IsBusy;
+				if (!done && !FileOfflineManager.Instance.IsBusy)
 					FileOfflineManager.Instance.Fire(true);
 				return done;
-			});
+			}, "the plan kept offline");
 
-			lock (asked)
-				Assert.Equal(new[] { 2, 4 }, asked.Last().FolderIDs.OrderBy(i => i));
 			Assert.True(drawings.IsSelectedForOffline);
-			Assert.True(old.IsSelectedForOffline);
-			Assert.False(old.ChangeOfflineStatusEnabled);
-			// The file was asked for (the address here has no server, so it failed).
-			Assert.Equal(OfflineStatus.Failed, FileOfflineManager.Instance.GetStatus(section));
+			Assert.True(oldDrawings.IsSelectedForOffline);
+			Assert.False(oldDrawings.ChangeOfflineStatusEnabled);
 
 			drawings.ToggleOffline();
 
 			Assert.False(drawings.IsSelectedForOffline);
-			Assert.False(old.IsSelectedForOffline);
+			Assert.False(oldDrawings.IsSelectedForOffline);
 			Assert.Equal(OfflineStatus.None, FileOfflineManager.Instance.GetStatus(section));
 		}
 	}

@@ -74,7 +74,7 @@ namespace Field.Tests.Files
 			Assert.False(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskFolderCache"))));
 			Assert.Empty(received);
 
-			FileStoreTests.WaitFor(() => { lock (received) return received.Count == 2; });
+			Server.LocalServerApp.Until(() => { lock (received) return received.Count == 2; }, "the two notifications").Wait();
 			SilentNotificationReceived -= Handler;
 			Xamarin.Forms.Application.Current = application;
 			restore.ForEach(r => r());

@@ -342,6 +342,7 @@ namespace Field.Tests.Server
 					alarms.Cancel(operation);
 			}
 			ClosePopups();
+			Android.Net.ConnectivityManager.AirplaneMode = false;
 			Server.Dispose();
 			foreach (var (address, _) in settings)
 				BaseClient.AddressSettings.TryRemove(address, out _);

@@ -1,5 +1,5 @@
 // Stands in for Android.Net.ConnectivityManager of Mono.Android: the networks of this machine. The active network is
-// the machine's network (wifi when an interface is up); a network asked for with a specifier (a given wifi) is not
+// the machine's network (wifi when an interface is up and the phone is not in airplane mode); a network asked for with a specifier (a given wifi) is not
 // available here, so its callback hears OnUnavailable.
 using System;
 using System.Linq;
@@ -18,7 +18,12 @@ namespace Android.Net
 		{
 		}
 
-		static bool IsUp => NetworkInterface.GetAllNetworkInterfaces ().Any (n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
+		/// <summary>
+		/// The phone in airplane mode: no network is up.
+		/// </summary>
+		public static bool AirplaneMode;
+
+		static bool IsUp => !AirplaneMode && NetworkInterface.GetAllNetworkInterfaces ().Any (n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback);
 
 		public Network ActiveNetwork => IsUp ? s_machineNetwork : null;
 
