@@ -39,7 +39,7 @@ namespace Field.Tests.Files
 			{
 				("field", ModulesTabbedPage.FieldTab.FileStore, "Home|Locations|Box|More", 2),
 				("field", ModulesTabbedPage.FieldTab.Modules, "Home|Locations|Box|More", 3),
-				("freebim", ModulesTabbedPage.FieldTab.Dashboard, "Locations|Users|More", 0),
+				("freebim", ModulesTabbedPage.FieldTab.Dashboard, "Locations|More features|Users|More", 0),
 				("soldunit", ModulesTabbedPage.FieldTab.SoldUnitFiles, "Home|Locations|Files|More", 2),
 				("soldunit", ModulesTabbedPage.FieldTab.FileStore, "Home|Locations|Files|More", 0),
 			})

@@ -32,7 +32,10 @@ namespace Field.Tests.Files
 			// The manager lives as long as the process and belongs to the project it first served; each app here starts
 			// with none.
 			typeof(FileOfflineManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-			var section = new APP_FileStoreFile { AreaFileID = plan.ID, AreaFileRevisionID = plan.RevisionID, FolderID = old.ID, FolderType = APP_FileStoreFolderTypeEnum.Files };
+			// The plan as the app has it once the manager has listed it.
+			APP_FileStoreFile section = null;
+			OfflineStatus Status() => (section ??= ProjectCache.Instance.GetFileStoreFileCache(Project).GetFilesFromFolders(new System.Collections.Generic.List<int> { old.ID }, APP_FileStoreFolderTypeEnum.Files).SingleOrDefault()) == null
+				? OfflineStatus.None : FileOfflineManager.Instance.GetStatus(section);
 
 			var drawings = new FolderViewModel(APP_FileStoreFolderTypeEnum.Files, 10022);
 			var oldDrawings = new FolderViewModel(APP_FileStoreFolderTypeEnum.Files, old.ID);
@@ -41,7 +44,7 @@ namespace Field.Tests.Files
 			// Fired as a pull to refresh fires it, again whenever a pass that began before the choice ends.
 			await LocalServerApp.Until(() =>
 			{
-				var done = FileOfflineManager.Instance.GetStatus(section) == OfflineStatus.Done && !FileOfflineManager.Instance.IsBusy;
+				var done = Status() == OfflineStatus.Done && !FileOfflineManager.Instance.IsBusy;
 				if (!done && !FileOfflineManager.Instance.IsBusy)
 					FileOfflineManager.Instance.Fire(true);
 				return done;
@@ -55,7 +58,7 @@ namespace Field.Tests.Files
 
 			Assert.False(drawings.IsSelectedForOffline);
 			Assert.False(oldDrawings.IsSelectedForOffline);
-			Assert.Equal(OfflineStatus.None, FileOfflineManager.Instance.GetStatus(section));
+			Assert.Equal(OfflineStatus.None, Status());
 		}
 	}
 }
