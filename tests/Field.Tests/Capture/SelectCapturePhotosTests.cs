@@ -4,24 +4,25 @@ using System.Linq;
 using System.Threading.Tasks;
 using Field.Caching;
 using Field.Service;
+using Field.Tests.Server;
 using Field.ViewModels;
+using Common.Models;
 using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class SelectCapturePhotosTests : IDisposable
+	public class SelectCapturePhotosTests
 	{
-		public SelectCapturePhotosTests()
-		{
-			CaptureTestApp.Init();
-		}
-
-		public void Dispose() => CaptureTestApp.End();
-
+		/// <summary>
+		/// An album of School Extension cached on the phone, opened in airplane mode.
+		/// </summary>
 		[Fact]
 		public async Task AlbumShowsItsCachedPhotosByThumbnailOrSignedImage()
 		{
-			await ProjectCache.Instance.GetCaptureLocationPointCache(CaptureTestApp.ProjectID).SaveCaptureLocationPoint(new APP_CaptureLocationPoint
+			using var app = new LocalServerApp();
+			await app.OpenProject(1002);
+			Android.Net.ConnectivityManager.AirplaneMode = true;
+			await ProjectCache.Instance.GetCaptureLocationPointCache(1002).SaveCaptureLocationPoint(new APP_CaptureLocationPoint
 			{
 				ID = 31,
 				Name = "Facade",
@@ -34,9 +35,9 @@ namespace Field.Tests.Capture
 
 			var viewModel = new SelectCapturePhotosViewModel(new APP_CaptureCompactItem { ID = 31, Name = "Facade" });
 
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.ImageCollectionItems?.Count == 2));
+			await LocalServerApp.Until(() => viewModel.ImageCollectionItems?.Count == 2, "the album's photos");
 			Assert.Equal("https://127.0.0.1/capture/1_thumb.jpg", viewModel.ImageCollectionItems[0].Url);
-			Assert.StartsWith("https://127.0.0.1/capture/2.jpg?auth=auth", viewModel.ImageCollectionItems[1].Url);
+			Assert.StartsWith("https://127.0.0.1/capture/2.jpg?auth=" + UserData.Auth, viewModel.ImageCollectionItems[1].Url);
 			Assert.Equal(new[] { 1, 2 }, viewModel.ImageCollectionItems.Select(x => ((APP_CaptureItem)x.Data).ID));
 			Assert.Equal("2 photos", viewModel.PhotosFooterText);
 			Assert.False(viewModel.NoData);

@@ -7,15 +7,8 @@ using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class SiteWalkLocationTests : IDisposable
+	public class SiteWalkLocationTests
 	{
-		public SiteWalkLocationTests()
-		{
-			CaptureTestApp.Init();
-		}
-
-		public void Dispose() => CaptureTestApp.End();
-
 		/// <summary>
 		/// A building with one level (LVL-1) and, when vy is given, a drawing placed on site with its
 		/// V axis along (0, vy, 1 - vy): 0 lies flat, 1 stands upright.

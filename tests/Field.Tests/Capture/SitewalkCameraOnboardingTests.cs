@@ -6,15 +6,8 @@ using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class SitewalkCameraOnboardingTests : IDisposable
+	public class SitewalkCameraOnboardingTests
 	{
-		public SitewalkCameraOnboardingTests()
-		{
-			CaptureTestApp.Init();
-		}
-
-		public void Dispose() => CaptureTestApp.End();
-
 		/// <summary>
 		/// The site walk page shows the guide for the camera picked from the video cameras' sheet.
 		/// </summary>
