@@ -2,20 +2,30 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Models;
+using Field.Tests.Server;
 using Field.ViewModels;
 using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class CaptureRecordingListTests : IDisposable
+	/// <summary>
+	/// The videos on the 360° camera (the stand-in in stubs/OscCamera) as the app on School Extension lists them.
+	/// </summary>
+	[Collection("OscCamera")]
+	public class CaptureRecordingListTests : IAsyncLifetime
 	{
-		public CaptureRecordingListTests()
-		{
-			CaptureTestApp.Init();
-		}
+		readonly LocalServerApp app = new LocalServerApp();
+		readonly string cameraAddress = SharedOscClient.CameraAddress;
 
-		public void Dispose() => CaptureTestApp.End();
+		public Task InitializeAsync() => app.OpenProject(1002);
+
+		public Task DisposeAsync()
+		{
+			SharedOscClient.CameraAddress = cameraAddress;
+			app.Dispose();
+			return Task.CompletedTask;
+		}
 
 		[Fact]
 		public async Task CameraVideosAreListedAndTheSelectedOnesDeleted()
@@ -25,7 +35,7 @@ namespace Field.Tests.Capture
 			camera.AddFile("R001.MP4", new byte[] { 1, 2, 3 }, 70, 30);
 			camera.AddFile("R002.MP4", new byte[] { 4, 5, 6 }, 80, 30);
 			var viewModel = new CaptureRecordingListViewModel(Camera360.RicohThetaX);
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.UngroupedItems?.Count == 2 && !viewModel.IsBusy));
+			await LocalServerApp.Until(() => viewModel.UngroupedItems?.Count == 2 && !viewModel.IsBusy, "the camera's videos");
 			Assert.False(viewModel.DeleteButtonEnabled);
 
 			viewModel.ToggleSelectedItems();
@@ -38,12 +48,12 @@ namespace Field.Tests.Capture
 		}
 
 		[Fact]
-		public void CameraThatDoesNotAnswerIsReported()
+		public async Task CameraThatDoesNotAnswerIsReported()
 		{
 			SharedOscClient.CameraAddress = "http://127.0.0.1:1/";
 			var viewModel = new CaptureRecordingListViewModel(Camera360.RicohThetaX);
 
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.NoDataText == "Camera not found"));
+			await LocalServerApp.Until(() => viewModel.NoDataText == "Camera not found", "the missing camera");
 			Assert.Null(viewModel.UngroupedItems);
 			Assert.False(viewModel.SelectAllButtonEnabled);
 		}
