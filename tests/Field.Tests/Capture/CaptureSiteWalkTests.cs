@@ -14,18 +14,34 @@ using MiraTro.Shared;
 using OscCamera;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using Field.Tests.Server;
 using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class CaptureSiteWalkTests : IDisposable
+	/// <summary>
+	/// The site walk page of School Extension, the 360° camera being the stand-in in stubs/OscCamera.
+	/// </summary>
+	[Collection("OscCamera")]
+	public class CaptureSiteWalkTests : IAsyncLifetime
 	{
-		public CaptureSiteWalkTests()
+		readonly LocalServerApp app = new LocalServerApp();
+		readonly string cameraAddress = SharedOscClient.CameraAddress;
+
+		public Task InitializeAsync() => app.OpenProject(1002);
+
+		public Task DisposeAsync()
 		{
-			CaptureTestApp.Init();
+			SharedOscClient.CameraAddress = cameraAddress;
+			app.Dispose();
+			return Task.CompletedTask;
 		}
 
-		public void Dispose() => CaptureTestApp.End();
+		static T Shown<T>(T page) where T : Xamarin.Forms.Page
+		{
+			typeof(Xamarin.Forms.VisualElement).GetProperty(nameof(Xamarin.Forms.VisualElement.IsPlatformEnabled)).SetValue(page, true);
+			return page;
+		}
 
 		/// <summary>
 		/// A point on a placed level seen as a cut (no drawing), where a site walk may start or end.
@@ -50,14 +66,14 @@ namespace Field.Tests.Capture
 			var client = new SharedOscClient(Camera360.RicohThetaX);
 			await client.SetOptionsForRecording();
 			await client.StartCapture();
-			var page = CaptureTestApp.Shown(new global::Field.Views.CaptureSiteWalkPage(OnLevel(1)));
+			var page = Shown(new global::Field.Views.CaptureSiteWalkPage(OnLevel(1)));
 			var viewModel = (CaptureSiteWalkViewModel)page.BindingContext;
 
 			await PopupNavigation.Instance.PushAsync(new PopupPage());
 			page.GetType().GetMethod("Popup_RecordingFinished", BindingFlags.NonPublic | BindingFlags.Instance)
 				.Invoke(page, new object[] { null, client });
 
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.HasProcessingFailed && PopupNavigation.Instance.PopupStack.Count == 0));
+			await LocalServerApp.Until(() => viewModel.HasProcessingFailed && PopupNavigation.Instance.PopupStack.Count == 0, "the failure");
 			Assert.False(viewModel.IsProcessingRecording);
 			Assert.Null(viewModel.RecordDetailText);
 			Assert.False(viewModel.Action.HasDownloadInformation());
@@ -66,16 +82,19 @@ namespace Field.Tests.Capture
 		[Fact]
 		public async Task WalkWithoutARecordingOrEndIsNotSaved()
 		{
-			var page = CaptureTestApp.Shown(new global::Field.Views.CaptureSiteWalkPage(OnLevel(1)));
+			var page = Shown(new global::Field.Views.CaptureSiteWalkPage(OnLevel(1)));
 			var viewModel = (CaptureSiteWalkViewModel)page.BindingContext;
 
-			Assert.False(await viewModel.ValidateAndPrepareAction());
+			var valid = viewModel.ValidateAndPrepareAction();
 
-			var alert = Assert.Single(CaptureTestApp.Alerts);
-			Assert.Equal("Missing fields", alert.title);
-			Assert.Contains("Recording (noun)", alert.message);
-			Assert.Contains("End location", alert.message);
-			Assert.DoesNotContain("Start location", alert.message);
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the alert");
+			var alert = Assert.Single(LocalServerApp.Dialogs);
+			Assert.Equal("Missing fields", alert.Title);
+			Assert.Contains("Recording (noun)", alert.Message);
+			Assert.Contains("End location", alert.Message);
+			Assert.DoesNotContain("Start location", alert.Message);
+			app.PressDialog(alert.ButtonTexts.Values.First());
+			Assert.False(await valid);
 			Assert.Empty(Outbox<CaptureSiteWalkAction>.Instance.GetActions());
 		}
 	}
