@@ -76,7 +76,8 @@ namespace Field.Tests.Server
 				var defect = picker.ViewModel.RegistrationTypesTreeRoot.Children.Cast<Common.Models.ExtendedTreeNode>().Single(t => t.Title == "(DEF) Defect");
 				defect.OnClicked();
 
-				await LocalServerApp.Until(() => navigation.CurrentPage is ComposeTaskPage page && page != empty && ViewModelOf(page).IsReady, "the Defect's compose page");
+				await LocalServerApp.Until(() => navigation.CurrentPage is ComposeTaskPage page && page != empty && ViewModelOf(page).IsReady
+					&& ((FormView)page.FindByName("EditView")).Items?.SelectMany(s => s.Children).OfType<PhotoFormEntry>().Any() == true, "the Defect's compose page");
 				var compose = (ComposeTaskPage)navigation.CurrentPage;
 				var viewModel = ViewModelOf(compose);
 				var photos = ((FormView)compose.FindByName("EditView")).Items.SelectMany(s => s.Children).OfType<PhotoFormEntry>().Single();
