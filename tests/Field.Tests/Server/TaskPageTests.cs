@@ -76,7 +76,8 @@ namespace Field.Tests.Server
 				var defect = picker.ViewModel.RegistrationTypesTreeRoot.Children.Cast<Common.Models.ExtendedTreeNode>().Single(t => t.Title == "(DEF) Defect");
 				defect.OnClicked();
 
-				await LocalServerApp.Until(() => navigation.CurrentPage is ComposeTaskPage page && page != empty && ViewModelOf(page).IsReady, "the Defect's compose page");
+				await LocalServerApp.Until(() => navigation.CurrentPage is ComposeTaskPage page && page != empty && ViewModelOf(page).IsReady
+					&& ((FormView)page.FindByName("EditView")).Items?.SelectMany(s => s.Children).OfType<PhotoFormEntry>().Any() == true, "the Defect's compose page");
 				var compose = (ComposeTaskPage)navigation.CurrentPage;
 				var viewModel = ViewModelOf(compose);
 				var photos = ((FormView)compose.FindByName("EditView")).Items.SelectMany(s => s.Children).OfType<PhotoFormEntry>().Single();
@@ -152,8 +153,8 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// The task page's reminder names the task and the project's members; one sent to a member is logged to the
-		/// task with its message.
+		/// The task page's reminder names the task and the project's members; it is not sent before someone is chosen,
+		/// and one sent to a member is logged to the task with its message.
 		/// </summary>
 		[Fact]
 		public async Task ReminderIsLoggedToTheTask()
@@ -167,6 +168,11 @@ namespace Field.Tests.Server
 			reminder.Update();
 			await LocalServerApp.Until(() => reminder.ShowSendButton, "the reminder");
 			Assert.Equal("DEF1 Missing fire sign", reminder.TaskName);
+			(string, string)? failure = null;
+			reminder.Failed += (s, f) => failure = f;
+			await reminder.Send();
+			Assert.Equal("Recipients", failure?.Item2);
+			Assert.Single(task.Entries);
 			reminder.SelectedRecipientSiteUserIDs = new System.Collections.Generic.List<int> { Assert.Single(reminder.Recipients).SiteUserID };
 			reminder.Message = "Please fix this week";
 
