@@ -1,6 +1,8 @@
 // Stands in for Android.Net.ConnectivityManager of Mono.Android: the networks of this machine. The active network is
-// the machine's network (wifi when an interface is up and the phone is not in airplane mode); a network asked for with a specifier (a given wifi) is not
-// available here, so its callback hears OnUnavailable.
+// the machine's network (wifi when an interface is up and the phone is not in airplane mode). A wifi asked for with a
+// WifiNetworkSpecifier is joined when it is among WifiManager.ReachableNetworks with that passphrase (the phone is then on
+// it, reached as this machine's network); a wrong passphrase is refused at once (OnUnavailable), a network out of reach
+// hears OnUnavailable when the request times out.
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -45,7 +47,13 @@ namespace Android.Net
 		public void RequestNetwork (NetworkRequest request, NetworkCallback networkCallback, int timeoutMs)
 		{
 			var handler = new Handler (Looper.MainLooper);
-			if (request.NetworkSpecifier == null && IsUp)
+			if (request.NetworkSpecifier is Wifi.WifiNetworkSpecifier wifi && Wifi.WifiManager.ReachableNetworks.TryGetValue (wifi.Ssid, out var passphrase)) {
+				if (passphrase == wifi.Passphrase) {
+					Wifi.WifiManager.ConnectedSsid = wifi.Ssid;
+					handler.Post (() => networkCallback.OnAvailable (s_machineNetwork));
+				} else
+					handler.Post (networkCallback.OnUnavailable);
+			} else if (request.NetworkSpecifier == null && IsUp)
 				handler.Post (() => networkCallback.OnAvailable (s_machineNetwork));
 			else
 				handler.PostDelayed (networkCallback.OnUnavailable, Math.Max (0, timeoutMs));

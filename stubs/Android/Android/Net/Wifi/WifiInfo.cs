@@ -1,4 +1,5 @@
-// Stands in for Android.Net.Wifi.WifiInfo of Mono.Android: no wifi connection ("<unknown ssid>", as Android reports).
+// Stands in for Android.Net.Wifi.WifiInfo of Mono.Android: the wifi connection. Without one Android reports
+// "<unknown ssid>" and address 0; a joined network's name comes in quotes, its address is this machine's 127.0.0.1.
 using Android.Runtime;
 
 namespace Android.Net.Wifi
@@ -6,15 +7,19 @@ namespace Android.Net.Wifi
 	[Register ("android/net/wifi/WifiInfo", DoNotGenerateAcw = true)]
 	public class WifiInfo : Java.Lang.Object
 	{
-		internal WifiInfo ()
+		readonly string ssid;
+
+		internal WifiInfo (string ssid = null)
 		{
+			this.ssid = ssid;
 		}
 
-		public string SSID => "<unknown ssid>";
+		public string SSID => ssid == null ? "<unknown ssid>" : "\"" + ssid + "\"";
 		public string BSSID => null;
 		public int NetworkId => -1;
 		public int Frequency => -1;
 		public int Rssi => -127;
-		public int IpAddress => 0;
+		// The address's octets in little-endian order, as Android gives them: 127.0.0.1.
+		public int IpAddress => ssid == null ? 0 : 0x0100007F;
 	}
 }
