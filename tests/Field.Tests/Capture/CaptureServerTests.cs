@@ -37,8 +37,6 @@ namespace Field.Tests.Capture
 		public CaptureServerTests()
 		{
 			SharedOscClient.CameraAddress = camera.Address;
-			// The phone's Wi-Fi, as the existing capture tests have it.
-			Xamarin.Forms.DependencyService.RegisterSingleton<Common.DependencyServices.IWiFiManager>(new TestWiFiManager());
 		}
 
 		public void Dispose()

@@ -3,26 +3,33 @@ using System.Linq;
 using System.Threading.Tasks;
 using Field.Models;
 using Field.ViewModels.Popups;
-using Field.Tests.CommonLibrary;
+using Field.Tests.Server;
+using Android.Net.Wifi;
 using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Capture
 {
+	/// <summary>
+	/// The camera's network joined through the phone's Wi-Fi (the Android stand-in's networks in reach).
+	/// </summary>
+	[Collection("OscCamera")]
 	public class RegisterCameraTests : IDisposable
 	{
+		readonly LocalServerApp app = new LocalServerApp();
+
 		public RegisterCameraTests()
 		{
-			CaptureTestApp.Init();
-			var store = TestAppSettings.Install();
-			foreach (var key in store.Values.Keys.Where(k => k.StartsWith(nameof(RegisteredCameraData))).ToList())
-			{
-				store.Values.Remove(key);
-			}
 			RegisteredCameraData.RegisteredCamera360Devices = null;
+			WifiManager.ReachableNetworks["THETAYR12345678.OSC"] = "12345678";
+			WifiManager.ReachableNetworks["THETAYN12345678.OSC"] = "12345678";
 		}
 
-		public void Dispose() => CaptureTestApp.End();
+		public void Dispose()
+		{
+			app.Dispose();
+			RegisteredCameraData.RegisteredCamera360Devices = null;
+		}
 
 		[Fact]
 		public async Task CameraRegisteredWithTheDefaultPasswordIsJoinedSavedAndListed()
@@ -32,7 +39,7 @@ namespace Field.Tests.Capture
 
 			Assert.True(await register.RegisterDevice());
 
-			Assert.Equal(("THETAYR12345678.OSC", "12345678"), Assert.Single(CaptureTestApp.WiFi.Joined));
+			Assert.Equal("THETAYR12345678.OSC", WifiManager.ConnectedSsid);
 			// What was saved is read back from the settings store, as on the next start.
 			RegisteredCameraData.RegisteredCamera360Devices = null;
 			var list = new SelectRegisteredCameraViewModel();
@@ -49,9 +56,8 @@ namespace Field.Tests.Capture
 		}
 
 		[Fact]
-		public async Task CameraWhoseNetworkCannotBeJoinedIsNotSaved()
+		public async Task CameraWhoseNetworkRefusesThePasswordIsNotSaved()
 		{
-			CaptureTestApp.WiFi.Refuse = true;
 			var register = new RegisterCameraViewModel { SerialNo = "YN12345678", Password = "secret" };
 
 			Assert.False(await register.RegisterDevice());
@@ -73,6 +79,7 @@ namespace Field.Tests.Capture
 			Assert.True(register.DeviceAlreadyExists());
 			register.SerialNo = "YR33333333";
 			register.Password = "chosen";
+			WifiManager.ReachableNetworks["THETAYR33333333.OSC"] = "chosen";
 			Assert.True(await register.RegisterDevice());
 
 			var cameras = RegisteredCameraData.Instance.GetRegisteredCameras();
@@ -101,7 +108,7 @@ namespace Field.Tests.Capture
 		{
 			using var camera = OscCameraServer.Start(0);
 			Common.Models.SharedOscClient.CameraAddress = camera.Address;
-			CaptureTestApp.WiFi.Has5GHz = phoneHas5GHz;
+			WifiManager.Supports5GHz = phoneHas5GHz;
 			var register = new RegisterCameraViewModel { SerialNo = "YN12345678", UseDefaultPassword = true, Use5GConnectivity = true };
 
 			Assert.True(await register.RegisterDevice());

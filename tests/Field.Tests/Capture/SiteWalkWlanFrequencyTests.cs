@@ -1,36 +1,32 @@
 using System;
 using System.Linq;
 using Common.Models;
+using Field.Tests.Server;
 using Field.ViewModels;
 using OscCamera;
 using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class SiteWalkWlanFrequencyTests : IDisposable
+	[Collection("OscCamera")]
+	public class SiteWalkWlanFrequencyTests
 	{
-		public SiteWalkWlanFrequencyTests()
-		{
-			CaptureTestApp.Init();
-			CaptureTestApp.WiFi.Has5GHz = true;
-		}
-
-		public void Dispose() => CaptureTestApp.End();
-
 		[Theory]
 		[InlineData(2.4, "Enable fast download?", "5.0")]
 		[InlineData(5.0, "Disable fast download?", "2.4")]
-		public void FastDownloadSwitchesTheCameraToTheOtherBand(double band, string question, string switchedTo)
+		public async System.Threading.Tasks.Task FastDownloadSwitchesTheCameraToTheOtherBand(double band, string question, string switchedTo)
 		{
+			using var app = new LocalServerApp();
+			Android.Net.Wifi.WifiManager.Supports5GHz = true;
 			using var camera = OscCameraServer.Start(0);
 			SharedOscClient.CameraAddress = camera.Address;
 			camera.SetOption("_wlanFrequency", band);
 			var viewModel = new SiteWalkWlanFrequencySetupViewModel(Camera360.RicohThetaX);
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.HeaderLabel == question));
+			await LocalServerApp.Until(() => viewModel.HeaderLabel == question, question);
 
 			viewModel.ButtonCommand.Execute(null);
 
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.HeaderLabel == "Restart the camera"));
+			await LocalServerApp.Until(() => viewModel.HeaderLabel == "Restart the camera", "the camera to switch");
 			Assert.Equal(switchedTo, camera.Option("_wlanFrequency").ToString(Newtonsoft.Json.Formatting.None));
 		}
 	}

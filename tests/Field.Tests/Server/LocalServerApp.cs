@@ -343,6 +343,10 @@ namespace Field.Tests.Server
 			}
 			ClosePopups();
 			Android.Net.ConnectivityManager.AirplaneMode = false;
+			// The phone leaves the networks it joined; none is in reach.
+			Android.Net.Wifi.WifiManager.ReachableNetworks.Clear();
+			Android.Net.Wifi.WifiManager.ConnectedSsid = null;
+			Android.Net.Wifi.WifiManager.Supports5GHz = false;
 			Server.Dispose();
 			foreach (var (address, _) in settings)
 				BaseClient.AddressSettings.TryRemove(address, out _);
