@@ -7,6 +7,7 @@ using Common.Models;
 using Common.Utilities;
 using Field.Caching.Synchronization;
 using Field.Service;
+using Field.Tests.Server;
 using Field.ViewModels;
 using MiraTro.Shared;
 using Newtonsoft.Json.Linq;
@@ -15,13 +16,21 @@ using Xunit;
 
 namespace Field.Tests.Capture
 {
+	/// <summary>
+	/// A walk's video fetched from the camera into the site walk outbox, in School Extension, the phone in airplane mode
+	/// (the outbox keeps what it holds).
+	/// </summary>
+	[Collection("OscCamera")]
 	public class TransferSiteWalkTests : IDisposable
 	{
 		const int PartSize = 10484320;
+		const int ProjectID = 1002;
+		readonly LocalServerApp app = new LocalServerApp();
 
 		public TransferSiteWalkTests()
 		{
-			CaptureTestApp.Init();
+			app.OpenProject(ProjectID).Wait();
+			Android.Net.ConnectivityManager.AirplaneMode = true;
 		}
 
 		public void Dispose()
@@ -29,7 +38,7 @@ namespace Field.Tests.Capture
 			// The videos' parts are large: they go with the test.
 			foreach (var action in Outbox<CaptureSiteWalkAction>.Instance.GetActions())
 				action.DeleteActionFolder();
-			CaptureTestApp.End();
+			app.Dispose();
 		}
 
 		/// <summary>
@@ -57,7 +66,7 @@ namespace Field.Tests.Capture
 		{
 			SharedOscClient.CameraAddress = camera.Address;
 			var fileUrl = camera.AddFile("R0010042.MP4", video, 70, 30);
-			var action = new CaptureSiteWalkAction(CaptureTestApp.ProjectID, Guid.NewGuid().ToString(), "batch");
+			var action = new CaptureSiteWalkAction(ProjectID, Guid.NewGuid().ToString(), "batch");
 			action.StoreCaptureInfo(new RecordingResult
 			{
 				FileUrl = fileUrl,
@@ -68,7 +77,7 @@ namespace Field.Tests.Capture
 			action.SetPostSiteWalkItem(new APP_PostCaptureSiteWalk
 			{
 				Guid = action.ObjectGuid,
-				ProjectID = CaptureTestApp.ProjectID,
+				ProjectID = ProjectID,
 				MetadataJson = new SiteWalkMetadata { Fps = "30", FileExtension = ".MP4" }.SerializeToJson(),
 			});
 			action.AuxiliaryData = new CaptureSiteWalkAuxiliaryData { RecordingDuration = "01:10" };
@@ -80,7 +89,7 @@ namespace Field.Tests.Capture
 		{
 			var page = new global::Field.Views.TransferSiteWalkPage("batch", false);
 			var viewModel = (TransferSiteWalkViewModel)page.BindingContext;
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.ShowBottomButton), "the transfer did not end");
+			LocalServerApp.Until(() => viewModel.ShowBottomButton, "the transfer to end").Wait();
 			return viewModel;
 		}
 
