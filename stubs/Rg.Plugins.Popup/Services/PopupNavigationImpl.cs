@@ -1,5 +1,6 @@
 // Stands in for Rg.Plugins.Popup's popup navigation: keeps the stack of open popups, gives each page
-// its parent, sends Appearing/Disappearing, runs the page's animation and raises the navigation events.
+// its parent, platform-enables it while open (as its renderer does, so its alerts go out), sends
+// Appearing/Disappearing, runs the page's animation and raises the navigation events.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,7 @@ namespace Rg.Plugins.Popup.Services
 
             // The popup lies over the application's current page, which becomes its parent.
             page.Parent = Application.Current?.MainPage ?? (Element)Application.Current;
+            page.IsPlatformEnabled = true;
             page.SendAppearingInternal();
 
             if (animate)
@@ -77,6 +79,7 @@ namespace Rg.Plugins.Popup.Services
                 await page.DisappearingAnimation();
 
             page.SendDisappearingInternal();
+            page.IsPlatformEnabled = false;
             page.Parent = null;
 
             if (animate)

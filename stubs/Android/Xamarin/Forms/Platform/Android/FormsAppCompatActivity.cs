@@ -1,8 +1,8 @@
 // Stands in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: the activity that hosts a Xamarin.Forms
 // Application. It makes the application current, hands it the link of a VIEW intent, starts it on the first resume
-// and resumes/sleeps it after. Its platform shows the application's MainPage (the page appears once the activity's
-// views are attached, after the first resume), a page it shows (main page, modal page) gets the registered renderers
-// of its elements, and the activity shows the pages' alerts as dialogs.
+// and resumes/sleeps it after. Its platform shows the application's MainPage and the modal pages over it, each with
+// its renderers (the page appears once the activity's views are attached, after the first resume), and the activity
+// shows the pages' alerts as dialogs.
 using System;
 using System.ComponentModel;
 using Android.OS;
@@ -39,20 +39,16 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			if (application == null)
 				throw new ArgumentNullException (nameof (application));
-			if (this.application != null) {
+			if (this.application != null)
 				this.application.PropertyChanged -= OnApplicationPropertyChanged;
-				this.application.ModalPushed -= OnModalPushed;
-			}
 			platform?.Detach ();
 			PopupManager.Unsubscribe (this);
 			this.application = application;
 			global::Xamarin.Forms.Application.SetCurrentApplication (application);
 			application.PropertyChanged += OnApplicationPropertyChanged;
-			application.ModalPushed += OnModalPushed;
 			Title = application.MainPage?.Title;
 			PopupManager.Subscribe (this, application);
-			ShowPage (application.MainPage);
-			platform = new Platform (application);
+			platform = new Platform (application, this);
 			platform.SetPage (application.MainPage);
 			if (started)
 				platform.Attach ();
@@ -79,7 +75,6 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			if (e.PropertyName == nameof (global::Xamarin.Forms.Application.MainPage)) {
 				Title = application.MainPage?.Title;
-				ShowPage (application.MainPage);
 				platform.SetPage (application.MainPage);
 			}
 		}
@@ -93,15 +88,6 @@ namespace Xamarin.Forms.Platform.Android
 			if (page != null && page.SendBackButtonPressed ())
 				return;
 			base.OnBackPressed ();
-		}
-
-		void OnModalPushed (object sender, ModalPushedEventArgs e) => ShowPage (e.Modal);
-
-		// As the platform does for a page it shows: the page's elements get their registered renderers.
-		void ShowPage (Page page)
-		{
-			if (page != null)
-				Platform.CreateRenderers (page, this);
 		}
 
 		protected override void OnResume ()
@@ -125,10 +111,8 @@ namespace Xamarin.Forms.Platform.Android
 
 		protected override void OnDestroy ()
 		{
-			if (application != null) {
+			if (application != null)
 				application.PropertyChanged -= OnApplicationPropertyChanged;
-				application.ModalPushed -= OnModalPushed;
-			}
 			platform?.Detach ();
 			PopupManager.Unsubscribe (this);
 			base.OnDestroy ();

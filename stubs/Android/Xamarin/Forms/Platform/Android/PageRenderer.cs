@@ -1,4 +1,5 @@
-// Stands in for Xamarin.Forms.Platform.Android.PageRenderer: the renderer of a Page.
+// Stands in for Xamarin.Forms.Platform.Android.PageRenderer: the renderer of a Page. As on Android, the page appears
+// when its view is attached to the window while shown, and disappears when the view is detached.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -21,6 +22,19 @@ namespace Xamarin.Forms.Platform.Android
 		protected PageRenderer (IntPtr javaReference, JniHandleOwnership transfer)
 			: base (javaReference, transfer)
 		{
+		}
+
+		protected override void OnAttachedToWindow ()
+		{
+			base.OnAttachedToWindow ();
+			if (IsShown)
+				((IPageController) Element)?.SendAppearing ();
+		}
+
+		protected override void OnDetachedFromWindow ()
+		{
+			base.OnDetachedFromWindow ();
+			((IPageController) Element)?.SendDisappearing ();
 		}
 	}
 }

@@ -1,8 +1,8 @@
 // Stands in for Xamarin.Forms.Platform.Android.Platform: which renderer shows which element, and renderer creation;
 // and, as the platform an activity makes, the pages it shows: the application's MainPage and the modal pages over it.
-// As on Android, a page appears when it comes on screen (the activity's views attached to its window, a push, a modal
-// push, a tab switch) and disappears when it goes off it; a page is platform-enabled as it is shown, so the alerts
-// Xamarin.Forms queued for it go out.
+// The page on top gets its renderers and its view is the one in the activity's window. As on Android, a page appears
+// when it comes on screen (its view attached to the window, a modal push or pop, a tab switch) and disappears when it
+// goes off it; a page is platform-enabled as it gets its renderer, so the alerts Xamarin.Forms queued for it go out.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,6 +10,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Android.Content;
 using Xamarin.Forms.Internals;
+using AViewGroup = Android.Views.ViewGroup;
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -24,14 +25,18 @@ namespace Xamarin.Forms.Platform.Android
 			});
 
 		readonly global::Xamarin.Forms.Application application;
+		readonly Context context;
+		readonly AViewGroup window;
 		readonly List<Page> modals = new List<Page> ();
 		readonly ConditionalWeakTable<Page, object> hooked = new ConditionalWeakTable<Page, object> ();
 		Page page;
 		bool attached;
 
-		internal Platform (global::Xamarin.Forms.Application application)
+		internal Platform (global::Xamarin.Forms.Application application, global::Android.App.Activity activity)
 		{
 			this.application = application;
+			context = activity;
+			window = (AViewGroup) activity.Window.DecorView;
 			application.ModalPushing += OnModalPushing;
 			application.ModalPushed += OnModalPushed;
 			application.ModalPopped += OnModalPopped;
@@ -49,6 +54,7 @@ namespace Xamarin.Forms.Platform.Android
 				Disappear (Top);
 			modals.Clear ();
 			page = newRoot;
+			ShowTop ();
 			if (attached)
 				Appear (page);
 		}
@@ -60,6 +66,7 @@ namespace Xamarin.Forms.Platform.Android
 				return;
 			attached = true;
 			Appear (Top);
+			window.DispatchAttachedToWindow ();
 		}
 
 		/// <summary>The activity is destroyed: the page on top disappears and the platform lets go of the application.</summary>
@@ -68,6 +75,8 @@ namespace Xamarin.Forms.Platform.Android
 			if (attached)
 				Disappear (Top);
 			attached = false;
+			window.DispatchDetachedFromWindow ();
+			window.RemoveAllViews ();
 			application.ModalPushing -= OnModalPushing;
 			application.ModalPushed -= OnModalPushed;
 			application.ModalPopped -= OnModalPopped;
@@ -82,14 +91,20 @@ namespace Xamarin.Forms.Platform.Android
 		void OnModalPushed (object sender, ModalPushedEventArgs e)
 		{
 			modals.Add (e.Modal);
-			if (attached)
-				Appear (e.Modal);
+			// A throw in the renderer of one of its views leaves the page shown with the renderers made so far.
+			try {
+				ShowTop ();
+			} finally {
+				if (attached)
+					Appear (e.Modal);
+			}
 		}
 
 		void OnModalPopped (object sender, ModalPoppedEventArgs e)
 		{
 			modals.Remove (e.Modal);
 			Disappear (e.Modal);
+			ShowTop ();
 			if (attached)
 				Appear (Top);
 		}
@@ -104,6 +119,16 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		bool IsShown (Page page) => attached && Shown (Top).Contains (page);
+
+		/// <summary>The window shows the page on top: the page gets its renderers, and its view replaces the one shown.</summary>
+		void ShowTop ()
+		{
+			window.RemoveAllViews ();
+			if (Top == null)
+				return;
+			CreateRenderers (Top, context);
+			window.AddView (GetRenderer (Top).View);
+		}
 
 		/// <summary>The page comes on screen: it and the pages it shows are platform-enabled, then it appears.</summary>
 		void Appear (Page shown)
@@ -120,44 +145,24 @@ namespace Xamarin.Forms.Platform.Android
 		static void Disappear (Page page) => ((IPageController) page)?.SendDisappearing ();
 
 		/// <summary>
-		/// Follows a navigation page's pushes and pops, and a tabbed page's tab switches where no renderer of the tabbed
-		/// page does it (ExtendedTabbedPageRenderer sends its tabs' appearing itself).
+		/// Follows a tabbed page's tab switches where its renderer is a plain PageRenderer (ExtendedTabbedPageRenderer
+		/// shows its tabs itself; a navigation page's renderer follows its pushes and pops).
 		/// </summary>
 		void Hook (Page shown)
 		{
 			if (hooked.TryGetValue (shown, out _))
 				return;
 			hooked.Add (shown, null);
-			if (shown is NavigationPage navigation) {
-				navigation.Pushed += (sender, e) => {
-					if (!IsShown (navigation))
-						return;
-					var stack = navigation.Navigation.NavigationStack;
-					if (stack.Count > 1)
-						Disappear (stack [stack.Count - 2]);
-					Appear (e.Page);
-				};
-				navigation.Popped += (sender, e) => {
-					if (!IsShown (navigation))
-						return;
-					Disappear (e.Page);
-					Appear (navigation.CurrentPage);
-				};
-				navigation.PoppedToRoot += (sender, e) => {
-					if (!IsShown (navigation))
-						return;
-					foreach (var popped in ((PoppedToRootEventArgs) e).PoppedPages)
-						Disappear (popped);
-					Appear (navigation.CurrentPage);
-				};
-			} else if (shown is TabbedPage tabbed) {
+			if (shown is TabbedPage tabbed) {
 				tabbed.PropertyChanging += (sender, e) => {
-					if (e.PropertyName == nameof (TabbedPage.CurrentPage) && GetRenderer (tabbed) == null && IsShown (tabbed))
+					if (e.PropertyName == nameof (TabbedPage.CurrentPage) && GetRenderer (tabbed) is PageRenderer && IsShown (tabbed))
 						Disappear (tabbed.CurrentPage);
 				};
 				tabbed.CurrentPageChanged += (sender, e) => {
-					if (GetRenderer (tabbed) == null && IsShown (tabbed))
+					if (GetRenderer (tabbed) is PageRenderer && IsShown (tabbed)) {
+						CreateRenderers (tabbed.CurrentPage, context);
 						Appear (tabbed.CurrentPage);
+					}
 				};
 			}
 		}
@@ -174,26 +179,28 @@ namespace Xamarin.Forms.Platform.Android
 
 		/// <summary>
 		/// A renderer of the type registered (ExportRenderer) for the element's type or its nearest base, made with the
-		/// context and given the element; as on Android, a page with none registered gets a PageRenderer and a view a
-		/// DefaultRenderer.
+		/// context and given the element; as on Android, a navigation page with none registered gets a
+		/// NavigationPageRenderer, another page a PageRenderer and a view a DefaultRenderer.
 		/// </summary>
 		public static IVisualElementRenderer CreateRendererWithContext (VisualElement element, Context context)
 		{
 			var renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer> (element, context)
-				?? (element is Page ? new PageRenderer (context) : element is View ? new DefaultRenderer (context) : null);
+				?? (element is NavigationPage ? new AppCompat.NavigationPageRenderer (context) : element is Page ? new PageRenderer (context)
+					: element is View ? new DefaultRenderer (context) : null);
 			renderer?.SetElement (element);
 			return renderer;
 		}
 
 		/// <summary>
-		/// As the platform and the renderers' packagers do for a page that is shown: makes the registered renderer of
-		/// the element, or else of each element below it that is on screen (a navigation page's top page, a multi
-		/// page's current page); a renderer made here makes those below its element. An element that has a renderer
-		/// keeps it, and one with none registered goes on without one.
+		/// As the platform and the renderers' packagers do for a page that is shown: makes the renderer of a page (the
+		/// one registered, else a PageRenderer) or the registered one of a view, or else of each element below it that
+		/// is on screen (a navigation page's top page, a multi page's current page); a renderer made here makes those
+		/// below its element. An element that has a renderer keeps it, and a view with none registered goes on without
+		/// one.
 		/// </summary>
 		public static void CreateRenderers (Element element, Context context)
 		{
-			if (element is VisualElement visual && GetRenderer (visual) == null && Registrar.Registered.GetHandlerType (element.GetType ()) != null) {
+			if (element is VisualElement visual && GetRenderer (visual) == null && (element is Page || Registrar.Registered.GetHandlerType (element.GetType ()) != null)) {
 				CreateRendererWithContext (visual, context);
 				return;
 			}

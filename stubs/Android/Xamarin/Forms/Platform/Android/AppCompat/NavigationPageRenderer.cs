@@ -1,5 +1,7 @@
 // Stands in for Xamarin.Forms.Platform.Android.AppCompat.NavigationPageRenderer: the renderer of a NavigationPage; the
-// page that comes on top (pushed or popped to) gets its renderers.
+// page that comes on top (pushed or popped to) gets its renderers. As on Android, the navigation page appears when the
+// view is attached to the window while shown (not in a hidden tab) and disappears when it is detached; while the view
+// is on screen, the page that goes off the top disappears and the one that comes on top appears.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -25,11 +27,39 @@ namespace Xamarin.Forms.Platform.Android.AppCompat
 		{
 		}
 
+		Page current;
+
+		protected override void OnElementChanged (ElementChangedEventArgs<NavigationPage> e)
+		{
+			current = e.NewElement?.CurrentPage;
+			base.OnElementChanged (e);
+		}
+
 		protected override void OnElementPropertyChanged (object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == NavigationPage.CurrentPageProperty.PropertyName && Element?.CurrentPage != null)
-				Platform.CreateRenderers (Element.CurrentPage, Context);
+			if (e.PropertyName == NavigationPage.CurrentPageProperty.PropertyName && Element?.CurrentPage != null) {
+				var previous = current;
+				current = Element.CurrentPage;
+				Platform.CreateRenderers (current, Context);
+				if (IsAttachedToWindow && IsShown) {
+					((IPageController) previous)?.SendDisappearing ();
+					((IPageController) current).SendAppearing ();
+				}
+			}
 			base.OnElementPropertyChanged (sender, e);
+		}
+
+		protected override void OnAttachedToWindow ()
+		{
+			base.OnAttachedToWindow ();
+			if (IsShown)
+				((IPageController) Element)?.SendAppearing ();
+		}
+
+		protected override void OnDetachedFromWindow ()
+		{
+			base.OnDetachedFromWindow ();
+			((IPageController) Element)?.SendDisappearing ();
 		}
 	}
 }
