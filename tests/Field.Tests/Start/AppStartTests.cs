@@ -1,7 +1,9 @@
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Controls.Form;
+using Common.Controls.Form.Entries;
 using Common.Droid.DependencyServices;
+using Common.Models;
 using Common.Utilities;
 using Field.Tests.Server;
 using Field.Views;
@@ -31,6 +33,30 @@ namespace Field.Tests.Start
 			var entries = more.Table.Items.Where(s => s.Visible).SelectMany(s => s.Children).Where(e => e.Visible)
 				.Select(e => e.Label ?? (e as FormEntry<string>)?.Value);
 			Assert.Equal(new[] { "Project", "Tasks", "Forms", "Inspection plans", "Test plans", "Contacts", "Groups", "Prepare for offline", "Scan QR code", "Help", "About", "Log out" }, entries);
+		}
+
+		/// <summary>
+		/// From the start: Jane on Harbour Offices switches to School Extension from the More tab; on the modules page reset
+		/// for it the More tab, pressed on the bottom bar, lists its rows at once, and its Log out asks before logging out.
+		/// </summary>
+		[Fact]
+		public async Task AfterASwitchOfProjectTheMoreTabListsItsRowsAndLogOutAsks()
+		{
+			using var app = new LocalServerApp();
+			var modules = await app.OpenProject(1001);
+			app.PressTab("More");
+			var entry = ((MorePage)LocalServerApp.Shown).Table.Items.SelectMany(s => s.Children).OfType<NavigateFormEntry>().Single(e => e.Label == "Project");
+			app.OnMain(() => entry.Clicked());
+			app.TapProject(await LocalServerApp.ProjectList(), "School Extension");
+			await LocalServerApp.Until(() => UserData.ProjectID == 1002 && modules.Children.Any(t => t.Title == "Box"), "School Extension's tabs");
+
+			app.PressTab("More");
+			var more = (MorePage)LocalServerApp.Shown;
+			var logOut = more.Table.Items.SelectMany(s => s.Children).OfType<ButtonFormEntry>().Single(e => e.Value == "Log out");
+			app.OnMain(() => logOut.Clicked());
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "Are you sure you want to log out?"), "the log out question");
+			app.PressDialog("Log out");
+			await LocalServerApp.Until(() => LocalServerApp.Shown is Common.Views.LoginPage, "the login page");
 		}
 
 		/// <summary>
