@@ -155,8 +155,9 @@ namespace Android.App
 		}
 
 		/// <summary>
-		/// Starts the activity for a result. A photo pick or capture is answered by this machine's gallery (PhotoGallery);
-		/// any other implicit intent has no app to answer it on this machine: the result comes back cancelled.
+		/// Starts the activity for a result. A photo pick or capture is answered by this machine's gallery (PhotoGallery),
+		/// another document pick by the document picker (DocumentsContract.PickedDocument); any other implicit intent has
+		/// no app to answer it on this machine: the result comes back cancelled.
 		/// </summary>
 		public virtual void StartActivityForResult (Intent intent, int requestCode)
 		{
@@ -165,8 +166,8 @@ namespace Android.App
 				return;
 			}
 			Console.WriteLine ($"Start activity for result {requestCode}: {intent.Action} {intent.DataString}");
-			var photo = PhotoGallery.Answer (intent);
-			new Handler (Looper.MainLooper).Post (() => OnActivityResult (requestCode, photo != null ? Result.Ok : Result.Canceled, photo));
+			var picked = PhotoGallery.Answer (intent) ?? Android.Provider.DocumentsContract.Answer (intent);
+			new Handler (Looper.MainLooper).Post (() => OnActivityResult (requestCode, picked != null ? Result.Ok : Result.Canceled, picked));
 		}
 
 		/// <summary>This machine has no runtime permissions to refuse: every permission is granted.</summary>

@@ -1,8 +1,9 @@
-// Stands in for ApxLabs.FastAndroidCamera.FastJavaByteArray (FastAndroidCamera): a byte array shared with the camera
-// without copying, here a managed array.
+// Stands in for ApxLabs.FastAndroidCamera.FastJavaByteArray (FastAndroidCamera): a Java byte array shared with the camera
+// without copying; here a managed array handed across under its handle (JNIEnv.NewArray), which a frame's handle names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Android.Runtime;
 
 namespace ApxLabs.FastAndroidCamera
 {
@@ -11,15 +12,14 @@ namespace ApxLabs.FastAndroidCamera
 		readonly byte [] bytes;
 
 		public FastJavaByteArray (int length)
+			: this (JNIEnv.NewArray (new byte [length > 0 ? length : throw new ArgumentOutOfRangeException (nameof (length))]), false)
 		{
-			if (length <= 0)
-				throw new ArgumentOutOfRangeException (nameof (length));
-			bytes = new byte [length];
 		}
 
 		public FastJavaByteArray (IntPtr handle, bool readOnly = true)
-			: this (1)
+			: base (handle, JniHandleOwnership.DoNotTransfer)
 		{
+			bytes = JNIEnv.GetArray<byte> (handle) ?? throw new ArgumentException ("The handle names no Java byte array.", nameof (handle));
 		}
 
 		public int Count => bytes.Length;

@@ -1,5 +1,5 @@
 // Stands in for Android.Content.PM.PackageManager of Mono.Android: the app's own package (named by its manifest) and this device's features
-// (a phone without a camera, flash or other sensors on this machine).
+// (a phone with a back camera, Android.Hardware.Camera; no flash or other sensors on this machine).
 using System;
 using System.Reflection;
 using Android.Runtime;
@@ -20,7 +20,7 @@ namespace Android.Content.PM
 		{
 		}
 
-		public bool HasSystemFeature (string name) => false;
+		public bool HasSystemFeature (string name) => name == FeatureCamera || name == FeatureCameraAny;
 
 		/// <summary>
 		/// The app's package name, which Android takes from the app's manifest: here the AndroidManifest.xml that

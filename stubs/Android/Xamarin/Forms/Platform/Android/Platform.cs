@@ -113,11 +113,35 @@ namespace Xamarin.Forms.Platform.Android
 			foreach (var each in Shown (shown)) {
 				each.IsPlatformEnabled = true;
 				Hook (each);
+				AttachViews (each, true);
 			}
 			((IPageController) shown).SendAppearing ();
 		}
 
-		static void Disappear (Page page) => ((IPageController) page)?.SendDisappearing ();
+		static void Disappear (Page page)
+		{
+			foreach (var each in Shown (page))
+				AttachViews (each, false);
+			((IPageController) page)?.SendDisappearing ();
+		}
+
+		/// <summary>
+		/// The views of the renderers of a page's elements (not of the pages in it) are attached to the window while
+		/// the page is on screen, and detached when it goes off: a surface view makes or drops its surface so.
+		/// </summary>
+		static void AttachViews (Element element, bool attach)
+		{
+			foreach (var child in ((IElementController) element).LogicalChildren) {
+				if (child is Page)
+					continue;
+				var view = child is VisualElement visual ? GetRenderer (visual)?.View : null;
+				if (view != null && attach)
+					view.DispatchAttachedToWindow ();
+				else if (view != null)
+					view.DispatchDetachedFromWindow ();
+				AttachViews (child, attach);
+			}
+		}
 
 		/// <summary>
 		/// Follows a navigation page's pushes and pops, and a tabbed page's tab switches where no renderer of the tabbed
