@@ -38,5 +38,33 @@ namespace Field.Tests.Files
 			Assert.Null(offline.FileBytes);
 			Directory.Delete(Path.GetDirectoryName(file), true);
 		}
+
+		/// <summary>
+		/// The Box tab's folder Files: its "+" opens Android's document picker, the file the user picks comes to the
+		/// upload page, and "Upload" stores it in Files on the server.
+		/// </summary>
+		[Fact]
+		public async Task ThePlusOfAFolderUploadsAPickedFile()
+		{
+			using var app = new LocalServerApp();
+			var tabs = await app.OpenProject(Project);
+			var file = Path.Combine(Directory.CreateTempSubdirectory("field-pick").FullName, "gate-keys.txt");
+			File.WriteAllText(file, "Gate keys are at the site office.");
+			Android.Provider.DocumentsContract.PickedDocument = file;
+			var files = tabs.Children.Select(c => ((Xamarin.Forms.NavigationPage)c).RootPage).OfType<FolderPage>().Single();
+			Xamarin.Forms.ToolbarItem plus = null;
+			await LocalServerApp.Until(() => (plus = files.ToolbarItems.FirstOrDefault(t => t.IconImageSource is Xamarin.Forms.FileImageSource f && f.File == "Plus.png")) != null, "the folder's +");
+
+			app.OnMain(() => plus.Command.Execute(null));
+			UploadFilePage upload = null;
+			await LocalServerApp.Until(() => (upload = tabs.Navigation.ModalStack.OfType<Xamarin.Forms.NavigationPage>().Select(n => n.CurrentPage).OfType<UploadFilePage>().FirstOrDefault()) != null, "the upload page");
+			await LocalServerApp.Until(() => !((UploadFileViewModel)upload.BindingContext).IsBusy, "the upload page's folders");
+			app.OnMain(() => upload.ToolbarItems.Single(t => t.Text == "Upload").Command.Execute(null));
+
+			var project = app.Server.Data.FindProject(Project);
+			await LocalServerApp.Until(() => project.Files.Any(f => f.FileName == "gate-keys.txt"), "the file on the server");
+			Assert.Equal("Files", project.Files.Single(f => f.FileName == "gate-keys.txt").Folder.Name);
+			Directory.Delete(Path.GetDirectoryName(file), true);
+		}
 	}
 }

@@ -347,6 +347,9 @@ namespace Field.Tests.Server
 			Android.Net.Wifi.WifiManager.ReachableNetworks.Clear();
 			Android.Net.Wifi.WifiManager.ConnectedSsid = null;
 			Android.Net.Wifi.WifiManager.Supports5GHz = false;
+			// Nothing in front of the camera, no file to pick.
+			Android.Hardware.Camera.Scene = null;
+			Android.Provider.DocumentsContract.PickedDocument = null;
 			Server.Dispose();
 			foreach (var (address, _) in settings)
 				BaseClient.AddressSettings.TryRemove(address, out _);
