@@ -1,10 +1,14 @@
 // Stands in for Xamarin.Essentials' Connectivity: reads this machine's network interfaces. Any working
-// interface other than loopback counts as Internet, loopback alone as Local. ConnectivityChanged is raised
-// when the system reports an address or availability change that alters the access or the connections.
+// interface other than loopback counts as Internet, loopback alone as Local; in the phone's airplane mode (the
+// Android stand-in's) there is none. ConnectivityChanged is raised when the system reports an address or
+// availability change, or airplane mode is switched, that alters the access or the connections.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
+
+// The Android stand-in switches airplane mode (Connectivity.AirplaneMode).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Mono.Android")]
 
 namespace Xamarin.Essentials
 {
@@ -14,11 +18,27 @@ namespace Xamarin.Essentials
         private static EventHandler<ConnectivityChangedEventArgs> s_connectivityChanged;
         private static NetworkAccess s_lastAccess;
         private static List<ConnectionProfile> s_lastProfiles;
+        private static bool s_airplaneMode;
+
+        /// <summary>
+        /// The phone's airplane mode, switched by the Android stand-in (ConnectivityManager.AirplaneMode).
+        /// </summary>
+        internal static bool AirplaneMode
+        {
+            get => s_airplaneMode;
+            set
+            {
+                s_airplaneMode = value;
+                OnNetworkChanged(null, EventArgs.Empty);
+            }
+        }
 
         public static NetworkAccess NetworkAccess
         {
             get
             {
+                if (s_airplaneMode)
+                    return NetworkAccess.None;
                 var interfaces = OperationalInterfaces();
                 if (interfaces.Any(i => i.NetworkInterfaceType != NetworkInterfaceType.Loopback))
                     return NetworkAccess.Internet;
@@ -30,6 +50,7 @@ namespace Xamarin.Essentials
 
         public static IEnumerable<ConnectionProfile> ConnectionProfiles =>
             OperationalInterfaces()
+                .Where(i => !s_airplaneMode)
                 .Where(i => i.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 .Select(i => ProfileOf(i.NetworkInterfaceType))
                 .Distinct()

@@ -18,7 +18,7 @@ namespace Field.Tests.Capture
 {
 	/// <summary>
 	/// A walk's video fetched from the camera into the site walk outbox, in School Extension, the phone in airplane mode
-	/// (the outbox keeps what it holds).
+	/// (the outbox keeps what it holds) on the camera's Wi-Fi.
 	/// </summary>
 	[Collection("OscCamera")]
 	public class TransferSiteWalkTests : IDisposable
@@ -31,6 +31,7 @@ namespace Field.Tests.Capture
 		{
 			app.OpenProject(ProjectID).Wait();
 			Android.Net.ConnectivityManager.AirplaneMode = true;
+			Android.Net.Wifi.WifiManager.ConnectedSsid = "THETAYL12345678.OSC";
 		}
 
 		public void Dispose()

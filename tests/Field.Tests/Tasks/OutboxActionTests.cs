@@ -1,14 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Common.Caching.Synchronization;
 using Common.Models;
 using Common.Utilities;
+using Field.Caching;
 using Field.Caching.Synchronization;
+using Field.Models;
 using Field.Service;
 using Field.Tests.Server;
 using Field.Utilities;
+using Field.ViewModels;
+using Field.Views;
 using Xunit;
 
 namespace Field.Tests.Tasks
@@ -83,6 +88,37 @@ namespace Field.Tests.Tasks
 			FireAndWait(force: true);
 			Assert.Empty(Outbox<TaskAction>.Instance.GetActions());
 			Assert.Equal("Socket loose", Assert.Single(project.Tasks).Title);
+		}
+
+		/// <summary>
+		/// A registration sent from the compose page in airplane mode cannot reach the server and waits in the outbox;
+		/// when airplane mode is switched off, the app sends it.
+		/// </summary>
+		[Fact]
+		public async System.Threading.Tasks.Task RegistrationMadeInAirplaneModeWaitsInTheOutboxAndIsSentAfterwards()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			Android.Net.ConnectivityManager.AirplaneMode = true;
+			ProjectCache.Instance.Settings.TaskTypeID = 1;
+			var page = Assert.IsType<ComposeTaskPage>(await RegistrationUtilities.GetNewRegistrationPage(RegistrationMode.Task));
+			app.OnMain(() => LocalServerApp.Shown.Navigation.PushAsync(page, false));
+			var compose = (ComposeTaskViewModel)typeof(ComposeTaskPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+			await LocalServerApp.Until(() => compose.IsReady, "the compose page");
+			compose.Title = "Airplane one";
+			compose.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single();
+
+			var sending = compose.ValidateAndSend();
+			await LocalServerApp.Until(() => sending.IsCompleted || LocalServerApp.Dialogs.Any(), "the send");
+			if (LocalServerApp.Dialogs.Any())
+				app.PressDialog("Send without location");
+			await sending;
+
+			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().SingleOrDefault()?.Failed == true, "the send to fail");
+			Assert.Empty(app.Server.Data.FindProject(Project).Tasks);
+			Android.Net.ConnectivityManager.AirplaneMode = false;
+			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 0, "the outbox to send the task");
+			Assert.Equal("Airplane one", Assert.Single(app.Server.Data.FindProject(Project).Tasks).Title);
 		}
 	}
 }
