@@ -1,37 +1,32 @@
-// Stands in for Xamarin.Essentials' AppInfo: the app's package name, name and version. Name and version come
-// from the entry assembly; the package name is the app's Android package, read from the app's manifest.
+// Stands in for Xamarin.Essentials' AppInfo: the app's package name, name and version. As on Android, they are those the
+// app's manifest gives (AndroidManifest.xml beside the program): its package, its application's label, its versionName
+// and versionCode.
 using System;
-using System.Reflection;
+using System.Xml.Linq;
 
 namespace Xamarin.Essentials
 {
     public static class AppInfo
     {
-        public static string PackageName => s_packageName.Value;
+        static readonly XNamespace s_android = "http://schemas.android.com/apk/res/android";
 
-        // As on Android, the package name is the one the app's manifest gives (AndroidManifest.xml beside the program).
-        static readonly Lazy<string> s_packageName = new Lazy<string>(() =>
+        public static string PackageName => s_manifest.Value.Attribute("package")?.Value
+            ?? throw new InvalidOperationException("The app's manifest names no package.");
+
+        static readonly Lazy<XElement> s_manifest = new Lazy<XElement>(() =>
         {
             var path = System.IO.Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml");
             if (!System.IO.File.Exists(path))
                 throw new InvalidOperationException("The app's AndroidManifest.xml is not beside the program: " + path);
-            return System.Xml.Linq.XDocument.Load(path).Root?.Attribute("package")?.Value
-                ?? throw new InvalidOperationException("The app's manifest names no package: " + path);
+            return XDocument.Load(path).Root;
         });
 
-        public static string Name => Assembly.GetEntryAssembly()?.GetName().Name ?? "Field";
+        public static string Name => s_manifest.Value.Element("application")?.Attribute(s_android + "label")?.Value;
 
-        public static Version Version => Assembly.GetEntryAssembly()?.GetName().Version ?? new Version(1, 0);
+        public static Version Version => Version.TryParse(VersionString, out var version) ? version : new Version(0, 0);
 
-        public static string VersionString
-        {
-            get
-            {
-                var informational = Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
-                return string.IsNullOrEmpty(informational) ? Version.ToString() : informational;
-            }
-        }
+        public static string VersionString => s_manifest.Value.Attribute(s_android + "versionName")?.Value;
 
-        public static string BuildString => Version.Revision >= 0 ? Version.Revision.ToString() : Version.Build.ToString();
+        public static string BuildString => s_manifest.Value.Attribute(s_android + "versionCode")?.Value;
     }
 }

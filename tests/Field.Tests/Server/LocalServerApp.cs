@@ -259,6 +259,17 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// Presses the tab's item on the bottom bar of the modules page's renderer, as the user does.
+		/// </summary>
+		public void PressTab(string title) => OnMain(() =>
+		{
+			var renderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(MainPage);
+			var bar = (Google.Android.Material.BottomNavigation.BottomNavigationView)renderer.GetType()
+				.GetField("CurrentBottomBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(renderer);
+			bar.SelectedItemId = Enumerable.Range(0, bar.Menu.Size()).Select(bar.Menu.GetItem).Single(i => i.TitleFormatted?.ToString() == title).ItemId;
+		});
+
+		/// <summary>
 		/// The dialogs the app shows now (alerts, action sheets, prompts).
 		/// </summary>
 		public static IEnumerable<AlertDialog> Dialogs => Dialog.Showing.OfType<AlertDialog>();

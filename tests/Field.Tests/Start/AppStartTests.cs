@@ -34,6 +34,27 @@ namespace Field.Tests.Start
 		}
 
 		/// <summary>
+		/// About on the More tab tells the app's name and version as its manifest gives them.
+		/// </summary>
+		[Fact]
+		public async Task AboutTellsTheAppsNameAndVersionFromItsManifest()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(1002, demo: true);
+
+			app.PressTab("More");
+			var more = Assert.IsType<MorePage>(LocalServerApp.Shown);
+			await LocalServerApp.Until(() => more.Table.Items?.Any() == true, "the More tab's entries");
+			app.OnMain(more.Table.Items.SelectMany(s => s.Children).OfType<NavigateFormEntry>().Single(e => e.Label == "About").Clicked);
+
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the About dialog");
+			var about = LocalServerApp.Dialogs.Single();
+			Assert.Equal("About", about.Title);
+			Assert.StartsWith("Calbedex 1.0 (1)\n", about.Message);
+			app.PressDialog("OK");
+		}
+
+		/// <summary>
 		/// An alert the shown page asks for opens as a dialog and stays open; its task completes with the button pressed.
 		/// </summary>
 		[Fact]
