@@ -2,7 +2,8 @@
 // the launcher activity from the app's manifest ([Activity (MainLauncher = true)] of FieldApp.Droid), it finds that
 // activity, creates it and has the system's Instrumentation run OnCreate(new Bundle ()) and OnResume () on the main
 // thread; then it prints the page that Application.Current.MainPage shows. Before that it points the app's fixed
-// service addresses and the server addresses its files are fetched from where the app's settings on this machine say.
+// service addresses, the server addresses its files are fetched from and the 360° camera's address where the app's
+// settings on this machine say.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -15,6 +16,7 @@ namespace AndroidHost
 	{
 		const string AddressSettingPrefix = "BaseClient.AddressSettings:";
 		const string CacheAddressSettingPrefix = "DataCache.AddressSettings:";
+		const string CameraAddressSetting = "SharedOscClient.CameraAddress";
 
 		public static int Main(string[] args)
 		{
@@ -32,7 +34,8 @@ namespace AndroidHost
 
 			// The addresses the app fixes (the user service, the binary store) are served where the app's settings on this
 			// machine say: each string "BaseClient.AddressSettings:<address>" of its UserSettings preferences; the files
-			// it fetches from a server address (over https) where each "DataCache.AddressSettings:<address>" says.
+			// it fetches from a server address (over https) where each "DataCache.AddressSettings:<address>" says; the
+			// 360° camera where "SharedOscClient.CameraAddress" says.
 			foreach (var setting in Application.Context.GetSharedPreferences("UserSettings", Android.Content.FileCreationMode.Private).All)
 				if (setting.Value is string address)
 				{
@@ -40,6 +43,8 @@ namespace AndroidHost
 						RalsaRo.RPC.BaseClient.AddressSettings[setting.Key.Substring(AddressSettingPrefix.Length)] = address;
 					else if (setting.Key.StartsWith(CacheAddressSettingPrefix, StringComparison.Ordinal))
 						Common.Caching.DataCache.AddressSettings[setting.Key.Substring(CacheAddressSettingPrefix.Length)] = address;
+					else if (setting.Key == CameraAddressSetting)
+						Common.Models.SharedOscClient.CameraAddress = address;
 				}
 
 			var instrumentation = new Instrumentation();
