@@ -6,23 +6,45 @@ using Common.Caching.Synchronization;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
+using Field.Tests.Server;
 using Field.Utilities;
 using Field.ViewModels;
 using Xunit;
 
 namespace Field.Tests.Capture
 {
+	/// <summary>
+	/// The gallery of School Extension, the phone in airplane mode.
+	/// </summary>
+	[Collection("OscCamera")]
 	public class CaptureGalleryTests : IDisposable
 	{
+		const int ProjectID = 1002;
 		static readonly byte[] s_photo = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 4, 0xFF, 0xD9 };
+		readonly LocalServerApp app = new LocalServerApp();
+		readonly string folder = Directory.CreateTempSubdirectory("gallery").FullName;
 
 		public CaptureGalleryTests()
 		{
-			CaptureTestApp.Init();
+			app.OpenProject(ProjectID).Wait();
+			Android.Net.ConnectivityManager.AirplaneMode = true;
 			CaptureDataRecovery.Clear();
 		}
 
-		public void Dispose() => CaptureTestApp.End();
+		public void Dispose()
+		{
+			app.Dispose();
+			Directory.Delete(folder, true);
+		}
+
+		string WriteFile(string name)
+		{
+			var path = Path.Combine(folder, name);
+			File.WriteAllBytes(path, s_photo);
+			return path;
+		}
+
+		static string[] Alerts => LocalServerApp.Dialogs.Select(d => d.Title).ToArray();
 
 		static BimSelection Drawing()
 		{
@@ -35,13 +57,13 @@ namespace Field.Tests.Capture
 		/// <summary>
 		/// The gallery saves its recovery data in the background: the metadata, then the photos.
 		/// </summary>
-		static bool RecoveryCopyWritten(CapturePhotoFile photo)
+		static Task RecoveryCopyWritten(CapturePhotoFile photo)
 		{
 			// The recovery keeps its files in the files folder it found first.
 			var files = (Common.DependencyServices.IFileSystem)typeof(DataRecoveryBase<CaptureRecoveryDataContainer>)
 				.GetField("FS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-			return CaptureTestApp.WaitFor(() =>
-				CaptureDataRecovery.HasData && Directory.EnumerateFiles(files.RootFolderPath, photo.Guid, SearchOption.AllDirectories).Any());
+			return LocalServerApp.Until(() =>
+				CaptureDataRecovery.HasData && Directory.EnumerateFiles(files.RootFolderPath, photo.Guid, SearchOption.AllDirectories).Any(), "the recovery copy");
 		}
 
 		[Fact]
@@ -53,10 +75,10 @@ namespace Field.Tests.Capture
 			viewModel.Item360Changed += (s, e) => shown = e.Item1;
 			viewModel.LocationPointName = "Kitchen";
 
-			viewModel.AddCapture360Item(CaptureTestApp.WriteFile("taken.jpg", s_photo), new DateTime(2024, 3, 5, 12, 0, 0, DateTimeKind.Utc));
+			viewModel.AddCapture360Item(WriteFile("taken.jpg"), new DateTime(2024, 3, 5, 12, 0, 0, DateTimeKind.Utc));
 			Assert.Equal(s_photo, shown);
 			Assert.Equal("1 of 1", viewModel.PageIndicator);
-			Assert.True(RecoveryCopyWritten(viewModel.Items[0]));
+			await RecoveryCopyWritten(viewModel.Items[0]);
 
 			viewModel.SaveCommand.Execute(null);
 
@@ -74,16 +96,17 @@ namespace Field.Tests.Capture
 			page.GetType().GetMethod("Add360Photo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
 
 		[Fact]
-		public void NoPhotoIsAddedWhenNoCameraAnswers()
+		public async Task NoPhotoIsAddedWhenNoCameraAnswers()
 		{
 			Common.Models.SharedOscClient.CameraAddress = "http://127.0.0.1:1/";
-			var page = CaptureTestApp.Shown(new global::Field.Views.CaptureGalleryPage(Drawing(), CaptureTypeEnum.Image360));
+			var page = (global::Field.Views.CaptureGalleryPage)await RegistrationUtilities.GetNewCapturePage(CaptureTypeEnum.Image360, Drawing());
 			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
 
-			TakePhoto(page);
+			app.OnMain(() => LocalServerApp.Shown.Navigation.PushAsync(page, false));
+			app.OnMain(() => TakePhoto(page));
 
-			Assert.True(CaptureTestApp.WaitFor(() => CaptureTestApp.Alerts.Any()));
-			Assert.Equal("No camera connected", CaptureTestApp.Alerts[0].title);
+			await LocalServerApp.Until(() => Alerts.Any(), "an alert");
+			Assert.Equal("No camera connected", Alerts[0]);
 			Assert.False(viewModel.HasItems);
 		}
 
@@ -95,7 +118,7 @@ namespace Field.Tests.Capture
 		{
 			var modified = new DateTime(2024, 3, 5, 12, 0, 0, DateTimeKind.Utc);
 			const string url = "https://127.0.0.1:1/capture/55.jpg";
-			await global::Field.Caching.ProjectCache.Instance.GetCaptureLocationPointCache(CaptureTestApp.ProjectID).SaveCaptureLocationPoint(new APP_CaptureLocationPoint
+			await global::Field.Caching.ProjectCache.Instance.GetCaptureLocationPointCache(ProjectID).SaveCaptureLocationPoint(new APP_CaptureLocationPoint
 			{
 				ID = 55,
 				Name = "Lobby",
@@ -104,7 +127,7 @@ namespace Field.Tests.Capture
 				Items = new System.Collections.Generic.List<APP_CaptureItem> { new APP_CaptureItem { ID = 5, Type = CaptureTypeEnum.Image360, ImageURL = url, CreationDate = global::Field.Utilities.ExtensionMethods.DateExtensions.ToSimpleDateTime(modified) } },
 			});
 			var listed = new APP_CaptureCompactItem { ID = 55, Name = "Lobby", Modified = modified.AddSeconds(listNewerBySeconds) };
-			global::Field.Caching.ProjectCache.Instance.GetCaptureListCache(CaptureTestApp.ProjectID).UpdateItem(listed);
+			global::Field.Caching.ProjectCache.Instance.GetCaptureListCache(ProjectID).UpdateItem(listed);
 			Directory.CreateDirectory(Path.GetDirectoryName(Common.Caching.DataCache.Instance.GetLocalFilePath(url)));
 			Common.Caching.DataCache.Instance.Add(url, s_photo);
 			return listed;
@@ -113,10 +136,10 @@ namespace Field.Tests.Capture
 		[Fact]
 		public async Task Saved360CaptureOpensOfflineFromTheCache()
 		{
-			var page = CaptureTestApp.Shown(new global::Field.Views.CaptureGalleryPage(await CachedCapture(0.5), CaptureTypeEnum.Image360));
-			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
+			var viewModel = new CaptureGalleryViewModel(await CachedCapture(0.5), CaptureTypeEnum.Image360);
+			viewModel.Initialize();
 
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.Current360Item != null && !viewModel.NoData));
+			await LocalServerApp.Until(() => viewModel.Current360Item != null && !viewModel.NoData, "the cached capture");
 			Assert.Equal(5, viewModel.Current360Item.ID);
 			Assert.Equal("Lobby", viewModel.PageTitle);
 			Assert.False(viewModel.CanDeleteCurrentItem);
@@ -126,22 +149,22 @@ namespace Field.Tests.Capture
 		[Fact]
 		public async Task OutdatedCachedCaptureIsDroppedAndOfflineShowsNoConnection()
 		{
-			var page = CaptureTestApp.Shown(new global::Field.Views.CaptureGalleryPage(await CachedCapture(5), CaptureTypeEnum.Image360));
-			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
+			var viewModel = new CaptureGalleryViewModel(await CachedCapture(5), CaptureTypeEnum.Image360);
+			viewModel.Initialize();
 
-			Assert.True(CaptureTestApp.WaitFor(() => viewModel.NoDataText == "No connection"));
+			await LocalServerApp.Until(() => viewModel.NoDataText == "No connection", "No connection");
 			Assert.True(viewModel.NoData);
 			Assert.False(viewModel.HasItems);
-			Assert.Null(await global::Field.Caching.ProjectCache.Instance.GetCaptureLocationPointCache(CaptureTestApp.ProjectID).GetCaptureLocationPoint(55));
+			Assert.Null(await global::Field.Caching.ProjectCache.Instance.GetCaptureLocationPointCache(ProjectID).GetCaptureLocationPoint(55));
 		}
 
 		[Fact]
-		public void UnsentAlbumIsRecoveredWithItsPhotosAndCanBeSent()
+		public async Task UnsentAlbumIsRecoveredWithItsPhotosAndCanBeSent()
 		{
 			var viewModel = new CaptureGalleryViewModel(Drawing(), CaptureTypeEnum.Image360, null);
 			viewModel.LocationPointName = "Stairs";
-			viewModel.AddCapture360Item(CaptureTestApp.WriteFile("unsent.jpg", s_photo), DateTime.UtcNow);
-			Assert.True(RecoveryCopyWritten(viewModel.Items[0]));
+			viewModel.AddCapture360Item(WriteFile("unsent.jpg"), DateTime.UtcNow);
+			await RecoveryCopyWritten(viewModel.Items[0]);
 			var container = CaptureDataRecovery.Get();
 			Assert.Equal("Stairs", container.PostLocationPoint.Name);
 
@@ -161,33 +184,33 @@ namespace Field.Tests.Capture
 		}
 
 		[Fact]
-		public void RecoveryKeepsServerPhotosButDropsNewOnesWhoseCopyIsMissing()
+		public async Task RecoveryKeepsServerPhotosButDropsNewOnesWhoseCopyIsMissing()
 		{
 			var serverPhoto = new CapturePhotoFile { ID = 12, ImageURL = "https://127.0.0.1/capture/12.jpg", CreationDate = DateTime.UtcNow, Type = CaptureTypeEnum.Photo };
-			var lostPhoto = new CapturePhotoFile { ID = 0, ImageURL = Path.Combine(CaptureTestApp.Root, "gone.jpg"), CreationDate = DateTime.UtcNow, Type = CaptureTypeEnum.Photo };
+			var lostPhoto = new CapturePhotoFile { ID = 0, ImageURL = Path.Combine(folder, "gone.jpg"), CreationDate = DateTime.UtcNow, Type = CaptureTypeEnum.Photo };
 			var point = CaptureUtilities.CreateEmptyPost(Drawing(), CaptureTypeEnum.Photo);
 
 			CaptureDataRecovery.Save(point, new[] { serverPhoto, lostPhoto }.ToList(), false, CaptureTypeEnum.Photo);
 
 			CaptureRecoveryDataContainer container = null;
-			Assert.True(CaptureTestApp.WaitFor(() => CaptureDataRecovery.HasData && (container = CaptureDataRecovery.Get()) != null));
+			await LocalServerApp.Until(() => CaptureDataRecovery.HasData && (container = CaptureDataRecovery.Get()) != null, "the recovery copy");
 			Assert.Equal(point.Guid, container.PostLocationPoint.Guid);
 			Assert.Equal(CaptureTypeEnum.Photo, container.CaptureType);
 			Assert.Equal(new[] { serverPhoto.Guid }, container.CapturePhotoFiles.Select(x => x.Guid));
 		}
 
 		[Fact]
-		public void GalleryRefusesToSaveWithoutAName()
+		public async Task GalleryRefusesToSaveWithoutAName()
 		{
 			var viewModel = new CaptureGalleryViewModel((BimSelection)null, CaptureTypeEnum.Photo, null);
-			viewModel.AddItem(new CapturePhotoFile { ImageURL = CaptureTestApp.WriteFile("album.jpg", s_photo), CreationDate = DateTime.UtcNow, Type = CaptureTypeEnum.Photo });
+			viewModel.AddItem(new CapturePhotoFile { ImageURL = WriteFile("album.jpg"), CreationDate = DateTime.UtcNow, Type = CaptureTypeEnum.Photo });
 			viewModel.Location = Drawing();
 			viewModel.LocationPointName = " ";
 
 			viewModel.Save();
 
 			Assert.Empty(Outbox<CaptureAction>.Instance.GetActions());
-			Assert.Single(CaptureTestApp.Alerts);
+			await LocalServerApp.Until(() => Alerts.Length == 1, "an alert");
 		}
 	}
 }
