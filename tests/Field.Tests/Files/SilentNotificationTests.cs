@@ -47,6 +47,7 @@ namespace Field.Tests.Files
 		[Fact]
 		public void PushesForTheSameListArriveTogetherAsOneWithAllTheirIDs()
 		{
+			using var app = new Server.LocalServerApp();
 			TestAppSettings.Install();
 			UserData.SetProject(42, 0);
 			// Dashboards and lists of earlier tests still listen to these pushes (weakly) and read the current
@@ -60,8 +61,6 @@ namespace Field.Tests.Files
 			var subscriptions = (System.Collections.IList)manager.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
 			lock (manager.GetType().GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))
 				subscriptions.Clear();
-			var restore = new List<System.Action>();
-			TestDevice.Use<Xamarin.Forms.Internals.ISystemResourcesProvider>(new TestSystemResources(), restore);
 			var application = Xamarin.Forms.Application.Current;
 			Xamarin.Forms.Application.Current = new Common.ExtendedApplication();
 			var received = new List<FieldSilentNotification>();
@@ -77,7 +76,6 @@ namespace Field.Tests.Files
 			Server.LocalServerApp.Until(() => { lock (received) return received.Count == 2; }, "the two notifications").Wait();
 			SilentNotificationReceived -= Handler;
 			Xamarin.Forms.Application.Current = application;
-			restore.ForEach(r => r());
 			var tasks = received.Single(n => n.IsUpdateCachesAndHasCacheType(CacheTypes.TaskListCache));
 			Assert.True(tasks.TryGetIDs(DataKeys.CACHELISTIDS, out var ids));
 			Assert.Equal(new[] { 1, 2, 3 }, ids);

@@ -53,7 +53,6 @@ namespace Field.Tests.Server
 		[Fact]
 		public async Task TheProfileIsSavedOnceItsRequiredFieldsAreFilled()
 		{
-			var restore = new List<System.Action>();
 			var alerts = new List<string>();
 			MessagingCenter.Subscribe<Page, Xamarin.Forms.Internals.AlertArguments>(alerts, Page.AlertSignalName, (page, alert) =>
 			{
@@ -64,8 +63,6 @@ namespace Field.Tests.Server
 			try
 			{
 				using var app = new LocalServerApp();
-				// The page asks the device's photo utilities whether it has a camera; no platform head is here.
-				Files.TestDevice.Register<Common.DependencyServices.IPhotoUtil>(restore);
 				await app.OpenProject(Project);
 				var page = new EditUserProfilePage();
 				// Shown, as on the phone: a page shows alerts once it is on the screen.
@@ -88,7 +85,6 @@ namespace Field.Tests.Server
 			finally
 			{
 				MessagingCenter.Unsubscribe<Page, Xamarin.Forms.Internals.AlertArguments>(alerts, Page.AlertSignalName);
-				restore.ForEach(r => r());
 			}
 		}
 	}

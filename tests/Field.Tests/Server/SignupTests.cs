@@ -79,27 +79,18 @@ namespace Field.Tests.Server
 		[Fact]
 		public void SignUpIsEnabledOnceALanguageIsPicked()
 		{
-			Views.FormsTestPlatform.Init();
-			var restore = new System.Collections.Generic.List<Action>();
-			Files.TestDevice.Register<Common.DependencyServices.IAppUtils>(restore);
-			try
-			{
-				var page = new SignupPage();
-				var form = (SignupViewModel)page.BindingContext;
-				(form.FirstName, form.LastName, form.CompanyName, form.CompanyType) = ("Ada", "Mason", "Mason Renovations", "Contractor");
-				(form.Email, form.Password, form.ConfirmPassword) = ("ada@example.test", Password, Password);
-				form.UpdateSignUpEnabled();
-				Assert.False(form.SignUpEnabled);
+			using var app = new LocalServerApp();
+			var page = new SignupPage();
+			var form = (SignupViewModel)page.BindingContext;
+			(form.FirstName, form.LastName, form.CompanyName, form.CompanyType) = ("Ada", "Mason", "Mason Renovations", "Contractor");
+			(form.Email, form.Password, form.ConfirmPassword) = ("ada@example.test", Password, Password);
+			form.UpdateSignUpEnabled();
+			Assert.False(form.SignUpEnabled);
 
-				var companyType = Views.FormsTestPlatform.Find<Picker>(page);
-				((StackLayout)companyType.Parent).Children.OfType<Picker>().Last().SelectedIndex = 0;
+			var companyType = Views.FormsTestPlatform.Find<Picker>(page);
+			((StackLayout)companyType.Parent).Children.OfType<Picker>().Last().SelectedIndex = 0;
 
-				Assert.True(form.SignUpEnabled);
-			}
-			finally
-			{
-				restore.ForEach(undo => undo());
-			}
+			Assert.True(form.SignUpEnabled);
 		}
 	}
 }

@@ -28,23 +28,13 @@ namespace Field.Tests.Server
 	/// Registrations and task pages of the app against the server replacement: the type picker, the compose page with
 	/// photos from the Android stand-in's gallery (through the Android head's photo picker), the task page.
 	/// </summary>
-	public class TaskPageTests : IDisposable
+	public class TaskPageTests
 	{
 		const int Project = 1001;
-		readonly System.Collections.Generic.List<Action> restore = new System.Collections.Generic.List<Action>();
 
-		/// <summary>
-		/// The device's notifications, which the app clears once its outbox is empty.
-		/// </summary>
 		public TaskPageTests()
 		{
 			Views.FormsTestPlatform.Init();
-			Files.TestDevice.Register<ILocalNotificationService>(restore);
-		}
-
-		public void Dispose()
-		{
-			restore.ForEach(r => r());
 		}
 
 		static ComposeTaskViewModel ViewModelOf(ComposeTaskPage page) =>
@@ -60,8 +50,6 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			Files.TestDevice.Use<IPhotoUtil>(new PhotoUtil_Android(), restore);
-			Files.TestDevice.Use(DispatchProxy.Create<ICheckPermissionService, Granted>(), restore);
 			Xamarin.Essentials.Platform.Init(new ExtentedFormsAppCompatActivity(), null);
 			try
 			{
@@ -258,21 +246,5 @@ namespace Field.Tests.Server
 		static TaskCompactItem[] Listed(TaskListViewModel list) =>
 			list.SearchedItems?.Cast<object>().SelectMany(o => o as System.Collections.Generic.IEnumerable<TaskCompactItem> ?? new[] { (TaskCompactItem)o }).ToArray()
 			?? Array.Empty<TaskCompactItem>();
-
-		/// <summary>
-		/// The device's permissions: every one granted, as the Android stand-in grants them.
-		/// </summary>
-		public class Granted : DispatchProxy
-		{
-			protected override object Invoke(MethodInfo targetMethod, object[] args)
-			{
-				var type = targetMethod.ReturnType;
-				if (type == typeof(Task<bool>))
-					return Task.FromResult(true);
-				if (type == typeof(bool))
-					return true;
-				return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-			}
-		}
 	}
 }
