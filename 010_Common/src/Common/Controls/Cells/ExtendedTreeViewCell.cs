@@ -5,7 +5,8 @@ namespace Common.Controls.Cells
 {
 	/// <summary>
 	/// A tree row with icon, detail, accessory, selection and a right button; the platform draws it
-	/// from its node (the binding context) and these values.
+	/// from its node (the binding context) and these values. A tap on the row is the list's (its page
+	/// clicks the node); only the right button clicks the node itself.
 	/// </summary>
 	public class ExtendedTreeViewCell : ViewCell
 	{
@@ -26,12 +27,6 @@ namespace Common.Controls.Cells
 			var detail = new Label { FontSize = 12 };
 			detail.SetBinding(Label.TextProperty, new Binding(nameof(Detail), source: this));
 			View = new StackLayout { Padding = new Thickness(15, 8), Spacing = 2, Children = { title, detail } };
-		}
-
-		protected override void OnTapped()
-		{
-			base.OnTapped();
-			(BindingContext as Tree.TreeNode)?.OnClicked(this);
 		}
 	}
 }
