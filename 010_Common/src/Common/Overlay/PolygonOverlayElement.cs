@@ -7,8 +7,9 @@ using TileEngine.TileProvider;
 namespace Common.Overlay
 {
     /// <summary>
-    /// A filled and/or stroked shape in map space. The fill is a list of triangles (three
-    /// vertices each); the stroke is one or more vertex paths drawn as lines.
+    /// A filled and/or stroked shape in map space. Its area is a list of triangles (three
+    /// vertices each), drawn when it has a fill colour; the stroke is one or more vertex paths
+    /// drawn as lines.
     /// </summary>
     public class PolygonOverlayElement : OverlayElementBase
     {
@@ -34,7 +35,7 @@ namespace Common.Overlay
         public MeshUtilities.LineSmoothingLevel SmoothingLevel { get; }
 
         /// <summary>
-        /// The fill, three vertices a triangle.
+        /// The area, three vertices a triangle.
         /// </summary>
         public List<Double2> TriangleVertices { get; }
 
@@ -85,8 +86,8 @@ namespace Common.Overlay
         }
 
         /// <summary>
-        /// An indexed shape: indices pick triangles from vertices, and each list of
-        /// outlineIndices is one stroke path.
+        /// An indexed shape: indices pick the triangles of its area from vertices (with or
+        /// without a fill colour), and each list of outlineIndices is one stroke path.
         /// </summary>
         public PolygonOverlayElement(TileProviderBase provider, List<Double2> vertices, List<int> indices, List<List<int>> outlineIndices, uint? fillColor = null, uint? strokeColor = null,
             bool closePath = false)
@@ -97,7 +98,7 @@ namespace Common.Overlay
             StrokeColor = strokeColor;
 
             TriangleVertices = new List<Double2>();
-            if (fillColor.HasValue && indices != null)
+            if (indices != null)
             {
                 for (int i = 0; i + 2 < indices.Count; i += 3)
                 {
@@ -135,7 +136,7 @@ namespace Common.Overlay
         }
 
         /// <summary>
-        /// Whether a map-space point hits the shape: inside a fill triangle, or within the stroke
+        /// Whether a map-space point hits the shape: inside its area, or within the stroke
         /// (half its width, in pixels scaled by pixelScale) of a stroke path.
         /// </summary>
         public bool ContainsPoint(Double2 p, double pixelScale = 1)
