@@ -3,7 +3,8 @@ namespace Common.Models
     /// <summary>
     /// What a registration or a selection is placed on: a point of a drawing, a room, a zone, an
     /// element of the 3D model, a map position, a file ... The upper-case values are the task
-    /// location codes the server uses (POINT_2D, POINT_2D3D, FILE, MAP; UNKNOWN for none).
+    /// location codes the server uses (POINT_2D, POINT_2D3D, FILE, MAP; UNKNOWN for none). A map
+    /// is one kind under several names: Map, MapView and MapType are MAP.
     /// </summary>
     public enum LocationType
     {
@@ -15,9 +16,9 @@ namespace Common.Models
         POINT_2D3D,
         FILE,
         MAP,
-        Map,
-        MapView,
-        MapType,
+        Map = MAP,
+        MapView = MAP,
+        MapType = MAP,
         FloorMap,
         Drawing,
         FormDrawing,
