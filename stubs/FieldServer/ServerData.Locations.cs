@@ -1,7 +1,8 @@
 // Stands in for the app's servers: the seed's locations. School Extension's BIM site has one building with two levels:
 // the ground floor (placed, with rooms and a drawing cut from the 3D model) and the first floor (from the model, a
-// plain drawing); a door and a wall in the 3D model; a zone layer with one zone on the ground floor; a markup and a
-// link to the first floor on the ground floor plan; it shows the map. Harbour Offices' site stays empty.
+// plain drawing); a door and a wall in the 3D model; a zone layer with one zone (and its properties) on the ground
+// floor; a markup and a link to the first floor on the ground floor plan; it shows the map. Harbour Offices' site stays
+// empty.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -67,6 +68,7 @@ namespace FieldServer
 						BuildingBaseID = building.Building.BaseID,
 						DrawingExternalID = groundPlan.Drawing.ExternalID,
 						LevelExternalID = ground.ExternalID,
+						ZoneProperties = new List<KeyValueShared> { new KeyValueShared { Key = "Fire class", Value = "EI 60" } },
 						MapZoneMesh = new APP_ZoneMesh
 						{
 							Positions = new List<double> { 0, 0, 20, 0, 20, 15, 0, 15 },
