@@ -130,7 +130,7 @@ namespace FieldServer
 					ServeFile(context, path.Substring(FilesPath.Length).Split('/')[0]);
 					return;
 				}
-				else if (context.Request.HttpMethod == "GET" && tileServer.Answer(context, path))
+				else if ((context.Request.HttpMethod == "GET" || context.Request.HttpMethod == "HEAD") && tileServer.Answer(context, path))
 					return;
 				else if (Is(path, SignupPath) && context.Request.HttpMethod == "POST")
 				{

@@ -1,10 +1,13 @@
 // Stands in for the app's tile servers: a drawing's Zoomify tiles under its cache path (bim/drawings/<id>/:
 // MapProperties.xml, ImageProperties.xml, TileGroup<n>/<level>-<x>-<y>.jpg or .png), drawn from the drawing's
-// level (its rooms and zones, a 5 m grid), and the street and satellite map tiles (maps/<type>/<level>/<x>/<y>.png,
-// where StandardMapType.DefaultBaseURL and SatelliteMapType.DefaultBaseURL point on this machine).
+// level (its rooms and zones, a 5 m grid), its snap file (bim/drawings/<id>.snap.gzip: the corners of those rooms and
+// zones), and the street and satellite map tiles (maps/<type>/<level>/<x>/<y>.png, where StandardMapType.DefaultBaseURL
+// and SatelliteMapType.DefaultBaseURL point on this machine). A HEAD (the app asks first) is answered as the GET is,
+// without the body.
 using System;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -19,6 +22,7 @@ namespace FieldServer
 		public const int TileSize = 256;
 
 		static readonly Regex s_drawingFile = new Regex(@"^bim/drawings/(\d+)/(MapProperties\.xml|ImageProperties\.xml|TileGroup\d+/(\d+)-(\d+)-(\d+)\.(jpg|png))$", RegexOptions.IgnoreCase);
+		static readonly Regex s_snapFile = new Regex(@"^bim/drawings/(\d+)\.snap\.gzip$", RegexOptions.IgnoreCase);
 		static readonly Regex s_mapTile = new Regex(@"^maps/(standard|satellite)/(\d+)/(\d+)/(\d+)\.png$", RegexOptions.IgnoreCase);
 
 		readonly ServerData data;
@@ -36,6 +40,7 @@ namespace FieldServer
 			byte[] bytes;
 			string type;
 			var drawingFile = s_drawingFile.Match(path);
+			var snapFile = s_snapFile.Match(path);
 			var mapTile = s_mapTile.Match(path);
 			if (drawingFile.Success)
 			{
@@ -45,6 +50,15 @@ namespace FieldServer
 					bytes = drawing == null ? null : DrawingFile(drawing, drawingFile.Groups);
 					type = bytes == null ? null : drawingFile.Groups[6].Success ? "image/" + (drawingFile.Groups[6].Value.ToLowerInvariant() == "png" ? "png" : "jpeg") : "text/xml; charset=utf-8";
 				}
+			}
+			else if (snapFile.Success)
+			{
+				lock (data)
+				{
+					var drawing = data.Projects.Select(p => p.Drawing(int.Parse(snapFile.Groups[1].Value))).FirstOrDefault(d => d != null);
+					bytes = drawing == null ? null : SnapFile(drawing);
+				}
+				type = "application/gzip";
 			}
 			else if (mapTile.Success)
 			{
@@ -62,7 +76,8 @@ namespace FieldServer
 			}
 			context.Response.ContentType = type;
 			context.Response.ContentLength64 = bytes.Length;
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			if (context.Request.HttpMethod != "HEAD")
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
 			return true;
 		}
@@ -156,6 +171,24 @@ namespace FieldServer
 					}
 			}
 			return pixels;
+		}
+
+		/// <summary>
+		/// The snap file as SnapLookup reads it: gzip-compressed XML, a Point (X, Y in drawing metres) at each corner of the
+		/// rooms of the drawing's level and of the zones drawn on it (room and drawing coordinates are the same in the seed).
+		/// </summary>
+		static byte[] SnapFile(ServerDrawing drawing)
+		{
+			string F(double d) => d.ToString(CultureInfo.InvariantCulture);
+			var rooms = drawing.Building.Rooms.TryGetValue(drawing.Level.ID, out var list) ? list.Select(r => PlanGeometry.Triangles(r).coords) : Enumerable.Empty<System.Collections.Generic.List<double>>();
+			var zones = drawing.Building.Project.Zones.Where(z => z.DrawingExternalID == drawing.Drawing.ExternalID && z.MapZoneMesh != null).Select(z => z.MapZoneMesh.Positions);
+			var corners = rooms.Concat(zones).SelectMany(c => Enumerable.Range(0, c.Count / 2).Select(i => (x: c[2 * i], y: c[2 * i + 1]))).Distinct();
+			using (var stream = new MemoryStream())
+			{
+				using (var gzip = new GZipStream(stream, CompressionLevel.Optimal, true))
+					new XElement("Snap", corners.Select(p => new XElement("Point", new XAttribute("X", F(p.x)), new XAttribute("Y", F(p.y))))).Save(gzip);
+				return stream.ToArray();
+			}
 		}
 
 		/// <summary>
