@@ -48,12 +48,12 @@ namespace Common.BimEngine
             var dir = Path.Combine(BuildingPath(buildingBaseID), RoomsFolder);
             Directory.CreateDirectory(dir);
             var path = Path.Combine(dir, RoomsFile);
-            root.Save(path + ".tmp");
-            if (File.Exists(path))
-            {
-                File.Delete(path);
-            }
-            File.Move(path + ".tmp", path);
+            // Downloads of the same building may run at once (each drawing view loads its rooms):
+            // each writes its own file and puts it in place in one step, so a reader finds the old
+            // rooms or the new ones, never none or half.
+            var temp = path + "." + Guid.NewGuid().ToString("N") + ".tmp";
+            root.Save(temp);
+            File.Move(temp, path, true);
             return true;
         }
 
