@@ -259,6 +259,19 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// Presses the tab's item on the bottom bar that the tabbed page's renderer shows, as the user does.
+		/// </summary>
+		public void PressTab(string title)
+		{
+			OnMain(() =>
+			{
+				var renderer = (Android.Views.ViewGroup)Xamarin.Forms.Platform.Android.Platform.GetRenderer(MainPage);
+				var bar = Enumerable.Range(0, renderer.ChildCount).Select(renderer.GetChildAt).OfType<Google.Android.Material.BottomNavigation.BottomNavigationView>().Single();
+				bar.SelectedItemId = Enumerable.Range(0, bar.Menu.Size()).Select(bar.Menu.GetItem).Single(i => i.TitleFormatted?.ToString() == title).ItemId;
+			});
+		}
+
+		/// <summary>
 		/// The dialogs the app shows now (alerts, action sheets, prompts).
 		/// </summary>
 		public static IEnumerable<AlertDialog> Dialogs => Dialog.Showing.OfType<AlertDialog>();

@@ -6,9 +6,12 @@ using BIMProxy;
 using Common.BimEngine;
 using Common.Caching.Synchronization;
 using Common.Controls;
+using Common.Controls.Form;
+using Common.Controls.Form.Entries;
 using Common.Models;
 using Common.ViewModels;
 using Field.Caching;
+using Field.Controls;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.ViewModels;
@@ -16,8 +19,12 @@ using Field.ViewModels.Popups;
 using FieldServer;
 using Field.Views;
 using Field.Views.Popups;
+using Field.Tests.Views;
 using RalsaRo.Geometry2D;
+using Rg.Plugins.Popup.Services;
 using TileEngine.TileProvider;
+using Xamarin.Forms;
+using SelectionMode = Field.ViewModels.SelectionMode;
 using Xunit;
 
 namespace Field.Tests.Server
@@ -54,6 +61,95 @@ namespace Field.Tests.Server
 			await LocalServerApp.Until(() => drawing.GetRegistrationItems().Any(), "the task on the drawing");
 			var sign = Assert.Single(drawing.GetRegistrationItems());
 			Assert.Equal(("DEF1", new Double2(8, 7)), (sign.Text, sign.Position));
+		}
+
+		/// <summary>
+		/// Job 11 from the start: Locations → Select drawing → Ground floor → A-100 (one tap on the row closes the list
+		/// only): the plan shows its rooms (with no "Drawing information has changed") and snaps to the corners of its rooms
+		/// and zone; a tap inside North wing and one on its outline select it with its properties. The same list opened
+		/// from a new registration's location closes, and the registration stays; there the map button shows the map.
+		/// </summary>
+		[Fact]
+		public async Task TheGroundFloorPlanShowsItsRoomsZoneSnapPointsAndMap()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			app.PressTab("Locations");
+			var page = (DrawingPage)LocalServerApp.Shown;
+			var drawing = (DrawingViewModel)page.BindingContext;
+			await ChooseGroundFloorPlan(app, page);
+			Assert.Empty(LocalServerApp.MainPage.Navigation.ModalStack);
+			await LocalServerApp.Until(() => drawing.Rooms?.Count == 2 && drawing.Selection.SnapLookup != null, "the plan's rooms and snap points");
+			await Task.Delay(1500);
+			Assert.Empty(LocalServerApp.Dialogs);
+			Assert.Contains(new Double2(20, 15), drawing.Selection.SnapLookup.Points);
+			Assert.Contains(new Double2(26, 12), drawing.Selection.SnapLookup.Points);
+
+			foreach (var (u, v) in new[] { (8.0, 7.0), (20.0, 7.0) })
+			{
+				TapMap(app, page, u, v);
+				await LocalServerApp.Until(() => drawing.Selection.Zones?.Contains("North wing") == true, "North wing selected at " + u);
+				Assert.Contains(drawing.Selection.ZoneProperties, p => p.Key == "Fire class");
+				TapMap(app, page, u, v);
+				await LocalServerApp.Until(() => drawing.Selection.Zones?.Any() != true, "the sheet closed");
+			}
+
+			app.PressTab("Home");
+			app.OnMain(() => ((IMenuItemController)LocalServerApp.Shown.ToolbarItems.Single(t => t.Text == "New registration")).Activate());
+			await LocalServerApp.Until(() => PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Any(), "the type picker");
+			TapRow(app, PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Single(), "(DEF) Defect");
+			await LocalServerApp.Until(() => (LocalServerApp.MainPage.Navigation.ModalStack.LastOrDefault() as NavigationPage)?.CurrentPage is ComposeTaskPage { Title: "Defect" }, "the Defect's compose page");
+			var compose = (NavigationPage)LocalServerApp.MainPage.Navigation.ModalStack.Single();
+			NavigateMultiLineFormEntry location = null;
+			await LocalServerApp.Until(() => (location = ((FormView)compose.CurrentPage.FindByName("EditView")).Items?.SelectMany(i => i.Children).OfType<NavigateMultiLineFormEntry>().FirstOrDefault(f => f.Label == "Location")) != null, "the Location row");
+			app.OnMain(() => location.Clicked());
+			await LocalServerApp.Until(() => compose.CurrentPage is DrawingPage, "the location's drawing");
+			page = (DrawingPage)compose.CurrentPage;
+			await ChooseGroundFloorPlan(app, page);
+			await Task.Delay(1000);
+			Assert.Same(compose, Assert.Single(LocalServerApp.MainPage.Navigation.ModalStack));
+
+			drawing = (DrawingViewModel)page.BindingContext;
+			Tap(app, FormsTestPlatform.Find<DrawingPageBottomSelection>(page).FindByName<View>("DrawingTypeButton"));
+			await LocalServerApp.Until(() => drawing.ShowingMap, "the map");
+		}
+
+		/// <summary>
+		/// The drawing button of the drawing page, then the row A-100 (under Ground floor) of the drawing list it opens.
+		/// </summary>
+		static async Task ChooseGroundFloorPlan(LocalServerApp app, DrawingPage page)
+		{
+			var shown = page.Navigation.ModalStack.Count;
+			Tap(app, FormsTestPlatform.Find<DrawingPageBottomSelection>(page).FindByName<View>("DrawingSelectionButton"));
+			await LocalServerApp.Until(() => page.Navigation.ModalStack.Count > shown, "the drawing list");
+			var list = ((NavigationPage)page.Navigation.ModalStack.Last()).CurrentPage;
+			await LocalServerApp.Until(() => FormsTestPlatform.Find<Common.Controls.Tree.TreeView>(list)?.ItemsSource?.Cast<object>().Any() == true, "the levels");
+			// The level of the drawing shown is open already.
+			if (!FormsTestPlatform.Find<ListView>(list).ItemsSource.Cast<Common.Controls.Tree.TreeNode>().Any(n => n.Title == "A-100 Ground floor plan"))
+				TapRow(app, list, "Ground floor");
+			TapRow(app, list, "A-100 Ground floor plan");
+			await LocalServerApp.Until(() => page.Navigation.ModalStack.Count <= shown, "the list closed");
+		}
+
+		/// <summary>
+		/// A finger on an MR.Gestures view, as its platform renderer hands on the touch.
+		/// </summary>
+		static void Tap(LocalServerApp app, View view, double x = 1, double y = 1)
+		{
+			app.OnMain(() => ((MR.Gestures.IGestureAwareControl)view).GestureHandler.Tap(new Point(x, y)));
+		}
+
+		static void TapMap(LocalServerApp app, DrawingPage page, double u, double v)
+		{
+			var map = FormsTestPlatform.Find<DrawingTileMapView>(page);
+			var pixel = map.MapToPixelSpace(new Double2(u, v));
+			Tap(app, map.Content, pixel.X, pixel.Y);
+		}
+
+		static void TapRow(LocalServerApp app, Page page, string title)
+		{
+			var list = FormsTestPlatform.Find<ListView>(page);
+			app.OnMain(() => list.NotifyRowTapped(list.ItemsSource.Cast<Common.Controls.Tree.TreeNode>().ToList().FindIndex(n => n.Title == title), null));
 		}
 
 		/// <summary>
