@@ -17,12 +17,6 @@ namespace Common.Controls
 			View = layout;
 		}
 
-		protected override void OnTapped()
-		{
-			base.OnTapped();
-			(BindingContext as Tree.TreeNode)?.OnClicked(this);
-		}
-
 		class IndentConverter : IValueConverter
 		{
 			public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
