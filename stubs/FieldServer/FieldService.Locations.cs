@@ -14,11 +14,12 @@ namespace FieldServer
 	public partial class FieldService
 	{
 		/// <summary>
-		/// School Extension shows the map; a project with a building lets tasks be placed on its drawings.
+		/// School Extension shows the map and offers AR; a project with a building lets tasks be placed on its drawings.
 		/// </summary>
 		partial void SetLocationFlags(ProjectItem item)
 		{
 			item.MapEnabled = project.MapEnabled;
+			item.HasTango = project.HasTango;
 			item.EnableLocationPlacement = project.Buildings.Count > 0;
 		}
 

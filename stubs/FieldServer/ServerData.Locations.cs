@@ -1,7 +1,7 @@
 // Stands in for the app's servers: the seed's locations. School Extension's BIM site has one building with two levels:
 // the ground floor (placed, with rooms and a drawing cut from the 3D model) and the first floor (from the model, a
 // plain drawing); a door and a wall in the 3D model; a zone layer with one zone on the ground floor; a markup and a
-// link to the first floor on the ground floor plan; it shows the map. Harbour Offices' site stays empty.
+// link to the first floor on the ground floor plan; it shows the map and offers AR. Harbour Offices' site stays empty.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -17,6 +17,7 @@ namespace FieldServer
 			var school = data.FindProject(1002);
 			SeedBuilding(school);
 			school.MapEnabled = true;
+			school.HasTango = true;
 		}
 
 		/// <summary>

@@ -1,5 +1,5 @@
 // Stands in for the app's servers: a project's locations: the buildings of its BIM site, its zone layers, custom map
-// types and GIS layers.
+// types and GIS layers; whether it shows the map and offers AR (HasTango).
 using System.Collections.Generic;
 using System.Linq;
 using Field.Service;
@@ -13,6 +13,7 @@ namespace FieldServer
 		public List<APP_CustomMapType> CustomMapTypes = new List<APP_CustomMapType>();
 		public List<APP_GisCompactItem> GisItems = new List<APP_GisCompactItem>();
 		public bool MapEnabled;
+		public bool HasTango;
 
 		public ServerBuilding Building(int buildingBaseID) => Buildings.FirstOrDefault(b => b.Building.BaseID == buildingBaseID);
 
