@@ -17,6 +17,8 @@ using GLengine = OpenTK.Graphics.ES20.GL;
 using View = Xamarin.Forms.View;
 using Resource = Common.Resources.ResourceManager;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Common.Droid.GLRenderer.Renderer))]
+
 namespace Common.Droid.GLRenderer
 {
 	public static class ViewExtensions

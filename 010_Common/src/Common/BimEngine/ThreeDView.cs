@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BimServer.Shared.Lucene;
+using Common.DependencyServices;
 using RalsaRo.Geometry2D;
 using RalsaRo.Geometry3D;
 using Xamarin.Forms;
@@ -13,7 +14,7 @@ namespace Common.BimEngine
     /// The 3D view of a building model. It keeps the camera (position, direction, field of view)
     /// and what is shown (the Engine), turns gestures into camera moves, and answers picks by
     /// casting rays against the element boxes of the element index. The platform renderer draws
-    /// the scene and hands back screenshots.
+    /// the scene and hands back screenshots; the engine is ready once its first frame is drawn.
     /// </summary>
     public class ThreeDView : ContentView, IDisposable
     {
@@ -43,6 +44,7 @@ namespace Common.BimEngine
 
         readonly Action<bool> _engineReady;
         readonly MR.Gestures.ContentView _gestureView;
+        bool _engineStarted;
         Double3 _cameraDirection = new Double3(0, 0, -1);
 
         public event EventHandler<Point?> Tapped;
@@ -61,15 +63,17 @@ namespace Common.BimEngine
         public ThreeDView(Action<bool> engineReady)
         {
             _engineReady = engineReady;
-            _gestureView = new MR.Gestures.ContentView();
+            Renderer = DependencyService.Get<IOpenGlRenderer>(DependencyFetchTarget.NewInstance);
+            _gestureView = Renderer?.Init(OnDisplay, true) ?? new MR.Gestures.ContentView();
             Content = _gestureView;
             _gestureView.Panning += (s, e) => Rotate(e.DeltaDistance.X, e.DeltaDistance.Y);
             _gestureView.Pinching += (s, e) => MoveForward(Math.Log(e.DeltaScale, 2) * MovePerPinch);
             _gestureView.Tapped += (s, e) => Tap(e.Center);
             engine.Changed += (s, e) => RequestRefresh();
             CanFreeMode = true;
-            _engineReady?.Invoke(CanFreeMode);
         }
+
+        public IOpenGlRenderer Renderer { get; }
 
         public bool CanFreeMode { get; private set; }
         public bool FreeMode { get; set; }
@@ -135,6 +139,25 @@ namespace Common.BimEngine
         public void RequestRefresh(bool force = false)
         {
             RefreshRequested?.Invoke(this, force);
+            Renderer?.RequestRefresh();
+        }
+
+        /// <summary>
+        /// A frame of the platform renderer (on its thread): the first tells the page, on the main
+        /// thread, that the engine is ready; a requested screenshot is read back from the frame.
+        /// </summary>
+        void OnDisplay(Rectangle rect)
+        {
+            if (!_engineStarted)
+            {
+                _engineStarted = true;
+                Device.BeginInvokeOnMainThread(() => _engineReady?.Invoke(CanFreeMode));
+            }
+            Renderer.Clear(1, 1, 1, true);
+            if (ScreenshotRequested)
+            {
+                OnScreenshotTaken(Renderer.BackbufferToJpeg());
+            }
         }
 
         public void IncludeOnDisplayInContext()

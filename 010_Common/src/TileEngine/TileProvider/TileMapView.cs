@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using BimServer.Rendering.DC2;
 using Common.BitmapFont;
 using Common.DependencyServices;
@@ -13,7 +14,9 @@ namespace TileEngine.TileProvider
     /// <summary>
     /// A view that shows a tile map with overlays and lets the user pan and pinch it. The
     /// gestures come from rendererView; the tiles and overlays are drawn by the platform renderer
-    /// (OpenGL or Vulkan), which calls back into OnPreRender, OnDisplay and OnPostRender.
+    /// (OpenGL or Vulkan), which calls back into OnPreRender, OnDisplay and OnPostRender. The
+    /// platform's OpenGL renderer (IOpenGlRenderer) makes rendererView; each frame fetches the
+    /// visible tiles the tile cache doesn't hold yet, and a tile that arrives asks for a new frame.
     /// </summary>
     public class TileMapView : ContentView, IDisposable, IApplicationRendererInterface
     {
@@ -31,6 +34,7 @@ namespace TileEngine.TileProvider
 
         TileProviderBase _tileProvider;
         double _lastDisplayedZoom = double.NaN;
+        readonly HashSet<string> _requestedTiles = new HashSet<string>();
 
         public event EventHandler TileRenderInitialized;
         public event EventHandler ScreenDimensionsChanged;
@@ -42,7 +46,9 @@ namespace TileEngine.TileProvider
         public TileMapView(bool shouldMaskZones = false)
         {
             ShouldMaskZones = shouldMaskZones;
-            rendererView = new MR.Gestures.ContentView();
+            var renderer = DependencyService.Get<IOpenGlRenderer>(DependencyFetchTarget.NewInstance);
+            OpenGlRenderer = renderer;
+            rendererView = renderer?.Init(rect => OnDisplay(renderer, rect), false, OnPostRender) ?? new MR.Gestures.ContentView();
             Content = rendererView;
             touchHandler = new TileMapTouchHandler(this, rendererView);
             rendererView.Tapped += (s, e) => Tapped?.Invoke(this, e);
@@ -367,8 +373,42 @@ namespace TileEngine.TileProvider
             }
             tileRender.Width = (int)rect.Width;
             tileRender.Height = (int)rect.Height;
-            tileRender.GetVisibleTiles();
+            LoadTiles(tileRender.GetVisibleTiles());
             _lastDisplayedZoom = tileRender.ZoomLevel;
+        }
+
+        /// <summary>
+        /// Fetches each tile once into the tile cache unless it is there; one that could not be
+        /// fetched is asked for again by a later frame.
+        /// </summary>
+        void LoadTiles(List<TileKey> tiles)
+        {
+            foreach (var tile in tiles)
+            {
+                var url = TileProvider.GetTileUrl(tile.X, tile.Y, tile.Level);
+                lock (_requestedTiles)
+                {
+                    if (!_requestedTiles.Add(url) || TileCache.Instance.Contains(url))
+                    {
+                        continue;
+                    }
+                }
+                Task.Run(async () =>
+                {
+                    try
+                    {
+                        await TileCache.Instance.DownloadAndAddAsync(url);
+                        RequestRefresh();
+                    }
+                    catch (Exception)
+                    {
+                        lock (_requestedTiles)
+                        {
+                            _requestedTiles.Remove(url);
+                        }
+                    }
+                });
+            }
         }
 
         public virtual void OnPostRender()

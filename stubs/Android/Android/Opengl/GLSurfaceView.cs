@@ -1,6 +1,9 @@
-// Stands in for Android.Opengl.GLSurfaceView of Mono.Android: a surface view with a GL renderer. With no window
-// surface on this machine no GL context is made, so the renderer is never called.
+// Stands in for Android.Opengl.GLSurfaceView of Mono.Android: a surface view whose renderer runs on its own GL thread, as
+// Android's does. Once the view is laid out with a size, the thread tells the renderer of the surface (created, then
+// changed to the view's size in pixels) and draws a frame whenever one is requested (RequestRender, a new size) or, in
+// RendermodeContinuously, about every 16 ms. The GL calls of a frame draw nothing on this machine (OpenTK stand-in).
 using System;
+using System.Threading;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
@@ -28,9 +31,16 @@ namespace Android.Opengl
 		{
 		}
 
+		readonly object gate = new object ();
+		int renderMode = RendermodeContinuously;
+		bool requested = true, paused, exited;
+
 		public IRenderer Renderer { get; private set; }
 
-		public virtual int RenderMode { get; set; } = RendermodeContinuously;
+		public virtual int RenderMode {
+			get => renderMode;
+			set { lock (gate) { renderMode = value; Monitor.PulseAll (gate); } }
+		}
 
 		public virtual bool PreserveEGLContextOnPause { get; set; }
 
@@ -38,20 +48,70 @@ namespace Android.Opengl
 
 		public int EGLContextClientVersion { get; private set; } = 1;
 
-		public void SetRenderer (IRenderer renderer) => Renderer = renderer;
+		/// <summary>As Android: one renderer a view; setting it starts the view's GL thread.</summary>
+		public void SetRenderer (IRenderer renderer)
+		{
+			if (Renderer != null)
+				throw new Java.Lang.IllegalStateException ("setRenderer has already been called for this instance.");
+			Renderer = renderer;
+			new Thread (RunGLThread) { IsBackground = true, Name = "GLThread" }.Start ();
+		}
 
 		public void RequestRender ()
 		{
+			lock (gate) { requested = true; Monitor.PulseAll (gate); }
+		}
+
+		protected override void OnSizeChanged (int w, int h, int oldw, int oldh)
+		{
+			base.OnSizeChanged (w, h, oldw, oldh);
+			RequestRender ();
+		}
+
+		/// <summary>The GL thread: waits for a surface (a laid out size) and a frame to draw, then has the renderer draw it.</summary>
+		void RunGLThread ()
+		{
+			int width = 0, height = 0;
+			bool created = false;
+			while (true) {
+				lock (gate) {
+					while (!exited && (paused || Width <= 0 || Height <= 0 || (!requested && renderMode != RendermodeContinuously)))
+						Monitor.Wait (gate);
+					if (exited)
+						return;
+					requested = false;
+				}
+				if (!created) {
+					Renderer.OnSurfaceCreated (null, null);
+					created = true;
+				}
+				if (Width != width || Height != height) {
+					width = Width;
+					height = Height;
+					Renderer.OnSurfaceChanged (null, width, height);
+				}
+				Renderer.OnDrawFrame (null);
+				if (renderMode == RendermodeContinuously)
+					Thread.Sleep (16);
+			}
 		}
 
 		public void QueueEvent (Action r) => r ();
 
 		public virtual void OnPause ()
 		{
+			lock (gate) { paused = true; }
 		}
 
 		public virtual void OnResume ()
 		{
+			lock (gate) { paused = false; Monitor.PulseAll (gate); }
+		}
+
+		protected override void Dispose (bool disposing)
+		{
+			lock (gate) { exited = true; Monitor.PulseAll (gate); }
+			base.Dispose (disposing);
 		}
 
 		[Register ("android/opengl/GLSurfaceView$Renderer", "", "Android.Opengl.GLSurfaceView/IRendererInvoker")]

@@ -1,5 +1,6 @@
 // Stands in for OpenTK.Graphics.ES20.GL of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
-// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+// context: the GL entry points draw nothing and answer as a context that cannot be made current would; the strings name
+// a renderer with no extensions, and read pixels stay blank (zero).
 using System;
 using System.Text;
 
@@ -210,9 +211,12 @@ namespace OpenTK.Graphics.ES20
 			return default;
 		}
 
+		/// <summary>
+		/// The frames a GLSurfaceView draws run in a context that draws nothing: a renderer of that name, no extensions.
+		/// </summary>
 		public static string GetString(StringName stringName)
 		{
-			return null;
+			return stringName == StringName.Renderer ? "No GPU (stand-in)" : string.Empty;
 		}
 
 		public static int GetUniformLocation(int p0, string p1)

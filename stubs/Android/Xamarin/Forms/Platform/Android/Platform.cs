@@ -2,7 +2,7 @@
 // and, as the platform an activity makes, the pages it shows: the application's MainPage and the modal pages over it.
 // As on Android, a page appears when it comes on screen (the activity's views attached to its window, a push, a modal
 // push, a tab switch) and disappears when it goes off it; a page is platform-enabled as it is shown, so the alerts
-// Xamarin.Forms queued for it go out.
+// Xamarin.Forms queued for it go out; the main page and the modal pages are laid out at the screen's size.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -114,6 +114,9 @@ namespace Xamarin.Forms.Platform.Android
 				each.IsPlatformEnabled = true;
 				Hook (each);
 			}
+			// The main page and a modal page fill the activity's window (Xamarin.Forms lays out what is in them).
+			if (shown == page || modals.Contains (shown))
+				shown.Layout (new Rectangle (Point.Zero, Device.Info.ScaledScreenSize));
 			((IPageController) shown).SendAppearing ();
 		}
 
@@ -186,14 +189,14 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		/// <summary>
-		/// As the platform and the renderers' packagers do for a page that is shown: makes the registered renderer of
-		/// the element, or else of each element below it that is on screen (a navigation page's top page, a multi
-		/// page's current page); a renderer made here makes those below its element. An element that has a renderer
-		/// keeps it, and one with none registered goes on without one.
+		/// As the platform and the renderers' packagers do for a page that is shown: makes the renderer of the element
+		/// (a view with none registered gets a DefaultRenderer), or else of each element below it that is on screen (a
+		/// navigation page's top page, a multi page's current page); a renderer made here makes those below its
+		/// element. An element that has a renderer keeps it, and a page with none registered goes on without one.
 		/// </summary>
 		public static void CreateRenderers (Element element, Context context)
 		{
-			if (element is VisualElement visual && GetRenderer (visual) == null && Registrar.Registered.GetHandlerType (element.GetType ()) != null) {
+			if (element is VisualElement visual && GetRenderer (visual) == null && (element is View || Registrar.Registered.GetHandlerType (element.GetType ()) != null)) {
 				CreateRendererWithContext (visual, context);
 				return;
 			}

@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android.VisualElementRenderer<TElement>: the native view group that renders a
-// Forms element. It follows the element (ElementChanged, property changes) and lays its view out at the element's
-// bounds; nothing is drawn on this machine.
+// Forms element. It follows the element (ElementChanged, property changes, views added below it) and lays its view out
+// at the element's bounds; nothing is drawn on this machine.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -61,15 +61,19 @@ namespace Xamarin.Forms.Platform.Android
 			if (element == null)
 				throw new ArgumentNullException (nameof (element));
 			var oldElement = Element;
-			if (oldElement != null)
+			if (oldElement != null) {
 				oldElement.PropertyChanged -= OnElementPropertyChangedHandler;
+				oldElement.DescendantAdded -= OnDescendantAdded;
+			}
 			Element = element;
 			if (tracker == null && AutoTrack)
 				tracker = new VisualElementTracker (this);
 			element.PropertyChanged += OnElementPropertyChangedHandler;
 			Platform.SetRenderer (element, this);
-			if (AutoPackage)
+			if (AutoPackage) {
 				Platform.CreateChildRenderers (element, Context);
+				element.DescendantAdded += OnDescendantAdded;
+			}
 			OnElementChanged (new ElementChangedEventArgs<TElement> (oldElement, element));
 		}
 
@@ -81,6 +85,20 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		void OnElementPropertyChangedHandler (object sender, PropertyChangedEventArgs e) => OnElementPropertyChanged (sender, e);
+
+		/// <summary>
+		/// As the packager does for a view added later (the layouts between have no renderer here): it gets its renderer and
+		/// those below it. Pages are left to the renderers that show them, a cell's view to its cell's renderer.
+		/// </summary>
+		void OnDescendantAdded (object sender, ElementEventArgs e)
+		{
+			if (e.Element is Page)
+				return;
+			for (var each = e.Element; each != null && each != Element; each = each.Parent)
+				if (each is Cell)
+					return;
+			Platform.CreateRenderers (e.Element, Context);
+		}
 
 		protected virtual void OnElementChanged (ElementChangedEventArgs<TElement> e)
 		{
@@ -117,6 +135,7 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			if (disposing && Element != null) {
 				Element.PropertyChanged -= OnElementPropertyChangedHandler;
+				Element.DescendantAdded -= OnDescendantAdded;
 				if (Platform.GetRenderer (Element) == this)
 					Platform.SetRenderer (Element, null);
 				tracker?.Dispose ();
