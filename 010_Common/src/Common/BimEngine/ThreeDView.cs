@@ -70,7 +70,6 @@ namespace Common.BimEngine
             _gestureView.Pinching += (s, e) => MoveForward(Math.Log(e.DeltaScale, 2) * MovePerPinch);
             _gestureView.Tapped += (s, e) => Tap(e.Center);
             engine.Changed += (s, e) => RequestRefresh();
-            CanFreeMode = true;
         }
 
         public IOpenGlRenderer Renderer { get; }
@@ -143,15 +142,20 @@ namespace Common.BimEngine
         }
 
         /// <summary>
-        /// A frame of the platform renderer (on its thread): the first tells the page, on the main
-        /// thread, that the engine is ready; a requested screenshot is read back from the frame.
+        /// A frame of the platform renderer (on its thread): the first makes the engine ready for
+        /// free mode and tells the page so on the main thread; a requested screenshot is read back
+        /// from the frame.
         /// </summary>
         void OnDisplay(Rectangle rect)
         {
             if (!_engineStarted)
             {
                 _engineStarted = true;
-                Device.BeginInvokeOnMainThread(() => _engineReady?.Invoke(CanFreeMode));
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    CanFreeMode = true;
+                    _engineReady?.Invoke(CanFreeMode);
+                });
             }
             Renderer.Clear(1, 1, 1, true);
             if (ScreenshotRequested)

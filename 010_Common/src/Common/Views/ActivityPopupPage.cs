@@ -135,7 +135,9 @@ namespace Common.Views
 				Finish(ClosedEvent.ResultAvailable);
 				if (_closeOnDone)
 				{
-					Closed?.Invoke(this, ClosedEvent.Done);
+					// A later turn of the main thread: a success handler that takes the popup off
+					// the screen itself (FreeViewerHandler) lets go of Closed first.
+					Device.BeginInvokeOnMainThread(() => Closed?.Invoke(this, ClosedEvent.Done));
 				}
 			});
 		}
