@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -6,10 +7,12 @@ using BIMProxy;
 using Common.BimEngine;
 using Common.Caching.Synchronization;
 using Common.Controls;
+using Common.Controls.Form;
 using Common.Models;
 using Common.ViewModels;
 using Field.Caching;
 using Field.Caching.Synchronization;
+using Field.Controls;
 using Field.Models;
 using Field.ViewModels;
 using Field.ViewModels.Popups;
@@ -18,7 +21,9 @@ using Field.Views;
 using Field.Views.Popups;
 using RalsaRo.Geometry2D;
 using TileEngine.TileProvider;
+using Xamarin.Forms;
 using Xunit;
+using SelectionMode = Field.ViewModels.SelectionMode;
 
 namespace Field.Tests.Server
 {
@@ -138,6 +143,188 @@ namespace Field.Tests.Server
 
 			Assert.Contains("no access to drawing " + drawingID, refused.Message);
 			Assert.False(ProjectCache.Instance.Bim.TryGetDrawingFromCache(drawingID, out _));
+		}
+
+		/// <summary>
+		/// From the start: A-100 opened on the Locations tab; then Home → New registration → (DEF) Defect → Location, a
+		/// tap in the Classroom and Choose give the task its place on the drawing (the drawing's frame is taken as its
+		/// picture), and the task is sent with it.
+		/// </summary>
+		[Fact]
+		public async Task ChooseOnTheDrawingGivesTheTaskItsLocation()
+		{
+			using var app = new LocalServerApp();
+			await OpenGroundFloorPlan(app, await app.OpenProject(Project, demo: true));
+			app.OnMain(() => PressTab("Home"));
+			app.OnMain(() => ((IMenuItemController)Top().ToolbarItems.Single(t => t.Text == "New registration")).Activate());
+			await TapWhenShown(app, "(DEF) Defect");
+			await TapWhenShown(app, "Location");
+			var drawing = await Showing<DrawingPage>();
+			await LocalServerApp.Until(() => TileView(drawing)?.Width > 0, "the drawing on the compose page");
+			app.OnMain(() => TapMap(TileView(drawing), new Double2(8, 7)));
+			await TapWhenShown(app, "Choose");
+			await Showing<ComposeTaskPage>();
+			await TapWhenShown(app, "Subject");
+			await LocalServerApp.Until(() => Top().GetType() != typeof(ComposeTaskPage) && All(Top()).OfType<Entry>().Any(), "the subject's entry");
+			app.OnMain(() =>
+			{
+				var entry = All(Top()).OfType<Entry>().First();
+				entry.Text = "Crack in classroom floor";
+				entry.SendCompleted();
+			});
+			await Showing<ComposeTaskPage>();
+			app.OnMain(() => ((IMenuItemController)Top().ToolbarItems.Single(t => t.Text == "Send")).Activate());
+
+			var school = app.Server.Data.FindProject(Project);
+			await LocalServerApp.Until(() => school.Tasks.Any(t => t.Title == "Crack in classroom floor"), "the task on the server");
+			var place = school.Tasks.Single(t => t.Title == "Crack in classroom floor").Locations.Single();
+			Assert.Equal(school.Drawings.Single(d => d.Drawing.Name == "A-100 Ground floor plan").Drawing.ID, place.DrawingID);
+			Assert.Equal((8, 7), ((int)Math.Round(place.MapU), (int)Math.Round(place.MapV)));
+		}
+
+		/// <summary>
+		/// From the start: A-100 opened on the Locations tab, its 3D button asks to download the model, which opens in
+		/// the 3D view once the engine has drawn; the AR button there answers that the device does not support AR.
+		/// </summary>
+		[Fact]
+		public async Task The3DViewOpensAndItsARButtonSaysTheDeviceHasNoAR()
+		{
+			using var app = new LocalServerApp();
+			var drawing = await OpenGroundFloorPlan(app, await app.OpenProject(Project, demo: true));
+			await LocalServerApp.Until(() => Model(drawing).Show3DButton, "the 3D button");
+
+			await TapWhenShown(app, "Open3DButton");
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "Download model"), "the download question");
+			app.PressDialog("Download");
+			await LocalServerApp.Until(() => Model(drawing).FreeModelData != null && Model(drawing).ShowAugmentedRealityButton, "the 3D view with its AR button");
+			app.OnMain(() => Tap(All(drawing).OfType<FrameButton>().Single(b => (b.Image as FileImageSource)?.File == "AugmentedReality.png")));
+
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the AR answer");
+			Assert.Equal("This device does not support AR", LocalServerApp.Dialogs.Single().Message);
+			Assert.True(Model(drawing).ShowingSecondaryView);
+		}
+
+		/// <summary>
+		/// Locations (the bottom bar) → Select drawing → Ground floor → A-100, as the user taps them; the drawing shows
+		/// and asks the server for its tiles.
+		/// </summary>
+		static async Task<DrawingPage> OpenGroundFloorPlan(LocalServerApp app, ModulesTabbedPage modules)
+		{
+			app.OnMain(() => PressTab("Locations"));
+			await TapWhenShown(app, "Select drawing");
+			var tree = await Showing<DrawingSelectionTreePage>();
+			// a row's tap (ExtendedTreeViewCell) opens a level and picks a drawing
+			var level = ((DrawingSelectionTreeViewModel)tree.BindingContext).DrawingTreeRoot.Children.Cast<Common.Models.ExtendedTreeNode>().Single(l => l.Title == "Ground floor");
+			app.OnMain(() => level.OnClicked());
+			app.OnMain(() => level.Children.Cast<Common.Models.ExtendedTreeNode>().Single(d => d.Title == "A-100 Ground floor plan").OnClicked());
+			var drawing = await Showing<DrawingPage>();
+			await LocalServerApp.Until(() => Directory.Exists(TileCache.Instance.FolderPath) && Directory.GetFiles(TileCache.Instance.FolderPath, "*.jpg").Any(), "the drawing's tiles");
+			return drawing;
+		}
+
+		static void PressTab(string title)
+		{
+			var tabbed = (TabbedPage)LocalServerApp.MainPage;
+			var renderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(tabbed);
+			var bar = renderer.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+				.Select(f => f.GetValue(renderer)).OfType<Google.Android.Material.Navigation.NavigationBarView>().First();
+			bar.SelectedItemId = bar.Menu.FindItem(tabbed.Children.IndexOf(tabbed.Children.Single(c => c.Title == title))).ItemId;
+		}
+
+		/// <summary>
+		/// The page on top: a popup, else the top modal page or the main page, down to its shown page.
+		/// </summary>
+		static Page Top()
+		{
+			if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+				return Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last();
+			var modals = LocalServerApp.MainPage.Navigation.ModalStack;
+			var page = modals.Count > 0 ? modals.Last() : LocalServerApp.MainPage;
+			while (page is IPageContainer<Page> container && container.CurrentPage != null)
+				page = container.CurrentPage;
+			return page;
+		}
+
+		static async Task<T> Showing<T>() where T : Page
+		{
+			await LocalServerApp.Until(() => Top() is T, "the " + typeof(T).Name);
+			return (T)Top();
+		}
+
+		static IEnumerable<object> All(Element element) =>
+			new object[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All))
+				.Concat(element is FormView form ? form.Items.SelectMany(s => s.Children.Where(e => e.Visible)) : Enumerable.Empty<object>());
+
+		static bool Shows(object element, string text) => element switch
+		{
+			FormEntry entry => entry.Label == text,
+			Button button => button.Text == text,
+			Label label => label.Text == text,
+			Element other => other.AutomationId == text,
+			_ => false,
+		};
+
+		/// <summary>
+		/// Waits until the top page shows the text (on a view that is visible), then taps it.
+		/// </summary>
+		static async Task TapWhenShown(LocalServerApp app, string text)
+		{
+			object found = null;
+			await LocalServerApp.Until(() => (found = All(Top()).FirstOrDefault(e => Shows(e, text) && (e is not VisualElement v || IsShown(v)))) != null, "'" + text + "' shown");
+			app.OnMain(() => Tap(found));
+		}
+
+		static bool IsShown(VisualElement view)
+		{
+			for (Element each = view; each != null; each = each.Parent)
+				if (each is VisualElement visual && !visual.IsVisible)
+					return false;
+			return true;
+		}
+
+		/// <summary>
+		/// A finger's tap: a form row runs its action; a button, or the nearest view that takes taps (a tap gesture, an
+		/// MR.Gestures view), gets it.
+		/// </summary>
+		static void Tap(object target)
+		{
+			if (target is FormEntry entry)
+			{
+				((Action)entry.GetType().GetProperty("Clicked").GetValue(entry))();
+				return;
+			}
+			for (var each = (Element)target; each != null; each = each.Parent)
+			{
+				if (each is Button button)
+				{
+					((IButtonController)button).SendClicked();
+					return;
+				}
+				if (each is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+				{
+					tap.SendTapped(view);
+					return;
+				}
+				if (each is MR.Gestures.IGestureAwareControl gestures && gestures.GestureHandler != null && each is not TileMapView)
+				{
+					gestures.GestureHandler.Tap(new Xamarin.Forms.Point(1, 1));
+					return;
+				}
+			}
+			throw new InvalidOperationException("nothing takes a tap on " + target);
+		}
+
+		static DrawingViewModel Model(DrawingPage page) => (DrawingViewModel)page.BindingContext;
+
+		static DrawingTileMapView TileView(DrawingPage page) => All(page).OfType<DrawingTileMapView>().FirstOrDefault();
+
+		/// <summary>
+		/// A finger on the drawing at a point of the map (the drawing view's MR.Gestures view).
+		/// </summary>
+		static void TapMap(DrawingTileMapView view, Double2 point)
+		{
+			var pixel = view.MapToPixelSpace(point);
+			((MR.Gestures.IGestureAwareControl)view.Content).GestureHandler.Tap(new Xamarin.Forms.Point(pixel.X, pixel.Y));
 		}
 
 		static async Task<ViewModelSearchable<ListItem>.ItemGroup> Group(LandingPage page, string name)
