@@ -2,7 +2,8 @@
 // and, as the platform an activity makes, the pages it shows: the application's MainPage and the modal pages over it.
 // The page on top gets its renderers and its view is the one in the activity's window. As on Android, a page appears
 // when it comes on screen (its view attached to the window, a modal push or pop, a tab switch) and disappears when it
-// goes off it; a page is platform-enabled as it gets its renderer, so the alerts Xamarin.Forms queued for it go out.
+// goes off it; a page is platform-enabled as it gets its renderer, so the alerts Xamarin.Forms queued for it go out;
+// the main page and the modal pages are laid out at the screen's size.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -140,6 +141,9 @@ namespace Xamarin.Forms.Platform.Android
 				Hook (each);
 				AttachViews (each, true);
 			}
+			// The main page and a modal page fill the activity's window (Xamarin.Forms lays out what is in them).
+			if (shown == page || modals.Contains (shown))
+				shown.Layout (new Rectangle (Point.Zero, Device.Info.ScaledScreenSize));
 			((IPageController) shown).SendAppearing ();
 		}
 
@@ -216,15 +220,14 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		/// <summary>
-		/// As the platform and the renderers' packagers do for a page that is shown: makes the renderer of a page (the
-		/// one registered, else a PageRenderer) or the registered one of a view, or else of each element below it that
-		/// is on screen (a navigation page's top page, a multi page's current page); a renderer made here makes those
-		/// below its element. An element that has a renderer keeps it, and a view with none registered goes on without
-		/// one.
+		/// As the platform and the renderers' packagers do for a page that is shown: makes the renderer of the element (the
+		/// one registered, else a PageRenderer or NavigationPageRenderer for a page and a DefaultRenderer for a view), or
+		/// else of each element below it that is on screen (a navigation page's top page, a multi page's current page); a
+		/// renderer made here makes those below its element. An element that has a renderer keeps it.
 		/// </summary>
 		public static void CreateRenderers (Element element, Context context)
 		{
-			if (element is VisualElement visual && GetRenderer (visual) == null && (element is Page || Registrar.Registered.GetHandlerType (element.GetType ()) != null)) {
+			if (element is VisualElement visual && GetRenderer (visual) == null && (element is Page || element is View || Registrar.Registered.GetHandlerType (element.GetType ()) != null)) {
 				CreateRendererWithContext (visual, context);
 				return;
 			}
