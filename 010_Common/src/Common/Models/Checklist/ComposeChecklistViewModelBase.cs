@@ -222,11 +222,12 @@ namespace Common.Models.Checklist
         }
 
         /// <summary>
-        /// Stores a new value for an item and keeps the recovery copy up to date.
+        /// Stores a new value for an item and keeps the recovery copy up to date; the same value
+        /// (a text box showing the stored text) changes nothing.
         /// </summary>
         public void UpdateItem(ChecklistItemBase checklistItem, string value)
         {
-            if (checklistItem == null)
+            if (checklistItem == null || (checklistItem.Value ?? "") == (value ?? ""))
                 return;
             checklistItem.Value = value;
             checklistItem.IsChanged = true;
