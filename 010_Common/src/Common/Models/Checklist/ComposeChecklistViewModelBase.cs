@@ -135,14 +135,16 @@ namespace Common.Models.Checklist
 
         async Task LoadAsync(bool loadChecklist, bool getFromCache)
         {
-            // Lets the app's constructor finish before the data arrives.
+            // A given checklist's template is set at once where the caches hold it (the app's page
+            // constructor reads it); the rest lets the app's constructor finish first.
+            var loadTemplate = loadChecklist || Checklist == null ? null : ChecklistManager.LoadTemplateAsync();
             await Task.Yield();
             UpdateStatus(true);
             try
             {
                 if (loadChecklist || Checklist == null)
                     await ChecklistManager.LoadChecklistAsync(getFromCache);
-                await ChecklistManager.LoadTemplateAsync();
+                await (loadTemplate ?? ChecklistManager.LoadTemplateAsync());
                 if (Checklist == null || Template == null)
                 {
                     ShowErrorStatus(L.T("The checklist could not be loaded"));
