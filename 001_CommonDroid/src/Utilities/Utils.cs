@@ -120,9 +120,9 @@ namespace Common.Droid.Utilities
                 return false;
             try
             {
-                var name = uri.LastPathSegment;
-                var extension = Path.GetExtension(name ?? "");
-                var target = DocumentFileUtilities.GetTemporaryDocumentFilePath(extension, Path.GetFileNameWithoutExtension(name ?? ""));
+                var name = Path.GetFileName(uri.LastPathSegment ?? "");
+                // Not in the document temp folder: the modules page empties that when it opens (after a share at a cold start)
+                var target = Path.Combine(Path.GetTempPath(), string.IsNullOrEmpty(name) ? Guid.NewGuid().ToString() : name);
                 using (var input = Context.ContentResolver.OpenInputStream(uri))
                 using (var output = File.Create(target))
                     input.CopyTo(output);
