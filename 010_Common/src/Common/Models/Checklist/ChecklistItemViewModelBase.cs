@@ -82,9 +82,21 @@ namespace Common.Models.Checklist
 
         /// <summary>
         /// The item's attachments as the photo entry shows them; adding or removing one here
-        /// adds it to (or marks it deleted in) the checklist's attachments.
+        /// adds it to (or marks it deleted in) the checklist's attachments. The photo entry sets a
+        /// new collection: its difference is applied here.
         /// </summary>
-        public ObservableCollection<DocumentFile> Photos { get; }
+        public ObservableCollection<DocumentFile> Photos
+        {
+            get => _photos;
+            set
+            {
+                foreach (var file in _photos.Except(value ?? Enumerable.Empty<DocumentFile>()).ToList())
+                    _photos.Remove(file);
+                foreach (var file in (value ?? Enumerable.Empty<DocumentFile>()).Except(_photos).ToList())
+                    _photos.Add(file);
+            }
+        }
+        readonly ObservableCollection<DocumentFile> _photos;
 
         /// <summary>
         /// The item's tasks as the task entry shows them.
@@ -111,8 +123,8 @@ namespace Common.Models.Checklist
                 .Where(x => x.Key == TemplateItemKey && (string.IsNullOrEmpty(x.DynamicInstanceID) ? string.IsNullOrEmpty(DynamicInstanceID) : x.DynamicInstanceID == DynamicInstanceID))
                 .ToList();
             TaskAttachments = new ObservableCollection<TaskAttachmentData>(ChecklistItemTasks.Select(ToAttachment));
-            Photos = new ObservableCollection<DocumentFile>(DocumentAttachments);
-            Photos.CollectionChanged += Photos_CollectionChanged;
+            _photos = new ObservableCollection<DocumentFile>(DocumentAttachments);
+            _photos.CollectionChanged += Photos_CollectionChanged;
         }
 
         /// <summary>

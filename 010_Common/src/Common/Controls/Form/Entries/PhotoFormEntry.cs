@@ -77,31 +77,28 @@ namespace Common.Controls.Form.Entries
 		}
 
 		/// <summary>
-		/// Adds the photos that still fit under the manager's maximum.
+		/// Adds the photos that still fit under the manager's maximum, in a new collection (the view
+		/// model's setter sees the change and saves the photos for recovery).
 		/// </summary>
 		public void AddPhotos(List<DocumentFile> photos)
 		{
 			if (photos == null || photos.Count == 0)
 				return;
 
-			var collection = Value ?? new ObservableCollection<DocumentFile>();
+			var collection = new ObservableCollection<DocumentFile>(Value ?? Enumerable.Empty<DocumentFile>());
 			foreach (var photo in photos.Take(PhotoManager.RemainingCount(collection.Count)))
 				collection.Add(photo);
-
-			if (Value == null)
-				Value = collection;
-			else
-				OnValueChanged(collection);
+			Value = collection;
 		}
 
 		/// <summary>
-		/// Removes the photo and tells <see cref="ItemDeleted"/>.
+		/// Removes the photo (a new collection, as AddPhotos) and tells <see cref="ItemDeleted"/>.
 		/// </summary>
 		public void DeletePhoto(DocumentFile photo)
 		{
-			if (Value == null || !Value.Remove(photo))
+			if (Value == null || !Value.Contains(photo))
 				return;
-			OnValueChanged(Value);
+			Value = new ObservableCollection<DocumentFile>(Value.Where(p => p != photo));
 			ItemDeleted?.Invoke(photo);
 		}
 
