@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Xamarin.Essentials;
 
 namespace Common.Caching
 {
@@ -153,21 +154,22 @@ namespace Common.Caching
             return load;
         }
 
+        // Listeners (pages, their view models) are told on the main thread; a fetch ends on a pool thread.
         private protected void RaiseStatusChanged(bool failed)
         {
-            StatusChanged?.Invoke(this, failed);
+            MainThread.BeginInvokeOnMainThread(() => StatusChanged?.Invoke(this, failed));
         }
 
         private protected void RaiseFailed()
         {
-            Failed?.Invoke(this, EventArgs.Empty);
+            MainThread.BeginInvokeOnMainThread(() => Failed?.Invoke(this, EventArgs.Empty));
         }
 
         protected void DispatchCacheChanged()
         {
             if (IsDisposed)
                 return;
-            CacheChanged?.Invoke(this, EventArgs.Empty);
+            MainThread.BeginInvokeOnMainThread(() => CacheChanged?.Invoke(this, EventArgs.Empty));
         }
 
         /// <summary>
