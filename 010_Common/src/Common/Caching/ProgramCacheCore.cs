@@ -91,11 +91,12 @@ namespace Common.Caching
         }
 
         /// <summary>
-        /// Waits for the stored data (and a fetch under way) and tells whether there is data.
+        /// Waits for the stored data (unless a fetch brought it) and a fetch under way, and tells
+        /// whether there is data.
         /// </summary>
         public async Task<bool> IsCacheDataReady()
         {
-            if (!localLoaded)
+            if (!localLoaded && !DataLoaded)
                 await Poke();
             Task running;
             lock (stateLock)
