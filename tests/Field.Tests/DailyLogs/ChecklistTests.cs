@@ -7,6 +7,7 @@ using Common.Caching.Synchronization;
 using Common.Models;
 using Common.Utilities;
 using Common.Views;
+using Common.Extensions;
 using Common.Models.Checklist;
 using Field.Caching.Synchronization;
 using Field.Caching;
@@ -320,6 +321,51 @@ namespace Field.Tests.DailyLogs
 				Assert.Equal(Project * 10 + 1, checklist.TemplateID);
 			else
 				Assert.Contains(refusal, message);
+		}
+
+		/// <summary>
+		/// A sent form opened from its link shows its values unchanged: back closes it without asking to save.
+		/// </summary>
+		[Fact]
+		public async Task SentFormOpenedFromItsLinkIsClosedWithoutAskingToSave()
+		{
+			using var app = await Open(project =>
+			{
+				var template = project.ChecklistTemplates.Single(t => t.TypeID == TypeID);
+				project.Checklists.Add(new ServerChecklist { ID = 901, Guid = "g1", Template = template, Number = 1, Author = project.Members[0], LastEditor = project.Members[0], Items = { new PostChecklistItem { Key = "remarks", Value = "North corridor" } } });
+			});
+			app.StartIntent(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse($"calbedex:openchecklist/901/{Project}")));
+			await LocalServerApp.Until(() => LocalServerApp.Top is ComposeChecklistPage page && page.ViewModel.IsReady, "the form");
+			var form = (ComposeChecklistPage)LocalServerApp.Top;
+			await Task.Delay(1000);
+
+			Assert.False(form.ViewModel.IsChanged);
+			app.OnMain(() => app.Activity.OnBackPressed());
+			await LocalServerApp.Until(() => LocalServerApp.Top != form, "the form to close");
+			Assert.Empty(LocalServerApp.Dialogs);
+		}
+
+		/// <summary>
+		/// More › Forms › + › Quality › Handover: the new form's title switches its type (the type picker opens again).
+		/// </summary>
+		[Fact]
+		public async Task NewFormsTitleOpensTheTypePicker()
+		{
+			using var app = await Open();
+			app.PressTab("More");
+			app.TapRow("Forms");
+			await LocalServerApp.Until(() => LocalServerApp.Top is ChecklistFoldersPage page && page.ToolbarItems.Any(), "the forms page");
+			app.PressToolbar("Plus.png");
+			await LocalServerApp.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Any(), "the type picker");
+			var picker = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Single();
+			ExtendedTreeNode Node(ExtendedTreeNode node) => node.Title == "(HO) Handover" ? node : node.Children.Cast<ExtendedTreeNode>().Select(Node).FirstOrDefault(n => n != null);
+			app.OnMain(() => Node(picker.ViewModel.RegistrationTypesTreeRoot).OnClicked());
+			await LocalServerApp.Until(() => LocalServerApp.Top is ComposeChecklistPage page && page.ViewModel.IsReady && !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Any(), "the new form");
+
+			var title = LocalServerApp.Top.GetToolbarTitleCommand();
+			Assert.NotNull(title);
+			app.OnMain(() => title.Execute(null));
+			await LocalServerApp.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Any(), "the type picker from the title");
 		}
 	}
 }

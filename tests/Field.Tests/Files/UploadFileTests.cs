@@ -38,5 +38,31 @@ namespace Field.Tests.Files
 			Assert.Null(offline.FileBytes);
 			Directory.Delete(Path.GetDirectoryName(file), true);
 		}
+
+		/// <summary>
+		/// Another app shares a PDF to the app while it is not running and no one is logged in: after the login and the
+		/// project's choice the upload page has the file's name, and Upload stores it on the server.
+		/// </summary>
+		[Fact]
+		public async Task AFileSharedAtAColdStartIsUploadedAfterLogin()
+		{
+			var file = Path.Combine(Directory.CreateTempSubdirectory("field-share").FullName, "level-2-plan.pdf");
+			File.WriteAllBytes(file, new byte[] { 37, 80, 68, 70 });
+			var uri = Android.Net.Uri.FromFile(new Java.IO.File(file));
+			var share = new Android.Content.Intent(Android.Content.Intent.ActionSend);
+			share.SetType("application/pdf");
+			share.PutExtra(Android.Content.Intent.ExtraStream, uri);
+			share.ClipData = new Android.Content.ClipData("", new[] { "application/pdf" }, new Android.Content.ClipData.Item(uri));
+			using var app = new LocalServerApp(share);
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the request to log in");
+			app.PressDialog("OK");
+			await app.OpenProject(Project);
+
+			await LocalServerApp.Until(() => LocalServerApp.Top is UploadFilePage, "the upload page");
+			Assert.Equal("level-2-plan.pdf", ((UploadFileViewModel)LocalServerApp.Top.BindingContext).FileName);
+			app.PressToolbar("Upload");
+			await LocalServerApp.Until(() => app.Server.Data.FindProject(Project).Files.Any(f => f.FileName == "level-2-plan.pdf"), "the shared file on the server");
+			Directory.Delete(Path.GetDirectoryName(file), true);
+		}
 	}
 }

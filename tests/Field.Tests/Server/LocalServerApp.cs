@@ -56,8 +56,14 @@ namespace Field.Tests.Server
 		public Activity Activity { get; private set; }
 		readonly string endPoint = WS.EndPoint;
 
-		public LocalServerApp()
+		readonly Android.Content.Intent launch;
+
+		/// <summary>
+		/// The app started as the launcher does, or (launch) by another app's intent: a cold start.
+		/// </summary>
+		public LocalServerApp(Android.Content.Intent launch = null)
 		{
+			this.launch = launch;
 			FormsTestPlatform.Init();
 			testPlatform = Device.PlatformServices;
 			testDevice = Device.Info;
@@ -119,6 +125,8 @@ namespace Field.Tests.Server
 			OnMain(() =>
 			{
 				Activity = (Activity)Activator.CreateInstance(launcher);
+				if (launch != null)
+					Activity.Intent = launch;
 				Instrumentation.CallActivityOnCreate(Activity, new Android.OS.Bundle());
 				Instrumentation.CallActivityOnResume(Activity);
 			});
@@ -193,6 +201,20 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// The page on top: the shown page of the top modal page, else the shown page.
+		/// </summary>
+		public static Page Top
+		{
+			get
+			{
+				var page = MainPage?.Navigation.ModalStack.LastOrDefault();
+				while (page is IPageContainer<Page> container && container.CurrentPage != null)
+					page = container.CurrentPage;
+				return page ?? Shown;
+			}
+		}
+
+		/// <summary>
 		/// Logs in on the login page the app shows, as the user does: the seed's user with their password (the browser
 		/// step), or a name and Try demo.
 		/// </summary>
@@ -256,6 +278,49 @@ namespace Field.Tests.Server
 		{
 			var items = popup.ViewModel.SearchedItems.Cast<ListItem>().ToList();
 			OnMain(() => FormsTestPlatform.Find<ListView>(popup).NotifyRowTapped(items.FindIndex(i => i.Name == name), null));
+		}
+
+		/// <summary>
+		/// Presses the tab's item on the bottom bar of the tabbed page's renderer (its listener selects the tab).
+		/// </summary>
+		public void PressTab(string title)
+		{
+			OnMain(() =>
+			{
+				var tabbed = (TabbedPage)MainPage;
+				var renderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(tabbed);
+				var bar = (Google.Android.Material.BottomNavigation.BottomNavigationView)renderer.GetType()
+					.GetField("CurrentBottomBar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(renderer);
+				bar.SelectedItemId = tabbed.Children.IndexOf(tabbed.Children.Single(c => c.Title == title));
+			});
+		}
+
+		/// <summary>
+		/// Taps the row of the top page's form that has the label, as its Android view does.
+		/// </summary>
+		public void TapRow(string label)
+		{
+			var entry = FormsTestPlatform.Find<Common.Controls.Form.FormView>(Top).Items.SelectMany(s => s.Children)
+				.OfType<Common.Controls.Form.NavigateFormEntry>().First(e => e.Label == label);
+			OnMain(() => entry.Clicked());
+		}
+
+		/// <summary>
+		/// Presses the toolbar item of the top page that has the text (or icon file), as the toolbar does.
+		/// </summary>
+		public void PressToolbar(string text)
+		{
+			var item = Top.ToolbarItems.First(t => t.Text == text || (t.IconImageSource as FileImageSource)?.File == text);
+			OnMain(() => ((IMenuItemController)item).Activate());
+		}
+
+		/// <summary>
+		/// Another app starts the implicit intent (a link): the Android stand-in hands it to the app's activity.
+		/// </summary>
+		public void StartIntent(Android.Content.Intent intent)
+		{
+			intent.AddFlags(Android.Content.ActivityFlags.NewTask);
+			OnMain(() => Android.App.Application.Context.StartActivity(intent));
 		}
 
 		/// <summary>

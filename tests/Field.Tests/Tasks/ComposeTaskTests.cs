@@ -149,5 +149,38 @@ namespace Field.Tests.Tasks
 			Assert.Equal(new[] { "(SO) Observation", "(CRK) Crack", "(DEF) Defect" }, types.Select(t => t.Title));
 			Assert.Equal(new[] { "(DEF) Defect" }, types.Where(t => t.IsSelected).Select(t => t.Title));
 		}
+
+		/// <summary>
+		/// More › Tasks › New registration: a photo from the gallery and a description on a new Defect are in the
+		/// recovery copy (the app restores the photo from it after a crash).
+		/// </summary>
+		[Fact]
+		public async Task PhotoOfANewTaskIsKeptForRecovery()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			TaskDataRecovery.Clear();
+			app.PressTab("More");
+			app.TapRow("Tasks");
+			await LocalServerApp.Until(() => LocalServerApp.Top is TaskFoldersPage page && page.ToolbarItems.Any(), "the task folders page");
+			app.PressToolbar("Plus.png");
+			await LocalServerApp.Until(() => PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Any()
+				|| LocalServerApp.Top is ComposeTaskPage page && ViewModelOf(page).IsReady, "the new registration");
+			if (PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().LastOrDefault() is SelectRegistrationTypePage picker)
+				app.OnMain(() => picker.ViewModel.RegistrationTypesTreeRoot.Children.Cast<Common.Models.ExtendedTreeNode>().Single(t => t.Title == "(DEF) Defect").OnClicked());
+			await LocalServerApp.Until(() => !PopupNavigation.Instance.PopupStack.Any() && LocalServerApp.Top is ComposeTaskPage page && ViewModelOf(page).IsReady
+				&& ((Common.Controls.Form.FormView)page.FindByName("EditView")).Items?.SelectMany(x => x.Children).OfType<Common.Controls.Form.Entries.PhotoFormEntry>().Any() == true, "the Defect's compose page");
+			var compose = (ComposeTaskPage)LocalServerApp.Top;
+			var photos = ((Common.Controls.Form.FormView)compose.FindByName("EditView")).Items.SelectMany(x => x.Children).OfType<Common.Controls.Form.Entries.PhotoFormEntry>().Single();
+			app.OnMain(() => ViewModelOf(compose).Title = "Recovered after crash");
+			app.OnMain(() => photos.AddImage(false));
+			await LocalServerApp.Until(() => ViewModelOf(compose).Photos?.Count == 1, "the photo from the gallery");
+			app.OnMain(() => ViewModelOf(compose).Description = "Typed before the app was killed.");
+
+			var recovery = await LocalServerApp.Recovered(() => TaskDataRecovery.HasData, TaskDataRecovery.Get);
+			Assert.Equal("Typed before the app was killed.", recovery.Task.Description);
+			Assert.Single(recovery.GetDocumentFiles());
+			TaskDataRecovery.Clear();
+		}
 	}
 }

@@ -9,6 +9,7 @@ using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
 using Field.Tests.Server;
+using Field.Tests.Views;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.Views;
@@ -116,6 +117,49 @@ namespace Field.Tests.Tasks
 
 			await LocalServerApp.Until(() => list.SearchedUngroupedItems.Single(t => t.TaskID == friday.TaskID).StatusColor == CalbedexColors.ColorToUInt(CalbedexColors.BlueDark), "the queued task's mark");
 			Assert.Equal(color, list.SearchedUngroupedItems.Single(t => t.TaskID == other.TaskID).StatusColor);
+		}
+
+		/// <summary>
+		/// More › Tasks: the task folders page lists the server's folders with their counts (its footer follows the
+		/// folder cache, whose updates end on a pool thread).
+		/// </summary>
+		[Fact]
+		public async Task TaskFoldersFromTheMorePageListTheFoldersWithTheirCounts()
+		{
+			using var app = await Open();
+			app.PressTab("More");
+			app.TapRow("Tasks");
+			await LocalServerApp.Until(() => LocalServerApp.Top is TaskFoldersPage, "the task folders page");
+			var form = FormsTestPlatform.Find<Common.Controls.Form.FormView>(LocalServerApp.Top);
+
+			await LocalServerApp.Until(() => form.Items?.SelectMany(s => s.Children).OfType<Common.Controls.Form.NavigateFormEntry>()
+				.Any(e => e.Label == "Inbox" && e.Value == "3") == true, "the Inbox folder with its 3 tasks");
+			await Task.Delay(1000);
+			Assert.Equal(new[] { "Inbox", "Ongoing", "Closed", "All" }, form.Items.SelectMany(s => s.Children).OfType<Common.Controls.Form.NavigateFormEntry>().Select(e => e.Label));
+		}
+
+		/// <summary>
+		/// A task's link opens its page; Send reminder there gives the reminder page, whose Send button is enabled once
+		/// the recipients are in; sent to a member, the reminder is logged to the task.
+		/// </summary>
+		[Fact]
+		public async Task ReminderFromTheTaskPageIsSentWithItsSendButton()
+		{
+			using var app = await Open();
+			var task = app.Server.Data.FindProject(Project).Tasks.Single(t => t.Title == "Friday");
+			app.StartIntent(new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse($"calbedex:opentask/{task.ID}/{Project}")));
+			await LocalServerApp.Until(() => LocalServerApp.Top is ReportPage page && page.ToolbarItems.Any(t => t.Text == "Send reminder"), "the task's page");
+			app.PressToolbar("Send reminder");
+			await LocalServerApp.Until(() => LocalServerApp.Top is TaskReminderPage page && ((TaskReminderViewModel)page.BindingContext).ShowSendButton, "the reminder page");
+			var reminder = (TaskReminderViewModel)LocalServerApp.Top.BindingContext;
+			var send = LocalServerApp.Top.ToolbarItems.Single(t => t.Text == "Send");
+
+			Assert.True(send.IsEnabled);
+			reminder.SelectedRecipientSiteUserIDs = new List<int> { reminder.Recipients.First().SiteUserID };
+			reminder.Message = "Please fix before Friday";
+			app.PressToolbar("Send");
+			await LocalServerApp.Until(() => task.Entries.Any(), "the reminder logged to the task");
+			Assert.Equal("Please fix before Friday", task.Entries.Last().Lines.Single(l => l.IsDescription).Value);
 		}
 	}
 }
