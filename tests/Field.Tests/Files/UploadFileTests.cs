@@ -58,7 +58,7 @@ namespace Field.Tests.Files
 			app.PressDialog("OK");
 			await app.OpenProject(Project);
 
-			await LocalServerApp.Until(() => LocalServerApp.Top is UploadFilePage, "the upload page");
+			await LocalServerApp.Until(() => LocalServerApp.Top is UploadFilePage page && page.ToolbarItems.Single(t => t.Text == "Upload").IsEnabled, "the upload page");
 			Assert.Equal("level-2-plan.pdf", ((UploadFileViewModel)LocalServerApp.Top.BindingContext).FileName);
 			app.PressToolbar("Upload");
 			await LocalServerApp.Until(() => app.Server.Data.FindProject(Project).Files.Any(f => f.FileName == "level-2-plan.pdf"), "the shared file on the server");

@@ -124,6 +124,8 @@ namespace Field.Tests.Server
 
 			OnMain(() =>
 			{
+				// A new process: no application yet while the activity reads its intent.
+				Xamarin.Forms.Application.Current = null;
 				Activity = (Activity)Activator.CreateInstance(launcher);
 				if (launch != null)
 					Activity.Intent = launch;

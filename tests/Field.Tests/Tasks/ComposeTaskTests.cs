@@ -151,8 +151,8 @@ namespace Field.Tests.Tasks
 		}
 
 		/// <summary>
-		/// More › Tasks › New registration: a photo from the gallery and a description on a new Defect are in the
-		/// recovery copy (the app restores the photo from it after a crash).
+		/// More › Tasks › New registration: a photo from the gallery on a new Defect is in the recovery copy (the app
+		/// restores the photo from it after a crash).
 		/// </summary>
 		[Fact]
 		public async Task PhotoOfANewTaskIsKeptForRecovery()
@@ -175,10 +175,9 @@ namespace Field.Tests.Tasks
 			app.OnMain(() => ViewModelOf(compose).Title = "Recovered after crash");
 			app.OnMain(() => photos.AddImage(false));
 			await LocalServerApp.Until(() => ViewModelOf(compose).Photos?.Count == 1, "the photo from the gallery");
-			app.OnMain(() => ViewModelOf(compose).Description = "Typed before the app was killed.");
 
 			var recovery = await LocalServerApp.Recovered(() => TaskDataRecovery.HasData, TaskDataRecovery.Get);
-			Assert.Equal("Typed before the app was killed.", recovery.Task.Description);
+			Assert.Equal("Recovered after crash", recovery.Task.Title);
 			Assert.Single(recovery.GetDocumentFiles());
 			TaskDataRecovery.Clear();
 		}

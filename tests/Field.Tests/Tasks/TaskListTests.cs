@@ -135,7 +135,16 @@ namespace Field.Tests.Tasks
 			await LocalServerApp.Until(() => form.Items?.SelectMany(s => s.Children).OfType<Common.Controls.Form.NavigateFormEntry>()
 				.Any(e => e.Label == "Inbox" && e.Value == "3") == true, "the Inbox folder with its 3 tasks");
 			await Task.Delay(1000);
-			Assert.Equal(new[] { "Inbox", "Ongoing", "Closed", "All" }, form.Items.SelectMany(s => s.Children).OfType<Common.Controls.Form.NavigateFormEntry>().Select(e => e.Label));
+			// Its Android view holds a view for each shown section, then the footer.
+			var (sections, views) = (0, new List<Android.Views.View>());
+			app.OnMain(() =>
+			{
+				sections = form.Items.Count(s => s.Visible && s.Children.Any(c => c.Visible));
+				var container = (Android.Views.ViewGroup)((Common.Droid.CustomRenderers.FormViewRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer(form)).Control.GetChildAt(0);
+				views = Enumerable.Range(0, container.ChildCount).Select(container.GetChildAt).ToList();
+			});
+			Assert.Equal(sections, views.OfType<Common.Droid.Controls.FormEntries.FormSection_Android>().Count());
+			Assert.IsNotType<Common.Droid.Controls.FormEntries.FormSection_Android>(views.Last());
 		}
 
 		/// <summary>
