@@ -425,6 +425,8 @@ namespace Field.Tests.Server
 			ResetOutboxes();
 			UserData.Auth = null;
 			UserData.ProjectID = UserData.SoldUnitID = 0;
+			// A file shared at the start is the process's, which ends here.
+			global::Field.App.PendingFileURL = null;
 			foreach (var (name, value) in environment)
 				Environment.SetEnvironmentVariable(name, value);
 			// The tests that build pages without the app run on the test platform.
