@@ -56,8 +56,14 @@ namespace Field.Tests.Server
 		public Activity Activity { get; private set; }
 		readonly string endPoint = WS.EndPoint;
 
-		public LocalServerApp()
+		readonly Android.Content.Intent launch;
+
+		/// <summary>
+		/// The app started as the launcher does, or (launch) by another app's intent: a cold start.
+		/// </summary>
+		public LocalServerApp(Android.Content.Intent launch = null)
 		{
+			this.launch = launch;
 			FormsTestPlatform.Init();
 			testPlatform = Device.PlatformServices;
 			testDevice = Device.Info;
@@ -118,7 +124,11 @@ namespace Field.Tests.Server
 
 			OnMain(() =>
 			{
+				// A new process: no application yet while the activity reads its intent.
+				Xamarin.Forms.Application.Current = null;
 				Activity = (Activity)Activator.CreateInstance(launcher);
+				if (launch != null)
+					Activity.Intent = launch;
 				Instrumentation.CallActivityOnCreate(Activity, new Android.OS.Bundle());
 				Instrumentation.CallActivityOnResume(Activity);
 			});
@@ -189,6 +199,20 @@ namespace Field.Tests.Server
 				while (page is IPageContainer<Page> container && container.CurrentPage != null)
 					page = container.CurrentPage;
 				return page;
+			}
+		}
+
+		/// <summary>
+		/// The page on top: the shown page of the top modal page, else the shown page.
+		/// </summary>
+		public static Page Top
+		{
+			get
+			{
+				var page = MainPage?.Navigation.ModalStack.LastOrDefault();
+				while (page is IPageContainer<Page> container && container.CurrentPage != null)
+					page = container.CurrentPage;
+				return page ?? Shown;
 			}
 		}
 
@@ -267,6 +291,34 @@ namespace Field.Tests.Server
 			var bar = Enumerable.Range(0, renderer.ChildCount).Select(renderer.GetChildAt).OfType<Google.Android.Material.Navigation.NavigationBarView>().Single();
 			bar.SelectedItemId = Enumerable.Range(0, bar.Menu.Size()).Select(bar.Menu.GetItem).Single(i => i.TitleFormatted?.ToString() == title).ItemId;
 		});
+
+		/// <summary>
+		/// Taps the row of the top page's form that has the label, as its Android view does.
+		/// </summary>
+		public void TapRow(string label)
+		{
+			var entry = FormsTestPlatform.Find<Common.Controls.Form.FormView>(Top).Items.SelectMany(s => s.Children)
+				.OfType<Common.Controls.Form.NavigateFormEntry>().First(e => e.Label == label);
+			OnMain(() => entry.Clicked());
+		}
+
+		/// <summary>
+		/// Presses the toolbar item of the top page that has the text (or icon file), as the toolbar does.
+		/// </summary>
+		public void PressToolbar(string text)
+		{
+			var item = Top.ToolbarItems.First(t => t.Text == text || (t.IconImageSource as FileImageSource)?.File == text);
+			OnMain(() => ((IMenuItemController)item).Activate());
+		}
+
+		/// <summary>
+		/// Another app starts the implicit intent (a link): the Android stand-in hands it to the app's activity.
+		/// </summary>
+		public void StartIntent(Android.Content.Intent intent)
+		{
+			intent.AddFlags(Android.Content.ActivityFlags.NewTask);
+			OnMain(() => Android.App.Application.Context.StartActivity(intent));
+		}
 
 		/// <summary>
 		/// The dialogs the app shows now (alerts, action sheets, prompts).
@@ -371,6 +423,8 @@ namespace Field.Tests.Server
 			ResetOutboxes();
 			UserData.Auth = null;
 			UserData.ProjectID = UserData.SoldUnitID = 0;
+			// A file shared at the start is the process's, which ends here.
+			global::Field.App.PendingFileURL = null;
 			foreach (var (name, value) in environment)
 				Environment.SetEnvironmentVariable(name, value);
 			// The tests that build pages without the app run on the test platform.
