@@ -256,7 +256,8 @@ namespace FieldServer
 		}
 
 		/// <summary>
-		/// The registrations on any of the points, and the checklists made on them.
+		/// The registrations on any of the points, and the checklists made on them; each with its Checklist data, which the
+		/// app reads for every registration.
 		/// </summary>
 		public ResponseListControlPlanRegistrationCompactItem GetControlPlanRegistrationCompactItem(List<int> planItemIds)
 		{
@@ -275,6 +276,7 @@ namespace FieldServer
 				StatusColor = ClosedColor,
 				Status = CombinedCheckStatusEnum.Closed,
 				Location = new LocationCompactItem { Zones = new List<string>() },
+				Checklist = new ChecklistData(),
 			});
 			var checklists = project.Checklists.Where(c => c.ControlPlanItemID.HasValue && planItemIds?.Contains(c.ControlPlanItemID.Value) == true).Select(c => new ControlPlanRegistrationCompactItem
 			{

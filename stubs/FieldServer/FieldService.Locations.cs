@@ -49,12 +49,15 @@ namespace FieldServer
 		}
 
 		/// <summary>
-		/// The file a drawing was uploaded as, by its area file ID.
+		/// The latest revision of a file by its area file ID: the file a drawing was uploaded as, or a file-store file.
 		/// </summary>
 		public ResponseAPP_FileStoreFile GetLatestFilesByAreaFileID(APP_FileStoreFolderTypeEnum type, int areaFileIDs, int? listID)
 		{
-			var drawing = project.Drawings.FirstOrDefault(d => d.AreaFileID == areaFileIDs) ?? throw new CommandFailure(InvalidInput, "unknown file " + areaFileIDs);
-			return new ResponseAPP_FileStoreFile { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = DrawingFile(drawing) };
+			var drawing = project.Drawings.FirstOrDefault(d => d.AreaFileID == areaFileIDs);
+			var file = drawing == null ? project.Files.FirstOrDefault(f => f.ID == areaFileIDs && StoreFolders(type).Contains(f.Folder)) : null;
+			if (drawing == null && file == null)
+				throw new CommandFailure(InvalidInput, "unknown file " + areaFileIDs);
+			return new ResponseAPP_FileStoreFile { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = drawing != null ? DrawingFile(drawing) : AppFile(file) };
 		}
 
 		APP_FileStoreFile DrawingFile(ServerDrawing drawing)

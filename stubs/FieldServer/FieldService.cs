@@ -8,7 +8,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using Common.Utilities;
 using Field.Service;
+using Field.Utilities;
 using Field.Utilities.ExtensionMethods;
 
 namespace FieldServer
@@ -57,8 +59,20 @@ namespace FieldServer
 				Project = ProjectItem(),
 				UserLanguageID = user.Language,
 				UseProjectLanguage = false,
+				LanguageFile = LanguageFile(user.Language),
 				TimeStamp = DateTime.UtcNow,
 			};
+		}
+
+		/// <summary>
+		/// The texts of a language: the app's own language file of it, with the help addresses (url:helpvideos,
+		/// url:freebimsupport) at this server's help page.
+		/// </summary>
+		string LanguageFile(string languageID)
+		{
+			var help = serviceBaseUrl() + ServerHost.HelpPath;
+			var texts = Language.GetEmbeddedResourceContent(typeof(FieldLanguageUtilities), "Field.Resources.LanguageFiles." + FieldLanguageUtilities.GetLanguageID(languageID) + ".txt");
+			return "url:helpvideos\t" + help + "\nurl:freebimsupport\t" + help + "\n" + texts;
 		}
 
 		[AnyProject]
@@ -644,6 +658,16 @@ namespace FieldServer
 			return new ViewPropertyDefinition { MasterID = project.ID * 10 + 9, Name = "Date", ValueType = PropertyTypeEnum.Date, IsActive = true, IsRequired = true };
 		}
 
+		/// <summary>A daily log's state as the user reads it, in the words of the app's daily log list (Submitted, Approved, ...).</summary>
+		static string StateText(DailyLogStateEnum state) => state switch
+		{
+			DailyLogStateEnum.DraftDailyLog => "Draft",
+			DailyLogStateEnum.SubmittedDailyLog => "Submitted",
+			DailyLogStateEnum.RejectedDailyLog => "Rejected",
+			DailyLogStateEnum.ApprovedDailyLog => "Approved",
+			_ => "New",
+		};
+
 		APP_CompactDailyLog CompactDailyLog(ServerDailyLog log)
 		{
 			var draft = log.State == DailyLogStateEnum.DraftDailyLog;
@@ -652,7 +676,7 @@ namespace FieldServer
 				ID = log.ID,
 				CreatorRoleID = log.CreatorRole.ID,
 				StatusColor = draft ? DraftColor : log.State == DailyLogStateEnum.ApprovedDailyLog ? ClosedColor : OngoingColor,
-				StatusText = log.State.ToString(),
+				StatusText = StateText(log.State),
 				WorkPackageText = log.ResponsibleRole.Name,
 				EntryDate = log.EntryDate,
 			};

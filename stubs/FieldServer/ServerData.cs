@@ -56,7 +56,7 @@ namespace FieldServer
 		/// <summary>
 		/// One company; the user Jane (UserEmail / UserPassword) on two projects; the demo user, whose session is the
 		/// app's demo auth, on the second project only. Each project has a site-management role (the members') and a
-		/// subcontractor's role (the daily logs' work package), one task type and one announcement.
+		/// subcontractor's role (the daily logs' work package, with the electrician Erik), one task type and one announcement.
 		/// </summary>
 		public static ServerData Seed()
 		{
@@ -71,13 +71,15 @@ namespace FieldServer
 			var jane = new ServerUser { ID = 101, Guid = "9f1c2d3e-0000-4000-8000-000000000101", Email = UserEmail, FirstName = "Jane", LastName = "Builder", Phone = "+45 1234 5678", Company = company, Created = created };
 			jane.SetPassword(UserPassword);
 			var demo = new ServerUser { ID = FreeBIMUtilities.DemoUserID, Guid = "9f1c2d3e-0000-4000-8000-000000013405", Email = FreeBIMUtilities.DemoUserEmail, FirstName = "Demo", LastName = "User", Company = company, Created = created };
+			var electrician = new ServerUser { ID = 102, Guid = "9f1c2d3e-0000-4000-8000-000000000102", Email = "erik@electric.example.test", FirstName = "Erik", LastName = "Volt", Phone = "+45 2345 6789", Company = subcontractor, Created = created };
 			data.Users.Add(jane);
 			data.Users.Add(demo);
+			data.Users.Add(electrician);
 			// The demo user logs in without the user service: the app sends its demo auth straight away.
 			data.Sessions[FreeBIMUtilities.DemoUserAuth] = demo;
 
-			data.Projects.Add(SeedProject(1001, "Harbour Offices", "HO-01", company, subcontractor, created, jane));
-			data.Projects.Add(SeedProject(1002, "School Extension", "SE-02", company, subcontractor, created, jane, demo));
+			data.Projects.Add(SeedProject(1001, "Harbour Offices", "HO-01", company, subcontractor, created, electrician, jane));
+			data.Projects.Add(SeedProject(1002, "School Extension", "SE-02", company, subcontractor, created, electrician, jane, demo));
 			SeedLocations(data);
 			SeedForms(data);
 			SeedFiles(data);
@@ -91,7 +93,7 @@ namespace FieldServer
 		static partial void SeedFiles(ServerData data);
 		static partial void SeedCaptures(ServerData data);
 
-		static ServerProject SeedProject(int id, string name, string number, ServerCompany company, ServerCompany subcontractor, DateTime created, params ServerUser[] members)
+		static ServerProject SeedProject(int id, string name, string number, ServerCompany company, ServerCompany subcontractor, DateTime created, ServerUser electrician, params ServerUser[] members)
 		{
 			var project = new ServerProject { ID = id, Name = name, Number = number, Created = created };
 			project.Modules.Add(CalbedexFieldModuleEnum.Field);
@@ -104,6 +106,7 @@ namespace FieldServer
 			int siteUserID = id * 100;
 			foreach (var user in members)
 				project.Members.Add(new ProjectMember { User = user, SiteUserID = ++siteUserID, Role = management });
+			project.Members.Add(new ProjectMember { User = electrician, SiteUserID = ++siteUserID, Role = electric });
 			project.TaskTemplates.Add(new APP_TaskTemplate
 			{
 				ID = id * 10 + 1,

@@ -2,8 +2,8 @@
 // service (EntryPoints/Mobile/FieldServiceMobile.aspx), the unified product service
 // (entrypoints/unifiedProduct/unifiedproductservice.aspx), the BIM proxy (EntryPoints/Mobile/BIMProxy.aspx), the user
 // service (id/service.aspx) with its login page (id/login), sign-up (mobile/freeBim/signup), the binary upload service
-// (binaryupload.aspx), the uploaded files (files/<guid>, or files/<guid>/<file name>) and the drawing and map tiles
-// (TileServer), all from one ServerData. The app's endpoint "local" (WS) is port 54799; tests may also start it
+// (binaryupload.aspx), the uploaded files (files/<guid>, or files/<guid>/<file name>), the drawing and map tiles
+// (TileServer) and a help page (help, where the language file's help addresses point), all from one ServerData. The app's endpoint "local" (WS) is port 54799; tests may also start it
 // in-process on a free port.
 using System;
 using System.IO;
@@ -29,6 +29,8 @@ namespace FieldServer
 		public const string BinaryUploadPath = "binaryupload.aspx";
 		/// <summary>Uploaded files, by their slot Guid (files/&lt;guid&gt;).</summary>
 		public const string FilesPath = "files/";
+		/// <summary>The help page the app's help row opens (url:helpvideos, url:freebimsupport).</summary>
+		public const string HelpPath = "help";
 
 		readonly HttpListener listener = new HttpListener();
 		readonly FieldService fieldService;
@@ -49,7 +51,7 @@ namespace FieldServer
 
 		public string BinaryUploadUrl => BaseUrl + BinaryUploadPath;
 
-		/// <summary>Where each command and its result are written (the console start sets it), or null.</summary>
+		/// <summary>Where each command and each GET of a file or page, with its result, are written (the console start sets it), or null.</summary>
 		public TextWriter Log { get; set; }
 
 		ServerHost(int port, ServerData data)
@@ -128,10 +130,20 @@ namespace FieldServer
 				else if (path.StartsWith(FilesPath, StringComparison.OrdinalIgnoreCase) && context.Request.HttpMethod == "GET")
 				{
 					ServeFile(context, path.Substring(FilesPath.Length).Split('/')[0]);
+					LogRequest(context, path);
 					return;
 				}
 				else if (context.Request.HttpMethod == "GET" && tileServer.Answer(context, path))
+				{
+					LogRequest(context, path);
 					return;
+				}
+				else if (Is(path, HelpPath) && context.Request.HttpMethod == "GET")
+				{
+					ServeHelp(context);
+					LogRequest(context, path);
+					return;
+				}
 				else if (Is(path, SignupPath) && context.Request.HttpMethod == "POST")
 				{
 					var answer = Encoding.UTF8.GetBytes(signupService.Handle(ReadBody(context.Request)));
@@ -145,6 +157,7 @@ namespace FieldServer
 				if (service == null || context.Request.HttpMethod != "POST")
 				{
 					Reply(context, 404, RpcService.Failure("NotFound", "nothing at /" + path));
+					LogRequest(context, path);
 					return;
 				}
 				XElement command;
@@ -188,6 +201,28 @@ namespace FieldServer
 			context.Response.ContentLength64 = bytes.Length;
 			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 			context.Response.Close();
+		}
+
+		/// <summary>
+		/// A plain page of help on the app's main jobs.
+		/// </summary>
+		static void ServeHelp(HttpListenerContext context)
+		{
+			var bytes = Encoding.UTF8.GetBytes("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Field help</title></head><body>"
+				+ "<h1>Field help</h1>"
+				+ "<p>Open a project from the project list; its modules are on the bottom bar.</p>"
+				+ "<p>Registrations, forms and daily logs are made with New registration and sent when the phone is online.</p>"
+				+ "<p>Drawings and the 3D model are under Locations; files under Box.</p>"
+				+ "</body></html>");
+			context.Response.ContentType = "text/html; charset=utf-8";
+			context.Response.ContentLength64 = bytes.Length;
+			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			context.Response.Close();
+		}
+
+		void LogRequest(HttpListenerContext context, string path)
+		{
+			Log?.WriteLine(context.Request.HttpMethod + " /" + path + ": " + context.Response.StatusCode);
 		}
 
 		static bool Is(string path, string servicePath) => string.Equals(path, servicePath, StringComparison.OrdinalIgnoreCase);

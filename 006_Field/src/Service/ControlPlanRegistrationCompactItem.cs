@@ -21,7 +21,7 @@ namespace Field.Service
         public List<int> ControlPlanItemIDs { get; set; }
 
         /// <summary>
-        /// Type tells which of Checklist or Task is populated for this registration.
+        /// Type tells whether this registration is a simple one, a checklist or a task.
         /// </summary>
         public ControlPlanRegistrationTypeEnum Type { get; set; }
 
@@ -48,7 +48,8 @@ namespace Field.Service
         public LocationCompactItem Location { get; set; }
 
         /// <summary>
-        /// Null when the registration is not a checklist.
+        /// Set for every registration: its planned ID and whether it was created from a planned one are
+        /// read here whatever the Type.
         /// </summary>
         public ChecklistData Checklist { get; set; }
 

@@ -90,7 +90,7 @@ namespace Field.Tests.Capture
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the alert");
 			var alert = Assert.Single(LocalServerApp.Dialogs);
 			Assert.Equal("Missing fields", alert.Title);
-			Assert.Contains("Recording (noun)", alert.Message);
+			Assert.Contains(Common.Utilities.L.T("Recording (noun)"), alert.Message);
 			Assert.Contains("End location", alert.Message);
 			Assert.DoesNotContain("Start location", alert.Message);
 			app.PressDialog(alert.ButtonTexts.Values.First());
