@@ -116,6 +116,34 @@ namespace Field.Tests.DailyLogs
 			list.Dispose();
 		}
 
+		/// <summary>
+		/// A sent test plan registration opens again from its point's list, reached from the dashboard's card, with what
+		/// was sent.
+		/// </summary>
+		[Fact]
+		public async Task ASentTestPlanRegistrationOpensAgainWithItsComment()
+		{
+			using var app = await Open(project =>
+			{
+				var plan = project.ControlPlans.Single(p => p.PlanType == ControlPlanTypeEnum.TestPlan);
+				var post = new APP_PostControlPlanRegistration { ID = 5901, Guid = Guid.NewGuid().ToString(), ControlPlanID = plan.ID, ItemIDs = new List<int> { project.PlanItems(plan).First().ID }, Comment = "Insulation above 200 MOhm" };
+				project.ControlPlanRegistrations.Add(new ServerControlPlanRegistration { ID = 5901, Plan = plan, Number = 1, Post = post, Author = project.Members[0], Created = DateTime.UtcNow, Modified = DateTime.UtcNow });
+			});
+
+			app.Tap("Test plans");
+			await Until(() => LocalServerApp.Top is ControlPlanFoldersPage && LocalServerApp.Rows().Any(), "the test plans");
+			app.TapRow(plan => true);
+			await Until(() => LocalServerApp.Top is ControlPlanPage && LocalServerApp.Rows().Any(), "the plan's points");
+			app.TapRow(point => true);
+			await Until(() => LocalServerApp.Top is ControlPlanRegistrationListPage && LocalServerApp.Rows().Any(), "the point's registrations");
+			app.TapRow(row => ((ControlPlanRegistrationCompactItem)row).Title == "TP-1");
+
+			await Until(() => LocalServerApp.Top is ComposeControlPlanRegistrationPage, "the registration did not open");
+			var registration = (ComposeControlPlanRegistrationViewModel)typeof(ComposeControlPlanRegistrationPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LocalServerApp.Top);
+			await Until(() => !registration.NoData, "the registration's data");
+			Assert.Equal("Insulation above 200 MOhm", registration.Comment);
+		}
+
 		[Fact]
 		public async Task UnsavedRegistrationIsRecoveredAndSavedFromTheRecoveryCopy()
 		{

@@ -45,6 +45,26 @@ namespace Field.Tests.DailyLogs
 			viewModel.Dispose();
 		}
 
+		/// <summary>
+		/// The dashboard's daily log card shows a sent log's work package and its state in words.
+		/// </summary>
+		[Fact]
+		public async Task TheDashboardCardShowsASentLogsStateInWords()
+		{
+			using var app = new LocalServerApp();
+			var project = app.Server.Data.FindProject(Project);
+			var jane = project.Members[0];
+			project.DailyLogs.Add(new ServerDailyLog { ID = 1, Guid = "log1", Author = jane.User, CreatorRole = jane.Role, ResponsibleRole = project.Roles[1], EntryDate = new DateTime(2026, 3, 2), State = DailyLogStateEnum.SubmittedDailyLog });
+			var tabs = await app.OpenProject(Project);
+
+			var dashboard = ((Xamarin.Forms.NavigationPage)tabs.Children[0]).RootPage;
+			var card = (DashboardDailyLogCardViewModel)Views.FormsTestPlatform.Find<global::Field.Controls.Dashboard.DashboardDailyLogCardView>(dashboard).ViewModel;
+			await LocalServerApp.Until(() => card.Items?.Any() == true, "the daily log card");
+
+			var log = Assert.Single(card.Items);
+			Assert.Equal(("Electrical works", "Submitted"), (log.Detail, log.StatusText));
+		}
+
 		[Theory]
 		[InlineData("5|30|20260302080000-0a0b0c0d", true)]
 		[InlineData("5|30", false)]

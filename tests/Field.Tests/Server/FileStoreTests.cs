@@ -88,6 +88,31 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// A PDF opened from the Box tab's folder is checked against the server's latest revision of the file: a newer one
+		/// uploaded since the folder was listed replaces it in the viewer.
+		/// </summary>
+		[Fact]
+		public async Task APdfOpenedFromTheBoxTabIsSwappedForItsNewerRevision()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			app.PressTab("Box");
+			await LocalServerApp.Until(() => LocalServerApp.Top is FolderPage && LocalServerApp.Rows().OfType<FileStoreListItem>().Any(r => r.Text == "Drawings"), "the Box tab's folders");
+			app.TapRow(row => ((FileStoreListItem)row).Text == "Drawings");
+			await LocalServerApp.Until(() => LocalServerApp.Top is FolderPage && LocalServerApp.Rows().OfType<FileStoreListItem>().Any(r => r.Text == "ground-floor.pdf"), "the Drawings folder");
+
+			var plan = app.Server.Data.FindProject(Project).Files.Single(f => f.FileName == "ground-floor.pdf");
+			plan.RevisionID = app.Server.Data.NextFileID();
+			plan.Version++;
+			app.TapRow(row => ((FileStoreListItem)row).Text == "ground-floor.pdf");
+
+			await LocalServerApp.Until(() => LocalServerApp.Top?.BindingContext is FileStorePDFViewerViewModel, "the PDF viewer");
+			var viewer = (FileStorePDFViewerViewModel)LocalServerApp.Top.BindingContext;
+			await LocalServerApp.Until(() => viewer.File.Version == plan.Version, "the newer revision");
+			Assert.Equal(plan.RevisionID, viewer.File.AreaFileRevisionID);
+		}
+
+		/// <summary>
 		/// A file opened in the app is uploaded to the folder chosen from those the server offers, and is listed there.
 		/// </summary>
 		[Fact]

@@ -224,6 +224,94 @@ namespace Field.Tests.Server
 			new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
 
 		/// <summary>
+		/// The page on the screen: the top modal page's shown page, or else the main page's.
+		/// </summary>
+		public static Page Top
+		{
+			get
+			{
+				var modal = MainPage?.Navigation.ModalStack.LastOrDefault();
+				var page = modal ?? MainPage;
+				while (page is IPageContainer<Page> container && container.CurrentPage != null)
+					page = container.CurrentPage;
+				return page;
+			}
+		}
+
+		/// <summary>
+		/// Presses the tab's item on the bottom bar that the tabbed page's renderer shows, as the user does.
+		/// </summary>
+		public void PressTab(string title)
+		{
+			OnMain(() =>
+			{
+				var renderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(MainPage);
+				var bar = (Google.Android.Material.Navigation.NavigationBarView)renderer.GetType().GetField("CurrentBottomBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(renderer);
+				bar.SelectedItemId = Enumerable.Range(0, bar.Menu.Size()).Select(bar.Menu.GetItem).First(i => i.TitleFormatted?.ToString() == title).ItemId;
+			});
+		}
+
+		/// <summary>
+		/// Taps what shows the text on the page on the screen, as the user does: a form row, a button, a view with a tap
+		/// gesture or a list's row (the first of them holding a label with the text).
+		/// </summary>
+		public void Tap(string text)
+		{
+			OnMain(() =>
+			{
+				var page = Top;
+				var clicked = Descendants(page).OfType<Common.Controls.Form.FormView>().SelectMany(f => f.Items ?? new List<Common.Controls.Form.FormSection>())
+					.SelectMany(s => s.Children).Where(e => e.Label == text).Select(e => e.GetType().GetProperty("Clicked")?.GetValue(e)).OfType<Action>().FirstOrDefault();
+				if (clicked != null)
+				{
+					clicked();
+					return;
+				}
+				for (Element x = Descendants(page).First(e => e is Label l && l.Text == text || e is Button b && b.Text == text); x != null; x = x.Parent)
+				{
+					switch (x)
+					{
+						case Button button:
+							((IButtonController)button).SendClicked();
+							return;
+						case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+							view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+							return;
+					}
+				}
+				throw new InvalidOperationException("nothing to tap shows " + text);
+			});
+		}
+
+		/// <summary>
+		/// The items of the rows the list of the page on the screen shows (of all its groups); none before it has any.
+		/// </summary>
+		public static List<object> Rows()
+		{
+			var list = Descendants(Top).OfType<ListView>().FirstOrDefault();
+			var items = list?.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>();
+			return (list?.IsGroupingEnabled == true ? items.SelectMany(g => ((System.Collections.IEnumerable)g).Cast<object>()) : items).ToList();
+		}
+
+		/// <summary>
+		/// Taps the row that shows the item in the list of the page on the screen, as the user does.
+		/// </summary>
+		public void TapRow(Func<object, bool> item)
+		{
+			OnMain(() =>
+			{
+				var list = Descendants(Top).OfType<ListView>().First();
+				var groups = list.IsGroupingEnabled ? list.ItemsSource.Cast<System.Collections.IEnumerable>().Select(g => g.Cast<object>().ToList()).ToList()
+					: new List<List<object>> { list.ItemsSource.Cast<object>().ToList() };
+				var group = groups.FindIndex(g => g.Any(item));
+				if (list.IsGroupingEnabled)
+					list.NotifyRowTapped(group, groups[group].FindIndex(i => item(i)), null);
+				else
+					list.NotifyRowTapped(groups[0].FindIndex(i => item(i)), null);
+			});
+		}
+
+		/// <summary>
 		/// Logs in and chooses the project in the project list the app shows after login; returns the modules page the
 		/// app then shows, once the project's task configuration, task folders and BIM data are in.
 		/// </summary>

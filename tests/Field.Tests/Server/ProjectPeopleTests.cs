@@ -33,6 +33,37 @@ namespace Field.Tests.Server
 			Assert.Equal(("Welcome to School Extension", announcement.CreatedString, false), (details.Title, details.CreatedString, details.IsInactive));
 		}
 
+		/// <summary>
+		/// The More tab's Help row opens the help address of the language file the server sent with the project: the
+		/// server's help page.
+		/// </summary>
+		[Fact]
+		public async Task TheHelpRowOpensTheServersHelpPage()
+		{
+			// The app hands the address to the phone's browser (the Android stand-in writes it out).
+			var console = System.Console.Out;
+			var written = new System.IO.StringWriter();
+			System.Console.SetOut(System.IO.TextWriter.Synchronized(written));
+			try
+			{
+				using var app = new LocalServerApp();
+				await app.OpenProject(Project);
+				app.PressTab("More");
+				await LocalServerApp.Until(() => LocalServerApp.Top is MorePage, "the More tab");
+
+				app.Tap("Help");
+				await LocalServerApp.Until(() => written.ToString().Contains("Open uri: "), "the help page opened");
+				var address = written.ToString().Split('\n').First(l => l.StartsWith("Open uri: ")).Substring("Open uri: ".Length).Trim();
+				Assert.Equal(app.Server.BaseUrl + ServerHost.HelpPath, address);
+				using var browser = new System.Net.Http.HttpClient();
+				Assert.Contains("Field help", await browser.GetStringAsync(address));
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+		}
+
 		[Fact]
 		public async Task TheGroupsPageListsTheProjectsGroups()
 		{

@@ -128,6 +128,32 @@ namespace Field.Tests.Tasks
 		}
 
 		/// <summary>
+		/// A new Defect's responsible role, from the dashboard's New registration: its more button's Show details lists
+		/// the people of the role the app offers (Electrical works).
+		/// </summary>
+		[Fact]
+		public async Task ShowDetailsOfTheOfferedResponsibleListsItsPeople()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			app.OnMain(() => ((IMenuItemController)LocalServerApp.Top.ToolbarItems.Single(t => t.Text == "New registration")).Activate());
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Items?.Contains("(DEF) Defect") == true), "the registration types");
+			app.PressDialog("(DEF) Defect");
+			await LocalServerApp.Until(() => LocalServerApp.Top is ComposeTaskPage, "the new Defect");
+			await Ready((ComposeTaskPage)LocalServerApp.Top);
+
+			app.Tap("Responsible");
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectResponsiblePage && LocalServerApp.Rows().Any(), "the responsible picker");
+			var offered = LocalServerApp.Rows().Cast<ResponsibleItem>().Single(r => r.Subordinate.Role.DisplayName == "Electrical works");
+			app.OnMain(offered.InvokeMoreButtonClicked);
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Items?.Contains("Show details") == true), "the role's menu");
+			app.PressDialog("Show details");
+
+			await LocalServerApp.Until(() => LocalServerApp.Top is ResponsibleDetailsPage && LocalServerApp.Rows().Any(), "the role's people");
+			Assert.Equal(new[] { "Erik Volt" }, LocalServerApp.Rows().Cast<Common.Controls.ListItem>().Select(p => p.Name));
+		}
+
+		/// <summary>
 		/// The type picker lists the active types, safety observations first, the current one selected.
 		/// </summary>
 		[Fact]
