@@ -224,12 +224,15 @@ namespace Field.Tests.Server
 			new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
 
 		/// <summary>
-		/// The page on the screen: the top modal page's shown page, or else the main page's.
+		/// The page on the screen: the top popup, or the top modal page's shown page, or else the main page's.
 		/// </summary>
 		public static Page Top
 		{
 			get
 			{
+				var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+				if (popup != null)
+					return popup;
 				var modal = MainPage?.Navigation.ModalStack.LastOrDefault();
 				var page = modal ?? MainPage;
 				while (page is IPageContainer<Page> container && container.CurrentPage != null)

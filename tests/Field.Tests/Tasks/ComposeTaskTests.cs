@@ -136,9 +136,12 @@ namespace Field.Tests.Tasks
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
+			app.PressTab("Home");
+			await LocalServerApp.Until(() => LocalServerApp.Top is DashboardPage, "the dashboard");
 			app.OnMain(() => ((IMenuItemController)LocalServerApp.Top.ToolbarItems.Single(t => t.Text == "New registration")).Activate());
-			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Items?.Contains("(DEF) Defect") == true), "the registration types");
-			app.PressDialog("(DEF) Defect");
+			bool Defect(object row) => (row as Common.Controls.Tree.TreeNode)?.Title == "(DEF) Defect";
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage && LocalServerApp.Rows().Any(Defect), "the registration types");
+			app.TapRow(Defect);
 			await LocalServerApp.Until(() => LocalServerApp.Top is ComposeTaskPage, "the new Defect");
 			await Ready((ComposeTaskPage)LocalServerApp.Top);
 
