@@ -62,6 +62,7 @@ namespace Field.Tests.Server
 		public async Task SignUpWithATakenEmailIsRefused()
 		{
 			using var app = new LocalServerApp();
+			var users = app.Server.Data.Users.Count;
 			var form = Form(ServerData.UserEmail);
 			var refused = new TaskCompletionSource<Tuple<string, string>>();
 			form.SignUpFailed += (s, reason) => refused.TrySetResult(reason);
@@ -70,7 +71,7 @@ namespace Field.Tests.Server
 
 			Assert.Equal(("Email", "Is already signed up"), (await refused.Task.WaitAsync(TimeSpan.FromSeconds(20))).ToValueTuple());
 			Assert.False(form.SignUpSucceeded);
-			Assert.Equal(2, app.Server.Data.Users.Count);
+			Assert.Equal(users, app.Server.Data.Users.Count);
 		}
 	
 		/// <summary>

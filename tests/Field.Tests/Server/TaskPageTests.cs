@@ -173,7 +173,7 @@ namespace Field.Tests.Server
 			await reminder.Send();
 			Assert.Equal("Recipients", failure?.Item2);
 			Assert.Single(task.Entries);
-			reminder.SelectedRecipientSiteUserIDs = new System.Collections.Generic.List<int> { Assert.Single(reminder.Recipients).SiteUserID };
+			reminder.SelectedRecipientSiteUserIDs = new System.Collections.Generic.List<int> { reminder.Recipients.First(r => r.Name == "Jane Builder").SiteUserID };
 			reminder.Message = "Please fix this week";
 
 			await reminder.Send();
