@@ -353,7 +353,7 @@ namespace Field.Tests.DailyLogs
 		{
 			using var app = await Open();
 			app.PressTab("More");
-			app.TapRow("Forms");
+			app.Tap("Forms");
 			await LocalServerApp.Until(() => LocalServerApp.Top is ChecklistFoldersPage page && page.ToolbarItems.Any(), "the forms page");
 			app.PressToolbar("Plus.png");
 			await LocalServerApp.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Any(), "the type picker");

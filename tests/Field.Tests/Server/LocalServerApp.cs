@@ -203,20 +203,6 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// The page on top: the shown page of the top modal page, else the shown page.
-		/// </summary>
-		public static Page Top
-		{
-			get
-			{
-				var page = MainPage?.Navigation.ModalStack.LastOrDefault();
-				while (page is IPageContainer<Page> container && container.CurrentPage != null)
-					page = container.CurrentPage;
-				return page ?? Shown;
-			}
-		}
-
-		/// <summary>
 		/// Logs in on the login page the app shows, as the user does: the seed's user with their password (the browser
 		/// step), or a name and Try demo.
 		/// </summary>
@@ -246,6 +232,84 @@ namespace Field.Tests.Server
 
 		static IEnumerable<Element> Descendants(Element element) =>
 			new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
+
+		/// <summary>
+		/// The page on the screen: the top popup, or the top modal page's shown page, or else the main page's.
+		/// </summary>
+		public static Page Top
+		{
+			get
+			{
+				var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+				if (popup != null)
+					return popup;
+				var modal = MainPage?.Navigation.ModalStack.LastOrDefault();
+				var page = modal ?? MainPage;
+				while (page is IPageContainer<Page> container && container.CurrentPage != null)
+					page = container.CurrentPage;
+				return page;
+			}
+		}
+
+		/// <summary>
+		/// Taps what shows the text on the page on the screen, as the user does: a form row, a button, a view with a tap
+		/// gesture or a list's row (the first of them holding a label with the text).
+		/// </summary>
+		public void Tap(string text)
+		{
+			OnMain(() =>
+			{
+				var page = Top;
+				var clicked = Descendants(page).OfType<Common.Controls.Form.FormView>().SelectMany(f => f.Items ?? new List<Common.Controls.Form.FormSection>())
+					.SelectMany(s => s.Children).Where(e => e.Label == text).Select(e => e.GetType().GetProperty("Clicked")?.GetValue(e)).OfType<Action>().FirstOrDefault();
+				if (clicked != null)
+				{
+					clicked();
+					return;
+				}
+				for (Element x = Descendants(page).First(e => e is Label l && l.Text == text || e is Button b && b.Text == text); x != null; x = x.Parent)
+				{
+					switch (x)
+					{
+						case Button button:
+							((IButtonController)button).SendClicked();
+							return;
+						case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+							view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view);
+							return;
+					}
+				}
+				throw new InvalidOperationException("nothing to tap shows " + text);
+			});
+		}
+
+		/// <summary>
+		/// The items of the rows the list of the page on the screen shows (of all its groups); none before it has any.
+		/// </summary>
+		public static List<object> Rows()
+		{
+			var list = Descendants(Top).OfType<ListView>().FirstOrDefault();
+			var items = list?.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>();
+			return (list?.IsGroupingEnabled == true ? items.SelectMany(g => ((System.Collections.IEnumerable)g).Cast<object>()) : items).ToList();
+		}
+
+		/// <summary>
+		/// Taps the row that shows the item in the list of the page on the screen, as the user does.
+		/// </summary>
+		public void TapRow(Func<object, bool> item)
+		{
+			OnMain(() =>
+			{
+				var list = Descendants(Top).OfType<ListView>().First();
+				var groups = list.IsGroupingEnabled ? list.ItemsSource.Cast<System.Collections.IEnumerable>().Select(g => g.Cast<object>().ToList()).ToList()
+					: new List<List<object>> { list.ItemsSource.Cast<object>().ToList() };
+				var group = groups.FindIndex(g => g.Any(item));
+				if (list.IsGroupingEnabled)
+					list.NotifyRowTapped(group, groups[group].FindIndex(i => item(i)), null);
+				else
+					list.NotifyRowTapped(groups[0].FindIndex(i => item(i)), null);
+			});
+		}
 
 		/// <summary>
 		/// Logs in and chooses the project in the project list the app shows after login; returns the modules page the
@@ -291,16 +355,6 @@ namespace Field.Tests.Server
 			var bar = Enumerable.Range(0, renderer.ChildCount).Select(renderer.GetChildAt).OfType<Google.Android.Material.Navigation.NavigationBarView>().Single();
 			bar.SelectedItemId = Enumerable.Range(0, bar.Menu.Size()).Select(bar.Menu.GetItem).Single(i => i.TitleFormatted?.ToString() == title).ItemId;
 		});
-
-		/// <summary>
-		/// Taps the row of the top page's form that has the label, as its Android view does.
-		/// </summary>
-		public void TapRow(string label)
-		{
-			var entry = FormsTestPlatform.Find<Common.Controls.Form.FormView>(Top).Items.SelectMany(s => s.Children)
-				.OfType<Common.Controls.Form.NavigateFormEntry>().First(e => e.Label == label);
-			OnMain(() => entry.Clicked());
-		}
 
 		/// <summary>
 		/// Presses the toolbar item of the top page that has the text (or icon file), as the toolbar does.

@@ -128,6 +128,35 @@ namespace Field.Tests.Tasks
 		}
 
 		/// <summary>
+		/// A new Defect's responsible role, from the dashboard's New registration: its more button's Show details lists
+		/// the people of the role the app offers (Electrical works).
+		/// </summary>
+		[Fact]
+		public async Task ShowDetailsOfTheOfferedResponsibleListsItsPeople()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			app.PressTab("Home");
+			await LocalServerApp.Until(() => LocalServerApp.Top is DashboardPage, "the dashboard");
+			app.OnMain(() => ((IMenuItemController)LocalServerApp.Top.ToolbarItems.Single(t => t.Text == "New registration")).Activate());
+			bool Defect(object row) => (row as Common.Controls.Tree.TreeNode)?.Title == "(DEF) Defect";
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage && LocalServerApp.Rows().Any(Defect), "the registration types");
+			app.TapRow(Defect);
+			await LocalServerApp.Until(() => LocalServerApp.Top is ComposeTaskPage, "the new Defect");
+			await Ready((ComposeTaskPage)LocalServerApp.Top);
+
+			app.Tap("Responsible");
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectResponsiblePage && LocalServerApp.Rows().Any(), "the responsible picker");
+			var offered = LocalServerApp.Rows().Cast<ResponsibleItem>().Single(r => r.Subordinate.Role.DisplayName == "Electrical works");
+			app.OnMain(offered.InvokeMoreButtonClicked);
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Items?.Contains("Show details") == true), "the role's menu");
+			app.PressDialog("Show details");
+
+			await LocalServerApp.Until(() => LocalServerApp.Top is ResponsibleDetailsPage && LocalServerApp.Rows().Any(), "the role's people");
+			Assert.Equal(new[] { "Erik Volt" }, LocalServerApp.Rows().Cast<Common.Controls.ListItem>().Select(p => p.Name));
+		}
+
+		/// <summary>
 		/// The type picker lists the active types, safety observations first, the current one selected.
 		/// </summary>
 		[Fact]
@@ -161,7 +190,7 @@ namespace Field.Tests.Tasks
 			await app.OpenProject(Project);
 			TaskDataRecovery.Clear();
 			app.PressTab("More");
-			app.TapRow("Tasks");
+			app.Tap("Tasks");
 			await LocalServerApp.Until(() => LocalServerApp.Top is TaskFoldersPage page && page.ToolbarItems.Any(), "the task folders page");
 			app.PressToolbar("Plus.png");
 			await LocalServerApp.Until(() => PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Any()

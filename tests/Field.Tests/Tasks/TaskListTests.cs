@@ -128,7 +128,7 @@ namespace Field.Tests.Tasks
 		{
 			using var app = await Open();
 			app.PressTab("More");
-			app.TapRow("Tasks");
+			app.Tap("Tasks");
 			await LocalServerApp.Until(() => LocalServerApp.Top is TaskFoldersPage, "the task folders page");
 			var form = FormsTestPlatform.Find<Common.Controls.Form.FormView>(LocalServerApp.Top);
 
