@@ -1,20 +1,47 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using BIMProxy;
 using Common.BitmapFont;
+using Common.DependencyServices;
 using Common.Overlay;
+using Field.Caching;
 using Field.Controls;
 using Field.Models;
 using Field.Service;
 using Field.Utilities;
 using RalsaRo.Geometry2D;
 using TileEngine.TileProvider;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Field.Tests.Qr
 {
-	public class MeasurementTests
+	public class MeasurementTests : IDisposable
 	{
+		readonly ISQLite databases;
+		readonly string email = Common.Models.UserData.Email;
+
+		/// <summary>
+		/// An area is labelled in the unit of the open project's site: a project is open (its site not loaded, so metric).
+		/// </summary>
+		public MeasurementTests()
+		{
+			CommonLibrary.TestAppSettings.Install();
+			databases = DependencyService.Get<ISQLite>();
+			System.IO.Directory.CreateDirectory(Capture.CaptureTestApp.Root);
+			DependencyService.RegisterSingleton<ISQLite>(new Capture.TestSQLite());
+			Common.Models.UserData.Email = "measure@example.test";
+			ProjectCache.SetProject(Common.Models.UserData.Email, 1, 0, 0, "", "http://127.0.0.1:1/");
+		}
+
+		public void Dispose()
+		{
+			Common.Models.UserData.Email = email;
+			if (databases != null)
+				DependencyService.RegisterSingleton(databases);
+		}
+
 		/// <summary>
 		/// The drawing view the measurement draws on, with its overlays and font in reach.
 		/// </summary>
