@@ -110,6 +110,10 @@ namespace Common.Caching
             {
                 if (localLoad != null && !localLoad.IsCompleted)
                     return localLoad;
+                // A fetch under way sets the data and then stores it: a store read in between
+                // would put the old rows back. Data never read is read once the fetch failed.
+                if (remoteLoad != null)
+                    return localLoaded ? Task.CompletedTask : remoteLoad.ContinueWith(_ => UpdateFailed ? LoadLocal(force) : Task.CompletedTask).Unwrap();
                 if (localLoaded && !force)
                     return Task.CompletedTask;
                 LoadingLocalData = true;
