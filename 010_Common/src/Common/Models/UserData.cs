@@ -122,13 +122,13 @@ namespace Common.Models
         }
 
         /// <summary>
-        /// Logs out: every value but <see cref="Guid"/> and the e-mail (which the login page offers
-        /// again) goes back to empty, and that is saved.
+        /// Logs out: every value but <see cref="Guid"/>, the e-mail (which the login page offers
+        /// again) and the endpoint (where a migration logs in again) goes back to empty, and that
+        /// is saved.
         /// </summary>
         public static void ClearSettings()
         {
             Auth = null;
-            EndPoint = null;
             UserID = 0;
             DisplayedName = null;
             PhoneNumber = null;
