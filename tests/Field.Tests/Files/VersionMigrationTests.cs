@@ -78,26 +78,24 @@ namespace Field.Tests.Files
 		}
 	
 		/// <summary>
-		/// After an update has cleared the caches and the login, the migration page logs the user in again from what
-		/// the migration kept and opens their project.
+		/// Started after an update (the older install's version in the app's settings), the app clears the caches and
+		/// the login, logs in again on its migration page and then shows the project that was open.
 		/// </summary>
 		[Fact]
-		public async System.Threading.Tasks.Task MigrationPageLogsInAgainAndOpensTheProject()
+		public async System.Threading.Tasks.Task AfterAnUpdateTheAppLogsInAgainAndShowsTheProject()
 		{
 			using var app = new Server.LocalServerApp();
 			await app.OpenProject(1002);
 			Language.LanguageFolder = Path.Combine(folder, "LanguageFiles");
-			var (cleared, migration) = VersionMigration.Run(forceDeleteCaches: true);
-			Assert.True(cleared && !UserData.IsLoggedIn);
-			var page = new global::Field.Views.MigrationPage(migration);
-			var finished = new System.Threading.Tasks.TaskCompletionSource();
-			page.Finished += (s, e) => finished.TrySetResult();
+			AppData.VersionNumber = "0.9.0";
+			AppData.SaveSettings();
 
-			page.SendAppearing();
+			app.Restart();
 
-			await finished.Task.WaitAsync(TimeSpan.FromSeconds(30));
-			Assert.True(UserData.IsLoggedIn);
-			Assert.Equal(1002, UserData.ProjectID);
+			Assert.IsType<global::Field.Views.MigrationPage>(Server.LocalServerApp.Shown);
+			await Server.LocalServerApp.Until(() => !(Server.LocalServerApp.Shown is global::Field.Views.MigrationPage), "the page after the migration");
+			Assert.IsType<global::Field.Views.ModulesTabbedPage>(Server.LocalServerApp.MainPage);
+			Assert.Equal((1002, "School Extension"), (UserData.ProjectID, global::Field.Caching.UserCache.Instance.ProjectItemCache.CurrentProject.Name));
 		}
 	}
 }
