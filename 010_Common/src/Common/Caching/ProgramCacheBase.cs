@@ -50,8 +50,8 @@ namespace Common.Caching
         }
 
         /// <summary>
-        /// Ends a remote load. With changed the new data is stored and listeners are told;
-        /// without, only the time of the check is kept.
+        /// Ends a remote load. With changed the new data is stored; without, only the time of the
+        /// check is kept. Either way listeners are told that the update ended.
         /// </summary>
         protected void FinishedUpdating(bool changed = true)
         {
@@ -74,8 +74,7 @@ namespace Common.Caching
             }
             DataLoaded = true;
             EndRemoteLoad(false);
-            if (changed)
-                DispatchCacheChanged();
+            DispatchCacheChanged();
         }
 
         /// <summary>
