@@ -64,7 +64,8 @@ namespace Common.Caching
         /// <summary>
         /// Loads the stored data (when loadFromCache), then fetches from the server (when remote).
         /// A fetch running already is joined; one that ran less than UpdateCooldown ago is not
-        /// repeated unless overrideCooldown.
+        /// repeated unless overrideCooldown, or the update skips the stored data (a refresh, whose
+        /// callers wait for its end).
         /// </summary>
         public async Task Update(bool loadFromCache = true, bool overrideCooldown = false, bool remote = true)
         {
@@ -73,7 +74,7 @@ namespace Common.Caching
             if (loadFromCache)
                 await LoadLocal(true);
             if (remote)
-                await LoadRemote(overrideCooldown);
+                await LoadRemote(overrideCooldown || !loadFromCache);
         }
 
         /// <summary>
