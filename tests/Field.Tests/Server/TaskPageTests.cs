@@ -183,38 +183,79 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// Prepare for offline with the Ongoing and Closed folders chosen runs every stage to its end and leaves the
-		/// tasks of both folders downloaded.
+		/// Prepare for offline, opened from the More tab, with the Ongoing and Closed folders chosen and Download
+		/// pressed, runs every stage to its end and leaves the tasks of both folders downloaded.
 		/// </summary>
 		[Fact]
 		public async Task OfflinePreparationDownloadsTheChosenFolders()
 		{
 			using var app = new LocalServerApp();
-			await app.OpenProject(Project);
+			var modules = await app.OpenProject(Project);
 			var open = await Send(app, "Socket missing cover");
 			var closed = await Send(app, "Door closer adjusted");
 			closed.LastAction = TaskActionEnum.ApproveClose;
 			await ProjectCache.Instance.TaskFolder.Update(loadFromCache: false, remote: true, overrideCooldown: true);
-			var page = new OfflineMainPage();
-			var choice = (OfflineMainViewModel)typeof(OfflineMainPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
-			choice.TaskFolders = new[] { APP_TaskFolderTypeEnum.Ongoing, APP_TaskFolderTypeEnum.Closed }.Select(ProjectCache.Instance.TaskFolder.GetTaskFolder).ToList();
 
-			typeof(OfflineMainPage).GetMethod("AcceptHandler", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+			await PrepareForOffline(app, modules, choice => choice.TaskFolders = new[] { APP_TaskFolderTypeEnum.Ongoing, APP_TaskFolderTypeEnum.Closed }
+				.Select(ProjectCache.Instance.TaskFolder.GetTaskFolder).ToList());
+
+			var tasks = ProjectCache.Instance.GetTaskCache(Project);
+			Assert.False(tasks.IsOutdatedOrIncomplete(open.ID, open.RevisionID));
+			Assert.False(tasks.IsOutdatedOrIncomplete(closed.ID, closed.RevisionID));
+		}
+
+		/// <summary>
+		/// Prepare for offline right after the project opened (the building info unchanged since) ends.
+		/// </summary>
+		[Fact]
+		public async Task OfflinePreparationEndsWhenNothingChanged()
+		{
+			using var app = new LocalServerApp();
+			var modules = await app.OpenProject(1002, demo: true);
+
+			await PrepareForOffline(app, modules, choice => { });
+		}
+
+		/// <summary>
+		/// The user opens Prepare for offline from the More tab, chooses, presses Download and waits for the download's
+		/// end: it must end done.
+		/// </summary>
+		static async Task PrepareForOffline(LocalServerApp app, ModulesTabbedPage modules, Action<OfflineMainViewModel> choose)
+		{
+			app.OnMain(() => Tab(modules, "More"));
+			var more = (MorePage)LocalServerApp.Shown;
+			var rows = (System.Collections.Generic.List<FormSection>)typeof(MorePage).GetMethod("GetListItems", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(more, null);
+			app.OnMain(() => rows.SelectMany(r => r.Children).OfType<NavigateFormEntry>().Single(e => e.Label == "Prepare for offline").Clicked());
+			await LocalServerApp.Until(() => LocalServerApp.Shown.Navigation.ModalStack.LastOrDefault() is NavigationPage { RootPage: OfflineMainPage }, "the offline page");
+			var page = (OfflineMainPage)((NavigationPage)LocalServerApp.Shown.Navigation.ModalStack.Last()).RootPage;
+			choose((OfflineMainViewModel)typeof(OfflineMainPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page));
+
+			app.OnMain(() => ((IMenuItemController)page.ToolbarItems.Single(t => t.Text == "Download")).Activate());
 
 			await LocalServerApp.Until(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<Common.Views.ActivityPopupPage>().Any(), "the download popup");
 			var download = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<Common.Views.ActivityPopupPage>().Single().ViewModel;
 			try
 			{
-				await LocalServerApp.Until(() => download.ShowButton || download.Failed, "offline preparation to finish (at: " + download.HeaderLabel + ")");
-				Assert.False(download.Failed, download.HeaderLabel + ": " + download.Label);
-				var tasks = ProjectCache.Instance.GetTaskCache(Project);
-				Assert.False(tasks.IsOutdatedOrIncomplete(open.ID, open.RevisionID));
-				Assert.False(tasks.IsOutdatedOrIncomplete(closed.ID, closed.RevisionID));
+				var finished = LocalServerApp.Until(() => !download.IsBusy, "offline preparation to finish");
+				await Task.WhenAny(finished);
+				Assert.True(finished.IsCompletedSuccessfully, "still at: " + download.HeaderLabel);
+				Assert.Equal(("Done", false), (download.HeaderLabel, download.Failed));
 			}
 			finally
 			{
 				await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
 			}
+		}
+
+		/// <summary>
+		/// The user presses the tab's item on the bottom bar of the tabbed page's renderer.
+		/// </summary>
+		static void Tab(TabbedPage tabbed, string title)
+		{
+			var renderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(tabbed);
+			var bar = (Google.Android.Material.BottomNavigation.BottomNavigationView)typeof(Common.Droid.CustomRenderers.ExtendedTabbedPageRenderer)
+				.GetField("CurrentBottomBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(renderer);
+			bar.SelectedItemId = Enumerable.Range(0, bar.Menu.Size()).Select(bar.Menu.GetItem).Single(i => i.TitleFormatted?.ToString() == title).ItemId;
 		}
 
 		/// <summary>
