@@ -1,14 +1,40 @@
 using System;
 using System.Collections.Generic;
 using BIMProxy;
+using Common.DependencyServices;
+using Field.Caching;
 using Field.Models;
 using Field.Utilities;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Field.Tests.Capture
 {
-	public class SiteWalkLocationTests
+	public class SiteWalkLocationTests : IDisposable
 	{
+		readonly ISQLite databases;
+		readonly string email = Common.Models.UserData.Email;
+
+		/// <summary>
+		/// A location is looked up in the open project's BIM data: a project is open (its BIM data not loaded).
+		/// </summary>
+		public SiteWalkLocationTests()
+		{
+			CommonLibrary.TestAppSettings.Install();
+			databases = DependencyService.Get<ISQLite>();
+			System.IO.Directory.CreateDirectory(CaptureTestApp.Root);
+			DependencyService.RegisterSingleton<ISQLite>(new TestSQLite());
+			Common.Models.UserData.Email = "walk@example.test";
+			ProjectCache.SetProject(Common.Models.UserData.Email, 1, 0, 0, "", "http://127.0.0.1:1/");
+		}
+
+		public void Dispose()
+		{
+			Common.Models.UserData.Email = email;
+			if (databases != null)
+				DependencyService.RegisterSingleton(databases);
+		}
+
 		/// <summary>
 		/// A building with one level (LVL-1) and, when vy is given, a drawing placed on site with its
 		/// V axis along (0, vy, 1 - vy): 0 lies flat, 1 stands upright.
