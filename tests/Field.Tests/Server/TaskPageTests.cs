@@ -236,7 +236,7 @@ namespace Field.Tests.Server
 			var download = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<Common.Views.ActivityPopupPage>().Single().ViewModel;
 			try
 			{
-				var finished = LocalServerApp.Until(() => !download.IsBusy, "offline preparation to finish");
+				var finished = LocalServerApp.Until(() => !download.IsBusy && download.HeaderLabel != null, "offline preparation to finish");
 				await Task.WhenAny(finished);
 				Assert.True(finished.IsCompletedSuccessfully, "still at: " + download.HeaderLabel);
 				Assert.Equal(("Done", false), (download.HeaderLabel, download.Failed));
