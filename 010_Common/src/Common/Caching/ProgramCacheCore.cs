@@ -65,7 +65,8 @@ namespace Common.Caching
         /// <summary>
         /// Loads the stored data (when loadFromCache), then fetches from the server (when remote).
         /// A fetch running already is joined; one that ran less than UpdateCooldown ago is not
-        /// repeated unless overrideCooldown.
+        /// repeated unless overrideCooldown, or the update skips the stored data (a refresh, whose
+        /// callers wait for its end).
         /// </summary>
         public async Task Update(bool loadFromCache = true, bool overrideCooldown = false, bool remote = true)
         {
@@ -74,7 +75,7 @@ namespace Common.Caching
             if (loadFromCache)
                 await LoadLocal(true);
             if (remote)
-                await LoadRemote(overrideCooldown);
+                await LoadRemote(overrideCooldown || !loadFromCache);
         }
 
         /// <summary>
@@ -112,6 +113,10 @@ namespace Common.Caching
             {
                 if (localLoad != null && !localLoad.IsCompleted)
                     return localLoad;
+                // A fetch under way sets the data and then stores it: a store read in between
+                // would put the old rows back. Data never read is read once the fetch failed.
+                if (remoteLoad != null)
+                    return localLoaded ? Task.CompletedTask : remoteLoad.ContinueWith(_ => UpdateFailed ? LoadLocal(force) : Task.CompletedTask).Unwrap();
                 if (localLoaded && !force)
                     return Task.CompletedTask;
                 LoadingLocalData = true;
