@@ -24,8 +24,8 @@ namespace Field.Tests.Droid
 		{
 			using var app = new Server.LocalServerApp();
 			var page = await app.OpenProject(1002, demo: true);
-			var more = page.Children.OfType<NavigationPage>().Select(n => n.RootPage).OfType<MorePage>().Single();
-			app.OnMain(() => page.CurrentPage = (Page)more.Parent);
+			app.PressTab("More");
+			var more = (MorePage)Server.LocalServerApp.Shown;
 			var form = FormsTestPlatform.Find<FormView>(more);
 
 			Assert.IsType<ExtendedTabbedPageRenderer>(Platform.GetRenderer(page));

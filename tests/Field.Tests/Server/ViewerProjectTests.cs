@@ -36,11 +36,11 @@ namespace Field.Tests.Server
 		public async Task TheUsersTabInvitesAndTheMoreFeaturesTabSendsATrialRequest()
 		{
 			using var app = new LocalServerApp();
-			var modules = await app.OpenProject(Viewer);
+			await app.OpenProject(Viewer);
 			var project = app.Server.Data.FindProject(Viewer);
 
-			var users = modules.Children.OfType<NavigationPage>().Select(n => n.RootPage).OfType<UserListPage>().Single();
-			app.OnMain(() => modules.SetCurrentPage(modules.Children.IndexOf((Page)users.Parent)));
+			app.PressTab("Users");
+			var users = (UserListPage)LocalServerApp.Shown;
 			var list = (UserListViewModel)users.BindingContext;
 			string Listed() => string.Join("|", list.GroupedItems?.Select(g => g.Name + ": " + string.Join(", ", g.Select(u => u.Name))) ?? new string[0]);
 			await LocalServerApp.Until(() => Listed() != "", "the project's users");
@@ -55,8 +55,8 @@ namespace Field.Tests.Server
 			Assert.Equal(new[] { "ole@example.test" }, project.Invitations);
 			Assert.Equal("Administrators: Jane Builder|Users: ole@example.test (invited)", Listed());
 
-			var upgrade = modules.Children.OfType<UpgradePage>().Single();
-			app.OnMain(() => modules.SetCurrentPage(modules.Children.IndexOf(upgrade)));
+			app.PressTab("More features");
+			var upgrade = (UpgradePage)LocalServerApp.Shown;
 			var form = Descendants(upgrade).OfType<FormView>().Single();
 			await LocalServerApp.Until(() => form.Items?.Any() == true, "the promotion");
 			Assert.Equal("Design: Model checking, Clash reports", string.Join("|", form.Items.Select(s => s.Title + ": " + string.Join(", ", s.Children.Select(e => e.Label)))));

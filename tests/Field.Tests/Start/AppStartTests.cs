@@ -23,12 +23,12 @@ namespace Field.Tests.Start
 		{
 			using var app = new LocalServerApp();
 
-			var modules = await app.OpenProject(1002, demo: true);
+			await app.OpenProject(1002, demo: true);
 
 			Assert.True(new AppUtils_Android().IsInternetAvailable());
 			Assert.Empty(LocalServerApp.Dialogs);
-			var more = modules.Children.OfType<NavigationPage>().Select(n => n.RootPage).OfType<MorePage>().Single();
-			app.OnMain(() => modules.CurrentPage = more.Parent as Page);
+			app.PressTab("More");
+			var more = (MorePage)LocalServerApp.Shown;
 			await LocalServerApp.Until(() => more.Table.Items.Any(), "the More tab's entries");
 			var entries = more.Table.Items.Where(s => s.Visible).SelectMany(s => s.Children).Where(e => e.Visible)
 				.Select(e => e.Label ?? (e as FormEntry<string>)?.Value);
