@@ -23,6 +23,27 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// The folder the Box tab shows, pressed on the bottom bar.
+		/// </summary>
+		static FolderPage Box(LocalServerApp app)
+		{
+			app.PressTab("Box");
+			return (FolderPage)LocalServerApp.Shown;
+		}
+
+		/// <summary>
+		/// Taps the folder's row with the text, as the user does; returns the page the app pushes for it.
+		/// </summary>
+		static async Task<FolderPage> Tap(LocalServerApp app, FolderPage page, string text)
+		{
+			var groups = ((FolderViewModelBase)page.BindingContext).GroupedItems;
+			var group = Enumerable.Range(0, groups.Count).First(g => groups[g].Any(i => i.Text == text));
+			app.OnMain(() => Views.FormsTestPlatform.Find<Xamarin.Forms.ListView>(page).NotifyRowTapped(group, groups[group].ToList().FindIndex(i => i.Text == text), null));
+			await LocalServerApp.Until(() => LocalServerApp.Shown != page, "the page for " + text);
+			return (FolderPage)LocalServerApp.Shown;
+		}
+
+		/// <summary>
 		/// The Files tab lists the root's folders and files, and a folder's link opens that folder with its files.
 		/// </summary>
 		[Fact]
@@ -31,11 +52,12 @@ namespace Field.Tests.Server
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
 
-			var root = Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files), "3 folders, 1 file");
+			var box = Box(app);
+			var root = Browse(box, "3 folders, 1 file");
 			Assert.Equal(new[] { "Drawings", "Photos", "Reports" }, root.GroupedItems[0].Select(i => i.Text));
 			Assert.Equal("site-rules.txt", Assert.Single(root.GroupedItems[1]).Text);
 
-			var drawings = Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files, folderID: 10022), "1 file");
+			var drawings = Browse(await Tap(app, box, "Drawings"), "1 file");
 			Assert.Equal("ground-floor.pdf", Assert.Single(drawings.GroupedItems.SelectMany(g => g)).Text);
 		}
 
@@ -51,7 +73,7 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files), "3 folders, 1 file");
+			Browse(Box(app), "3 folders, 1 file");
 
 			var search = new FileSearchViewModel(APP_FileStoreFolderTypeEnum.Files, containerID, "Files")
 			{
@@ -108,7 +130,9 @@ namespace Field.Tests.Server
 			var stored = app.Server.Data.FindProject(Project).Files.Single(f => f.Folder.Name == "Photos");
 			Assert.Equal(("Façade.jpg".Normalize(), ServerData.UserEmail), (stored.FileName, stored.Author.Email));
 			Assert.Equal(new byte[] { 255, 216, 255 }, stored.Content.Data);
-			var photos = Browse(new FolderPage(APP_FileStoreFolderTypeEnum.Files, folderID: 10023), "1 file");
+			var box = Box(app);
+			Browse(box, "3 folders, 1 file");
+			var photos = Browse(await Tap(app, box, "Photos"), "1 file");
 			Assert.Equal("Façade.jpg".Normalize(), Assert.Single(photos.GroupedItems.SelectMany(g => g)).Text);
 		}
 
