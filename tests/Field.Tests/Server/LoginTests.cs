@@ -4,7 +4,6 @@ using Common.Controls;
 using Common.Models;
 using Field.Utilities;
 using Field.ViewModels;
-using Field.Views.Popups;
 using FieldServer;
 using Xunit;
 
@@ -12,24 +11,19 @@ namespace Field.Tests.Server
 {
 	public class LoginTests
 	{
-		static async Task<string[]> ProjectList()
-		{
-			var popup = new ProjectListPopupPage(loadFromCache: false);
-			await LocalServerApp.Until(() => popup.ViewModel.SearchedItems?.Cast<ListItem>().Any() == true, "the project list");
-			return popup.ViewModel.SearchedItems.Cast<ListItem>().Select(i => i.Name).ToArray();
-		}
+		/// <summary>
+		/// The projects the project list the app shows after login names.
+		/// </summary>
+		static async Task<string[]> ProjectList() =>
+			(await LocalServerApp.ProjectList()).ViewModel.SearchedItems.Cast<ListItem>().Select(i => i.Name).ToArray();
 
 		[Fact]
 		public async Task DemoLoginListsTheDemoUsersProject()
 		{
 			using var app = new LocalServerApp();
-			var viewModel = new LoginViewModel { Email = "local/visitor" };
-			var completed = false;
-			viewModel.LoginComplete += (s, e) => completed = true;
 
-			viewModel.TryDemoCommand.Execute(null);
+			await app.LogIn(demo: true);
 
-			Assert.True(completed);
 			Assert.Equal(FreeBIMUtilities.DemoUserAuth, UserData.Auth);
 			Assert.Equal(new[] { "School Extension" }, await ProjectList());
 		}
@@ -38,14 +32,9 @@ namespace Field.Tests.Server
 		public async Task LoginOnTheLoginPageGivesTheUsersSessionAndProjects()
 		{
 			using var app = new LocalServerApp();
-			app.LoginBrowser.Password = ServerData.UserPassword;
-			var viewModel = new LoginViewModel { Email = "local/" + ServerData.UserEmail };
-			var completed = false;
-			viewModel.LoginComplete += (s, e) => completed = true;
 
-			await viewModel.PerformLogin();
+			await app.LogIn();
 
-			Assert.True(completed, viewModel.ErrorMessage);
 			Assert.Equal("Jane Builder", UserData.DisplayedName);
 			Assert.Equal("local", UserData.EndPoint);
 			Assert.Same(app.Server.Data.FindUser(ServerData.UserEmail), app.Server.Data.FindSession(UserData.Auth));

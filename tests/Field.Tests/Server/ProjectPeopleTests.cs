@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Controls;
+using Common.Controls.Form;
 using Common.Models;
 using Field.ViewModels;
 using Field.ViewModels.Popups;
@@ -33,13 +34,30 @@ namespace Field.Tests.Server
 			Assert.Equal(("Welcome to School Extension", announcement.CreatedString, false), (details.Title, details.CreatedString, details.IsInactive));
 		}
 
+		/// <summary>
+		/// The More tab, pressed on the bottom bar; its entries once it has filled them in.
+		/// </summary>
+		static async Task<IEnumerable<FormEntry>> MoreTab(LocalServerApp app)
+		{
+			app.PressTab("More");
+			var more = (MorePage)LocalServerApp.Shown;
+			await LocalServerApp.Until(() => more.Table.Items?.Any() == true, "the More tab's entries");
+			return more.Table.Items.SelectMany(s => s.Children);
+		}
+
+		/// <summary>
+		/// Groups on the More tab lists the project's groups.
+		/// </summary>
 		[Fact]
 		public async Task TheGroupsPageListsTheProjectsGroups()
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
 
-			var page = new GroupListPage();
+			var groupsRow = (await MoreTab(app)).OfType<NavigateFormEntry>().Single(e => e.Label == "Groups");
+			app.OnMain(() => groupsRow.Clicked());
+			await LocalServerApp.Until(() => LocalServerApp.Shown is GroupListPage, "the groups page");
+			var page = (GroupListPage)LocalServerApp.Shown;
 			await LocalServerApp.Until(() => page.ViewModel.GetItemCount() == 2, "the groups");
 
 			var groups = page.ViewModel.GroupedItems.SelectMany(g => g).Cast<ListItem>().ToList();
@@ -67,9 +85,10 @@ namespace Field.Tests.Server
 				// The page asks the device's photo utilities whether it has a camera; no platform head is here.
 				Files.TestDevice.Register<Common.DependencyServices.IPhotoUtil>(restore);
 				await app.OpenProject(Project);
-				var page = new EditUserProfilePage();
-				// Shown, as on the phone: a page shows alerts once it is on the screen.
-				typeof(VisualElement).GetProperty(nameof(VisualElement.IsPlatformEnabled)).SetValue(page, true);
+				var profileRow = (await MoreTab(app)).OfType<global::Field.Controls.Form.UserProfileEntry>().Single();
+				app.OnMain(() => profileRow.Clicked());
+				EditUserProfilePage page = null;
+				await LocalServerApp.Until(() => (page = (LocalServerApp.MainPage.Navigation.ModalStack.LastOrDefault() as NavigationPage)?.CurrentPage as EditUserProfilePage) != null, "the profile page");
 				var profile = (EditUserProfileViewModel)page.BindingContext;
 				await LocalServerApp.Until(() => page.Table.Items?.Any() == true, "the profile form");
 				Assert.Equal(("Jane", "+45 1234 5678"), (profile.FirstName, profile.Phone));

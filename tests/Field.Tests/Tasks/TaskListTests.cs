@@ -53,21 +53,27 @@ namespace Field.Tests.Tasks
 		}
 
 		/// <summary>
-		/// The inbox list as the task folders page opens it, once its tasks have loaded.
+		/// The inbox list as the user opens it: Tasks on the More tab (pressed on the bottom bar), then its Inbox row
+		/// tapped, once its tasks have loaded.
 		/// </summary>
-		static async Task<TaskListViewModel> OpenInbox()
+		static async Task<TaskListViewModel> OpenInbox(LocalServerApp app)
 		{
-			var folders = new TaskFoldersViewModel();
-			var changed = false;
-			folders.ItemsChanged += (s, e) => changed = true;
-			folders.Update();
-			await LocalServerApp.Until(() => changed, "the task folders");
-			Assert.Equal(3, ProjectCache.Instance.TaskFolder.GetTaskFolder(APP_TaskFolderTypeEnum.Inbox).Count);
-
-			var page = new TaskListPage(ProjectCache.Instance.TaskFolder.GetTaskFolder(APP_TaskFolderTypeEnum.Inbox));
+			app.PressTab("More");
+			var more = (MorePage)LocalServerApp.Shown;
+			await LocalServerApp.Until(() => more.Table.Items?.Any() == true, "the More tab's entries");
+			app.OnMain(() => Row(more, "Tasks").Clicked());
+			await LocalServerApp.Until(() => LocalServerApp.Shown is TaskFoldersPage, "the task folders");
+			var folders = (TaskFoldersPage)LocalServerApp.Shown;
+			await LocalServerApp.Until(() => Row(folders, "Inbox")?.Visible == true, "the inbox row");
+			app.OnMain(() => Row(folders, "Inbox").Clicked());
+			await LocalServerApp.Until(() => LocalServerApp.Shown is TaskListPage, "the inbox");
+			var page = (TaskListPage)LocalServerApp.Shown;
 			await LocalServerApp.Until(() => page.ViewModel.SearchedUngroupedItems?.Count == 3, "the inbox tasks");
 			return page.ViewModel;
 		}
+
+		static Common.Controls.Form.NavigateFormEntry Row(Common.Controls.Form.TablePage page, string label) =>
+			page.Table.Items?.SelectMany(s => s.Children).OfType<Common.Controls.Form.NavigateFormEntry>().FirstOrDefault(e => e.Label == label);
 
 		static string[] Listed(TaskListViewModel list) => list.SearchedUngroupedItems.Select(t => t.IdentificationField).ToArray();
 
@@ -75,7 +81,7 @@ namespace Field.Tests.Tasks
 		public async Task InboxListsTheFoldersTasksByDeadlineWithUndatedOnesLast()
 		{
 			using var app = await Open();
-			var list = await OpenInbox();
+			var list = await OpenInbox(app);
 
 			Assert.Equal(new[] { "SAF3", "DEF2", "DEF1" }, Listed(list));
 			Assert.StartsWith(Language.TranslateNumber(3, "1 task", "{0} tasks"), list.FooterText);
@@ -86,7 +92,7 @@ namespace Field.Tests.Tasks
 		public async Task TypeFolderAndSearchFiltersNarrowTheList()
 		{
 			using var app = await Open();
-			var list = await OpenInbox();
+			var list = await OpenInbox(app);
 			var defect = ProjectCache.Instance.TaskConfiguration.Templates.Single(t => t.TypeID == DefectTypeID);
 
 			list.TaskFilter.Templates = new List<FilterTaskTemplate> { FilterTaskTemplate.From(defect) };
@@ -103,7 +109,7 @@ namespace Field.Tests.Tasks
 		public async Task TaskWithAQueuedActionIsMarkedAsUnsent()
 		{
 			using var app = await Open();
-			var list = await OpenInbox();
+			var list = await OpenInbox(app);
 			var friday = list.SearchedUngroupedItems.Single(t => t.TaskTitle == "Friday");
 			var other = list.SearchedUngroupedItems.Single(t => t.TaskTitle == "No deadline");
 			var color = other.StatusColor;
