@@ -34,11 +34,12 @@ namespace Field.Tests.Server
 			using var app = new LocalServerApp();
 
 			await app.LogIn();
+			var projects = await ProjectList();
 
 			Assert.Equal("Jane Builder", UserData.DisplayedName);
 			Assert.Equal("local", UserData.EndPoint);
 			Assert.Same(app.Server.Data.FindUser(ServerData.UserEmail), app.Server.Data.FindSession(UserData.Auth));
-			Assert.Equal(new[] { "Harbour Offices", "Riverside Homes", "School Extension" }, (await ProjectList()).OrderBy(n => n).ToArray());
+			Assert.Equal(new[] { "Harbour Offices", "Riverside Homes", "School Extension" }, projects.OrderBy(n => n).ToArray());
 		}
 
 		/// <summary>
