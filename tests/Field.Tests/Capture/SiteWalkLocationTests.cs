@@ -22,8 +22,7 @@ namespace Field.Tests.Capture
 		{
 			CommonLibrary.TestAppSettings.Install();
 			databases = DependencyService.Get<ISQLite>();
-			System.IO.Directory.CreateDirectory(CaptureTestApp.Root);
-			DependencyService.RegisterSingleton<ISQLite>(new TestSQLite());
+			DependencyService.RegisterSingleton<ISQLite>(new CommonLibrary.TestSQLite());
 			Common.Models.UserData.Email = "walk@example.test";
 			ProjectCache.SetProject(Common.Models.UserData.Email, 1, 0, 0, "", "http://127.0.0.1:1/");
 		}

@@ -29,8 +29,7 @@ namespace Field.Tests.Qr
 		{
 			CommonLibrary.TestAppSettings.Install();
 			databases = DependencyService.Get<ISQLite>();
-			System.IO.Directory.CreateDirectory(Capture.CaptureTestApp.Root);
-			DependencyService.RegisterSingleton<ISQLite>(new Capture.TestSQLite());
+			DependencyService.RegisterSingleton<ISQLite>(new CommonLibrary.TestSQLite());
 			Common.Models.UserData.Email = "measure@example.test";
 			ProjectCache.SetProject(Common.Models.UserData.Email, 1, 0, 0, "", "http://127.0.0.1:1/");
 		}
