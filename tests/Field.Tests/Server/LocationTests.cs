@@ -75,10 +75,8 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			app.PressTab("Locations");
-			var page = (DrawingPage)LocalServerApp.Shown;
-			var drawing = (DrawingViewModel)page.BindingContext;
-			await ChooseGroundFloorPlan(app, page);
+			var page = await OpenGroundFloorPlan(app);
+			var drawing = Model(page);
 			Assert.Empty(LocalServerApp.MainPage.Navigation.ModalStack);
 			await LocalServerApp.Until(() => drawing.Rooms?.Count == 2 && drawing.Selection.SnapLookup != null, "the plan's rooms and snap points");
 			await Task.Delay(1500);
@@ -95,6 +93,34 @@ namespace Field.Tests.Server
 				await LocalServerApp.Until(() => drawing.Selection.Zones?.Any() != true, "the sheet closed");
 			}
 
+			page = await OpenNewDefectsLocation(app);
+			var compose = Assert.Single(LocalServerApp.MainPage.Navigation.ModalStack);
+			await ChooseGroundFloorPlan(app, page);
+			await Task.Delay(1000);
+			Assert.Same(compose, Assert.Single(LocalServerApp.MainPage.Navigation.ModalStack));
+
+			drawing = (DrawingViewModel)page.BindingContext;
+			Tap(app, FormsTestPlatform.Find<DrawingPageBottomSelection>(page).FindByName<View>("DrawingTypeButton"));
+			await LocalServerApp.Until(() => drawing.ShowingMap, "the map");
+		}
+
+		/// <summary>
+		/// Locations (the bottom bar), then A-100 from its drawing list; the drawing shows and asks the server for its tiles.
+		/// </summary>
+		static async Task<DrawingPage> OpenGroundFloorPlan(LocalServerApp app)
+		{
+			app.PressTab("Locations");
+			var page = (DrawingPage)LocalServerApp.Shown;
+			await ChooseGroundFloorPlan(app, page);
+			await LocalServerApp.Until(() => Directory.Exists(TileCache.Instance.FolderPath) && Directory.GetFiles(TileCache.Instance.FolderPath, "*.jpg").Any(), "the drawing's tiles");
+			return page;
+		}
+
+		/// <summary>
+		/// Home → New registration → (DEF) Defect → the Location row of its compose page: the drawing page it opens.
+		/// </summary>
+		static async Task<DrawingPage> OpenNewDefectsLocation(LocalServerApp app)
+		{
 			app.PressTab("Home");
 			app.OnMain(() => ((IMenuItemController)LocalServerApp.Shown.ToolbarItems.Single(t => t.Text == "New registration")).Activate());
 			await LocalServerApp.Until(() => PopupNavigation.Instance.PopupStack.OfType<SelectRegistrationTypePage>().Any(), "the type picker");
@@ -105,14 +131,7 @@ namespace Field.Tests.Server
 			await LocalServerApp.Until(() => (location = ((FormView)compose.CurrentPage.FindByName("EditView")).Items?.SelectMany(i => i.Children).OfType<NavigateMultiLineFormEntry>().FirstOrDefault(f => f.Label == "Location")) != null, "the Location row");
 			app.OnMain(() => location.Clicked());
 			await LocalServerApp.Until(() => compose.CurrentPage is DrawingPage, "the location's drawing");
-			page = (DrawingPage)compose.CurrentPage;
-			await ChooseGroundFloorPlan(app, page);
-			await Task.Delay(1000);
-			Assert.Same(compose, Assert.Single(LocalServerApp.MainPage.Navigation.ModalStack));
-
-			drawing = (DrawingViewModel)page.BindingContext;
-			Tap(app, FormsTestPlatform.Find<DrawingPageBottomSelection>(page).FindByName<View>("DrawingTypeButton"));
-			await LocalServerApp.Until(() => drawing.ShowingMap, "the map");
+			return (DrawingPage)compose.CurrentPage;
 		}
 
 		/// <summary>
@@ -246,14 +265,11 @@ namespace Field.Tests.Server
 		public async Task ChooseOnTheDrawingGivesTheTaskItsLocation()
 		{
 			using var app = new LocalServerApp();
-			await OpenGroundFloorPlan(app, await app.OpenProject(Project, demo: true));
-			app.OnMain(() => PressTab("Home"));
-			app.OnMain(() => ((IMenuItemController)Top().ToolbarItems.Single(t => t.Text == "New registration")).Activate());
-			await TapWhenShown(app, "(DEF) Defect");
-			await TapWhenShown(app, "Location");
-			var drawing = await Showing<DrawingPage>();
-			await LocalServerApp.Until(() => TileView(drawing)?.Width > 0, "the drawing on the compose page");
-			app.OnMain(() => TapMap(TileView(drawing), new Double2(8, 7)));
+			await app.OpenProject(Project, demo: true);
+			await OpenGroundFloorPlan(app);
+			var drawing = await OpenNewDefectsLocation(app);
+			await LocalServerApp.Until(() => FormsTestPlatform.Find<DrawingTileMapView>(drawing)?.Width > 0, "the drawing on the compose page");
+			TapMap(app, drawing, 8, 7);
 			await TapWhenShown(app, "Choose");
 			await Showing<ComposeTaskPage>();
 			await TapWhenShown(app, "Subject");
@@ -282,7 +298,8 @@ namespace Field.Tests.Server
 		public async Task The3DViewOpensAndItsARButtonSaysTheDeviceHasNoAR()
 		{
 			using var app = new LocalServerApp();
-			var drawing = await OpenGroundFloorPlan(app, await app.OpenProject(Project, demo: true));
+			await app.OpenProject(Project, demo: true);
+			var drawing = await OpenGroundFloorPlan(app);
 			await LocalServerApp.Until(() => Model(drawing).Show3DButton, "the 3D button");
 
 			await TapWhenShown(app, "Open3DButton");
@@ -294,33 +311,6 @@ namespace Field.Tests.Server
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the AR answer");
 			Assert.Equal("This device does not support AR", LocalServerApp.Dialogs.Single().Message);
 			Assert.True(Model(drawing).ShowingSecondaryView);
-		}
-
-		/// <summary>
-		/// Locations (the bottom bar) → Select drawing → Ground floor → A-100, as the user taps them; the drawing shows
-		/// and asks the server for its tiles.
-		/// </summary>
-		static async Task<DrawingPage> OpenGroundFloorPlan(LocalServerApp app, ModulesTabbedPage modules)
-		{
-			app.OnMain(() => PressTab("Locations"));
-			await TapWhenShown(app, "Select drawing");
-			var tree = await Showing<DrawingSelectionTreePage>();
-			// a row's tap (ExtendedTreeViewCell) opens a level and picks a drawing
-			var level = ((DrawingSelectionTreeViewModel)tree.BindingContext).DrawingTreeRoot.Children.Cast<Common.Models.ExtendedTreeNode>().Single(l => l.Title == "Ground floor");
-			app.OnMain(() => level.OnClicked());
-			app.OnMain(() => level.Children.Cast<Common.Models.ExtendedTreeNode>().Single(d => d.Title == "A-100 Ground floor plan").OnClicked());
-			var drawing = await Showing<DrawingPage>();
-			await LocalServerApp.Until(() => Directory.Exists(TileCache.Instance.FolderPath) && Directory.GetFiles(TileCache.Instance.FolderPath, "*.jpg").Any(), "the drawing's tiles");
-			return drawing;
-		}
-
-		static void PressTab(string title)
-		{
-			var tabbed = (TabbedPage)LocalServerApp.MainPage;
-			var renderer = Xamarin.Forms.Platform.Android.Platform.GetRenderer(tabbed);
-			var bar = renderer.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
-				.Select(f => f.GetValue(renderer)).OfType<Google.Android.Material.Navigation.NavigationBarView>().First();
-			bar.SelectedItemId = bar.Menu.FindItem(tabbed.Children.IndexOf(tabbed.Children.Single(c => c.Title == title))).ItemId;
 		}
 
 		/// <summary>
@@ -407,17 +397,6 @@ namespace Field.Tests.Server
 		}
 
 		static DrawingViewModel Model(DrawingPage page) => (DrawingViewModel)page.BindingContext;
-
-		static DrawingTileMapView TileView(DrawingPage page) => All(page).OfType<DrawingTileMapView>().FirstOrDefault();
-
-		/// <summary>
-		/// A finger on the drawing at a point of the map (the drawing view's MR.Gestures view).
-		/// </summary>
-		static void TapMap(DrawingTileMapView view, Double2 point)
-		{
-			var pixel = view.MapToPixelSpace(point);
-			((MR.Gestures.IGestureAwareControl)view.Content).GestureHandler.Tap(new Xamarin.Forms.Point(pixel.X, pixel.Y));
-		}
 
 		static async Task<ViewModelSearchable<ListItem>.ItemGroup> Group(LandingPage page, string name)
 		{
