@@ -1,7 +1,6 @@
 // Stands in for Android.Content.PM.PackageManager of Mono.Android: the app's own package (named by its manifest) and this device's features
 // (a phone with a back camera, Android.Hardware.Camera; no flash or other sensors on this machine).
 using System;
-using System.Reflection;
 using Android.Runtime;
 
 namespace Android.Content.PM
@@ -36,13 +35,12 @@ namespace Android.Content.PM
 				?? throw new InvalidOperationException ("The app's manifest names no package: " + path);
 		});
 
-		/// <summary>The app's package: its version is that of the program that was started.</summary>
+		/// <summary>The app's package: its version is the one its manifest gives (versionName, versionCode).</summary>
 		public PackageInfo GetPackageInfo (string packageName, PackageInfoFlags flags)
 		{
 			if (packageName != ContextWrapper.DefaultPackageName)
 				throw new NameNotFoundException (packageName);
-			var version = (Assembly.GetEntryAssembly () ?? typeof (PackageManager).Assembly).GetName ().Version ?? new Version (1, 0);
-			return new PackageInfo (packageName, version.ToString (3), version.Major * 10000 + version.Minor * 100 + Math.Max (0, version.Build));
+			return new PackageInfo (packageName, Xamarin.Essentials.AppInfo.VersionString, long.Parse (Xamarin.Essentials.AppInfo.BuildString));
 		}
 
 		public PackageInfo GetPackageInfo (string packageName, int flags) => GetPackageInfo (packageName, (PackageInfoFlags) flags);
