@@ -20,7 +20,15 @@ namespace Field.Tests.Capture
 	public class CaptureGalleryTests : IDisposable
 	{
 		const int ProjectID = 1002;
-		static readonly byte[] s_photo = { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3, 4, 0xFF, 0xD9 };
+		static readonly byte[] s_photo = Jpeg();
+
+		/// <summary>A small grey JPEG, as a camera's 360° picture (the viewer decodes it).</summary>
+		static byte[] Jpeg()
+		{
+			using var stream = new MemoryStream();
+			new StbImageWriteSharp.ImageWriter().WriteJpg(Enumerable.Repeat((byte)128, 8 * 4 * 3).ToArray(), 8, 4, StbImageWriteSharp.ColorComponents.RedGreenBlue, stream, 90);
+			return stream.ToArray();
+		}
 		readonly LocalServerApp app = new LocalServerApp();
 		readonly string folder = Directory.CreateTempSubdirectory("gallery").FullName;
 

@@ -12,27 +12,12 @@ namespace Field.Tests.Capture
 {
 	public class SiteWalkLocationTests : IDisposable
 	{
-		readonly ISQLite databases;
-		readonly string email = Common.Models.UserData.Email;
-
 		/// <summary>
 		/// A location is looked up in the open project's BIM data: a project is open (its BIM data not loaded).
 		/// </summary>
-		public SiteWalkLocationTests()
-		{
-			CommonLibrary.TestAppSettings.Install();
-			databases = DependencyService.Get<ISQLite>();
-			DependencyService.RegisterSingleton<ISQLite>(new CommonLibrary.TestSQLite());
-			Common.Models.UserData.Email = "walk@example.test";
-			ProjectCache.SetProject(Common.Models.UserData.Email, 1, 0, 0, "", "http://127.0.0.1:1/");
-		}
+		readonly CommonLibrary.TestProjectCache project = new CommonLibrary.TestProjectCache("walk@example.test");
 
-		public void Dispose()
-		{
-			Common.Models.UserData.Email = email;
-			if (databases != null)
-				DependencyService.RegisterSingleton(databases);
-		}
+		public void Dispose() => project.Dispose();
 
 		/// <summary>
 		/// A building with one level (LVL-1) and, when vy is given, a drawing placed on site with its

@@ -19,27 +19,12 @@ namespace Field.Tests.Qr
 {
 	public class MeasurementTests : IDisposable
 	{
-		readonly ISQLite databases;
-		readonly string email = Common.Models.UserData.Email;
-
 		/// <summary>
 		/// An area is labelled in the unit of the open project's site: a project is open (its site not loaded, so metric).
 		/// </summary>
-		public MeasurementTests()
-		{
-			CommonLibrary.TestAppSettings.Install();
-			databases = DependencyService.Get<ISQLite>();
-			DependencyService.RegisterSingleton<ISQLite>(new CommonLibrary.TestSQLite());
-			Common.Models.UserData.Email = "measure@example.test";
-			ProjectCache.SetProject(Common.Models.UserData.Email, 1, 0, 0, "", "http://127.0.0.1:1/");
-		}
+		readonly CommonLibrary.TestProjectCache project = new CommonLibrary.TestProjectCache("measure@example.test");
 
-		public void Dispose()
-		{
-			Common.Models.UserData.Email = email;
-			if (databases != null)
-				DependencyService.RegisterSingleton(databases);
-		}
+		public void Dispose() => project.Dispose();
 
 		/// <summary>
 		/// The drawing view the measurement draws on, with its overlays and font in reach.
