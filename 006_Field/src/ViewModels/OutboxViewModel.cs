@@ -49,7 +49,6 @@ namespace Field.ViewModels
 			PageTitle = L.T("Outbox");
 			OrderBy = SortType.DateDescending;
 			PullToRefreshCommand = new Command(ExecutePullToRefresh);
-			Fire();
 			UpdateList();
 			UpdateStatus();
 
@@ -60,6 +59,8 @@ namespace Field.ViewModels
 			Outbox<CaptureAction>.Instance.Changed2 += CaptureOutbox_Changed;
 			Outbox<CaptureSiteWalkAction>.Instance.Changed2 += CaptureSitewalkOutbox_Changed;
 			Outbox<CaptureSiteWalkAction>.Instance.ProgressChanged += CaptureSitewalkOutbox_ProgressChanged;
+			// Sent only once subscribed: a send that ends while the list is read would go unheard.
+			Fire();
 		}
 
 		private void ExecutePullToRefresh()

@@ -86,8 +86,12 @@ namespace Field.Tests.Tasks
 			await viewModel.ValidateAndSend();
 			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Any(a => a.Failed), "the refusal");
 
+			await LocalServerApp.Until(() => !Outbox<TaskAction>.Instance.Updating, "the first send");
+			var resent = false;
+			Outbox<TaskAction>.Instance.Finished += (s, e) => resent = true;
 			var outbox = new OutboxViewModel();
-			await LocalServerApp.Until(() => !Outbox<TaskAction>.Instance.Updating
+			// The page sends the refused task again; it is opened once that send is done.
+			await LocalServerApp.Until(() => resent
 				&& outbox.SearchedGroupedItems?.SelectMany(g => g).Any(i => i.Status == L.T("Failed to send")) == true, "the outbox page's failed task");
 			var item = outbox.SearchedGroupedItems.SelectMany(g => g).Single();
 			Assert.Equal(("DEF Socket loose", "no access to project 1001"), (item.Name, item.Error));
