@@ -280,7 +280,8 @@ namespace Field.Tests.Server
 				entry.Text = "Crack in classroom floor";
 				entry.SendCompleted();
 			});
-			await Showing<ComposeTaskPage>();
+			// The chosen subject is set on the compose page once its popup has closed.
+			await LocalServerApp.Until(() => All(Top()).OfType<NavigateFormEntry>().Any(e => e.Label == "Subject" && e.DisplayValue == "Crack in classroom floor"), "the subject on the compose page");
 			app.OnMain(() => ((IMenuItemController)Top().ToolbarItems.Single(t => t.Text == "Send")).Activate());
 
 			var school = app.Server.Data.FindProject(Project);
