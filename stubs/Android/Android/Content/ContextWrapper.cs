@@ -9,7 +9,7 @@ namespace Android.Content
 	[Register ("android/content/ContextWrapper", DoNotGenerateAcw = true)]
 	public partial class ContextWrapper : Context
 	{
-		internal static string DefaultPackageName => Android.Content.PM.PackageManager.AppPackageName;
+		internal static string DefaultPackageName => Xamarin.Essentials.AppInfo.PackageName;
 
 		static readonly Dictionary<string, ISharedPreferences> s_preferences = new Dictionary<string, ISharedPreferences> ();
 

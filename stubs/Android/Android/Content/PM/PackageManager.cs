@@ -21,20 +21,6 @@ namespace Android.Content.PM
 
 		public bool HasSystemFeature (string name) => name == FeatureCamera || name == FeatureCameraAny;
 
-		/// <summary>
-		/// The app's package name, which Android takes from the app's manifest: here the AndroidManifest.xml that
-		/// the app ships beside the program.
-		/// </summary>
-		internal static string AppPackageName => s_appPackageName.Value;
-
-		static readonly Lazy<string> s_appPackageName = new Lazy<string> (() => {
-			var path = System.IO.Path.Combine (AppContext.BaseDirectory, "AndroidManifest.xml");
-			if (!System.IO.File.Exists (path))
-				throw new InvalidOperationException ("The app's AndroidManifest.xml is not beside the program: " + path);
-			return System.Xml.Linq.XDocument.Load (path).Root?.Attribute ("package")?.Value
-				?? throw new InvalidOperationException ("The app's manifest names no package: " + path);
-		});
-
 		/// <summary>The app's package: its version is the one its manifest gives (versionName, versionCode).</summary>
 		public PackageInfo GetPackageInfo (string packageName, PackageInfoFlags flags)
 		{
