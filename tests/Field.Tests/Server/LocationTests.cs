@@ -306,8 +306,9 @@ namespace Field.Tests.Server
 			await TapWhenShown(app, "Open3DButton");
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "Download model"), "the download question");
 			app.PressDialog("Download");
-			await LocalServerApp.Until(() => Model(drawing).FreeModelData != null && Model(drawing).ShowAugmentedRealityButton, "the 3D view with its AR button");
-			app.OnMain(() => Tap(All(drawing).OfType<FrameButton>().Single(b => (b.Image as FileImageSource)?.File == "AugmentedReality.png")));
+			FrameButton ar = null;
+			await LocalServerApp.Until(() => (ar = All(drawing).OfType<FrameButton>().SingleOrDefault(b => (b.Image as FileImageSource)?.File == "AugmentedReality.png")) is { IsVisible: true, IsEnabled: true }, "the 3D view with its AR button");
+			app.OnMain(() => Tap(ar));
 
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the AR answer");
 			Assert.Equal("This device does not support AR", LocalServerApp.Dialogs.Single().Message);
