@@ -412,17 +412,36 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// Waits for a condition that the app reaches on its own threads.
+		/// Waits for a condition that the app reaches on its own threads. The condition is read on the main thread
+		/// between two of its steps, as a user sees the app: a step that sets several values is seen done or not begun.
 		/// </summary>
 		public static async Task Until(Func<bool> condition, string what)
 		{
 			var deadline = DateTime.UtcNow.AddSeconds(20);
-			while (!condition())
+			while (!await ReadOnMain(condition, deadline))
 			{
 				if (DateTime.UtcNow > deadline)
 					throw new TimeoutException(what);
 				await Task.Delay(50);
 			}
+		}
+
+		/// <summary>
+		/// The condition read on the main thread; false when the main thread is still busy at the deadline.
+		/// </summary>
+		static async Task<bool> ReadOnMain(Func<bool> condition, DateTime deadline)
+		{
+			var main = Android.OS.Looper.MainLooper;
+			if (main.IsCurrentThread)
+				return condition();
+			var read = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+			new Android.OS.Handler(main).Post(() =>
+			{
+				try { read.SetResult(condition()); }
+				catch (Exception e) { read.SetException(e); }
+			});
+			var left = deadline - DateTime.UtcNow;
+			return await Task.WhenAny(read.Task, Task.Delay(left > TimeSpan.Zero ? left : TimeSpan.Zero)) == read.Task && await read.Task;
 		}
 
 		/// <summary>
