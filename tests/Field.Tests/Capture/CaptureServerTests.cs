@@ -185,7 +185,7 @@ namespace Field.Tests.Capture
 			await LocalServerApp.Until(() => camera.IsShooting, "the recording to start");
 			// Finish takes 15 s of recording: the recording's clock is set back by 20 s, and the next tick shows them.
 			typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20));
-			await LocalServerApp.Until(() => recording.Label.StartsWith("00:2"), "20 s of recording");
+			await LocalServerApp.Until(() => recording.Label?.StartsWith("00:2") == true, "20 s of recording");
 			recording.ButtonCommand.Execute(null);
 			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && PopupNavigation.Instance.PopupStack.Count == 0, "the recording to be handled");
 			viewModel.EndLocation = OnLevel(20);
