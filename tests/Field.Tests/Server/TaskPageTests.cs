@@ -224,8 +224,7 @@ namespace Field.Tests.Server
 			var download = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.OfType<Common.Views.ActivityPopupPage>().Single().ViewModel;
 			try
 			{
-				// Read on the main thread, which ends the download in one step (not busy, then its header).
-				var finished = LocalServerApp.Until(() => { var done = false; app.OnMain(() => done = !download.IsBusy && download.HeaderLabel != null); return done; }, "offline preparation to finish");
+				var finished = LocalServerApp.Until(() => !download.IsBusy && download.HeaderLabel != null, "offline preparation to finish");
 				await Task.WhenAny(finished);
 				Assert.True(finished.IsCompletedSuccessfully, "still at: " + download.HeaderLabel);
 				Assert.Equal(("Done", false), (download.HeaderLabel, download.Failed));
