@@ -194,7 +194,7 @@ namespace Field.Tests.DailyLogs
 			using var app = await Open();
 			var (page, viewModel) = await OpenNewLog(app);
 			viewModel.SubmittedDate = new DateTime(2026, 3, 4);
-			await Until(() => DailyLogDataRecovery.HasData, "the log was not saved for recovery");
+			Assert.NotNull(await LocalServerApp.Recovered(() => DailyLogDataRecovery.HasData, DailyLogDataRecovery.Get));
 
 			TaskDataRecovery.Clear();
 			var check = DataRecovery.CheckRecoveryData();
