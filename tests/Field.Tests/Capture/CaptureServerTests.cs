@@ -181,12 +181,13 @@ namespace Field.Tests.Capture
 			await (Task)typeof(CaptureSiteWalkPage).GetMethod("PushRecordingPopUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { Camera360.RicohThetaX });
 			var recording = (SitewalkRecordingViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
 			await LocalServerApp.Until(() => recording.ButtonLabel == L.T("Start (singular)"), "the camera to be ready");
-			recording.ButtonCommand.Execute(null);
-			await LocalServerApp.Until(() => camera.IsShooting, "the recording to start");
-			// Finish takes 15 s of recording: the recording's clock is set back by 20 s, and the next tick shows them.
-			typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20));
+			app.OnMain(() => recording.ButtonCommand.Execute(null));
+			await LocalServerApp.Until(() => camera.IsShooting && recording.IsShooting, "the recording to start");
+			// Finish takes 15 s of recording: the recording's clock (started once the camera said so) is set back by
+			// 20 s, and the next tick shows them.
+			app.OnMain(() => typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20)));
 			await LocalServerApp.Until(() => recording.Label?.StartsWith("00:2") == true, "20 s of recording");
-			recording.ButtonCommand.Execute(null);
+			app.OnMain(() => recording.ButtonCommand.Execute(null));
 			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && PopupNavigation.Instance.PopupStack.Count == 0, "the recording to be handled");
 			viewModel.EndLocation = OnLevel(20);
 			viewModel.PrimaryButtonCommand.Execute(null);
