@@ -417,10 +417,12 @@ namespace Field.Tests.Server
 		/// </summary>
 		public static async Task Until(Func<bool> condition, string what)
 		{
-			var deadline = DateTime.UtcNow.AddSeconds(20);
-			while (!await ReadOnMain(condition, deadline))
+			// Timed on the monotonic clock: a jump of the machine's wall clock doesn't end the wait.
+			var waited = System.Diagnostics.Stopwatch.StartNew();
+			var limit = TimeSpan.FromSeconds(20);
+			while (!await ReadOnMain(condition, limit - waited.Elapsed))
 			{
-				if (DateTime.UtcNow > deadline)
+				if (waited.Elapsed > limit)
 					throw new TimeoutException(what);
 				await Task.Delay(50);
 			}
@@ -429,7 +431,7 @@ namespace Field.Tests.Server
 		/// <summary>
 		/// The condition read on the main thread; false when the main thread is still busy at the deadline.
 		/// </summary>
-		static async Task<bool> ReadOnMain(Func<bool> condition, DateTime deadline)
+		static async Task<bool> ReadOnMain(Func<bool> condition, TimeSpan left)
 		{
 			var main = Android.OS.Looper.MainLooper;
 			if (main.IsCurrentThread)
@@ -440,7 +442,6 @@ namespace Field.Tests.Server
 				try { read.SetResult(condition()); }
 				catch (Exception e) { read.SetException(e); }
 			});
-			var left = deadline - DateTime.UtcNow;
 			return await Task.WhenAny(read.Task, Task.Delay(left > TimeSpan.Zero ? left : TimeSpan.Zero)) == read.Task && await read.Task;
 		}
 
