@@ -433,16 +433,8 @@ namespace Field.Tests.Server
 		/// </summary>
 		static async Task<bool> ReadOnMain(Func<bool> condition, TimeSpan left)
 		{
-			var main = Android.OS.Looper.MainLooper;
-			if (main.IsCurrentThread)
-				return condition();
-			var read = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-			new Android.OS.Handler(main).Post(() =>
-			{
-				try { read.SetResult(condition()); }
-				catch (Exception e) { read.SetException(e); }
-			});
-			return await Task.WhenAny(read.Task, Task.Delay(left > TimeSpan.Zero ? left : TimeSpan.Zero)) == read.Task && await read.Task;
+			var read = Xamarin.Essentials.MainThread.InvokeOnMainThreadAsync(condition);
+			return await Task.WhenAny(read, Task.Delay(left > TimeSpan.Zero ? left : TimeSpan.Zero)) == read && await read;
 		}
 
 		/// <summary>
