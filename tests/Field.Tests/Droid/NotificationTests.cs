@@ -7,6 +7,7 @@ using Android.Content;
 using Common.Caching.Synchronization;
 using Common.Controls;
 using Common.Droid.DependencyServices;
+using Common.Models;
 using Field.Caching.Synchronization;
 using Field.Tests.Server;
 using Field.Utilities;
@@ -23,6 +24,8 @@ namespace Field.Tests.Droid
 		static NotificationManager Notifications => (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
 
 		/// <summary>
+		/// The user turns push notifications on from the dashboard's card; the app, opened again, registers the
+		/// device's push token with the hub under the user's, project's and endpoint's tags, and no error is reported.
 		/// A visible push reaches the app's messaging service, which shows it under the app's package (from its
 		/// manifest); the tap hands its data to the running launcher activity as a new intent, which opens the outbox
 		/// of the project it names.
@@ -30,21 +33,45 @@ namespace Field.Tests.Droid
 		[Fact]
 		public async Task APushIsShownAndItsTapOpensTheOutbox()
 		{
-			using var app = new LocalServerApp();
-			var page = await app.OpenProject(Project, demo: true);
-
-			new FCMService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string>
+			// The hub's stand-in writes out each registration it takes.
+			var console = Console.Out;
+			var written = new System.IO.StringWriter();
+			Console.SetOut(System.IO.TextWriter.Synchronized(written));
+			try
 			{
-				["title"] = "Outbox", ["body"] = "Registrations are waiting", ["action"] = "open_outbox", ["project_id"] = Project.ToString(),
-				// The activity takes a tapped notification's data only with this marker, which the app's notifications carry.
-				["DLXNOTIFICATION"] = "DLXNOTIFICATION",
-			}));
+				var started = DateTimeOffset.Now;
+				using var app = new LocalServerApp();
+				await app.OpenProject(Project, demo: true);
+				app.PressTab("Home");
+				await LocalServerApp.Until(() => LocalServerApp.Top is DashboardPage, "the dashboard");
+				app.Tap("Turn on");
+				await LocalServerApp.Until(() => FieldPushNotifications.NotificationsEnabled, "notifications turned on");
+				app.Restart();
+				string[] Registrations() => written.ToString().Split('\n').Where(l => l.StartsWith("Notification hub ")).Select(l => l.Trim()).ToArray();
+				await LocalServerApp.Until(() => Registrations().Any(), "the registration with the hub");
 
-			var shown = Assert.Single(Notifications.GetActiveNotifications());
-			Assert.Equal(("air.dk.calbedex.daluxqa", "Outbox", "Registrations are waiting"), (shown.PackageName, shown.Notification.Title, shown.Notification.Text));
-			Assert.True(Notifications.Tap(shown.Id));
-			await LocalServerApp.Until(() => page.Navigation.ModalStack.LastOrDefault() is ExtendedNavigationPage { CurrentPage: OutboxPage }, "the outbox");
-			Assert.Empty(Notifications.GetActiveNotifications());
+				var tags = $"\"userid_{UserData.Email}\", \"userid_{UserData.Email}_{UserData.Guid}\", \"projectid_{Project}\", \"endpoint_{UserData.EndPoint}\"";
+				Assert.Matches("^Notification hub CalbedexFieldApp: registered [^ ]+ with tags " + System.Text.RegularExpressions.Regex.Escape(tags) + "$", Assert.Single(Registrations()));
+				Assert.Empty(Microsoft.AppCenter.Crashes.Crashes.TrackedErrors.Where(e => e.AppErrorTime >= started));
+				var page = (ModulesTabbedPage)LocalServerApp.MainPage;
+
+				new FCMService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string>
+				{
+					["title"] = "Outbox", ["body"] = "Registrations are waiting", ["action"] = "open_outbox", ["project_id"] = Project.ToString(),
+					// The activity takes a tapped notification's data only with this marker, which the app's notifications carry.
+					["DLXNOTIFICATION"] = "DLXNOTIFICATION",
+				}));
+
+				var shown = Assert.Single(Notifications.GetActiveNotifications());
+				Assert.Equal(("air.dk.calbedex.daluxqa", "Outbox", "Registrations are waiting"), (shown.PackageName, shown.Notification.Title, shown.Notification.Text));
+				Assert.True(Notifications.Tap(shown.Id));
+				await LocalServerApp.Until(() => page.Navigation.ModalStack.LastOrDefault() is ExtendedNavigationPage { CurrentPage: OutboxPage }, "the outbox");
+				Assert.Empty(Notifications.GetActiveNotifications());
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
 		}
 
 		/// <summary>

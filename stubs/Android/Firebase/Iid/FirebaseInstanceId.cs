@@ -1,5 +1,10 @@
-// Stands in for Firebase.Iid.FirebaseInstanceId (Xamarin.Firebase.Iid): the device's push token. Getting one needs
-// Google Play services, which this machine does not have: the task fails as it does on a device without them.
+// Stands in for Firebase.Iid.FirebaseInstanceId (Xamarin.Firebase.Iid): the device's push token. There are no Play
+// services here to hand one out: the instance id and its token are made once for the install and kept, as Firebase
+// keeps them, in the app's shared preferences (com.google.android.gms.appid), so every start on the same data gets the
+// same token; the task is complete with them.
+using System;
+using Android.App;
+using Android.Content;
 using Android.Gms.Tasks;
 using Android.Runtime;
 
@@ -9,6 +14,7 @@ namespace Firebase.Iid
 	public sealed class FirebaseInstanceId : Java.Lang.Object
 	{
 		static FirebaseInstanceId s_instance;
+		static readonly object s_lock = new object ();
 
 		FirebaseInstanceId ()
 		{
@@ -16,6 +22,31 @@ namespace Firebase.Iid
 
 		public static FirebaseInstanceId Instance => s_instance ?? (s_instance = new FirebaseInstanceId ());
 
-		public Task GetInstanceId () => Task.Failed (new Java.IO.IOException ("SERVICE_NOT_AVAILABLE"));
+		public Task GetInstanceId ()
+		{
+			var preferences = Application.Context.GetSharedPreferences ("com.google.android.gms.appid", FileCreationMode.Private);
+			lock (s_lock) {
+				var id = preferences.GetString ("id", null);
+				var token = preferences.GetString ("token", null);
+				if (id == null || token == null) {
+					id = Convert.ToBase64String (Guid.NewGuid ().ToByteArray (), 0, 8).TrimEnd ('=').Replace ('+', '-').Replace ('/', '_');
+					token = id + ":" + Guid.NewGuid ().ToString ("N") + Guid.NewGuid ().ToString ("N");
+					preferences.Edit ().PutString ("id", id).PutString ("token", token).Commit ();
+				}
+				return Task.Completed (new InstanceIdResult (id, token));
+			}
+		}
+
+		sealed class InstanceIdResult : Java.Lang.Object, IInstanceIdResult
+		{
+			public InstanceIdResult (string id, string token)
+			{
+				Id = id;
+				Token = token;
+			}
+
+			public string Id { get; }
+			public string Token { get; }
+		}
 	}
 }

@@ -1,5 +1,8 @@
 // Stands in for WindowsAzure.Messaging.NotificationHub (Xamarin.Azure.NotificationHubs.Android): registers the device's
-// push token with the hub. The hub service is not reachable from this machine: registering fails.
+// push token with the hub under tags. The hub service is not rebuilt here: the registration is taken and printed in one
+// line (the hub's path, the token and the tags); as a call into Java here, it hands back a new empty object.
+using System;
+using System.Linq;
 using Android.Content;
 using Android.Runtime;
 
@@ -17,7 +20,8 @@ namespace WindowsAzure.Messaging
 
 		public Java.Lang.Object Register (string pnsHandle, params string [] tags)
 		{
-			throw new Java.Lang.Exception ("The notification hub service is not reachable from this machine.");
+			Console.WriteLine ($"Notification hub {Path}: registered {pnsHandle} with tags {string.Join (", ", tags.Select (t => "\"" + t + "\""))}");
+			return new Java.Lang.Object ();
 		}
 	}
 }

@@ -13,6 +13,8 @@ namespace Android.Gms.Tasks
 		public abstract Java.Lang.Exception Exception { get; }
 		public abstract Java.Lang.Object Result { get; }
 
+		internal static Task Completed (Java.Lang.Object result) => new CompletedTask (result, null);
+
 		internal static Task Failed (Java.Lang.Exception exception) => new CompletedTask (null, exception);
 
 		sealed class CompletedTask : Task
