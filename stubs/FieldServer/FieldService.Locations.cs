@@ -1,8 +1,9 @@
 // Stands in for the app's service (Field.Service.FieldServiceMobileClient's server): what the app asks about places:
 // a drawing's markups and links, the map types and GIS layers, the tasks and checklists at a room, element or zone,
-// the drawing sheet's bottom sheet counts, the QR landing pages of rooms, elements and zones, a drawing's QR check and
-// a drawing's file. Computed from the project's buildings and zones (ServerData.Locations.cs) and the tasks posted:
-// a task is at a room or zone when its point on a drawing lies in it, at an element when it names the element.
+// the drawing sheet's bottom sheet counts, the QR landing pages of rooms, elements and zones, a drawing's QR check,
+// a drawing's file and a building's saved 3D filters. Computed from the project's buildings and zones
+// (ServerData.Locations.cs) and the tasks posted: a task is at a room or zone when its point on a drawing lies in it,
+// at an element when it names the element.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -124,6 +125,38 @@ namespace FieldServer
 		public ResponseListAPP_GisCompactItem GetGISCompactItems()
 		{
 			return new ResponseListAPP_GisCompactItem { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = project.GisItems.ToList() };
+		}
+
+		#endregion
+
+		#region 3D filters
+
+		/// <summary>
+		/// The building's saved 3D filters the user sees: their own, the shared ones, those of the groups they are in
+		/// (under each group) and those of the work packages of their role and the roles under it (under each).
+		/// </summary>
+		public ResponseAPP_ElementFilters GetElementFilters(int buildingBaseID)
+		{
+			var filters = Building(buildingBaseID).ElementFilters;
+			List<APP_ElementFilter> Of(Func<ServerElementFilter, bool> which) => filters.Where(which).Select(f => new APP_ElementFilter
+			{
+				ID = f.ID,
+				Filter = new Field.Service.ViewElementFilter { ID = f.ID, BaseBuildingID = buildingBaseID, Name = f.Name, Descriptor = f.Descriptor.ToString(System.Xml.Linq.SaveOptions.DisableFormatting), Revision = f.Revision },
+			}).ToList();
+			var groups = project.Groups.Where(g => g.Members.Contains(member) && filters.Any(f => f.Group == g));
+			var workPackages = WorkPackages().Prepend(member.Role).Select(project.WorkPackageOf).Where(w => w != null && filters.Any(f => f.WorkPackage == w)).Distinct();
+			return new ResponseAPP_ElementFilters
+			{
+				Result = RemoteResponseExecutionResultEnum.Success,
+				TimeStamp = DateTime.UtcNow,
+				Value = new APP_ElementFilters
+				{
+					PersonalFilters = Of(f => f.Owner == user),
+					GlobalFilters = Of(f => f.Shared),
+					GroupFilters = groups.Select(g => new APP_GroupedElementFilter { ID = g.ID, Name = g.Name, Filters = Of(f => f.Group == g) }).ToList(),
+					WorkPackageFilters = workPackages.Select(w => new APP_WorkPackageElementFilter { ID = w.ID, Name = w.Name, ActivityFilters = new List<APP_GroupedElementFilter>(), Filters = Of(f => f.WorkPackage == w) }).ToList(),
+				},
+			};
 		}
 
 		#endregion

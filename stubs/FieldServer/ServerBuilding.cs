@@ -1,5 +1,6 @@
 // Stands in for the app's servers: a building of a project's BIM site (BIM proxy): its latest revision, levels,
-// drawings, rooms per level, the elements of its 3D model and the model the 3D drawings were cut from.
+// drawings, rooms per level, the elements of its 3D model and its saved filters, and the model the 3D drawings were
+// cut from.
 using System.Collections.Generic;
 using System.Linq;
 using BIMProxy;
@@ -18,6 +19,8 @@ namespace FieldServer
 		/// <summary>Room space → site (the same for every level: room coordinates are site metres).</summary>
 		public ViewUVTransformation Room2Site;
 		public List<ServerElement> Elements = new List<ServerElement>();
+		/// <summary>The 3D viewer's saved filters over the elements (GetElementFilters).</summary>
+		public List<ServerElementFilter> ElementFilters = new List<ServerElementFilter>();
 		/// <summary>The model file the 3D drawings were made from; null for a building without 3D.</summary>
 		public ViewBuildingModel Model;
 		/// <summary>Counts every change to the building's BIM data (its cache tag) and to its rooms (its room tag).</summary>

@@ -1,13 +1,16 @@
 // Stands in for the app's servers: the seed's locations. School Extension's BIM site has one building with two levels:
 // the ground floor (placed, with rooms and a drawing cut from the 3D model) and the first floor (from the model, a
 // plain drawing); a door and a wall in the 3D model; a zone layer with one zone (and its properties) on the ground
-// floor; a markup and a link to the first floor on the ground floor plan; it shows the map and offers AR. Harbour
-// Offices' site stays empty.
+// floor; a markup and a link to the first floor on the ground floor plan; it shows the map and offers AR. Block A's 3D
+// viewer has four saved filters: the demo user's own, a shared one, the group Site crew's and the work package
+// Electrical installation's. Harbour Offices' site stays empty.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Linq;
 using BIMProxy;
 using Field.Service;
+using Field.Utilities;
 
 namespace FieldServer
 {
@@ -19,6 +22,24 @@ namespace FieldServer
 			SeedBuilding(school);
 			school.MapEnabled = true;
 			school.HasTango = true;
+		}
+
+		/// <summary>
+		/// Block A's saved 3D filters, over its door and wall (once the groups and work packages are seeded).
+		/// </summary>
+		static partial void SeedElementFilters(ServerData data)
+		{
+			var school = data.FindProject(1002);
+			var building = school.Buildings.Single();
+			var door = building.Elements.Single(e => e.Category == "Doors");
+			var wall = building.Elements.Single(e => e.Category == "Walls");
+			XElement Ids(params ServerElement[] elements) => new XElement("Ids", new XAttribute("Values", string.Join(" ", elements.Select(e => e.UniqueID))));
+			XElement Property(ServerElement element, string key) => new XElement("Property", new XAttribute("Key", key), new XElement("Value", element.Properties[key]));
+			int id = building.Building.BaseID * 10;
+			building.ElementFilters.Add(new ServerElementFilter { ID = id + 1, Name = "My doors", Owner = data.FindUser(FreeBIMUtilities.DemoUserEmail), Descriptor = Ids(door) });
+			building.ElementFilters.Add(new ServerElementFilter { ID = id + 2, Name = "Fire-rated elements", Descriptor = Property(door, "Fire rating") });
+			building.ElementFilters.Add(new ServerElementFilter { ID = id + 3, Name = "Concrete walls", Group = school.Groups.Single(g => g.Name == "Site crew"), Descriptor = Property(wall, "Material") });
+			building.ElementFilters.Add(new ServerElementFilter { ID = id + 4, Name = "Cable routes", WorkPackage = school.RoleWorkPackages.Values.Single(), Descriptor = Ids(door, wall) });
 		}
 
 		/// <summary>

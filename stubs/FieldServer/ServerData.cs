@@ -84,6 +84,7 @@ namespace FieldServer
 			SeedForms(data);
 			SeedFiles(data);
 			SeedCaptures(data);
+			SeedElementFilters(data);
 			return data;
 		}
 
@@ -92,6 +93,7 @@ namespace FieldServer
 		static partial void SeedForms(ServerData data);
 		static partial void SeedFiles(ServerData data);
 		static partial void SeedCaptures(ServerData data);
+		static partial void SeedElementFilters(ServerData data);
 
 		static ServerProject SeedProject(int id, string name, string number, ServerCompany company, ServerCompany subcontractor, DateTime created, ServerUser electrician, params ServerUser[] members)
 		{

@@ -293,10 +293,12 @@ namespace Field.Tests.Server
 
 		/// <summary>
 		/// From the start: A-100 opened on the Locations tab, its 3D button asks to download the model, which opens in
-		/// the 3D view once the engine has drawn; the AR button there answers that the device does not support AR.
+		/// the 3D view once the engine has drawn; the AR button there answers that the device does not support AR. The
+		/// filter button lists Block A's saved filters (the user's own, shared, their group's and their work package's);
+		/// a picked one leaves only its elements in the model, and a filter tapped again or cleared shows all again.
 		/// </summary>
 		[Fact]
-		public async Task The3DViewOpensAndItsARButtonSaysTheDeviceHasNoAR()
+		public async Task The3DViewOpensItsARButtonSaysTheDeviceHasNoARAndItsFiltersChooseTheElements()
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project, demo: true);
@@ -313,6 +315,40 @@ namespace Field.Tests.Server
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the AR answer");
 			Assert.Equal("This device does not support AR", LocalServerApp.Dialogs.Single().Message);
 			Assert.True(Model(drawing).ShowingSecondaryView);
+
+			app.PressDialog("OK");
+			var model = All(drawing).OfType<ThreeDView>().Single().engine;
+			async Task<Filter3DViewModel> OpenFilters()
+			{
+				app.OnMain(() => Tap(All(drawing).OfType<FrameButton>().Single(b => (b.Image as FileImageSource)?.File == "FilterSelected.png" && IsShown(b))));
+				return (Filter3DViewModel)(await Showing<Filter3DPage>()).BindingContext;
+			}
+			List<string> Titles() => LocalServerApp.Rows().Cast<Common.Models.ExtendedTreeNode>().Select(n => n.Title).ToList();
+			void TapRow(string title) => app.TapRow(n => ((Common.Models.ExtendedTreeNode)n).Title == title);
+			var filters = await OpenFilters();
+			await LocalServerApp.Until(() => Titles().Count == 5, "the saved filters' groups");
+			foreach (var group in new[] { "Personal (pl)", "Shared", "Group", "Site crew", "Work package", "Electrical installation" })
+				TapRow(group);
+			Assert.Equal(new[] { "Properties", "Personal (pl)", "My doors", "Shared", "Fire-rated elements", "Group", "Site crew", "Concrete walls", "Work package", "Electrical installation", "Cable routes" }, Titles());
+			TapRow("Fire-rated elements");
+			await LocalServerApp.Until(() => filters.VisibleElementCount == "1 element", "the shared filter's count");
+			TapRow("Fire-rated elements");
+			await LocalServerApp.Until(() => filters.VisibleElementCount == "2 elements", "the count with the shared filter cleared");
+			TapRow("Concrete walls");
+			await LocalServerApp.Until(() => filters.VisibleElementCount == "1 element", "the group's filter's count");
+			await TapWhenShown(app, "OK");
+			await LocalServerApp.Until(() => Top() is DrawingPage && model.VisibleIDs.SetEquals(new[] { 2 }), "only the wall in the model");
+			Assert.Equal("1", Model(drawing).Filter3DCount);
+
+			filters = await OpenFilters();
+			await LocalServerApp.Until(() => filters.IsDataReady && filters.VisibleElementCount == "1 element", "the filter page with the chosen filter");
+			await TapWhenShown(app, "Clear filters");
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "Clear filters"), "the clearing's choices");
+			app.PressDialog("All");
+			await LocalServerApp.Until(() => filters.VisibleElementCount == "2 elements", "every element counted");
+			await TapWhenShown(app, "OK");
+			await LocalServerApp.Until(() => Top() is DrawingPage && model.VisibleIDs.SetEquals(new[] { 1, 2 }), "the door and the wall in the model");
+			Assert.Null(Model(drawing).Filter3DCount);
 		}
 
 		/// <summary>

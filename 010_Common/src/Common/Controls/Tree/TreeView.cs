@@ -5,7 +5,8 @@ namespace Common.Controls.Tree
 {
 	/// <summary>
 	/// A list of the shown nodes of <see cref="Root"/>, kept up to date as nodes are expanded,
-	/// collapsed, added or searched.
+	/// collapsed, added or searched. A tapped row's selection is cleared once it is handled, so
+	/// each tap of a row (the same one again too) reaches ItemSelected.
 	/// </summary>
 	public class TreeView : ListView
 	{
@@ -46,6 +47,7 @@ namespace Common.Controls.Tree
 		{
 			ItemTemplate = new DataTemplate(typeof(TreeViewCell));
 			Refreshing += (s, e) => PulledToRefresh?.Invoke(this, EventArgs.Empty);
+			ItemTapped += (s, e) => SelectedItem = null;
 		}
 
 		void OnRootChanged(TreeNode oldRoot, TreeNode newRoot)
