@@ -327,9 +327,9 @@ namespace Field.Tests.Server
 			void TapRow(string title) => app.TapRow(n => ((Common.Models.ExtendedTreeNode)n).Title == title);
 			var filters = await OpenFilters();
 			await LocalServerApp.Until(() => Titles().Count == 5, "the saved filters' groups");
-			foreach (var group in new[] { "Personal (pl)", "Shared", "Group", "Site crew", "Work package", "Electrical installation" })
+			foreach (var group in new[] { "Personal", "Shared", "Group", "Site crew", "Work package", "Electrical installation" })
 				TapRow(group);
-			Assert.Equal(new[] { "Properties", "Personal (pl)", "My doors", "Shared", "Fire-rated elements", "Group", "Site crew", "Concrete walls", "Work package", "Electrical installation", "Cable routes" }, Titles());
+			Assert.Equal(new[] { "Properties", "Personal", "My doors", "Shared", "Fire-rated elements", "Group", "Site crew", "Concrete walls", "Work package", "Electrical installation", "Cable routes" }, Titles());
 			TapRow("Fire-rated elements");
 			await LocalServerApp.Until(() => filters.VisibleElementCount == "1 element", "the shared filter's count");
 			TapRow("Fire-rated elements");
