@@ -134,31 +134,58 @@ namespace Field.Tests.Capture
 		}
 
 		/// <summary>
-		/// A 360° photo taken with the camera is sent and shows in the gallery opened from the capture list.
+		/// Job 13's 360° photo from the start: A-100 opened on the Locations tab; Home → New registration → Photos → New
+		/// 360 photo → More → Take 360 photo (the sphere viewer draws the camera's picture on its GL thread), More → Select
+		/// location, a tap in the Classroom and Choose, Close → Save changes: the photo is committed at its point and
+		/// shows in the gallery opened from the capture list.
 		/// </summary>
 		[Fact]
 		public async Task Photo360TakenWithTheCameraIsSentAndShownInTheGallery()
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			var page = (CaptureGalleryPage)await RegistrationUtilities.GetNewCapturePage(CaptureTypeEnum.Image360, OnDrawing());
+			await LocationTests.OpenGroundFloorPlan(app);
+			app.PressTab("Home");
+			app.PressToolbar("New registration");
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage, "the type picker");
+			app.Tap("Photos");
+			await LocalServerApp.Until(() => LocalServerApp.Rows().OfType<Common.Controls.Tree.TreeNode>().Any(n => n.Title == "New 360 photo"), "the photo types");
+			app.TapRow(row => ((Common.Controls.Tree.TreeNode)row).Title == "New 360 photo");
+			await LocalServerApp.Until(() => LocalServerApp.Top is CaptureGalleryPage, "the 360 photo page");
+			var page = (CaptureGalleryPage)LocalServerApp.Top;
 			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
 
-			typeof(CaptureGalleryPage).GetMethod("AddNewItem", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+			await More(app, "Take 360 photo");
 			await LocalServerApp.Until(() => viewModel.HasItems, "the photo from the camera");
-			viewModel.LocationPointName = "Lobby";
-			viewModel.SaveCommand.Execute(null);
-			await Sent<CaptureAction>();
+			await More(app, "Select location");
+			await LocalServerApp.Until(() => LocalServerApp.Top is DrawingPage drawing && Views.FormsTestPlatform.Find<global::Field.Controls.DrawingTileMapView>(drawing)?.Width > 0, "the location's drawing");
+			LocationTests.TapMap(app, (DrawingPage)LocalServerApp.Top, 8, 7);
+			await LocationTests.TapWhenShown(app, "Choose");
+			await LocalServerApp.Until(() => LocalServerApp.Top == page && viewModel.Location != null, "the photo's location");
+			app.PressToolbar("Close");
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the save question");
+			app.PressDialog("Save changes");
 
+			var school = app.Server.Data.FindProject(Project);
+			await LocalServerApp.Until(() => school.CapturePoints.Count > 0 && Outbox<CaptureAction>.Instance.GetActions().Count == 0, "the 360° photo committed");
+			var point = Assert.Single(school.CapturePoints);
 			var taken = Assert.Single(camera.Files);
-			var stored = Assert.Single(Assert.Single(app.Server.Data.FindProject(Project).CapturePoints).Items);
-			Assert.Equal(taken.Data, Uploaded(app, stored));
+			Assert.Equal((CaptureTypeEnum.Image360, "Classroom 001"), (point.Type, point.Name));
+			Assert.Equal((8, 7), ((int)Math.Round(point.Location.MapU), (int)Math.Round(point.Location.MapV)));
+			Assert.Equal(taken.Data, Uploaded(app, Assert.Single(point.Items)));
 			var listed = Assert.Single((await CaptureList()).Capture360Items);
-			Assert.Equal("Lobby", listed.Name);
 			var gallery = new CaptureGalleryViewModel(listed, CaptureTypeEnum.Image360);
 			gallery.Initialize();
 			await LocalServerApp.Until(() => gallery.Current360Item != null, "the 360° photo");
-			Assert.Equal(stored.ID, gallery.Current360Item.ID);
+			Assert.Equal(point.Items[0].ID, gallery.Current360Item.ID);
+		}
+
+		/// <summary>The gallery's More button, then the item of the action sheet it opens.</summary>
+		static async Task More(LocalServerApp app, string item)
+		{
+			app.PressToolbar("More");
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Items?.Contains(item) == true), "'" + item + "' offered");
+			app.PressDialog(item);
 		}
 
 		/// <summary>

@@ -1,7 +1,8 @@
 // Stands in for Android.Opengl.GLSurfaceView of Mono.Android: a surface view whose renderer runs on its own GL thread, as
 // Android's does. Once the view is laid out with a size, the thread tells the renderer of the surface (created, then
 // changed to the view's size in pixels) and draws a frame whenever one is requested (RequestRender, a new size) or, in
-// RendermodeContinuously, about every 16 ms. The GL calls of a frame draw nothing on this machine (OpenTK stand-in).
+// RendermodeContinuously, about every 16 ms. As EGL does, the surface's GL context (the OpenTK stand-in's GLContext) is
+// made current on the GL thread before the renderer is told of the surface; its GL calls draw nothing on this machine.
 using System;
 using System.Threading;
 using Android.Content;
@@ -82,6 +83,7 @@ namespace Android.Opengl
 					requested = false;
 				}
 				if (!created) {
+					new OpenTK.Graphics.GLContext ().MakeCurrent ();
 					Renderer.OnSurfaceCreated (null, null);
 					created = true;
 				}

@@ -1,5 +1,5 @@
-// Stands in for Android.Opengl.GLUtils of Mono.Android: uploads bitmaps to the current GL context. There is no GL
-// context on this machine (no surface is ever made), so nothing is uploaded.
+// Stands in for Android.Opengl.GLUtils of Mono.Android: uploads bitmaps to the current GL context. The GL context a
+// GLSurfaceView makes current here (OpenTK stand-in) holds no pixels, so nothing is uploaded.
 using Android.Graphics;
 using Android.Runtime;
 

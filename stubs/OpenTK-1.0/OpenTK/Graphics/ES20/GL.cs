@@ -1,15 +1,16 @@
-// Stands in for OpenTK.Graphics.ES20.GL of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
-// context: the GL entry points draw nothing and answer as a context that cannot be made current would; the strings name
-// a renderer with no extensions, and read pixels stay blank (zero).
+// Stands in for OpenTK.Graphics.ES20.GL of OpenTK-1.0, the OpenTK build Xamarin.Android ships: only the entry points the
+// project calls. They answer from the thread's current context (GLContext: a GLSurfaceView's GL thread has one), which
+// names the objects created in it, has complete framebuffers and finds uniform locations; nothing is drawn, the strings
+// name a renderer with no extensions, and read pixels stay blank (zero). Where no context is current they answer as a
+// context that cannot be made current would.
 using System;
 using System.Text;
 
 namespace OpenTK.Graphics.ES20
 {
 	/// <summary>
-	/// The OpenGL ES entry points. No context can be made current on this machine, so nothing is drawn, no
-	/// object is created (names come back 0, uniform locations -1), shaders do not compile and framebuffers
-	/// report FramebufferUnsupported.
+	/// The OpenGL ES entry points. Nothing is drawn. In the thread's current context objects get names; with no
+	/// context current names come back 0, uniform locations -1 and framebuffers report FramebufferUnsupported.
 	/// </summary>
 	public static partial class GL
 	{
@@ -63,7 +64,7 @@ namespace OpenTK.Graphics.ES20
 
 		public static FramebufferErrorCode CheckFramebufferStatus(FramebufferTarget framebufferTarget)
 		{
-			return FramebufferErrorCode.FramebufferUnsupported;
+			return GLContext.Current != null ? FramebufferErrorCode.FramebufferComplete : FramebufferErrorCode.FramebufferUnsupported;
 		}
 
 		public static void Clear(ClearBufferMask clearBufferMask)
@@ -112,10 +113,13 @@ namespace OpenTK.Graphics.ES20
 
 		public static void DeleteTexture(int p0)
 		{
+			GLContext.Current?.DeleteTexture(p0);
 		}
 
 		public static void DeleteTextures(int p0, int[] p1)
 		{
+			for (int i = 0; i < p0; i++)
+				GLContext.Current?.DeleteTexture(p1[i]);
 		}
 
 		public static void DepthFunc(DepthFunction depthFunction)
@@ -172,32 +176,32 @@ namespace OpenTK.Graphics.ES20
 
 		public static void GenBuffers(int p0, out uint p1)
 		{
-			p1 = default;
+			p1 = (uint)(GLContext.Current?.NewName(GLContext.Kind.Buffer) ?? 0);
 		}
 
 		public static void GenBuffers(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Buffer) ?? 0;
 		}
 
 		public static void GenFramebuffers(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Framebuffer) ?? 0;
 		}
 
 		public static void GenRenderbuffers(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Renderbuffer) ?? 0;
 		}
 
 		public static int GenTexture()
 		{
-			return 0;
+			return GLContext.Current?.NewName(GLContext.Kind.Texture) ?? 0;
 		}
 
 		public static void GenTextures(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Texture) ?? 0;
 		}
 
 		public static int GetInteger(GetPName getPName, out int p1)
@@ -221,7 +225,7 @@ namespace OpenTK.Graphics.ES20
 
 		public static int GetUniformLocation(int p0, string p1)
 		{
-			return -1;
+			return GLContext.Current?.UniformLocation(p0, p1) ?? -1;
 		}
 
 		public static bool IsEnabled(EnableCap enableCap)
@@ -346,12 +350,13 @@ namespace OpenTK.Graphics.ES20
 
 			public static void GenQueries(int p0, out int p1)
 			{
-				p1 = default;
+				p1 = GLContext.Current?.NewName(GLContext.Kind.Query) ?? 0;
 			}
 
+			/// <summary>In a context a query's result is ready at once: no samples passed, as nothing is drawn.</summary>
 			public static void GetQueryObject(int p0, All all, out int p2)
 			{
-				p2 = default;
+				p2 = GLContext.Current != null && all == All.QueryResultAvailableExt ? 1 : 0;
 			}
 		}
 	}

@@ -1,14 +1,17 @@
-// Stands in for OpenTK.Graphics.ES30.GL of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
-// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+// Stands in for OpenTK.Graphics.ES30.GL of OpenTK-1.0, the OpenTK build Xamarin.Android ships: only the entry points the
+// project calls. They answer from the thread's current context (GLContext: a GLSurfaceView's GL thread has one), which
+// names the objects created in it, compiles every shader and links every program, has complete framebuffers, finds
+// uniform locations and reports no error; nothing is drawn and read pixels stay blank. Where no context is current
+// they answer as a context that cannot be made current would.
 using System;
 using System.Text;
 
 namespace OpenTK.Graphics.ES30
 {
 	/// <summary>
-	/// The OpenGL ES entry points. No context can be made current on this machine, so nothing is drawn, no
-	/// object is created (names come back 0, uniform locations -1), shaders do not compile and framebuffers
-	/// report FramebufferUnsupported.
+	/// The OpenGL ES entry points. Nothing is drawn. In the thread's current context objects get names; with no
+	/// context current names come back 0, uniform locations -1, shaders do not compile and framebuffers report
+	/// FramebufferUnsupported.
 	/// </summary>
 	public static partial class GL
 	{
@@ -82,7 +85,7 @@ namespace OpenTK.Graphics.ES30
 
 		public static FramebufferErrorCode CheckFramebufferStatus(FramebufferTarget framebufferTarget)
 		{
-			return FramebufferErrorCode.FramebufferUnsupported;
+			return GLContext.Current != null ? FramebufferErrorCode.FramebufferComplete : FramebufferErrorCode.FramebufferUnsupported;
 		}
 
 		public static void Clear(ClearBufferMask clearBufferMask)
@@ -107,12 +110,12 @@ namespace OpenTK.Graphics.ES30
 
 		public static int CreateProgram()
 		{
-			return 0;
+			return GLContext.Current?.NewName(GLContext.Kind.ShaderOrProgram) ?? 0;
 		}
 
 		public static int CreateShader(ShaderType shaderType)
 		{
-			return 0;
+			return GLContext.Current?.NewName(GLContext.Kind.ShaderOrProgram) ?? 0;
 		}
 
 		public static void CullFace(CullFaceMode cullFaceMode)
@@ -153,6 +156,7 @@ namespace OpenTK.Graphics.ES30
 
 		public static void DeleteTexture(int p0)
 		{
+			GLContext.Current?.DeleteTexture(p0);
 		}
 
 		public static void DepthFunc(DepthFunction depthFunction)
@@ -209,58 +213,63 @@ namespace OpenTK.Graphics.ES30
 
 		public static void GenBuffers(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Buffer) ?? 0;
 		}
 
 		public static void GenBuffers(int p0, int[] p1)
 		{
+			GLContext.Current?.NewNames(GLContext.Kind.Buffer, p0, p1);
 		}
 
 		public static void GenFramebuffers(int p0, out uint p1)
 		{
-			p1 = default;
+			p1 = (uint)(GLContext.Current?.NewName(GLContext.Kind.Framebuffer) ?? 0);
 		}
 
 		public static void GenFramebuffers(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Framebuffer) ?? 0;
 		}
 
 		public static void GenFramebuffers(int p0, int[] p1)
 		{
+			GLContext.Current?.NewNames(GLContext.Kind.Framebuffer, p0, p1);
 		}
 
 		public static void GenQueries(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Query) ?? 0;
 		}
 
 		public static void GenRenderbuffers(int p0, ref uint p1)
 		{
+			if (GLContext.Current != null)
+				p1 = (uint)GLContext.Current.NewName(GLContext.Kind.Renderbuffer);
 		}
 
 		public static void GenRenderbuffers(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Renderbuffer) ?? 0;
 		}
 
 		public static void GenRenderbuffers(int p0, int[] p1)
 		{
+			GLContext.Current?.NewNames(GLContext.Kind.Renderbuffer, p0, p1);
 		}
 
 		public static int GenTexture()
 		{
-			return 0;
+			return GLContext.Current?.NewName(GLContext.Kind.Texture) ?? 0;
 		}
 
 		public static void GenTextures(int p0, out int p1)
 		{
-			p1 = default;
+			p1 = GLContext.Current?.NewName(GLContext.Kind.Texture) ?? 0;
 		}
 
 		public static ErrorCode GetErrorCode()
 		{
-			return ErrorCode.InvalidOperation;
+			return GLContext.Current != null ? ErrorCode.NoError : ErrorCode.InvalidOperation;
 		}
 
 		public static void GetInteger(GetPName getPName, int[] p1)
@@ -274,39 +283,40 @@ namespace OpenTK.Graphics.ES30
 
 		public static void GetProgram(int p0, ProgramParameter programParameter, out int p2)
 		{
-			p2 = default;
+			p2 = GLContext.Current != null && programParameter == ProgramParameter.LinkStatus ? 1 : 0;
 		}
 
 		public static string GetProgramInfoLog(int p0, int p1, out int p2, System.Text.StringBuilder p3)
 		{
 			p2 = default;
-			return default;
+			return GLContext.Current != null ? string.Empty : default;
 		}
 
+		/// <summary>In a context a query's result is ready at once: no samples passed, as nothing is drawn.</summary>
 		public static void GetQueryObject(int p0, GetQueryObjectParam getQueryObjectParam, out int p2)
 		{
-			p2 = default;
+			p2 = GLContext.Current != null && getQueryObjectParam == GetQueryObjectParam.QueryResultAvailable ? 1 : 0;
 		}
 
 		public static void GetShader(int p0, ShaderParameter shaderParameter, out int p2)
 		{
-			p2 = default;
+			p2 = GLContext.Current != null && shaderParameter == ShaderParameter.CompileStatus ? 1 : 0;
 		}
 
 		public static string GetShaderInfoLog(int p0, int p1, out int p2, System.Text.StringBuilder p3)
 		{
 			p2 = default;
-			return default;
+			return GLContext.Current != null ? string.Empty : default;
 		}
 
 		public static int GetUniformLocation(int p0, string p1)
 		{
-			return -1;
+			return GLContext.Current?.UniformLocation(p0, p1) ?? -1;
 		}
 
 		public static bool IsTexture(int p0)
 		{
-			return false;
+			return GLContext.Current?.IsTexture(p0) ?? false;
 		}
 
 		public static void LineWidth(float p0)

@@ -1,5 +1,5 @@
 // Stands in for the enum OpenTK.Graphics.ES30.PixelInternalFormat of OpenTK-1.0, the OpenTK build Xamarin.Android ships. This machine has no OpenGL ES
-// context: the GL entry points draw nothing and answer as a context that cannot be made current would.
+// context but the one a GLSurfaceView makes current on its GL thread (GLContext), and nothing is drawn.
 using System;
 
 namespace OpenTK.Graphics.ES30
