@@ -3,7 +3,7 @@
 // the drawing sheet's bottom sheet counts, the QR landing pages of rooms, elements and zones, a drawing's QR check,
 // a drawing's file and a building's saved 3D filters. Computed from the project's buildings and zones
 // (ServerData.Locations.cs) and the tasks posted: a task is at a room or zone when its point on a drawing lies in it,
-// at an element when it names the element.
+// at an element when it names the element; an element has files when its landing page lists some.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -271,6 +271,16 @@ namespace FieldServer
 			};
 			properties.AddRange(element.Properties.Select(p => new APP_PropertyGroupKeyValue { Key = p.Key, Value = p.Value }));
 			return new ResponseAPP_LandingData { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = LandingData(properties, location, TasksAtElement(buildingBaseID, elementUniqueID)) };
+		}
+
+		/// <summary>
+		/// Whether the element's landing data lists files (the 3D view's callout shows its folder icon then).
+		/// </summary>
+		public ResponseConditionalFolderImageTuple GetBuildingElementLandingDataContainsFiles(int buildingBaseID, string elementUniqueID)
+		{
+			var data = GetBuildingElementLandingDataQR(buildingBaseID, elementUniqueID).Value;
+			var element = data.Location2.ViewBIMElements.Single();
+			return new ResponseConditionalFolderImageTuple { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = new ConditionalFolderImageTuple { ElementUniqueID = element.ElementUniqueID, ContainsFiles = data.Files.Any() } };
 		}
 
 		public ResponseAPP_LandingData GetZoneLandingData(string zoneName)
