@@ -429,6 +429,11 @@ namespace Field.ViewModels
             ShowRecordDetailLabel = true;
             IsProcessingRecording = false;
             RecordDetailText = L.T(TimeSpan.FromSeconds(recordingDurationInSeconds).ToString(@"mm\:ss"));
+            // A recorded walk can be saved: the buttons take the tips' place. Only a new walk has
+            // the transfer button; a stored walk reopened to be fixed has no next walk.
+            ShowPrimaryButton = true;
+            ShowSecondaryButton = SecondaryButtonCommand != null;
+            DisableHelpTextItems();
             OnPropertyChanged("PendingLabel");
             OnPropertyChanged("PrimaryButtonText");
         }

@@ -9,10 +9,12 @@ using Common.Caching.Synchronization;
 using Common.Models;
 using Common.Utilities;
 using Field.Caching;
+using Field.Controls;
 using Field.Caching.Synchronization;
 using Field.Models;
 using Field.Service;
 using Field.Tests.Server;
+using Field.Tests.Views;
 using Field.Utilities;
 using Field.ViewModels;
 using Field.ViewModels.Popups;
@@ -50,20 +52,6 @@ namespace Field.Tests.Capture
 			var selection = BimSelection.From(3);
 			selection.LocationType = LocationType.Point;
 			selection.WorldPosition = new RalsaRo.Geometry3D.Double3(1, 2, 3);
-			return selection;
-		}
-
-		/// <summary>
-		/// A point on a placed level seen as a cut, where a site walk may start or end.
-		/// </summary>
-		static BimSelection OnLevel(double x)
-		{
-			var level = new ViewLevel { ID = 7, ExternalID = "LVL-7", Name = "Level 7", Type = LevelTypeEnum.Placed };
-			var selection = BimSelection.From(3);
-			selection.Level = level;
-			selection.BimDrawing = new BimDrawing(level);
-			selection.LocationType = LocationType.NonWall;
-			selection.WorldPosition = new RalsaRo.Geometry3D.Double3(x, 0, 0);
 			return selection;
 		}
 
@@ -162,8 +150,11 @@ namespace Field.Tests.Capture
 		}
 
 		/// <summary>
-		/// A walk recorded with the camera from one point of a level to another, its video fetched from the camera in
-		/// parts, uploaded part by part and committed: the project's site walks list it.
+		/// Job 14 from the start: A-100 opened on the Locations tab; Home → New registration → SiteWalk → New SiteWalk; its
+		/// start in the Classroom, the walk recorded with the camera (its video fetched in parts), its end in the Corridor;
+		/// "Save and continue SiteWalk" keeps it and starts the next walk where it ended, "Transfer SiteWalks" fetches the
+		/// video, and the outbox uploads it part by part and commits it: the server has it, and A-100 with its
+		/// registration filter on SiteWalk lists it where it starts.
 		/// </summary>
 		[Fact]
 		public async Task SiteWalkIsRecordedTransferredInPartsAndListed()
@@ -171,15 +162,33 @@ namespace Field.Tests.Capture
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
 			camera.VideoLength = 10484320 + 5000;
-			var page = (CaptureSiteWalkPage)await RegistrationUtilities.GetNewCapturePage(CaptureTypeEnum.SiteWalk, OnLevel(1));
+			await LocationTests.OpenGroundFloorPlan(app);
+			app.PressTab("Home");
+			app.PressToolbar("New registration");
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage, "the type picker");
+			await LocationTests.TapWhenShown(app, "SiteWalk");
+			await LocalServerApp.Until(() => FormsTestPlatform.Find<Xamarin.Forms.ListView>(LocalServerApp.Top)?.ItemsSource?.Cast<Common.Controls.Tree.TreeNode>().Any(n => n.Title == "New SiteWalk") == true, "New SiteWalk");
+			LocationTests.TapRow(app, LocalServerApp.Top, "New SiteWalk");
+			await LocalServerApp.Until(() => LocalServerApp.Top is CaptureSiteWalkPage, "the site walk page");
+			var page = (CaptureSiteWalkPage)LocalServerApp.Top;
 			var viewModel = (CaptureSiteWalkViewModel)page.BindingContext;
-			string next = null;
-			viewModel.RecordAnotherSiteWalk += (s, action) => next = action.ObjectGuid;
 
-			if (PopupNavigation.Instance.PopupStack.Count > 0)
-				await PopupNavigation.Instance.PopAllAsync(false);
-			await (Task)typeof(CaptureSiteWalkPage).GetMethod("PushRecordingPopUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { Camera360.RicohThetaX });
-			var recording = (SitewalkRecordingViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+			async Task ChooseOnTheDrawing(string frame, double u, double v)
+			{
+				LocationTests.Tap(app, (Xamarin.Forms.View)page.FindByName(frame));
+				await LocalServerApp.Until(() => LocalServerApp.Top is DrawingPage drawing && FormsTestPlatform.Find<DrawingTileMapView>(drawing)?.Width > 0, "the drawing");
+				LocationTests.TapMap(app, (DrawingPage)LocalServerApp.Top, u, v);
+				await LocationTests.TapWhenShown(app, "Choose");
+				await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page again");
+			}
+			await ChooseOnTheDrawing("StartLocationFrame", 5, 5);
+
+			LocationTests.Tap(app, (Xamarin.Forms.View)page.FindByName("RecordingFrame"));
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "Select camera"), "the cameras");
+			app.PressDialog("RICOH THETA X");
+			await LocationTests.TapWhenShown(app, "Continue");
+			await LocalServerApp.Until(() => LocalServerApp.Top.BindingContext is SitewalkRecordingViewModel, "the recording popup");
+			var recording = (SitewalkRecordingViewModel)LocalServerApp.Top.BindingContext;
 			await LocalServerApp.Until(() => recording.ButtonLabel == L.T("Start (singular)"), "the camera to be ready");
 			app.OnMain(() => recording.ButtonCommand.Execute(null));
 			await LocalServerApp.Until(() => camera.IsShooting && recording.IsShooting, "the recording to start");
@@ -188,13 +197,19 @@ namespace Field.Tests.Capture
 			app.OnMain(() => typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20)));
 			await LocalServerApp.Until(() => recording.Label?.StartsWith("00:2") == true, "20 s of recording");
 			app.OnMain(() => recording.ButtonCommand.Execute(null));
-			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && PopupNavigation.Instance.PopupStack.Count == 0, "the recording to be handled");
-			viewModel.EndLocation = OnLevel(20);
-			viewModel.PrimaryButtonCommand.Execute(null);
-			await LocalServerApp.Until(() => next != null, "the walk to be saved");
+			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && LocalServerApp.Top is SitewalkCameraOnboardingPopUp, "the recording to be handled");
+			// The connection guide the recording was started from is still open: the back key closes it.
+			app.OnMain(() => app.Activity.OnBackPressed());
+			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page with the recording");
+			await ChooseOnTheDrawing("EndLocationFrame", 20, 7);
 
-			var transfer = (TransferSiteWalkViewModel)new TransferSiteWalkPage(viewModel.SiteWalkBatchUploadGuid, false).BindingContext;
-			await LocalServerApp.Until(() => transfer.FinishedDownloadingAllFiles, "the video to be fetched");
+			await LocationTests.TapWhenShown(app, "Save and continue SiteWalk");
+			await LocalServerApp.Until(() => viewModel.PendingLabel == "1 pending transfer" && viewModel.EndLocation == null, "the walk to be saved and the next to start");
+			Assert.Equal((20, 7), ((int)Math.Round(viewModel.StartLocation.MapPosition.Value.X), (int)Math.Round(viewModel.StartLocation.MapPosition.Value.Y)));
+			await LocationTests.TapWhenShown(app, "Transfer SiteWalks");
+			await LocalServerApp.Until(() => (LocalServerApp.Top.BindingContext as TransferSiteWalkViewModel)?.FinishedDownloadingAllFiles == true, "the video to be fetched");
+			await LocationTests.TapWhenShown(app, "Done");
+			await LocalServerApp.Until(() => LocalServerApp.MainPage.Navigation.ModalStack.Count == 0, "the site walk to close");
 			await Sent<CaptureSiteWalkAction>();
 
 			var video = Assert.Single(camera.Files).Data;
@@ -202,12 +217,21 @@ namespace Field.Tests.Capture
 			var walk = Assert.Single(project.SiteWalks);
 			Assert.Equal(2, walk.FileNames.Count);
 			Assert.Equal(video, walk.FileNames.SelectMany(name => project.SiteWalkParts[walk.Guid][name]).ToArray());
-			Assert.Equal((1.0, 20.0), (walk.Start.WorldX, walk.End.WorldX));
+			Assert.Equal(((5, 5), (20, 7)), (((int)Math.Round(walk.Start.MapU), (int)Math.Round(walk.Start.MapV)), ((int)Math.Round(walk.End.MapU), (int)Math.Round(walk.End.MapV))));
 			var metadata = MiraTro.Shared.SiteWalkMetadata.FromJson(walk.MetadataJson);
 			Assert.Equal(("30", "12345678", ".MP4"), (metadata.Fps, metadata.SerialNumber, metadata.FileExtension));
-			var list = ProjectCache.Instance.GetCaptureSiteWalkListCache(Project);
-			await list.Update(loadFromCache: false, remote: true, overrideCooldown: true);
-			Assert.Equal(walk.ID, Assert.Single(list.CaptureItems).ID);
+
+			// Where the walks are listed: A-100 on the Locations tab, its registration filter set to SiteWalk; a tap on
+			// the walk's start lists it in the drawing's sheet.
+			app.PressTab("Locations");
+			var plan = (DrawingPage)LocalServerApp.Shown;
+			await LocationTests.TapWhenShown(app, "DrawingFilterSelectButton");
+			await LocalServerApp.Until(() => LocalServerApp.Top is global::Field.Views.Popups.RegistrationFilterMainPage, "the registration filter");
+			await LocationTests.TapWhenShown(app, "SiteWalk");
+			app.PressToolbar("OK");
+			await LocalServerApp.Until(() => LocalServerApp.Top == plan && ((DrawingViewModel)plan.BindingContext).RegistrationMode == RegistrationMode.CaptureSiteWalk, "the drawing's site walks");
+			LocationTests.TapMap(app, plan, 5, 5);
+			await LocalServerApp.Until(() => FormsTestPlatform.Find<BottomSheetDrawing>(plan)?.RegistrationItems?.OfType<CaptureSiteWalkDrawingCalloutItem>().Any(item => item.SiteWalkPathParentID == walk.ID) == true, "the walk in the drawing's sheet");
 		}
 	}
 }

@@ -107,7 +107,7 @@ namespace Field.Tests.Server
 		/// <summary>
 		/// Locations (the bottom bar), then A-100 from its drawing list; the drawing shows and asks the server for its tiles.
 		/// </summary>
-		static async Task<DrawingPage> OpenGroundFloorPlan(LocalServerApp app)
+		internal static async Task<DrawingPage> OpenGroundFloorPlan(LocalServerApp app)
 		{
 			app.PressTab("Locations");
 			var page = (DrawingPage)LocalServerApp.Shown;
@@ -154,19 +154,19 @@ namespace Field.Tests.Server
 		/// <summary>
 		/// A finger on an MR.Gestures view, as its platform renderer hands on the touch.
 		/// </summary>
-		static void Tap(LocalServerApp app, View view, double x = 1, double y = 1)
+		internal static void Tap(LocalServerApp app, View view, double x = 1, double y = 1)
 		{
 			app.OnMain(() => ((MR.Gestures.IGestureAwareControl)view).GestureHandler.Tap(new Point(x, y)));
 		}
 
-		static void TapMap(LocalServerApp app, DrawingPage page, double u, double v)
+		internal static void TapMap(LocalServerApp app, DrawingPage page, double u, double v)
 		{
 			var map = FormsTestPlatform.Find<DrawingTileMapView>(page);
 			var pixel = map.MapToPixelSpace(new Double2(u, v));
 			Tap(app, map.Content, pixel.X, pixel.Y);
 		}
 
-		static void TapRow(LocalServerApp app, Page page, string title)
+		internal static void TapRow(LocalServerApp app, Page page, string title)
 		{
 			var list = FormsTestPlatform.Find<ListView>(page);
 			app.OnMain(() => list.NotifyRowTapped(list.ItemsSource.Cast<Common.Controls.Tree.TreeNode>().ToList().FindIndex(n => n.Title == title), null));
@@ -351,7 +351,7 @@ namespace Field.Tests.Server
 		/// <summary>
 		/// Waits until the top page shows the text (on a view that is visible), then taps it.
 		/// </summary>
-		static async Task TapWhenShown(LocalServerApp app, string text)
+		internal static async Task TapWhenShown(LocalServerApp app, string text)
 		{
 			object found = null;
 			await LocalServerApp.Until(() => (found = All(Top()).FirstOrDefault(e => Shows(e, text) && (e is not VisualElement v || IsShown(v)))) != null, "'" + text + "' shown");

@@ -4,7 +4,8 @@ namespace Common.Models
     /// What a registration or a selection is placed on: a point of a drawing, a room, a zone, an
     /// element of the 3D model, a map position, a file ... The upper-case values are the task
     /// location codes the server uses (POINT_2D, POINT_2D3D, FILE, MAP; UNKNOWN for none). A map
-    /// is one kind under several names: Map, MapView and MapType are MAP.
+    /// is one kind under several names: Map, MapView and MapType are MAP. A point on a floor's
+    /// drawing (FloorMap, the site walk's start and end) is NonWall.
     /// </summary>
     public enum LocationType
     {
@@ -20,6 +21,7 @@ namespace Common.Models
         MapView = MAP,
         MapType = MAP,
         FloorMap,
+        NonWall = FloorMap,
         Drawing,
         FormDrawing,
         DwgTask,
@@ -30,7 +32,6 @@ namespace Common.Models
         Building,
         Floor,
         Wall,
-        NonWall,
         Item,
         ControlPlanItem,
         Location3D,

@@ -1,17 +1,18 @@
 namespace Common.Overlay
 {
     /// <summary>
-    /// How text signs are drawn: not at all, as a dot at the sign's position, as full text on a
-    /// plate, as bare text along its line (markup labels), as a dot on a stem (lollipop) or as a
-    /// plate without its text.
+    /// How text signs are drawn: as a dot at the sign's position without its text (None, Dot and
+    /// NoText are one mode: the renderer skips the text, a tap is measured to the point), as full
+    /// text on a plate on a stem (Full is Lollipop: a tap anywhere along the plate hits it) or as
+    /// bare text along its line (markup labels).
     /// </summary>
     public enum TextDrawingMode
     {
         None,
-        Dot,
+        Dot = None,
+        NoText = None,
         Full,
-        Line,
-        Lollipop,
-        NoText
+        Lollipop = Full,
+        Line
     }
 }
