@@ -154,7 +154,7 @@ namespace Field.Tests.Server
 		/// <summary>
 		/// A finger on an MR.Gestures view, as its platform renderer hands on the touch.
 		/// </summary>
-		static void Tap(LocalServerApp app, View view, double x = 1, double y = 1)
+		internal static void Tap(LocalServerApp app, View view, double x = 1, double y = 1)
 		{
 			app.OnMain(() => ((MR.Gestures.IGestureAwareControl)view).GestureHandler.Tap(new Point(x, y)));
 		}
@@ -166,7 +166,7 @@ namespace Field.Tests.Server
 			Tap(app, map.Content, pixel.X, pixel.Y);
 		}
 
-		static void TapRow(LocalServerApp app, Page page, string title)
+		internal static void TapRow(LocalServerApp app, Page page, string title)
 		{
 			var list = FormsTestPlatform.Find<ListView>(page);
 			app.OnMain(() => list.NotifyRowTapped(list.ItemsSource.Cast<Common.Controls.Tree.TreeNode>().ToList().FindIndex(n => n.Title == title), null));
