@@ -16,6 +16,7 @@ namespace Field.Tests.Capture
 		[InlineData("RICOH THETA Z1")]
 		public void GuideOfThePickedCameraLeadsFromPowerOnToMounting(string pickedName)
 		{
+			Views.FormsTestPlatform.Init();
 			var camera = SupportedCamera360.GetSupportedCamerasForVideo().Single(c => c.DisplayName == pickedName).Camera;
 
 			var guide = new SitewalkCameraOnboardingViewModel(camera);
