@@ -56,6 +56,8 @@ namespace Field.Controls
                 UpdateVisibility();
 
                 Field.Utilities.FieldPushNotifications.NotificationsEnabled = true;
+                // Start registers the device only once notifications are enabled.
+                await Field.Utilities.FieldPushNotifications.Start();
             }
         }
 

@@ -24,7 +24,7 @@ namespace Field.Tests.Droid
 		static NotificationManager Notifications => (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
 
 		/// <summary>
-		/// The user turns push notifications on from the dashboard's card; the app, opened again, registers the
+		/// The user turns push notifications on from the dashboard's card; the app registers the
 		/// device's push token with the hub under the user's, project's and endpoint's tags, and no error is reported.
 		/// A visible push reaches the app's messaging service, which shows it under the app's package (from its
 		/// manifest); the tap hands its data to the running launcher activity as a new intent, which opens the outbox
@@ -45,8 +45,6 @@ namespace Field.Tests.Droid
 				app.PressTab("Home");
 				await LocalServerApp.Until(() => LocalServerApp.Top is DashboardPage, "the dashboard");
 				app.Tap("Turn on");
-				await LocalServerApp.Until(() => FieldPushNotifications.NotificationsEnabled, "notifications turned on");
-				app.Restart();
 				string[] Registrations() => written.ToString().Split('\n').Where(l => l.StartsWith("Notification hub ")).Select(l => l.Trim()).ToArray();
 				await LocalServerApp.Until(() => Registrations().Any(), "the registration with the hub");
 
