@@ -67,6 +67,56 @@ namespace Field.Tests.Capture
 
 		static byte[] Uploaded(LocalServerApp app, APP_CaptureItem item) => app.Server.Data.UploadSlots[item.ImageURL.Split('/').Last()].Data;
 
+		/// <summary>
+		/// A new site walk from the start: A-100 opened on the Locations tab; Home → New registration → SiteWalk → New
+		/// SiteWalk; its start in the Classroom, the walk recorded with the camera, its end in the Corridor.
+		/// </summary>
+		async Task<CaptureSiteWalkPage> RecordedWalk(LocalServerApp app)
+		{
+			await LocationTests.OpenGroundFloorPlan(app);
+			app.PressTab("Home");
+			app.PressToolbar("New registration");
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage, "the type picker");
+			await LocationTests.TapWhenShown(app, "SiteWalk");
+			await LocalServerApp.Until(() => FormsTestPlatform.Find<Xamarin.Forms.ListView>(LocalServerApp.Top)?.ItemsSource?.Cast<Common.Controls.Tree.TreeNode>().Any(n => n.Title == "New SiteWalk") == true, "New SiteWalk");
+			LocationTests.TapRow(app, LocalServerApp.Top, "New SiteWalk");
+			await LocalServerApp.Until(() => LocalServerApp.Top is CaptureSiteWalkPage, "the site walk page");
+			var page = (CaptureSiteWalkPage)LocalServerApp.Top;
+			var viewModel = (CaptureSiteWalkViewModel)page.BindingContext;
+
+			await ChooseOnTheDrawing(app, page, "StartLocationFrame", 5, 5);
+
+			LocationTests.Tap(app, (Xamarin.Forms.View)page.FindByName("RecordingFrame"));
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "Select camera"), "the cameras");
+			app.PressDialog("RICOH THETA X");
+			await LocationTests.TapWhenShown(app, "Continue");
+			await LocalServerApp.Until(() => LocalServerApp.Top.BindingContext is SitewalkRecordingViewModel, "the recording popup");
+			var recording = (SitewalkRecordingViewModel)LocalServerApp.Top.BindingContext;
+			await LocalServerApp.Until(() => recording.ButtonLabel == L.T("Start (singular)"), "the camera to be ready");
+			app.OnMain(() => recording.ButtonCommand.Execute(null));
+			await LocalServerApp.Until(() => camera.IsShooting && recording.IsShooting, "the recording to start");
+			// Finish takes 15 s of recording: the recording's clock (started once the camera said so) is set back by
+			// 20 s, and the next tick shows them.
+			app.OnMain(() => typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20)));
+			await LocalServerApp.Until(() => recording.Label?.StartsWith("00:2") == true, "20 s of recording");
+			app.OnMain(() => recording.ButtonCommand.Execute(null));
+			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && LocalServerApp.Top is SitewalkCameraOnboardingPopUp, "the recording to be handled");
+			// The connection guide the recording was started from is still open: the back key closes it.
+			app.OnMain(() => app.Activity.OnBackPressed());
+			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page with the recording");
+			await ChooseOnTheDrawing(app, page, "EndLocationFrame", 20, 7);
+			return page;
+		}
+
+		static async Task ChooseOnTheDrawing(LocalServerApp app, CaptureSiteWalkPage page, string frame, double u, double v)
+		{
+			LocationTests.Tap(app, (Xamarin.Forms.View)page.FindByName(frame));
+			await LocalServerApp.Until(() => LocalServerApp.Top is DrawingPage drawing && FormsTestPlatform.Find<DrawingTileMapView>(drawing)?.Width > 0, "the drawing");
+			LocationTests.TapMap(app, (DrawingPage)LocalServerApp.Top, u, v);
+			await LocationTests.TapWhenShown(app, "Choose");
+			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page again");
+		}
+
 		[Theory]
 		[InlineData(1002, true)]
 		[InlineData(1001, false)]
@@ -189,46 +239,8 @@ namespace Field.Tests.Capture
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
 			camera.VideoLength = 10484320 + 5000;
-			await LocationTests.OpenGroundFloorPlan(app);
-			app.PressTab("Home");
-			app.PressToolbar("New registration");
-			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage, "the type picker");
-			await LocationTests.TapWhenShown(app, "SiteWalk");
-			await LocalServerApp.Until(() => FormsTestPlatform.Find<Xamarin.Forms.ListView>(LocalServerApp.Top)?.ItemsSource?.Cast<Common.Controls.Tree.TreeNode>().Any(n => n.Title == "New SiteWalk") == true, "New SiteWalk");
-			LocationTests.TapRow(app, LocalServerApp.Top, "New SiteWalk");
-			await LocalServerApp.Until(() => LocalServerApp.Top is CaptureSiteWalkPage, "the site walk page");
-			var page = (CaptureSiteWalkPage)LocalServerApp.Top;
+			var page = await RecordedWalk(app);
 			var viewModel = (CaptureSiteWalkViewModel)page.BindingContext;
-
-			async Task ChooseOnTheDrawing(string frame, double u, double v)
-			{
-				LocationTests.Tap(app, (Xamarin.Forms.View)page.FindByName(frame));
-				await LocalServerApp.Until(() => LocalServerApp.Top is DrawingPage drawing && FormsTestPlatform.Find<DrawingTileMapView>(drawing)?.Width > 0, "the drawing");
-				LocationTests.TapMap(app, (DrawingPage)LocalServerApp.Top, u, v);
-				await LocationTests.TapWhenShown(app, "Choose");
-				await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page again");
-			}
-			await ChooseOnTheDrawing("StartLocationFrame", 5, 5);
-
-			LocationTests.Tap(app, (Xamarin.Forms.View)page.FindByName("RecordingFrame"));
-			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Title == "Select camera"), "the cameras");
-			app.PressDialog("RICOH THETA X");
-			await LocationTests.TapWhenShown(app, "Continue");
-			await LocalServerApp.Until(() => LocalServerApp.Top.BindingContext is SitewalkRecordingViewModel, "the recording popup");
-			var recording = (SitewalkRecordingViewModel)LocalServerApp.Top.BindingContext;
-			await LocalServerApp.Until(() => recording.ButtonLabel == L.T("Start (singular)"), "the camera to be ready");
-			app.OnMain(() => recording.ButtonCommand.Execute(null));
-			await LocalServerApp.Until(() => camera.IsShooting && recording.IsShooting, "the recording to start");
-			// Finish takes 15 s of recording: the recording's clock (started once the camera said so) is set back by
-			// 20 s, and the next tick shows them.
-			app.OnMain(() => typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20)));
-			await LocalServerApp.Until(() => recording.Label?.StartsWith("00:2") == true, "20 s of recording");
-			app.OnMain(() => recording.ButtonCommand.Execute(null));
-			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && LocalServerApp.Top is SitewalkCameraOnboardingPopUp, "the recording to be handled");
-			// The connection guide the recording was started from is still open: the back key closes it.
-			app.OnMain(() => app.Activity.OnBackPressed());
-			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page with the recording");
-			await ChooseOnTheDrawing("EndLocationFrame", 20, 7);
 
 			await LocationTests.TapWhenShown(app, "Save and continue SiteWalk");
 			await LocalServerApp.Until(() => viewModel.PendingLabel == "1 pending transfer" && viewModel.EndLocation == null, "the walk to be saved and the next to start");
@@ -259,6 +271,45 @@ namespace Field.Tests.Capture
 			await LocalServerApp.Until(() => LocalServerApp.Top == plan && ((DrawingViewModel)plan.BindingContext).RegistrationMode == RegistrationMode.CaptureSiteWalk, "the drawing's site walks");
 			LocationTests.TapMap(app, plan, 5, 5);
 			await LocalServerApp.Until(() => FormsTestPlatform.Find<BottomSheetDrawing>(plan)?.RegistrationItems?.OfType<CaptureSiteWalkDrawingCalloutItem>().Any(item => item.SiteWalkPathParentID == walk.ID) == true, "the walk in the drawing's sheet");
+		}
+
+		/// <summary>
+		/// Job 14 offline: saved in airplane mode, the walk's video can't be fetched ("No connection", transfer later), so
+		/// the walk waits in the outbox. Back online, its row in More → Outbox opens it; its end is moved and the page's
+		/// "Transfer video" fetches the video and sends the walk: the server has it from its start to its new end.
+		/// </summary>
+		[Fact]
+		public async Task SiteWalkWaitingInTheOutboxIsChangedAndSentFromItsRow()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var page = await RecordedWalk(app);
+			Android.Net.ConnectivityManager.AirplaneMode = true;
+			await LocationTests.TapWhenShown(app, "Save and continue SiteWalk");
+			await LocationTests.TapWhenShown(app, "Transfer SiteWalks");
+			await LocalServerApp.Until(() => (LocalServerApp.Top.BindingContext as TransferSiteWalkViewModel)?.Heading == "No connection", "the camera not to be reached");
+			app.OnMain(() => app.Activity.OnBackPressed());
+			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "transfer later?");
+			app.PressDialog("Transfer later");
+			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the next walk's page");
+			app.OnMain(() => app.Activity.OnBackPressed());
+			await LocalServerApp.Until(() => LocalServerApp.MainPage.Navigation.ModalStack.Count == 0, "the site walk to close");
+			Android.Net.ConnectivityManager.AirplaneMode = false;
+
+			app.PressTab("More");
+			app.Tap("Outbox");
+			await LocalServerApp.Until(() => LocalServerApp.Top is OutboxPage && LocalServerApp.Rows().Count == 1, "the walk in the outbox");
+			app.TapRow(row => row is OutboxViewModel.CaptureSiteWalkOutboxItem);
+			await LocalServerApp.Until(() => LocalServerApp.Top is CaptureSiteWalkPage, "the walk from the outbox");
+			var reopened = (CaptureSiteWalkPage)LocalServerApp.Top;
+			await ChooseOnTheDrawing(app, reopened, "EndLocationFrame", 22, 8);
+			await LocationTests.TapWhenShown(app, "Transfer video");
+			await LocalServerApp.Until(() => (LocalServerApp.Top.BindingContext as TransferSiteWalkViewModel)?.FinishedDownloadingAllFiles == true, "the video to be fetched");
+			await LocationTests.TapWhenShown(app, "Done");
+			await Sent<CaptureSiteWalkAction>();
+
+			var walk = Assert.Single(app.Server.Data.FindProject(Project).SiteWalks);
+			Assert.Equal(((5, 5), (22, 8)), (((int)Math.Round(walk.Start.MapU), (int)Math.Round(walk.Start.MapV)), ((int)Math.Round(walk.End.MapU), (int)Math.Round(walk.End.MapV))));
 		}
 	}
 }

@@ -5,7 +5,8 @@ namespace Common.Models
     /// element of the 3D model, a map position, a file ... The upper-case values are the task
     /// location codes the server uses (POINT_2D, POINT_2D3D, FILE, MAP; UNKNOWN for none). A map
     /// is one kind under several names: Map, MapView and MapType are MAP. A point on a floor's
-    /// drawing (FloorMap, the site walk's start and end) is NonWall.
+    /// drawing (FloorMap: a 2D registration, the site walk's start and end) is NonWall and is
+    /// POINT_2D, so it is posted as a 2D location and read back as one.
     /// </summary>
     public enum LocationType
     {
@@ -14,14 +15,14 @@ namespace Common.Models
         UNKNOWN,
         Point,
         POINT_2D,
+        FloorMap = POINT_2D,
+        NonWall = FloorMap,
         POINT_2D3D,
         FILE,
         MAP,
         Map = MAP,
         MapView = MAP,
         MapType = MAP,
-        FloorMap,
-        NonWall = FloorMap,
         Drawing,
         FormDrawing,
         DwgTask,
