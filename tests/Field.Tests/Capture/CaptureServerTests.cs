@@ -73,13 +73,7 @@ namespace Field.Tests.Capture
 		/// </summary>
 		async Task<CaptureSiteWalkPage> RecordedWalk(LocalServerApp app)
 		{
-			await LocationTests.OpenGroundFloorPlan(app);
-			app.PressTab("Home");
-			app.PressToolbar("New registration");
-			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage, "the type picker");
-			await LocationTests.TapWhenShown(app, "SiteWalk");
-			await LocalServerApp.Until(() => FormsTestPlatform.Find<Xamarin.Forms.ListView>(LocalServerApp.Top)?.ItemsSource?.Cast<Common.Controls.Tree.TreeNode>().Any(n => n.Title == "New SiteWalk") == true, "New SiteWalk");
-			LocationTests.TapRow(app, LocalServerApp.Top, "New SiteWalk");
+			await NewCapture(app, "SiteWalk", "New SiteWalk");
 			await LocalServerApp.Until(() => LocalServerApp.Top is CaptureSiteWalkPage, "the site walk page");
 			var page = (CaptureSiteWalkPage)LocalServerApp.Top;
 			var viewModel = (CaptureSiteWalkViewModel)page.BindingContext;
@@ -108,13 +102,34 @@ namespace Field.Tests.Capture
 			return page;
 		}
 
+		/// <summary>
+		/// A-100 opened on the Locations tab (a capture's location page opens on it); Home → New registration → the
+		/// capture kind, then the row of the new capture.
+		/// </summary>
+		static async Task NewCapture(LocalServerApp app, string kind, string row)
+		{
+			await LocationTests.OpenGroundFloorPlan(app);
+			app.PressTab("Home");
+			app.PressToolbar("New registration");
+			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage, "the type picker");
+			await LocationTests.TapWhenShown(app, kind);
+			await LocalServerApp.Until(() => LocalServerApp.Rows().OfType<Common.Controls.Tree.TreeNode>().Any(n => n.Title == row), "'" + row + "'");
+			app.TapRow(item => ((Common.Controls.Tree.TreeNode)item).Title == row);
+		}
+
 		static async Task ChooseOnTheDrawing(LocalServerApp app, CaptureSiteWalkPage page, string frame, double u, double v)
 		{
 			LocationTests.Tap(app, (Xamarin.Forms.View)page.FindByName(frame));
+			await ChooseOnTheShownDrawing(app, u, v);
+			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page again");
+		}
+
+		/// <summary>The location page's drawing, once laid out: a tap at (u, v), then Choose.</summary>
+		static async Task ChooseOnTheShownDrawing(LocalServerApp app, double u, double v)
+		{
 			await LocalServerApp.Until(() => LocalServerApp.Top is DrawingPage drawing && FormsTestPlatform.Find<DrawingTileMapView>(drawing)?.Width > 0, "the drawing");
 			LocationTests.TapMap(app, (DrawingPage)LocalServerApp.Top, u, v);
 			await LocationTests.TapWhenShown(app, "Choose");
-			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page again");
 		}
 
 		[Theory]
@@ -182,13 +197,7 @@ namespace Field.Tests.Capture
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			await LocationTests.OpenGroundFloorPlan(app);
-			app.PressTab("Home");
-			app.PressToolbar("New registration");
-			await LocalServerApp.Until(() => LocalServerApp.Top is SelectRegistrationTypePage, "the type picker");
-			app.Tap("Photos");
-			await LocalServerApp.Until(() => LocalServerApp.Rows().OfType<Common.Controls.Tree.TreeNode>().Any(n => n.Title == "New 360 photo"), "the photo types");
-			app.TapRow(row => ((Common.Controls.Tree.TreeNode)row).Title == "New 360 photo");
+			await NewCapture(app, "Photos", "New 360 photo");
 			await LocalServerApp.Until(() => LocalServerApp.Top is CaptureGalleryPage, "the 360 photo page");
 			var page = (CaptureGalleryPage)LocalServerApp.Top;
 			var viewModel = (CaptureGalleryViewModel)page.BindingContext;
@@ -196,9 +205,7 @@ namespace Field.Tests.Capture
 			await More(app, "Take 360 photo");
 			await LocalServerApp.Until(() => viewModel.HasItems, "the photo from the camera");
 			await More(app, "Select location");
-			await LocalServerApp.Until(() => LocalServerApp.Top is DrawingPage drawing && Views.FormsTestPlatform.Find<global::Field.Controls.DrawingTileMapView>(drawing)?.Width > 0, "the location's drawing");
-			LocationTests.TapMap(app, (DrawingPage)LocalServerApp.Top, 8, 7);
-			await LocationTests.TapWhenShown(app, "Choose");
+			await ChooseOnTheShownDrawing(app, 8, 7);
 			await LocalServerApp.Until(() => LocalServerApp.Top == page && viewModel.Location != null, "the photo's location");
 			app.PressToolbar("Close");
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "the save question");

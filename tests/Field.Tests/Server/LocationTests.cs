@@ -166,7 +166,7 @@ namespace Field.Tests.Server
 			Tap(app, map.Content, pixel.X, pixel.Y);
 		}
 
-		internal static void TapRow(LocalServerApp app, Page page, string title)
+		static void TapRow(LocalServerApp app, Page page, string title)
 		{
 			var list = FormsTestPlatform.Find<ListView>(page);
 			app.OnMain(() => list.NotifyRowTapped(list.ItemsSource.Cast<Common.Controls.Tree.TreeNode>().ToList().FindIndex(n => n.Title == title), null));

@@ -23,7 +23,7 @@ namespace OpenTK.Graphics
 			Query,
 		}
 
-		readonly int[] lastNames = new int[6];
+		readonly int[] lastNames = new int[Enum.GetValues(typeof(Kind)).Length];
 		readonly HashSet<int> textures = new HashSet<int>();
 		readonly Dictionary<int, List<string>> uniforms = new Dictionary<int, List<string>>();
 
