@@ -439,17 +439,11 @@ namespace Field.Views
 		private async Task PushOnboardingPage(Camera360 selectedCamera, bool isAutoConnectedToCamera, bool primaryButtonEnabled = true)
 		{
 			var cameraOnboardingPage = new SitewalkCameraOnboardingPopUp(selectedCamera, isAutoConnectedToCamera, primaryButtonEnabled: primaryButtonEnabled);
-			// The camera is captured in the closure because the onboarding popup can be disposed
+			// The handlers keep the camera because the onboarding popup can be disposed
 			// when the WiFi state changes.
-			cameraOnboardingPage.StartRecordingClicked += async (s, e) =>
-			{
-				// The cameraOnboardingPage could get disposed because of WiFi changes so we store the selectedCamera
-				await PushRecordingPopUp(selectedCamera);
-			};
-			cameraOnboardingPage.Popped += async (s, e) =>
-			{
-				await PopupNavigation.Instance.PopAsyncFixed();
-			};
+			var handlers = new CameraOnboardingHandlers { page = this, selectedCamera = selectedCamera, cameraOnboardingPage = cameraOnboardingPage };
+			cameraOnboardingPage.StartRecordingClicked += handlers.OnStartRecordingClicked;
+			cameraOnboardingPage.Popped += handlers.OnPopped;
 
 			await PopupNavigation.Instance.PushAsyncFixed(cameraOnboardingPage);
 		}

@@ -94,10 +94,8 @@ namespace Field.Tests.Capture
 			app.OnMain(() => typeof(SitewalkRecordingViewModel).GetField("RecordingStartTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(recording, DateTime.Now.AddSeconds(-20)));
 			await LocalServerApp.Until(() => recording.Label?.StartsWith("00:2") == true, "20 s of recording");
 			app.OnMain(() => recording.ButtonCommand.Execute(null));
-			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && LocalServerApp.Top is SitewalkCameraOnboardingPopUp, "the recording to be handled");
-			// The connection guide the recording was started from is still open: the back key closes it.
-			app.OnMain(() => app.Activity.OnBackPressed());
-			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the site walk page with the recording");
+			// The recording is in: the connection guide closed before the recording began, so no popup is left open.
+			await LocalServerApp.Until(() => viewModel.RecordDetailText != null && PopupNavigation.Instance.PopupStack.Count == 0 && LocalServerApp.Top == page, "the site walk page with the recording, no popup open");
 			await ChooseOnTheDrawing(app, page, "EndLocationFrame", 20, 7);
 			return page;
 		}
