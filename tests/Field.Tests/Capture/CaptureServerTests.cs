@@ -190,7 +190,7 @@ namespace Field.Tests.Capture
 		/// Job 13's 360° photo from the start: A-100 opened on the Locations tab; Home → New registration → Photos → New
 		/// 360 photo → More → Take 360 photo (the sphere viewer draws the camera's picture on its GL thread), More → Select
 		/// location, a tap in the Classroom and Choose, Close → Save changes: the photo is committed at its point and
-		/// shows in the gallery opened from the capture list.
+		/// shows, with no status text, in the gallery opened from its spot on the drawing.
 		/// </summary>
 		[Fact]
 		public async Task Photo360TakenWithTheCameraIsSentAndShownInTheGallery()
@@ -218,11 +218,22 @@ namespace Field.Tests.Capture
 			Assert.Equal((CaptureTypeEnum.Image360, "Classroom 001"), (point.Type, point.Name));
 			Assert.Equal((8, 7), ((int)Math.Round(point.Location.MapU), (int)Math.Round(point.Location.MapV)));
 			Assert.Equal(taken.Data, Uploaded(app, Assert.Single(point.Items)));
-			var listed = Assert.Single((await CaptureList()).Capture360Items);
-			var gallery = new CaptureGalleryViewModel(listed, CaptureTypeEnum.Image360);
-			gallery.Initialize();
-			await LocalServerApp.Until(() => gallery.Current360Item != null, "the 360° photo");
-			Assert.Equal(point.Items[0].ID, gallery.Current360Item.ID);
+
+			// Opened from the drawing: Locations, the registration filter on Photos, a tap on its spot and its row in the
+			// sheet; the gallery fetches the photo and shows it with no status text.
+			app.PressTab("Locations");
+			var plan = (DrawingPage)LocalServerApp.Shown;
+			await LocationTests.TapWhenShown(app, "DrawingFilterSelectButton");
+			await LocalServerApp.Until(() => LocalServerApp.Top is global::Field.Views.Popups.RegistrationFilterMainPage, "the registration filter");
+			await LocationTests.TapWhenShown(app, "Photos");
+			app.PressToolbar("OK");
+			await LocalServerApp.Until(() => LocalServerApp.Top == plan && ((DrawingViewModel)plan.BindingContext).RegistrationMode == RegistrationMode.CapturePhotos, "the drawing's photos");
+			LocationTests.TapMap(app, plan, 8, 7);
+			await LocationTests.TapWhenShown(app, "Classroom 001");
+			await LocalServerApp.Until(() => (LocalServerApp.Top as CaptureGalleryPage)?.FindByName("ViewerContainer") is Xamarin.Forms.ContentView { Content: Common.Controls.SphericalView }, "the 360° photo shown");
+			var gallery = (CaptureGalleryViewModel)LocalServerApp.Top.BindingContext;
+			Assert.Equal((point.Items[0].ID, "Classroom 001"), (gallery.Current360Item.ID, gallery.PageTitle));
+			Assert.False(gallery.ShowNoData, gallery.NoDataText);
 		}
 
 		/// <summary>The gallery's More button, then the item of the action sheet it opens.</summary>

@@ -217,12 +217,13 @@ namespace Common.ViewModels
 		/// <summary>
 		/// Sets the status indicator from the caller's own state.
 		/// </summary>
-		/// <param name="loading">The load failed (or is still to be shown as not done): the no-data
-		/// text is shown even when the list has data.</param>
-		/// <param name="pullRefresh">Data is still being fetched: the page stays busy.</param>
+		/// <param name="loading">The load failed: the text is shown even when data is left from before.</param>
+		/// <param name="pullRefresh">Data is still being fetched: the page stays busy and shows no text.</param>
 		/// <param name="message">Title shown when there is no data.</param>
 		/// <param name="detail">Detail shown under the title.</param>
-		/// <param name="error">Show the no-data text.</param>
+		/// <param name="error">Taken for the callers that pass it (true around a download, load or fill that may
+		/// fail, and from a compose page that has a type); it shows nothing by itself: the text follows NoData and
+		/// <paramref name="loading"/>, so a load that ends with data shows none.</param>
 		/// <param name="errorMessage">Detail used instead of <paramref name="detail"/> when it is set.</param>
 		public void UpdateNoData(bool loading = false, bool pullRefresh = false, string message = null, string detail = null, bool error = false, string errorMessage = null)
 		{
@@ -233,7 +234,7 @@ namespace Common.ViewModels
 			}
 			NoDataText = message;
 			NoDataDetail = string.IsNullOrEmpty(errorMessage) ? detail : errorMessage;
-			ShowNoData = !pullRefresh && (NoData || loading || error);
+			ShowNoData = !pullRefresh && (NoData || loading);
 			SetStatusChanged();
 		}
 
