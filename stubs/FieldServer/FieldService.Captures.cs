@@ -1,11 +1,17 @@
 // Stands in for the app's service: captures. Photo albums and 360° photos (capture location points whose photos went
 // to the binary store first), site walks (a recorded video uploaded in parts, then committed with where it starts and
 // ends), the project item's access levels that let the app offer them, and the lists and points the app reads back.
+// The real service cuts a walk's video into 360° frames along its path; this one can't decode video, so each path
+// point of a committed walk (its start and its end) holds one 360° image: a blank equirectangular JPEG made here and
+// stored in the binary store like the other capture photos.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Field.Service;
+using Field.Utilities.ExtensionMethods;
 using RalsaRo.Geometry3D;
+using StbImageWriteSharp;
 
 namespace FieldServer
 {
@@ -164,8 +170,7 @@ namespace FieldServer
 		}
 
 		/// <summary>
-		/// The walk's path from its start to its end, looking along it. The video is not processed here, so only points
-		/// given photos are shown in the sphere viewer.
+		/// The walk's path from its start to its end, looking along it; a point with a frame is shown in the sphere viewer.
 		/// </summary>
 		public ResponseAPP_SiteWalk GetSiteWalkCapturePath2(int id)
 		{
@@ -260,9 +265,40 @@ namespace FieldServer
 			};
 			var name = "SiteWalk " + now.ToString("yyyy-MM-dd HH:mm");
 			foreach (var location in new[] { walk.Start, walk.End })
-				walk.Path.Add(new ServerCapturePoint { ID = Data.NextCaptureID(), Guid = Guid.NewGuid().ToString(), Name = name, Type = CaptureTypeEnum.SiteWalk, Location = location, Modified = now, SiteWalkPathParentID = walk.ID });
+			{
+				var point = new ServerCapturePoint { ID = Data.NextCaptureID(), Guid = Guid.NewGuid().ToString(), Name = name, Type = CaptureTypeEnum.SiteWalk, Location = location, Modified = now, SiteWalkPathParentID = walk.ID };
+				point.Items.Add(WalkFrame(point, now));
+				walk.Path.Add(point);
+			}
 			project.SiteWalks.Add(walk);
 			return reply;
+		}
+
+		/// <summary>
+		/// A path point's 360° frame, in place of the one cut from the video: a blank equirectangular JPEG in the binary
+		/// store, served under files/ like the other capture photos.
+		/// </summary>
+		APP_CaptureItem WalkFrame(ServerCapturePoint point, DateTime created)
+		{
+			const int width = 64, height = 32;
+			var pixels = Enumerable.Repeat((byte)128, width * height * 3).ToArray();
+			var slot = new UploadSlot { Guid = Guid.NewGuid().ToString(), Owner = user, FileName = point.Guid + ".jpg" };
+			using (var stream = new MemoryStream())
+			{
+				new ImageWriter().WriteJpg(pixels, width, height, ColorComponents.RedGreenBlue, stream, 90);
+				slot.Data = stream.ToArray();
+			}
+			Data.UploadSlots[slot.Guid] = slot;
+			var url = serviceBaseUrl() + ServerHost.FilesPath + slot.Guid;
+			return new APP_CaptureItem
+			{
+				ID = Data.NextCaptureID(),
+				Guid = Guid.NewGuid().ToString(),
+				Type = CaptureTypeEnum.SiteWalk,
+				ImageURL = url,
+				ThumbnailURL = url,
+				CreationDate = created.ToSimpleDateTime(),
+			};
 		}
 
 		#endregion

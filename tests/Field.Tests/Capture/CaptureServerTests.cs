@@ -278,6 +278,20 @@ namespace Field.Tests.Capture
 			await LocalServerApp.Until(() => LocalServerApp.Top == plan && ((DrawingViewModel)plan.BindingContext).RegistrationMode == RegistrationMode.CaptureSiteWalk, "the drawing's site walks");
 			LocationTests.TapMap(app, plan, 5, 5);
 			await LocalServerApp.Until(() => FormsTestPlatform.Find<BottomSheetDrawing>(plan)?.RegistrationItems?.OfType<CaptureSiteWalkDrawingCalloutItem>().Any(item => item.SiteWalkPathParentID == walk.ID) == true, "the walk in the drawing's sheet");
+
+			// Its row opens the walk's viewer over the drawing on the start's frame; Next moves to the end.
+			Common.Controls.DrawingBottomSheetItemGrid row = null;
+			await LocalServerApp.Until(() => (row = FormsTestPlatform.Find<Common.Controls.DrawingBottomSheetItemGrid>(FormsTestPlatform.Find<BottomSheetDrawing>(plan))) != null, "the walk's row");
+			app.OnMain(() => row.GestureRecognizers.OfType<Xamarin.Forms.TapGestureRecognizer>().First().SendTapped(row));
+			SiteWalkNavigatorView viewer = null;
+			await LocalServerApp.Until(() => (viewer = FormsTestPlatform.Find<SiteWalkNavigatorView>(plan)) != null, "the walk's viewer");
+			var walkViewer = (SiteWalkNavigatorViewViewModel)viewer.BindingContext;
+			await LocalServerApp.Until(() => !walkViewer.NoData && walkViewer.PathPoints != null, "the walk's first frame");
+			Assert.Equal(walk.Path.Select(p => (int?)p.ID), walkViewer.PathPoints.Select(p => p.LocationPointID));
+			Assert.Equal(walk.Path[0].ID, walkViewer.CurrentLocationPointID);
+			var next = LocalServerApp.Descendants(viewer).OfType<SiteWalkNavigationButton>().Single(b => (b.Image as Xamarin.Forms.FileImageSource)?.File == "NavigateNext.png");
+			app.OnMain(() => next.OnTapped());
+			await LocalServerApp.Until(() => walkViewer.CurrentLocationPointID == walk.Path[1].ID && !walkViewer.NoData, "the walk's next frame");
 		}
 
 		/// <summary>

@@ -230,7 +230,7 @@ namespace Field.Tests.Server
 			((IButtonController)button).SendClicked();
 		}
 
-		static IEnumerable<Element> Descendants(Element element) =>
+		internal static IEnumerable<Element> Descendants(Element element) =>
 			new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
 
 		/// <summary>
