@@ -219,19 +219,26 @@ namespace Field.Tests.Capture
 
 			// Opened from the drawing: Locations, the registration filter on Photos, a tap on its spot and its row in the
 			// sheet; the gallery fetches the photo and shows it with no status text.
-			app.PressTab("Locations");
-			var plan = (DrawingPage)LocalServerApp.Shown;
-			await LocationTests.TapWhenShown(app, "DrawingFilterSelectButton");
-			await LocalServerApp.Until(() => LocalServerApp.Top is global::Field.Views.Popups.RegistrationFilterMainPage, "the registration filter");
-			await LocationTests.TapWhenShown(app, "Photos");
-			app.PressToolbar("OK");
-			await LocalServerApp.Until(() => LocalServerApp.Top == plan && ((DrawingViewModel)plan.BindingContext).RegistrationMode == RegistrationMode.CapturePhotos, "the drawing's photos");
-			LocationTests.TapMap(app, plan, 8, 7);
+			await TapOnTheFilteredDrawing(app, "Photos", RegistrationMode.CapturePhotos, 8, 7);
 			await LocationTests.TapWhenShown(app, "Classroom 001");
 			await LocalServerApp.Until(() => (LocalServerApp.Top as CaptureGalleryPage)?.FindByName("ViewerContainer") is Xamarin.Forms.ContentView { Content: Common.Controls.SphericalView }, "the 360° photo shown");
 			var gallery = (CaptureGalleryViewModel)LocalServerApp.Top.BindingContext;
 			Assert.Equal((point.Items[0].ID, "Classroom 001"), (gallery.Current360Item.ID, gallery.PageTitle));
 			Assert.False(gallery.ShowNoData, gallery.NoDataText);
+		}
+
+		/// <summary>A-100 on the Locations tab, its registration filter set to <paramref name="filter"/>, then a tap at (u, v).</summary>
+		static async Task<DrawingPage> TapOnTheFilteredDrawing(LocalServerApp app, string filter, RegistrationMode mode, double u, double v)
+		{
+			app.PressTab("Locations");
+			var plan = (DrawingPage)LocalServerApp.Shown;
+			await LocationTests.TapWhenShown(app, "DrawingFilterSelectButton");
+			await LocalServerApp.Until(() => LocalServerApp.Top is global::Field.Views.Popups.RegistrationFilterMainPage, "the registration filter");
+			await LocationTests.TapWhenShown(app, filter);
+			app.PressToolbar("OK");
+			await LocalServerApp.Until(() => LocalServerApp.Top == plan && ((DrawingViewModel)plan.BindingContext).RegistrationMode == mode, "the drawing's " + filter);
+			LocationTests.TapMap(app, plan, u, v);
+			return plan;
 		}
 
 		/// <summary>The gallery's More button, then the item of the action sheet it opens.</summary>
@@ -278,14 +285,7 @@ namespace Field.Tests.Capture
 
 			// Where the walks are listed: A-100 on the Locations tab, its registration filter set to SiteWalk; a tap on
 			// the walk's start lists it in the drawing's sheet.
-			app.PressTab("Locations");
-			var plan = (DrawingPage)LocalServerApp.Shown;
-			await LocationTests.TapWhenShown(app, "DrawingFilterSelectButton");
-			await LocalServerApp.Until(() => LocalServerApp.Top is global::Field.Views.Popups.RegistrationFilterMainPage, "the registration filter");
-			await LocationTests.TapWhenShown(app, "SiteWalk");
-			app.PressToolbar("OK");
-			await LocalServerApp.Until(() => LocalServerApp.Top == plan && ((DrawingViewModel)plan.BindingContext).RegistrationMode == RegistrationMode.CaptureSiteWalk, "the drawing's site walks");
-			LocationTests.TapMap(app, plan, 5, 5);
+			var plan = await TapOnTheFilteredDrawing(app, "SiteWalk", RegistrationMode.CaptureSiteWalk, 5, 5);
 			await LocalServerApp.Until(() => FormsTestPlatform.Find<BottomSheetDrawing>(plan)?.RegistrationItems?.OfType<CaptureSiteWalkDrawingCalloutItem>().Any(item => item.SiteWalkPathParentID == walk.ID) == true, "the walk in the drawing's sheet");
 
 			// Its row opens the walk's viewer over the drawing on the start's frame; Next moves to the end.
