@@ -6,12 +6,10 @@
 // stored in the binary store like the other capture photos.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Field.Service;
 using Field.Utilities.ExtensionMethods;
 using RalsaRo.Geometry3D;
-using StbImageWriteSharp;
 
 namespace FieldServer
 {
@@ -146,9 +144,7 @@ namespace FieldServer
 			}
 			if (item.ImageBytes == null || item.ImageBytes.Length == 0)
 				throw new CommandFailure(InvalidInput, "a photo without its file");
-			var slot = new UploadSlot { Guid = Guid.NewGuid().ToString(), Owner = user, FileName = item.Guid + ".jpg", Data = item.ImageBytes };
-			Data.UploadSlots[slot.Guid] = slot;
-			return slot;
+			return Data.StoreFile(user, item.Guid + ".jpg", item.ImageBytes);
 		}
 
 		#region Site walks
@@ -274,22 +270,16 @@ namespace FieldServer
 			return reply;
 		}
 
+		/// <summary>The blank grey equirectangular JPEG (2:1) every path point's frame shows.</summary>
+		static readonly byte[] BlankWalkFrame = TileServer.Encode(Enumerable.Repeat((byte)128, 64 * 32 * 3).ToArray(), 64, 32, false);
+
 		/// <summary>
 		/// A path point's 360° frame, in place of the one cut from the video: a blank equirectangular JPEG in the binary
 		/// store, served under files/ like the other capture photos.
 		/// </summary>
 		APP_CaptureItem WalkFrame(ServerCapturePoint point, DateTime created)
 		{
-			const int width = 64, height = 32;
-			var pixels = Enumerable.Repeat((byte)128, width * height * 3).ToArray();
-			var slot = new UploadSlot { Guid = Guid.NewGuid().ToString(), Owner = user, FileName = point.Guid + ".jpg" };
-			using (var stream = new MemoryStream())
-			{
-				new ImageWriter().WriteJpg(pixels, width, height, ColorComponents.RedGreenBlue, stream, 90);
-				slot.Data = stream.ToArray();
-			}
-			Data.UploadSlots[slot.Guid] = slot;
-			var url = serviceBaseUrl() + ServerHost.FilesPath + slot.Guid;
+			var url = serviceBaseUrl() + ServerHost.FilesPath + Data.StoreFile(user, point.Guid + ".jpg", BlankWalkFrame).Guid;
 			return new APP_CaptureItem
 			{
 				ID = Data.NextCaptureID(),

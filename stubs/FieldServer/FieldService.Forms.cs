@@ -474,8 +474,7 @@ namespace FieldServer
 			using var stream = new MemoryStream();
 			document.Save(stream, false);
 
-			var slot = new UploadSlot { Guid = Guid.NewGuid().ToString(), Owner = user, FileName = fileName, Data = stream.ToArray() };
-			Data.UploadSlots[slot.Guid] = slot;
+			var slot = Data.StoreFile(user, fileName, stream.ToArray());
 			return new ResponseString { Result = RemoteResponseExecutionResultEnum.Success, TimeStamp = DateTime.UtcNow, Value = serviceBaseUrl() + ServerHost.FilesPath + slot.Guid };
 		}
 

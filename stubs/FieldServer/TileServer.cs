@@ -211,7 +211,7 @@ namespace FieldServer
 			return Encode(pixels, TileSize, TileSize, true);
 		}
 
-		static byte[] Encode(byte[] pixels, int width, int height, bool png)
+		internal static byte[] Encode(byte[] pixels, int width, int height, bool png)
 		{
 			using (var stream = new MemoryStream())
 			{

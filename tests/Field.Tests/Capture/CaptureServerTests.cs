@@ -291,7 +291,7 @@ namespace Field.Tests.Capture
 			// Its row opens the walk's viewer over the drawing on the start's frame; Next moves to the end.
 			Common.Controls.DrawingBottomSheetItemGrid row = null;
 			await LocalServerApp.Until(() => (row = FormsTestPlatform.Find<Common.Controls.DrawingBottomSheetItemGrid>(FormsTestPlatform.Find<BottomSheetDrawing>(plan))) != null, "the walk's row");
-			app.OnMain(() => row.GestureRecognizers.OfType<Xamarin.Forms.TapGestureRecognizer>().First().SendTapped(row));
+			app.OnMain(() => LocationTests.Tap(row));
 			SiteWalkNavigatorView viewer = null;
 			await LocalServerApp.Until(() => (viewer = FormsTestPlatform.Find<SiteWalkNavigatorView>(plan)) != null, "the walk's viewer");
 			var walkViewer = (SiteWalkNavigatorViewViewModel)viewer.BindingContext;

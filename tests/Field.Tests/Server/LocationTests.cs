@@ -406,7 +406,7 @@ namespace Field.Tests.Server
 		/// A finger's tap: a form row runs its action; a button, or the nearest view that takes taps (a tap gesture, an
 		/// MR.Gestures view), gets it.
 		/// </summary>
-		static void Tap(object target)
+		internal static void Tap(object target)
 		{
 			if (target is FormEntry entry)
 			{

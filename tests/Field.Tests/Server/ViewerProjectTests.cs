@@ -21,9 +21,6 @@ namespace Field.Tests.Server
 	{
 		const int Viewer = 1003;
 
-		static IEnumerable<Element> Descendants(Element element) =>
-			new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
-
 		static T Field<T>(object page, string name) =>
 			(T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
 
@@ -57,14 +54,14 @@ namespace Field.Tests.Server
 
 			app.PressTab("More features");
 			var upgrade = (UpgradePage)LocalServerApp.Shown;
-			var form = Descendants(upgrade).OfType<FormView>().Single();
+			var form = LocalServerApp.Descendants(upgrade).OfType<FormView>().Single();
 			await LocalServerApp.Until(() => form.Items?.Any() == true, "the promotion");
 			Assert.Equal("Design: Model checking, Clash reports", string.Join("|", form.Items.Select(s => s.Title + ": " + string.Join(", ", s.Children.Select(e => e.Label)))));
 
-			app.OnMain(() => Descendants(upgrade).OfType<FrameButton>().Last().OnTapped());
+			app.OnMain(() => LocalServerApp.Descendants(upgrade).OfType<FrameButton>().Last().OnTapped());
 			await LocalServerApp.Until(() => PopupNavigation.Instance.PopupStack.OfType<UpgradeRequestPopupPage>().Any(), "the trial request");
 			var request = PopupNavigation.Instance.PopupStack.OfType<UpgradeRequestPopupPage>().Single();
-			await LocalServerApp.Until(() => Descendants(request).OfType<FloatingActionButton>().Any(), "the countries");
+			await LocalServerApp.Until(() => LocalServerApp.Descendants(request).OfType<FloatingActionButton>().Any(), "the countries");
 			app.OnMain(() => Field<NavigateFormEntry>(request, "RoleEntry").Clicked());
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.Items?.Contains("Contractor") == true), "the roles");
 			app.PressDialog("Contractor");
@@ -78,7 +75,7 @@ namespace Field.Tests.Server
 			{
 				Field<TextFormEntry>(request, "PhoneNumberEntry").Value = "+45 8765 4321";
 				Field<Switch>(request, "ContactSwitch").IsToggled = true;
-				Descendants(request).OfType<FloatingActionButton>().Single().Command.Execute(null);
+				LocalServerApp.Descendants(request).OfType<FloatingActionButton>().Single().Command.Execute(null);
 			});
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(d => d.ButtonTexts.Values.Contains("OK")), "the thanks");
 			app.PressDialog("OK");
