@@ -76,6 +76,10 @@ namespace Common.Droid.ARCore
                 // retries because installRequested stays true.
                 failAction(AR.ARStatus.InstallARError);
             }
+            catch (Java.Lang.Exception)
+            {
+                failAction(AR.ARStatus.InstallARError);
+            }
         }
 
         public void IsSupported(Action<bool, string> callback)
@@ -225,6 +229,10 @@ namespace Common.Droid.ARCore
         {
             isReady = false;
 
+            connectedTextureId = INVALID_TEXTURE_ID;
+            camtexture?.Dispose();
+            camtexture = null;
+
             session?.Dispose();
             session = null;
         }
@@ -313,8 +321,8 @@ namespace Common.Droid.ARCore
                     // The fields of view come from focal terms in ARCore's column-major projection
                     // matrix. For example, if project44[0] is 1, the result is 2·atan(1) = 90°.
                     // The aspect ratio is the ratio of the two terms.
-                    this.controller.BaseVFOV = 2 * Math.Atan(1 / project44[0]);
-                    this.controller.BaseHFOV = 2 * Math.Atan(1 / project44[5]);
+                    this.controller.BaseVFOV = 2 * Math.Atan(1 / project44[5]);
+                    this.controller.BaseHFOV = 2 * Math.Atan(1 / project44[0]);
                     this.controller.CamAspect = project44[5] / project44[0];
 
                     Double4x4 projMat = controller.GetProjectionMatrix(controller.CamAspect);
@@ -366,6 +374,10 @@ namespace Common.Droid.ARCore
 
                         if (pbLength > 3)
                         {
+                            float[] points = new float[pbLength];
+                            pointCloud.Points.Rewind();
+                            pointCloud.Points.Get(points, 0, pbLength);
+
                             mapping.ReceivePointCloudData(snapIperator,
                                                           pbLength / 4,
                                                           () =>
@@ -377,8 +389,7 @@ namespace Common.Droid.ARCore
                                                               {
                                                                   pointbuffer = new float[pbLength + 500];
                                                               }
-                                                              pointCloud.Points.Rewind();
-                                                              pointCloud.Points.Get(pointbuffer, 0, pbLength);
+                                                              Array.Copy(points, pointbuffer, pbLength);
 
                                                               return pointbuffer;
                                                           },
