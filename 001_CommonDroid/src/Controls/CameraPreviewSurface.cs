@@ -258,8 +258,15 @@ namespace Common.Droid.Controls
 
             RectF rectF = new RectF(left, top, left + areaSize, top + areaSize);
 
+            // Camera focus areas use a -1000..1000 space in sensor orientation, so the
+            // camera-to-view transform is built and inverted to map the view rectangle into it.
             Matrix matrix = new Matrix();
-            matrix.MapRect(rectF);
+            matrix.PostRotate(LastCameraDisplayOrientationDegree);
+            matrix.PostScale(Width / 2000f, Height / 2000f);
+            matrix.PostTranslate(Width / 2f, Height / 2f);
+            Matrix viewToCamera = new Matrix();
+            matrix.Invert(viewToCamera);
+            viewToCamera.MapRect(rectF);
 
             return new Rect((int)Math.Round(rectF.Left), (int)Math.Round(rectF.Top),
                     (int)Math.Round(rectF.Right), (int)Math.Round(rectF.Bottom));

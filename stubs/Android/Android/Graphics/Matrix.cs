@@ -124,6 +124,17 @@ namespace Android.Graphics
 			PostTranslate (dx, dy);
 		}
 
+		/// <summary>Sets inverse to this matrix's inverse; false, leaving it alone, when there is none.</summary>
+		public bool Invert (Matrix inverse)
+		{
+			var det = a * e - b * d;
+			if (det == 0)
+				return false;
+			var (ia, ib, id, ie) = (e / det, -b / det, -d / det, a / det);
+			(inverse.a, inverse.b, inverse.c, inverse.d, inverse.e, inverse.f) = (ia, ib, -(ia * c + ib * f), id, ie, -(id * c + ie * f));
+			return true;
+		}
+
 		/// <summary>Maps the rectangle to the bounds of its mapped corners; true when it stays a rectangle.</summary>
 		public bool MapRect (RectF rect)
 		{
