@@ -96,8 +96,9 @@ namespace Common.Droid.Controls
             // ignored.
             if (_resultCallback != null)
             {
-                _resultCallback(requestCode, resultCode, data);
+                var callback = _resultCallback;
                 _resultCallback = null;
+                callback(requestCode, resultCode, data);
             }
         }
 
@@ -200,9 +201,10 @@ namespace Common.Droid.Controls
 
         public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
         {
-            // Swallows every key-down, not just volume keys, while the camera utility asks for
+            // Swallows volume key-downs while the camera utility asks for
             // interception.
-            if (CameraPhysicalVolumeButtonUtility.ShouldAppInterceptVolumeButtons())
+            if ((keyCode == Keycode.VolumeDown || keyCode == Keycode.VolumeUp) &&
+                CameraPhysicalVolumeButtonUtility.ShouldAppInterceptVolumeButtons())
             {
                 return true;
             }
