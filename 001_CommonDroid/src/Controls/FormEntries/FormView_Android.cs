@@ -126,10 +126,10 @@ namespace Common.Droid.Controls.FormEntries
         {
             for (int i = 0; i < TableViewContainer.ChildCount; i++)
             {
-                // The cast assumes every child is a section. The header and footer Containers are
-                // also children, so this throws as soon as either one is present.
-                var child = (FormSection_Android)TableViewContainer.GetChildAt(i);
-                child.UpdateMargin(FormView.HasMargin);
+                // The header and footer Containers are also children, so only sections are
+                // updated.
+                if (TableViewContainer.GetChildAt(i) is FormSection_Android child)
+                    child.UpdateMargin(FormView.HasMargin);
             }
         }
 
