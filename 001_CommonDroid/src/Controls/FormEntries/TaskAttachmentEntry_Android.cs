@@ -121,7 +121,7 @@ namespace Common.Droid.Controls.FormEntries
                 Gravity = GravityFlags.CenterVertical,
             };
 
-            Android.Graphics.Drawables.GradientDrawable d = Resources.GetDrawable(Resource.Drawable.shape) as Android.Graphics.Drawables.GradientDrawable;
+            Android.Graphics.Drawables.GradientDrawable d = Resources.GetDrawable(Resource.Drawable.shape).Mutate() as Android.Graphics.Drawables.GradientDrawable;
             // 1 dp border drawn in the task's stroke color.
             d.SetStroke(Common.Droid.Utilities.Utils.PixelsFromDp(1), task.StrokeColor.ToAndroid());
             this.SetBackgroundDrawable(d);
