@@ -170,15 +170,15 @@ namespace Common.Droid.Controls.FormEntries
 
         void SetKeyboard()
         {
-            // Email and Url set only a variation flag with no class; other keyboard types leave
+            // Email and Url set the text class with their variation flag; other keyboard types leave
             // the inflated input type unchanged.
             if (Entry.Keyboard == Xamarin.Forms.Keyboard.Email)
             {
-                etTextWrapper.EditText.InputType = InputTypes.TextVariationEmailAddress;
+                etTextWrapper.EditText.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
             }
             else if (Entry.Keyboard == Xamarin.Forms.Keyboard.Url)
             {
-                etTextWrapper.EditText.InputType = InputTypes.TextVariationUri;
+                etTextWrapper.EditText.InputType = InputTypes.ClassText | InputTypes.TextVariationUri;
             }
             else if (Entry.Keyboard == Xamarin.Forms.Keyboard.Telephone)
             {
