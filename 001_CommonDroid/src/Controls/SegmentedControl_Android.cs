@@ -76,8 +76,8 @@ namespace Common.Droid.Controls
         {
             RadioGroup radioGroup = (RadioGroup)sender;
 
-            // An id of -1 means nothing is checked, which happens while groups clear, so it is
-            // skipped.
+            // An id of -1 means nothing is checked, which happens while groups clear, so the
+            // selection is cleared.
             if (radioGroup.CheckedRadioButtonId != -1)
             {
                 SegmentButton checkedRadioButton = radioGroup.FindViewById(radioGroup.CheckedRadioButtonId) as SegmentButton;
@@ -86,6 +86,12 @@ namespace Common.Droid.Controls
                 // Child index matches the option index because SetupChildren adds buttons and IDs
                 // in the same order.
                 SegmentedControl.SelectedOptionID = checkedRadioButton.Checked ? SegmentOptions[index] : null;
+
+                ConfigureAllRadioButtons();
+            }
+            else
+            {
+                SegmentedControl.SelectedOptionID = null;
 
                 ConfigureAllRadioButtons();
             }
