@@ -12,6 +12,10 @@ namespace Common.Droid.CustomRenderers
         protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.ActivityIndicator> e)
         {
             base.OnElementChanged(e);
+            if(e.NewElement == null)
+            {
+                return;
+            }
             var color = e.NewElement.Color;
 
             // Color.Default falls back to the app's dark green, so spinners never show the
