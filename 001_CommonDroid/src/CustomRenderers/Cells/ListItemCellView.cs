@@ -92,6 +92,8 @@ namespace Common.Droid.CustomRenderers.Cells
                     iconImageView.SetImageResource(Xamarin.Forms.Platform.Android.ResourceManager.GetDrawableByName(listItemCell.Icon));
                 }
 
+                iconImageView.Drawable?.ClearColorFilter();
+
                 if (!listItemCell.IsEnabled)
                 {
                     // CreateFromPath returns null when the file cannot be loaded, hence the
