@@ -37,6 +37,8 @@ namespace Common.Droid.CustomRenderers
 					Control.Selector = new ColorDrawable(Android.Graphics.Color.Transparent);
 				}
 
+				_isScrollingDisabled = ((ExtendedListView)e.NewElement).DisableScrolling;
+
 				if (((ExtendedListView)e.NewElement).DisableScrollBar)
 				{
 					Control.VerticalScrollBarEnabled = false;
