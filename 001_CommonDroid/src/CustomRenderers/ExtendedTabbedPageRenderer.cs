@@ -259,10 +259,10 @@ namespace Common.Droid.CustomRenderers
 
             // The flag must be set before SelectedItemId changes, since that change calls
             // OnNavigationItemSelected.
-            IgnoreShouldSelectTab = true;
             int index = Element.Children.IndexOf(Element.CurrentPage);
             if (CurrentBottomBar.SelectedItemId != index)
             {
+                IgnoreShouldSelectTab = true;
                 CurrentBottomBar.SelectedItemId = index;
             }
         }
@@ -309,6 +309,14 @@ namespace Common.Droid.CustomRenderers
         BottomNavigationView CreateBottomBar(IList<Page> pages)
         {
             var bottomBar = new BottomNavigationView(Context);
+            if (OrignalTabIconColors == null)
+            {
+                OrignalTabIconColors = bottomBar.ItemIconTintList;
+            }
+            if (OriginalTabTextColors == null)
+            {
+                OriginalTabTextColors = bottomBar.ItemTextColor;
+            }
             bottomBar.ItemIconTintList = GetItemIconTintColorState() ?? OrignalTabIconColors;
             bottomBar.ItemTextColor = GetItemTextColorStates() ?? OriginalTabTextColors;
             bottomBar.SetBackgroundColor(Element.BarBackgroundColor.ToAndroid());
