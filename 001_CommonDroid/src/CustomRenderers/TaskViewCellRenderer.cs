@@ -74,6 +74,9 @@ namespace Common.Droid.CustomRenderers {
 				case nameof(TaskViewCell.TopRightLabel):
 					TaskViewCellView.UpdateTopRightLabel(taskViewCell.TopRightLabel);
 					break;
+				case nameof(TaskViewCell.BottomLeftLabel):
+					TaskViewCellView.UpdateBottomLeftLabel(taskViewCell.BottomLeftLabel);
+					break;
 				case nameof(TaskViewCell.ShowMoreButton):
 					TaskViewCellView.UpdateMoreButton(taskViewCell.ShowMoreButton);
 					break;
