@@ -20,7 +20,7 @@ namespace Common.Droid.CustomRenderers {
 				return base.DispatchTouchEvent(e);
 			} else {
 				//Cancel touch events if we are not scrolling, seems to be the best when scrolling disabled
-				return e.Action == Android.Views.MotionEventActions.Down || base.DispatchTouchEvent(e);
+				return e.Action == Android.Views.MotionEventActions.Move || base.DispatchTouchEvent(e);
 			}
 		}
 
