@@ -70,15 +70,15 @@ namespace Common.Droid.DependencyServices
 		{
 			var raw = CookieManager.Instance.GetCookie(url);
 			// Cookie strings are separated by "; ".
-			var parts = raw.Split(new[] { "; " }, StringSplitOptions.RemoveEmptyEntries);
+			var parts = (raw ?? string.Empty).Split(new[] { "; " }, StringSplitOptions.RemoveEmptyEntries);
 
 			var cookies = new Dictionary<string, string>();
 			foreach (var part in parts)
 			{
-				// Each pair is split on '='. Only the part before the second '=' is kept as the
-				// value, and a pair with no '=' throws. A repeated name keeps its last value.
-				var keyAndValue = part.Split('=');
-				cookies[keyAndValue[0]] = keyAndValue[1];
+				// Each pair is split on the first '='. A pair with no '=' gets an empty value.
+				// A repeated name keeps its last value.
+				var keyAndValue = part.Split(new[] { '=' }, 2);
+				cookies[keyAndValue[0]] = keyAndValue.Length > 1 ? keyAndValue[1] : string.Empty;
 			}
 
 			return cookies;
@@ -330,15 +330,34 @@ namespace Common.Droid.DependencyServices
 				// public exernal, native android area, always a <SD card> or the internal file system
 				var directory = Android.OS.Environment.DirectoryDownloads;
 				var file = Android.OS.Environment.GetExternalStoragePublicDirectory(directory);
-				var destinationFilePath = System.IO.Path.Combine(file.Path, name);
+				var folderPath = file.Path;
+				if(Build.VERSION.SdkInt >= BuildVersionCodes.N)
+				{
+					// FileProvider only serves paths declared for it, so the copy must be under the
+					// cache folder.
+					folderPath = System.IO.Path.Combine(DependencyServiceFactory.FileSystem.CacheFolderPath, "ShareSheet");
+					if(!System.IO.Directory.Exists(folderPath))
+						System.IO.Directory.CreateDirectory(folderPath);
+				}
+				var destinationFilePath = System.IO.Path.Combine(folderPath, name);
 
-				// The attachment is copied to public Downloads and shared as a file URI, replacing
-				// any file with the same name.
+				// The attachment is copied to public Downloads (or the cache folder on Android 7 and
+				// newer) and shared as a URI, replacing any file with the same name.
 				File.Copy(tempFilePath, destinationFilePath, true);
 
 				var raw = new Java.IO.File(destinationFilePath);
 				raw.SetReadable(true, false); // make readable before checking, for some reason had to use 'false' as second parameter
-				var uri = Android.Net.Uri.FromFile(raw);
+				Android.Net.Uri uri;
+				if(Build.VERSION.SdkInt >= BuildVersionCodes.N)
+				{
+					var authority = Android.App.Application.Context.ApplicationContext.PackageName + ".fileprovider";
+					uri = FileProvider.GetUriForFile(Android.App.Application.Context, authority, raw);
+					intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+				}
+				else
+				{
+					uri = Android.Net.Uri.FromFile(raw);
+				}
 				intent.PutExtra(Intent.ExtraStream, uri);
 				// With an attachment, the type changes from the mail type to the file's own type.
 				intent.SetType(GetMimeType(tempFilePath));
