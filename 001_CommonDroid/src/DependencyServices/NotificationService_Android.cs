@@ -134,7 +134,7 @@ namespace Common.Droid.DependencyServices
 			resultIntent.PutExtras(bundle);
 			// notificationID doubles as the request code, so each ID gets its own pending intent
 			// instead of overwriting the extras of another.
-			var resultPendingIntent = PendingIntent.GetActivity(Application.Context, notificationID, resultIntent, PendingIntentFlags.Immutable);
+			var resultPendingIntent = PendingIntent.GetActivity(Application.Context, notificationID, resultIntent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
 
 			var smallIconId = Application.Context.Resources.GetIdentifier(appSettings.SmallIcon, "drawable", Application.Context.PackageName);
 			var builder = GetNotificationBuilder()
