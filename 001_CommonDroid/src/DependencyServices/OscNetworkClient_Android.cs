@@ -13,7 +13,7 @@ namespace Common.Droid.DependencyServices
 	/// </summary>
 	public class OscNetworkClient_Android : IOscNetworkClient
 	{
-		int RegularNetworkId;
+		int RegularNetworkId = -1;
 		int OscNetworkId;
 
 		public void SwitchToRegularNetwork()
@@ -21,9 +21,9 @@ namespace Common.Droid.DependencyServices
 			var manager = (WifiManager)Application.Context.GetSystemService(Android.Content.Context.WifiService);
 			manager.Disconnect();
 			manager.RemoveNetwork(OscNetworkId);
-			// IDs of 0 or less mean no earlier network was recorded, so Wi-Fi is left
+			// Negative IDs mean no earlier network was recorded, so Wi-Fi is left
 			// disconnected.
-			if (RegularNetworkId > 0)
+			if (RegularNetworkId >= 0)
 			{
 				manager.EnableNetwork(RegularNetworkId, true);
 				manager.Reconnect();
@@ -54,7 +54,7 @@ namespace Common.Droid.DependencyServices
 					RegularNetworkId = config.NetworkId;
 					manager.DisableNetwork(config.NetworkId);
 				}
-				if (config.Ssid == networkSSID)
+				if (config.Ssid == string.Format("\"{0}\"", networkSSID))
 				{
 					OscNetworkId = config.NetworkId;
 				}
