@@ -179,7 +179,7 @@ namespace Common.Droid.DependencyServices
 
         /// <summary>
         /// With no failures the handler runs at once. With several failures it runs after the
-        /// alert; with exactly one it is passed no callback and does not run.
+        /// alert; with exactly one the alert is passed no callback and the handler runs right away.
         /// </summary>
         private static void ValidatePhotos(int nMissingPhotos, Action completeHandler)
         {
@@ -193,6 +193,10 @@ namespace Common.Droid.DependencyServices
             var alertTitle = isAlertInsteadOfToast ? L.T("The photo could not be opened") : string.Format(L.T("{0} photos could not be opened"), nMissingPhotos);
             var alertMessage = isAlertInsteadOfToast ? L.T("Make sure the photo is available on your device.") : L.T("Make sure the photos are available on your device.");
             AppUtils.DisplayAlert(alertTitle, alertMessage, isAlertInsteadOfToast ? null : completeHandler);
+            if (isAlertInsteadOfToast)
+            {
+                completeHandler();
+            }
         }
 
         /// <summary>
