@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Numerics;
+using System.Runtime.InteropServices;
 using Vulkan;
 
 namespace Common.Droid.GLRenderer
@@ -409,6 +410,8 @@ if (borderColor.w > 0.0 && texture2D(tex, tc).w < 0.9)
 				int vertexCount = 0;
 				Float3x3? transform = null;
 				var tris = false;
+				GCHandle vertexPin = default(GCHandle);
+				GCHandle texCoordPin = default(GCHandle);
 				if (meshGL != null)
 				{
 					vertexCount = meshGL.VertexCount;
@@ -425,6 +428,7 @@ if (borderColor.w > 0.0 && texture2D(tex, tc).w < 0.9)
 				else if (mesh != null)
 				{
 					vertexCount = mesh.TriangleVertices.Length;
+					vertexPin = GCHandle.Alloc(mesh.TriangleVertices, GCHandleType.Pinned);
 					// The pointer is used only while pinned; GL reads client arrays at draw time,
 					// so the array must stay alive until the DrawArrays below.
 					fixed (Float3* ptr = mesh.TriangleVertices)
@@ -437,6 +441,7 @@ if (borderColor.w > 0.0 && texture2D(tex, tc).w < 0.9)
 
 					if (mesh.TextureCoords != null)
 					{
+						texCoordPin = GCHandle.Alloc(mesh.TextureCoords, GCHandleType.Pinned);
 						fixed (Float2* ptr = mesh.TextureCoords)
 						{
 							GL.VertexAttribPointer(1, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(ptr));
@@ -522,6 +527,10 @@ if (borderColor.w > 0.0 && texture2D(tex, tc).w < 0.9)
 				{
 					GL.DrawArrays(mode, 0, vertexCount);
 				}
+				if (vertexPin.IsAllocated)
+					vertexPin.Free();
+				if (texCoordPin.IsAllocated)
+					texCoordPin.Free();
 				// The array buffer is unbound so the next client-side mesh reads from its pointer
 				// rather than a stale buffer.
 				GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
@@ -589,6 +598,7 @@ if (borderColor.w > 0.0 && texture2D(tex, tc).w < 0.9)
 					pointSet.Add(new Vector2(mesh.Offsets[i].X, mesh.Offsets[i].Y));
 				}
 				var texture = GLTexture.CreateGl32BitFloat2Texture(pointSet);
+				pointSet.Dispose();
 
 				meshGL.Texture = texture;
 				meshGL.IsCircles = true;
