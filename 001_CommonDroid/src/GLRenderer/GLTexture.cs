@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Numerics;
+using System.Runtime.InteropServices;
 using Vulkan;
 using Al = OpenTK.Graphics.ES30.All;
 using Java.Nio;
@@ -212,7 +213,12 @@ namespace Common.Droid.GLRenderer
             OpenTK.Graphics.ES30.GL.BindTexture(OpenTK.Graphics.ES30.TextureTarget.Texture2D, handle);
             // TexStorage2D makes the storage immutable: one mip level, fixed size.
             OpenTK.Graphics.ES30.GL.TexStorage2D(OpenTK.Graphics.ES30.TextureTarget2D.Texture2D, 1, OpenTK.Graphics.ES30.SizedInternalFormat.Rg32f, 512, height);
-            OpenTK.Graphics.ES30.GL.TexSubImage2D(OpenTK.Graphics.ES30.TextureTarget.Texture2D, 0, 0, 0, 512, height, OpenTK.Graphics.ES30.PixelFormat.Rg, OpenTK.Graphics.ES30.PixelType.Float, data.Data);
+            int fullRows = (int)(data.Count / 512);
+            int remainder = (int)(data.Count % 512);
+            if (fullRows > 0)
+                OpenTK.Graphics.ES30.GL.TexSubImage2D(OpenTK.Graphics.ES30.TextureTarget.Texture2D, 0, 0, 0, 512, fullRows, OpenTK.Graphics.ES30.PixelFormat.Rg, OpenTK.Graphics.ES30.PixelType.Float, data.Data);
+            if (remainder > 0)
+                OpenTK.Graphics.ES30.GL.TexSubImage2D(OpenTK.Graphics.ES30.TextureTarget.Texture2D, 0, 0, fullRows, remainder, 1, OpenTK.Graphics.ES30.PixelFormat.Rg, OpenTK.Graphics.ES30.PixelType.Float, IntPtr.Add(data.Data, fullRows * 512 * Marshal.SizeOf<Vector2>()));
             OpenTK.Graphics.ES30.GL.TexParameter(OpenTK.Graphics.ES30.TextureTarget.Texture2D, OpenTK.Graphics.ES30.TextureParameterName.TextureMinFilter, (int)OpenTK.Graphics.ES30.TextureMinFilter.Nearest);
             OpenTK.Graphics.ES30.GL.TexParameter(OpenTK.Graphics.ES30.TextureTarget.Texture2D, OpenTK.Graphics.ES30.TextureParameterName.TextureMagFilter, (int)OpenTK.Graphics.ES30.TextureMagFilter.Nearest);
             OpenTK.Graphics.ES30.GL.TexParameter(OpenTK.Graphics.ES30.TextureTarget.Texture2D, OpenTK.Graphics.ES30.TextureParameterName.TextureWrapS, (int)OpenTK.Graphics.ES30.TextureWrapMode.ClampToEdge);
@@ -228,7 +234,12 @@ namespace Common.Droid.GLRenderer
             OpenTK.Graphics.ES30.GL.GenTextures(1, out int handle);
             OpenTK.Graphics.ES30.GL.BindTexture(OpenTK.Graphics.ES30.TextureTarget.Texture2D, handle);
             OpenTK.Graphics.ES30.GL.TexStorage2D(OpenTK.Graphics.ES30.TextureTarget2D.Texture2D, 1, OpenTK.Graphics.ES30.SizedInternalFormat.Rgba32f, 512, height);
-            OpenTK.Graphics.ES30.GL.TexSubImage2D(OpenTK.Graphics.ES30.TextureTarget.Texture2D, 0, 0, 0, 512, height, OpenTK.Graphics.ES30.PixelFormat.Rgba, OpenTK.Graphics.ES30.PixelType.Float, data.Data);
+            int fullRows = (int)(data.Count / 512);
+            int remainder = (int)(data.Count % 512);
+            if (fullRows > 0)
+                OpenTK.Graphics.ES30.GL.TexSubImage2D(OpenTK.Graphics.ES30.TextureTarget.Texture2D, 0, 0, 0, 512, fullRows, OpenTK.Graphics.ES30.PixelFormat.Rgba, OpenTK.Graphics.ES30.PixelType.Float, data.Data);
+            if (remainder > 0)
+                OpenTK.Graphics.ES30.GL.TexSubImage2D(OpenTK.Graphics.ES30.TextureTarget.Texture2D, 0, 0, fullRows, remainder, 1, OpenTK.Graphics.ES30.PixelFormat.Rgba, OpenTK.Graphics.ES30.PixelType.Float, IntPtr.Add(data.Data, fullRows * 512 * Marshal.SizeOf<Vector4>()));
             OpenTK.Graphics.ES30.GL.TexParameter(OpenTK.Graphics.ES30.TextureTarget.Texture2D, OpenTK.Graphics.ES30.TextureParameterName.TextureMinFilter, (int)OpenTK.Graphics.ES30.TextureMinFilter.Nearest);
             OpenTK.Graphics.ES30.GL.TexParameter(OpenTK.Graphics.ES30.TextureTarget.Texture2D, OpenTK.Graphics.ES30.TextureParameterName.TextureMagFilter, (int)OpenTK.Graphics.ES30.TextureMagFilter.Nearest);
             OpenTK.Graphics.ES30.GL.TexParameter(OpenTK.Graphics.ES30.TextureTarget.Texture2D, OpenTK.Graphics.ES30.TextureParameterName.TextureWrapS, (int)OpenTK.Graphics.ES30.TextureWrapMode.ClampToEdge);
