@@ -192,35 +192,33 @@ gl_FragColor =  color*texture2D(tex,tc);
                 }
 
                 fixed (void* vptr = m.Vertices)
+                fixed (void* tptr = m.TextureCoords)
                 {
                     // Positions are three tightly packed floats per vertex in attribute 0.
                     GL.VertexAttribPointer(AttributePosition, 3, VertexAttribPointerType.Float, false, 0, new IntPtr(vptr));
-                }
 
-                if (renderTextures && m.TextureCoords != null)
-                {
-                    // The texture is rebound only when it differs from the last one. Repeat is set
-                    // only when asked; otherwise the texture keeps its current wrap mode.
-                    if (m.Texture != null && m.Texture != boundTexture)
+                    if (renderTextures && m.TextureCoords != null)
                     {
-                        boundTexture = m.Texture;
-                        var tex = ((GLTexture)boundTexture);
-                        tex.Bind();
-
-                        if (m.RepeatTexture)
+                        // The texture is rebound only when it differs from the last one. Repeat is set
+                        // only when asked; otherwise the texture keeps its current wrap mode.
+                        if (m.Texture != null && m.Texture != boundTexture)
                         {
-                            tex.SetWrapMode(TextureWrapMode.Repeat);
+                            boundTexture = m.Texture;
+                            var tex = ((GLTexture)boundTexture);
+                            tex.Bind();
+
+                            if (m.RepeatTexture)
+                            {
+                                tex.SetWrapMode(TextureWrapMode.Repeat);
+                            }
                         }
+
+                        GL.VertexAttribPointer(AttributeTextureCoords, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(tptr));
+
                     }
 
-                    fixed (void* vptr = m.TextureCoords)
-                    {
-                        GL.VertexAttribPointer(AttributeTextureCoords, 2, VertexAttribPointerType.Float, false, 0, new IntPtr(vptr));
-                    }
-
+                    GL.DrawArrays(topologyGL, 0, m.Vertices.Length);
                 }
-
-                GL.DrawArrays(topologyGL, 0, m.Vertices.Length);
             }
 
         }
