@@ -274,7 +274,8 @@ namespace Common.Droid.GLRenderer
 		{
 			Renderer.RunInContext(() =>
 			{
-				RenderTarget.Dispose();
+				RenderTarget?.Dispose();
+				RenderTarget = null;
 
 				GL.DeleteProgram(ShaderProgramHandleRGB);
 				GL.DeleteProgram(ShaderProgramHandleSingleColor);
@@ -290,7 +291,8 @@ namespace Common.Droid.GLRenderer
 			Renderer.RunInContext(() =>
 			{
 				GPUDataManager.ExecuteDeletions(int.MaxValue);
-				RenderTarget.Dispose();
+				RenderTarget?.Dispose();
+				RenderTarget = null;
 			});
 		}
 
@@ -308,8 +310,8 @@ namespace Common.Droid.GLRenderer
 				return;
 			}
 
-			// The program and its uniforms change only when the color mode changes. Nodes of the
-			// same mode reuse the bound state.
+			// The program changes only when the color mode changes. Nodes of the
+			// same mode reuse the bound program.
 			if (colorMode != node.PointGroup.ProcessingData.ColorMode)
 			{
 				// change point color mode
@@ -321,17 +323,19 @@ namespace Common.Droid.GLRenderer
 						: ShaderProgramHandleColorless);
 				
 				GL.UseProgram(programHandle);
-				if (colorMode == 0)
+				GL.Uniform1(GL.GetUniformLocation(programHandle, "uAlpha"), alpha * alpha);
+			}
+
+			if (colorMode == 0)
+			{
+				// colorless mode
 				{
-					// colorless mode
-					{
-						var worldMatrix = node.PointGroup.WorldTransform.ToMatrix();
-						GL.UniformMatrix4(GL.GetUniformLocation(programHandle, "uWorldMatrix"), false, ref worldMatrix);
-					}
-					{
-						GL.Uniform3(GL.GetUniformLocation(programHandle, "uBoundingBoxMin"), accelerationStructure.BoundingBox.Min.ToVector3());
-						GL.Uniform3(GL.GetUniformLocation(programHandle, "uBoundingBoxMax"), accelerationStructure.BoundingBox.Max.ToVector3());
-					}
+					var worldMatrix = node.PointGroup.WorldTransform.ToMatrix();
+					GL.UniformMatrix4(GL.GetUniformLocation(programHandle, "uWorldMatrix"), false, ref worldMatrix);
+				}
+				{
+					GL.Uniform3(GL.GetUniformLocation(programHandle, "uBoundingBoxMin"), accelerationStructure.BoundingBox.Min.ToVector3());
+					GL.Uniform3(GL.GetUniformLocation(programHandle, "uBoundingBoxMax"), accelerationStructure.BoundingBox.Max.ToVector3());
 				}
 			}
 
@@ -344,8 +348,8 @@ namespace Common.Droid.GLRenderer
 			}
 
 
-			// Alpha is cached across calls, so uAlpha is sent only to the program in use when the
-			// value changes. The shader receives alpha squared; for example, 0.5 becomes 0.25.
+			// Alpha is cached across calls; uAlpha is sent whenever a program is bound and to the
+			// program in use when the value changes. The shader receives alpha squared; for example, 0.5 becomes 0.25.
 			if (Alpha != alpha)
 			{
 				Alpha = alpha;
