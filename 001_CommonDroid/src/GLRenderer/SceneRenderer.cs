@@ -96,6 +96,7 @@ namespace Common.Droid.GLRenderer
             DisposeGPUBuffers();
             renderer.RunInContext(() => GPUBuffers.PruneMemory(this.SlimNodesToClean, 0));
             this.SlimNodesToClean.Clear();
+            this.SlimNodesToCleanSet.Clear();
         }
 
         private void DisposeRenderAndFrameBuffers()
@@ -272,6 +273,7 @@ namespace Common.Droid.GLRenderer
 
         #region Render Functions
         List<SlimNode> SlimNodesToClean = new List<SlimNode>();
+        HashSet<SlimNode> SlimNodesToCleanSet = new HashSet<SlimNode>();
         readonly bool OcclusionEnabled = Renderer.GLES3;
         Queue<OcclusionQuery> OcclusionQueue = new Queue<OcclusionQuery>();
 
@@ -756,7 +758,8 @@ namespace Common.Droid.GLRenderer
                     else
                         GL.Enable(CGLEnableCap.CullFace);
                     broken = DrawNode(sn, RenderMode.Color, OcclusionEnabled);
-                    SlimNodesToClean.Add(sn);
+                    if (SlimNodesToCleanSet.Add(sn))
+                        SlimNodesToClean.Add(sn);
                 }
                 if (count > 25) occNodes = GetOcclusionNodes(false);
             }
@@ -778,7 +781,8 @@ namespace Common.Droid.GLRenderer
                     {
                         broken = DrawNode(q, RenderMode.Color);
                     }
-                    SlimNodesToClean.Add(q);
+                    if (SlimNodesToCleanSet.Add(q))
+                        SlimNodesToClean.Add(q);
                 }
             }
             if (!broken && !clear && firstObject >= nodes.Count)
@@ -1342,7 +1346,7 @@ namespace Common.Droid.GLRenderer
                             break;
                     }
                 }
-                catch (OutOfMemoryException)
+                catch (Exception)
                 {
                     this.Dispose();// release all the temp released ones
                     throw;
