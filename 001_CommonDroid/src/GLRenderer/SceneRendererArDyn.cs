@@ -442,7 +442,7 @@ namespace Common.Droid.GLRenderer
         /// </summary>
         private void ARSharedSetup()
         {
-            if (newmask != _newmaskObject && !IgnoreMaskingElements)
+            if (newmask != _newmaskObject && !IgnoreMaskingElements && MaskingIDs != null)
             {
                 _newmaskObject = newmask;
                 foreach (var maskID in MaskingIDs)
@@ -488,6 +488,7 @@ namespace Common.Droid.GLRenderer
             normDepthGBufferProgram = GLHelper.CreateProgram("AR_norm_depth.vert", "AR_norm_depth.frag", true, new[] { "vPositionNormal", "vFaceID" }, "#define EXTERNALTEXTURE\n");
             GL.UseProgram(normDepthGBufferProgram);
 
+            GL.UseProgram(arProgram);
             // Near and Far are uploaded once at creation, so later changes to the camera planes do
             // not reach the shader.
             GL.Uniform1(GL.GetUniformLocation(arProgram, "Near"), (float)camera.Near);
