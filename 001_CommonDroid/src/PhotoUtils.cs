@@ -135,12 +135,14 @@ namespace Common.Droid
             var orientation = GetOrientationForContent(photoUri);
             // Falls back to the EXIF tag when the content query gives 0, which is also what it
             // returns on failure.
-            if (orientation == 0)
+            if (orientation != 0)
             {
-                orientation = GetOrientation(photoUri);
+                var degreesMatrix = new Matrix();
+                degreesMatrix.PreRotate(orientation);
+                return degreesMatrix;
             }
 
-            return GetMatrix((int)orientation);
+            return GetMatrix(GetOrientation(photoUri));
         }
 
         public static Matrix GetMatrix(int orientationInt)
