@@ -310,12 +310,15 @@ namespace Common.Droid.VKRenderer
 					{
 						return true;
 					}
+					else if (pass.Name == a.Name)
+					{
+						// Reaching a pass named like the start pass is treated as a cycle, so two
+						// passes that share a name also throw here.
+						throw new Exception("Circular render graph detected!");
+					}
 					else if (visited.Contains(pass.Name))
 					{
-						// A pass name seen twice in one walk is treated as a cycle, so two passes
-						// that share a name, or a diamond where two read images are written by the
-						// same pass, also throw here.
-						throw new Exception("Circular render graph detected!");
+						continue;
 					}
 
 					visited.Add(pass.Name);
@@ -361,7 +364,7 @@ namespace Common.Droid.VKRenderer
 					bool heightDiffers = Math.Abs(otherColorAttachment.ImageResource.PhysicalImageResource.Height - current.ImageResource.PhysicalImageResource.Height) > float.Epsilon;
 					if (widthDiffers || heightDiffers)
 					{
-						return 1;
+						return string.CompareOrdinal(Name, other.Name);
 					}
 				}
 			}
@@ -373,7 +376,7 @@ namespace Common.Droid.VKRenderer
 				bool heightDiffers = Math.Abs(DepthAttachment.ImageResource.PhysicalImageResource.Height - other.DepthAttachment.ImageResource.PhysicalImageResource.Height) > float.Epsilon;
 				if (widthDiffers || heightDiffers)
 				{
-					return 1;
+					return string.CompareOrdinal(Name, other.Name);
 				}
 			}
 			if (ResolveAttachment != null && other.ResolveAttachment != null)
@@ -382,7 +385,7 @@ namespace Common.Droid.VKRenderer
 				bool heightDiffers = Math.Abs(ResolveAttachment.ImageResource.PhysicalImageResource.Height - other.ResolveAttachment.ImageResource.PhysicalImageResource.Height) > float.Epsilon;
 				if (widthDiffers || heightDiffers)
 				{
-					return 1;
+					return string.CompareOrdinal(Name, other.Name);
 				}
 			}
 
