@@ -103,8 +103,12 @@ public static class DC2GraphResources
                 var push = new DC2PushConstant();
                 foreach (MeshGroup meshGroup in dc2Node.MeshGroups)
                 {
-                    // The pipeline and set 0 are bound again for every mesh group, and unlike the
-                    // face pass a group whose GPUTables is null is not skipped.
+                    // The pipeline and set 0 are bound again for every mesh group, and as in the
+                    // face pass a group whose GPUTables is null is skipped.
+                    if (meshGroup.GPUTables is null)
+                    {
+                        continue;
+                    }
                     vkCmdBindPipeline(commandBuffer, VkPipelineBindPoint.Graphics, pipeline);
                     vkCmdBindDescriptorSets(commandBuffer, VkPipelineBindPoint.Graphics, pipelineLayout, 0, 1,
                         ref ((GPUTables)meshGroup.GPUTables).DescriptorInfo.Sets[0], 0, IntPtr.Zero);
@@ -194,7 +198,7 @@ public static class DC2GraphResources
 
     /// <summary>
     /// Draws instanced glyph meshes for each text group and skips groups that have no instances
-    /// before anything is bound.
+    /// or no GPU tables before anything is bound.
     /// </summary>
     public static RenderPass GetDc2GlyphRenderPass(DVkInstance instance, DC2Node node,
         RenderPassAttachment colorAttachment,
@@ -220,7 +224,7 @@ public static class DC2GraphResources
                 var push = new DC2PushConstant();
                 foreach (TextGroup textGroup in node.TextGroups)
                 {
-                    if (!textGroup.InstanceMeshes.Any()) continue;
+                    if (!textGroup.InstanceMeshes.Any() || textGroup.GPUTables is null) continue;
                     vkCmdBindPipeline(commandBuffer, VkPipelineBindPoint.Graphics, pipeline);
                     vkCmdBindDescriptorSets(commandBuffer, VkPipelineBindPoint.Graphics, pipelineLayout,
                         0, 1, ref ((GPUTables)textGroup.GPUTables).DescriptorInfo.Sets[0], 0, IntPtr.Zero);
