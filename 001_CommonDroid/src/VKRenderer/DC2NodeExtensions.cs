@@ -76,7 +76,7 @@ namespace Common.Droid.VKRenderer
 		}
 
 		/// <summary>
-		/// Every non-empty mesh gets a fresh TexturedMesh and texture, even when GPUBuffers is
+		/// Every non-empty mesh gets a TexturedMesh and texture, reusing GPUBuffers when it is
 		/// already set; the atlas is built from all of them.
 		/// </summary>
 		public static void LoadGPUMesh(this List<TextureMesh> meshes, DVkInstance instance)
@@ -89,11 +89,10 @@ namespace Common.Droid.VKRenderer
 				if (!mesh.IsSizeNonZero())
 					continue;
 
-				var gpuMesh = new TexturedMesh(instance, mesh.Positions, mesh.Indices, mesh.TexCoords, mesh.TextureStream);
+				var gpuMesh = mesh.GPUBuffers as TexturedMesh ?? new TexturedMesh(instance, mesh.Positions, mesh.Indices, mesh.TexCoords, mesh.TextureStream);
 				textures.Add(gpuMesh.Texture);
 
-				// Only the first upload is kept on the mesh; on later calls the new gpuMesh is
-				// used just for its texture.
+				// The first upload is kept on the mesh and reused on later calls.
 				if (mesh.GPUBuffers == null)
 				{
 					mesh.GPUBuffers = gpuMesh;
