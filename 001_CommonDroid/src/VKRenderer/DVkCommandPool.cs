@@ -62,9 +62,12 @@ namespace Common.Droid.VKRenderer
 
             // When the stack is empty, a batch twice the size of the previous one is allocated,
             // for example 32, then 64, then 128.
-            if (_commandBuffers.Count == 0)
+            lock (_commandBuffers)
             {
-                AllocateCommandBuffers(_nextBufferArrayAllocationSize);
+                if (_commandBuffers.Count == 0)
+                {
+                    AllocateCommandBuffers(_nextBufferArrayAllocationSize);
+                }
             }
 
             var startTime = DateTime.Now;
@@ -103,8 +106,11 @@ namespace Common.Droid.VKRenderer
             // Only buffers currently in the stack are freed. The pool destruction releases any
             // buffers still held.
             var commandBuffers = _commandBuffers.ToArray();
-            VulkanNative.vkFreeCommandBuffers
-                (_dVkInstance.Device, _commandPool, (uint)commandBuffers.Length, ref commandBuffers[0]);
+            if (commandBuffers.Length > 0)
+            {
+                VulkanNative.vkFreeCommandBuffers
+                    (_dVkInstance.Device, _commandPool, (uint)commandBuffers.Length, ref commandBuffers[0]);
+            }
 
             VulkanNative.vkDestroyCommandPool(_dVkInstance.Device, _commandPool, IntPtr.Zero);
 
