@@ -848,11 +848,11 @@ namespace Common.Droid.VKRenderer.DVkCore
             // Bytes in one tightly packed output row at 4 bytes per pixel. For example, a width of
             // 1080 gives 4320.
             int pixelSize = (int)instance.Swapchain.Width * 4;
-            // Size of the output buffer and of the mapped range. It assumes 4-byte texels with no
-            // padding between rows. Source rows are still read using rowPitch.
+            // Size of the output buffer. It assumes 4-byte texels with no padding between rows.
+            // Source rows are read using rowPitch from the whole mapped allocation.
             ulong memorySize = instance.Swapchain.Height * (ulong)pixelSize;
             byte* data;
-            VulkanNative.vkMapMemory(instance.Device, dstImageMemory, 0u, memorySize, 0u, (void**)&data);
+            VulkanNative.vkMapMemory(instance.Device, dstImageMemory, 0u, memRequirements.size, 0u, (void**)&data);
             // The image can start at a nonzero offset inside its allocation, so reads must begin
             // from the subresource offset.
             data += subResourceLayout.offset;
@@ -942,18 +942,18 @@ namespace Common.Droid.VKRenderer.DVkCore
         /// </summary>
         public static unsafe void CleanupUnsafeSemaphores(DVkQueue queue, VkSemaphore[] semaphores)
         {
-            VkPipelineStageFlags waitDstStageMask = VkPipelineStageFlags.BottomOfPipe;
+            VkPipelineStageFlags[] waitDstStageMask = Enumerable.Repeat(VkPipelineStageFlags.BottomOfPipe, semaphores.Length).ToArray();
 
-            // The array must not be empty. All the semaphores share the one wait-stage value,
-            // which is only valid for a single semaphore when there is more than one.
+            // The array must not be empty. Each semaphore gets its own wait-stage value.
             fixed (VkSemaphore* psem = &semaphores[0])
+            fixed (VkPipelineStageFlags* pStages = &waitDstStageMask[0])
             {
                 VkSubmitInfo pass = new VkSubmitInfo
                 {
                     sType = VkStructureType.SubmitInfo,
                     waitSemaphoreCount = (uint)semaphores.Length,
                     pWaitSemaphores = psem,
-                    pWaitDstStageMask = &waitDstStageMask
+                    pWaitDstStageMask = pStages
                 };
 
                 lock (queue)
