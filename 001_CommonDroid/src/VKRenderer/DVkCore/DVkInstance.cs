@@ -98,7 +98,7 @@ namespace Common.Droid.VKRenderer.DVkCore
             VkFormatProperties linearFormatProps = default;
             VulkanNative.vkGetPhysicalDeviceFormatProperties(PhysicalDevice, VkFormat.R8g8b8a8Unorm,
                 out linearFormatProps);
-            if ((linearFormatProps.optimalTilingFeatures & VkFormatFeatureFlags.BlitDst) == 0)
+            if ((linearFormatProps.linearTilingFeatures & VkFormatFeatureFlags.BlitDst) == 0)
             {
                 System.Console.WriteLine("Device does not support blitting to linear tiled images!");
                 HasBlitSupport = false;
