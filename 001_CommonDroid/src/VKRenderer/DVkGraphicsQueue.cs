@@ -67,10 +67,16 @@ namespace Common.Droid.VKRenderer
                 // here while the pointer is still valid.
                 if (waitSemaphores != null && waitSemaphores.Length > 0)
                 {
+                    var waitStages = new VkPipelineStageFlags[waitSemaphores.Length];
+                    for (var i = 0; i < waitStages.Length; i++)
+                        waitStages[i] = flags;
+
                     fixed (VkSemaphore* waitSemaphorePtr = &waitSemaphores[0])
+                    fixed (VkPipelineStageFlags* waitStagePtr = &waitStages[0])
                     {
                         submitInfo.waitSemaphoreCount = (uint)waitSemaphores.Length;
                         submitInfo.pWaitSemaphores = waitSemaphorePtr;
+                        submitInfo.pWaitDstStageMask = waitStagePtr;
 
                         // Locked because vkQueueSubmit needs external sync on the queue, which is
                         // shared with WaitForQueuesToIdle.
