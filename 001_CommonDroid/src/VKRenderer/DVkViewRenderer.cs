@@ -108,7 +108,14 @@ namespace Common.Droid.VKRenderer
                 // Stops re-arming once the element is marked disposed, which ends the loop.
                 if (Element is { IsDisposed: false })
                 {
-                    _tickTimer.Change(0, -1);
+                    try
+                    {
+                        _tickTimer.Change(0, -1);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // The surface was destroyed between the check and the re-arm; the loop ends here.
+                    }
                 }
             }, null, 0, -1);
 
