@@ -124,13 +124,16 @@ namespace Common.Droid.VKRenderer
                 for (uint j = 0; j < 2; j++)
                 {
                     ulong hash = resource.GetHash(i, j);
-                    if (_imageViews.ContainsKey(hash) && _images.ContainsKey(hash))
+                    var hasher = new Hasher();
+                    hasher.Hash(hash);
+                    var viewHash = hasher.Value;
+                    if (_imageViews.ContainsKey(viewHash) && _images.ContainsKey(hash))
                     {
-                        foreach (var imageView in _imageViews[hash].Values)
+                        foreach (var imageView in _imageViews[viewHash].Values)
                             VulkanNative.vkDestroyImageView(_dVkInstance.Device, imageView, IntPtr.Zero);
                     
                         _images[hash].Dispose();
-                        _imageViews.Remove(hash);
+                        _imageViews.Remove(viewHash);
                         _images.Remove(hash);
                     }
                 }
