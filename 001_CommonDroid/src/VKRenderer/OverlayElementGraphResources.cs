@@ -489,7 +489,7 @@ namespace Common.Droid.VKRenderer
 						{
 							VulkanNative.vkCmdBindPipeline(commandBuffer, VkPipelineBindPoint.Graphics, pipeline);
 						}
-						var meshesTypes = texturedMeshElement.Select(texturedMeshElement => texturedMeshElement.Value.TriangleMesh);
+						var meshesTypes = texturedMeshElement.Where(x => x.Value.ToBeDrawn).Select(x => x.Value.TriangleMesh);
 						foreach (Colored2DMeshGPU mesh in meshesTypes)
 						{
 							// The rotation is rebuilt from the current pre-rotation for each mesh,
