@@ -127,27 +127,23 @@ public class PipelineManager : IDisposable
             {
                 sType = VkStructureType.PipelineLayoutCreateInfo,
             };
-        if (pipelineCreateInfo.PushConstantRange != null && pipelineCreateInfo.PushConstantRange.Length > 0)
+        // The pointers stored in pipelineLayoutInfo stay pinned until vkCreatePipelineLayout returns.
+        fixed (VkPushConstantRange* pushConstantsPtr = pipelineCreateInfo.PushConstantRange)
+        fixed (VkDescriptorSetLayout* descriptorSetLayoutPtr = descriptorSetLayout)
         {
-            // The pointer stored in pipelineLayoutInfo is only pinned inside this fixed block, yet
-            // it is used by vkCreatePipelineLayout after the block ends.
-            fixed (VkPushConstantRange* pushConstantsPtr = &pipelineCreateInfo.PushConstantRange[0])
+            if (pipelineCreateInfo.PushConstantRange != null && pipelineCreateInfo.PushConstantRange.Length > 0)
             {
                 pipelineLayoutInfo.pushConstantRangeCount = (uint)pipelineCreateInfo.PushConstantRange.Length;
                 pipelineLayoutInfo.pPushConstantRanges = pushConstantsPtr;
             }
-        }
-        if (descriptorSetLayout.Length > 0)
-        {
-            // Same as above: pSetLayouts is read after this fixed block has closed.
-            fixed (VkDescriptorSetLayout* descriptorSetLayoutPtr = &descriptorSetLayout[0])
+            if (descriptorSetLayout.Length > 0)
             {
                 pipelineLayoutInfo.setLayoutCount = (uint)descriptorSetLayout.Length;
                 pipelineLayoutInfo.pSetLayouts = descriptorSetLayoutPtr;
             }
-        }
 
-        AssertSuccess(VulkanNative.vkCreatePipelineLayout((VkDevice)_dVkInstance.Device, &pipelineLayoutInfo, null, &result), "Failed to create pipeline layout!");
+            AssertSuccess(VulkanNative.vkCreatePipelineLayout((VkDevice)_dVkInstance.Device, &pipelineLayoutInfo, null, &result), "Failed to create pipeline layout!");
+        }
         _pipelineLayouts[hasher.Value] = result;
         return result;
     }
@@ -157,9 +153,9 @@ public class PipelineManager : IDisposable
         // Each attachment contributes one blend state, and their order must match the render pass
         // color attachments. An empty sequence throws at the fixed statement below.
         var colorBlendAttachmentStates = colorAttachments.Select(x => x.ColorBlendAttachmentState).ToArray();
-        // Both shader stages use "main" as their entry point. The encoded bytes carry no null
-        // terminator, because GetBytes does not add one.
-        var mainFunctionNameBytes = Encoding.UTF8.GetBytes("main");
+        // Both shader stages use "main" as their entry point. The encoded bytes carry an explicit
+        // null terminator, because GetBytes does not add one.
+        var mainFunctionNameBytes = Encoding.UTF8.GetBytes("main\0");
 
         // Shader files are found by naming convention: "<Shader>.vert.spv" and
         // "<Shader>.frag.spv".
