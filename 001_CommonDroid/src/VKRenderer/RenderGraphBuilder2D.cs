@@ -113,7 +113,7 @@ namespace Common.Droid.VKRenderer
 					PhysicalImageResource = new PhysicalImageResource()
 					{
 						Name = "MultisampledColorOutputImage",
-						Format = VkFormat.R8g8b8a8Unorm,
+						Format = _dVkInstance.Swapchain.SwapChainImageFormat,
 						UsageFlags = VkImageUsageFlags.TransferSrc | VkImageUsageFlags.TransferDst | VkImageUsageFlags.ColorAttachment,
 						AttachmentSizeType = AttachmentSizeType.SwapchainRelative,
 						Width = 1.0f,
