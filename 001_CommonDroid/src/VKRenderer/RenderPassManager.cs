@@ -38,6 +38,8 @@ public class RenderPassManager : IDisposable
             List<VkSubpassDescription> subPasses = new();
             List<NativeList<VkAttachmentReference>> colorReferencesLists = new();
             List<NativeList<VkAttachmentReference>> inputReferencesLists = new();
+            List<NativeList<VkAttachmentReference>> depthReferencesLists = new();
+            List<NativeList<VkAttachmentReference>> resolveReferencesLists = new();
 
             List<VkSubpassDependency> subpassDependencies = new();
 
@@ -79,16 +81,17 @@ public class RenderPassManager : IDisposable
                 if (TryCreateDepthAttachmentDescriptionAndReference(definedSubPass, scheduledAttachmentDescriptionsByHash,
                     out VkAttachmentReference depthAttachmentReference))
                 {
-                    // This points at a local that is overwritten on the next iteration and gone
-                    // after it, so the stored pointer is only meaningful while this loop body
-                    // runs.
-                    subpassDescription.pDepthStencilAttachment = &depthAttachmentReference;
+                    // The native list must outlive the loop because pDepthStencilAttachment points
+                    // into it.
+                    depthReferencesLists.Add(new NativeList<VkAttachmentReference>(new[] {depthAttachmentReference}));
+                    subpassDescription.pDepthStencilAttachment = (VkAttachmentReference*) depthReferencesLists.Last().Data;
                 }
 
                 if (TryCreateResolveAttachmentDescriptionAndReference(definedSubPass, scheduledAttachmentDescriptionsByHash,
                     out VkAttachmentReference resolveAttachmentReference))
                 {
-                    subpassDescription.pResolveAttachments = &resolveAttachmentReference;
+                    resolveReferencesLists.Add(new NativeList<VkAttachmentReference>(new[] {resolveAttachmentReference}));
+                    subpassDescription.pResolveAttachments = (VkAttachmentReference*) resolveReferencesLists.Last().Data;
                 }
 
                 subPasses.Add(subpassDescription);
@@ -128,6 +131,7 @@ public class RenderPassManager : IDisposable
                 // subpass and one attachment.
                 fixed (VkSubpassDescription* subpassesPtr = &subpasses[0])
                 fixed (VkAttachmentDescription* descriptionPtr = &descriptions[0])
+                fixed (VkSubpassDependency* subpassDepsPtr = subpassDeps)
                 {
                     VkRenderPassCreateInfo createInfo = new()
                     {
@@ -142,11 +146,8 @@ public class RenderPassManager : IDisposable
                     // set when the list is non-empty.
                     if (subpassDependencies.Any())
                     {
-                        fixed (VkSubpassDependency* subpassDepsPtr = &subpassDeps[0])
-                        {
-                            createInfo.dependencyCount = (uint) subpassDependencies.Count;
-                            createInfo.pDependencies = subpassDepsPtr;
-                        }
+                        createInfo.dependencyCount = (uint) subpassDependencies.Count;
+                        createInfo.pDependencies = subpassDepsPtr;
                     }
 
                     DVkHelpers.AssertSuccess(Vulkan.VulkanNative.vkCreateRenderPass(_dVkInstance.Device, &createInfo, IntPtr.Zero, ref newScheduledPass.VkRenderPass), "Failed to create vkRenderPass!");
@@ -159,6 +160,8 @@ public class RenderPassManager : IDisposable
             scheduledRenderPasses.Add(newScheduledPass);
             colorReferencesLists.ForEach(references => references.Dispose());
             inputReferencesLists.ForEach(references => references.Dispose());
+            depthReferencesLists.ForEach(references => references.Dispose());
+            resolveReferencesLists.ForEach(references => references.Dispose());
         }
         
         return scheduledRenderPasses;
@@ -435,12 +438,11 @@ public class RenderPassManager : IDisposable
                     }
                 }
                 
-                // DepthAttachment is dereferenced without a check, so every pass after the first
-                // needs a depth attachment to reach this point.
-                bool depthEquals = rp.DepthAttachment.ImageResource.PhysicalImageResource.Width == prevPassColorAttachment.ImageResource.PhysicalImageResource.Width &&
-                                   rp.DepthAttachment.ImageResource.PhysicalImageResource.Height == prevPassColorAttachment.ImageResource.PhysicalImageResource.Height;
+                // A pass without a depth attachment is compared on its color attachments alone.
+                bool depthEquals = rp.DepthAttachment == null || (rp.DepthAttachment.ImageResource.PhysicalImageResource.Width == prevPassColorAttachment.ImageResource.PhysicalImageResource.Width &&
+                                   rp.DepthAttachment.ImageResource.PhysicalImageResource.Height == prevPassColorAttachment.ImageResource.PhysicalImageResource.Height);
                 
-                bool depthSamplesMatch = rp.DepthAttachment.ImageResource.PhysicalImageResource.Samples == prevPassColorAttachment.ImageResource.PhysicalImageResource.Samples;
+                bool depthSamplesMatch = rp.DepthAttachment == null || rp.DepthAttachment.ImageResource.PhysicalImageResource.Samples == prevPassColorAttachment.ImageResource.PhysicalImageResource.Samples;
 
                 if (!canFitInSameRenderPassAsNotLast || !depthEquals || !depthSamplesMatch)
                 {
