@@ -89,6 +89,7 @@ namespace Common.Droid.VKRenderer
             _instrumentation.Dispose(VulkanInstance.Device);
 
             _dVkCommandPool.Dispose();
+            _dVkCommandPool = null;
             _renderGraphBuilder2D.Dispose();
             _renderGraph.Dispose();
             VulkanInstance.Destroy();
@@ -118,12 +119,14 @@ namespace Common.Droid.VKRenderer
                 throw new Exception("You can only have one view per renderer!");
             }
 
-            // After Dispose the completion source is cancelled, so a new one is needed for this
-            // view's initialisation.
-            if (_vulkanInstanceCreated.Task.IsCanceled)
+            // After Dispose the completion source is already completed or cancelled, so a new one
+            // is needed for this view's initialisation.
+            if (_vulkanInstanceCreated.Task.IsCompleted)
             {
                 _vulkanInstanceCreated = new TaskCompletionSource<bool>();
             }
+
+            _disposed = false;
 
             _dVkView = new DVkView<DVkInstance>(applicationRenderer, this, _renderGraph, _renderGraphBuilder2D);
 
@@ -207,14 +210,14 @@ namespace Common.Droid.VKRenderer
                 VulkanInstance.Swapchain.AcquireNextImage(_currentFrame);
 
             _imageIndex = imageIndex;
-            // The fence is reset before the acquire result is checked, so an early return on an
-            // out-of-date swapchain leaves this slot's fence unsignalled until a later submit on
-            // the same slot.
-            VulkanInstance.Device.GraphicsQueue.ResetFence(_currentFrame);
+            // The fence is reset only after the acquire result is checked, so an early return on
+            // an out-of-date swapchain leaves this slot's fence signalled for the next wait.
             if (!CheckSwapchainImageResult(result, _currentFrame))
             {
                 return;
             }
+
+            VulkanInstance.Device.GraphicsQueue.ResetFence(_currentFrame);
 
             SetInstrumentation();
             var (signalSemaphores, fence) = DeprecatedOnDisplay(rect, applicationRenderer, imageIndex, aquiredSemaphores);
