@@ -164,7 +164,7 @@ namespace RalsaRo.Util
 		/// <returns>If the GisTransform can actually be used.</returns>
 		public bool GisTransformValid()
 		{
-			return GPSMapping.Valid;
+			return GPSMapping != null ? GPSMapping.Valid : CoordinateSystem != null;
 		}
 
 		/// <summary>
