@@ -237,7 +237,7 @@ namespace RalsaRo.Util
                     boundries.MaxY = x;
                 }
             }
-            if (x < grid.Width - 1)
+            if (x < grid.Height - 1)
             {
                 neighboor = GetTile(grid, y, x + 1, useLatLon);
                 if ((tile.Value.X >= targetX && targetX >= neighboor.Value.X) || (tile.Value.X <= targetX && targetX <= neighboor.Value.X))
@@ -255,7 +255,7 @@ namespace RalsaRo.Util
                     boundries.MaxX = y;
                 }
             }
-            if (y < grid.Height - 1)
+            if (y < grid.Width - 1)
             {
                 neighboor = GetTile(grid, y + 1, x, useLatLon);
                 if ((tile.Value.Y >= targetY && targetY >= neighboor.Value.Y) || (tile.Value.Y <= targetY && targetY <= neighboor.Value.Y))
