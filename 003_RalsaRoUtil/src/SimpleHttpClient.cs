@@ -136,7 +136,14 @@ namespace RalsaRo.Util
                                   }
                                   catch (Exception e)
                                   {
-                                      errorHandler?.Invoke(e.InnerException ?? e);
+                                      try
+                                      {
+                                          errorHandler?.Invoke(e.InnerException ?? e);
+                                      }
+                                      catch
+                                      {
+
+                                      }
                                   }
                               }
                               handle.Set();
@@ -190,7 +197,10 @@ namespace RalsaRo.Util
                         canRetry = true;
                         throw;
                     }
-                    stream.Dispose();
+                    finally
+                    {
+                        stream.Dispose();
+                    }
                 }
                 catch (Exception e)
                 {
