@@ -43,7 +43,7 @@ namespace RalsaRo.Util
                 }
             }
 
-            string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\u10000-\u10FFFF]";
+            string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]|[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]";
 
             return !Regex.IsMatch(value, pattern);
         }
@@ -77,7 +77,7 @@ namespace RalsaRo.Util
 
             // Runs after the table so that vertical tab and DC4 are turned into their replacements
             // instead of being stripped here.
-            string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\u10000-\u10FFFF]";
+            string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]|[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]";
 
             return Regex.Replace(value, pattern, "");
         }
