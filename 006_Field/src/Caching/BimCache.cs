@@ -364,7 +364,7 @@ namespace Field.Caching
                                 var newBuildingData = new BuildingData
                                 {
                                     Building = building,
-                                    Rooms = buildingData?.Rooms,
+                                    Rooms = null,
                                     Transform = rbuildingtransforms.FirstOrDefault(t => building.BuildingTransformID == t.ID),
                                     LatestCacheTag = buildingCacheTag
                                 };
@@ -387,10 +387,9 @@ namespace Field.Caching
                                         // are not added in the middle of a save.
                                         service.BeginRoomGetForLevel(level.ID, LoadRemoteFailed, rr =>
                                         {
-                                            if (newBuildingData.Rooms == null) newBuildingData.Rooms = new List<RoomData>();
-
                                             lock (BuildingData.RoomLock)
                                             {
+                                                if (newBuildingData.Rooms == null) newBuildingData.Rooms = new List<RoomData>();
                                                 newBuildingData.Rooms.Add(new RoomData
                                                 {
                                                     LevelID = level.ID,
@@ -528,10 +527,10 @@ namespace Field.Caching
         {
             base.Reset();
 
-            Buildings.Clear();
+            Buildings?.Clear();
             Drawings.Clear();
             Site = null;
-            DrawingFileMappings.Clear();
+            DrawingFileMappings?.Clear();
             UpdateConstructionType();
             UpdateCacheDictionaries();
             // Blanking the grid tag makes the next refresh download the grid again.
