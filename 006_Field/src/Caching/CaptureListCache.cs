@@ -16,8 +16,8 @@ namespace Field.Caching
         private List<APP_CaptureCompactItem> _CaptureItems;
         public List<APP_CaptureCompactItem> CaptureItems
         {
-            // The lock guards only swapping the list reference. Changes made to the list itself in
-            // UpdateItem and UpdateItemFromDatabase are not covered by it.
+            // The lock guards swapping the list reference, and also the changes and reads of the list
+            // itself made in this class.
             get { lock (captureLock) { return _CaptureItems; } }
             private set { lock (captureLock) { _CaptureItems = value; } }
         }
@@ -25,11 +25,15 @@ namespace Field.Caching
         /// <summary>
         /// Both filtered views return null rather than an empty list when nothing is loaded.
         /// </summary>
-        public List<APP_CaptureCompactItem> Capture360Items =>
-            CaptureItems?.Where(x => x.Type == CaptureTypeEnum.Image360).ToList();
+        public List<APP_CaptureCompactItem> Capture360Items
+        {
+            get { lock (captureLock) { return CaptureItems?.Where(x => x.Type == CaptureTypeEnum.Image360).ToList(); } }
+        }
 
-        public List<APP_CaptureCompactItem> CapturePhotoAlbumItems =>
-            CaptureItems?.Where(x => x.Type == CaptureTypeEnum.Photo).ToList();
+        public List<APP_CaptureCompactItem> CapturePhotoAlbumItems
+        {
+            get { lock (captureLock) { return CaptureItems?.Where(x => x.Type == CaptureTypeEnum.Photo).ToList(); } }
+        }
 
         private object captureLock = new object();
 
@@ -69,8 +73,11 @@ namespace Field.Caching
                 // The table is fully replaced, so items no longer returned remotely are dropped.
                 // The true flag makes InsertAll run inside a transaction.
                 db.DeleteAll<CaptureItemEntry>();
-                db.InsertAll(from x in CaptureItems
-                             select new CaptureItemEntry(x), true);
+                lock (captureLock)
+                {
+                    db.InsertAll(from x in CaptureItems
+                                 select new CaptureItemEntry(x), true);
+                }
             });
         }
 
@@ -90,10 +97,13 @@ namespace Field.Caching
                 db.Table<CaptureItemEntry>().Delete(x => x.LocationPointID == captureCompactItem.ID);
                 db.Insert(new CaptureItemEntry(captureCompactItem));
 
-                int? item = CaptureItems?.FindIndex((APP_CaptureCompactItem t) => t.ID == captureCompactItem.ID);
-                if (item >= 0)
+                lock (captureLock)
                 {
-                    CaptureItems[item.Value] = captureCompactItem;
+                    int? item = CaptureItems?.FindIndex((APP_CaptureCompactItem t) => t.ID == captureCompactItem.ID);
+                    if (item >= 0)
+                    {
+                        CaptureItems[item.Value] = captureCompactItem;
+                    }
                 }
             });
             DispatchCacheChanged();
@@ -108,6 +118,8 @@ namespace Field.Caching
         {
             Database.Execute(delegate (ExtendedSQLiteConnection db)
             {
+                lock (captureLock)
+                {
                 if (CaptureItems == null)
                 {
                     return;
@@ -130,6 +142,7 @@ namespace Field.Caching
                 if (pointIsPlaced)
                 {
                     CaptureItems?.Add(capturePoint);
+                }
                 }
             });
         }
