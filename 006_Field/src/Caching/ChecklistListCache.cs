@@ -340,7 +340,7 @@ namespace Field.Caching {
 
                 // 2. Update the cache
                 // ===============================
-                var index = Checklists.FindIndex(t => t.ID == itemID);
+                var index = Checklists?.FindIndex(t => t.ID == itemID) ?? -1;
 
                 var foundDb = index >= 0;
                 var foundCache = dbItem != null;
