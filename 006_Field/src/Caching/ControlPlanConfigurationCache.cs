@@ -31,8 +31,18 @@ namespace Field.Caching
 
 		protected override async Task LoadRemoteData()
 		{
-			ControlPlans = (await GetFieldSlowService().GetControlPlanConfigurationAsync()).Value.ControlPlans;
-			SetupDictionaries();
+			var loadedControlPlans = (await GetFieldSlowService().GetControlPlanConfigurationAsync()).Value.ControlPlans;
+			var previousControlPlans = ControlPlans;
+			ControlPlans = loadedControlPlans;
+			try
+			{
+				SetupDictionaries();
+			}
+			catch (Exception)
+			{
+				ControlPlans = previousControlPlans;
+				throw;
+			}
 		}
 
 		public APP_ControlPlan GetControlPlan(int id)
@@ -142,6 +152,7 @@ namespace Field.Caching
 			var cacheEntry = await GetEntry();
 			if (cacheEntry != null)
 			{
+				var previousControlPlans = ControlPlans;
 				try
 				{
 					ControlPlans = cacheEntry.Data.ControlPlans;
@@ -152,6 +163,7 @@ namespace Field.Caching
 				}
 				catch (Exception ex)
 				{
+					ControlPlans = previousControlPlans;
 					Common.Utilities.CrashReporting.ReportError(ex);
 				}
 			}
