@@ -44,7 +44,10 @@ namespace Field.Caching
             var response = await GetFieldService().GetDraftAsync(draftID);
             APP_DraftData draft = response.Value;
             // Every fetched draft is written locally so the next read can be served offline.
-            await SaveDraft(draft);
+            if ( draft != null )
+            {
+                await SaveDraft(draft);
+            }
             return draft;
         }
 
