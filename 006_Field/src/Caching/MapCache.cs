@@ -77,17 +77,16 @@ namespace Field.Caching
 
         public async Task<IEnumerable<APP_GisCompactItem>> GetGisLayers()
         {
-            // The query is returned without ToList, so rows are read when the caller enumerates,
-            // not inside this call.
+            // The rows are read into a list inside this call, not when the caller enumerates.
             return await Database.ExecuteAsync(db => {
-                return db.Table<GisCompactEntry>().Select(x => x.Data);
+                return db.Table<GisCompactEntry>().Select(x => x.Data).ToList();
             });
         }
 
         public IEnumerable<APP_CustomMapType> GetCustomMapTypes() 
         {
             return Database.Execute(db => {
-                return db.Table<MapEntry>().Select(x => x.Data);
+                return db.Table<MapEntry>().Select(x => x.Data).ToList();
             });
         }
     }
