@@ -145,6 +145,7 @@ namespace Field.Caching.Synchronization
             {
                 DrawingExternalID = location.DrawingExternalID;
                 LevelExternalID = location.LevelExternalID;
+                BaseBuildingID = location.BuildingBaseID;
                 View2U = location.View2U;
                 View2V = location.View2V;
                 Target3X = location.Target3X;
