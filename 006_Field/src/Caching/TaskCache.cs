@@ -165,7 +165,7 @@ namespace Field.Caching
                 var compactItem = task?.Item;
                 var post = task?.Task2;
                 var checklist = task?.SendChecklist2;
-                if (save)
+                if (save && report != null)
                 {
                     SaveReport(taskID, report, post, checklist);
                 }
@@ -288,7 +288,7 @@ namespace Field.Caching
                 // InsertAll's second argument asks SQLite-net to wrap the inserts in a
                 // transaction.
                 db.Table<ReportEntry>().Delete(x => taskIDs.Contains(x.TaskID));
-                List<ReportEntry> savedReports = tasks.Select(t =>
+                List<ReportEntry> savedReports = tasks.Where(t => t.report != null).Select(t =>
                     new ReportEntry
                     {
                         TaskID = t.post.TaskID,
@@ -310,7 +310,7 @@ namespace Field.Caching
             await Database.ExecuteAsync(db =>
             {
                 db.Table<ReportEntry>().Delete(x => taskIDs.Contains(x.TaskID));
-                List<ReportEntry> savedReports = tasks.Select(t =>
+                List<ReportEntry> savedReports = tasks.Where(t => t.report != null).Select(t =>
                     new ReportEntry
                     {
                         TaskID = t.post.TaskID,
