@@ -372,7 +372,7 @@ namespace Field.Caching
 		public override void Reset()
 		{
 			base.Reset();
-			ClearValues();
+			Tasks = null;
 		}
 
 		/// <summary>
