@@ -42,6 +42,8 @@ namespace Field.Controls
 
         public event EventHandler Deleted;
 
+        bool gestureAdded;
+
         public ActivityAttachmentView()
         {
             InitializeComponent();
@@ -100,9 +102,13 @@ namespace Field.Controls
             indicator.SetBinding(Xamarin.Forms.ActivityIndicator.IsRunningProperty, "ImageLoading");
             indicator.BindingContext = thumbnail;
 
-            // SetUpUI adds a new gesture on every call, so repeated ActivityFile changes add more
-            // handlers.
-            this.AddClickGesture(Grid_Clicked, Grid_LongPressed);
+            // The gesture is added only on the first call, so repeated ActivityFile changes do not
+            // add more handlers.
+            if (!gestureAdded)
+            {
+                gestureAdded = true;
+                this.AddClickGesture(Grid_Clicked, Grid_LongPressed);
+            }
         }
 
         async void Grid_Clicked(VisualElement a)
@@ -154,7 +160,7 @@ namespace Field.Controls
         protected override void OnPropertyChanged(string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
-            if (propertyName == nameof(ActivityFile))
+            if (propertyName == nameof(ActivityFile) && ActivityFile != null)
                 SetUpUI();
         }
     }
