@@ -464,15 +464,19 @@ namespace Field.Controls {
         }
 
         private void LoadingGisLayerFailed(int layerId) {
-            _loadingGisLayers.Remove(layerId);
-            UpdateGisLayerSelections();
+            MainThread.BeginInvokeOnMainThread(() => {
+                _loadingGisLayers.Remove(layerId);
+                UpdateGisLayerSelections();
+            });
         }
 
         private void LayerLoadedAndSelected(GisLayerData layerData) {
-            _gisLayerSelection.Add(layerData);
-            _loadingGisLayers.Remove(layerData.ID);
+            MainThread.BeginInvokeOnMainThread(() => {
+                _gisLayerSelection.Add(layerData);
+                _loadingGisLayers.Remove(layerData.ID);
 
-            GisLayersSelectionChanged();
+                GisLayersSelectionChanged();
+            });
         }
 
         private void GisLayersSelectionChanged() {
@@ -536,26 +540,32 @@ namespace Field.Controls {
             // Runs off the UI thread, so the tap handler returns at once. The node already shows a
             // spinner and is disabled, so it cannot be tapped again while this runs.
             Task.Run(async () => {
-                var isAvailable = await DataCache.Instance.CanAccessRemoteFile(item.URL);
-                if (!isAvailable) {
-                    LoadingGisLayerFailed(item.ID);
-                    return;
-                }
+                try {
+                    var isAvailable = await DataCache.Instance.CanAccessRemoteFile(item.URL);
+                    if (!isAvailable) {
+                        LoadingGisLayerFailed(item.ID);
+                        return;
+                    }
 
-                var layer = await TryLoadGisLayerData(item.URL);
-                // If the sheet closed during the download, the result is dropped and nothing
-                // reaches OnGisLayerSelectionChanged. The layer ID stays in _loadingGisLayers,
-                // which is harmless because the sheet is not reused.
-                if (_bottomSheetClosed) return;
+                    var layer = await TryLoadGisLayerData(item.URL);
+                    // If the sheet closed during the download, the result is dropped and nothing
+                    // reaches OnGisLayerSelectionChanged. The layer ID stays in _loadingGisLayers,
+                    // which is harmless because the sheet is not reused.
+                    if (_bottomSheetClosed) return;
 
-                if (layer != null) {
-                    LayerLoadedAndSelected(new GisLayerData {
-                        Item = item,
-                        Layer = layer,
-                        BoundingBox = GisUtilities.GetBoundingBox(layer)
-                    });
+                    if (layer != null) {
+                        LayerLoadedAndSelected(new GisLayerData {
+                            Item = item,
+                            Layer = layer,
+                            BoundingBox = GisUtilities.GetBoundingBox(layer)
+                        });
+                    }
+                    else {
+                        LoadingGisLayerFailed(item.ID);
+                    }
                 }
-                else {
+                catch (Exception e) {
+                    CrashReporting.ReportError(e, "Failed to load Gis Layer");
                     LoadingGisLayerFailed(item.ID);
                 }
             });
