@@ -114,6 +114,8 @@ namespace Field.Controls
             // LowerChild keeps the shape behind TextLabel so the text stays visible.
             Children.Add(ButtonShape);
             LowerChild(ButtonShape);
+            UpdateShapeFill();
+            UpdateSeperatorShape();
         }
 
         private Path GetStartingButtonShape()
@@ -284,8 +286,8 @@ namespace Field.Controls
 
         private void UpdateShapeFill()
         {
-            // Before the first layout there is no shape yet; SetContent does not reapply the fill,
-            // so a shape created later keeps the default fill until IsSelected is set again.
+            // Before the first layout there is no shape yet; SetContent reapplies the fill once
+            // the shape is created.
             if (ButtonShape == null) { return; }
             
             ButtonShape.Fill = IsSelected ? CalbedexColors.CalbedexGreen : CalbedexColors.White;
