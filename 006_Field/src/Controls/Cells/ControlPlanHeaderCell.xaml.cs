@@ -62,6 +62,7 @@ namespace Field.Controls.Cells
 				+ descriptionHeight
 				+ MainStackLayout.Padding.VerticalThickness
 				+ MainStackLayout.Spacing;//Add some space for the spacer line
+			ForceUpdateSize();
 		}
 	}
 }
