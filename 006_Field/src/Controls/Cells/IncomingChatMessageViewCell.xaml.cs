@@ -58,7 +58,14 @@ namespace Field.Controls.Cells
 			}
 
 			// If the file type is unknown, simply try to launch it
-			await Launcher.OpenAsync(new Uri(url));
+			try
+			{
+				await Launcher.OpenAsync(new Uri(url));
+			}
+			catch (Exception)
+			{
+				// The address could not be parsed or no app can open it; the tap is ignored.
+			}
 		}
 
 		private void GalleryPage_CloseHandler (object sender, EventArgs e)
