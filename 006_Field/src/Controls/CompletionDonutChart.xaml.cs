@@ -112,6 +112,17 @@ namespace Field.Controls
                 double angle = (finish * 2 * Math.PI) + lastAngle;
                 Point end = new Point(center.X + ChartRadius * Math.Cos(angle), center.Y + ChartRadius * Math.Sin(angle));
                 
+                // A full share is drawn as two half arcs, since an arc whose end point is its
+                // start point would draw nothing.
+                if (finish >= 1)
+                {
+                    Point opposite = new Point(2 * center.X - start.X, 2 * center.Y - start.Y);
+                    paths.Add(CreateSegmentPath(start, opposite, xyRadius, false, segment.Color));
+                    paths.Add(CreateSegmentPath(opposite, start, xyRadius, false, segment.Color));
+                    lastAngle = angle;
+                    continue;
+                }
+                
                 // The large-arc flag must be set when a share is over half the circle. Otherwise
                 // the arc between the same two end points is drawn the short way round, so 75
                 // would look like 25.
