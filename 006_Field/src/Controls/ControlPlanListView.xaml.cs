@@ -47,14 +47,14 @@ namespace Field.Controls
             defaultBindingMode: BindingMode.TwoWay);
 
         /// <summary>
-        /// The default list instance is shared by every control that never sets SelectedItems, so
-        /// adding to it without setting a new list changes it for all of them.
+        /// Each control gets its own default list instance, so adding to it without setting a new
+        /// list changes it only for that control.
         /// </summary>
         public static readonly BindableProperty SelectedItemsProperty = BindableProperty.Create(
             propertyName: "SelectedItems",
             returnType: typeof(List<APP_ControlPlanItem>),
             declaringType: typeof(ControlPlanListView),
-            defaultValue: new List<APP_ControlPlanItem>(),
+            defaultValueCreator: bindable => new List<APP_ControlPlanItem>(),
             defaultBindingMode: BindingMode.TwoWay);
 
         public static readonly BindableProperty ModeProperty = BindableProperty.Create(
@@ -267,6 +267,11 @@ namespace Field.Controls
                 : L.T("Empty test plan");
             StatusIndicator.Detail = L.T("This plan does not have any inspection points.");
             StatusIndicator.ShowText = isPlanEmpty;
+
+            if (isPlanEmpty)
+            {
+                Items = items;
+            }
 
             if (!isPlanEmpty)
             {
