@@ -229,14 +229,18 @@ namespace Field.Controls
             }
 
             StopMeasuring();
-            ScreenshotTexture?.Dispose();
             tileRender?.CleanupTiles();
             ScreenDimensionsChanged -= OnScreenDimensionsChanged;
-            foreach (var texture in textures.Values)
+            // Freeing is queued on the UI thread after the measuring teardown.
+            Device.BeginInvokeOnMainThread(() =>
             {
-                texture.Dispose();
-            }
-            base.Dispose();
+                ScreenshotTexture?.Dispose();
+                foreach (var texture in textures.Values)
+                {
+                    texture.Dispose();
+                }
+                base.Dispose();
+            });
         }
 
         #region Vulkan
