@@ -17,8 +17,8 @@ namespace Field.Controls
 		}
 
 		/// <summary>
-		/// Rows are only ever switched on here, never hidden again, so calling this again with a
-		/// zero count leaves that row and its old text from the earlier call visible.
+		/// Each row is shown only when its count is above zero, so calling this again with a
+		/// zero count hides that row.
 		/// </summary>
 		public void UpdateDetails(APP_ControlPlanItemExtent controlPlanItemExtent)
 		{
@@ -30,6 +30,7 @@ namespace Field.Controls
 			OpenIconImage.SetTintColor(Color.FromHex("#checklist open".T().Replace("0x", "#")));
 			CompletedIconImage.SetTintColor(Color.FromHex("#checklist closed".T().Replace("0x", "#")));
 
+			PlannedStackLayout.IsVisible = false;
 			if (controlPlanItemExtent.PlannedCount > 0)
 			{
 				PlannedStackLayout.IsVisible = true;
@@ -38,6 +39,7 @@ namespace Field.Controls
 				// into the plural key.
 				PlannedLabel.Text = controlPlanItemExtent.PlannedCount == 1 ? "1 planned".T() : string.Format("{0} planned (plural)".T(), controlPlanItemExtent.PlannedCount);
 			}
+			OpenStackLayout.IsVisible = false;
 			if (controlPlanItemExtent.OpenCount > 0)
 			{
 				OpenStackLayout.IsVisible = true;
@@ -46,6 +48,7 @@ namespace Field.Controls
 
 				OpenLabel.Text = openText;
 			}
+			CompletedStackLayout.IsVisible = false;
 			if (controlPlanItemExtent.ClosedCount > 0)
 			{
 				CompletedStackLayout.IsVisible = true;
@@ -55,8 +58,9 @@ namespace Field.Controls
 				CompletedLabel.Text = completedText;
 			}
 
-			// Out-of-zone extents never show the donut, and like the rows it is not hidden again
-			// once shown.
+			// Out-of-zone extents never show the donut, and like the rows it is hidden again
+			// when not needed.
+			DonutChart.IsVisible = false;
 			if (!controlPlanItemExtent.IsOutOfZone)
 			{
 				DonutChart.DonutSegments = controlPlanItemExtent.DonutSegments; 
