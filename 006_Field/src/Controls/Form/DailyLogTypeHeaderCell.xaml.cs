@@ -21,7 +21,7 @@ namespace Field.Controls.Form
         {
             // Null-conditional: a cell with no entry or no HeaderClicked handler still takes the
             // base tap.
-            HeaderEntry?.HeaderClicked();
+            HeaderEntry?.HeaderClicked?.Invoke();
             base.OnTapped();
         }
     }
