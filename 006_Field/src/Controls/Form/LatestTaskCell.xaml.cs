@@ -39,8 +39,8 @@ namespace Field.Controls.Form
             // A missing entry gives an empty list, so nothing is added.
             var textLabels = Entry?.GetLatestTaskElements() ?? new List<LatestTaskFormEntry.TextLabel>();
 
-            // Labels are only ever added, never cleared, so every ValueChanged appends another
-            // full set of labels under the ones already shown.
+            // Previous labels are cleared, so every ValueChanged shows one full set of labels.
+            MainContent.Children.Clear();
             foreach (var label in textLabels)
             {
                 MainContent.Children.Add(GetLabel(label.Text, label.FontSize, label.TextColor));
