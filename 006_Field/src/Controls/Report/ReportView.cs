@@ -688,8 +688,8 @@ namespace Field.Controls.Report {
                 return 0.0;
             }
             IAppUtils utils = DependencyServiceFactory.AppUtils;
-            string maxKey = reportLines.Aggregate("", (max, cur) => max.Length > cur.Key?.Length ? max : cur.Key);
-            string maxValue = reportLines.Aggregate("", (max, cur) => max.Length > cur.Value?.Length ? max : cur.Value);
+            string maxKey = reportLines.Aggregate("", (max, cur) => max.Length > (cur.Key?.Length ?? -1) ? max : cur.Key);
+            string maxValue = reportLines.Aggregate("", (max, cur) => max.Length > (cur.Value?.Length ?? -1) ? max : cur.Value);
 
             double keyWith = utils.MeasureTextSize(maxKey, fontSize).Width;
             double valueWith = utils.MeasureTextSize(maxValue ?? "", fontSize).Width;
