@@ -255,12 +255,17 @@ namespace Field.Controls
             if (ViewModel.NearestLocationPoints == null || DatePicker == null)
             {
                 DatePicker = new DatePickerPopup(ViewModel.CurrentLocationPointData.Modified, OnDateSelected);
+                var datePicker = DatePicker;
                 Task.Run(() =>
                 {
                     ViewModel.NearestLocationPoints = RegistrationManager.GetNearestSiteWalkPathPoints(ViewModel.CurrentLocationPointData, ViewModel.PathID);
                     var itemDates = ViewModel.NearestLocationPoints.Select(x => x.Modified).ToList();
 
-                    MainThread.BeginInvokeOnMainThread(() => DatePicker.DataLoaded(itemDates));
+                    MainThread.BeginInvokeOnMainThread(() =>
+                    {
+                        if (DatePicker == datePicker)
+                            datePicker.DataLoaded(itemDates);
+                    });
                 });
             }
             
