@@ -125,6 +125,8 @@ namespace Field.Controls
 
 		public void BeginAnimatingToPoint(SiteWalkPathPoint point)
 		{
+			if (NextSphere != CurrentSphere)
+				NextSphere?.Dispose();
 			NextSphere = new TexturedSphere(point, true);
 			// Example: spheres 3 m apart give a scale of 12; at 0.1 m apart, 0.4 is raised to the
 			// minimum of 1. CurrentSphere must already be set, or this line throws.
@@ -170,7 +172,8 @@ namespace Field.Controls
 				//If we couldn't use the sphere already created, clean up to avoid overuse of memory
 				if (!switchSphere)
 				{
-					CurrentSphere?.Dispose();
+					if (!IsAnimating)
+						CurrentSphere?.Dispose();
 					NextSphere?.Dispose();
 				}
 
