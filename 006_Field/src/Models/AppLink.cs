@@ -328,10 +328,11 @@ namespace Field.Models
 			// comes from parts[0] and the IDs from later parts.
 			string[] parts = appLinkUrl.Split('/');
 
-			// This only guarantees parts[1]. Branches that read parts[2] or parts[3] throw
-			// IndexOutOfRangeException when the link has fewer segments.
+			// This only guarantees parts[1]. Missing later segments are padded with null, so
+			// branches that read parts[2] or parts[3] fail to parse instead of throwing.
 			if (parts.Length > 1)
 			{
+				Array.Resize(ref parts, Math.Max(parts.Length, 4));
 				string[] schemeAndType = parts[0].Split(':');
 				// Exactly one colon is required in the first part; with none or more than one,
 				// nothing is created.
