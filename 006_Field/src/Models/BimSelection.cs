@@ -538,8 +538,8 @@ namespace Field.Models
 				if (soldUnitZones != null && soldUnitZones.Any())
 				{
 					var buildingBaseID = soldUnitZones.FirstOrDefault()?.BuildingBaseID ?? 0;
-					var levelExternalIDs = soldUnitZones.Select(z => z.LevelExternalID).ToList();
-					var drawingExternalIDs = soldUnitZones.Select(z => z.DrawingExternalID).ToList();
+					var levelExternalIDs = soldUnitZones.Select(z => z.LevelExternalID).Distinct().ToList();
+					var drawingExternalIDs = soldUnitZones.Select(z => z.DrawingExternalID).Distinct().ToList();
 					if (buildingBaseID > 0 && levelExternalIDs.Count == 1 && drawingExternalIDs.Count == 1)
 					{
 						bimSelection = new BimSelection(buildingBaseID, drawingExternalIDs[0], levelExternalIDs[0]);
