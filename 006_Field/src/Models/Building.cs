@@ -272,9 +272,12 @@ namespace Field.Models
 
 			if (level != null && level.CanContainRooms())
 			{
-				// Rooms is null until GetRooms has added at least one level, and dereferencing it
-				// throws then.
-				return this.Rooms.FirstOrDefault(x => x.LevelID == levelID)?.Room2Site;
+				// Rooms is null until GetRooms has added at least one level, and null is returned
+				// then.
+				lock (BuildingData.RoomLock)
+				{
+					return this.Rooms?.FirstOrDefault(x => x.LevelID == levelID)?.Room2Site;
+				}
 			}
 
 			return null;
