@@ -593,6 +593,7 @@ namespace Field.Models
         public void SetCaptureFilter(CaptureFilter filter)
         {
             if (filter == null) return;
+            CapturePhotoFilter = filter;
             // Only a single-type selection is remembered. Anything else clears the default type.
             if (RegistrationMode == RegistrationMode.CapturePhotos && filter.IsSingleTypeSelection)
                 CapturePhotoType = filter.CapturePhotoTypes.First();
@@ -607,6 +608,7 @@ namespace Field.Models
         public void SetSiteWalkFilter(SiteWalkFilter filter)
         {
             if (filter == null) return;
+            CaptureSiteWalkFilter = filter;
             if (RegistrationMode == RegistrationMode.CaptureSiteWalk)
             {
                 CapturePhotoType = CaptureTypeEnum.SiteWalk;
