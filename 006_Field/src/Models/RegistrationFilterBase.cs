@@ -178,9 +178,9 @@ namespace Field.Models
         protected bool HasLevel(LocationCompactItem location, string plannedZoneName = null)
         {
             var includedWithoutLevel = LevelSelectionType == FilterSelectionType.ShowAllWithout && string.IsNullOrWhiteSpace(location?.LevelExternalID) && string.IsNullOrWhiteSpace(plannedZoneName);
-            // This is also true when both sides are null, so with Level null it matches every
-            // location that has no level.
-            var hasLevel = Level?.ExternalID == location?.LevelExternalID;
+            // Outside ShowAllWithout this is also true when both sides are null, so with Level null
+            // it matches every location that has no level.
+            var hasLevel = (Level != null || LevelSelectionType != FilterSelectionType.ShowAllWithout) && Level?.ExternalID == location?.LevelExternalID;
             var hasInfraZone = location == null && !string.IsNullOrWhiteSpace(plannedZoneName) && Zones?.Any(x => x == plannedZoneName) == true;
             return LevelSelectionType == FilterSelectionType.ShowAll || includedWithoutLevel || hasLevel || hasInfraZone;
         }
@@ -298,12 +298,16 @@ namespace Field.Models
 
         private void SetRoomsFromLevel(List<FilterRoomItem> roomsFromLevel)
         {
-            // A list holding only a null entry becomes empty, but RoomSelectionType is left as it
-            // was. For example, [null] with ShowSelectedItems gives an empty list with
-            // ShowSelectedItems, which RoomNames shows as "Without room".
+            // A list holding only a null entry becomes empty, and ShowSelectedItems becomes
+            // ShowAllWithout. For example, [null] with ShowSelectedItems gives an empty list with
+            // ShowAllWithout, which RoomNames shows as "Without room".
             if (roomsFromLevel.Count == 1 && roomsFromLevel.First() == null)
             {
                 roomsFromLevel.RemoveAt(0);
+                if (RoomSelectionType == FilterSelectionType.ShowSelectedItems)
+                {
+                    RoomSelectionType = FilterSelectionType.ShowAllWithout;
+                }
             }
             else if (!roomsFromLevel.Any())
             {
