@@ -787,7 +787,7 @@ namespace Field.Models
 			{
 				// When the cache is loaded and a result is present, only the sent checklist is
 				// reloaded, which avoids a full update.
-				if (Mode == RegistrationMode.Form && ChecklistCache.Checklists != null && e.Action.ActionResultItem != null)
+				if (Mode == RegistrationMode.Form && ChecklistCache?.Checklists != null && e.Action.ActionResultItem != null)
 				{
 					ChecklistCache?.UpdateItemFromDatabase(e.Action.ActionResultItem.ID);
 				}
@@ -806,6 +806,7 @@ namespace Field.Models
 				ChecklistCache.CacheChanged -= ChecklistCacheCacheChanged;
 				ChecklistCache.StatusChanged -= ChecklistCacheStatusChanged;
 			}
+			ChecklistCache = null;
 		}
 
 		//================ control plan registration stuff
@@ -875,6 +876,7 @@ namespace Field.Models
 				ControlPlanRegistrationCache.CacheChanged -= ControlPlanRegistrationCache_CacheChanged;
 				ControlPlanRegistrationCache.StatusChanged -= ControlPlanRegistrationCache_StatusChanged;
 			}
+			ControlPlanRegistrationCache = null;
 		}
 
 		private List<DrawingCalloutItem> GetNearestCaptureItems(Point tapPosition, DrawingTileMapView tileMapView, Func<DrawingCalloutItem, ICommand> moreCommand)
