@@ -182,7 +182,7 @@ namespace Field.Models
 
             var selectedWorkPackageIds = Workflows.Select(selected => selected.WorkPackageID);
 
-            if (WorkPackages == null)
+            if (WorkPackages == null && Workflows.Any())
             {
                 WorkPackages = ProjectCache.Instance.TaskConfiguration.WorkPackages
                                            .Where(x => selectedWorkPackageIds.Contains(x.ID)).ToList();
