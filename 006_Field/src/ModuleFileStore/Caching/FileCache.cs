@@ -129,9 +129,11 @@ namespace Field.ModuleFileStore.Caching
                     // server vanish locally as well.
                     db.Table<FileEntry>().Delete(file => file.FolderType == (int)FolderType && file.ContainerID == ContainerID);
                 }
-                // ToDictionary throws if two existing rows share an AreaFileID, which can happen
-                // in the filter branch since that lookup ignores folder type.
-                var existingEntryDictionary = existingEntries.ToDictionary(entry => entry.AreaFileID);
+                // Existing rows that share an AreaFileID, which can happen in the filter branch
+                // since that lookup ignores folder type, keep the most recently touched one.
+                var existingEntryDictionary = existingEntries.GroupBy(entry => entry.AreaFileID)
+                                                             .ToDictionary(group => group.Key,
+                                                                           group => group.OrderByDescending(entry => entry.LastTouched).First());
                 List<FileEntry> entries = Files.Select(file =>
                 {
                     var newEntry = new FileEntry(file);
