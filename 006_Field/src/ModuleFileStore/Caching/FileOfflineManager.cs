@@ -20,15 +20,15 @@ namespace Field.ModuleFileStore.Caching
 {
     /// <summary>
     /// Singleton that keeps the offline queue, the current download and the failed items for the
-    /// current project. ProjectID is read once when the instance is created, so a later project
-    /// switch is not reflected here.
+    /// current project. ProjectID is read from the user data on each access, so it follows a
+    /// project switch.
     /// </summary>
     internal class FileOfflineManager
     {
         /// <summary>
         /// The id of this client's (mobile of web) project.
         /// </summary>
-        public int ProjectID { get; } = UserData.ProjectID;
+        public int ProjectID => UserData.ProjectID;
 
         /// <summary>
         /// Files that should be downloaded for offline use.
@@ -109,10 +109,16 @@ namespace Field.ModuleFileStore.Caching
             // from this background thread.
             Task.Run(async () =>
             {
-                await RecursiveUpdateAndDownload();
-                // Runs after the loop so cache entries no longer needed are tidied once per run.
-                ProjectCache.Instance.GetFileStoreFileCache(ProjectID).Clean();
-                Stop();
+                try
+                {
+                    await RecursiveUpdateAndDownload();
+                    // Runs after the loop so cache entries no longer needed are tidied once per run.
+                    ProjectCache.Instance.GetFileStoreFileCache(ProjectID).Clean();
+                }
+                finally
+                {
+                    Stop();
+                }
             });
         }
 
@@ -147,8 +153,8 @@ namespace Field.ModuleFileStore.Caching
                         return;
                     }
                     // The log id is stored before the updated-files request. If that request then
-                    // fails, the next pass with the same log id returns early and these changes
-                    // are not fetched again until currentLogID is reset.
+                    // fails, currentLogID is reset so that a later pass asks for these changes
+                    // again.
                     currentLogID = latestLogId;
                 } catch (Exception)
                 {
@@ -176,6 +182,8 @@ namespace Field.ModuleFileStore.Caching
                 } catch (Exception)
                 {
                     //ignore
+                    currentLogID = -1;
+                    QueuedFiles = new List<APP_FileStoreFile>();
                 }
                 // Failed revisions are dropped from the queue so a failing file is not retried on
                 // every pass, which would otherwise keep the loop running forever. They come back
