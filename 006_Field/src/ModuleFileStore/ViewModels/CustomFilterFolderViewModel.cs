@@ -209,12 +209,12 @@ namespace Field.ModuleFileStore.ViewModels
 
 			if (SearchedGroupedItems?.Any () == true) {
 				if (IsRoot) {
-					// Root counts filters across all groups; a filter view counts only the first
-					// group, which holds the files.
+					// Root counts filters across all groups; a filter view counts files across all
+					// groups, where only the files group holds items.
 					filterCount = SearchedGroupedItems.Sum (items => items.Count);
 				}
 				else {
-					filesCount = SearchedGroupedItems [0].Count;
+					filesCount = SearchedGroupedItems.Sum (items => items.Count);
 				}
 			}
 
