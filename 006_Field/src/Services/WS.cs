@@ -45,7 +45,7 @@ namespace Field.Services
             get => _endPoint;
             private set
             {
-                // The trimmed value is matched, but the untrimmed value is what gets stored.
+                // The trimmed value is matched, and the trimmed value is what gets stored.
                 switch (value?.Trim())
                 {
                     case "":
@@ -93,7 +93,7 @@ namespace Field.Services
                     case "ws16dev":
                     case "ws17":
                     case "ws17dev":
-                        _endPoint = value;
+                        _endPoint = value.Trim();
                         break;
                     default:
                         _endPoint = null;
@@ -551,9 +551,8 @@ namespace Field.Services
                 URL = FieldEndpoint;
 
                 // Runs without being awaited, so the handler returns before the cached project
-                // entry is updated; it uses the static WS.ProjectID and WS.SoldUnitID, not this
-                // client's _projectID.
-                Task.Run(() => UserCache.Instance.ProjectItemCache.UpdateProjectServiceBaseUrl(WS.ProjectID, WS.SoldUnitID, ServiceBaseUrl));
+                // entry is updated; it uses this client's _projectID and sold-unit ID.
+                Task.Run(() => UserCache.Instance.ProjectItemCache.UpdateProjectServiceBaseUrl(_projectID, _soldUnitID, ServiceBaseUrl));
             }
 
             /// <summary>
