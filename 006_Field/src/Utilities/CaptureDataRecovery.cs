@@ -41,7 +41,7 @@ namespace Field.Utilities {
         }
 
         private void SaveCapture(APP_PostCaptureLocationPoint postLocationPoint, List<CapturePhotoFile> photos, bool savePhotos, CaptureTypeEnum captureType) {
-            // Cancels any pending save even when this call returns early on null.
+            // Cancels the metadata write of any pending save even when this call returns early on null.
             var ct = CreateCancellationToken();
             if (postLocationPoint == null) {
                 return;
@@ -53,23 +53,19 @@ namespace Field.Utilities {
                     // copied only when savePhotos is true.
                     CreateDirectory();
                     var dataContainer = new CaptureRecoveryDataContainer(postLocationPoint, photos, captureType);
-                    if (ct.IsCancellationRequested)
-                    {
-                        return;
-                    }
-                    // Here the XML is written before the photos, so after a crash mid-copy the XML
-                    // can list photos with no local file; SetPhotoData then drops new ones.
-                    SaveRecoveryContainer(dataContainer);
-                    if (ct.IsCancellationRequested)
-                    {
-                        return;
-                    }
                     if (savePhotos)
                     {
                         Save(photos);
                     }
+                    if (ct.IsCancellationRequested)
+                    {
+                        return;
+                    }
+                    // The photos are copied before the XML is written, so the XML never lists a
+                    // new photo whose local copy was not finished.
+                    SaveRecoveryContainer(dataContainer);
                 }
-            }, ct).ContinueWith(task => {
+            }).ContinueWith(task => {
                 CrashReporting.ReportError("Capture Recovery: Failed on save", task);
             }, TaskContinuationOptions.OnlyOnFaulted);
         }
