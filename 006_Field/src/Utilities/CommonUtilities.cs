@@ -354,6 +354,9 @@ namespace Field.Utilities {
 
 			var field = project.DRofusSettings.ArticleField;
 
+			if (field == null)
+				return null;
+
 			// The stored article field name may hold an HTML-escaped ampersand, and it must match
 			// parameter names literally.
 			field = field.Replace("&amp;", "&");
