@@ -209,7 +209,8 @@ namespace Field.Utilities
                 IsSelectable = true,
                 DataObject = controlPlan,
                 IconFileName = controlPlan.PlanType == ControlPlanTypeEnum.InspectionPlan ? "InspectionPlanSelected.png" : "TestPlanSelected.png",
-                IsSelected = false
+                IsSelected = (selectedControlPlanItemIDs?.Intersect(controlPlan.GetAllItemIDs()).Any() ?? false)
+                    || (controlPlan.ReflectedChecklistTypeID.HasValue && (selectedChecklistTypeIDs?.Contains(controlPlan.ReflectedChecklistTypeID.Value) ?? false))
             }; //For control plan and type.
         }
 
