@@ -1031,7 +1031,7 @@ namespace Field.Utilities
 						shape = new Common.Models.ArrowShape
 						{
 							P1 = new Point { X = a.Arrow.Start.X, Y = a.Arrow.Start.Y },
-							P2 = { X = a.Arrow.End.X, Y = a.Arrow.End.Y }
+							P2 = new Point { X = a.Arrow.End.X, Y = a.Arrow.End.Y }
 						};
 						break;
 
