@@ -526,7 +526,7 @@ namespace Field.Utilities
 
             /// <summary>
             /// Notifications that share an action, a cache type and a checklist type id fall into
-            /// one bucket and are merged. Single() throws unless exactly one cache type was parsed.
+            /// one bucket and are merged. All parsed cache types are joined into the key.
             /// </summary>
             private static string GetDictionaryKey(FieldSilentNotification n)
             {
@@ -535,7 +535,7 @@ namespace Field.Utilities
                 var cacheTypesString = "";
                 var checklistTypeIDString = "";
                 if (n.TryGetCacheTypes(out var cacheTypes))
-                    cacheTypesString = cacheTypes.Single().ToString();
+                    cacheTypesString = string.Join(",", cacheTypes);
                 if (n.TryGetTypeIDs(DataKeys.CHECKLISTTYPEID, out var typeID))
                     checklistTypeIDString = typeID.ToString();
 
@@ -589,7 +589,17 @@ namespace Field.Utilities
             private static FieldSilentNotification CollapseUpdateCacheSilentNotifications(
                 List<FieldSilentNotification> cachedNotifications)
             {
-                var allIDs = cachedNotifications.SelectMany(n => n.TryGetIDs(DataKeys.CACHELISTIDS, out var ids) ? ids : new List<int>()).Distinct();
+                var allIDs = cachedNotifications.SelectMany(n =>
+                {
+                    try
+                    {
+                        return n.TryGetIDs(DataKeys.CACHELISTIDS, out var ids) ? ids : new List<int>();
+                    }
+                    catch (FormatException)
+                    {
+                        return new List<int>();
+                    }
+                }).Distinct();
 
                 var first = cachedNotifications.First();
                 first.Parameters[DataKeys.CACHELISTIDS] = string.Join(",", allIDs);
