@@ -137,8 +137,7 @@ namespace Field.Utilities
         }
 
         /// <summary>
-        /// Reads CurrentProject.Name without a null check, so this throws when no project is
-        /// selected.
+        /// The project name is left empty when no project is selected.
         /// </summary>
         public static string GetDiagnosticData()
         {
@@ -146,7 +145,7 @@ namespace Field.Utilities
 
             return   "Device data:" 
                    + GetDataLine("User e-mail",         UserData.Email) 
-                   + GetDataLine("Project name",        UserCache.Instance.ProjectItemCache.CurrentProject.Name) 
+                   + GetDataLine("Project name",        UserCache.Instance.ProjectItemCache.CurrentProject?.Name) 
                    + GetDataLine("App version",         DependencyServiceFactory.AppUtils.GetAppVersion())
                    + GetDataLine("App version code",    DependencyServiceFactory.AppUtils.GetAppVersionCode())
                    + GetDataLine("OS version",          DependencyServiceFactory.AppUtils.GetOSVersion())
