@@ -109,9 +109,9 @@ namespace Field.Utilities {
                 return byDefault;
             }).ToList();
 
-            // If GetBuildingData returns null, items is null at this point and Insert throws
-            // before the "No levels" check runs.
-            items.Insert(0, selectNoneBuildingItem);
+            // If GetBuildingData returns null, items is null at this point and nothing is
+            // inserted, so the "No levels" check below reports it.
+            items?.Insert(0, selectNoneBuildingItem);
 
             var popupConfiguration = new SelectItemPopupPage.Configuration() { AllowToggleBetweenMultiSingleSelection = false, ShowClearButton = true, OrderBy = SortType.PositionIndex };
             var page = new FilterPopupPage<BIMProxy.ViewLevel>(L.T("Levels"), items, popupConfiguration, callback, closed);
