@@ -49,6 +49,12 @@ namespace Field.Utilities
 			{
 				ModelReady?.Invoke(this, EventArgs.Empty);
 			}
+			else if (Selection == null)
+			{
+				// With no selection there is no model to download, so no download is offered; this
+				// counts as declining, as the offline alert's OK does.
+				Device.BeginInvokeOnMainThread(() => DownloadDeclined?.Invoke(this, EventArgs.Empty));
+			}
 			else
 			{
 				// Raised before the alert is queued on the main thread, so listeners run before
@@ -112,8 +118,7 @@ namespace Field.Utilities
 			_updateAvailableCancellationToken?.Cancel();
 			_updateAvailableCancellationToken = new CancellationTokenSource();
 
-			// With no selection there is nothing to load, so the caller goes down the download
-			// path.
+			// With no selection there is nothing to load.
 			if (Selection == null)
 			{
 				return false;
@@ -163,7 +168,10 @@ namespace Field.Utilities
 
 			// Abort is requested before the popup closes so the download stops even if closing the
 			// popup is delayed.
-			Loader.RequestAbort(Selection.BuildingBaseID);
+			if (Selection != null)
+			{
+				Loader.RequestAbort(Selection.BuildingBaseID);
+			}
 			CloseModelDownload(sender as ActivityPopupPage);
 
 			DownloadClosed?.Invoke(this, EventArgs.Empty);
