@@ -102,6 +102,8 @@ namespace Field.Utilities
                                         // zip files created on the server may start their entry names with an
                                         // extra backslash, which is also interpreted as a separator char
                                         string cleanEntryName = entry.FullName.TrimStart('\\').Replace('\\', '/');
+                                        if (cleanEntryName.Length == 0 || cleanEntryName.EndsWith("/"))
+                                            continue;
                                         string destinationPath = Path.Combine(drawingPath, cleanEntryName);
                                         // Entries whose resolved path falls outside the drawing
                                         // folder, such as names containing "..", are skipped and
