@@ -856,7 +856,7 @@ namespace Field.Utilities
             // Actions that match any of the given item IDs are included. A null ID list matches no
             // registration actions here.
             var registrations = Outbox<ControlPlanRegistrationAction>.Instance.GetActions(action => controlPlanItemIDs?.Any(action.HasItemID) ?? false);
-            var checklists = Outbox<ChecklistAction>.Instance.GetActions(a => controlPlanItemIDs.Contains(a.ControlPlanItemID));
+            var checklists = Outbox<ChecklistAction>.Instance.GetActions(a => controlPlanItemIDs?.Contains(a.ControlPlanItemID) ?? false);
             allRegistrationActions.AddRange(registrations.Select(action => new RegistrationAction(action)));
             allRegistrationActions.AddRange(checklists.Select(action => new RegistrationAction(action)));
 
@@ -864,7 +864,7 @@ namespace Field.Utilities
             // request.
             if (includeTaskActions)
             {
-                var tasks = Outbox<TaskAction>.Instance.GetActions(a => controlPlanItemIDs.Contains(a.InspectionPlanItemID));
+                var tasks = Outbox<TaskAction>.Instance.GetActions(a => controlPlanItemIDs?.Contains(a.InspectionPlanItemID) ?? false);
                 allRegistrationActions.AddRange(tasks.Select(action => new RegistrationAction(action)));
             }
 
