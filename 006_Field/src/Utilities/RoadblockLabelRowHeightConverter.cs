@@ -14,7 +14,7 @@ namespace Field.Utilities
             {
                 return GridLength.Auto;
             }
-            return 0;
+            return new GridLength(0);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
