@@ -113,9 +113,9 @@ namespace Field.Utilities
             var template = ProjectCache.Instance.TaskConfiguration.GetTaskTemplatesAllowed(false).FirstOrDefault(x => x.IsSoldUnitObservation && x.IsActive);
             if (template == null) return null;
             task.TypeID = template.TypeID;
-            // GetSoldUnitSubordinate can return null, and the next line dereferences it without a
-            // check.
+            // GetSoldUnitSubordinate can return null, and then no page is built.
             var subordinate = GetSoldUnitSubordinate(template.TypeID);
+            if (subordinate == null) return null;
             task.ResponsibleRoleID = subordinate.Role.RoleID;
             return new ComposeTaskPage(task, selection, false);
         }
@@ -397,10 +397,9 @@ namespace Field.Utilities
                                     actions.Add(TaskActionEnum.ApproveCloseRfi);
                                 }
 
-                                // GetRfiSuperiors can return null, and Any() here would then
-                                // throw.
+                                // GetRfiSuperiors can return null, which means no reply target.
                                 var recentRFISuperiors = GetRfiSuperiors(task.RecentUserRoleID);
-                                var hasReplyTo = recentRFISuperiors.Any();
+                                var hasReplyTo = recentRFISuperiors?.Any() == true;
                                 if (hasReplyTo)
                                 {
                                     actions.Add(TaskActionEnum.RequestInfoRfi);
