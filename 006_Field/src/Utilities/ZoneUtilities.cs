@@ -180,7 +180,7 @@ namespace Field.Utilities
                 level = buildData.GetLevel(zone.LevelExternalID);
                 // An explicit drawing ID on the zone takes precedence over the level's default
                 // drawing.
-                drawing = ProjectCache.Instance.Bim.GetDrawing(zone.DrawingExternalID ?? level.DefaultDrawingExternalID);
+                drawing = ProjectCache.Instance.Bim.GetDrawing(zone.DrawingExternalID ?? level?.DefaultDrawingExternalID);
             }
             APP_ViewLocation loc = new APP_ViewLocation()
             {
