@@ -1183,16 +1183,16 @@ namespace Field.Utilities
         {
             if (filter == null)
             {
-                // Site walks are counted by their first capture point; an empty path throws here
-                // because FirstOrDefault can be null.
-                return GetCount(siteWalkItems?.Select(x => x.PathCapturePoints.FirstOrDefault().Location), item);
+                // Site walks are counted by their first capture point; an empty path gives a null
+                // location, which is not counted.
+                return GetCount(siteWalkItems?.Select(x => x.PathCapturePoints.FirstOrDefault()?.Location), item);
             }
             else
             {
                 if (siteWalkItems == null)
                     return 0;
 
-                return siteWalkItems.Count(t => filter.IncludeItem(t) && IncludeOnItem(t.PathCapturePoints.FirstOrDefault().Location, item));
+                return siteWalkItems.Count(t => filter.IncludeItem(t) && IncludeOnItem(t.PathCapturePoints.FirstOrDefault()?.Location, item));
             }
         }
 
@@ -1567,13 +1567,12 @@ namespace Field.Utilities
 
             if (item1.Elevation.HasValue && item2.Elevation.HasValue)
             {
-                // Equal elevations return 1 both ways, so the comparison is not symmetric for
-                // ties.
+                // Equal elevations fall through to the label comparison.
                 if (item1.Elevation > item2.Elevation)
                 {
                     return -1;
                 }
-                else
+                else if (item1.Elevation < item2.Elevation)
                 {
                     return 1;
                 }
