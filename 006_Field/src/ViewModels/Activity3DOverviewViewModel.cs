@@ -77,6 +77,8 @@ namespace Field.ViewModels
             {
                 coordinates.Add(new Double2(Zone.WorldZoneMesh.Positions[p], Zone.WorldZoneMesh.Positions[p + 1]));
             }
+
+            ZoneWorldCoordinates = coordinates;
         }
 
         public async Task LoadActivityOverview()
@@ -107,6 +109,12 @@ namespace Field.ViewModels
         /// </summary>
         public void LoadThreeDViewer(bool force = false)
         {
+            if (Selection == null)
+            {
+                FailedLoadingBuilding?.Invoke(this, EventArgs.Empty);
+                return;
+            }
+
             if (force || Selection.Building.ID != Loaded3DBuilding || FreeModelData == null)
             {
                 // Set before the async load so a repeat call during loading does not start a
