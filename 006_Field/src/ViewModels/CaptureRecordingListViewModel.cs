@@ -196,9 +196,8 @@ namespace Field.ViewModels
 
             try
             {
-                // The delete loop continues only while IsBusy is true, and each batch clears it
-                // via UpdateStatus(false), so in practice only the first batch of at most 128 URLs
-                // is sent before the loop stops.
+                // The delete loop continues only while IsBusy is true; the status is cleared once
+                // after all batches of at most 128 URLs have been sent.
                 await fileUrls.BatchForEachAsync(128, shouldStop: () => IsBusy, async batchedFileUrls =>
                 {
                     var result = await OscClient.DeleteVideo(batchedFileUrls) as Newtonsoft.Json.Linq.JObject;
@@ -209,9 +208,9 @@ namespace Field.ViewModels
                     {
                         DeleteVideoException?.Invoke(this, null);
                     }
-
-                    UpdateStatus(false);
                 });
+
+                UpdateStatus(false);
             }
             catch (Exception)
             {
