@@ -71,7 +71,7 @@ namespace Field.ViewModels
 
             // Root level reads the cache's top folders; a sub-folder page shows only its own
             // children.
-            List<APP_ChecklistFolder> folders = Folder == null ? Cache.ChecklistFolders : Folder.Children;
+            List<APP_ChecklistFolder> folders = IsSubFolder ? Folder?.Children : Cache.ChecklistFolders;
 
             if (folders == null) folders = new List<APP_ChecklistFolder>();
             // Folders with children become named groups; leaf folders are gathered into one "Other
@@ -89,7 +89,7 @@ namespace Field.ViewModels
             }
 
             // Saved filter folders are shown only at root level, after the folder groups.
-            if (Folder == null && (Cache.CustomFilterFolders?.Any() ?? false))
+            if (!IsSubFolder && (Cache.CustomFilterFolders?.Any() ?? false))
             {
                 itemGroups.AddRange(Cache.CustomFilterFolders.Select(ToItemGroup));
             }
