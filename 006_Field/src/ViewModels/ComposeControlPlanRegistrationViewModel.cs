@@ -384,7 +384,7 @@ namespace Field.ViewModels
 
 			PageTitle = TypeName;
 
-			List<DocumentFile> currentPhotos = existingPhotos ?? new List<DocumentFile>();
+			List<DocumentFile> currentPhotos = new List<DocumentFile>(existingPhotos ?? new List<DocumentFile>());
 
 			SetPhotos(registration.Photos, currentPhotos);
 
@@ -424,6 +424,11 @@ namespace Field.ViewModels
 			}
 
 			var controlPlan = ProjectCache.Instance.ControlPlanConfiguration.GetControlPlan(registration.ControlPlanID);
+			if (controlPlan == null)
+			{
+				SetErrorMessage();
+				return;
+			}
 			PlanType = controlPlan.PlanType;
 
 			if (string.IsNullOrWhiteSpace(PageTitle)) PageTitle = registration.IdentificationField;
