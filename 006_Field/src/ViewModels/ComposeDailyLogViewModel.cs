@@ -200,7 +200,7 @@ namespace Field.ViewModels
 				// The comparison is against the loaded task for a new log and against the stored
 				// log otherwise. When both the old and new values are null, the early return above
 				// skips this line.
-				var isChanged = IsNew && NewTask.ResponsibleRoleID != value.Role.RoleID || !IsNew && !(NewDailyLog.ResponsibleRoleID == value.Role.RoleID);
+				var isChanged = IsNew && NewTask.ResponsibleRoleID != value?.Role?.RoleID || !IsNew && !(NewDailyLog.ResponsibleRoleID == value?.Role?.RoleID);
 				IsChanged = isChanged;
 
 				_Responsible = value;
@@ -353,8 +353,13 @@ namespace Field.ViewModels
 
 		public async Task SaveAsDraft()
 		{
-			// The draft action is set before validation, and field checks are skipped. Date and
-			// work package are still required.
+			// The draft action is set only after validation passes, and field checks are skipped.
+			// Date and work package are still required.
+			if (!await ValidateForm(true))
+			{
+				return;
+			}
+
 			NewTask.Action = TaskActionEnum.SaveDraftDailyLog;
 
 			await ValidateAndSend(true);
