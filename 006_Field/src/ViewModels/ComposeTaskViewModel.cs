@@ -2223,7 +2223,7 @@ namespace Field.ViewModels
 		public bool GetPropertyBooleanValue(ViewPropertyDefinition propertyDefinition)
 		{
 			var value = GetPropertyValue(propertyDefinition);
-			return Boolean.Parse(value?.StoredValue);
+			return Boolean.TryParse(value?.StoredValue, out var result) && result;
 		}
 
 		public string GetPropertyListValue(ViewPropertyDefinition propertyDefinition)
