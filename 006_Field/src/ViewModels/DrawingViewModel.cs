@@ -47,6 +47,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -193,6 +194,7 @@ namespace Field.ViewModels
         private bool _showInstrumentation = false;
 
         TileProviderBase provider;
+        static readonly ConditionalWeakTable<object, object> scaleCorrectedDrawings = new ConditionalWeakTable<object, object>();
         DrawingLinksCache drawingLinksCache;
         DrawingMarkupsCache drawingMarkupsCache;
 
@@ -2491,11 +2493,22 @@ namespace Field.ViewModels
             if (fileType == FileType.PDF && provider.Max.Y > 5.8)
             {
                 // Earlier, we made a mistake, and saved inch scales for PDFs. We must fix that now:
-                if (Selection.BimDrawing.Scale != null)
+                var bimDrawing = Selection.BimDrawing;
+                bool alreadyCorrected = true;
+                if (bimDrawing.Scale != null)
                 {
-                    // The scale is multiplied in place on the shared BimDrawing, so running this
-                    // again on the same object multiplies it again.
-                    Selection.BimDrawing.Scale *= 0.0254;
+                    lock (scaleCorrectedDrawings)
+                    {
+                        alreadyCorrected = scaleCorrectedDrawings.TryGetValue(bimDrawing, out _);
+                        if (!alreadyCorrected)
+                            scaleCorrectedDrawings.Add(bimDrawing, new object());
+                    }
+                }
+                if (!alreadyCorrected)
+                {
+                    // The scale is multiplied in place on the shared BimDrawing, so each drawing
+                    // object is corrected only once.
+                    bimDrawing.Scale *= 0.0254;
                     // Markups are re-announced because their rendering depends on the drawing
                     // scale.
                     OnPropertyChanged(nameof(DrawingMarkups));
