@@ -319,6 +319,7 @@ namespace Field.ViewModels
 			OnPropertyChanged(nameof(UseProjectLanguage));
 			OnPropertyChanged(nameof(NewTaskEmail));
 			OnPropertyChanged(nameof(DailySummaryEmail));
+			OnPropertyChanged(nameof(MarketingConsent));
 			OnPropertyChanged(nameof(BoxFilesChangesSummaryEmailLabel));
 			NoData = false;
 			IsBusy = false;
