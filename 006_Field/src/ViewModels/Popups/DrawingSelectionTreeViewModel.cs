@@ -83,10 +83,10 @@ namespace Field.ViewModels.Popups
             IsForSiteWalk = isForSiteWalk;
             PreviousBimSelection = selection;
             ItemToCount = itemToCount;
-            Building = selection != null ? ProjectCache.Instance.Bim.GetBuildingData(selection.BuildingBaseID) : null;
-            // ZoneName is set after Building, so the first tree build in the constructor always
-            // takes the unfiltered path, even for a sold-unit project.
+            // ZoneName is set before Building, so the first tree build in the constructor already
+            // applies the zone filter.
             ZoneName = IsSoldUnitProject ? ProjectCache.Instance.ProjectConfiguration.SoldUnitZoneName : zoneName;
+            Building = selection != null ? ProjectCache.Instance.Bim.GetBuildingData(selection.BuildingBaseID) : null;
         }
 
         private ExtendedTreeNode GetDrawingTreeRoot(DrawingHierarchyItem building)
@@ -228,11 +228,11 @@ namespace Field.ViewModels.Popups
                 {
                     var childNode = GetDrawingTreeNode(child, enabledDrawingExternalIDs, visibleDrawingExternalIDs);
                     // Filtering happens after the child's subtree is built, so the counter also
-                    // counts nodes that are then dropped. Only drawings on the visible list are
-                    // kept here.
+                    // counts nodes that are then dropped. Only drawings on the visible list, and
+                    // folders that still hold children, are kept here.
                     if (visibleDrawingExternalIDs != null)
                     {
-                        var visibleDrawing = visibleDrawingExternalIDs.Contains(child.Drawing?.ExternalID) && child.Type == DrawingHierarchyTypeEnum.Drawing;
+                        var visibleDrawing = child.Type == DrawingHierarchyTypeEnum.Folder || (visibleDrawingExternalIDs.Contains(child.Drawing?.ExternalID) && child.Type == DrawingHierarchyTypeEnum.Drawing);
                         var noVisibleChildren = !childNode.Children.Any() && child.Type == DrawingHierarchyTypeEnum.Folder;
 
                         if (!visibleDrawing || noVisibleChildren)
