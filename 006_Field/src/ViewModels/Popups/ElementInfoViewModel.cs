@@ -102,6 +102,8 @@ namespace Field.ViewModels.Popups
           Device.BeginInvokeOnMainThread(() => BimElementPropertiesSuccessHandler(properties));
         });
       }
+      else
+        SetPropertyGroups((List<PropertyGroup>)null);
     }
 
     private void LoadRoomProperties(string roomExternalID, int buildingBaseID)
