@@ -296,7 +296,7 @@ namespace Field.ViewModels.Popups
                     // raises DataIsReady.
                     if (cancellationToken.IsCancellationRequested) return;
 
-                    UpdatePropertySearchList();
+                    Device.BeginInvokeOnMainThread(() => UpdatePropertySearchList());
                     OnDataReady();
                 }
                 catch (Exception)
