@@ -991,11 +991,15 @@ namespace Field.ViewModels.Popups
         /// </summary>
         private void Download3D()
         {
-            if (!IsBusy || offlineBuildings.Count == 0)
-                return;
+            ViewBuilding building;
+            lock (downloadDrawingLock)
+            {
+                if (!IsBusy || offlineBuildings.Count == 0 || currentBuilding != null)
+                    return;
 
-            ViewBuilding building = offlineBuildings.Dequeue();
-            currentBuilding = building;
+                building = offlineBuildings.Dequeue();
+                currentBuilding = building;
+            }
             
             HeaderLabel = L.T("Downloading 3D models");
             Label = building.Name;
@@ -1012,7 +1016,11 @@ namespace Field.ViewModels.Popups
             Loader.Download(WS.Bim, ProjectCache.Instance.Bim.Site.ID, building.BaseID, false, true, () =>
             {
                 // Called from the loader's thread, so the next step is sent to the main thread.
-                offlineBuildingsDownloaded++;
+                lock (downloadDrawingLock)
+                {
+                    currentBuilding = null;
+                    offlineBuildingsDownloaded++;
+                }
                 Device.BeginInvokeOnMainThread(DownloadNext);
             }, e =>
             {
