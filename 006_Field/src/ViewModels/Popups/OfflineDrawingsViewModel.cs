@@ -111,7 +111,7 @@ namespace Field.ViewModels.Popups
 
         protected void UpdateBusy()
         {
-            NoData = !BimCache.Buildings.Any();
+            NoData = BimCache.Buildings == null || !BimCache.Buildings.Any();
             UpdateNoData(BimCache, false, Common.Utilities.L.T("No drawings"), "");
         }
 
