@@ -173,9 +173,9 @@ namespace Field.ViewModels.Popups
             switch (SelectedTaskType)
             {
                 case PrintTaskTypes.SingleReport:
-                    // Reads ExtraLargeImages, the checklist image option, not
-                    // ExtraLargeImagesTask; ExtraLargeImagesTask is not read in this class.
-                    checklistExportChecklistTaskPrintTypeEnum = ExtraLargeImages
+                    // Reads ExtraLargeImagesTask, the task image option, not
+                    // ExtraLargeImages, the checklist image option.
+                    checklistExportChecklistTaskPrintTypeEnum = ExtraLargeImagesTask
                         ? ChecklistExportChecklistTaskPrintTypeEnum.SingleReportLargeImages
                         : ChecklistExportChecklistTaskPrintTypeEnum.SingleReport;
                     break;
