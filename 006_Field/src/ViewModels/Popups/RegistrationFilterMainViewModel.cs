@@ -503,7 +503,7 @@ namespace Field.ViewModels.Popups
                         // Checklists linked to rooms or zones are disabled on a floor selection.
                         // Elsewhere they may only be selected one at a time, which matches the
                         // single-selection rule in ShowChecklistStatus.
-                        if (Selection.LocationType == LocationType.Floor)
+                        if (Selection?.LocationType == LocationType.Floor)
                         {
                             node.IsEnabled = false;
                             node.IsSelectable = false;
