@@ -128,7 +128,10 @@ namespace Field.ViewModels.Popups
             }
             catch (OperationCanceledException)
             {
-                // IGNORED
+                // Once the user has closed the popup, a cancellation of the connection still in
+                // flight is not reported.
+                if (HasUserCancelled) return;
+                InvokeExceptionOccurred();
             }
             catch (Exception)
             {
