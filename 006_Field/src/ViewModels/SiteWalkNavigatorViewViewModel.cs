@@ -150,10 +150,11 @@ namespace Field.ViewModels
 			NoData = pointData == null || (pathChanged && siteWalk == null);
 			if (pointData != null)
 			{
-				CurrentLocationPointData = pointData.CaptureLocationPoint;
+				if (CurrentLocationPointID == locationPointID)
+					CurrentLocationPointData = pointData.CaptureLocationPoint;
 				// PathPoints is replaced only after the point is found on the new path, so a
 				// failed lookup keeps the previous path for navigation.
-				var pathPoints = pathChanged ? GetPathPoints(siteWalk) : PathPoints;
+				var pathPoints = pathChanged ? (siteWalk == null ? null : GetPathPoints(siteWalk)) : PathPoints;
 
 				var orientation = GetOrientation(siteWalk, locationPointID);
 				// A zero-length rotation cannot be used as an orientation, so it falls back to
