@@ -371,6 +371,10 @@ namespace Field.ViewModels
                                 }
 
                                 var bytesRead = stream.Read(mBuffer, 0, mBuffer.Length);
+                                if (bytesRead == 0)
+                                {
+                                    throw new EndOfStreamException("Camera stream ended before the expected file size was received.");
+                                }
                                 fs.Write(mBuffer, 0, bytesRead);
                                 byteCountTransferred += bytesRead;
                                 
@@ -604,14 +608,17 @@ namespace Field.ViewModels
             }
             catch (Exception e)
             {
-                // An ArgumentException is recorded as a wrong camera. Any other exception is not
-                // caught as an error here and the method returns true.
+                // An ArgumentException is recorded as a wrong camera. Any other exception is
+                // recorded as a connection error.
                 if (e is ArgumentException)
                 {
                     action.ErrorType = CaptureSiteWalkError.WrongCamera;
                     _siteWalkOutbox.CommitAction(action);
                     return false;
                 }
+                action.ErrorType = CaptureSiteWalkError.Connection;
+                _siteWalkOutbox.CommitAction(action);
+                return false;
             } 
 
             return true;
