@@ -649,6 +649,7 @@ namespace Field.Views
 		private async void DuplicateChecklist(Field.Models.Checklist.ChecklistTemplate template, ChecklistCompactItem checklistCompactItem)
 		{
 			ChecklistBase checklist = null;
+			var loadingPopupShown = false;
 
 			if (checklistCompactItem is OutboxChecklistCompactItem outboxChecklistCompactItem)
 			{
@@ -661,9 +662,9 @@ namespace Field.Views
 			}
 			else
 			{
-				// Only the server path shows the loading popup, yet the failure path below always
-				// pops a popup even when the outbox path returned no checklist.
+				// Only the server path shows the loading popup, so only that path pops it below.
 				await Navigation.PushPopupAsyncFixed(new LoadingPopup("Duplicating checklist...".T()));
+				loadingPopupShown = true;
 
 				try
 				{
@@ -692,7 +693,8 @@ namespace Field.Views
 						"OK".T());
 				}
 
-				await Navigation.PopPopupAsyncFixed();
+				if (loadingPopupShown)
+					await Navigation.PopPopupAsyncFixed();
 				return;
 			}
 
@@ -704,7 +706,8 @@ namespace Field.Views
 			var duplicatedChecklist = FieldChecklistUtilities.DuplicateChecklistData(template, checklist, checklistType);
 
 			// The loading popup is closed before the compose page is pushed.
-			await Navigation.PopPopupAsyncFixed();
+			if (loadingPopupShown)
+				await Navigation.PopPopupAsyncFixed();
 
 			await Navigation.PushModalAsyncFixed(new ExtendedNavigationPage(
 				new ComposeChecklistPage(duplicatedChecklist)));
