@@ -268,9 +268,9 @@ namespace Field.Views {
 				TileView.SetTextSigns(new List<(string text, RalsaRo.Geometry2D.Double2 position, uint color, uint borderColor)>());
 			} else {
 				var signs = ViewModel.CanShowRegistrations || originalLinkType is LocationLinkTypeEnum.Room or LocationLinkTypeEnum.ZoneLayer ? ViewModel.GetRegistrationItems().Select(x => (x.Text, x.Position, x.Color, x.BorderColor)).ToList() : null;
-				// Signs are shown only when registrations may be shown. If not, an empty list
-				// clears them, even if signs were computed for a room or zone link.
-				TileView.SetTextSigns(ViewModel.CanShowRegistrations ? signs : new List<(string text, RalsaRo.Geometry2D.Double2 position, uint color, uint borderColor)>());
+				// Computed signs are shown, including those for a room or zone link. If none were
+				// computed, an empty list clears them.
+				TileView.SetTextSigns(signs ?? new List<(string text, RalsaRo.Geometry2D.Double2 position, uint color, uint borderColor)>());
 				TileView.SetSiteWalkLines(new List<CaptureSiteWalkLineResult>());
 			}
 
@@ -319,7 +319,7 @@ namespace Field.Views {
 		/// <summary>
 		/// An outbox item is locked so it cannot be changed while the photo is taken. If the action
 		/// is not available, nothing happens. The lock is released in Preview360PagePopped. If no
-		/// photo is returned, the lock stays in place.
+		/// photo is returned, the lock is released here.
 		/// </summary>
 		private async void Take360Photo (CaptureDrawingCalloutItem item) {
 			if (item.IsOutboxItem) {
@@ -334,6 +334,9 @@ namespace Field.Views {
 			var photo = await manager.TakePicture();
 
 			if (photo == null) {
+				if (item.IsOutboxItem) {
+					Outbox<Caching.Synchronization.CaptureAction>.Instance.UnlockAction(item.Guid);
+				}
 				return;
 			}
 
