@@ -518,7 +518,7 @@ namespace Field.Views
             LocationSelected?.Invoke(sender, e);
             // The handler removes itself after the first selection, so a location is forwarded
             // only once per AR session.
-            LocationSelected -= ArPage_LocationSelected;
+            ((ARPage)sender).LocationSelected -= ArPage_LocationSelected;
         }
 
         private void ARPage_OnPopped(object sender, EventArgs e)
