@@ -123,9 +123,8 @@ namespace Field.Views
         // page types no file holds. The tile view's taps go to TileView_Tap (DrawingPage.7).
         private async void TileView_Tapped(object sender, MR.Gestures.TapEventArgs e)
         {
-            // Taps are ignored while loading, while a popup is open, or while cutting without a
-            // secondary view showing.
-            if (ViewModel.Selection == null || !ViewModel.IsViewVisible || ViewModel.IsLoading || IsShowingPopup() || (ViewModel.IsCutting && !ViewModel.ShowingSecondaryView)) return;
+            // Taps are ignored while loading or while a popup is open.
+            if (ViewModel.Selection == null || !ViewModel.IsViewVisible || ViewModel.IsLoading || IsShowingPopup()) return;
             
             // Remove the pin when tapping on map and the user is not allowed to hide linked registrations
             if (TileView.Pin != null && !ViewModel.AllowedToHideRegistrations()) TileView.Pin = null;
