@@ -127,6 +127,7 @@ namespace Field.Views
             }
 
             // Subscribed on every successful load; DisposePage removes this handler.
+            ProjectCache.Instance.ControlPlanConfiguration.CacheChanged -= ControlPlanConfiguration_CacheChanged;
             ProjectCache.Instance.ControlPlanConfiguration.CacheChanged += ControlPlanConfiguration_CacheChanged;
         }
 
