@@ -160,7 +160,7 @@ internal class ElementInfoPage : TablePopupPage {
         var filterText = new ActionSheetItem(this.ContainsFilter(key).containsFilter ? L.T("Remove filter") : L.T("Filter"), "Filter.png");
         var actionItems = new List<ActionSheetItem> { copyText };
 
-        if (this.PropertyFilters != null && !string.IsNullOrWhiteSpace(this.ViewModel.GetLuceneElementValue(kv.Key))) {
+        if (this.PropertyFilters != null && !this.ViewModel.HasElementPropertyInfo && !string.IsNullOrWhiteSpace(this.ViewModel.GetLuceneElementValue(kv.Key))) {
             actionItems.Add(filterText);
         }
 
