@@ -156,7 +156,7 @@ namespace Field.Views.Popups
             // Handles the doubled prefix, for example when a pasted full code such as "12-" plus
             // "12-345" is inserted after the prefilled "12-". One copy of the prefix is then
             // dropped, and the setter re-enters this handler to validate the result.
-            if (newValue.StartsWith(OtpPrefix + OtpPrefix))
+            if (newValue.StartsWith(OtpPrefix + OtpPrefix) && IsValid(newValue.Remove(0, OtpPrefix.Length)))
             {
                 entry.Text = newValue.Remove(0, OtpPrefix.Length);
             }
