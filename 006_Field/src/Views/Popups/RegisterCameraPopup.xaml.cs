@@ -342,10 +342,10 @@ namespace Field.Views.Popups
 
             var alertButtons = new List<AlertButton>();
             
-            // Manual connection is offered only when local network access is granted and the popup
-            // was created with canConnect false. Otherwise the alert offers just settings and
-            // cancel.
-            if (permission.HasLocalNetworkPermission && !_canConnect)
+            // Manual connection is offered only when local network access is granted. Users
+            // without connect rights get the missing-permission event instead. Otherwise the
+            // alert offers just settings and cancel.
+            if (permission.HasLocalNetworkPermission)
             {
                 #pragma warning disable CS0612 // Type or member is obsolete
                 var connectManuallyButtonShowType = Device.RuntimePlatform == Device.iOS ? AlertButton.Type.Preferred : AlertButton.Type.Default;
@@ -354,7 +354,10 @@ namespace Field.Views.Popups
                 var connectManuallyButton = new AlertButton(L.T("Connect manually"), connectManuallyButtonShowType,
                 () => {
                     
-                    ConnectManually?.Invoke(this, EventArgs.Empty);
+                    if (_canConnect)
+                        ConnectManually?.Invoke(this, EventArgs.Empty);
+                    else
+                        MissingManualConnectPermission?.Invoke(this, EventArgs.Empty);
                 });
 
                 alertButtons.Add(connectManuallyButton);
