@@ -205,9 +205,9 @@ namespace Field.Views
         protected override bool OnBackButtonPressed()
         {
             CloseButton_OnClicked(this, null);
-            // The close handler is async and is not awaited, so the base back handling runs before
-            // the user answers the prompt.
-            return base.OnBackButtonPressed();
+            // The close handler is async and is not awaited; returning true keeps the page open so
+            // the close handler decides whether to leave once the user answers the prompt.
+            return true;
         }
 
         protected override void OnAppearing()

@@ -313,7 +313,7 @@ namespace Field.Tests.Capture
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			var page = await RecordedWalk(app);
+			await RecordedWalk(app);
 			Android.Net.ConnectivityManager.AirplaneMode = true;
 			await LocationTests.TapWhenShown(app, "Save and continue SiteWalk");
 			await LocationTests.TapWhenShown(app, "Transfer SiteWalks");
@@ -321,8 +321,6 @@ namespace Field.Tests.Capture
 			app.OnMain(() => app.Activity.OnBackPressed());
 			await LocalServerApp.Until(() => LocalServerApp.Dialogs.Any(), "transfer later?");
 			app.PressDialog("Transfer later");
-			await LocalServerApp.Until(() => LocalServerApp.Top == page, "the next walk's page");
-			app.OnMain(() => app.Activity.OnBackPressed());
 			await LocalServerApp.Until(() => LocalServerApp.MainPage.Navigation.ModalStack.Count == 0, "the site walk to close");
 			Android.Net.ConnectivityManager.AirplaneMode = false;
 
