@@ -52,7 +52,7 @@ namespace Field.Droid.DependencyServices
             {
                 try
                 {
-                    var bitmap = mediaRetriever.GetFrameAtIndex(frameIndex);
+                    using var bitmap = mediaRetriever.GetFrameAtIndex(frameIndex);
                     // Zero-padded to eight digits, e.g. 42 becomes 00000042, so file names sort in
                     // frame order.
                     var frame = frameIndex.ToString("D8");
@@ -62,11 +62,12 @@ namespace Field.Droid.DependencyServices
                     // CreateNew throws if the path already exists instead of overwriting it.
                     using (var stream = new FileStream(imageOutputPath, FileMode.CreateNew))
                     {
-                        if (await bitmap?.CompressAsync(usePNG ?  Bitmap.CompressFormat.Png : Bitmap.CompressFormat.Jpeg, 100, stream))
+                        if (bitmap != null && await bitmap.CompressAsync(usePNG ?  Bitmap.CompressFormat.Png : Bitmap.CompressFormat.Jpeg, 100, stream))
                         {
                             outputPaths.Add(imageOutputPath);
                         }
                     }
+                    bitmap?.Recycle();
                 }
                 catch(IllegalStateException ex) // Android returns IllegalStateException when unable to get frame at index i think
                 {
@@ -102,7 +103,7 @@ namespace Field.Droid.DependencyServices
 
             var outputPath = DocumentFileUtilities.GetTemporaryDocumentFilePath(".MP4", "");
 
-            var arguments = new[] { "-i", videoPathToConvert, "-filter:v", $"fps={fps}", "-preset", "ultrafast", "-an", outputPath };
+            var arguments = new[] { "-i", videoPathToConvert, "-filter:v", $"fps={fps.ToString(System.Globalization.CultureInfo.InvariantCulture)}", "-preset", "ultrafast", "-an", outputPath };
 
             // A bit of a hack, see: https://github.com/arthenica/ffmpeg-kit/issues/135
             FFmpegKitConfig.IgnoreSignal(Signal.Sigxcpu);
