@@ -132,6 +132,36 @@ namespace Field.Tests.DailyLogs
 			Assert.Empty(pageAlerts);
 		}
 
+		/// <summary>
+		/// The dashboard card's Create new entry: the sky's segments are on the row's platform view; a second tap on the
+		/// chosen Rain clears it, so the rainfall it showed goes away and no sky is kept.
+		/// </summary>
+		[Fact]
+		public async Task SecondTapOnTheChosenSkyClearsIt()
+		{
+			using var app = await Open();
+			app.PressTab("Home");
+			await Until(() => LocalServerApp.Descendants(LocalServerApp.Top).Any(e => e is Button b && b.Text == "Create new entry"), "the daily log card");
+			app.Tap("Create new entry");
+			await Until(() => LocalServerApp.Top is ComposeDailyLogPage, "the new daily log");
+			var viewModel = ViewModelOf((ComposeDailyLogPage)LocalServerApp.Top);
+			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log template did not load");
+			var form = Xamarin.Forms.Platform.Android.Platform.GetRenderer(LocalServerApp.Descendants(LocalServerApp.Top).OfType<Common.Controls.Form.FormView>().First());
+			static IEnumerable<Android.Views.View> Views(Android.Views.View v) =>
+				new[] { v }.Concat(v is Android.Views.ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => Views(g.GetChildAt(i))) : Enumerable.Empty<Android.Views.View>());
+			Common.Droid.Controls.SegmentButton Rain() => Views(form.View).OfType<Common.Droid.Controls.SegmentButton>().FirstOrDefault(b => b.Text == "Rain");
+			await Until(() => Rain() != null, "the sky's segments");
+			var rainfallID = InstanceOf(viewModel, RainfallMasterID);
+			var sky = viewModel.Template.TypeTemplates[0].Properties[0];
+
+			app.OnMain(() => Rain().PerformClick());
+			await Until(() => viewModel.VisibleEntryInstanceIDs.Contains(rainfallID), "rain did not show the rainfall");
+			app.OnMain(() => Rain().PerformClick());
+
+			await Until(() => !viewModel.VisibleEntryInstanceIDs.Contains(rainfallID), "the rainfall stayed");
+			Assert.Null(viewModel.GetInstancePropertyValue(InstanceOf(viewModel, sky.MasterID)).ListSelectionValues);
+		}
+
 		[Theory]
 		[InlineData(false, true, "• Note")]
 		[InlineData(true, true, null)]
