@@ -73,9 +73,9 @@ namespace Common.Droid.CustomRenderers
 			{
 				return base.DispatchTouchEvent(e);
 			}
-			// While scrolling is disabled, a Down is consumed here and never reaches the list, so
-			// no scroll can start; other actions still pass through.
-			return e.Action == MotionEventActions.Down || base.DispatchTouchEvent(e);
+			// While scrolling is disabled, a Move is consumed here and never reaches the list, so
+			// no scroll can start; other actions, row taps too, still pass through.
+			return e.Action == MotionEventActions.Move || base.DispatchTouchEvent(e);
 		}
 
 		void StopScrolling()
