@@ -39,7 +39,7 @@ namespace Field.Caching.Synchronization
         {
             return outbox.database.Execute(db =>
             {
-                return db.Table<T>().Where(outbox.UserPredicate).Where(x => x.ProjectID == WS.ProjectID);
+                return db.Table<T>().Where(outbox.UserPredicate).Where(x => x.ProjectID == WS.ProjectID).ToList();
             });
         }
 
