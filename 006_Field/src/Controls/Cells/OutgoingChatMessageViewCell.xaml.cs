@@ -46,7 +46,14 @@ namespace Field.Controls.Cells
 						await CalbedexUtil.GetCurrentPage().Navigation.PushModalAsyncFixed(page);
 						break;
 					default:
-						await Launcher.OpenAsync(new Uri(url));
+						try
+						{
+							await Launcher.OpenAsync(new Uri(url));
+						}
+						catch (Exception)
+						{
+							// The address could not be parsed or no app can open it; the tap is ignored.
+						}
 						break;
 				}
 		}
