@@ -14,6 +14,12 @@ namespace Field.Tests.Util
 		}
 
 		[Fact]
+		public void MakeXmlSafeKeepsCharactersBeyondTheBasicPlane()
+		{
+			Assert.Equal("Roof done 👍", XmlUtilities.MakeXmlSafe("Roof done 👍"));
+		}
+
+		[Fact]
 		public void MakeXmlSafeUsesACustomNewLine()
 		{
 			Assert.Equal("a<br>b", XmlUtilities.MakeXmlSafe("a\vb", XmlUtilities.GetHtmlNewLine()));
