@@ -20,6 +20,7 @@ namespace Field.Tests.Field
         [Theory]
         [InlineData("https://field.example.test/Web/taskredirection.aspx?taskID=52")]
         [InlineData("calbedex:opentask/abc/34")]
+        [InlineData("calbedex:opentask/12")]
         public void MalformedLinkGivesNoLink(string url)
         {
             Assert.False(AppLink.TryCreateFromURL(url, out var link));
