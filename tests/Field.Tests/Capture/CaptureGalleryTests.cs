@@ -192,6 +192,23 @@ namespace Field.Tests.Capture
 		}
 
 		[Fact]
+		public async Task PhotoSavedJustBeforeTheNameStaysInTheRecoveryCopy()
+		{
+			var photo = new CapturePhotoFile { ImageURL = WriteFile("landing.jpg"), CreationDate = DateTime.UtcNow, Type = CaptureTypeEnum.Photo };
+			var point = CaptureUtilities.CreateEmptyPost(Drawing(), CaptureTypeEnum.Photo);
+
+			// As the gallery saves when a photo is added (with the photos), then when the point is named.
+			CaptureDataRecovery.Save(point, new[] { photo }.ToList(), true, CaptureTypeEnum.Photo);
+			point.Name = "Landing";
+			CaptureDataRecovery.Save(point, new[] { photo }.ToList(), false, CaptureTypeEnum.Photo);
+
+			await RecoveryCopyWritten(photo);
+			CaptureRecoveryDataContainer container = null;
+			await LocalServerApp.Until(() => (container = CaptureDataRecovery.Get())?.PostLocationPoint.Name == "Landing", "the named recovery copy");
+			Assert.Equal(photo.Guid, Assert.Single(container.CapturePhotoFiles).Guid);
+		}
+
+		[Fact]
 		public async Task RecoveryKeepsServerPhotosButDropsNewOnesWhoseCopyIsMissing()
 		{
 			var serverPhoto = new CapturePhotoFile { ID = 12, ImageURL = "https://127.0.0.1/capture/12.jpg", CreationDate = DateTime.UtcNow, Type = CaptureTypeEnum.Photo };
