@@ -82,5 +82,39 @@ namespace Field.Tests.Files
 			Assert.True(received.Single(n => n != tasks).TryGetIDs(DataKeys.CACHELISTIDS, out var checklistIDs));
 			Assert.Equal(new[] { 9 }, checklistIDs);
 		}
+
+		[Fact]
+		public void PushesNamingSeveralCachesOrUnreadableIDsDoNotHoldUpLaterOnes()
+		{
+			using var app = new Server.LocalServerApp();
+			TestAppSettings.Install();
+			UserData.SetProject(42, 0);
+			// As above: listeners of earlier tests are let go first.
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.Collect();
+			var manager = typeof(FieldPushNotifications).GetField("SilentNotificationReceivedWeakEventManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var subscriptions = (System.Collections.IList)manager.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+			lock (manager.GetType().GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))
+				subscriptions.Clear();
+			var application = Xamarin.Forms.Application.Current;
+			Xamarin.Forms.Application.Current = new Common.ExtendedApplication();
+			var received = new List<FieldSilentNotification>();
+			void Handler(object sender, FieldSilentNotification n) { lock (received) received.Add(n); }
+			SilentNotificationReceived += Handler;
+
+			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache,ChecklistListCache", "1"))));
+			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache", "2,x"))));
+			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache", "3"))));
+			Server.LocalServerApp.Until(() => { lock (received) return received.Count == 2; }, "the first two notifications").Wait();
+			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "ChecklistListCache", "9"))));
+			Server.LocalServerApp.Until(() => { lock (received) return received.Count == 3; }, "the later notification").Wait();
+			SilentNotificationReceived -= Handler;
+			Xamarin.Forms.Application.Current = application;
+
+			var ids = received.Select(n => n.TryGetIDs(DataKeys.CACHELISTIDS, out var i) ? string.Join(",", i) : null).ToList();
+			Assert.Equal(new[] { "1", "3" }, ids.Take(2).OrderBy(i => i));
+			Assert.Equal("9", ids[2]);
+		}
 	}
 }
