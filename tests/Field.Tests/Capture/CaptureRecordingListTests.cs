@@ -48,6 +48,22 @@ namespace Field.Tests.Capture
 		}
 
 		[Fact]
+		public async Task MoreVideosThanOneDeleteRequestTakesAreAllDeleted()
+		{
+			using var camera = OscCameraServer.Start(0);
+			SharedOscClient.CameraAddress = camera.Address;
+			for (var i = 1; i <= 130; i++)
+				camera.AddFile($"R{i:000}.MP4", new byte[] { 1 }, 10, 30);
+			var viewModel = new CaptureRecordingListViewModel(Camera360.RicohThetaX);
+			await LocalServerApp.Until(() => viewModel.UngroupedItems?.Count == 130 && !viewModel.IsBusy, "the camera's videos");
+
+			viewModel.ToggleSelectedItems();
+			await viewModel.DeleteSelectedItems();
+
+			Assert.Empty(camera.Files);
+		}
+
+		[Fact]
 		public async Task CameraThatDoesNotAnswerIsReported()
 		{
 			SharedOscClient.CameraAddress = "http://127.0.0.1:1/";
