@@ -195,6 +195,35 @@ namespace Field.Tests.DailyLogs
 			}
 		}
 
+		/// <summary>
+		/// A draft refused for its missing date leaves the log as it was: opened from the dashboard's card, filled in
+		/// and sent, it is submitted.
+		/// </summary>
+		[Fact]
+		public async Task LogSentAfterARefusedDraftIsSubmitted()
+		{
+			using var app = await Open();
+			app.PressTab("Home");
+			await LocalServerApp.Until(() => LocalServerApp.Top is DashboardPage, "the dashboard");
+			app.OnMain(() => ((IButtonController)LocalServerApp.Descendants(LocalServerApp.Descendants(LocalServerApp.Top).OfType<global::Field.Controls.Dashboard.DashboardDailyLogCardView>().Single())
+				.OfType<Button>().Single(b => b.Text == "Create new entry")).SendClicked());
+			await LocalServerApp.Until(() => LocalServerApp.Top is ComposeDailyLogPage page && page.ToolbarItems.Any(t => t.Text == "Save draft"), "the new daily log");
+			var viewModel = (ComposeDailyLogViewModel)typeof(ComposeDailyLogPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LocalServerApp.Top);
+			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log template did not load");
+
+			app.PressToolbar("Save draft");
+			await Until(() => pageAlerts.Count == 1, "the missing date was not reported");
+			app.OnMain(() =>
+			{
+				viewModel.SubmittedDate = new DateTime(2026, 3, 4);
+				viewModel.SetPropertyValue("Windy", viewModel.Template.TypeTemplates[0].Properties[1], InstanceOf(viewModel, NoteMasterID));
+			});
+			app.PressToolbar("Send.png");
+			await Until(() => Stored(app).Any() && Outbox<TaskAction>.Instance.GetActions().Count == 0, "the daily log was not sent");
+
+			Assert.Equal(DailyLogStateEnum.SubmittedDailyLog, Stored(app).Single().State);
+		}
+
 		[Fact]
 		public async Task UnsentLogIsRecoveredAndSentFromTheRecoveryCopy()
 		{
