@@ -145,6 +145,20 @@ namespace Field.Tests.Capture
 			Assert.True(stored.DisableProcessing);
 		}
 
+		[Fact]
+		public void VideoShorterOnTheCameraThanRecordedEndsTheTransfer()
+		{
+			using var camera = OscCameraServer.Start(0);
+			var action = QueueWalk(camera, Video(300000));
+			action.FileSizeInBytes = 400000;
+			Outbox<CaptureSiteWalkAction>.Instance.CommitAction(action);
+
+			var viewModel = Transfer();
+
+			Assert.False(viewModel.FinishedDownloadingAllFiles);
+			Assert.False(Stored(action).HasBinaryitems());
+		}
+
 		[Theory]
 		[InlineData("RICOH THETA Z1", CaptureSiteWalkError.WrongCamera, "Switch camera")]
 		[InlineData(null, CaptureSiteWalkError.Connection, "No connection")]
