@@ -5,8 +5,7 @@ using System.Text;
 namespace Common.Droid.VKRenderer.DVkCore
 {
     /// <summary>
-    /// Pins a UTF-8 copy of a string so native code can hold a byte pointer to it. The bytes carry
-    /// no null terminator unless the source string contains one.
+    /// Pins a null-terminated UTF-8 copy of a string so native code can hold a byte pointer to it.
     /// </summary>
     public class FixedUtf8String : IDisposable
     {
@@ -22,7 +21,7 @@ namespace Common.Droid.VKRenderer.DVkCore
                 throw new ArgumentNullException(nameof(s));
             }
 
-            byte[] bytes = Encoding.UTF8.GetBytes(s);
+            byte[] bytes = Encoding.UTF8.GetBytes(s + "\0");
             _handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
             _numBytes = (UInt32)bytes.Length;
         }
@@ -38,7 +37,7 @@ namespace Common.Droid.VKRenderer.DVkCore
             // become invalid.
             _handle.Free();
 
-            byte[] bytes = Encoding.UTF8.GetBytes(s);
+            byte[] bytes = Encoding.UTF8.GetBytes(s + "\0");
             _handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
             _numBytes = (UInt32)bytes.Length;
         }
