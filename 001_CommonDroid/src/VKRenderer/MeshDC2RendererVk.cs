@@ -76,13 +76,13 @@ namespace Common.Droid.VKRenderer
 
 			foreach (var meshGroup in node.MeshGroups)
 			{
-				if (meshGroup.LineMeshes.Any())
+				if (meshGroup.LineMeshes.Any() && meshGroup.GPUTables != null)
 				{
 					_lineProgram.Use(commandBuffer, meshGroup.GPUTables);			
 					foreach (var mesh in meshGroup.LineMeshes)
 						DrawMesh(VulkanInstance, _lineProgram.Pipeline, commandBuffer, mesh,dc2Push, ViewPort);
 				}
-				if (meshGroup.FaceMeshes.Any())
+				if (meshGroup.FaceMeshes.Any() && meshGroup.GPUTables != null)
 				{
 					_faceProgram.Use(commandBuffer, meshGroup.GPUTables);
 					dc2Push.TargetDimensions = new Vector2(Width, Height);
@@ -126,6 +126,7 @@ namespace Common.Droid.VKRenderer
 			// ties at equal depth.
 			foreach (var textGroup in node.TextGroups)
 			{
+				if (textGroup.GPUTables == null) continue;
 				_glyphProgram.Use(commandBuffer, textGroup.GPUTables);			
 				foreach (var glyphInstanceMesh in textGroup.InstanceMeshes)
 				{
