@@ -132,6 +132,36 @@ namespace Field.Tests.DailyLogs
 			Assert.Empty(pageAlerts);
 		}
 
+		/// <summary>
+		/// The dashboard card's Create new entry: the sky's segments are on the row's platform view; a second tap on the
+		/// chosen Rain clears it, so the rainfall it showed goes away and no sky is kept.
+		/// </summary>
+		[Fact]
+		public async Task SecondTapOnTheChosenSkyClearsIt()
+		{
+			using var app = await Open();
+			app.PressTab("Home");
+			await Until(() => LocalServerApp.Descendants(LocalServerApp.Top).Any(e => e is Button b && b.Text == "Create new entry"), "the daily log card");
+			app.Tap("Create new entry");
+			await Until(() => LocalServerApp.Top is ComposeDailyLogPage, "the new daily log");
+			var viewModel = ViewModelOf((ComposeDailyLogPage)LocalServerApp.Top);
+			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log template did not load");
+			var form = Xamarin.Forms.Platform.Android.Platform.GetRenderer(LocalServerApp.Descendants(LocalServerApp.Top).OfType<Common.Controls.Form.FormView>().First());
+			static IEnumerable<Android.Views.View> Views(Android.Views.View v) =>
+				new[] { v }.Concat(v is Android.Views.ViewGroup g ? Enumerable.Range(0, g.ChildCount).SelectMany(i => Views(g.GetChildAt(i))) : Enumerable.Empty<Android.Views.View>());
+			Common.Droid.Controls.SegmentButton Rain() => Views(form.View).OfType<Common.Droid.Controls.SegmentButton>().FirstOrDefault(b => b.Text == "Rain");
+			await Until(() => Rain() != null, "the sky's segments");
+			var rainfallID = InstanceOf(viewModel, RainfallMasterID);
+			var sky = viewModel.Template.TypeTemplates[0].Properties[0];
+
+			app.OnMain(() => Rain().PerformClick());
+			await Until(() => viewModel.VisibleEntryInstanceIDs.Contains(rainfallID), "rain did not show the rainfall");
+			app.OnMain(() => Rain().PerformClick());
+
+			await Until(() => !viewModel.VisibleEntryInstanceIDs.Contains(rainfallID), "the rainfall stayed");
+			Assert.Null(viewModel.GetInstancePropertyValue(InstanceOf(viewModel, sky.MasterID)).ListSelectionValues);
+		}
+
 		[Theory]
 		[InlineData(false, true, "• Note")]
 		[InlineData(true, true, null)]
@@ -163,6 +193,35 @@ namespace Field.Tests.DailyLogs
 				Assert.Equal(DailyLogStateEnum.DraftDailyLog, Stored(app).Single().State);
 				Assert.Empty(pageAlerts);
 			}
+		}
+
+		/// <summary>
+		/// A draft refused for its missing date leaves the log as it was: opened from the dashboard's card, filled in
+		/// and sent, it is submitted.
+		/// </summary>
+		[Fact]
+		public async Task LogSentAfterARefusedDraftIsSubmitted()
+		{
+			using var app = await Open();
+			app.PressTab("Home");
+			await LocalServerApp.Until(() => LocalServerApp.Top is DashboardPage, "the dashboard");
+			app.OnMain(() => ((IButtonController)LocalServerApp.Descendants(LocalServerApp.Descendants(LocalServerApp.Top).OfType<global::Field.Controls.Dashboard.DashboardDailyLogCardView>().Single())
+				.OfType<Button>().Single(b => b.Text == "Create new entry")).SendClicked());
+			await LocalServerApp.Until(() => LocalServerApp.Top is ComposeDailyLogPage page && page.ToolbarItems.Any(t => t.Text == "Save draft"), "the new daily log");
+			var viewModel = (ComposeDailyLogViewModel)typeof(ComposeDailyLogPage).GetField("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LocalServerApp.Top);
+			await Until(() => viewModel.Template != null && !viewModel.IsBusy, "the daily log template did not load");
+
+			app.PressToolbar("Save draft");
+			await Until(() => pageAlerts.Count == 1, "the missing date was not reported");
+			app.OnMain(() =>
+			{
+				viewModel.SubmittedDate = new DateTime(2026, 3, 4);
+				viewModel.SetPropertyValue("Windy", viewModel.Template.TypeTemplates[0].Properties[1], InstanceOf(viewModel, NoteMasterID));
+			});
+			app.PressToolbar("Send.png");
+			await Until(() => Stored(app).Any() && Outbox<TaskAction>.Instance.GetActions().Count == 0, "the daily log was not sent");
+
+			Assert.Equal(DailyLogStateEnum.SubmittedDailyLog, Stored(app).Single().State);
 		}
 
 		[Fact]
