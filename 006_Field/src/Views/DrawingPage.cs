@@ -350,7 +350,7 @@ namespace Field.Views
 #if DRAWINGPAGE_DRAWING_TYPE_SHEET
 		// A drawing/map switch of another version of this page: it calls project assignments, a
 		// view-mode setting and a settable ShowingMap no file holds. The drawing-type button goes
-		// to ViewModel_BimSelectionApplied (DrawingPage.7), which switches through the view model's
+		// to ViewModel_BimSelectionApplied (DrawingPage.TileViewTap.xaml.cs), which switches through the view model's
 		// previous drawing and map selections.
 		private async void ViewModel_DrawingSwitchTypeClicked(object sender, EventArgs e)
 		{

@@ -120,7 +120,7 @@ namespace Field.Views
 
 #if DRAWINGPAGE_TILEVIEW_TAPPED
         // A tap handler of another version of this page: it calls a filter bar, cutting lines and
-        // page types no file holds. The tile view's taps go to TileView_Tap (DrawingPage.7).
+        // page types no file holds. The tile view's taps go to TileView_Tap (DrawingPage.TileViewTap.xaml.cs).
         private async void TileView_Tapped(object sender, MR.Gestures.TapEventArgs e)
         {
             // Taps are ignored while loading or while a popup is open.
