@@ -360,7 +360,7 @@ namespace Common.Droid.ARCore
                 {
                     // A controller snapshot from this frame goes along with the point cloud. This
                     // matters because the data may be processed later.
-                    var snapIperator = controller.Clone();
+                    var controllerSnapshot = controller.Clone();
                     PointCloud pointCloud = frame.AcquirePointCloud();
 
                     if (lastPointCloud == null ||
@@ -378,7 +378,7 @@ namespace Common.Droid.ARCore
                             pointCloud.Points.Rewind();
                             pointCloud.Points.Get(points, 0, pbLength);
 
-                            mapping.ReceivePointCloudData(snapIperator,
+                            mapping.ReceivePointCloudData(controllerSnapshot,
                                                           pbLength / 4,
                                                           () =>
                                                           {
@@ -410,7 +410,7 @@ namespace Common.Droid.ARCore
                             planes.Add(plane);
                         }
 
-                        int colums = planes.Where(p => p.GetType() ==Plane.Type.HorizontalUpwardFacing).Count();
+                        int floors = planes.Where(p => p.GetType() ==Plane.Type.HorizontalUpwardFacing).Count();
                         int walls = planes.Where(p => p.GetType() == Plane.Type.Vertical).Count();
 
                         if (UpdateFloorParameters(planes.Where(p=>p.GetType()== Plane.Type.HorizontalUpwardFacing), pose))

@@ -62,12 +62,12 @@ namespace Common.Droid.Controls
 		public void Update()
 		{
 			var initials = UserData.DisplayedName;
-			(var intialsText, var color) = AvatarUtilities.GetAvatarDetails(initials);
+			(var initialsText, var color) = AvatarUtilities.GetAvatarDetails(initials);
 
 			// Null when the inflated layout has no userInitials view.
 			if (UserAvatarTextView != null)
 			{
-				UserAvatarTextView.Text = intialsText;
+				UserAvatarTextView.Text = initialsText;
 				// The background is set first because the color filter applies to the drawable
 				// that is current at that moment.
 				UserAvatarTextView.SetBackgroundResource(Resource.Drawable.user_avatar_circle);

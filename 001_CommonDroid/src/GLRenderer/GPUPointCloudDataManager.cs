@@ -38,9 +38,9 @@ namespace Common.Droid.GLRenderer
             var colorByteCount = length - gpuBuffer.PointCount * 6;
             var colorByteCountPerPoint = colorByteCount / gpuBuffer.PointCount;
 
-            var rentall = Pool.Rent(gpuBuffer.PointCount * (6 + colorByteCountPerPoint));
-            Buffer.BlockCopy(bytes, 0, rentall, 0, length);
-            PendingTransfers.Enqueue( (rentall, length, gpuBuffer));
+            var rentedBuffer = Pool.Rent(gpuBuffer.PointCount * (6 + colorByteCountPerPoint));
+            Buffer.BlockCopy(bytes, 0, rentedBuffer, 0, length);
+            PendingTransfers.Enqueue( (rentedBuffer, length, gpuBuffer));
         }
 
         public void EnqueueDeletion(int[] bufferHandles)

@@ -248,7 +248,7 @@ namespace Common.Droid.GLRenderer
 		{
 			// The frustum uses a larger far distance than the camera (doubled here), so nodes just
 			// past the far plane are not culled.
-			var farPlanedController = new Controller()
+			var farPlaneController = new Controller()
 			{
 				EyePos = camera.EyePos,
 				Far = camera.Far * farPlaneMultiplier,
@@ -259,8 +259,8 @@ namespace Common.Droid.GLRenderer
 			};
 
             var frustum = new ViewFrustum();
-			frustum.SetFrustum(farPlanedController.GetProjectionMatrix());
-			frustum.SetView(farPlanedController.GetViewMatrix());
+			frustum.SetFrustum(farPlaneController.GetProjectionMatrix());
+			frustum.SetView(farPlaneController.GetViewMatrix());
 			return frustum;
 		}
 

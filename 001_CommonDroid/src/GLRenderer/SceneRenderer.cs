@@ -318,7 +318,7 @@ namespace Common.Droid.GLRenderer
             GL.Disable(CGLEnableCap.Blend);
         }
 
-        private static (int FboHandle, int ColorHandle, int DephHandle) CreateFrameBuffer(int width, int height, int? depthHandleToReuse = null)
+        private static (int FboHandle, int ColorHandle, int DepthHandle) CreateFrameBuffer(int width, int height, int? depthHandleToReuse = null)
         {
             GL.GenTextures(1, out var colorHandle);
             GL.BindTexture(TextureTarget.Texture2D, colorHandle);
@@ -368,7 +368,7 @@ namespace Common.Droid.GLRenderer
                 var fb1 = CreateFrameBuffer(width, height);
                 var fboHandle = fb1.FboHandle;
                 var colorHandle = fb1.ColorHandle;
-                var depthHandle = fb1.DephHandle;
+                var depthHandle = fb1.DepthHandle;
                 this.fboHandle = fboHandle;
 
                 var fb2 = CreateFrameBuffer(width, height, depthHandle);

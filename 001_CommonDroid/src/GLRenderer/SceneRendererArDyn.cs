@@ -115,9 +115,9 @@ namespace Common.Droid.GLRenderer
                 {
                     // ContainedIDs are local to the node; adding IDOffset turns them into the
                     // global IDs used in MaskingIDs.
-                    bool nodeAMasker = MaskingIDs.Contains(containedObjectProxy + node.IDOffset);
+                    bool isMasked = MaskingIDs.Contains(containedObjectProxy + node.IDOffset);
 
-                    if (nodeAMasker) containsMasked = true;
+                    if (isMasked) containsMasked = true;
                     else containsUnmasked = true;
                 }
 

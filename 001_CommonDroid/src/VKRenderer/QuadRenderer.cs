@@ -98,9 +98,9 @@ namespace Common.Droid.VKRenderer
 
                 // Every quad texture is expected to be a VkTexture; any other type yields null
                 // here.
-                var stextrue = quad.texture as VkTexture;
+                var vkTexture = quad.texture as VkTexture;
 
-                VulkanInstance.TextureManager.BindTexture(stextrue.Source, cmdBuffer,
+                VulkanInstance.TextureManager.BindTexture(vkTexture.Source, cmdBuffer,
                     (VkPipelineLayout) currentProgram.Pipeline);
 
                 // Six vertices, two triangles per quad; the vertex shader builds corners from the

@@ -206,7 +206,7 @@ namespace Common.Droid.VKRenderer
             // was used, so its command buffer, semaphores and query slots can be reused.
             VulkanInstance.Device.GraphicsQueue.GetFence(_currentFrame).Wait();
 
-            var (result, aquiredSemaphores, imageIndex) =
+            var (result, acquiredSemaphores, imageIndex) =
                 VulkanInstance.Swapchain.AcquireNextImage(_currentFrame);
 
             _imageIndex = imageIndex;
@@ -220,7 +220,7 @@ namespace Common.Droid.VKRenderer
             VulkanInstance.Device.GraphicsQueue.ResetFence(_currentFrame);
 
             SetInstrumentation();
-            var (signalSemaphores, fence) = DeprecatedOnDisplay(rect, applicationRenderer, imageIndex, aquiredSemaphores);
+            var (signalSemaphores, fence) = DeprecatedOnDisplay(rect, applicationRenderer, imageIndex, acquiredSemaphores);
 
             var presentResult = VulkanInstance.Device.PresentQueue.Submit
                 (VulkanInstance.Swapchain, _imageIndex, signalSemaphores);

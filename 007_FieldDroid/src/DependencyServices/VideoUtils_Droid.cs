@@ -38,10 +38,10 @@ namespace Field.Droid.DependencyServices
             // Missing metadata becomes an empty string, and int.Parse then throws rather than
             // returning zero.
             int frameCount = int.Parse(totalFrames ?? string.Empty);
-            int darr = int.Parse(duration ?? string.Empty);
+            int durationMs = int.Parse(duration ?? string.Empty);
             // Frames per second from a millisecond duration, e.g. 600 frames over 10000 ms gives
             // 60 fps.
-            var videoFrameRate = ((double) frameCount * 1000) / darr;
+            var videoFrameRate = ((double) frameCount * 1000) / durationMs;
 
             // Frames to skip between each frame retreival e.g. if frame rate is 60fps and we want 10fps, we'll take every 6th frame
             int frameRetrievalInterval = System.Math.Max(1, (int)Java.Lang.Math.Floor(videoFrameRate / framesToRetrievePerSecond));

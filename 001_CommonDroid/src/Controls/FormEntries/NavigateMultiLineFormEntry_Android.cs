@@ -119,8 +119,8 @@ namespace Common.Droid.Controls.FormEntries
 			tvDetail.Visibility = string.IsNullOrWhiteSpace(tvDetail.Text) ? ViewStates.Gone : ViewStates.Visible;
 			// The left indent is twice the text size in pixels, truncated; for example, 16.5px
 			// text gives 33px.
-			var padddingL = (int) tvDetail.TextSize * 2;
-			tvDetail.SetPadding(padddingL, 0, 0, 0);
+			var paddingLeft = (int) tvDetail.TextSize * 2;
+			tvDetail.SetPadding(paddingLeft, 0, 0, 0);
 
 			//Placeholder
 			var placeholder = Entry.PlaceHolderWithRequiredText;

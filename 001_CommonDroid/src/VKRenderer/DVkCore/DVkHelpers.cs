@@ -137,7 +137,7 @@ namespace Common.Droid.VKRenderer.DVkCore
             VulkanNative.vkEnumerateDeviceExtensionProperties(device, null, ref extensionCount, null);
             VkExtensionProperties[] extensions = new VkExtensionProperties[extensionCount];
             VulkanNative.vkEnumerateDeviceExtensionProperties(device, null, ref extensionCount, ref extensions[0]);
-            List<string> extensionNames = extensions.Select(extenstion => GetString(extenstion.extensionName)).ToList();
+            List<string> extensionNames = extensions.Select(extension => GetString(extension.extensionName)).ToList();
             // deviceExtensions are unioned with the available names. The combined count goes above
             // extensionCount only if a required name is missing, assuming the available names have
             // no duplicates.

@@ -252,9 +252,9 @@ namespace Common.Droid.VKRenderer.DVkCore
                 "The Vulkan logical device is NULL: " + ( _dVkInstance.Device == VkDevice.Null).ToString()
             };
 
-            if (Application.Current is ExtendedApplication dualryApplication)
+            if (Application.Current is ExtendedApplication extendedApplication)
             {
-               messages.Add("The FieldApp is running in the foreground: " + dualryApplication.IsAppInForeground);
+               messages.Add("The FieldApp is running in the foreground: " + extendedApplication.IsAppInForeground);
             }
 
             // We report it here because we have information about the swapchain image size and rotation.

@@ -175,7 +175,7 @@ namespace Common.Droid.VKRenderer.DVkCore
         /// </summary>
         private unsafe void CreateDepthOnlyRenderPass(DVkSwapchain swapchain, bool requireStencilComponent = false)
         {
-            var dptStencilAttachment = new VkAttachmentDescription
+            var colorAttachment = new VkAttachmentDescription
             {
                 format = swapchain.SwapChainImageFormat,
                 samples = _dVkInstance.MsaaSamples,
@@ -185,7 +185,7 @@ namespace Common.Droid.VKRenderer.DVkCore
                 finalLayout = VkImageLayout.ColorAttachmentOptimal
             };
 
-            var dptStsencilAttachmentRef = new VkAttachmentReference
+            var colorAttachmentRef = new VkAttachmentReference
             {
                 attachment = 0,
                 layout = VkImageLayout.ColorAttachmentOptimal
@@ -247,7 +247,7 @@ namespace Common.Droid.VKRenderer.DVkCore
 
             var attachments = new NativeList<VkAttachmentDescription>(new[]
             {
-                dptStencilAttachment,
+                colorAttachment,
                 depthAttachment
             });
 
@@ -268,7 +268,7 @@ namespace Common.Droid.VKRenderer.DVkCore
 
             // These pointers refer to stack locals, so they stay valid only until the method
             // returns. They are used before then by CreateRenderPass.
-            subpass.pColorAttachments = &dptStsencilAttachmentRef;
+            subpass.pColorAttachments = &colorAttachmentRef;
             subpass.pDepthStencilAttachment = &depthAttachmentRef;
             if (HasEnabledMsaa)
             {
