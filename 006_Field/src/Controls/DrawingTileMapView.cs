@@ -1684,7 +1684,7 @@ namespace Field.Controls
             var rotPos = new Double2(Math.Cos(theta) * vec.X - Math.Sin(theta) * vec.Y, Math.Sin(theta) * vec.X + Math.Cos(theta) * vec.Y);
             var rotNeg = new Double2(Math.Cos(-theta) * vec.X - Math.Sin(-theta) * vec.Y, Math.Sin(-theta) * vec.X + Math.Cos(-theta) * vec.Y);
 
-            var bot = x2;
+            var tip = x2;
 
             var pos = x2 + Double2.Normalize(rotPos) * arrowHeadLength;
             var neg = x2 + Double2.Normalize(rotNeg) * arrowHeadLength;
@@ -1695,7 +1695,7 @@ namespace Field.Controls
 
             AddDrawingMarkupLines(new List<Double2> { x1, x2 }, color, lineWidth);
             
-           drawingMarkups.Add(new PolygonOverlayElement(TileProvider, new List<Double2> { pos, bot, neg }, false, color | 0xFF000000, null, false, MeshUtilities.LineSmoothingLevel.Soft));
+           drawingMarkups.Add(new PolygonOverlayElement(TileProvider, new List<Double2> { pos, tip, neg }, false, color | 0xFF000000, null, false, MeshUtilities.LineSmoothingLevel.Soft));
         }
 
         private TextSignOverlayElement GetExistingColoredTextSignOverlayElement(uint color, float textSize)

@@ -542,7 +542,7 @@ namespace Field.Models
 			var canParseProjectID = data.TryGetValue("project_id", out string projectIDString) && int.TryParse(projectIDString, out projectID);
 
 			var soldUnitID = 0;
-			var hasSoldUntiID = data.TryGetValue("soldunit_id", out string soldUnitIDString) && int.TryParse(soldUnitIDString, out soldUnitID);
+			var hasSoldUnitID = data.TryGetValue("soldunit_id", out string soldUnitIDString) && int.TryParse(soldUnitIDString, out soldUnitID);
 
 			AppLink appLink = null;
 
@@ -555,7 +555,7 @@ namespace Field.Models
 
 					if (canParseTaskID && canParseProjectID)
 					{
-						if (hasSoldUntiID)
+						if (hasSoldUnitID)
 						{
 							appLink = new AppLink(AppLinkTypeEnum.OpenTask,AppLinkOrigin.PushNotification)
 							{
@@ -602,7 +602,7 @@ namespace Field.Models
 				case "open_announcement":
 					// An announcement carries the sold unit only when soldunit_id parses;
 					// otherwise it falls back to a project-only announcement.
-					if (hasSoldUntiID && canParseProjectID)
+					if (hasSoldUnitID && canParseProjectID)
 					{
 						var announcementID = 0;
 						var canParseAnnouncementID = data.TryGetValue("announcement_id", out string announcementIDString) && int.TryParse(announcementIDString, out announcementID);

@@ -561,9 +561,9 @@ namespace Field.Models
 
 			// The list is materialised once so the split into planned and unplanned items does not
 			// run the search twice.
-			var instansen = DrawingUtilities.GetNearestRegistrations(ControlPlanRegistrations, outboxRegistrations, tapPosition, tileMapView, Selection).ToList();
-			var plannedRegistrations = instansen.Where(item => IsPlanned(item.Item2)).OrderBy(t => t.Item1).Select(t => t.Item2).ToList();
-			var registrations = instansen.Where(item => IsPlanned(item.Item2) == false).OrderBy(t => t.Item1).Select(t => t.Item2).ToList();
+			var nearestRegistrations = DrawingUtilities.GetNearestRegistrations(ControlPlanRegistrations, outboxRegistrations, tapPosition, tileMapView, Selection).ToList();
+			var plannedRegistrations = nearestRegistrations.Where(item => IsPlanned(item.Item2)).OrderBy(t => t.Item1).Select(t => t.Item2).ToList();
+			var registrations = nearestRegistrations.Where(item => IsPlanned(item.Item2) == false).OrderBy(t => t.Item1).Select(t => t.Item2).ToList();
 			
 			return (registrations.ToList(), plannedRegistrations);
 		}

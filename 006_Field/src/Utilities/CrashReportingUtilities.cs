@@ -46,10 +46,10 @@ namespace Field.Utilities
             string versionCode = string.IsNullOrEmpty(VersionMigration.PreviousVersionCode) ? minusSign : VersionMigration.PreviousVersionCode;
             var updateTime = VersionMigration.AppUpdatedDateTime?.ToUniversalTime().ToString() ?? minusSign;
             // Converts bytes to decimal gigabytes, e.g. 12 345 678 901 bytes gives 12.35 GB.
-            var remaingStorageInGB = Math.Round(DependencyServiceFactory.AppUtils.GetRemainingPhoneStorage() / 1000000000.0, 2);
+            var remainingStorageInGB = Math.Round(DependencyServiceFactory.AppUtils.GetRemainingPhoneStorage() / 1000000000.0, 2);
             crashInfo += "\nPrevious App Version: " + versionNumber + " (" + versionCode + ")";
             crashInfo += "\nApp updated time(UTC): " + updateTime;
-            crashInfo += $"\nRemaining phone storage: {remaingStorageInGB} GB";
+            crashInfo += $"\nRemaining phone storage: {remainingStorageInGB} GB";
             crashInfo += $"\nDC2 enabled: {DC2Utilities.CanShowDC2}";
             crashInfo += $"\nVulkan enabled: {VulkanUtilities.CanShowVulkan}";
 

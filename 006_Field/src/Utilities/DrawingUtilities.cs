@@ -921,10 +921,10 @@ namespace Field.Utilities
                 // height 6.5, so the segment runs 21.75 each side of the sign point.
                 var halfHeight = (hotSpotWidth - hotSpotHeight) / 2f;
 
-                var box2offet = new Double2(halfHeight, 0);
+                var box2Offset = new Double2(halfHeight, 0);
 
-                Double2 box2Up = compactItemPosition - box2offet;
-                Double2 box2Down = compactItemPosition + box2offet;
+                Double2 box2Up = compactItemPosition - box2Offset;
+                Double2 box2Down = compactItemPosition + box2Offset;
 
                 // The tap is measured against a horizontal segment through the sign, so the whole
                 // label width is tappable, not only its anchor.

@@ -47,7 +47,7 @@ namespace Field.Utilities
                 if (!Language.TryLoadFromSavedLanguageFile(languageID))
                 {
                     // Otherwise load the embedded language file together with the static values
-                    LoadlanguageFromEmbeddedFile(languageID);
+                    LoadLanguageFromEmbeddedFile(languageID);
                 }
             }
             catch (Exception e)
@@ -112,7 +112,7 @@ namespace Field.Utilities
                 Language.SaveLanguageFile(GetPreferredLanguage(languageID), languageFile);
         }
 
-        private static void LoadlanguageFromEmbeddedFile(string languageID)
+        private static void LoadLanguageFromEmbeddedFile(string languageID)
         {
             string fileName = GetFieldResourcePath(languageID + ".txt");
             string fileContent = Language.GetEmbeddedResourceContent(typeof(FieldLanguageUtilities), fileName);
@@ -154,11 +154,11 @@ namespace Field.Utilities
                         // "key\ten-us\tda-dk", "da-dk" takes column 2.
                         List<string> lineTokens = line.Split('\t').ToList();
                         string? possibleTranslation = lineTokens.ElementAtOrDefault(langPrio); // Auto null if out of range
-                        string defautTranslation = lineTokens[0];
-                        string englistTranslation = lineTokens[1];
+                        string key = lineTokens[0];
+                        string englishTranslation = lineTokens[1];
                         // Find the first avilbale tranlsation
-                        string answer = string.IsNullOrWhiteSpace(possibleTranslation) ? englistTranslation : possibleTranslation!;
-                        fileContent += $"{defautTranslation}\t{answer}\n";
+                        string answer = string.IsNullOrWhiteSpace(possibleTranslation) ? englishTranslation : possibleTranslation!;
+                        fileContent += $"{key}\t{answer}\n";
                     }
                 }
             }

@@ -306,14 +306,14 @@ namespace Field.Views
 
             // Taps just above the sheet, up to 50 points, also count as hidden by it.
             var paddingRobustnessOfTappingOnTopOfBottomSheet = 50;
-            var dis = TileView.Height - BottomSheet2D.OpeningHeight - paddingRobustnessOfTappingOnTopOfBottomSheet;
+            var sheetTopY = TileView.Height - BottomSheet2D.OpeningHeight - paddingRobustnessOfTappingOnTopOfBottomSheet;
             // If the tapped point would end up under the opened sheet, the map is recentered so it
             // stays visible. An empty sheet needs no room.
-            if (e.Center.Y > dis && e.Center.X < BottomSheet2D.Width && !BottomSheet2D.HasNoItems)
+            if (e.Center.Y > sheetTopY && e.Center.X < BottomSheet2D.Width && !BottomSheet2D.HasNoItems)
             {
                 // The shift is how far the tap lies below the sheet top, with the padding added
                 // back.
-                var deltaY = e.Center.Y - dis + paddingRobustnessOfTappingOnTopOfBottomSheet;
+                var deltaY = e.Center.Y - sheetTopY + paddingRobustnessOfTappingOnTopOfBottomSheet;
                 var deltaX = 0d;
                 // On tablets the sheet sits beside the map, so the shift is mostly sideways. It
                 // moves the spot toward the free area next to the sheet, offset by 100, and

@@ -238,10 +238,10 @@ namespace Field.Views {
 			int baseFilterId = ElementFilter?.BaseFilterID ?? 0;
 			var filterIds = ElementFilter?.FilterIDs.ToList();
 
-			var filer3DPage = new Filter3DPage(ViewModel.FreeModelData, PropertyFilters, baseFilterId, filterIds);
-			filer3DPage.Closed += Filter3DPage_Closed;
+			var filter3DPage = new Filter3DPage(ViewModel.FreeModelData, PropertyFilters, baseFilterId, filterIds);
+			filter3DPage.Closed += Filter3DPage_Closed;
 			Device.BeginInvokeOnMainThread(() => {
-				Navigation.PushPopupAsyncFixed(filer3DPage);
+				Navigation.PushPopupAsyncFixed(filter3DPage);
 			});
 		}
 

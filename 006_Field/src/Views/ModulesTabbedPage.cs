@@ -502,10 +502,10 @@ namespace Field.Views
 
             foreach (var fieldTab in allFieldTabs)
             {
-                var pageIfPermissable = GetPageIfPermissible(fieldTab);
-                if (pageIfPermissable != null)
+                var pageIfPermissible = GetPageIfPermissible(fieldTab);
+                if (pageIfPermissible != null)
                 {
-                    pages.Add(pageIfPermissable);
+                    pages.Add(pageIfPermissible);
                     permittedFieldTabs.Add(fieldTab);
                 }
             }

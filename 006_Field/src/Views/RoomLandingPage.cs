@@ -133,7 +133,7 @@ namespace Field.Views
                 int taskCount = await GetTaskCount(buildingBaseID, roomExternalID);
                 (int checklistCount, int completedChecklistCount) = await GetChecklistCounts(buildingBaseID, roomExternalID);
 
-                List<ControlPlanItemIDsTuple> controlPlanITemIDs = await GetControlPlanItemIDs(roomExternalID);
+                List<ControlPlanItemIDsTuple> controlPlanItemIDs = await GetControlPlanItemIDs(roomExternalID);
                 
                 APP_LandingData landingData = new APP_LandingData {
                     Location2 = viewLocation,
@@ -144,7 +144,7 @@ namespace Field.Views
                     TaskCount = taskCount,
                     ChecklistCount = checklistCount,
                     ChecklistCompletedCount = completedChecklistCount,
-                    ControlPlanItemIDs = controlPlanITemIDs,
+                    ControlPlanItemIDs = controlPlanItemIDs,
 
                 };
                 SetLandingData(landingData);

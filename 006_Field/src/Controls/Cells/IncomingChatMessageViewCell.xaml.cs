@@ -70,9 +70,9 @@ namespace Field.Controls.Cells
 
 		private void GalleryPage_CloseHandler (object sender, EventArgs e)
 		{
-			var galPage = sender as GalleryPage;
-			galPage.Closed -= this.GalleryPage_CloseHandler;
-			galPage.Navigation.PopModalAsyncFixed (true);
+			var galleryPage = sender as GalleryPage;
+			galleryPage.Closed -= this.GalleryPage_CloseHandler;
+			galleryPage.Navigation.PopModalAsyncFixed (true);
 		}
 
 		protected override void OnBindingContextChanged ()

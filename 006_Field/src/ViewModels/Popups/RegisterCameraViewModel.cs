@@ -84,11 +84,11 @@ namespace Field.ViewModels.Popups
         {
             // Expects a serial that passed IsSerialNumberValid. A serial shorter than 2 characters
             // throws here. For "YR12345678" this gives "12345678", the default password.
-            var passwordNoTYR = SerialNo.Substring(2);
+            var defaultPassword = SerialNo.Substring(2);
             
             if (UseDefaultPassword)
             {
-                Password = passwordNoTYR;
+                Password = defaultPassword;
             }
             
             // The camera's Wi-Fi name is built from the full serial, for example
@@ -108,18 +108,18 @@ namespace Field.ViewModels.Popups
                 await SetRecommendedSettings();
             }
 
-            var registCamera = new RegisteredCamera(ssid, Password, SerialNo);
+            var camera = new RegisteredCamera(ssid, Password, SerialNo);
 
            
 
             if (_registeredCamera == null)
             {
-                RegisteredCameraData.Instance.AddCamera(registCamera);
+                RegisteredCameraData.Instance.AddCamera(camera);
             }
             else
             {
                 // Updates by the original serial, so an edit can change the serial number.
-                RegisteredCameraData.Instance.UpdateCamera(registCamera, _registeredCamera.SerialNumber);
+                RegisteredCameraData.Instance.UpdateCamera(camera, _registeredCamera.SerialNumber);
             }
 
             return true;

@@ -579,12 +579,12 @@ namespace Field.Views.Popups
                 // SingleOrDefault throws if a template has two work packages with the same ID, or
                 // two workflows with the same ID within one work package.
                 var workPackage = template.WorkPackages.SingleOrDefault(wp => wp.ID == identifier.WorkPackageID);
-                var worfklow = workPackage?.Workflows.SingleOrDefault(wf => wf.ID == identifier.WorkFlowID);
+                var workflow = workPackage?.Workflows.SingleOrDefault(wf => wf.ID == identifier.WorkFlowID);
 
                 var entry = new BoolFormEntry
                 {
                     Image = "Checklist.png",
-                    Detail = CalbedexUtil.Join(" ∙ ", new[] { workPackage?.Name, worfklow?.Name }),
+                    Detail = CalbedexUtil.Join(" ∙ ", new[] { workPackage?.Name, workflow?.Name }),
                     Label = template.Name,
                     Value = true,
                     DataObject = identifier

@@ -84,7 +84,7 @@ namespace Field.Views.Popups
             // section 0 entry 0 is translation keys, entry 1 is double text, and section 1 entry 0
             // is outbox auto-send.
             var isOverrideTranslationsCell = result[0].Children[0] as BoolFormEntry;
-            isOverrideTranslationsCell.ValueChanged += OverrideTranlationChanged;
+            isOverrideTranslationsCell.ValueChanged += OverrideTranslationChanged;
 
             var showExtraTextCell = result[0].Children[1] as BoolFormEntry;
             showExtraTextCell.ValueChanged += ShowExtraTextChanged;
@@ -123,7 +123,7 @@ namespace Field.Views.Popups
             DisplayAlert("Untranslated text are copied to clipboard!", null, "OK");
         }
 
-        async void OverrideTranlationChanged(object sender, bool boolValue)
+        async void OverrideTranslationChanged(object sender, bool boolValue)
         {
             // Returns early when the setting already matches, which also stops the handler from
             // re-running when the cell is reverted below.

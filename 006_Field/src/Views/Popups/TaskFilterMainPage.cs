@@ -31,8 +31,8 @@ namespace Field.Views.Popups
 
         public event EventHandler<TaskFilter> FilterSelected;
 
-        public TaskFilterMainPage(TaskFilter filter, APP_TaskFolderTypeEnum folder, bool zoneIsStatic, bool isBuildingLocked, IEnumerable<int> distintResponsibleIDs)
-            : base(new TaskFilterMainViewModel(filter, folder, zoneIsStatic, isBuildingLocked, distintResponsibleIDs))
+        public TaskFilterMainPage(TaskFilter filter, APP_TaskFolderTypeEnum folder, bool zoneIsStatic, bool isBuildingLocked, IEnumerable<int> distinctResponsibleIDs)
+            : base(new TaskFilterMainViewModel(filter, folder, zoneIsStatic, isBuildingLocked, distinctResponsibleIDs))
         {
             // OK goes through OKHandler so the folder selection is validated before the base
             // accept runs.
