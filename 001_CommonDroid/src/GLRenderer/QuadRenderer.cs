@@ -4,7 +4,6 @@ using Common.DependencyServices;
 using OpenTK;
 using OpenTK.Graphics.ES20;
 using GL = OpenTK.Graphics.ES20.GL;
-using GLengine = OpenTK.Graphics.ES20.GL;
 
 
 namespace Common.Droid.GLRenderer

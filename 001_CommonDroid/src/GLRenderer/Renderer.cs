@@ -13,7 +13,6 @@ using OpenTK.Graphics.ES20;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using GL = OpenTK.Graphics.ES20.GL;
-using GLengine = OpenTK.Graphics.ES20.GL;
 using View = Xamarin.Forms.View;
 using Resource = Common.Resources.ResourceManager;
 
@@ -293,8 +292,8 @@ namespace Common.Droid.GLRenderer
 
 		public void Clear(float r, float g, float b, bool depthstencil)
 		{
-			GLengine.ClearColor(r, g, b, 1);
-			GLengine.Clear(ClearBufferMask.ColorBufferBit | (depthstencil ? ClearBufferMask.DepthBufferBit : 0));
+			GL.ClearColor(r, g, b, 1);
+			GL.Clear(ClearBufferMask.ColorBufferBit | (depthstencil ? ClearBufferMask.DepthBufferBit : 0));
 		}
 
 		public Common.DependencyServices.Texture CreateTexture(Stream data, string source)
@@ -314,28 +313,28 @@ namespace Common.Droid.GLRenderer
 		{
 			if (enable)
 			{
-				GLengine.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
-				GLengine.Enable(EnableCap.Blend);
+				GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
+				GL.Enable(EnableCap.Blend);
 			}
 			else
-				GLengine.Disable(EnableCap.Blend);
+				GL.Disable(EnableCap.Blend);
 		}
 
 		public void SetDepthTesting(bool enable)
 		{
 			if (enable)
-				GLengine.Enable(EnableCap.DepthTest);
+				GL.Enable(EnableCap.DepthTest);
 			else
-				GLengine.Disable(EnableCap.DepthTest);
+				GL.Disable(EnableCap.DepthTest);
 		}
 
 		public void SetStencilTesting(bool enable)
 		{
 			// Stencil testing is only enabled while zone polygons are set.
 			if (enable && StencilHandler != null)
-				GLengine.Enable(EnableCap.StencilTest);
+				GL.Enable(EnableCap.StencilTest);
 			else
-				GLengine.Disable(EnableCap.StencilTest);
+				GL.Disable(EnableCap.StencilTest);
 		}
 
 		public void SetDrawing2DInfo(RalsaRo.Geometry2D.AABS bounds, double zoomLevel, double scale)
@@ -371,7 +370,7 @@ namespace Common.Droid.GLRenderer
 			uint result = 0;
 
 			// GL rows count from the bottom, hence height - y.
-			GLengine.ReadPixels(x, height - y, 1, 1, PixelFormat.Rgba, PixelType.UnsignedByte, ref result);
+			GL.ReadPixels(x, height - y, 1, 1, PixelFormat.Rgba, PixelType.UnsignedByte, ref result);
 
 			// The RGBA bytes read as a little-endian uint put red in the lowest byte. The return
 			// swaps red and blue and drops alpha: R=0x12, G=0x34, B=0x56 gives 0x123456.
@@ -380,19 +379,19 @@ namespace Common.Droid.GLRenderer
 
 		public Common.DependencyServices.Texture BackbufferToTexture()
 		{
-			int newname = GLengine.GenTexture();
+			int newname = GL.GenTexture();
 
-			GLengine.BindTexture(TextureTarget.Texture2D, newname);
-			GLengine.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
-			GLengine.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMinFilter.Linear);
-			GLengine.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
-			GLengine.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
+			GL.BindTexture(TextureTarget.Texture2D, newname);
+			GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+			GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMinFilter.Linear);
+			GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
+			GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
 			var gltexture = new GLTexture(newname, width, height, global::Common.Resources.ResourceManager.GetResource(global::Common.Resources.ResourceManager.Type.GlBackBuffer), TextureTarget.Texture2D);
 
 			// The new texture is still bound, so this fills it with the current framebuffer as RGB
 			// at the stored size.
-			GLengine.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgb, 0, 0, width, height, 0);
-			GLengine.BindTexture(TextureTarget.Texture2D, 0);
+			GL.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgb, 0, 0, width, height, 0);
+			GL.BindTexture(TextureTarget.Texture2D, 0);
 			return gltexture;
 		}
 
@@ -402,7 +401,7 @@ namespace Common.Droid.GLRenderer
 			// Waits for all queued drawing before reading pixels.
 			GL.Finish();
 
-			GLengine.ReadPixels(0, 0, width, height, PixelFormat.Rgba, PixelType.UnsignedByte, values);
+			GL.ReadPixels(0, 0, width, height, PixelFormat.Rgba, PixelType.UnsignedByte, values);
 
 			var newarray = new byte[width * height * 4];
 
