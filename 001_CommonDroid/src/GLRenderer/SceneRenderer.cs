@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using CGLEnableCap = OpenTK.Graphics.ES30.EnableCap;
 using Float3 = RalsaRo.Geometry3D.Float3;
 using Float4 = RalsaRo.Geometry3D.Float4;
 
@@ -44,7 +43,7 @@ namespace Common.Droid.GLRenderer
         /// <summary>
         /// GL_CLIP_DISTANCE0_APPLE
         /// </summary>
-        private const CGLEnableCap ClipDistance0 = (CGLEnableCap)0x3000;
+        private const EnableCap ClipDistance0 = (EnableCap)0x3000;
 
         //3D textures
         bool texture3DSupport;
@@ -289,16 +288,16 @@ namespace Common.Droid.GLRenderer
             GL.Viewport(0, 0, this.SecondaryTexture.Width, this.SecondaryTexture.Height);
             GL.ClearColor(0, 0, 0, 0);
             GL.Clear(ClearBufferMask.ColorBufferBit);
-            GL.Enable(CGLEnableCap.DepthTest);
-            GL.Enable(CGLEnableCap.Blend);
-            GL.Disable(CGLEnableCap.CullFace);
+            GL.Enable(EnableCap.DepthTest);
+            GL.Enable(EnableCap.Blend);
+            GL.Disable(EnableCap.CullFace);
             GL.DepthMask(false);
 
             renderer.Render3DMeshes(meshes.ToArray(), rc.projection * rc.view);
 
             SharedCleanup();
 
-            GL.Enable(CGLEnableCap.Blend);
+            GL.Enable(EnableCap.Blend);
 
             this.renderer.RenderQuads(new[]
             {
@@ -315,7 +314,7 @@ namespace Common.Droid.GLRenderer
                     y2 = 1
                 }
             });
-            GL.Disable(CGLEnableCap.Blend);
+            GL.Disable(EnableCap.Blend);
         }
 
         private static (int FboHandle, int ColorHandle, int DepthHandle) CreateFrameBuffer(int width, int height, int? depthHandleToReuse = null)
@@ -525,12 +524,12 @@ namespace Common.Droid.GLRenderer
 
         protected void SetupOutputStage()
         {
-            GL.Enable(CGLEnableCap.DepthTest);
+            GL.Enable(EnableCap.DepthTest);
             GL.DepthFunc(DepthFunction.Lequal);
             GL.DepthMask(true);
-            GL.Disable(CGLEnableCap.Blend);
-            GL.Disable(CGLEnableCap.StencilTest);
-            GL.Enable(CGLEnableCap.CullFace);
+            GL.Disable(EnableCap.Blend);
+            GL.Disable(EnableCap.StencilTest);
+            GL.Enable(EnableCap.CullFace);
             GL.CullFace(CullFaceMode.Back); // culls backfaces
         }
 
@@ -554,11 +553,11 @@ namespace Common.Droid.GLRenderer
             GL.DisableVertexAttribArray(0);
             GL.DisableVertexAttribArray(1);
             GL.DisableVertexAttribArray(2);
-            GL.Disable(CGLEnableCap.CullFace);
-            GL.Disable(CGLEnableCap.Blend);
+            GL.Disable(EnableCap.CullFace);
+            GL.Disable(EnableCap.Blend);
             GL.DepthMask(false);
             GL.ColorMask(true, true, true, true);
-            GL.Disable(CGLEnableCap.DepthTest);
+            GL.Disable(EnableCap.DepthTest);
             GL.BindBuffer(BufferTarget.ArrayBuffer, 0);
             GL.BindBuffer(BufferTarget.ElementArrayBuffer, 0);
             GL.BindFramebuffer(FramebufferTarget.Framebuffer, this.rc.screenFBO);
@@ -664,10 +663,10 @@ namespace Common.Droid.GLRenderer
                 GL.ClearDepth(1);
                 if (backgroundColorFill != null)
                 {
-                    GL.Disable(CGLEnableCap.DepthTest);
+                    GL.Disable(EnableCap.DepthTest);
                     GL.DepthMask(false);
-                    GL.Disable(CGLEnableCap.Blend);
-                    GL.Disable(CGLEnableCap.CullFace);
+                    GL.Disable(EnableCap.Blend);
+                    GL.Disable(EnableCap.CullFace);
                     backgroundColorFill();
                     GL.DepthMask(true);
                     GL.Clear(ClearBufferMask.DepthBufferBit);
@@ -754,9 +753,9 @@ namespace Common.Droid.GLRenderer
                 {
                     count++;
                     if (clipPlane != Float4.Zero && sn.TouchesClipPlane)
-                        GL.Disable(CGLEnableCap.CullFace);
+                        GL.Disable(EnableCap.CullFace);
                     else
-                        GL.Enable(CGLEnableCap.CullFace);
+                        GL.Enable(EnableCap.CullFace);
                     broken = DrawNode(sn, RenderMode.Color, OcclusionEnabled);
                     if (SlimNodesToCleanSet.Add(sn))
                         SlimNodesToClean.Add(sn);
@@ -788,7 +787,7 @@ namespace Common.Droid.GLRenderer
             if (!broken && !clear && firstObject >= nodes.Count)
             {
                 GL.DepthMask(false);
-                GL.Enable(CGLEnableCap.Blend);
+                GL.Enable(EnableCap.Blend);
                 GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
                 GL.BlendEquation(BlendEquationMode.FuncAdd);
                 // transparent fase!
@@ -831,9 +830,9 @@ namespace Common.Droid.GLRenderer
             {
                 if (broken) return;
                 if (clipPlane != Float4.Zero && n.TouchesClipPlane)
-                    GL.Disable(CGLEnableCap.CullFace);
+                    GL.Disable(EnableCap.CullFace);
                 else
-                    GL.Enable(CGLEnableCap.CullFace);
+                    GL.Enable(EnableCap.CullFace);
                 broken = DrawNode(n, RenderMode.Color);
             }
         }
@@ -858,12 +857,12 @@ namespace Common.Droid.GLRenderer
             GL.EnableVertexAttribArray(0);
             GL.EnableVertexAttribArray(1);
             GL.EnableVertexAttribArray(2);
-            GL.Enable(CGLEnableCap.DepthTest);
+            GL.Enable(EnableCap.DepthTest);
             GL.DepthFunc(DepthFunction.Lequal);// lequal instead of z-buffer equality allows to be drawn on top of now existing faces
             GL.ColorMask(true, true, true, true);
             GL.DepthMask(true);
-            GL.Disable(CGLEnableCap.Blend);
-            GL.Enable(CGLEnableCap.CullFace);
+            GL.Disable(EnableCap.Blend);
+            GL.Enable(EnableCap.CullFace);
             rc.program = program;
             rc.wvpHandle = GL.GetUniformLocation(program, "WorldViewProjection");
             rc.wvHandle = GL.GetUniformLocation(program, "WorldView");
@@ -1195,7 +1194,7 @@ namespace Common.Droid.GLRenderer
             SharedSetup1();
             SetupInputStage(RenderMode.Pick);
             SetupOutputStage();
-            GL.Disable(CGLEnableCap.CullFace);
+            GL.Disable(EnableCap.CullFace);
             GL.Uniform1(GL.GetUniformLocation(PickProgram, "AXIS_PICK"), 1);
         }
 
@@ -1209,7 +1208,7 @@ namespace Common.Droid.GLRenderer
             float nearValue;
             if (cullBackFaces)
             {
-                GL.Enable(CGLEnableCap.CullFace);
+                GL.Enable(EnableCap.CullFace);
                 nearValue = 0.5f;
                 far = pickRange;
                 proj = SetupPickProjection(origin, dir, nearValue, far);
