@@ -650,7 +650,7 @@ namespace Common.Droid.ARCore
                         // Sensor orientation of the first back-facing camera, in degrees (0, 90,
                         // 180 or 270). When there is none, the result is 0, which means no
                         // rotation.
-                        return (int)(int)manager.GetCameraCharacteristics(cameraId).Get(CameraCharacteristics.SensorOrientation);
+                        return (int)manager.GetCameraCharacteristics(cameraId).Get(CameraCharacteristics.SensorOrientation);
                     }
                 }
             }

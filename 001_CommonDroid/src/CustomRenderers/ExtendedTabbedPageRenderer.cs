@@ -480,13 +480,13 @@ namespace Common.Droid.CustomRenderers
 
         private void SendAppearing(Page page)
         {
-            IPageController pageController = page as IPageController;
+            IPageController pageController = page;
             pageController?.SendAppearing();
         }
 
         private void SendDisappearing(Page page)
         {
-            IPageController pageController = page as IPageController;
+            IPageController pageController = page;
             pageController?.SendDisappearing();
         }
 

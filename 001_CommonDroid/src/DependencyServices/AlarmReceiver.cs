@@ -19,7 +19,7 @@ namespace Common.Droid.DependencyServices
             NotificationManager notificationManager = Application.Context.GetSystemService(Context.NotificationService) as NotificationManager;
 
             Notification notification = (Notification)intent.GetParcelableExtra(NOTIFICATION);
-            int notificationID = (int)intent.GetIntExtra(NOTIFICATION_ID, 0);
+            int notificationID = intent.GetIntExtra(NOTIFICATION_ID, 0);
 
             if (notificationManager != null)
                 notificationManager.Notify(notificationID, notification);

@@ -248,13 +248,13 @@ namespace Field.Caching
             var project = UserCache.Instance.ProjectItemCache.CurrentProject;
             var cacheList = new List<FieldAsyncProgramCacheBase>()
             {
-                (FieldAsyncProgramCacheBase)GetDashboardAnnouncementCardCache(projectID),
-                (FieldAsyncProgramCacheBase)GetDashboardInboxCardCache(projectID),
+                GetDashboardAnnouncementCardCache(projectID),
+                GetDashboardInboxCardCache(projectID),
             };
 
             if (project?.PlanningEnabled == true)
             {
-                cacheList.Add((FieldAsyncProgramCacheBase)GetDashboardActivitiesCardCache(projectID));
+                cacheList.Add(GetDashboardActivitiesCardCache(projectID));
             }
 
             return cacheList;

@@ -75,13 +75,13 @@ namespace Field.Models.Checklist
             {
                 if (getFromCache)
                 {
-                    checklist = (Checklist)await ChecklistCache.GetChecklistAsync(PlannedChecklistID);
+                    checklist = await ChecklistCache.GetChecklistAsync(PlannedChecklistID);
                 }
                 // The server is tried only when the cache gave nothing and the device is online;
                 // offline with no cached copy, Checklist becomes null.
                 if (checklist == null && Common.DependencyServices.DependencyServiceFactory.AppUtils.IsInternetAvailable())
                 {
-                    checklist = (Checklist)await ChecklistCache.LoadChecklistAsync(PlannedChecklistID);
+                    checklist = await ChecklistCache.LoadChecklistAsync(PlannedChecklistID);
                 }
             }
             else //ad hoc
@@ -92,11 +92,11 @@ namespace Field.Models.Checklist
 
                 if (getFromCache)
                 {
-                    checklist = (Checklist)await ChecklistCache.GetChecklistAsync(ChecklistID);
+                    checklist = await ChecklistCache.GetChecklistAsync(ChecklistID);
                 }
                 if (checklist == null && Common.DependencyServices.DependencyServiceFactory.AppUtils.IsInternetAvailable())
                 {
-                    checklist = (Checklist)await ChecklistCache.LoadChecklistAsync(ChecklistID);
+                    checklist = await ChecklistCache.LoadChecklistAsync(ChecklistID);
                 }
 
                 // Task refresh runs only for ad hoc checklists.
@@ -109,7 +109,7 @@ namespace Field.Models.Checklist
         public override async Task LoadTemplateAsync()
         {
             var cache = ProjectCache.Instance.ChecklistConfiguration;
-            var template = await cache.LoadTemplateAsync(Checklist) as ChecklistTemplate;
+            var template = await cache.LoadTemplateAsync(Checklist);
 
             // A hold-point template is unusable when the configuration holds no hold-point role
             // for its checklist type, so the template is dropped.
