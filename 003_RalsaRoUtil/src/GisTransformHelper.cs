@@ -200,8 +200,7 @@ namespace RalsaRo.Util
 		private Double3 ManualLatLongToWorld(Double2 latLon)
 		{
 			var pos = LatLongToSphericalMercator(latLon);
-			var result = SphericalMercatorToWorld(pos);
-			return result;
+			return SphericalMercatorToWorld(pos);
 		}
 
 		private Double2 ManualWorldToLatLong(Double3 pos)
@@ -235,8 +234,7 @@ namespace RalsaRo.Util
 			// Positions are made relative to GisOrigo so the large absolute mercator values
 			// cancel.
 			var origo = LatLongToPosIgnoreWorldCenter(GPSMapping.GisOrigo);
-			var mercato = LatLongToPosIgnoreWorldCenter(latLong) - origo;
-			return mercato;
+			return LatLongToPosIgnoreWorldCenter(latLong) - origo;
 		}
 
 		/// <summary>
@@ -247,8 +245,7 @@ namespace RalsaRo.Util
 		private Double2 SphericalMercatorToLatLong(Double2 pos)
 		{
 			var inv = pos + LatLongToPosIgnoreWorldCenter(GPSMapping.GisOrigo);
-			var invNorm = PosToLatLongIgnoreWorldsCenter(inv);
-			return invNorm;
+			return PosToLatLongIgnoreWorldsCenter(inv);
 		}
 
 		/// <summary>
@@ -270,8 +267,7 @@ namespace RalsaRo.Util
 			// space.
 			projPos = (projPos * 1.0) + GPSMapping.WorldOrigo;
 
-			Double3 result = new Double3(projPos.X, 0, projPos.Y);
-			return result;
+			return new Double3(projPos.X, 0, projPos.Y);
 		}
 
 		/// <summary>

@@ -31,8 +31,7 @@ namespace Common.Droid.DependencyServices
 		public bool GetBool(string key, bool defaultValue = false)
 		{
 			var prefs = Forms.Context.GetSharedPreferences("UserSettings", FileCreationMode.Private);
-			var value = prefs.GetBoolean(key, defaultValue);
-			return value;
+			return prefs.GetBoolean(key, defaultValue);
 		}
 
 		public void SetBool(string key, bool value)
@@ -46,8 +45,7 @@ namespace Common.Droid.DependencyServices
 		public int GetInteger(string key, int defaultValue = 0)
 		{
 			var prefs = Forms.Context.GetSharedPreferences("UserSettings", FileCreationMode.Private);
-			var value = prefs.GetInt(key, defaultValue);
-			return value;
+			return prefs.GetInt(key, defaultValue);
 		}
 
 		public void SetInteger(string key, int value)

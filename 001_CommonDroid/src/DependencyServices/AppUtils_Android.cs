@@ -86,14 +86,12 @@ namespace Common.Droid.DependencyServices
 
 		public string GetDeviceLanguage()
 		{
-			var language = Locale.Default.Language;
-			return language;
+			return Locale.Default.Language;
 		}
 
 		public string GetDeviceLanguageDisplayName()
 		{
-			var DisplayName = Locale.Default.DisplayName;
-			return DisplayName;
+			return Locale.Default.DisplayName;
 		}
 
 		public string GetDeviceID()

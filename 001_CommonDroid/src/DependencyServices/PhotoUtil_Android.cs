@@ -427,8 +427,7 @@ namespace Common.Droid.DependencyServices
             var red = (pixel >> 16) & 0xff;
             var green = (pixel >> 8) & 0xff;
             var blue = (pixel) & 0xff;
-            var c = Xamarin.Forms.Color.FromRgba(red, green, blue, alpha);
-            return c;
+            return Xamarin.Forms.Color.FromRgba(red, green, blue, alpha);
 
         }
 

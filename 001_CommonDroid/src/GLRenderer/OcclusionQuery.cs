@@ -46,8 +46,7 @@ namespace Common.Droid.GLRenderer
             // BeginQuery.
             GL.GetQueryObject(QueryHandle, GetQueryObjectParam.QueryResult, out int samples);
             GL.DeleteQueries(1, ref QueryHandle);
-            bool visible = samples > 0;
-            return visible;
+            return samples > 0;
         }
 
         internal void Delete()

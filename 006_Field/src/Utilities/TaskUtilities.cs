@@ -779,8 +779,7 @@ namespace Field.Utilities
 
         public static string GetFileUrl(this APP_TaskReportEntryAttachment remoteFile)
         {
-            var link = FieldUtilities.GetURL(remoteFile.RemoteFileUrl);
-            return link;
+            return FieldUtilities.GetURL(remoteFile.RemoteFileUrl);
         }
 
         /// <summary>

@@ -325,8 +325,7 @@ namespace Field.ViewModels
 
             nextIndex++;
 
-            var nextStatus = (ActivityStatusEnum)status.GetValue(nextIndex);
-            return nextStatus;
+            return (ActivityStatusEnum)status.GetValue(nextIndex);
         }
 
         private void UpdateStatusButton()

@@ -87,8 +87,7 @@ namespace Field.Droid.DependencyServices
             await mediaRetriever.SetDataSourceAsync(filePath);
 
             var durationString = mediaRetriever.ExtractMetadata(MetadataKey.Duration);
-            var duration = TimeSpan.FromMilliseconds(double.Parse(durationString));
-            return duration;
+            return TimeSpan.FromMilliseconds(double.Parse(durationString));
         }
 
         /// <summary>

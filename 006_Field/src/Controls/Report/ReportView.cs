@@ -675,8 +675,7 @@ namespace Field.Controls.Report {
             if (column.ColumnB != null) {
                 columnAandB.AddRange(column.ColumnB);
             }
-            var maxwidth = CalcLongestReportLineCombination(columnAandB, fontsize);
-            return maxwidth;
+            return CalcLongestReportLineCombination(columnAandB, fontsize);
         }
 
         /// <summary>
