@@ -1088,10 +1088,10 @@ namespace Common.Droid.GLRenderer
             {
                 GL.BindFramebuffer(FramebufferTarget.Framebuffer, pickFboHandles[i + frameBufferIdOffset]);
                 GL.ReadPixels(0, 0, MEASURE_BUFFER_WIDTH, 2, OpenTK.Graphics.ES30.PixelFormat.Rgba, OpenTK.Graphics.ES30.PixelType.UnsignedByte, col);
-                byte[] Color0 = new byte[4 * 3]; // 3 rgba pixels
-                byte[] Color1 = new byte[4 * 3]; // 3 rgba pixels
-                Array.Copy(col, 0, Color0, 0, 4 * 3);
-                Array.Copy(col, 4 * 3, Color1, 0, 4 * 3);
+                byte[] Color0 = new byte[4 * MEASURE_BUFFER_WIDTH]; // 3 rgba pixels
+                byte[] Color1 = new byte[4 * MEASURE_BUFFER_WIDTH]; // 3 rgba pixels
+                Array.Copy(col, 0, Color0, 0, 4 * MEASURE_BUFFER_WIDTH);
+                Array.Copy(col, 4 * MEASURE_BUFFER_WIDTH, Color1, 0, 4 * MEASURE_BUFFER_WIDTH);
                 // decode off both rays
                 var res0 = DecodeMeasurePick(Color0, pickInvViews[i], far);
                 var res1 = DecodeMeasurePick(Color1, pickInvViews[i], far);

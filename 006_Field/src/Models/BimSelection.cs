@@ -673,7 +673,7 @@ namespace Field.Models
 			{
 				LocationType = LocationType.Map,
 				Center = LocationUtilities.PreferredMapPosition,
-				ZoomLevel = 17,
+				ZoomLevel = DrawingUtilities.DefaultMapZoomLevel,
 				SelectedMapTypeItem = selectedMapTypeItem
 			};
 		}

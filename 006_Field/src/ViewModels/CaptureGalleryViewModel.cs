@@ -466,9 +466,9 @@ namespace Field.ViewModels
             {
                 alert = (L.T("Name is required"), L.T("Please specify a name in order to proceed."));
             }
-            else if ((PostLocationPoint.Name?.Length ?? 0) > 200)
+            else if ((PostLocationPoint.Name?.Length ?? 0) > CaptureUtilities.LOCATION_POINT_NAME_MAX_LENGTH)
             {
-                alert = (L.T("Name is too long"), string.Format(L.T("The name cannot be more than {0} characters."), 200));
+                alert = (L.T("Name is too long"), string.Format(L.T("The name cannot be more than {0} characters."), CaptureUtilities.LOCATION_POINT_NAME_MAX_LENGTH));
             }
 
             if (alert != null)

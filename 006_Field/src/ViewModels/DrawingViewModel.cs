@@ -2059,7 +2059,7 @@ namespace Field.ViewModels
             }
 
             double zoom = ShowingMap
-                ? 17
+                ? DrawingUtilities.DefaultMapZoomLevel
                 : Selection.ZoomLevel.GetValueOrDefault();
 
             if (UserLocation.HasValue && UserLocation != Double2.Zero)

@@ -655,7 +655,7 @@ namespace Field.Views
 
         private void SetupMeasureUI()
         {
-            MeasureAxisCuttingSlider.Value = 0.5;
+            MeasureAxisCuttingSlider.Value = DefaultSliderValue;
 
             MeasureButtonGroup.SelectedButtonID = ViewModel.DefaultMeasuringMode.ToString();
             MeasureButtonGroup.Buttons = new List<GroupButtonItem>
@@ -727,7 +727,7 @@ namespace Field.Views
         {
             // PreviousSliderValue is reset together with the slider, so the value change this
             // reset triggers produces a zero delta and the plane does not move back.
-            MeasureAxisCuttingSlider.Value = PreviousSliderValue = 0.5;
+            MeasureAxisCuttingSlider.Value = PreviousSliderValue = DefaultSliderValue;
         }
 
         private void ViewModel_LocationChanged(object sender, RalsaRo.Geometry2D.Double2 position)

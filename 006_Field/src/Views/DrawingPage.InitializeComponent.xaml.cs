@@ -419,7 +419,7 @@ namespace Field.Views
             {
                 ThumbColor = CalbedexColors.White,
                 MaximumTrackColor = CalbedexColors.White,
-                Value = 0.5
+                Value = DefaultSliderValue
             };
             Grid.SetRow(MeasureAxisCuttingSlider, 1);
             Grid.SetColumn(MeasureAxisCuttingSlider, 1);
