@@ -359,7 +359,7 @@ namespace Field.Utilities
                     var roleForCurrentCycle = ProjectCache.Instance.TaskConfiguration.GetRole(task.AssignedToRoleID ?? 0);
 
                     actions.Add(TaskActionEnum.UpdateRfi);
-                    if (roleForCurrentCycle?.UserOnRole == true) // Managed-141
+                    if (roleForCurrentCycle?.UserOnRole == true)
                     {
                         if (hassendto) actions.Add(TaskActionEnum.ForwardRfi);
                         actions.Add(TaskActionEnum.RejectCloseRfi);
@@ -384,7 +384,7 @@ namespace Field.Utilities
                         {
                             actions.Add(TaskActionEnum.UpdateRfi);
                             var roleForCurrentCycle = ProjectCache.Instance.TaskConfiguration.GetRole(task.AssignedToRoleID ?? 0);
-                            if (roleForCurrentCycle?.UserOnRole == true) // Managed-141
+                            if (roleForCurrentCycle?.UserOnRole == true)
                             {
                                 // Forwarding replaces approve-close whenever a recipient exists,
                                 // so approve-close is offered only at the end of the chain.
@@ -726,7 +726,7 @@ namespace Field.Utilities
         {
             // The edit requested is by external user action, therefore it does not relate to who is currently in the app.
             if (UserCache.Instance.ProjectItemCache.CurrentProject?.IsSoldUnitProject == true) return false;
-            if (UserCache.Instance.ProjectItemCache.CurrentProject?.IsFieldPunchlist == true) return false; // Managed-50
+            if (UserCache.Instance.ProjectItemCache.CurrentProject?.IsFieldPunchlist == true) return false;
             if (task.TypeUsage == CommentTypeUsageEnum.SafetyObservation) return false;
             // Tasks without an assigned role never show the request.
             if (!task.AssignedToRoleID.HasValue) return false;
@@ -738,9 +738,9 @@ namespace Field.Utilities
 
         public static bool CanShowSendReminder(TaskCompactItem task)
         {
-            var isConstructionManagement = UserCache.Instance.ProjectItemCache.CurrentProject.IsConstructionManagement; // Managed-216
+            var isConstructionManagement = UserCache.Instance.ProjectItemCache.CurrentProject.IsConstructionManagement;
             // True when any configured role belongs to the task's workflow discipline.
-            var isCurrentRole = ProjectCache.Instance.TaskConfiguration.Roles?.Any(r => r.DisciplineID == task.WorkflowID) == true; // Managed-216
+            var isCurrentRole = ProjectCache.Instance.TaskConfiguration.Roles?.Any(r => r.DisciplineID == task.WorkflowID) == true;
             return task.TypeUsage != CommentTypeUsageEnum.SafetyObservation && task.TypeUsage != CommentTypeUsageEnum.SoldUnitObservation && (isConstructionManagement || isCurrentRole);
         }
 
@@ -766,12 +766,12 @@ namespace Field.Utilities
                 // RFIs can only be discontinued by construction management, and only when the task
                 // workflow matches the recent role's discipline.
                 var role = ProjectCache.Instance.TaskConfiguration.GetRole(task.RecentUserRoleID);
-                // Only construction management can discontinue RFIs from other disciplines. 'Managed-226'
+                // Only construction management can discontinue RFIs from other disciplines.
                 if (UserCache.Instance.ProjectItemCache.CurrentProject.IsConstructionManagement)
                     return task.WorkflowID == role?.DisciplineID;
                 return false;
             }
-            // This part is for issues and observations ("Managed-225" and "Managed-1047").
+            // This part is for issues and observations.
             if (task.TypeUsage == CommentTypeUsageEnum.Normal || task.TypeUsage == CommentTypeUsageEnum.SafetyIssue)
                 return task.RecentUserRoleID == task.CreatedForRoleID;
             return false;
@@ -859,7 +859,6 @@ namespace Field.Utilities
             return false;
         }
 
-        // Managed-155
         public static bool IsChildConditionalFulfilled(List<string> selectedValues, ViewPropertyDefinition child)
         {
             // A child matches on its own value or any of its condition values.
