@@ -1,4 +1,4 @@
-// Namespaces that files of assembly Field import without taking a type from them (GUIDE §3).
+// Namespaces that files of assembly Field import without taking a type from them.
 
 namespace RalsaRo.Serialization
 {

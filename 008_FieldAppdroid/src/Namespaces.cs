@@ -1,4 +1,4 @@
-// Namespaces the files of this assembly import but take nothing from (GUIDE §3).
+// Namespaces the files of this assembly import but take nothing from.
 namespace Java.Util
 {
 }

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-// The resource ids the Common.Droid and Field.Droid files read (GUIDE §3), new and unique beside those of the
+// The resource ids the Common.Droid and Field.Droid files read, new and unique beside those of the
 // other Resource pieces. Their layouts and drawables are not packaged on this machine; the ids name them.
 namespace FieldApp.droid {
 

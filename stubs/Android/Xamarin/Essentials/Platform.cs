@@ -1,5 +1,5 @@
 // Stands in for Xamarin.Essentials' Android Platform class (the Android-only part of the Xamarin.Essentials
-// stand-in, GUIDE §4): Init records the activity the app started with; until then (or when none was given) the
+// stand-in): Init records the activity the app started with; until then (or when none was given) the
 // current activity is the one Forms.Init was given.
 using Android.App;
 using Android.Content;
