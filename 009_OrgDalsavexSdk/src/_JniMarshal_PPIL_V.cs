@@ -1,5 +1,5 @@
 using System;
 
 // A marshal delegate type the bindings of this assembly pass to JNINativeWrapper.CreateDelegate; the binding
-// generator writes these into each binding assembly, and the first commit came without them.
+// generator writes these into each binding assembly.
 delegate void _JniMarshal_PPIL_V (IntPtr jnienv, IntPtr klass, int p0, IntPtr p1);
