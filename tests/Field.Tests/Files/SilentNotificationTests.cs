@@ -25,6 +25,31 @@ namespace Field.Tests.Files
 			return data;
 		}
 
+		/// <summary>
+		/// Listens to the pushes of project 42 as the only listener: dashboards and lists of earlier tests still listen
+		/// to these pushes (weakly) and read the current app; one that throws would keep the push from the handlers
+		/// after it, so they are let go first. Singletons of those tests (project caches, outboxes) may still hold some
+		/// of them, so the handlers left after a collection are dropped too.
+		/// </summary>
+		static (List<FieldSilentNotification> received, EventHandler<FieldSilentNotification> handler, Xamarin.Forms.Application application) ListenAlone()
+		{
+			TestAppSettings.Install();
+			UserData.SetProject(42, 0);
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.Collect();
+			var manager = typeof(FieldPushNotifications).GetField("SilentNotificationReceivedWeakEventManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var subscriptions = (System.Collections.IList)manager.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+			lock (manager.GetType().GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))
+				subscriptions.Clear();
+			var application = Xamarin.Forms.Application.Current;
+			Xamarin.Forms.Application.Current = new Common.ExtendedApplication();
+			var received = new List<FieldSilentNotification>();
+			EventHandler<FieldSilentNotification> handler = (sender, n) => { lock (received) received.Add(n); };
+			SilentNotificationReceived += handler;
+			return (received, handler, application);
+		}
+
 		[Theory]
 		[InlineData("42", "TaskListCache,200,nonsense", null, "TaskListCache|TaskFolderCache")]
 		[InlineData("41", "TaskListCache", null, null)]
@@ -48,24 +73,7 @@ namespace Field.Tests.Files
 		public void PushesForTheSameListArriveTogetherAsOneWithAllTheirIDs()
 		{
 			using var app = new Server.LocalServerApp();
-			TestAppSettings.Install();
-			UserData.SetProject(42, 0);
-			// Dashboards and lists of earlier tests still listen to these pushes (weakly) and read the current
-			// app; one that throws would keep the push from the handlers after it, so they are let go first.
-			// Singletons of those tests (project caches, outboxes) may still hold some of them, so
-			// the handlers left after a collection are dropped too.
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
-			GC.Collect();
-			var manager = typeof(FieldPushNotifications).GetField("SilentNotificationReceivedWeakEventManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			var subscriptions = (System.Collections.IList)manager.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-			lock (manager.GetType().GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))
-				subscriptions.Clear();
-			var application = Xamarin.Forms.Application.Current;
-			Xamarin.Forms.Application.Current = new Common.ExtendedApplication();
-			var received = new List<FieldSilentNotification>();
-			void Handler(object sender, FieldSilentNotification n) { lock (received) received.Add(n); }
-			SilentNotificationReceived += Handler;
+			var (received, handler, application) = ListenAlone();
 
 			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache", "1,2"))));
 			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache", "2,3"))));
@@ -74,7 +82,7 @@ namespace Field.Tests.Files
 			Assert.Empty(received);
 
 			Server.LocalServerApp.Until(() => { lock (received) return received.Count == 2; }, "the two notifications").Wait();
-			SilentNotificationReceived -= Handler;
+			SilentNotificationReceived -= handler;
 			Xamarin.Forms.Application.Current = application;
 			var tasks = received.Single(n => n.IsUpdateCachesAndHasCacheType(CacheTypes.TaskListCache));
 			Assert.True(tasks.TryGetIDs(DataKeys.CACHELISTIDS, out var ids));
@@ -87,21 +95,7 @@ namespace Field.Tests.Files
 		public void PushesNamingSeveralCachesOrUnreadableIDsDoNotHoldUpLaterOnes()
 		{
 			using var app = new Server.LocalServerApp();
-			TestAppSettings.Install();
-			UserData.SetProject(42, 0);
-			// As above: listeners of earlier tests are let go first.
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
-			GC.Collect();
-			var manager = typeof(FieldPushNotifications).GetField("SilentNotificationReceivedWeakEventManager", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			var subscriptions = (System.Collections.IList)manager.GetType().GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-			lock (manager.GetType().GetField("_lock", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager))
-				subscriptions.Clear();
-			var application = Xamarin.Forms.Application.Current;
-			Xamarin.Forms.Application.Current = new Common.ExtendedApplication();
-			var received = new List<FieldSilentNotification>();
-			void Handler(object sender, FieldSilentNotification n) { lock (received) received.Add(n); }
-			SilentNotificationReceived += Handler;
+			var (received, handler, application) = ListenAlone();
 
 			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache,ChecklistListCache", "1"))));
 			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "TaskListCache", "2,x"))));
@@ -109,7 +103,7 @@ namespace Field.Tests.Files
 			Server.LocalServerApp.Until(() => { lock (received) return received.Count == 2; }, "the first two notifications").Wait();
 			Assert.True(FieldSilentNotificationCache.CacheSilentNotification(FieldSilentNotification.From(Push("42", "ChecklistListCache", "9"))));
 			Server.LocalServerApp.Until(() => { lock (received) return received.Count == 3; }, "the later notification").Wait();
-			SilentNotificationReceived -= Handler;
+			SilentNotificationReceived -= handler;
 			Xamarin.Forms.Application.Current = application;
 
 			var ids = received.Select(n => n.TryGetIDs(DataKeys.CACHELISTIDS, out var i) ? string.Join(",", i) : null).ToList();
