@@ -30,6 +30,11 @@ namespace RalsaRo.Util
         public const string newLineIdentifier = "\r\n";
 
         /// <summary>
+        /// A character XML does not allow, or half of a surrogate pair that stands alone.
+        /// </summary>
+        private const string InvalidXmlCharactersPattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]|[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]";
+
+        /// <summary>
         /// Any table key, including curly quotes, makes this return false even where XML itself
         /// would accept that character. A null value throws.
         /// </summary>
@@ -43,9 +48,7 @@ namespace RalsaRo.Util
                 }
             }
 
-            string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]|[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]";
-
-            return !Regex.IsMatch(value, pattern);
+            return !Regex.IsMatch(value, InvalidXmlCharactersPattern);
         }
 
         /// <summary>
@@ -77,9 +80,7 @@ namespace RalsaRo.Util
 
             // Runs after the table so that vertical tab and DC4 are turned into their replacements
             // instead of being stripped here.
-            string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]|[\uD800-\uDBFF](?![\uDC00-\uDFFF])|(?<![\uD800-\uDBFF])[\uDC00-\uDFFF]";
-
-            return Regex.Replace(value, pattern, "");
+            return Regex.Replace(value, InvalidXmlCharactersPattern, "");
         }
 
         public static string GetHtmlNewLine()
