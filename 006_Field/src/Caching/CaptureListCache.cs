@@ -120,29 +120,29 @@ namespace Field.Caching
             {
                 lock (captureLock)
                 {
-                if (CaptureItems == null)
-                {
-                    return;
-                }
-                var capturePoint = (from x in db.Table<CaptureItemEntry>().Where(x => x.LocationPointID == itemID)
-                                    select x.Data).FirstOrDefault();
-                int index = CaptureItems.FindIndex((APP_CaptureCompactItem t) => t.ID == itemID);
-                bool pointIsPlaced = capturePoint != null;
-                bool pointExists = index >= 0;
-                if (pointExists && pointIsPlaced)
-                {
-                    CaptureItems[index] = capturePoint;
-                    return;
-                }
-                if (pointExists)
-                {
-                    CaptureItems.RemoveAt(index);
-                    return;
-                }
-                if (pointIsPlaced)
-                {
-                    CaptureItems?.Add(capturePoint);
-                }
+                    if (CaptureItems == null)
+                    {
+                        return;
+                    }
+                    var capturePoint = (from x in db.Table<CaptureItemEntry>().Where(x => x.LocationPointID == itemID)
+                                        select x.Data).FirstOrDefault();
+                    int index = CaptureItems.FindIndex((APP_CaptureCompactItem t) => t.ID == itemID);
+                    bool pointIsPlaced = capturePoint != null;
+                    bool pointExists = index >= 0;
+                    if (pointExists && pointIsPlaced)
+                    {
+                        CaptureItems[index] = capturePoint;
+                        return;
+                    }
+                    if (pointExists)
+                    {
+                        CaptureItems.RemoveAt(index);
+                        return;
+                    }
+                    if (pointIsPlaced)
+                    {
+                        CaptureItems?.Add(capturePoint);
+                    }
                 }
             });
         }
