@@ -2494,17 +2494,7 @@ namespace Field.ViewModels
             {
                 // Earlier, we made a mistake, and saved inch scales for PDFs. We must fix that now:
                 var bimDrawing = Selection.BimDrawing;
-                bool alreadyCorrected = true;
-                if (bimDrawing.Scale != null)
-                {
-                    lock (scaleCorrectedDrawings)
-                    {
-                        alreadyCorrected = scaleCorrectedDrawings.TryGetValue(bimDrawing, out _);
-                        if (!alreadyCorrected)
-                            scaleCorrectedDrawings.Add(bimDrawing, new object());
-                    }
-                }
-                if (!alreadyCorrected)
+                if (bimDrawing.Scale != null && scaleCorrectedDrawings.TryAdd(bimDrawing, null))
                 {
                     // The scale is multiplied in place on the shared BimDrawing, so each drawing
                     // object is corrected only once.
