@@ -59,12 +59,11 @@ namespace Field.Caching
 
         protected async override Task LoadRemoteData()
         {
-            // The held project is replaced first, but the cache is read for the previous project
-            // afterwards. LoadProjectItemAsync has already saved the new item by then, so the same
-            // keys return the row that was just written.
-            _CurrentProject = await LoadProjectItemAsync(UserData.ProjectID, UserData.SoldUnitID);
-
+            // The cache is read for the previous project before LoadProjectItemAsync saves the new
+            // item under the same keys.
             var previousProject = GetProjectItem(UserData.ProjectID, UserData.SoldUnitID);
+
+            _CurrentProject = await LoadProjectItemAsync(UserData.ProjectID, UserData.SoldUnitID);
 
             // Offline file migration is started without being awaited. Any exception it throws is
             // not seen here.

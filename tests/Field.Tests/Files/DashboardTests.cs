@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Models;
@@ -54,6 +55,26 @@ namespace Field.Tests.Files
 			Assert.Equal(new[] { "Site closed Friday", "Welcome to Harbour Offices" }, card.Items.Select(i => i.Title));
 			Assert.False(card.NoData);
 			app.OnMain(restarted.Dispose);
+		}
+
+		/// <summary>
+		/// A pull to refresh on the dashboard that brings the project with its file store newly turned on moves the
+		/// files kept offline for the other file areas into Files, the only area left.
+		/// </summary>
+		[Fact]
+		public async Task PullToRefreshMovesTheOfflineFilesWhenTheProjectsFileAreasChange()
+		{
+			using var app = new LocalServerApp();
+			var tabs = await app.OpenProject(Project);
+			Assert.False(UserCache.Instance.ProjectItemCache.CurrentProject.FilesEnabled);
+			ProjectCache.Instance.Settings.OfflineFileStorePublishedAreaFileIDs = new List<int> { 20017 };
+			app.Server.Data.FindProject(Project).Modules.Add(CalbedexFieldModuleEnum.FileStore);
+
+			app.OnMain(() => ((DashboardViewModel)((NavigationPage)tabs.Children[0]).RootPage.BindingContext).PullToRefreshCommand.Execute(null));
+			await LocalServerApp.Until(() => UserCache.Instance.ProjectItemCache.CurrentProject.FilesEnabled, "the refreshed project");
+			await LocalServerApp.Until(() => ProjectCache.Instance.Settings.OfflineFileStoreAreaFileIDs?.Contains(20017) == true, "the moved offline files");
+
+			Assert.Empty(ProjectCache.Instance.Settings.OfflineFileStorePublishedAreaFileIDs);
 		}
 	}
 }
