@@ -16,15 +16,16 @@ namespace Field.ViewModels
     {
         public APP_ActivityBaseData ActivityBaseData;
         /// <summary>
-        /// Never assigned, so it keeps its default of 0 and the reload asks for activity 0.
+        /// The activity whose base data the reload asks for.
         /// </summary>
         private readonly int ActivityID;
 
         #region Constructors
 
-        public ActivityBaseDataViewModel(APP_ActivityBaseData baseData)
+        public ActivityBaseDataViewModel(APP_ActivityBaseData baseData, int activityID)
         {
             ActivityBaseData = baseData;
+            ActivityID = activityID;
             PullToRefreshCommand = new Command(async () =>
             {
                 IsPullingToRefresh = true;

@@ -73,5 +73,23 @@ namespace Field.Tests.Server
 			await activity.RefreshActivityData();
 			Assert.Empty(activity.ActivityOverviewData.RoadBlockItems);
 		}
+
+		/// <summary>
+		/// A pull to refresh on an activity's details reloads that activity's base data from the server.
+		/// </summary>
+		[Fact]
+		public async Task PullingTheDetailsOfAnActivityReloadsThatActivitysBaseData()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var activity = app.Server.Data.FindProject(Project).Activities.Single(a => a.ID == Activity);
+			var details = new ActivityBaseDataViewModel(new APP_ActivityBaseData { ZoneName = activity.ZoneName }, Activity);
+			activity.ZoneName = "East wing, level 2";
+
+			details.PullToRefreshCommand.Execute(null);
+			await LocalServerApp.Until(() => !details.IsBusy && !details.IsPullingToRefresh, "the refreshed details");
+
+			Assert.Equal(("East wing, level 2", activity.Floor), (details.ActivityBaseData.ZoneName, details.ActivityBaseData.Floor));
+		}
 	}
 }
