@@ -272,11 +272,10 @@ namespace Field.ViewModels {
             if (IsFromLandingPage) {
                 // No filter way, or other
                 var ignoreIdentifiers = ((ChecklistFilter)Filter).IgnoreIdentifiers;
-                // From a landing page, new actions match when they have the current status and
-                // either identifiers are ignored or the type matches, but only while the cache is
-                // in Folder mode; any action with ControlPlanItemID 0 is always included,
-                // whatever its status or type.
-                actions = Outbox<ChecklistAction>.Instance.GetActions(a => ((a.ObjectID == 0 && a.Closed == isClosed && (ignoreIdentifiers || a.GetIdentifier().IsEqual(TypeIdentifier))) && Cache.CacheMode == ChecklistListCacheMode.Folder) || a.ControlPlanItemID == 0).ToList();
+                // From a landing page, only new actions of the current status match: those whose
+                // type matches (or identifiers are ignored) while the cache is in Folder mode, and
+                // those without a control plan item, whatever their type.
+                actions = Outbox<ChecklistAction>.Instance.GetActions(a => a.ObjectID == 0 && a.Closed == isClosed && (((ignoreIdentifiers || a.GetIdentifier().IsEqual(TypeIdentifier)) && Cache.CacheMode == ChecklistListCacheMode.Folder) || a.ControlPlanItemID == 0)).ToList();
             } else {
                 // With filter / From project menu list
                 actions = Outbox<ChecklistAction>.Instance.GetActions(a => a.ObjectID == 0 && a.GetIdentifier().IsEqual(TypeIdentifier) && a.Closed == isClosed).ToList();

@@ -11,6 +11,7 @@ using Common.Extensions;
 using Common.Models.Checklist;
 using Field.Caching.Synchronization;
 using Field.Caching;
+using Field.Models;
 using Field.Models.Checklist;
 using Field.Service;
 using Field.Utilities;
@@ -213,6 +214,51 @@ namespace Field.Tests.DailyLogs
 			Assert.Equal(new[] { 0, 903, 901 }, list.SearchedUngroupedItems.Select(c => c.ID));
 			list.Status = ChecklistStatusEnum.Completed;
 			Assert.Equal(new[] { 902 }, list.SearchedUngroupedItems.Select(c => c.ID));
+			list.Dispose();
+		}
+
+		/// <summary>
+		/// The forms list of a door's landing page shows, of the unsent forms at the door, only the new ones of the
+		/// chosen status: an unsent change to a form the server has is not listed again as a new form.
+		/// </summary>
+		[Fact]
+		public async Task LandingPageListShowsTheUnsentNewFormsButNotAnUnsentChangeToASentOne()
+		{
+			const int school = 1002;
+			using var app = new LocalServerApp();
+			ChecklistDataRecovery.Clear();
+			opened = true;
+			var project = app.Server.Data.FindProject(school);
+			var template = project.ChecklistTemplates.Single(t => t.TypeID == TypeID);
+			project.Checklists.Add(new ServerChecklist { ID = 901, Guid = "g1", Template = template, Number = 1, Author = project.Members[0], LastEditor = project.Members[0] });
+			await app.OpenProject(school);
+			await LocalServerApp.Until(() => ProjectCache.Instance.ChecklistConfiguration.GetTemplate(TypeID) != null, "the form templates");
+			// The server refuses them from now on, so both stay in the outbox.
+			template.HasWriteChecklistAccess = false;
+			BimSelection AtTheDoor()
+			{
+				var place = BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-" + school));
+				place.MapPosition = new RalsaRo.Geometry2D.Double2(8, 7);
+				place.ElementUniqueID = "door-D01-" + school;
+				return place;
+			}
+			var changed = (ComposeChecklistViewModel)((ComposeChecklistPage)Shown(FieldChecklistUtilities.GetChecklistPageWithOutboxCheck(TypeID, 901, "HO-1", false))).ViewModel;
+			await Until(() => changed.IsReady, "the form did not open");
+			changed.Location = AtTheDoor();
+			Fill(changed, "remarks", "Door frame scratched");
+			changed.Save();
+			var added = await NewChecklist();
+			added.Location = AtTheDoor();
+			Fill(added, "remarks", "Door handle loose");
+			added.Save();
+			await Until(() => Outbox<ChecklistAction>.Instance.GetActions().Count(a => a.Failed) == 2, "the forms did not stay in the outbox");
+
+			var list = ChecklistListViewModel.CreateForElement3D(school, "Door D-01", "door-D01-" + school, school * 10);
+			list.Status = ChecklistStatusEnum.Started;
+			await list.Update();
+			await Until(() => list.SearchedUngroupedItems?.Any() == true, "the door's forms did not load");
+
+			Assert.Equal(new[] { (0, added.Checklist.Guid) }, list.SearchedUngroupedItems.Select(c => (c.ID, (c as OutboxChecklistCompactItem)?.Guid)));
 			list.Dispose();
 		}
 
