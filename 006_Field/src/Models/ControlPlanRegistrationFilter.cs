@@ -120,8 +120,7 @@ namespace Field.Models
         #region IFilter Implementation
         public IItemFilter<ControlPlanRegistrationCompactItem> Clone()
         {
-            // Status and registration-type lists are shared with the original, so editing one
-            // filter changes the other; ItemIDs, Zones and Rooms are copied.
+            // Lists are copied, so editing the clone leaves the original alone.
             return new ControlPlanRegistrationFilter(PlanType)
             {
                 ItemIDs = ItemIDs?.ToList(),
@@ -139,8 +138,8 @@ namespace Field.Models
                 ZoneSelectionType = ZoneSelectionType,
                 RoomSelectionType = RoomSelectionType,
 
-                SelectedStatus = SelectedStatus,
-                SelectedControlPlanRegistrationTypes = SelectedControlPlanRegistrationTypes,
+                SelectedStatus = SelectedStatus?.ToList(),
+                SelectedControlPlanRegistrationTypes = SelectedControlPlanRegistrationTypes?.ToList(),
                 Sort = Sort
             };
         }

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Common.Caching.Synchronization;
 using Field.Caching;
 using Field.Caching.Synchronization;
+using Field.Models;
 using Field.Service;
 using Field.Utilities;
 using Field.ViewModels;
@@ -217,6 +218,27 @@ namespace Field.Tests.DailyLogs
 
 			Assert.Null(ControlPlanUtilities.GetNewControlPlanRegistration(999));
 			Assert.Equal(ControlPlanTypeEnum.TestPlan, ProjectCache.Instance.ControlPlanConfiguration.GetControlPlanFromItemID(Project * 100 + 3).PlanType);
+		}
+
+		/// <summary>
+		/// The filter page edits a copy of the point's list's filter: a status unticked there, then cancelled, leaves the
+		/// list's filter with the statuses chosen before.
+		/// </summary>
+		[Fact]
+		public async Task StatusUntickedOnTheFiltersCopyLeavesTheListsFilterAsItWas()
+		{
+			using var app = await Open();
+			var list = new ControlPlanRegistrationListViewModel(ItemID, null, null, null, null, false);
+			var chosen = (ControlPlanRegistrationFilter)list.ControlPlanRegistrationFilter.Clone();
+			chosen.UpdateFilter(false, CombinedCheckStatusEnum.Discontinued);
+			list.Filter = chosen;
+			var edited = (ControlPlanRegistrationFilter)list.ControlPlanRegistrationFilter.Clone();
+
+			edited.UpdateFilter(false, CombinedCheckStatusEnum.Closed);
+
+			Assert.Equal(new[] { CombinedCheckStatusEnum.Open, CombinedCheckStatusEnum.Closed, CombinedCheckStatusEnum.Planned }, list.ControlPlanRegistrationFilter.SelectedStatus);
+			Assert.Equal(new[] { CombinedCheckStatusEnum.Open, CombinedCheckStatusEnum.Planned }, edited.SelectedStatus);
+			list.Dispose();
 		}
 
 		[Theory]
