@@ -30,12 +30,12 @@ namespace Field.Models
 
         #region IItemFilter Implementation
         /// <summary>
-        /// The type list is passed by reference, so adding or removing types on the clone also
-        /// changes this filter; only Zones is copied.
+        /// The type list and Zones are copied, so adding or removing types on the clone leaves
+        /// this filter alone.
         /// </summary>
         public IItemFilter<APP_CaptureCompactItem> Clone()
         {
-            var filter = new CaptureFilter(CapturePhotoTypes)
+            var filter = new CaptureFilter(CapturePhotoTypes?.ToList())
             {
                 Zones = Zones?.ToList()
             };
