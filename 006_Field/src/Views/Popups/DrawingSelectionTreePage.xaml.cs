@@ -104,10 +104,11 @@ namespace Field.Views.Popups
                 if (ProjectCache.Instance.Bim.Buildings == null || ProjectCache.Instance.Bim.Buildings.All(b => b.Building.BaseID != ViewModel.BuildingBaseID))
                 {
                     // The wanted building is not in the cache yet, so a reload is requested and
-                    // the tree is filled later by Cache_CacheChanged or reported by Cache_Failed.
-                    ProjectCache.Instance.Bim.Update(loadFromCache: false, remote: true);
+                    // the tree is filled later by Cache_CacheChanged or reported by Cache_Failed,
+                    // which are subscribed first so an update that ends at once is not missed.
                     ProjectCache.Instance.Bim.CacheChanged += Cache_CacheChanged;
                     ProjectCache.Instance.Bim.Failed += Cache_Failed;
+                    ProjectCache.Instance.Bim.Update(loadFromCache: false, remote: true);
                 }
                 else
                 {
