@@ -131,17 +131,18 @@ namespace Field.Views
 					if (dir != null)
 					{
 						var result = LuceneAccess.GetElements(dir, ElementUniqueID.LYield());
-						// First throws on an empty result, and the catch below reports it as a
-						// load error.
-						var element = result?.First();
+						// An element missing from the downloaded index (e.g. added after the
+						// download) gives no location and no properties; the counts still show.
+						var element = result?.FirstOrDefault();
 
-						location = GetLocationForElement(buildingData, element, ElementUniqueID);
+						if (element != null)
+							location = GetLocationForElement(buildingData, element, ElementUniqueID);
 
 						ElementsDirName = dir;
 						// The element's RenderColor serves as its element ID, here and in the view
 						// location.
 						ElementID = element?.RenderColor;
-						ShowProperties = true;
+						ShowProperties = element != null;
 					}
 				}
 

@@ -238,6 +238,38 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
+		/// Offline, with the 3D model downloaded, the QR code of an element the downloaded index does not hold (added
+		/// after the download) still opens its landing page with the task made for it, and offers no properties.
+		/// </summary>
+		[Fact]
+		public async Task OfflineTheLandingPageOfAnElementMissingFromTheDownloadShowsItsTasks()
+		{
+			using var app = new LocalServerApp();
+			await app.OpenProject(Project);
+			var download = new ModelDownloadViewModel(BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-1002")));
+			var done = new TaskCompletionSource<bool>();
+			download.Succeeded += (s, e) => done.TrySetResult(true);
+			download.Start();
+			await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
+			Android.Net.ConnectivityManager.AirplaneMode = true;
+			var place = BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-1002"));
+			place.MapPosition = new Double2(8, 7);
+			place.ElementUniqueID = "door-X99-1002";
+			var compose = new ComposeTaskViewModel(place);
+			compose.NewTask.TypeID = 1;
+			compose.Title = "Door missing";
+			compose.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single(r => r.Role.DisplayName == "Electrical works");
+			await compose.ValidateAndSend();
+			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 1, "the task in the outbox");
+
+			var page = Assert.IsAssignableFrom<LandingPage>(GenericQRParser.GetQRLandingPage(GenericQRParser.ParseQR("LandingPage|?1002|?Element3D|?10020|?door-X99-1002|?Door X-99")));
+
+			var registrations = await Group(page, "Registrations");
+			Assert.Equal(new[] { ("Tasks", "1") }, registrations.Select(i => (i.Name, i.Detail)));
+			Assert.DoesNotContain(page.ViewModel.GroupedItems, g => g.Name == "Element information");
+		}
+
+		/// <summary>
 		/// A drawing of a project the user is not on (an app link or a cached ID of another site) is refused by the
 		/// BIM proxy and not cached.
 		/// </summary>
