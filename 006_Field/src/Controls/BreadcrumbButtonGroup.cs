@@ -70,12 +70,12 @@ namespace Field.Controls
             {
                 return;
             }
+            Children.Clear();
+            breadcrumbButtons.Clear();
             if (Breadcrumbs.Count == 0)
             {
                 return;
             }
-            Children.Clear();
-            breadcrumbButtons.Clear();
             // Buttons are rebuilt from scratch on every change, so breadcrumbButtons always
             // matches Breadcrumbs one to one.
             for (int i = 0; i < Breadcrumbs.Count; i++)

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using Common.Controls;
 using Common.Models;
+using Field.Controls;
 using Field.Tests.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Field.Tests.Controls
@@ -31,6 +33,20 @@ namespace Field.Tests.Controls
 			Assert.Equal(new[] { clear, filter, filter }, clicked);
 			Assert.Equal(new[] { filter }, changed);
 			Assert.Equal("Level", group.SelectedButtonID);
+		}
+
+		[Fact]
+		public void RemovingEveryBreadcrumbRemovesTheirButtons()
+		{
+			var group = new BreadcrumbButtonGroup();
+			group.Layout(new Rectangle(0, 0, 320, 40));
+			group.Breadcrumbs.Add(new Breadcrumb { Text = "Planned" });
+			group.Breadcrumbs.Add(new Breadcrumb { Text = "Started" });
+			Assert.Equal(2, group.Children.Count);
+
+			group.Breadcrumbs.Clear();
+
+			Assert.Empty(group.Children);
 		}
 	}
 }
