@@ -173,9 +173,10 @@ namespace Field.Tests.Server
 		}
 
 		/// <summary>
-		/// The compose page sends a task placed at a point of a drawing (and at an element, when one is named).
+		/// The compose page sends a task placed at a point of a drawing (and at an element, when one is named); offline
+		/// it stays in the outbox (the number of unsent actions awaited).
 		/// </summary>
-		static async Task PlaceTask(ViewDrawing drawing, Double2 point, string elementUniqueID = null)
+		static async Task PlaceTask(ViewDrawing drawing, Double2 point, string elementUniqueID = null, int unsent = 0)
 		{
 			var place = BimSelection.From(drawing);
 			place.MapPosition = point;
@@ -185,7 +186,19 @@ namespace Field.Tests.Server
 			compose.Title = "Crack in classroom floor";
 			compose.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single(r => r.Role.DisplayName == "Electrical works");
 			await compose.ValidateAndSend();
-			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 0, "the outbox to send the task");
+			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == unsent, "the outbox to send the task");
+		}
+
+		/// <summary>
+		/// The 3D button's download of the building's model (the drawing A-100).
+		/// </summary>
+		static async Task DownloadModel()
+		{
+			var download = new ModelDownloadViewModel(BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-1002")));
+			var done = new TaskCompletionSource<bool>();
+			download.Succeeded += (s, e) => done.TrySetResult(true);
+			download.Start();
+			await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
 		}
 
 		/// <summary>
@@ -223,13 +236,9 @@ namespace Field.Tests.Server
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
 			var building = ProjectCache.Instance.Bim.Buildings.Single().Building;
-			var download = new ModelDownloadViewModel(BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-1002")));
-			var done = new TaskCompletionSource<bool>();
-			download.Succeeded += (s, e) => done.TrySetResult(true);
 
-			download.Start();
+			await DownloadModel();
 
-			await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
 			var model = Loader.Load(building.BaseID);
 			Assert.Equal(building.ID, model.BuildingID);
 			Assert.Single(model.Nodes);
@@ -246,21 +255,9 @@ namespace Field.Tests.Server
 		{
 			using var app = new LocalServerApp();
 			await app.OpenProject(Project);
-			var download = new ModelDownloadViewModel(BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-1002")));
-			var done = new TaskCompletionSource<bool>();
-			download.Succeeded += (s, e) => done.TrySetResult(true);
-			download.Start();
-			await done.Task.WaitAsync(TimeSpan.FromSeconds(20));
+			await DownloadModel();
 			Android.Net.ConnectivityManager.AirplaneMode = true;
-			var place = BimSelection.From(ProjectCache.Instance.Bim.GetDrawing("A-100-1002"));
-			place.MapPosition = new Double2(8, 7);
-			place.ElementUniqueID = "door-X99-1002";
-			var compose = new ComposeTaskViewModel(place);
-			compose.NewTask.TypeID = 1;
-			compose.Title = "Door missing";
-			compose.Responsible = ProjectCache.Instance.TaskConfiguration.Subordinates.Single(r => r.Role.DisplayName == "Electrical works");
-			await compose.ValidateAndSend();
-			await LocalServerApp.Until(() => Outbox<TaskAction>.Instance.GetActions().Count == 1, "the task in the outbox");
+			await PlaceTask(ProjectCache.Instance.Bim.GetDrawing("A-100-1002"), new Double2(8, 7), "door-X99-1002", unsent: 1);
 
 			var page = Assert.IsAssignableFrom<LandingPage>(GenericQRParser.GetQRLandingPage(GenericQRParser.ParseQR("LandingPage|?1002|?Element3D|?10020|?door-X99-1002|?Door X-99")));
 
